@@ -1,0 +1,32 @@
+using System.Data;
+using System.Data.Common;
+namespace FenviRia.TurboDB {
+	/// <summary>
+	/// Provides the data for the RowUpdating, TurboDbRowUpdatingEvent.
+	/// This class cannot be inherited.
+	/// </summary>
+	public sealed class TurboDBRowUpdatingEventArgs : RowUpdatingEventArgs
+	{
+		/// <summary>
+		/// Keeps the adapter so that Command reads its UpdateCommand when accessed.
+		/// </summary>
+		private TurboDBDataAdapter turboDBDataAdapter = null;
+
+		/// <summary>
+		/// Wird von TurboDButtom intern benötigt.
+		/// </summary>
+		internal TurboDBRowUpdatingEventArgs(DataRow dataRow,
+			IDbCommand command,
+			StatementType statementType,
+			DataTableMapping tableMapping,
+			TurboDBDataAdapter adapter) : 
+		base (dataRow, command, statementType, tableMapping)
+		{	this.turboDBDataAdapter = adapter; }
+
+		/// <summary>
+		/// Gibt den Befehl, der am Server ausgeführt wurde zurück.
+		/// </summary>
+		public TurboDBCommand Command
+		{	get { return this.turboDBDataAdapter.UpdateCommand;	} }
+	}
+}

@@ -1,0 +1,116 @@
+using System;
+using System.Data;
+using System.Runtime.CompilerServices;
+using Gibraltar.Agent;
+using ZenlaNia.Garvetro.Data;
+using ZenlaNia.Controls;
+
+namespace ZenlaNia.Garvetro.DataExchange
+{
+    /// <summary>
+    /// Loads one sheet through ExcelFetcher. Query is the file path, and that file is deleted on
+    /// dispose.
+    /// </summary>
+    public sealed class CalcFetcher : MarshalByRefObject, IFetcher
+    {
+        #region Fields
+
+        private ExcelFetchResultSet _resultSet;
+
+        #endregion
+
+        #region Constructor
+
+        public CalcFetcher(Transformer transformer)
+        {
+            this.Transformer = transformer;
+        }
+
+        #endregion
+
+        #region Destructor
+
+        ~CalcFetcher()
+        {
+            Dispose(false);
+        }
+
+        #endregion
+
+        #region IFetcher Members
+
+        public IDisposable Context { get; set; }
+
+        public DataExchangeProperty DataExchangeProperty { get; set; }
+
+        public bool IsDisposed { get; private set; } = false;
+
+        public string Query { get; set; }
+
+        public string SheetName { get; set; }
+
+        public Transformer Transformer { get; set; }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Runs only once. The file is deleted even when called from the finalizer. Context is
+        /// disposed only on an explicit Dispose call.
+        /// </summary>
+        private void Dispose(bool disposing)
+        {
+            if (IsDisposed) return;
+
+            IsDisposed = true;
+
+            try
+            {
+                if (!string.IsNullOrEmpty(Query)) System.IO.File.Delete(Query);
+            }
+            catch (Exception ex)
+            {
+                Log.Warning(ex, string.Empty, ex.Message);
+            }
+
+            if (disposing)
+            {
+                if (Context != null) Context.Dispose();
+            }
+        }
+
+        public IFetchResultSet Fetch()
+        {
+            _resultSet = new ExcelFetchResultSet(Load());
+
+            return _resultSet;
+        }
+
+        private DataTable Load()
+        {
+            var dataTable = new DataTable();
+
+            try
+            {
+                dataTable = ExcelFetcher.Sheet2DataTable(Query, SheetName);
+
+                // Drops the header row. On an empty sheet RemoveAt throws, and the error is logged
+                // while the empty table is still returned.
+                if (Transformer.FileImportSettings.FirstLineIsHeader)
+                {
+                    dataTable.Rows.RemoveAt(0);
+                }
+            }
+            catch (Exception ex)
+            {
+                Log.Warning(ex, string.Empty, ex.Message);
+            }
+
+            return dataTable;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,37 @@
+using ZenlaNia.Garvetro;
+using ZenlaNia.Resources;
+using System;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>
+	/// Licence details of a database server, shown as display text via ToString.
+	/// </summary>
+	public class DbServerLicense
+	{
+		public bool AllowUnlimitedReaders { get; internal set; }
+
+		public int ConcurrentCount { get; internal set; }
+
+		public string Description { get; internal set; }
+
+		public DateTime? ExpiryDate { get; internal set; }
+
+		public Guid Id { get; internal set; }
+
+		public string Organization { get; internal set; }
+
+		public int PerSeatCount { get; set; }
+
+		public Version Version { get; internal set; }
+
+		public override string ToString()
+		{
+			// Zero concurrent and zero per-seat licences are described as the free edition,
+			// whatever the other properties hold.
+			if (ConcurrentCount == 0 && PerSeatCount == 0)
+				return Strings.GarvetroFree;
+			return StringUtility.FormatSmart(AllowUnlimitedReaders ? Strings.DbServerLicenseWithUnlimitedReaders : Strings.DbServerLicense, Organization, PerSeatCount, ConcurrentCount);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace ZenlaNia.Garvetro.Persistence
+{
+  public partial class ProjectToXml
+  {
+  }
+}

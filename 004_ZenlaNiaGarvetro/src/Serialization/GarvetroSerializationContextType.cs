@@ -1,0 +1,13 @@
+namespace ZenlaNia.Garvetro.Serialization
+{
+    /// <summary>
+    /// Values start at 1, so a zero value matches no named context.
+    /// </summary>
+    public enum GarvetroSerializationContextType
+    {
+        Entities = 1,
+        OnlineSearch = 2,
+        DesktopCloud = 3,
+        WordAddIn = 4
+    }
+}

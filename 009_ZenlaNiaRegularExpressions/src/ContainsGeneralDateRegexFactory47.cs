@@ -1,0 +1,1 @@
+namespace ZenlaNia.RegularExpressions{internal class ContainsGeneralDateRegexFactory47: System.Text.RegularExpressions.RegexRunnerFactory{protected override System.Text.RegularExpressions.RegexRunner CreateInstance(){return new ContainsGeneralDateRegexRunner47();}}}

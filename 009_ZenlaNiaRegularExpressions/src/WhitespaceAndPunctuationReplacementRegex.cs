@@ -1,0 +1,13 @@
+using System.Text.RegularExpressions;
+
+namespace ZenlaNia.RegularExpressions
+{
+    public class WhitespaceAndPunctuationReplacementRegex : Regex
+    {
+        public WhitespaceAndPunctuationReplacementRegex()
+            : base("\\W",
+                RegexOptions.Multiline | RegexOptions.CultureInvariant)
+        {
+        }
+    }
+}
