@@ -646,7 +646,9 @@ namespace Infragistics.Win.UltraWinToolbars
                         var args = new BeforeToolDropdownEventArgs(popup);
                         if (EventManager.AllEventsEnabled) BeforeToolDropdown?.Invoke(this, args);
                         ClearItems(dd.DropDownItems);
-                        if (!args.Cancel) AddItems(dd.DropDownItems, popup.Tools, true, false);
+                        // The root popup holds the menu's tools; an instance that was given tools of its own shows those.
+                        var children = popup.Tools.Count > 0 || !(instance is PopupMenuTool own) ? popup.Tools : own.Tools;
+                        if (!args.Cancel) AddItems(dd.DropDownItems, children, true, false);
                     };
                     if (dd is ToolStripSplitButton split) split.ButtonClick += (s, e) => split.ShowDropDown();
                     item = dd;
