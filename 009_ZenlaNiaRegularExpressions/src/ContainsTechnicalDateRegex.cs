@@ -35,68 +35,13 @@ namespace ZenlaNia.RegularExpressions
 	/// HH:mm
 	/// HH:mm:ss
 	/// </format>
-	#region Factory
-
-	internal class ContainsTechnicalDateRegexFactory81 : RegexRunnerFactory
-	{
-
-		protected override RegexRunner CreateInstance()
-		{
-			return new ContainsTechnicalDateRegexRunner81();
-		}
-	}
-	#endregion
-	/// <summary>
-	/// Represents a regular expression that is used to check if a string contains a (technical) date or time.  
-	/// </summary>  
-	/// <description>The regular expression does not check if the given string consists only of a date or time, but if an contained substring corresponds to (parts of) a date.  
-	/// The substring must be preceded and followed by a word boundary (\b) (e.g. the a whitespace character, an exclamation mark or the start/end of the actual string)
-	/// The following formats are recognized:</description>
-	/// <format>
-	/// YYYY.MM.DD
-	/// YYYY-MM-DD
-	/// YYYY/MM/DD
-	/// YYYY.M.D
-	/// YYYY-Month-D 
-	/// YYYY.M.D - YYYY.MM.DD 
-	/// YYYY.M.D - YYYY.MM.DD 2000
-	/// </format>
-	/// <description> The regular expression also finds if a time is contained in the string. The time must be within the same recognized string as the date.
-	/// The following formats are recognized:</description>
-	/// <format>
-	/// HH:mm
-	/// HH:mm:ss
-	/// </format>
 	#region Regex
 	public class ContainsTechnicalDateRegex : Regex
 	{
 		public ContainsTechnicalDateRegex()
+			: base("(?<=\\b)\r\n(?<Year>000[1-9]|00[1-9][0-9]|0[1-9][0-9][0-9]|[1-2][0-9][0-9][0-9])  \r\n(?:(?#MonthGroup)\r\n(?<MonthSeparator>/|\\p{Pd}|\\.) \r\n(?<Month>1[0-2]|0?[1-9]|\\p{L}+))\r\n(?:(?:(?#DayOrEndMonthGroup)\r\n(?:(?#DayGroup)\r\n(?:(?#DaySeparator)\\k<MonthSeparator>) \r\n(?<Day>1[0-9]|2[0-9]|3[0-1]|0?[1-9])\r\n(?:(?#EndDayGroup)\r\n(?:(?#EndDayConnector)\\p{Zs}*?(?:\\p{Pd}|/)\\p{Zs}*?)\r\n(?:(?#EndDay)1[0-9]|2[0-9]|3[0-1]|0?[1-9]))?)  \r\n|\r\n(?:(?#EndMonthGroup)\r\n(?:(?#EndMonthConnector)/|\\p{Pd})\r\n(?:(?#EndMonth)1[0-2]|0?[1-9]|\\p{L}+)\r\n)\r\n|\r\n(?:\\p{Zs}|$)\r\n )\r\n(?:(?#TimeGroup)\r\n(?:(?#TimeSeparator)(?:\\p{Zs}|\\p{P}|T){1,3})  \r\n(?<Hour>0?[0-9]|1[0-9]|2[0-4])  \r\n(?<MinuteSeparator>\\p{Pd}|:) \r\n(?<Minute>[0-5][0-9]) \r\n(?:(?#SecondGroup) \r\n(?:(?#SecondSeparator)\\k<MinuteSeparator>) \r\n(?<Second>[0-5][0-9])|(?:\\p{Zs}|$)))?\r\n) \r\n(?=\\b)",
+				RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant)
 		{
-			pattern = "(?<=\\b)\r\n(?<Year>000[1-9]|00[1-9][0-9]|0[1-9][0-9][0-9]|[1-2][0-9][0-9][0-9])  \r\n(?:(?#MonthGroup)\r\n(?<MonthSeparator>/|\\p{Pd}|\\.) \r\n(?<Month>1[0-2]|0?[1-9]|\\p{L}+))\r\n(?:(?:(?#DayOrEndMonthGroup)\r\n(?:(?#DayGroup)\r\n(?:(?#DaySeparator)\\k<MonthSeparator>) \r\n(?<Day>1[0-9]|2[0-9]|3[0-1]|0?[1-9])\r\n(?:(?#EndDayGroup)\r\n(?:(?#EndDayConnector)\\p{Zs}*?(?:\\p{Pd}|/)\\p{Zs}*?)\r\n(?:(?#EndDay)1[0-9]|2[0-9]|3[0-1]|0?[1-9]))?)  \r\n|\r\n(?:(?#EndMonthGroup)\r\n(?:(?#EndMonthConnector)/|\\p{Pd})\r\n(?:(?#EndMonth)1[0-2]|0?[1-9]|\\p{L}+)\r\n)\r\n|\r\n(?:\\p{Zs}|$)\r\n )\r\n(?:(?#TimeGroup)\r\n(?:(?#TimeSeparator)(?:\\p{Zs}|\\p{P}|T){1,3})  \r\n(?<Hour>0?[0-9]|1[0-9]|2[0-4])  \r\n(?<MinuteSeparator>\\p{Pd}|:) \r\n(?<Minute>[0-5][0-9]) \r\n(?:(?#SecondGroup) \r\n(?:(?#SecondSeparator)\\k<MinuteSeparator>) \r\n(?<Second>[0-5][0-9])|(?:\\p{Zs}|$)))?\r\n) \r\n(?=\\b)";
-			roptions = RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant;
-			factory = new ContainsTechnicalDateRegexFactory81();
-			capnames = new Hashtable();
-			capnames.Add("Month", 3);
-			capnames.Add("0", 0);
-			capnames.Add("Day", 4);
-			capnames.Add("Hour", 5);
-			capnames.Add("Minute", 7);
-            capnames.Add("Year", 1);
-            capnames.Add("MonthSeparator", 2);
-            capnames.Add("MinuteSeparator", 6);
-            capnames.Add("Second", 8);
-            capslist = new string[] {
-                "0",
-                "Year",
-                "MonthSeparator",
-                "Month",
-                "Day",
-                "Hour",
-                "MinuteSeparator",
-                "Minute",
-                "Second"};
-			capsize = 9;
-			InitializeReferences();
 		}
 	}
 	#endregion
