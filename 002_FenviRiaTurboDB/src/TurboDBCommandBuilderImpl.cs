@@ -133,8 +133,8 @@ namespace FenviRia.TurboDB {
       // The schema is read on a separate connection copied from the select command's connection,
       // so the adapter's own connection is never opened or left in a different state.
       // StealPasswordEvent gives the copy the original's password handling.
-      TurboDBConnection connSchema = new TurboDBConnection(dataAdapter.SelectCommand.Connection);
-      connSchema.StealPasswordEvent(dataAdapter.SelectCommand.Connection);
+      TurboDBConnection connSchema = new TurboDBConnection((TurboDBConnection) dataAdapter.SelectCommand.Connection);
+      connSchema.StealPasswordEvent((TurboDBConnection) dataAdapter.SelectCommand.Connection);
       TurboDBCommand selSchema = new TurboDBCommand(dataAdapter.SelectCommand);
       selSchema.Connection = connSchema;
       connSchema.Open();

@@ -236,12 +236,15 @@ namespace FenviRia.TurboDB
 		{
 			// The database is closed before the session is deleted, because the handle is no
 			// longer valid after the delete. Both calls are made even when sessHdl is already 0.
+			ConnectionState originalState = state;
 			TurboDBEngine.TdbSessCloseDb( sessHdl );
 			TurboDBEngine.TdbSessDelete( sessHdl );
 			// Resetting the handle to 0 is what lets Open create a new session later; Open treats
 			// any positive handle as already open.
 			sessHdl = 0;
 			state = ConnectionState.Closed;
+			if (originalState != state)
+				RaiseStateChange(originalState, state);
 		}
 		
 		/// <summary>
@@ -313,6 +316,7 @@ namespace FenviRia.TurboDB
 			// State becomes Open only after every setup step has run; an exception in between
 			// leaves it Closed.
 			state = ConnectionState.Open;
+			RaiseStateChange(ConnectionState.Closed, state);
 		}
 		
 		/// <summary>

@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using FenviRia.TurboDB;
+using Xunit;
+
+namespace Garvetro.Tests.TurboDB
+{
+	// The provider runs over the plain engine stand-in (stubs/TurboDBEngine), which opens sessions
+	// but has no tables or SQL: commands and fills report that plainly.
+	public class TurboDBProviderTests
+	{
+		// T1, as the Bibliographix import uses it: open a database folder, run a statement, fill a
+		// table through the adapter, close; a missing database fails on Open.
+		[Fact]
+		public void ConnectionCommandAndAdapterRunAndReportEngineErrors()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "TurboDBTest" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			try
+			{
+				var states = new List<ConnectionState>();
+				using (var connection = new TurboDBConnection(folder))
+				{
+					connection.StateChange += (s, e) => states.Add(e.CurrentState);
+					connection.Open();
+					Assert.Equal(ConnectionState.Open, connection.State);
+
+					using (var command = new TurboDBCommand("alter table data modify Autor VARCHAR(250) ", connection))
+					{
+						var error = Assert.Throws<TurboDBException>(() => command.ExecuteNonQuery());
+						Assert.StartsWith("Preparing statement: alter table data", error.Message);
+						Assert.Contains("engine", error.Message);
+					}
+
+					var dataTable = new DataTable();
+					var dataAdapter = new TurboDBDataAdapter { SelectCommand = new TurboDBCommand("SELECT * FROM data", connection) };
+					Assert.Throws<TurboDBException>(() => dataAdapter.Fill(dataTable));
+					Assert.Equal(0, dataTable.Rows.Count);
+
+					connection.Close();
+					Assert.Equal(ConnectionState.Closed, connection.State);
+				}
+				Assert.Equal(new[] { ConnectionState.Open, ConnectionState.Closed }, states.ToArray());
+
+				var missing = new TurboDBConnection(Path.Combine(folder, "missing.bx9"));
+				var openError = Assert.Throws<TurboDBException>(() => missing.Open());
+				Assert.Contains("Opening session", openError.Message);
+				Assert.Contains("missing.bx9\" not found", openError.Message);
+				Assert.Equal(ConnectionState.Closed, missing.State);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
+			}
+		}
+
+		// The connection string: keys in any case, quoted values unquoted, only "True" sets a flag,
+		// and an unknown key is refused.
+		[Fact]
+		public void ConnectionStringKeepsItsRules()
+		{
+			var connection = new TurboDBConnection();
+			connection.ConnectionString = "datasource=\"/tmp/db\";EXCLUSIVE=true;ReadOnly=yes;";
+			Assert.Equal("DataSource=/tmp/db;Exclusive=True;ReadOnly=False", connection.ConnectionString);
+			Assert.Throws<FormatException>(() => connection.ConnectionString = "Server=x");
+		}
+
+		// A command needs an open connection before it is prepared.
+		[Fact]
+		public void CommandOnClosedConnectionIsRefused()
+		{
+			var command = new TurboDBCommand("SELECT * FROM data", new TurboDBConnection(Path.GetTempPath()));
+			var error = Assert.Throws<TurboDBException>(() => command.ExecuteNonQuery());
+			Assert.Equal("Open the connection before executing a command against it.", error.Message);
+		}
+	}
+}
