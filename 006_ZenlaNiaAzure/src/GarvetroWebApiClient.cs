@@ -6,6 +6,7 @@ using System.Security.Claims;
 using System.Text;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
+using IdentityModel.Client;
 using System.Threading;
 
 namespace ZenlaNia.Azure
@@ -88,6 +89,20 @@ namespace ZenlaNia.Azure
             client.SetSessionId();
             client.SetApiVersion();
             client.SetClientVersion();
+
+            return client;
+        }
+
+        /// <summary>
+        /// A client for the calls on one cloud project: the default API address, the project key
+        /// and the project's data center as headers, and the current user's access token.
+        /// </summary>
+        public static HttpClient CreateProjectClient(string projectKey, string dataCenterShortName)
+        {
+            var client = Create(projectKey: projectKey);
+
+            if (!string.IsNullOrEmpty(dataCenterShortName))
+                client.DefaultRequestHeaders.Add("DataCenter", dataCenterShortName);
 
             return client;
         }
