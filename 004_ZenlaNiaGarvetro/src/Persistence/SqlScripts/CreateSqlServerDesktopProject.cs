@@ -1,4 +1,4 @@
-namespace ZenlaNia.Garvetro.Persistence.SqlScripts
+namespace ZenlaNia.Garvetro.Persistence.SqlScripts.SQL_Server
 {
 	using System;
 	
@@ -169,7 +169,11 @@ default:
             this.Write(schema);
             // This seeds the schema version row that is written at creation time. WriteTest is
             // left null.
-            this.Write("].DBVersion (DummyPK, Version, ServiceRelease) \r\nvalues (0, \'5.3.3\', 0);\r\n\r\ncreat" +
+            this.Write("].DBVersion (DummyPK, Version, ServiceRelease) \r\nvalues (0, \'");
+            this.Write(EscapeLiteral(this.Version ?? "5.3.3"));
+            this.Write("\', ");
+            this.Write(this.ServiceRelease ?? "0");
+            this.Write(");\r\n\r\ncreat" +
                     "e table [");
             this.Write(schema);
             this.Write("].EntityLink (\r\n\tID uniqueidentifier NOT NULL,\r\n\t[IntID] int identity(1,1) constr" +
@@ -839,6 +843,25 @@ default:
             this.SyntaxVersion = syntaxVersion;
             this.UserName = userName;
         }
+
+        /// <summary>
+        /// Also records the engine's database version and service release in the DBVersion row.
+        /// The shared schema and the file-table choice are kept for the caller; the script
+        /// creates no file table.
+        /// </summary>
+        public CreateSqlServerDesktopProject(string schemaName, string userName, string ownerName, SqlServerSyntaxVersion syntaxVersion, string sharedSchemaName, string version, string serviceRelease, bool useFileTable)
+            : this(schemaName, userName, ownerName, syntaxVersion)
+        {
+            this.SharedSchemaName = sharedSchemaName;
+            this.Version = version;
+            this.ServiceRelease = int.Parse(serviceRelease).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            this.UseFileTable = useFileTable;
+        }
+
+        public string SharedSchemaName { get; private set; }
+        public string Version { get; private set; }
+        public string ServiceRelease { get; private set; }
+        public bool UseFileTable { get; private set; }
 
         /// <summary>
         /// Doubles "]" so the value can sit inside [ ] as one identifier, for example a]b becomes

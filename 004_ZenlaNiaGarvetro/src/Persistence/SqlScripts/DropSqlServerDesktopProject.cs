@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace ZenlaNia.Garvetro.Persistence.SqlScripts
+namespace ZenlaNia.Garvetro.Persistence.SqlScripts.SQL_Server
 {
     /// <summary>
     /// This class builds one T-SQL script that removes a project schema. The script drops triggers,

@@ -1,6 +1,6 @@
 #pragma warning disable 1591
 
-namespace ZenlaNia.Garvetro.Persistence.SqlScripts
+namespace ZenlaNia.Garvetro.Persistence.SqlScripts.SQL_Server
 {
     /// <summary>
     /// Class to generate the T4 template

@@ -1,4 +1,4 @@
-namespace ZenlaNia.Garvetro.Persistence.SqlScripts
+namespace ZenlaNia.Garvetro.Persistence.SqlScripts.SQL_Server
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.TextTemplating", "14.0.0.0")]
     public class SetupSqlServerDatabaseFullTextSearch : SetupSqlServerDatabaseFullTextSearchBase

@@ -1,0 +1,40 @@
+using System.Data;
+
+namespace System.Transactions
+{
+	/// <summary>
+	/// Creates the transaction scopes that the persistence code runs its connections in.
+	/// </summary>
+	public static class SasTransaction
+	{
+		/// <summary>
+		/// Opens a scope that async code can flow across awaits. SQLite knows only serialized
+		/// transactions, so an unspecified level becomes Serializable there; SQL Server gets
+		/// ReadCommitted when none is given.
+		/// </summary>
+		public static TransactionScope CreateTransactionScope(DatabaseType databaseType, TransactionScopeOption scopeOption, IsolationLevel isolationLevel)
+		{
+			if (isolationLevel == IsolationLevel.Unspecified)
+			{
+				isolationLevel = databaseType == DatabaseType.SqlServer ? IsolationLevel.ReadCommitted : IsolationLevel.Serializable;
+			}
+			else if (databaseType == DatabaseType.Sqlite && isolationLevel != IsolationLevel.ReadUncommitted)
+			{
+				isolationLevel = IsolationLevel.Serializable;
+			}
+
+			// An inner scope must ask for the level of the ambient transaction it joins.
+			if (scopeOption == TransactionScopeOption.Required && Transaction.Current != null)
+			{
+				isolationLevel = Transaction.Current.IsolationLevel;
+			}
+
+			var options = new TransactionOptions
+			{
+				IsolationLevel = isolationLevel,
+				Timeout = TransactionManager.MaximumTimeout
+			};
+			return new TransactionScope(scopeOption, options, TransactionScopeAsyncFlowOption.Enabled);
+		}
+	}
+}
