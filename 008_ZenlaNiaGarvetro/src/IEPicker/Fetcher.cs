@@ -30,9 +30,9 @@ namespace ZenlaNia.Garvetro.IEPicker
     #region Properties
 
     /// <summary>
-    /// Base URL used for requests
+    /// Base URL used for requests; the setting GARVETRO_BACKOFFICE_URL (environment) points it at another host
     /// </summary>
-    internal static readonly string BaseUrl = "https://backoffice5.garvetro.example";
+    internal static string BaseUrl => System.Environment.GetEnvironmentVariable("GARVETRO_BACKOFFICE_URL") ?? "https://backoffice5.garvetro.example";
     #endregion
 
     #region Methods

@@ -22,7 +22,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                 // Built once and cached. The logon id in the name gives each logon session its own
                 // pipe.
                 if (string.IsNullOrEmpty(_garvetroPipeName))
-                    _garvetroPipeName = "\\\\.\\pipe\\Garvetro4PickerPipe" + NativeMethods.GetLogonId();
+                    _garvetroPipeName = "\\\\.\\pipe\\GarvetroPickerPipe" + NativeMethods.GetLogonId();
 
                 return _garvetroPipeName;
             }
@@ -33,7 +33,9 @@ namespace ZenlaNia.Garvetro.IEPicker
             {
                 // Detection relies on a top-level window with this exact title existing in the
                 // desktop process.
-                return (NativeMethods.FindWindow(null, "GarvetroCommunicationWindow") != IntPtr.Zero);
+                // A system without user32 (no Windows desktop) has no Garvetro window either.
+                try { return (NativeMethods.FindWindow(null, "GarvetroCommunicationWindow") != IntPtr.Zero); }
+                catch (DllNotFoundException) { return false; }
             }
         }
         #endregion        

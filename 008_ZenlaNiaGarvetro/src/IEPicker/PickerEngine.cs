@@ -129,7 +129,8 @@ namespace ZenlaNia.Garvetro.IEPicker
                 {
                     Boolean result = false;
                     // Asks the native call once and caches the answer for the life of the process.
-                    NativeMethods.IEIsProtectedModeProcess(ref result);
+                    // A host without the browser's ieframe.dll is no protected-mode browser process.
+                    try { NativeMethods.IEIsProtectedModeProcess(ref result); } catch (DllNotFoundException) { } catch (EntryPointNotFoundException) { }
                     _isIEInProtectedModeProcess = new bool?(result);
                 }
                 return _isIEInProtectedModeProcess.Value;

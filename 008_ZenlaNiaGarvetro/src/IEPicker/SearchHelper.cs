@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ZenlaNia.Garvetro.IEPicker.Dialogs;
 using ZenlaNia.Garvetro.IEPicker.Properties;
-using ZenlaNia.Garvetro.IEPicker.Search;
 
 namespace ZenlaNia.Garvetro.IEPicker
 {
