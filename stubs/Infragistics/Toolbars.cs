@@ -444,6 +444,7 @@ namespace Infragistics.Win.UltraWinToolbars
         public event BeforeToolDropdownEventHandler BeforeToolDropdown;
 
         private readonly List<UltraToolbarsDockArea> _areas = new List<UltraToolbarsDockArea>();
+        private readonly HashSet<Control> _hooked = new HashSet<Control>();
         private Control _container;
         private bool _visible = true, _enabled = true, _initializing, _dirty = true;
         private int _updating;
@@ -455,7 +456,7 @@ namespace Infragistics.Win.UltraWinToolbars
             set
             {
                 _container = value;
-                if (value != null) value.HandleCreated += (s, e) => { HookForm(value.FindForm()); Build(); };
+                if (value != null && _hooked.Add(value)) value.HandleCreated += (s, e) => { HookForm(value.FindForm()); Build(); };
                 Invalidate();
             }
         }
@@ -556,13 +557,26 @@ namespace Infragistics.Win.UltraWinToolbars
         /// <summary>(Re)builds the ToolStrips of all toolbars inside their dock areas.</summary>
         internal void Build()
         {
-            if (_initializing || _updating > 0) return;
+            if (_initializing || _updating > 0 || _building) { _dirty = true; return; }
+            _building = true;
+            try { BuildStrips(); }
+            finally { _building = false; }
+        }
+        private bool _building;
+
+        private void BuildStrips()
+        {
             _dirty = false;
             foreach (var tb in Toolbars)
             {
                 var area = AreaFor(tb.DockedPosition);
-                if (area == null) continue;
                 ToolStrip strip;
+                if (area == null)
+                {
+                    // Not docked anywhere (no container): the toolbar is not shown.
+                    if (_strips.TryGetValue(tb, out strip)) strip.Parent?.Controls.Remove(strip);
+                    continue;
+                }
                 if (!_strips.TryGetValue(tb, out strip))
                 {
                     strip = tb.IsMainMenuBar ? new MenuStrip() : new ToolStrip();
@@ -592,8 +606,10 @@ namespace Infragistics.Win.UltraWinToolbars
 
         private UltraToolbarsDockArea AreaFor(DockedPosition position)
         {
-            var area = _areas.FirstOrDefault(a => a.DockedPosition == position);
-            if (area == null && _container != null && _container.IsHandleCreated && position == DockedPosition.Top)
+            if (_container == null) return null;
+            // The dock areas of the container (or not yet placed in one); a container without one gets it made.
+            var area = _areas.FirstOrDefault(a => a.DockedPosition == position && (a.Parent == _container || a.Parent == null));
+            if (area == null && _container.IsHandleCreated)
             {
                 area = new UltraToolbarsDockArea { DockedPosition = position, Name = "_Toolbars_Dock_Area_" + position };
                 _areas.Add(area);
