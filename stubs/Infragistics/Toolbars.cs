@@ -60,7 +60,6 @@ namespace Infragistics.Win.UltraWinToolbars
         public ToolDisplayStyle DisplayStyle { get { return _displayStyle ?? ToolDisplayStyle.Default; } set { _displayStyle = value; Notify(); } }
         public AppearancesSmall AppearancesSmall { get; }
         internal bool Checked { get { return _checked ?? false; } set { _checked = value; } }
-        internal bool HasCaption { get { return _caption != null; } }
 
         internal void Notify() { Changed?.Invoke(); }
 
@@ -242,9 +241,9 @@ namespace Infragistics.Win.UltraWinToolbars
     }
 
     /// <summary>A keyed collection (tools, toolbars, option sets).</summary>
-    public class KeyedCollection<T> : IEnumerable<T>
+    public class KeyedItemsCollection<T> : IEnumerable<T>
     {
-        internal KeyedCollection(Func<T, string> key) { _key = key; }
+        internal KeyedItemsCollection(Func<T, string> key) { _key = key; }
         private readonly Func<T, string> _key;
         protected readonly List<T> List = new List<T>();
         private readonly Dictionary<string, T> _index = new Dictionary<string, T>(StringComparer.Ordinal);
@@ -278,7 +277,7 @@ namespace Infragistics.Win.UltraWinToolbars
         IEnumerator IEnumerable.GetEnumerator() { return List.GetEnumerator(); }
     }
 
-    public class ToolsCollection : KeyedCollection<ToolBase>
+    public class ToolsCollection : KeyedItemsCollection<ToolBase>
     {
         internal ToolsCollection(UltraToolbarsManager manager, ToolBase owner) : base(t => t.Key)
         {
@@ -291,12 +290,12 @@ namespace Infragistics.Win.UltraWinToolbars
         }
     }
 
-    public class OptionSetsCollection : KeyedCollection<OptionSet>
+    public class OptionSetsCollection : KeyedItemsCollection<OptionSet>
     {
         internal OptionSetsCollection() : base(o => o.Key) { }
     }
 
-    public class ToolbarsCollection : KeyedCollection<UltraToolbar>
+    public class ToolbarsCollection : KeyedItemsCollection<UltraToolbar>
     {
         internal ToolbarsCollection(UltraToolbarsManager manager) : base(t => t.Key) { Added = t => t.Attach(manager); }
     }
@@ -346,7 +345,7 @@ namespace Infragistics.Win.UltraWinToolbars
         public Appearance IconAreaAppearance { get; set; }
     }
 
-    public class EventManager
+    public class ToolbarsEventManager
     {
         public bool AllEventsEnabled { get; set; } = true;
     }
@@ -432,7 +431,7 @@ namespace Infragistics.Win.UltraWinToolbars
         public ToolsCollection Tools { get; }
         public ToolbarsCollection Toolbars { get; }
         public OptionSetsCollection OptionSets { get; } = new OptionSetsCollection();
-        public EventManager EventManager { get; } = new EventManager();
+        public ToolbarsEventManager EventManager { get; } = new ToolbarsEventManager();
         public MenuSettings MenuSettings { get; } = new MenuSettings();
         public int DesignerFlags { get; set; }
         public int ShowFullMenusDelay { get; set; }
@@ -511,11 +510,16 @@ namespace Infragistics.Win.UltraWinToolbars
             control.ContextMenuStrip = string.IsNullOrEmpty(key) ? null : CreateContextMenu(key);
         }
 
+        private readonly Dictionary<string, ContextMenuStrip> _menus = new Dictionary<string, ContextMenuStrip>();
+
+        /// <summary>The context menu of a popup tool; its items are made afresh each time it opens.</summary>
         private ContextMenuStrip CreateContextMenu(string key)
         {
             ToolBase tool;
             if (!Tools.TryGet(key, out tool) || !(tool is PopupMenuTool)) return null;
-            var menu = new ContextMenuStrip();
+            ContextMenuStrip menu;
+            if (_menus.TryGetValue(key, out menu)) return menu;
+            _menus[key] = menu = new ContextMenuStrip();
             menu.Opening += (s, e) =>
             {
                 var args = new BeforeToolDropdownEventArgs(tool);
@@ -644,7 +648,7 @@ namespace Infragistics.Win.UltraWinToolbars
                         var li = list.ListToolItems[index];
                         if (li.IsFirstInGroup && items.Count > 0) items.Add(new ToolStripSeparator());
                         int at = index;
-                        var mi = new ToolStripMenuItem(li.Text) { Checked = at == list.SelectedItemIndex, Enabled = list.SharedProps.Enabled, Visible = list.SharedProps.Visible };
+                        var mi = new ToolStripMenuItem(li.Text) { Checked = at == list.SelectedItemIndex, Enabled = list.SharedProps.Enabled, Available = list.SharedProps.Visible };
                         mi.Click += (s, e) => { list.SelectedItemIndex = at; Click(list, li); };
                         items.Add(mi);
                     }
@@ -694,7 +698,6 @@ namespace Infragistics.Win.UltraWinToolbars
             item.DisplayStyle = !inMenu && item.Image != null && style == ToolDisplayStyle.ImageOnlyOnToolbars ? ToolStripItemDisplayStyle.Image
                 : style == ToolDisplayStyle.TextOnlyAlways || item.Image == null ? ToolStripItemDisplayStyle.Text : ToolStripItemDisplayStyle.ImageAndText;
             if (item.DisplayStyle == ToolStripItemDisplayStyle.Image) item.ToolTipText = item.Text.Replace("&", "");
-            item.Visible = props.Visible;
             item.Available = props.Visible;
             item.Enabled = props.Enabled;
             if (tool is StateButtonTool state)
