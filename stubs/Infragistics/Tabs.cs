@@ -90,7 +90,7 @@ namespace Infragistics.Win.UltraWinTabControl
         void ISupportInitialize.EndInit()
         {
             _initializing = false;
-            if (_selected == null && Tabs.Count > 0) SelectedTab = Tabs[0];
+            if (_selected == null && Tabs.Count > 0) _selected = Tabs[0]; // the first tab, without events while initializing
             Arrange();
         }
 

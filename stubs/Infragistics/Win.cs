@@ -51,13 +51,6 @@ namespace Infragistics.Win
         /// <summary>The image as a bitmap, when one was set.</summary>
         internal Image GetImage() { return Image as Image; }
 
-        /// <summary>Copies the set colours onto a Windows Forms control.</summary>
-        internal void ApplyTo(Control control)
-        {
-            if (BackColor != Color.Empty) control.BackColor = BackColor;
-            if (ForeColor != Color.Empty) control.ForeColor = ForeColor;
-        }
-
         internal static ContentAlignment ToAlignment(HAlign a)
         {
             return a == HAlign.Center ? ContentAlignment.MiddleCenter : a == HAlign.Right ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
@@ -109,7 +102,7 @@ namespace Infragistics.Win
     /// <summary>What a draw filter gets: the element and the graphics it is painted on.</summary>
     public struct UIElementDrawParams
     {
-        public UIElementDrawParams(UIElement element, Graphics graphics)
+        internal UIElementDrawParams(UIElement element, Graphics graphics)
         {
             Element = element;
             Graphics = graphics;
@@ -159,11 +152,6 @@ namespace Infragistics.Win
     /// <summary>Helpers of the stand-in for turning appearances into Windows Forms settings.</summary>
     internal static class Util
     {
-        internal static bool ToBool(DefaultableBoolean value, bool defaultValue)
-        {
-            return value == DefaultableBoolean.Default ? defaultValue : value == DefaultableBoolean.True;
-        }
-
         internal static void FillBackground(Graphics g, Rectangle r, Appearance a)
         {
             if (a == null || a.BackColor == Color.Empty || r.Width <= 0 || r.Height <= 0) return;
