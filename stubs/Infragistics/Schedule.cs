@@ -118,7 +118,8 @@ namespace Infragistics.Win.UltraWinSchedule
         public Day GetDayFromPoint(Point point)
         {
             var hit = HitTest(point);
-            return hit.HitArea == HitArea.Date || hit.HitArea == HitArea.PrevMonthDate || hit.HitArea == HitArea.NextMonthDate ? new Day(hit.Time) : null;
+            bool onDay = hit.HitArea == HitArea.Date || hit.HitArea == HitArea.PrevMonthDate || hit.HitArea == HitArea.NextMonthDate;
+            return onDay && hit.Time > DateTime.MinValue ? new Day(hit.Time) : null;
         }
 
         private void ShowInfo()
