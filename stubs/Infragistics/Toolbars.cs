@@ -670,7 +670,8 @@ namespace Infragistics.Win.UltraWinToolbars
                         var children = popup.Tools.Count > 0 || !(instance is PopupMenuTool own) ? popup.Tools : own.Tools;
                         if (!args.Cancel) AddItems(dd.DropDownItems, children, true, false);
                     };
-                    if (dd is ToolStripSplitButton split) split.ButtonClick += (s, e) => split.ShowDropDown();
+                    // The button part of a segmented popup is a tool of its own.
+                    if (dd is ToolStripSplitButton split) split.ButtonClick += (s, e) => Click(popup, null);
                     item = dd;
                 }
                 else if (tool is LabelTool) item = new ToolStripLabel();
