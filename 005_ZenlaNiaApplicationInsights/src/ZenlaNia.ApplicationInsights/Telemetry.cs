@@ -25,16 +25,17 @@ namespace ZenlaNia.ApplicationInsights
 
         public static string GetCurrentOperationId()
         {
-            return Client?.GetCurrentOperationId();
+            return Client != null ? Client.GetCurrentOperationId() : CallContext2.GetData("OperationId") as string;
         }
 
         public static string GetCurrentOperationName()
         {
-            return Client?.GetCurrentOperationName();
+            return Client != null ? Client.GetCurrentOperationName() : CallContext2.GetData("OperationName") as string;
         }
 
         /// <summary>
-        /// The operation id and name flow with the current logical call (see CallContext2).
+        /// The operation id and name flow with the current logical call (see CallContext2); without
+        /// a client they are read from there directly.
         /// </summary>
         public static void SetCurrentOperationId(string operationId)
         {
