@@ -1,0 +1,24 @@
+using System.Globalization;
+using System.Resources;
+
+namespace ZenlaNia.Resources
+{
+	/// <summary>The texts of FileDialogFilters.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
+	public class FileDialogFilters
+	{
+		static ResourceManager _resourceManager;
+
+		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.FileDialogFilters", typeof(FileDialogFilters).Assembly);
+
+		public static CultureInfo Culture { get; set; }
+
+		public static string BibTeX => ResourceManager.GetString("BibTeX", Culture);
+		public static string Bibliographix => ResourceManager.GetString("Bibliographix", Culture);
+		public static string Cover => ResourceManager.GetString("Cover", Culture);
+		public static string FormatPublication => ResourceManager.GetString("FormatPublication", Culture);
+		public static string GarvetroCacheExtension => ResourceManager.GetString("GarvetroCacheExtension", Culture);
+		public static string GarvetroDefaultExtension => ResourceManager.GetString("GarvetroDefaultExtension", Culture);
+		public static string LiteRat => ResourceManager.GetString("LiteRat", Culture);
+		public static string TeXFilter => ResourceManager.GetString("TeXFilter", Culture);
+	}
+}
