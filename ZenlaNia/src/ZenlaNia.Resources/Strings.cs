@@ -137,6 +137,7 @@ namespace ZenlaNia.Resources
 		public static string ImportExportWizard_Option_ImportBibliographix => ResourceManager.GetString("ImportExportWizard_Option_ImportBibliographix", Culture);
 		public static string ImportExportWizard_Option_ImportLiteRat => ResourceManager.GetString("ImportExportWizard_Option_ImportLiteRat", Culture);
 		public static string ImportProgressCancelled => ResourceManager.GetString("ImportProgressCancelled", Culture);
+		public static string ImportProgressStatusChangedCaption => ResourceManager.GetString("ImportProgressStatusChangedCaption", Culture);
 		public static string ImportSourceStatusCaption_ImportSuccess_Smart => ResourceManager.GetString("ImportSourceStatusCaption_ImportSuccess_Smart", Culture);
 		public static string ImportSourceStatusCaption_NotSuccess => ResourceManager.GetString("ImportSourceStatusCaption_NotSuccess", Culture);
 		public static string Import_File_CancelPending => ResourceManager.GetString("Import_File_CancelPending", Culture);
