@@ -34,6 +34,10 @@ namespace ZenlaNia
 		static readonly Regex DriveOrUncPathRegex = new Regex(@"^([A-Za-z]:[\\/]|\\\\[^\\])", RegexOptions.CultureInvariant);
 		static readonly Regex HostWithoutSchemeRegex = new Regex(@"^(www\.[^\s/]+\.[^\s/]+|[\w-]+(\.[\w-]+)+/)\S*$", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
 
+		/// <summary>Finds a DOI (group "DOI") in a text such as an online address.</summary>
+		public static Regex DoiRegex => _doiRegex ??= new ZenlaNia.RegularExpressions.DoiRegex();
+		static Regex _doiRegex;
+
 		#region Create
 
 		/// <summary>The absolute address that the text stands for, or null if it is none (e.g. words to search for).</summary>
