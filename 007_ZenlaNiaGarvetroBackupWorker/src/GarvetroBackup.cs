@@ -114,7 +114,9 @@ namespace ZenlaNia.Garvetro.BackupWorker
 						try
 						{
 							var garvetroProject = new FileInfo(ProjectPath);
-							var entry = new ZipEntry(garvetroProject.Name) { Size = garvetroProject.Length };
+							// No declared size: a copy broken off on cancel must still close, so the check below
+							// can delete it.
+							var entry = new ZipEntry(garvetroProject.Name);
 							outputStream.PutNextEntry(entry);
 							// FileShare.None makes the open fail with an IOException while another
 							// process holds the project, which leads to the single retry below.
