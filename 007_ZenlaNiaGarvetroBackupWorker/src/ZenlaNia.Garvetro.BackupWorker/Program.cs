@@ -11,7 +11,7 @@ namespace ZenlaNia.Garvetro.BackupWorker
         /// ZenlaNia.Garvetro.BackupWorker.exe "project file" "backup folder" generations [reportProgress]
         /// Hands the backup to a worker that is already running, or backs up here and exits when
         /// done (with reportProgress, it stays for queries until it is told to close). The exit
-        /// code is the backup's BackupWorkerErrorCodes value, 1 for wrong arguments.
+        /// code is the backup's BackupWorkerErrorCodes value, -1 for wrong arguments.
         /// </summary>
         [STAThread]
         static int Main(string[] args)
@@ -19,7 +19,7 @@ namespace ZenlaNia.Garvetro.BackupWorker
             if (args.Length < 3 || !int.TryParse(args[2], out var numberOfGenerations) || numberOfGenerations < 1)
             {
                 Console.Error.WriteLine("Usage: ZenlaNia.Garvetro.BackupWorker.exe \"project file\" \"backup folder\" generations [reportProgress]");
-                return 1;
+                return -1;
             }
 
             var backupInfo = new GarvetroBackupInfo
