@@ -23,11 +23,9 @@ namespace ZenlaNia.Resources
 		public static string Periodicals => ResourceManager.GetString("Periodicals", Culture);
 		public static string Persons => ResourceManager.GetString("Persons", Culture);
 		public static string Publishers => ResourceManager.GetString("Publishers", Culture);
-		public static string Quotations => ResourceManager.GetString("Quotations", Culture);
 		public static string Reference_Notes => ResourceManager.GetString("Reference_Notes", Culture);
 		public static string References => ResourceManager.GetString("References", Culture);
 		public static string SeriesTitles => ResourceManager.GetString("SeriesTitles", Culture);
 		public static string TaskItems => ResourceManager.GetString("TaskItems", Culture);
-		public static string Tasks => ResourceManager.GetString("Tasks", Culture);
 	}
 }
