@@ -14,6 +14,7 @@ namespace ZenlaNia.Collections
 	[Serializable]
 	public class NotificationCollection<T> : IList<T>, IReadOnlyList<T>, IList
 	{
+		static readonly bool _itemsAreComparable = typeof(IComparable<T>).IsAssignableFrom(typeof(T)) || typeof(IComparable).IsAssignableFrom(typeof(T));
 		readonly List<T> _items = new List<T>();
 		readonly bool _sorted;
 		readonly bool _allowDuplicates;
@@ -175,7 +176,7 @@ namespace ZenlaNia.Collections
 					Observe(item, true);
 				}
 			}
-			if (_sorted) _items.Sort(Comparer<T>.Default);
+			if (_sorted && _itemsAreComparable) _items.Sort(Comparer<T>.Default);
 			OnAfterInitializeBulk();
 			RaiseCollectionChanged(CollectionChangeType.Refresh, null);
 		}
@@ -190,7 +191,7 @@ namespace ZenlaNia.Collections
 		{
 			if (_suspendCount > 0) _suspendCount--;
 			if (_suspendCount > 0) return;
-			if (resort && _sorted) _items.Sort(Comparer<T>.Default);
+			if (resort && _sorted && _itemsAreComparable) _items.Sort(Comparer<T>.Default);
 			var changed = _changedWhileSuspended;
 			_changedWhileSuspended = false;
 			if (raiseRefresh && (changed || resort)) OnCollectionChanged(new CollectionChangedEventArgs<T>(CollectionChangeType.Refresh, null));
@@ -284,6 +285,8 @@ namespace ZenlaNia.Collections
 
 		int FindSortedIndex(T item)
 		{
+			// Items without an order are kept in the order they come.
+			if (!_itemsAreComparable) return _items.Count;
 			var comparer = Comparer<T>.Default;
 			int lo = 0, hi = _items.Count;
 			while (lo < hi)

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum CategoryPropertyId
+	{
+		Name,
+		Notes,
+		Parent,
+		EntityLinks
+	}
+
+	public sealed class CategoryPropertyDescriptor : GarvetroPropertyDescriptor<Category, CategoryPropertyId>
+	{
+		public static readonly CategoryPropertyDescriptor Name = new CategoryPropertyDescriptor(CategoryPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly CategoryPropertyDescriptor Notes = new CategoryPropertyDescriptor(CategoryPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly CategoryPropertyDescriptor Parent = new CategoryPropertyDescriptor(CategoryPropertyId.Parent, e => e.Parent, null);
+		public static readonly CategoryPropertyDescriptor EntityLinks = new CategoryPropertyDescriptor(CategoryPropertyId.EntityLinks, e => null, null);
+
+		CategoryPropertyDescriptor(CategoryPropertyId id, System.Func<Category, object> getter, System.Action<Category, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static CategoryPropertyDescriptor GetPropertyDescriptor(CategoryPropertyId propertyId) => (CategoryPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out CategoryPropertyDescriptor descriptor)
+		{
+			descriptor = (CategoryPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<CategoryPropertyDescriptor> GetChanges(Category current, Category edited) => GetChangedDescriptors(current, edited).Cast<CategoryPropertyDescriptor>();
+	}
+}

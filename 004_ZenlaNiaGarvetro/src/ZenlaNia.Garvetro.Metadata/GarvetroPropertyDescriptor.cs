@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using ZenlaNia.Collections;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	/// <summary>Describes one property of an entity type.</summary>
+	public interface IGarvetroPropertyDescriptor : IPropertyDescriptor
+	{
+		/// <summary>The property's name (same as <see cref="IPropertyDescriptor.PropertyName"/>).</summary>
+		string Name { get; }
+		Type EntityType { get; }
+		object GetValue(object entity);
+	}
+
+	/// <summary>
+	/// The descriptor of one property of <typeparamref name="TEntity"/>, identified by a member of <typeparamref name="TId"/>:
+	/// reads and writes the value, cleans text input and compares entities by the property.
+	/// Each entity type has one subclass holding a static instance per property.
+	/// </summary>
+	public abstract class GarvetroPropertyDescriptor<TEntity, TId> : IGarvetroPropertyDescriptor
+		where TEntity : class
+		where TId : struct, Enum
+	{
+		static readonly Dictionary<TId, GarvetroPropertyDescriptor<TEntity, TId>> _byId = new Dictionary<TId, GarvetroPropertyDescriptor<TEntity, TId>>();
+		readonly Func<TEntity, object> _getter;
+		readonly Action<TEntity, object> _setter;
+
+		/// <param name="multiLine">Keep line breaks and tabs when cleaning text.</param>
+		protected GarvetroPropertyDescriptor(TId propertyId, Func<TEntity, object> getter, Action<TEntity, object> setter, bool multiLine = false)
+		{
+			PropertyId = propertyId;
+			_getter = getter;
+			_setter = setter;
+			IsMultiLine = multiLine;
+			lock (_byId) _byId[propertyId] = this;
+		}
+
+		public TId PropertyId { get; }
+		public Enum PropertyEnum => PropertyId;
+		public string PropertyName => PropertyId.ToString();
+		public string Name => PropertyName;
+		public Type EntityType => typeof(TEntity);
+		public bool IsMultiLine { get; }
+		public bool IsReadOnly => _setter == null;
+
+		/// <summary>All descriptors of the entity type registered so far.</summary>
+		protected static IEnumerable<GarvetroPropertyDescriptor<TEntity, TId>> AllDescriptors
+		{
+			get { lock (_byId) return _byId.Values.ToList(); }
+		}
+
+		protected static GarvetroPropertyDescriptor<TEntity, TId> Find(TId propertyId)
+		{
+			lock (_byId) return _byId.TryGetValue(propertyId, out var descriptor) ? descriptor : null;
+		}
+
+		protected static GarvetroPropertyDescriptor<TEntity, TId> Find(string propertyName)
+		{
+			return Enum.TryParse(propertyName, false, out TId id) ? Find(id) : null;
+		}
+
+		/// <summary>
+		/// Makes text input storable: null becomes empty, surrounding white space goes, and control characters are
+		/// dropped (line breaks and tabs are kept in multi-line properties).
+		/// </summary>
+		public string Clean(string value)
+		{
+			if (string.IsNullOrEmpty(value)) return string.Empty;
+			var builder = new StringBuilder(value.Length);
+			foreach (var c in value)
+			{
+				if (char.IsControl(c) && !(IsMultiLine && (c == '\r' || c == '\n' || c == '\t')))
+				{
+					if (c == '\t' || c == '\r' || c == '\n') builder.Append(' ');
+					continue;
+				}
+				builder.Append(c);
+			}
+			return builder.ToString().Trim();
+		}
+
+		public object GetValue(TEntity entity) => _getter(entity);
+
+		object IGarvetroPropertyDescriptor.GetValue(object entity) => _getter((TEntity)entity);
+
+		public string GetValueAsString(TEntity entity)
+		{
+			var value = _getter(entity);
+			if (value is string text) return text;
+			if (value is System.Collections.IEnumerable list) return string.Join("; ", list.Cast<object>().Select(item => item?.ToString()));
+			return value?.ToString() ?? string.Empty;
+		}
+
+		public void SetValue(TEntity entity, object value)
+		{
+			if (_setter == null) throw new NotSupportedException($"{typeof(TEntity).Name}.{PropertyName} is read-only.");
+			_setter(entity, value);
+		}
+
+		/// <summary>True if setting <paramref name="value"/> would change the entity.</summary>
+		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), value);
+
+		/// <summary>Orders two entities by this property (text ignoring case in the current culture; empty values last).</summary>
+		public int Compare(TEntity x, TEntity y)
+		{
+			if (ReferenceEquals(x, y)) return 0;
+			if (x == null) return 1;
+			if (y == null) return -1;
+			var a = _getter(x);
+			var b = _getter(y);
+			if (a is string || b is string || a is System.Collections.IEnumerable || b is System.Collections.IEnumerable)
+			{
+				var sa = GetValueAsString(x);
+				var sb = GetValueAsString(y);
+				if (sa.Length == 0 || sb.Length == 0) return sb.Length.CompareTo(sa.Length);
+				return string.Compare(sa, sb, StringComparison.CurrentCultureIgnoreCase);
+			}
+			if (a == null || b == null) return a == null ? (b == null ? 0 : 1) : -1;
+			if (a is IComparable comparable) return comparable.CompareTo(b);
+			return 0;
+		}
+
+		/// <summary>The properties whose values differ between two entities.</summary>
+		protected static IEnumerable<GarvetroPropertyDescriptor<TEntity, TId>> GetChangedDescriptors(TEntity current, TEntity edited)
+		{
+			return AllDescriptors.Where(d => !ValuesEqual(d._getter(current), d._getter(edited)));
+		}
+
+		static bool ValuesEqual(object a, object b)
+		{
+			if (a is string sa && b is string sb) return string.Equals(sa, sb, StringComparison.Ordinal);
+			if (a is System.Collections.IEnumerable ea && !(a is string) && b is System.Collections.IEnumerable eb && !(b is string))
+				return ea.Cast<object>().SequenceEqual(eb.Cast<object>());
+			return Equals(a, b);
+		}
+
+		public override string ToString() => typeof(TEntity).Name + "." + PropertyName;
+	}
+}

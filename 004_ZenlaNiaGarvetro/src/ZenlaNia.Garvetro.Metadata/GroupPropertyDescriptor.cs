@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum GroupPropertyId
+	{
+		Name,
+		Notes,
+		DisplayType,
+		EntityLinks
+	}
+
+	public sealed class GroupPropertyDescriptor : GarvetroPropertyDescriptor<Group, GroupPropertyId>
+	{
+		public static readonly GroupPropertyDescriptor Name = new GroupPropertyDescriptor(GroupPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly GroupPropertyDescriptor Notes = new GroupPropertyDescriptor(GroupPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly GroupPropertyDescriptor DisplayType = new GroupPropertyDescriptor(GroupPropertyId.DisplayType, e => e.DisplayType, (e, v) => e.DisplayType = (GroupDisplayType)v);
+		public static readonly GroupPropertyDescriptor EntityLinks = new GroupPropertyDescriptor(GroupPropertyId.EntityLinks, e => null, null);
+
+		GroupPropertyDescriptor(GroupPropertyId id, System.Func<Group, object> getter, System.Action<Group, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static GroupPropertyDescriptor GetPropertyDescriptor(GroupPropertyId propertyId) => (GroupPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out GroupPropertyDescriptor descriptor)
+		{
+			descriptor = (GroupPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<GroupPropertyDescriptor> GetChanges(Group current, Group edited) => GetChangedDescriptors(current, edited).Cast<GroupPropertyDescriptor>();
+	}
+}

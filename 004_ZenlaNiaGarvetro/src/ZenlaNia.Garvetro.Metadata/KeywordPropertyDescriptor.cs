@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum KeywordPropertyId
+	{
+		Name,
+		Notes,
+		EntityLinks
+	}
+
+	public sealed class KeywordPropertyDescriptor : GarvetroPropertyDescriptor<Keyword, KeywordPropertyId>
+	{
+		public static readonly KeywordPropertyDescriptor Name = new KeywordPropertyDescriptor(KeywordPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly KeywordPropertyDescriptor Notes = new KeywordPropertyDescriptor(KeywordPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+
+		public static readonly KeywordPropertyDescriptor EntityLinks = new KeywordPropertyDescriptor(KeywordPropertyId.EntityLinks, e => null, null);
+
+		KeywordPropertyDescriptor(KeywordPropertyId id, System.Func<Keyword, object> getter, System.Action<Keyword, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static KeywordPropertyDescriptor GetPropertyDescriptor(KeywordPropertyId propertyId) => (KeywordPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out KeywordPropertyDescriptor descriptor)
+		{
+			descriptor = (KeywordPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<KeywordPropertyDescriptor> GetChanges(Keyword current, Keyword edited) => GetChangedDescriptors(current, edited).Cast<KeywordPropertyDescriptor>();
+	}
+}

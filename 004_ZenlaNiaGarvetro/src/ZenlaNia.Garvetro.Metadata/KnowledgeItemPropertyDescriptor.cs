@@ -1,0 +1,49 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum KnowledgeItemPropertyId
+	{
+		CoreStatement,
+		Text,
+		ImageDescription,
+		Notes,
+		KnowledgeItemType,
+		QuotationType,
+		CoreStatementUpdateType,
+		Reference,
+		Keywords,
+		Categories,
+		Groups,
+		EntityLinks
+	}
+
+	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId>
+	{
+		public static readonly KnowledgeItemPropertyDescriptor CoreStatement = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.CoreStatement, e => e.CoreStatement, (e, v) => e.CoreStatement = (string)v);
+		public static readonly KnowledgeItemPropertyDescriptor Text = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Text, e => e.Text, (e, v) => e.Text = (string)v, true);
+		public static readonly KnowledgeItemPropertyDescriptor ImageDescription = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.ImageDescription, e => e.ImageDescription, (e, v) => e.ImageDescription = (string)v, true);
+		public static readonly KnowledgeItemPropertyDescriptor Notes = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly KnowledgeItemPropertyDescriptor KnowledgeItemType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.KnowledgeItemType, e => e.KnowledgeItemType, (e, v) => e.KnowledgeItemType = (KnowledgeItemType)v);
+		public static readonly KnowledgeItemPropertyDescriptor QuotationType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationType, e => e.QuotationType, (e, v) => e.QuotationType = (QuotationType)v);
+		public static readonly KnowledgeItemPropertyDescriptor CoreStatementUpdateType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.CoreStatementUpdateType, e => e.CoreStatementUpdateType, (e, v) => e.CoreStatementUpdateType = (UpdateType)v);
+		public static readonly KnowledgeItemPropertyDescriptor Reference = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Reference, e => e.Reference, null);
+		public static readonly KnowledgeItemPropertyDescriptor Keywords = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Keywords, e => e.Keywords.ToList(), null);
+		public static readonly KnowledgeItemPropertyDescriptor Categories = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Categories, e => e.Categories.ToList(), null);
+		public static readonly KnowledgeItemPropertyDescriptor Groups = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Groups, e => e.Groups.ToList(), null);
+		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => null, null);
+
+		KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId id, System.Func<KnowledgeItem, object> getter, System.Action<KnowledgeItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static KnowledgeItemPropertyDescriptor GetPropertyDescriptor(KnowledgeItemPropertyId propertyId) => (KnowledgeItemPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out KnowledgeItemPropertyDescriptor descriptor)
+		{
+			descriptor = (KnowledgeItemPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<KnowledgeItemPropertyDescriptor> GetChanges(KnowledgeItem current, KnowledgeItem edited) => GetChangedDescriptors(current, edited).Cast<KnowledgeItemPropertyDescriptor>();
+	}
+}

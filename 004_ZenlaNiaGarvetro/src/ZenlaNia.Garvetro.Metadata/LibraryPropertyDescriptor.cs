@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum LibraryPropertyId
+	{
+		Name,
+		Abbreviation,
+		Notes,
+		EntityLinks
+	}
+
+	public sealed class LibraryPropertyDescriptor : GarvetroPropertyDescriptor<Library, LibraryPropertyId>
+	{
+		public static readonly LibraryPropertyDescriptor Name = new LibraryPropertyDescriptor(LibraryPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly LibraryPropertyDescriptor Abbreviation = new LibraryPropertyDescriptor(LibraryPropertyId.Abbreviation, e => e.Abbreviation, (e, v) => e.Abbreviation = (string)v);
+		public static readonly LibraryPropertyDescriptor Notes = new LibraryPropertyDescriptor(LibraryPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+
+		public static readonly LibraryPropertyDescriptor EntityLinks = new LibraryPropertyDescriptor(LibraryPropertyId.EntityLinks, e => null, null);
+
+		LibraryPropertyDescriptor(LibraryPropertyId id, System.Func<Library, object> getter, System.Action<Library, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static LibraryPropertyDescriptor GetPropertyDescriptor(LibraryPropertyId propertyId) => (LibraryPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out LibraryPropertyDescriptor descriptor)
+		{
+			descriptor = (LibraryPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<LibraryPropertyDescriptor> GetChanges(Library current, Library edited) => GetChangedDescriptors(current, edited).Cast<LibraryPropertyDescriptor>();
+	}
+}

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum PeriodicalPropertyId
+	{
+		Name,
+		Issn,
+		StandardAbbreviation,
+		UserAbbreviation1,
+		UserAbbreviation2,
+		Notes,
+		EntityLinks
+	}
+
+	public sealed class PeriodicalPropertyDescriptor : GarvetroPropertyDescriptor<Periodical, PeriodicalPropertyId>
+	{
+		public static readonly PeriodicalPropertyDescriptor Name = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly PeriodicalPropertyDescriptor Issn = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Issn, e => e.Issn, (e, v) => e.Issn = (string)v);
+		public static readonly PeriodicalPropertyDescriptor StandardAbbreviation = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.StandardAbbreviation, e => e.StandardAbbreviation, (e, v) => e.StandardAbbreviation = (string)v);
+		public static readonly PeriodicalPropertyDescriptor UserAbbreviation1 = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.UserAbbreviation1, e => e.UserAbbreviation1, (e, v) => e.UserAbbreviation1 = (string)v);
+		public static readonly PeriodicalPropertyDescriptor UserAbbreviation2 = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.UserAbbreviation2, e => e.UserAbbreviation2, (e, v) => e.UserAbbreviation2 = (string)v);
+		public static readonly PeriodicalPropertyDescriptor Notes = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+
+		public static readonly PeriodicalPropertyDescriptor EntityLinks = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.EntityLinks, e => null, null);
+
+		PeriodicalPropertyDescriptor(PeriodicalPropertyId id, System.Func<Periodical, object> getter, System.Action<Periodical, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static PeriodicalPropertyDescriptor GetPropertyDescriptor(PeriodicalPropertyId propertyId) => (PeriodicalPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out PeriodicalPropertyDescriptor descriptor)
+		{
+			descriptor = (PeriodicalPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<PeriodicalPropertyDescriptor> GetChanges(Periodical current, Periodical edited) => GetChangedDescriptors(current, edited).Cast<PeriodicalPropertyDescriptor>();
+	}
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum PublisherPropertyId
+	{
+		Name,
+		Notes,
+		EntityLinks
+	}
+
+	public sealed class PublisherPropertyDescriptor : GarvetroPropertyDescriptor<Publisher, PublisherPropertyId>
+	{
+		public static readonly PublisherPropertyDescriptor Name = new PublisherPropertyDescriptor(PublisherPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly PublisherPropertyDescriptor Notes = new PublisherPropertyDescriptor(PublisherPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+
+		public static readonly PublisherPropertyDescriptor EntityLinks = new PublisherPropertyDescriptor(PublisherPropertyId.EntityLinks, e => null, null);
+
+		PublisherPropertyDescriptor(PublisherPropertyId id, System.Func<Publisher, object> getter, System.Action<Publisher, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static PublisherPropertyDescriptor GetPropertyDescriptor(PublisherPropertyId propertyId) => (PublisherPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out PublisherPropertyDescriptor descriptor)
+		{
+			descriptor = (PublisherPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<PublisherPropertyDescriptor> GetChanges(Publisher current, Publisher edited) => GetChangedDescriptors(current, edited).Cast<PublisherPropertyDescriptor>();
+	}
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum SeriesTitlePropertyId
+	{
+		Name,
+		Notes,
+		Editors,
+		EntityLinks
+	}
+
+	public sealed class SeriesTitlePropertyDescriptor : GarvetroPropertyDescriptor<SeriesTitle, SeriesTitlePropertyId>
+	{
+		public static readonly SeriesTitlePropertyDescriptor Name = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly SeriesTitlePropertyDescriptor Notes = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly SeriesTitlePropertyDescriptor Editors = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Editors, e => e.Editors.ToList(), null);
+		public static readonly SeriesTitlePropertyDescriptor EntityLinks = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.EntityLinks, e => null, null);
+
+		SeriesTitlePropertyDescriptor(SeriesTitlePropertyId id, System.Func<SeriesTitle, object> getter, System.Action<SeriesTitle, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static SeriesTitlePropertyDescriptor GetPropertyDescriptor(SeriesTitlePropertyId propertyId) => (SeriesTitlePropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out SeriesTitlePropertyDescriptor descriptor)
+		{
+			descriptor = (SeriesTitlePropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<SeriesTitlePropertyDescriptor> GetChanges(SeriesTitle current, SeriesTitle edited) => GetChangedDescriptors(current, edited).Cast<SeriesTitlePropertyDescriptor>();
+	}
+}

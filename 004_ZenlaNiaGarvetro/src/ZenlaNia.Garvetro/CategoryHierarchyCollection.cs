@@ -1,0 +1,60 @@
+using System;
+using ZenlaNia.Collections;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>
+	/// The categories directly below a parent (the project or a category), in the user's order. A category added
+	/// here becomes part of the project; one removed here leaves it with all its subcategories.
+	/// </summary>
+	[Serializable]
+	public sealed class CategoryHierarchyCollection : GarvetroEntityCollection<Category>
+	{
+		bool _moving;
+
+		internal CategoryHierarchyCollection(ICategoryHierarchyParent parent) : base(false, false, false, false, parent.Project)
+		{
+			Parent = parent;
+		}
+
+		public ICategoryHierarchyParent Parent { get; }
+
+		/// <summary>Inserts a category that moves here from another parent (no addition to the project).</summary>
+		internal void InsertWithoutAdding(int index, Category category)
+		{
+			_moving = true;
+			try { Insert(Math.Min(index, Count), category); }
+			finally { _moving = false; }
+		}
+
+		/// <summary>Removes a category that moves to another parent (no deletion from the project).</summary>
+		internal void RemoveWithoutDeleting(Category category)
+		{
+			_moving = true;
+			try { Remove(category); }
+			finally { _moving = false; }
+		}
+
+		protected override void OnBeforeInsert(int index, Category item)
+		{
+			if (!ReferenceEquals(item.Project, Project)) throw new ArgumentException("The category belongs to another project.", nameof(item));
+			if (item._parent != null && !_moving) throw new InvalidOperationException("The category is already in the hierarchy; use Reposition to move it.");
+			base.OnBeforeInsert(index, item);
+		}
+
+		protected override void OnAfterInsert(int index, Category item)
+		{
+			item._parent = Parent;
+			base.OnAfterInsert(index, item);
+			if (!_moving && item.IsBound) Project.OnCategoryAdded(item);
+		}
+
+		protected override void OnAfterRemove(Category item)
+		{
+			var wasBound = item.IsBound;
+			base.OnAfterRemove(item);
+			item._parent = null;
+			if (!_moving && wasBound) Project.OnCategoryRemoved(item);
+		}
+	}
+}

@@ -1,0 +1,34 @@
+namespace ZenlaNia.Garvetro
+{
+	public enum GarvetroEntityCloneOption
+	{
+		CreateNewId,
+		RetainOriginalId
+	}
+
+	/// <summary>How entities are copied (into the same or another project).</summary>
+	public sealed class GarvetroEntityCloneOptions
+	{
+		public static GarvetroEntityCloneOptions RetainOriginalId => new GarvetroEntityCloneOptions { CreateNewId = false, UpdateCreationAndModificationInfo = false };
+
+		public GarvetroEntityCloneOptions() { }
+
+		public GarvetroEntityCloneOptions(GarvetroEntityCloneOption option)
+		{
+			CreateNewId = option == GarvetroEntityCloneOption.CreateNewId;
+			UpdateCreationAndModificationInfo = CreateNewId;
+		}
+
+		/// <summary>The copy gets a new id (otherwise it keeps the original's).</summary>
+		public bool CreateNewId { get; set; } = true;
+
+		/// <summary>The copy is stamped as created now by the current user (otherwise it keeps the original's info).</summary>
+		public bool UpdateCreationAndModificationInfo { get; set; } = true;
+
+		/// <summary>Entities of the target project with the same id are used instead of copies.</summary>
+		public bool MatchById { get; set; } = true;
+
+		/// <summary>The links of the copied entities are copied as well.</summary>
+		public bool ResolveEntityLinks { get; set; }
+	}
+}

@@ -1,0 +1,244 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using ZenlaNia.Collections;
+using ZenlaNia.Garvetro.Metadata;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>A knowledge item (quotation, idea, comment...), usually of a reference.</summary>
+	[DataContract]
+	public sealed partial class KnowledgeItem : GarvetroEntity, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
+	{
+		internal KnowledgeItemData _valueData;
+
+		[field: NonSerialized]
+		public event PropertyChangedEventHandler<KnowledgeItem> PropertyChanged;
+
+		[field: NonSerialized]
+		event EventHandler _entityPropertyChanged;
+
+		#region Constructors
+
+		public KnowledgeItem(Project project) : base(project)
+		{
+			_valueData = new KnowledgeItemData();
+			BeginInitialize();
+		}
+
+		internal KnowledgeItem(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
+		{
+			_valueData = new KnowledgeItemData();
+			BeginInitialize();
+		}
+
+		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
+		{
+			_valueData = template._valueData.Clone();
+			BeginInitialize();
+			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
+			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
+			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
+		}
+
+		#endregion
+
+		#region Properties
+
+		public string CoreStatement
+		{
+			get => _valueData.CoreStatement;
+			set
+			{
+				value = KnowledgeItemPropertyDescriptor.CoreStatement.Clean(value);
+				if (string.CompareOrdinal(value, _valueData.CoreStatement) == 0) return;
+				var oldValue = _valueData.CoreStatement;
+				_valueData.CoreStatement = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.CoreStatement, oldValue);
+			}
+		}
+
+		public string Text
+		{
+			get => _valueData.Text;
+			set
+			{
+				value = KnowledgeItemPropertyDescriptor.Text.Clean(value);
+				if (string.CompareOrdinal(value, _valueData.Text) == 0) return;
+				var oldValue = _valueData.Text;
+				_valueData.Text = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Text, oldValue);
+			}
+		}
+
+		public string ImageDescription
+		{
+			get => _valueData.ImageDescription;
+			set
+			{
+				value = KnowledgeItemPropertyDescriptor.ImageDescription.Clean(value);
+				if (string.CompareOrdinal(value, _valueData.ImageDescription) == 0) return;
+				var oldValue = _valueData.ImageDescription;
+				_valueData.ImageDescription = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.ImageDescription, oldValue);
+			}
+		}
+
+		public string Notes
+		{
+			get => _valueData.Notes;
+			set
+			{
+				value = KnowledgeItemPropertyDescriptor.Notes.Clean(value);
+				if (string.CompareOrdinal(value, _valueData.Notes) == 0) return;
+				var oldValue = _valueData.Notes;
+				_valueData.Notes = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Notes, oldValue);
+			}
+		}
+
+		public override string FullName => string.IsNullOrEmpty(CoreStatement) ? Text : CoreStatement;
+
+		public override bool IsBound => Project != null && Project.AllKnowledgeItems.Contains(this);
+
+		#endregion
+
+		internal Reference _reference;
+		internal ParentedKeyedGarvetroEntityCollection<Keyword, KnowledgeItem> _keywords;
+		internal ParentedKeyedGarvetroEntityCollection<Group, KnowledgeItem> _groups;
+		internal ParentedGarvetroEntityCollection<Category, KnowledgeItem> _categories;
+
+		/// <summary>A knowledge item of <paramref name="reference"/> (added to it when added to its <see cref="Reference.Quotations"/>).</summary>
+		public KnowledgeItem(Reference reference) : this(reference.Project)
+		{
+			_reference = reference;
+		}
+
+		public KnowledgeItem(Reference reference, QuotationType quotationType) : this(reference)
+		{
+			_valueData.QuotationType = quotationType;
+		}
+
+		void BeginInitialize()
+		{
+			_keywords = new ParentedKeyedGarvetroEntityCollection<Keyword, KnowledgeItem>(this, e => OnPropertyChanged(KnowledgeItemPropertyDescriptor.Keywords, null, e));
+			_groups = new ParentedKeyedGarvetroEntityCollection<Group, KnowledgeItem>(this, e => OnPropertyChanged(KnowledgeItemPropertyDescriptor.Groups, null, e));
+			_categories = new ParentedGarvetroEntityCollection<Category, KnowledgeItem>(this, e => OnPropertyChanged(KnowledgeItemPropertyDescriptor.Categories, null, e));
+		}
+
+		/// <summary>The reference the knowledge item belongs to; null for one of the project only.</summary>
+		public Reference Reference => _reference;
+
+		public ParentedKeyedGarvetroEntityCollection<Keyword, KnowledgeItem> Keywords => _keywords;
+
+		public ParentedKeyedGarvetroEntityCollection<Group, KnowledgeItem> Groups => _groups;
+
+		public NotificationCollection<Category> Categories => _categories;
+
+		public KnowledgeItemType KnowledgeItemType
+		{
+			get => _valueData.KnowledgeItemType;
+			set
+			{
+				if (_valueData.KnowledgeItemType == value) return;
+				var oldValue = _valueData.KnowledgeItemType;
+				_valueData.KnowledgeItemType = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.KnowledgeItemType, oldValue);
+			}
+		}
+
+		public QuotationType QuotationType
+		{
+			get => _valueData.QuotationType;
+			set
+			{
+				if (_valueData.QuotationType == value) return;
+				var oldValue = _valueData.QuotationType;
+				_valueData.QuotationType = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.QuotationType, oldValue);
+			}
+		}
+
+		public UpdateType CoreStatementUpdateType
+		{
+			get => _valueData.CoreStatementUpdateType;
+			set
+			{
+				if (_valueData.CoreStatementUpdateType == value) return;
+				var oldValue = _valueData.CoreStatementUpdateType;
+				_valueData.CoreStatementUpdateType = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.CoreStatementUpdateType, oldValue);
+			}
+		}
+
+
+		#region Methods
+
+		public int CompareTo(KnowledgeItem other)
+		{
+			if (other == null) return -1;
+			var result = string.Compare(FullName, other.FullName, StringComparison.CurrentCultureIgnoreCase);
+			return result != 0 ? result : Id.CompareTo(other.Id);
+		}
+
+		int IComparable.CompareTo(object obj)
+		{
+			if (obj is KnowledgeItem other) return CompareTo(other);
+			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+		}
+
+		public object GetValue(KnowledgeItemPropertyId propertyId) => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);
+
+		public void SetValue(KnowledgeItemPropertyId propertyId, object value) => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(propertyId).SetValue(this, value);
+
+		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
+		public void ReplaceContentByEditItem(KnowledgeItem editItem, out bool change)
+		{
+			var changes = KnowledgeItemPropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
+			change = changes.Any();
+			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
+		}
+
+		internal override void ReleaseEvents()
+		{
+			PropertyChanged = null;
+			_entityPropertyChanged = null;
+		}
+
+		internal void OnPropertyChanged(KnowledgeItemPropertyDescriptor property, object oldValue, ICollectionChangedEventArgs collectionChangedTrigger = null, bool track = true)
+		{
+			var e = new PropertyChangedEventArgs<KnowledgeItem>(property, oldValue, collectionChangedTrigger, null);
+			if (track)
+			{
+				UpdateModificationInfo(false);
+				TrackModification(e);
+			}
+			if (IsPropertyChangeNotificationSuspended) return;
+			PropertyChanged?.Invoke(this, e);
+			_entityPropertyChanged?.Invoke(this, e);
+		}
+
+		bool IResortAfterItemChange<KnowledgeItem>.SuppressResort(PropertyChangedEventArgs<KnowledgeItem> e)
+		{
+			return e.Property is KnowledgeItemPropertyDescriptor property && property.PropertyId == KnowledgeItemPropertyId.EntityLinks;
+		}
+
+		#endregion
+	}
+
+	/// <summary>The stored values of a <see cref="KnowledgeItem"/>.</summary>
+	[Serializable]
+	internal sealed class KnowledgeItemData
+	{
+		public string CoreStatement = string.Empty;
+		public string Text = string.Empty;
+		public string ImageDescription = string.Empty;
+		public string Notes = string.Empty;
+		public KnowledgeItemType KnowledgeItemType;
+		public QuotationType QuotationType;
+		public UpdateType CoreStatementUpdateType;
+
+		public KnowledgeItemData Clone() => (KnowledgeItemData)MemberwiseClone();
+	}
+}

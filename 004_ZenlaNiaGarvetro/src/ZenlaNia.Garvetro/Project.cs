@@ -1,0 +1,235 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZenlaNia.Garvetro.Persistence;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>
+	/// A project: all references, knowledge items, persons, keywords, categories... of one database, with the
+	/// change tracking that tells what is to be saved. <c>new Project()</c> makes a volatile project (memory only).
+	/// </summary>
+	public sealed partial class Project : ICategoryHierarchyParent, IDisposable
+	{
+		#region Fields
+
+		readonly PersistenceManager _persistenceManager;
+		readonly CategoryHierarchyCollection _categories;
+		bool _isDisposed;
+
+		#endregion
+
+		#region Constructors
+
+		/// <summary>A volatile project: it lives in memory only (imports, conversions, tests).</summary>
+		public Project()
+		{
+			ProjectType = ProjectType.Volatile;
+			Key = Guid.NewGuid().ToString();
+			Name = string.Empty;
+			CurrentUserContactKey = ContactInfo.BuildKey(System.Environment.UserName, ContactInfoType.Desktop);
+			_persistenceManager = new PersistenceManager(this);
+
+			References = new ProjectEntityCollection<Reference>(this);
+			AllKnowledgeItems = new ProjectEntityCollection<KnowledgeItem>(this);
+			Persons = new KeyedProjectEntityCollection<Person>(this);
+			Keywords = new KeyedProjectEntityCollection<Keyword>(this);
+			Publishers = new KeyedProjectEntityCollection<Publisher>(this);
+			Periodicals = new KeyedProjectEntityCollection<Periodical>(this);
+			SeriesTitles = new KeyedProjectEntityCollection<SeriesTitle>(this);
+			Libraries = new KeyedProjectEntityCollection<Library>(this);
+			Groups = new KeyedProjectEntityCollection<Group>(this);
+			_categories = new CategoryHierarchyCollection(this);
+		}
+
+		#endregion
+
+		#region Properties
+
+		public string Name { get; set; }
+
+		/// <summary>Identifies the project (its database) among all projects.</summary>
+		public string Key { get; }
+
+		public ProjectType ProjectType { get; }
+
+		public PersistenceManager PersistenceManager => _persistenceManager;
+
+		/// <summary>True while there are changes that are not saved.</summary>
+		public bool IsDirty => _persistenceManager != null && _persistenceManager.HasChanges;
+
+		public bool IsDisposed => _isDisposed;
+
+		/// <summary>The key (see <see cref="ContactInfo.BuildKey"/>) of the user working with the project.</summary>
+		public string CurrentUserContactKey { get; internal set; }
+
+		public ProjectEntityCollection<Reference> References { get; }
+
+		/// <summary>All knowledge items, of references and of the project itself.</summary>
+		public ProjectEntityCollection<KnowledgeItem> AllKnowledgeItems { get; }
+
+		public KeyedProjectEntityCollection<Person> Persons { get; }
+
+		public KeyedProjectEntityCollection<Keyword> Keywords { get; }
+
+		public KeyedProjectEntityCollection<Publisher> Publishers { get; }
+
+		public KeyedProjectEntityCollection<Periodical> Periodicals { get; }
+
+		public KeyedProjectEntityCollection<SeriesTitle> SeriesTitles { get; }
+
+		public KeyedProjectEntityCollection<Library> Libraries { get; }
+
+		public KeyedProjectEntityCollection<Group> Groups { get; }
+
+		/// <summary>The top-level categories.</summary>
+		public CategoryHierarchyCollection Categories => _categories;
+
+		/// <summary>All categories of the hierarchy, parents before their subcategories.</summary>
+		public IEnumerable<Category> AllCategoriesInHierarchy => Descendants(_categories);
+
+		string ICategoryHierarchyParent.Classification => string.Empty;
+
+		bool ICategoryHierarchyParent.IsBound => true;
+
+		ICategoryHierarchyParent ICategoryHierarchyParent.Parent => null;
+
+		Project ICategoryHierarchyParent.Project => this;
+
+		#endregion
+
+		#region Events
+
+		public event EventHandler Disposed;
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>The entity of this project with the given id, whatever its type; null if there is none.</summary>
+		public GarvetroEntity FindId(Guid id)
+		{
+			return (GarvetroEntity)References.FindId(id)
+				?? (GarvetroEntity)AllKnowledgeItems.FindId(id)
+				?? (GarvetroEntity)Persons.FindId(id)
+				?? (GarvetroEntity)Keywords.FindId(id)
+				?? (GarvetroEntity)Publishers.FindId(id)
+				?? (GarvetroEntity)Periodicals.FindId(id)
+				?? (GarvetroEntity)SeriesTitles.FindId(id)
+				?? (GarvetroEntity)Libraries.FindId(id)
+				?? (GarvetroEntity)Groups.FindId(id)
+				?? AllCategoriesInHierarchy.FirstOrDefault(category => category.Id == id);
+		}
+
+		/// <summary>The project's user named by <paramref name="contactKey"/>.</summary>
+		public ContactInfo GetContact(string contactKey) => string.IsNullOrEmpty(contactKey) ? null : new ContactInfo(contactKey);
+
+		public void Dispose()
+		{
+			if (_isDisposed) return;
+			_isDisposed = true;
+			foreach (var reference in References) reference.ReleaseEvents();
+			Disposed?.Invoke(this, EventArgs.Empty);
+			Disposed = null;
+		}
+
+		/// <summary>Adds a keyed entity to its project collection (when it is first used by another entity).</summary>
+		internal void AddKeyedEntity(GarvetroKeyedEntity entity)
+		{
+			switch (entity)
+			{
+				case Person person: Persons.Add(person); break;
+				case Keyword keyword: Keywords.Add(keyword); break;
+				case Publisher publisher: Publishers.Add(publisher); break;
+				case Periodical periodical: Periodicals.Add(periodical); break;
+				case SeriesTitle seriesTitle: SeriesTitles.Add(seriesTitle); break;
+				case Library library: Libraries.Add(library); break;
+				case Group group: Groups.Add(group); break;
+			}
+		}
+
+		/// <summary>The project's entity with the same type and key as <paramref name="entity"/>; null if none.</summary>
+		internal GarvetroKeyedEntity FindKeyedEntity(GarvetroKeyedEntity entity)
+		{
+			switch (entity)
+			{
+				case Person person: return Persons.FindKey(person.Key);
+				case Keyword keyword: return Keywords.FindKey(keyword.Key);
+				case Publisher publisher: return Publishers.FindKey(publisher.Key);
+				case Periodical periodical: return Periodicals.FindKey(periodical.Key);
+				case SeriesTitle seriesTitle: return SeriesTitles.FindKey(seriesTitle.Key);
+				case Library library: return Libraries.FindKey(library.Key);
+				case Group group: return Groups.FindKey(group.Key);
+				default: return null;
+			}
+		}
+
+		/// <summary>A category (with its subcategories) joined the hierarchy.</summary>
+		internal void OnCategoryAdded(Category category)
+		{
+			foreach (var added in new[] { category }.Concat(Descendants(category.Categories)))
+				_persistenceManager.TrackAdded(added);
+		}
+
+		/// <summary>A category (with its subcategories) left the hierarchy: it is taken from all references and knowledge items.</summary>
+		internal void OnCategoryRemoved(Category category)
+		{
+			foreach (var removed in new[] { category }.Concat(Descendants(category.Categories)))
+			{
+				_persistenceManager.TrackDeleted(removed);
+				foreach (var reference in References.Where(reference => reference._categories.Contains(removed)).ToList()) reference._categories.Remove(removed);
+				foreach (var item in AllKnowledgeItems.Where(item => item._categories.Contains(removed)).ToList()) item._categories.Remove(removed);
+				removed.ReleaseEvents();
+			}
+		}
+
+		/// <summary>An entity left its project collection: nothing may point to it any more.</summary>
+		internal void OnEntityRemoved(GarvetroEntity entity)
+		{
+			switch (entity)
+			{
+				case Person person:
+					foreach (var reference in References.ToList())
+						foreach (var role in (PersonRole[])Enum.GetValues(typeof(PersonRole)))
+							reference.GetPersonsInternal(role).Remove(person);
+					foreach (var seriesTitle in SeriesTitles) seriesTitle._editors.Remove(person);
+					break;
+				case Keyword keyword:
+					foreach (var reference in References) reference._keywords.Remove(keyword);
+					foreach (var item in AllKnowledgeItems) item._keywords.Remove(keyword);
+					break;
+				case Group group:
+					foreach (var reference in References) reference._groups.Remove(group);
+					foreach (var item in AllKnowledgeItems) item._groups.Remove(group);
+					break;
+				case Publisher publisher:
+					foreach (var reference in References) reference._publishers.Remove(publisher);
+					break;
+				case Periodical periodical:
+					foreach (var reference in References.Where(reference => ReferenceEquals(reference.Periodical, periodical)).ToList()) reference.Periodical = null;
+					break;
+				case SeriesTitle seriesTitle:
+					foreach (var reference in References.Where(reference => ReferenceEquals(reference.SeriesTitle, seriesTitle)).ToList()) reference.SeriesTitle = null;
+					break;
+				case Reference removedReference:
+					foreach (var child in References.Where(reference => ReferenceEquals(reference.ParentReference, removedReference)).ToList()) child.ParentReference = null;
+					AllKnowledgeItems.RemoveRange(AllKnowledgeItems.Where(item => ReferenceEquals(item.Reference, removedReference)).ToList());
+					break;
+			}
+			entity.ReleaseEvents();
+		}
+
+		static IEnumerable<Category> Descendants(IEnumerable<Category> categories)
+		{
+			foreach (var category in categories)
+			{
+				yield return category;
+				foreach (var child in Descendants(category.Categories)) yield return child;
+			}
+		}
+
+		public override string ToString() => Name;
+
+		#endregion
+	}
+}

@@ -1,0 +1,31 @@
+using System.Linq;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>Builds the automatic short title of a reference: "Author Year – Title".</summary>
+	internal static class ShortTitleHelper
+	{
+		/// <summary>
+		/// The last names of up to two authors (else editors, else organizations; "et al." for more), the year
+		/// (or the date, or the parent's year) and the title (or the subtitle), joined by " – " where present.
+		/// </summary>
+		public static string BuildShortTitle(Reference reference)
+		{
+			var persons = (reference.Authors.Any() ? reference.Authors : reference.Editors.Any() ? reference.Editors : reference.Organizations).ToList();
+			var names = persons.Count == 0 ? string.Empty
+				: persons.Count <= 2 ? string.Join(", ", persons.Select(NameOf))
+				: NameOf(persons[0]) + " et al.";
+
+			var year = reference._valueData.Year;
+			if (string.IsNullOrEmpty(year)) year = reference._valueData.Date;
+			if (string.IsNullOrEmpty(year) && reference.ParentReference != null) year = reference.ParentReference._valueData.Year;
+
+			var title = string.IsNullOrEmpty(reference.Title) ? reference.Subtitle : reference.Title;
+
+			var head = string.Join(" ", new[] { names, year }.Where(part => !string.IsNullOrEmpty(part)));
+			return string.Join(" – ", new[] { head, title }.Where(part => !string.IsNullOrEmpty(part)));
+		}
+
+		static string NameOf(Person person) => string.IsNullOrEmpty(person.LastName) ? person.FullName : person.LastName;
+	}
+}

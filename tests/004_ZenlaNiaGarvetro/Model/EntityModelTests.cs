@@ -1,0 +1,135 @@
+using System.Linq;
+using Breeze.ContextProvider;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Metadata;
+
+namespace Garvetro.Tests.Model
+{
+	public class EntityModelTests
+	{
+		static Reference NewBook(Project project, string title, params string[] authorLastNames)
+		{
+			var reference = new Reference(project, ReferenceType.Book) { Title = title };
+			project.References.Add(reference);
+			foreach (var lastName in authorLastNames) reference.Authors.Add(new Person(project, lastName));
+			return reference;
+		}
+
+		[Fact]
+		public void ReferenceWithAuthorsAndKeywordsLinksProjectEntities()
+		{
+			using (var project = new Project())
+			{
+				var reference = NewBook(project, "  Der Zauberberg ", "Mann");
+				reference.Date = "1924";
+				reference.Keywords.Add(new Keyword(project, "Novel"));
+
+				// A second person with the same name is the project's existing one.
+				var other = NewBook(project, "Buddenbrooks", "Mann");
+				Assert.Same(reference.Authors[0], other.Authors[0]);
+				Assert.Single(project.Persons);
+				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
+
+				Assert.Equal("Der Zauberberg", reference.Title);
+				Assert.Equal("Mann 1924 – Der Zauberberg", reference.ShortTitle);
+				reference.Authors.Add(new Person(project, "Fischer"));
+				Assert.Equal("Mann, Fischer 1924 – Der Zauberberg", reference.ShortTitle);
+
+				// Removing a person from the project takes it out of every reference.
+				project.Persons.Remove(project.Persons.FindKey(new Person(project, "Mann").Key));
+				Assert.Equal(new[] { "Fischer" }, reference.Authors.Select(a => a.LastName));
+				Assert.Empty(other.Authors);
+			}
+		}
+
+		[Fact]
+		public void ChangesMakeTheProjectDirtyUntilAccepted()
+		{
+			using (var project = new Project())
+			{
+				Assert.False(project.IsDirty);
+				var reference = NewBook(project, "Title", "Author");
+				Assert.True(project.IsDirty);
+				Assert.Equal(EntityState.Added, project.PersistenceManager.GetEntityState(reference));
+
+				project.PersistenceManager.AcceptChanges();
+				Assert.False(project.IsDirty);
+
+				string changed = null;
+				reference.PropertyChanged += (sender, e) => changed = e.PropertyName;
+				reference.Title = "Title";
+				Assert.False(project.IsDirty);
+				reference.Notes = "read twice";
+				Assert.Equal("Notes", changed);
+				Assert.Equal(EntityState.Modified, project.PersistenceManager.GetEntityState(reference));
+				Assert.Contains(ReferencePropertyDescriptor.Notes, project.PersistenceManager.GetModifiedProperties(reference));
+
+				project.References.Remove(reference);
+				Assert.Equal(EntityState.Deleted, project.PersistenceManager.GetEntityState(reference));
+
+				// An entity added and deleted before saving leaves nothing to save.
+				project.PersistenceManager.AcceptChanges();
+				var temporary = new Reference(project);
+				project.References.Add(temporary);
+				project.References.Remove(temporary);
+				Assert.False(project.IsDirty);
+			}
+		}
+
+		[Fact]
+		public void MergeReferenceFillsOrOverridesAndJoinsNotes()
+		{
+			using (var project = new Project())
+			using (var online = new Project())
+			{
+				var reference = NewBook(project, "Own title", "Mann");
+				reference.Notes = "own note";
+				var found = NewBook(online, "Found title", "Mann", "Fischer");
+				found.PlaceOfPublication = "Berlin";
+				found.Notes = "found note";
+				found.Isbn = "978-3-10-048159-0";
+
+				reference.MergeReference(found, false);
+				Assert.Equal("Own title", reference.Title);
+				Assert.Equal("Berlin", reference.PlaceOfPublication);
+				Assert.Equal("978-3-10-048159-0", (string)reference.Isbn);
+				Assert.Equal("own note // found note", reference.Notes);
+				Assert.Equal(new[] { "Mann", "Fischer" }, reference.Authors.Select(a => a.LastName));
+				Assert.All(reference.Authors, a => Assert.Same(project, a.Project));
+
+				// Merging again changes nothing; with override the found values win, except omitted ones.
+				reference.MergeReference(found, false);
+				Assert.Equal("own note // found note", reference.Notes);
+				reference.MergeReference(found, true, ReferencePropertyId.PlaceOfPublication);
+				Assert.Equal("Found title", reference.Title);
+				Assert.Equal(2, reference.Authors.Count);
+			}
+		}
+
+		[Fact]
+		public void CategoriesFormAHierarchyAndLeaveReferencesWhenRemoved()
+		{
+			using (var project = new Project())
+			{
+				var methods = new Category(project, "Methods");
+				var surveys = new Category(project, "Surveys");
+				project.Categories.Add(new Category(project, "Theory"));
+				project.Categories.Add(methods);
+				methods.Categories.Add(surveys);
+				Assert.Equal("2.1 Surveys", surveys.FullName);
+				Assert.Equal("Methods > Surveys", surveys.GetPath(false));
+
+				var reference = NewBook(project, "Title", "Author");
+				reference.Categories.Add(surveys);
+				surveys.Reposition(project, null);
+				Assert.Equal("1 Surveys", surveys.FullName);
+				Assert.True(surveys.IsBound);
+
+				project.Categories.Remove(surveys);
+				Assert.False(surveys.IsBound);
+				Assert.Empty(reference.Categories);
+			}
+		}
+	}
+}
