@@ -27,7 +27,7 @@ namespace ZenlaNia.Garvetro.Settings
 		/// <param name="tableAbsoluteUri">The absolute uri of an Azure Storage Table (ie: https://MyAccount.table.core.windows.net/MyTable)</param>
 		/// <param name="sasToken">The sas token of the table.</param>
 		/// <param name="partitionKey">The partition key to read and write to.</param>
-		public TableStorageSettingsStore(Uri tableAbsoluteUri, string sasToken, string partitionKey, Func<CancellationToken, Task<string>> refreshAccessToken)
+		public TableStorageSettingsStore(Uri tableAbsoluteUri, string sasToken, string partitionKey, Func<CancellationToken, Task<string>> refreshAccessToken = null)
 		{
 			// The token is appended verbatim to the table URI, so it must carry its own leading
 			// '?' (or '&' when the URI already has a query).

@@ -55,7 +55,7 @@ namespace System.Data.SqlClient
 		static string ToConnectionString(string connectionString)
 		{
 			if (string.IsNullOrEmpty(connectionString)) throw new ArgumentNullException(nameof(connectionString));
-			return new SqlCSBuilder(connectionString).ConnectionStringWithoutSchema;
+			return new SqlCSBuilder(connectionString).ConnectionString;
 		}
 
 		public new SqlCommand CreateCommand() => Connection.CreateCommand();

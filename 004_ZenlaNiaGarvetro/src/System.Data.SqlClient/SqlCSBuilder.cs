@@ -87,7 +87,7 @@ namespace System.Data.SqlClient
 		/// <summary>
 		/// The string that SqlClient accepts: everything but the schema.
 		/// </summary>
-		public string ConnectionStringWithoutSchema => _builder.ConnectionString;
+		public string ConnectionString => _builder.ConnectionString;
 
 		public override string ToString() => ToString(_builder.PersistSecurityInfo, PasswordHandling.Plaintext);
 

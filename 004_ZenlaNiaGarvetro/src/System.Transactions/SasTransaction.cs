@@ -8,7 +8,7 @@ namespace System.Transactions
 	public static class SasTransaction
 	{
 		/// <summary>
-		/// Opens a scope that async code can flow across awaits. SQLite knows only serialized
+		/// Opens a scope that async code can flow across awaits (where the runtime can). SQLite knows only serialized
 		/// transactions, so an unspecified level becomes Serializable there; SQL Server gets
 		/// ReadCommitted when none is given.
 		/// </summary>
@@ -34,7 +34,15 @@ namespace System.Transactions
 				IsolationLevel = isolationLevel,
 				Timeout = TransactionManager.MaximumTimeout
 			};
-			return new TransactionScope(scopeOption, options, TransactionScopeAsyncFlowOption.Enabled);
+			try
+			{
+				return new TransactionScope(scopeOption, options, TransactionScopeAsyncFlowOption.Enabled);
+			}
+			catch (NotImplementedException)
+			{
+				// Mono has no async flow; its scopes stay on the thread that opened them.
+				return new TransactionScope(scopeOption, options);
+			}
 		}
 	}
 }
