@@ -36,6 +36,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                 // A system without user32 (no Windows desktop) has no Garvetro window either.
                 try { return (NativeMethods.FindWindow(null, "GarvetroCommunicationWindow") != IntPtr.Zero); }
                 catch (DllNotFoundException) { return false; }
+                catch (EntryPointNotFoundException) { return false; }
             }
         }
         #endregion        

@@ -1,11 +1,12 @@
-// Marks every ISBN (10 or 13 digits, check digit valid) and DOI in the page's text with a small
-// button; a click asks the picker to import it (garvetroPicker.fetch).
+// Marks every ISBN (13 digits starting 978 or 979, or 10 digits after the label "ISBN"; check digit
+// valid) and DOI in the page's text with a small button; a click asks the picker to import it
+// (garvetroPicker.fetch).
 var garvetroIsbnDetector = {
-    pattern: /(10\.\d{4,9}\/[^\s"'<>]+)|((?:97[89][\- ]?)?\d[\d\- ]{7,15}[\dXx])/g,
-    normalizeIsbn: function (text) {
+    pattern: /(10\.\d{4,9}\/[^\s"'<>]+)|(ISBN(?:-1[03])?:?\s*)?((?:97[89][\- ]?)?\d[\d\- ]{7,15}[\dXx])/gi,
+    normalizeIsbn: function (text, labelled) {
         var digits = text.replace(/[\- ]/g, "").toUpperCase();
         var i, sum = 0;
-        if (digits.length == 10 && /^\d{9}[\dX]$/.test(digits)) {
+        if (labelled && digits.length == 10 && /^\d{9}[\dX]$/.test(digits)) {
             for (i = 0; i < 10; i++)
                 sum += (10 - i) * (digits.charAt(i) == "X" ? 10 : parseInt(digits.charAt(i), 10));
             return sum % 11 == 0 ? digits : null;
@@ -26,7 +27,7 @@ var garvetroIsbnDetector = {
                 // Punctuation that ends a sentence is not part of the DOI.
                 id = match[1].replace(/[.,;:)\]]+$/, "");
             } else {
-                id = this.normalizeIsbn(match[2]);
+                id = this.normalizeIsbn(match[3], !!match[2]);
             }
             if (id)
                 found.push({ index: match.index, length: match[0].length, id: id });

@@ -1,6 +1,6 @@
 // The picker's bridge in the page. Each call navigates to a sentinel address under
 // http://www.garvetro.com/Picker/, which the picker cancels in BeforeNavigate2 and answers itself.
-var garvetroPicker = window.garvetroPicker || {
+var garvetroPicker = typeof garvetroPicker != "undefined" ? garvetroPicker : {
     baseUrl: "http://www.garvetro.com/Picker/",
     call: function (action) {
         window.location.href = this.baseUrl + action;

@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using PickerHost;
+using Xunit;
+using ZenlaNia.Garvetro.IEPicker;
+using ZenlaNia.Garvetro.IEPicker.Html;
+
+namespace Garvetro.Tests.Picker
+{
+    public class PickerTests
+    {
+        static Browser Open(string url, string bodyText)
+        {
+            var browser = new Browser(url, "Sample", "<meta name=\"citation_title\" content=\"Sample\">", bodyText);
+            new ZenlaNia.Garvetro.IEPicker.Picker().SetSite(browser);
+            browser.Load();
+            return browser;
+        }
+
+        static string[] Marked(Browser browser, int expected)
+        {
+            string[] marked = new string[0];
+            for (int i = 0; i < 100 && marked.Length < expected; i++, Thread.Sleep(50))
+                marked = browser.Page.All(browser.Page.body).Where(e => e.className == "garvetroPickerId").Select(e => e.title).ToArray();
+            return marked;
+        }
+
+        [Fact]
+        public void LoadedPage_IsbnAndDoiAreMarked_AndThePickersAddressesAreTakenOver()
+        {
+            var browser = Open("http://journals.example.org/a/1",
+                "ISBN 978-3-16-148410-0, ISBN 0-306-40615-2, doi:10.1000/xyz123. Call 0123 456789 or 978-3-16-148410-1.");
+
+            Assert.Equal(new[] { "Garvetro Picker: 9783161484100", "Garvetro Picker: 0306406152", "Garvetro Picker: 10.1000/xyz123" }, Marked(browser, 3));
+            Assert.NotNull(browser.Page.onmousedown);
+
+            browser.Navigate("http://www.garvetro.com/Picker/ShowHunterMenu");
+            browser.Navigate("http://journals.example.org/a/2");
+            Assert.Equal(new[] { "http://www.garvetro.com/Picker/ShowHunterMenu" }, browser.Cancelled);
+            Assert.Equal(new[] { "http://journals.example.org/a/2" }, browser.Navigated);
+        }
+
+        [Fact]
+        public void BlacklistedPage_GetsOnlyTheBridge()
+        {
+            var browser = Open("https://www.facebook.com/page", "ISBN 978-3-16-148410-0");
+
+            Assert.Single(browser.Page.Window.Executed);
+            Assert.Null(browser.Page.onmousedown);
+            Assert.Empty(Marked(browser, 0));
+        }
+
+        [Fact]
+        public void Blacklist_Rules()
+        {
+            Assert.False(HtmlDocumentManager.SiteIsBlacklisted(""));
+            Assert.True(HtmlDocumentManager.SiteIsBlacklisted("about:blank"));
+            Assert.True(HtmlDocumentManager.SiteIsBlacklisted("https://www.GOOGLE.com/search?q=x"));
+            Assert.False(HtmlDocumentManager.SiteIsBlacklisted("https://books.google.de/books?id=1"));
+            Assert.False(HtmlDocumentManager.SiteIsBlacklisted("https://scholar.google.com/scholar?q=x"));
+            Assert.True(HtmlDocumentManager.SiteIsBlacklisted("https://intranet.example.org/crm/"));
+            Assert.False(HtmlDocumentManager.SiteIsBlacklisted("https://journals.example.org/a/1"));
+        }
+
+        [Fact]
+        public async Task DoiLookup_ReadsTheBackofficeRecords()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            string query = null;
+            var server = Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                query = context.Request.Url.PathAndQuery;
+                var xml = "<Reference><Id>r1</Id><Title>A sample article</Title><Year>2001</Year><Persons><Person><LastName>Smith</LastName></Person></Persons></Reference>";
+                var body = Encoding.UTF8.GetBytes("[{\"Xml\":\"" + xml.Replace("\"", "\\\"") + "\"}]");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+            Environment.SetEnvironmentVariable("GARVETRO_BACKOFFICE_URL", "http://127.0.0.1:" + port);
+            try
+            {
+                var references = new Fetcher().FetchByDoi(new TransformerData { Id = "CC35FE7F-7D00-4816-9304-71121159FEF4", DisplayName = "CrossRef" }, "10.1000/x y");
+
+                await server;
+                Assert.Equal("/api/onlinesearch/FetchByDoi?doi=10.1000%2fx+y&transformerId=cc35fe7f-7d00-4816-9304-71121159fef4&format=Xml", query);
+                var reference = Assert.Single(references);
+                Assert.Equal(" Smith (2001):A sample article", reference.ShortTitle);
+                Assert.Equal("r1", reference.Id);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GARVETRO_BACKOFFICE_URL", null);
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void PipeMessage_HasTheFixedWireSize()
+        {
+            var pipeData = typeof(TransformerData).Assembly.GetType("ZenlaNia.Garvetro.IEPicker.GarvetroBridge+GarvetroPickerPipeData");
+            Assert.Equal(3076, Marshal.SizeOf(pipeData));
+            Assert.True(Marshal.SizeOf(typeof(TransformerData)) <= 3076);
+        }
+    }
+}
