@@ -107,6 +107,26 @@ namespace Garvetro.Tests.Picker
         }
 
         [Fact]
+        public void ImportDialog_TicksFollowTheReferences_AndImportNeedsOne()
+        {
+            var references = new[] { "<Reference><Title>One</Title><Year>2001</Year></Reference>", "<Reference><Title>Two</Title><Year>2002</Year></Reference>" }
+                .Select(xml => new ReferenceData(System.Xml.XmlReader.Create(new System.IO.StringReader(xml)))).ToList();
+            using (var dialog = new ZenlaNia.Garvetro.IEPicker.Dialogs.ImportDialog { References = references })
+            {
+                var list = (System.Windows.Forms.ListView)dialog.Controls.Find("recordsListView", true).Single();
+                var import = dialog.Controls.Find("importButton", true).Single();
+                dialog.Show();
+
+                Assert.Equal(new[] { "(2001) :One", "(2002) :Two" }, list.Items.Cast<System.Windows.Forms.ListViewItem>().Select(item => item.Text));
+                list.Items[0].Checked = false;
+                Assert.Equal(new[] { false, true }, references.Select(reference => reference.Checked));
+                Assert.True(import.Enabled);
+                list.Items[1].Checked = false;
+                Assert.False(import.Enabled);
+            }
+        }
+
+        [Fact]
         public void PipeMessage_HasTheFixedWireSize()
         {
             var pipeData = typeof(TransformerData).Assembly.GetType("ZenlaNia.Garvetro.IEPicker.GarvetroBridge+GarvetroPickerPipeData");
