@@ -3,7 +3,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
-using ZenlaNia.Garvetro.DataExchange.ResultSets;
 
 namespace ZenlaNia.Garvetro.DataExchange;
 

@@ -1,6 +1,4 @@
 using ZenlaNia.ApplicationInsights;
-using ZenlaNia.Commons;
-using ZenlaNia.Serialization.Json;
 using System;
 using System.CodeDom;
 using System.CodeDom.Compiler;

@@ -1,9 +1,6 @@
 using System;
 using System.Xml;
 using ZenlaNia.Garvetro.DataExchange;
-using ZenlaNia.Commons;
-using ZenlaNia.Serialization.Json;
-using ZenlaNia.Serialization.Xml;
 
 namespace ZenlaNia.Garvetro.DataExchange
 {

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using ZenlaNia.ApplicationInsights;
+using ZenlaNia.Collections;
+
+namespace ZenlaNia.Garvetro.DataExchange
+{
+	/// <summary>
+	/// Short forms that the data exchange code calls: ex.TrackException() (tracked as an error and
+	/// eaten) and items.ToString(separator).
+	/// </summary>
+	internal static class DataExchangeExtensions
+	{
+		internal static void TrackException(this Exception exception)
+		{
+			Telemetry.TrackException(exception, SeverityLevel.Error, ExceptionFlow.Eat);
+		}
+
+		internal static string ToString<T>(this IEnumerable<T> items, string separator)
+		{
+			return CollectionUtility.ToString(items, separator);
+		}
+	}
+}

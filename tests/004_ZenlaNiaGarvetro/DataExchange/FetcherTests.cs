@@ -1,0 +1,85 @@
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro.DataExchange;
+
+namespace Garvetro.Tests.DataExchange
+{
+	// D1: files are read through a transformer's record layout into raw records for the mapping.
+	public class FetcherTests
+	{
+		internal static Transformer LoadTransformer(string body)
+		{
+			var transformer = new Transformer();
+			var xml = "<Transformer><Id>0f3c1a52-9a4e-4d53-8a1e-2b3c4d5e6f70</Id><Name>Test</Name>" + body + "</Transformer>";
+			using(var stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
+				transformer.Load(stream, "Test.GarvetroTX");
+			return transformer;
+		}
+
+		static Task<IFetchResultSet> FetchText(Fetcher fetcher, Transformer transformer, string content)
+		{
+			fetcher.DataExchangeProperty = new FileImportDataExchangeProperty { Transformer = transformer, Content = content };
+			return fetcher.FetchAsync(CancellationToken.None);
+		}
+
+		[Fact]
+		public async Task TextFileIsSplitIntoTaggedRecords()
+		{
+			var transformer = LoadTransformer(
+				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^[A-Z][A-Z0-9]  - </RecordTagLayout>" +
+				"<RecordDelimiter>^ER  - .*$</RecordDelimiter><TagDelimiter>  - </TagDelimiter></RecordLayout><FileImportSettings/>");
+			Assert.True(transformer.IsValid);
+
+			var ris = "Exported by a catalogue\r\nTY  - BOOK\r\nTI  - Dune\r\nPY  - 1965\r\nER  - \r\n\r\nTY  - JOUR\r\nTI  - Solaris\r\nER  - \r\n";
+			var records = await FetchText(new TextFetcher(transformer), transformer, ris);
+
+			Assert.Equal(2, records.Count);
+			Assert.Contains("TI  - Dune", await records.GetRecordAsync(0, CancellationToken.None));
+			Assert.Contains("TI  - Solaris", await records.GetRecordAsync(1, CancellationToken.None));
+		}
+
+		[Fact]
+		public async Task AnselAndMab2DiacriticsPrecedingTheLetterBecomeUnicode()
+		{
+			var layout = "<RecordLayout><Format>Text</Format><Encoding>{0}</Encoding><RecordTagLayout>^[A-Z]{{2}} </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>";
+			var ansel = LoadTransformer(string.Format(layout, "0"));
+			var mab2 = LoadTransformer(string.Format(layout, "1"));
+
+			var fromAnsel = await FetchText(new TextFetcher(ansel), ansel, "AU M\u00E8uller, \u00A5lise\r\nTI Fran\u00F0cais");
+			var fromMab2 = await FetchText(new TextFetcher(mab2), mab2, "AU M\u00C8uller\r\nTI Caf\u00C2e");
+
+			Assert.Equal("AU Müller, Ælise\r\nTI Français", await fromAnsel.GetRecordAsync(0, CancellationToken.None));
+			Assert.Equal("AU Müller\r\nTI Café", await fromMab2.GetRecordAsync(0, CancellationToken.None));
+		}
+
+		[Fact]
+		public async Task TabularLinesBecomeNumberedFieldsWithoutTheHeader()
+		{
+			var transformer = LoadTransformer(
+				"<RecordLayout><Format>TextTabular</Format><TagDelimiter>;</TagDelimiter></RecordLayout>" +
+				"<FileImportSettings><FirstLineIsHeader>true</FirstLineIsHeader></FileImportSettings>");
+
+			var records = await FetchText(new TabularTextFilter(transformer), transformer, "Title;Year\nDune;1965\n\nSolaris;1961\n");
+
+			Assert.Equal(2, records.Count);
+			Assert.Equal("£0:Dune\n£1:1965\n\n", await records.GetRecordAsync(0, CancellationToken.None));
+		}
+
+		[Fact]
+		public async Task PatentXmlDocumentsBecomeTaggedRecords()
+		{
+			var xml = "<PATENTS><DOCUMENT><PN-LIST><PN><XPN>EP1234567</XPN><KIND>A1</KIND></PN><PN><XPN>US7654321</XPN><KIND>B2</KIND></PN></PN-LIST></DOCUMENT></PATENTS>";
+			using(var filter = new Filter())
+			{
+				filter.DataExchangeProperty = new FileImportDataExchangeProperty { FileName = "none.xml", Stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)) };
+				var records = await filter.FetchAsync(CancellationToken.None);
+
+				Assert.Equal(1, records.Count);
+				Assert.Contains("XPN_£££: EP1234567 A1; US7654321 B2", await records.GetRecordAsync(0, CancellationToken.None));
+			}
+		}
+	}
+}
