@@ -90,7 +90,7 @@ namespace ZenlaNia.Controls
 			{
 				case LabelStyle.Bold:
 				case LabelStyle.Caption:
-					Font = new Font(baseFont, FontStyle.Bold);
+					Font = new Font(baseFont, System.Drawing.FontStyle.Bold);
 					ForeColor = KnownColors.FontBlack;
 					break;
 				case LabelStyle.Title:
