@@ -116,12 +116,18 @@ namespace ZenlaNia.Controls
 		/// <summary>Gives the tools of the form's toolbars their captions.</summary>
 		protected virtual void LocalizeToolbars()
 		{
+			LocalizeToolCaptions();
 		}
+
+		partial void LocalizeToolCaptions();
 
 		/// <summary>Colours the form's own controls after the scheme; derived forms colour theirs and call the base.</summary>
 		protected virtual void ChangeColorScheme(ColorScheme colorScheme)
 		{
+			ColorToolbars(colorScheme);
 		}
+
+		partial void ColorToolbars(ColorScheme colorScheme);
 
 		/// <summary>Brings enabled states and texts up to date with the form's data.</summary>
 		protected virtual void UpdateGui()
