@@ -1,7 +1,7 @@
 using System.IO;
 using Xunit;
 
-namespace Garvetro.Tests.ZenlaNia
+namespace Garvetro.Tests.General
 {
 	// Backups, repaired projects, attachments and recycled files rely on Path2 never handing out a taken name.
 	public class Path2Tests
