@@ -34,6 +34,11 @@ namespace ZenlaNia.Controls
 			PerformCommand(key, null, null, null);
 		}
 
+		protected void PerformCommand(string key, ToolBase tool)
+		{
+			PerformCommand(key, tool, null, null);
+		}
+
 		/// <summary>
 		/// Performs the command of a tool (its key; for list tools also the chosen item). Derived forms handle their keys, pass
 		/// keys they don't know to <see cref="HandlePerformCommandException"/> with no exception, and call the base.

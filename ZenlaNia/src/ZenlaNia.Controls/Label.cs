@@ -22,6 +22,15 @@ namespace ZenlaNia.Controls
 		Button
 	}
 
+	/// <summary>When the link of a <see cref="Label"/> is underlined.</summary>
+	public enum GarvetroLinkBehavior
+	{
+		SystemDefault = LinkBehavior.SystemDefault,
+		AlwaysUnderline = LinkBehavior.AlwaysUnderline,
+		HoverUnderline = LinkBehavior.HoverUnderline,
+		NeverUnderline = LinkBehavior.NeverUnderline
+	}
+
 	/// <summary>
 	/// A label with the product's styles. It is a link label: the whole text is a link when the style is a link style or
 	/// when someone handles <see cref="LinkClicked"/>; otherwise it shows as plain text.
@@ -33,10 +42,16 @@ namespace ZenlaNia.Controls
 
 		public Label()
 		{
-			LinkBehavior = LinkBehavior.HoverUnderline;
+			base.LinkBehavior = System.Windows.Forms.LinkBehavior.HoverUnderline;
 			LinkColor = KnownColors.TitleBlue;
 			ActiveLinkColor = KnownColors.DarkDarkBlue;
 			UpdateLinkArea();
+		}
+
+		public new GarvetroLinkBehavior LinkBehavior
+		{
+			get => (GarvetroLinkBehavior)base.LinkBehavior;
+			set => base.LinkBehavior = (LinkBehavior)value;
 		}
 
 		public LabelStyle Style
