@@ -45,8 +45,8 @@ namespace ZenlaNia
 
 		#region Product
 
-		/// <summary>Verbose log entries are written only when this is set (by the start or a debug setting).</summary>
-		public static bool VerboseLogging { get; set; }
+		/// <summary>Verbose log entries are written only when this is set: by the /log switch of the command line, or by the program.</summary>
+		public static bool VerboseLogging { get; set; } = CommandLineArgs.Log;
 
 		/// <summary>The date that stands for "no date".</summary>
 		public static readonly DateTime NullDate = DateTime.MinValue;
