@@ -40,6 +40,8 @@ namespace ZenlaNia.Garvetro
 			Libraries = new KeyedProjectEntityCollection<Library>(this);
 			Groups = new KeyedProjectEntityCollection<Group>(this);
 			_categories = new CategoryHierarchyCollection(this);
+			BibTeXKeyAssistant = new BibTeXKeyAssistant(this);
+			CitationKeyAssistant = new CitationKeyAssistant(this);
 		}
 
 		#endregion
@@ -81,6 +83,10 @@ namespace ZenlaNia.Garvetro
 		public KeyedProjectEntityCollection<Library> Libraries { get; }
 
 		public KeyedProjectEntityCollection<Group> Groups { get; }
+
+		public BibTeXKeyAssistant BibTeXKeyAssistant { get; }
+
+		public CitationKeyAssistant CitationKeyAssistant { get; }
 
 		/// <summary>The top-level categories.</summary>
 		public CategoryHierarchyCollection Categories => _categories;

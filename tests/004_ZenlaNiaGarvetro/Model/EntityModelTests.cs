@@ -108,6 +108,26 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void KeysAreBuiltFromNameAndYearAndMadeUnique()
+		{
+			using (var project = new Project())
+			{
+				var first = NewBook(project, "Erster Band", "Müller");
+				first.Date = "12.3.1924";
+				var second = NewBook(project, "Zweiter Band", "Müller");
+				second.Date = "1924";
+				var anonymous = NewBook(project, "Ohne Autor");
+
+				first.BibTeXKey = project.BibTeXKeyAssistant.GenerateKey(first, true);
+				Assert.Equal("Muller1924", first.BibTeXKey);
+				Assert.Equal("Muller1924a", project.BibTeXKeyAssistant.GenerateKey(second, true));
+				Assert.Equal("Muller 1924", project.CitationKeyAssistant.GenerateKey(second));
+				Assert.False(project.BibTeXKeyAssistant.CanGenerateKey(anonymous));
+				Assert.Equal(string.Empty, project.BibTeXKeyAssistant.GenerateKey(anonymous, true));
+			}
+		}
+
+		[Fact]
 		public void CategoriesFormAHierarchyAndLeaveReferencesWhenRemoved()
 		{
 			using (var project = new Project())
