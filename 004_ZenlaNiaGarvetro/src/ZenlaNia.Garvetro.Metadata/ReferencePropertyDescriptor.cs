@@ -181,6 +181,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor Groups = new ReferencePropertyDescriptor(ReferencePropertyId.Groups, e => e.Groups.ToList(), null);
 		public static readonly ReferencePropertyDescriptor Categories = new ReferencePropertyDescriptor(ReferencePropertyId.Categories, e => e.Categories.ToList(), null);
 		public static readonly ReferencePropertyDescriptor Quotations = new ReferencePropertyDescriptor(ReferencePropertyId.Quotations, e => e.Quotations.ToList(), null);
+		public static readonly ReferencePropertyDescriptor Locations = new ReferencePropertyDescriptor(ReferencePropertyId.Locations, e => e.Locations.ToList(), null);
 		public static readonly ReferencePropertyDescriptor Periodical = new ReferencePropertyDescriptor(ReferencePropertyId.Periodical, e => e.Periodical, (e, v) => e.Periodical = (Periodical)v);
 		public static readonly ReferencePropertyDescriptor SeriesTitle = new ReferencePropertyDescriptor(ReferencePropertyId.SeriesTitle, e => e.SeriesTitle, (e, v) => e.SeriesTitle = (SeriesTitle)v);
 		public static readonly ReferencePropertyDescriptor ParentReference = new ReferencePropertyDescriptor(ReferencePropertyId.ParentReference, e => e.ParentReference, (e, v) => e.ParentReference = (Reference)v);
@@ -196,6 +197,9 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor CreatedOn = new ReferencePropertyDescriptor(ReferencePropertyId.CreatedOn, e => e.CreatedOn, null);
 		public static readonly ReferencePropertyDescriptor ModifiedBy = new ReferencePropertyDescriptor(ReferencePropertyId.ModifiedBy, e => e.ModifiedBy, null);
 		public static readonly ReferencePropertyDescriptor ModifiedOn = new ReferencePropertyDescriptor(ReferencePropertyId.ModifiedOn, e => e.ModifiedOn, null);
+		public static readonly ReferencePropertyDescriptor Abstract = new ReferencePropertyDescriptor(ReferencePropertyId.Abstract, e => e.Abstract.Text, (e, v) => e.Abstract.Text = (string)v, multiLine: true);
+		public static readonly ReferencePropertyDescriptor Evaluation = new ReferencePropertyDescriptor(ReferencePropertyId.Evaluation, e => e.Evaluation.Text, (e, v) => e.Evaluation.Text = (string)v, multiLine: true);
+		public static readonly ReferencePropertyDescriptor TableOfContents = new ReferencePropertyDescriptor(ReferencePropertyId.TableOfContents, e => e.TableOfContents.Text, (e, v) => e.TableOfContents.Text = (string)v, multiLine: true);
 		public static readonly ReferencePropertyDescriptor EntityLinks = new ReferencePropertyDescriptor(ReferencePropertyId.EntityLinks, e => null, null);
 
 		readonly Func<ReferenceData, string> _dataGetter;

@@ -258,3 +258,32 @@ namespace ZenlaNia.Garvetro
 		}
 	}
 }
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>The annotations of a location: adding one adds it to the project's annotations, removing it removes it there.</summary>
+	[Serializable]
+	public sealed class LocationAnnotationCollection : ParentedGarvetroEntityCollection<Annotation, Location>
+	{
+		internal LocationAnnotationCollection(Location location)
+			: base(location, e => location.OnPropertyChanged(Metadata.LocationPropertyDescriptor.Annotations, null, e)) { }
+
+		protected override void OnBeforeInsert(int index, Annotation item)
+		{
+			base.OnBeforeInsert(index, item);
+			item._location = Parent;
+		}
+
+		protected override void OnAfterInsertAfterChangeNotification(int index, Annotation item)
+		{
+			base.OnAfterInsertAfterChangeNotification(index, item);
+			if (Parent.IsBound && !Project.AllAnnotations.Contains(item)) Project.AllAnnotations.Add(item);
+		}
+
+		protected override void OnAfterRemove(Annotation item)
+		{
+			base.OnAfterRemove(item);
+			Project.AllAnnotations.Remove(item);
+		}
+	}
+}

@@ -32,6 +32,8 @@ namespace ZenlaNia.Garvetro
 
 			References = new ProjectEntityCollection<Reference>(this);
 			AllKnowledgeItems = new ProjectEntityCollection<KnowledgeItem>(this);
+			AllLocations = new ProjectEntityCollection<Location>(this);
+			AllAnnotations = new ProjectEntityCollection<Annotation>(this);
 			Persons = new KeyedProjectEntityCollection<Person>(this);
 			Keywords = new KeyedProjectEntityCollection<Keyword>(this);
 			Publishers = new KeyedProjectEntityCollection<Publisher>(this);
@@ -69,6 +71,12 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>All knowledge items, of references and of the project itself.</summary>
 		public ProjectEntityCollection<KnowledgeItem> AllKnowledgeItems { get; }
+
+		/// <summary>The locations of all references.</summary>
+		public ProjectEntityCollection<Location> AllLocations { get; }
+
+		/// <summary>The annotations of all locations.</summary>
+		public ProjectEntityCollection<Annotation> AllAnnotations { get; }
 
 		public KeyedProjectEntityCollection<Person> Persons { get; }
 
@@ -117,6 +125,8 @@ namespace ZenlaNia.Garvetro
 		{
 			return (GarvetroEntity)References.FindId(id)
 				?? (GarvetroEntity)AllKnowledgeItems.FindId(id)
+				?? (GarvetroEntity)AllLocations.FindId(id)
+				?? (GarvetroEntity)AllAnnotations.FindId(id)
 				?? (GarvetroEntity)Persons.FindId(id)
 				?? (GarvetroEntity)Keywords.FindId(id)
 				?? (GarvetroEntity)Publishers.FindId(id)
@@ -220,6 +230,13 @@ namespace ZenlaNia.Garvetro
 				case Reference removedReference:
 					foreach (var child in References.Where(reference => ReferenceEquals(reference.ParentReference, removedReference)).ToList()) child.ParentReference = null;
 					AllKnowledgeItems.RemoveRange(AllKnowledgeItems.Where(item => ReferenceEquals(item.Reference, removedReference)).ToList());
+					AllLocations.RemoveRange(AllLocations.Where(location => ReferenceEquals(location.Reference, removedReference)).ToList());
+					break;
+				case Location removedLocation:
+					AllAnnotations.RemoveRange(AllAnnotations.Where(annotation => ReferenceEquals(annotation.Location, removedLocation)).ToList());
+					break;
+				case Library library:
+					foreach (var location in AllLocations.Where(location => ReferenceEquals(location.Library, library)).ToList()) location.Library = null;
 					break;
 			}
 			entity.ReleaseEvents();

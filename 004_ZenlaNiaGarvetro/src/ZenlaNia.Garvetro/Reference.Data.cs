@@ -32,6 +32,10 @@ namespace ZenlaNia.Garvetro
 		internal ParentedKeyedGarvetroEntityCollection<Group, Reference> _groups;
 		internal ParentedGarvetroEntityCollection<Category, Reference> _categories;
 		internal ReferenceSubEntityCollection<KnowledgeItem> _quotations;
+		internal ReferenceSubEntityCollection<Location> _locations;
+		internal ReferenceAbstract _abstract;
+		internal ReferenceEvaluation _evaluation;
+		internal ReferenceTableOfContents _tableOfContents;
 
 		/// <summary>A formatting tag of tagged text, e.g. &lt;i&gt;.</summary>
 		static readonly Regex _tagRegex = new Regex("</?[a-zA-Z][^<>]*>", RegexOptions.CultureInvariant);
@@ -87,6 +91,11 @@ namespace ZenlaNia.Garvetro
 			_categories = new ParentedGarvetroEntityCollection<Category, Reference>(this, e => OnCollectionPropertyChanged(ReferencePropertyDescriptor.Categories, e));
 			_quotations = new ReferenceSubEntityCollection<KnowledgeItem>(this, project => project.AllKnowledgeItems, (item, reference) => item._reference = reference,
 				e => OnCollectionPropertyChanged(ReferencePropertyDescriptor.Quotations, e));
+			_locations = new ReferenceSubEntityCollection<Location>(this, project => project.AllLocations, (location, reference) => location._reference = reference,
+				e => OnCollectionPropertyChanged(ReferencePropertyDescriptor.Locations, e));
+			_abstract = new ReferenceAbstract(this);
+			_evaluation = new ReferenceEvaluation(this);
+			_tableOfContents = new ReferenceTableOfContents(this);
 		}
 
 		#endregion
@@ -115,6 +124,14 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The knowledge items (quotations, comments...) of the reference.</summary>
 		public ReferenceSubEntityCollection<KnowledgeItem> Quotations => _quotations;
+
+		public ReferenceSubEntityCollection<Location> Locations => _locations;
+
+		public ReferenceAbstract Abstract => _abstract;
+
+		public ReferenceEvaluation Evaluation => _evaluation;
+
+		public ReferenceTableOfContents TableOfContents => _tableOfContents;
 
 		public string AccessDate
 		{

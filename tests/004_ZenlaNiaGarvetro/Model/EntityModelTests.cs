@@ -108,6 +108,38 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void SubEntitiesOfAReferenceJoinAndLeaveTheProjectWithIt()
+		{
+			using (var project = new Project())
+			{
+				var reference = NewBook(project, "Title", "Author");
+				var location = new Location(reference, LocationType.ElectronicAddress, "https://example.org/a.pdf", string.Empty);
+				reference.Locations.Add(location);
+				location.Annotations.Add(new Annotation(location) { Notes = "important" });
+				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Thesis" });
+				var shelf = new Location(reference, LocationType.Library, string.Empty, "A 12") { Library = new Library(project, "State Library") };
+				reference.Locations.Add(shelf);
+
+				Assert.Equal(LinkedResourceType.RemoteUri, location.Address.LinkedResourceType);
+				Assert.Equal("State Library A 12", shelf.FullName);
+				Assert.Same(reference, project.AllKnowledgeItems.Single().Reference);
+				Assert.Equal(2, project.AllLocations.Count);
+				Assert.Single(project.AllAnnotations);
+				Assert.Single(project.Libraries);
+
+				project.PersistenceManager.AcceptChanges();
+				reference.Abstract.Text = "Short abstract";
+				Assert.Equal(EntityState.Modified, project.PersistenceManager.GetEntityState(reference));
+
+				project.References.Remove(reference);
+				Assert.Empty(project.AllLocations);
+				Assert.Empty(project.AllAnnotations);
+				Assert.Empty(project.AllKnowledgeItems);
+				Assert.Equal(EntityState.Deleted, project.PersistenceManager.GetEntityState(location));
+			}
+		}
+
+		[Fact]
 		public void KeysAreBuiltFromNameAndYearAndMadeUnique()
 		{
 			using (var project = new Project())

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum AnnotationPropertyId
+	{
+		Notes,
+		Visible,
+		Location,
+		EntityLinks
+	}
+
+	public sealed class AnnotationPropertyDescriptor : GarvetroPropertyDescriptor<Annotation, AnnotationPropertyId>
+	{
+		public static readonly AnnotationPropertyDescriptor Notes = new AnnotationPropertyDescriptor(AnnotationPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly AnnotationPropertyDescriptor Visible = new AnnotationPropertyDescriptor(AnnotationPropertyId.Visible, e => e.Visible, (e, v) => e.Visible = (bool)v);
+		public static readonly AnnotationPropertyDescriptor Location = new AnnotationPropertyDescriptor(AnnotationPropertyId.Location, e => e.Location, null);
+		public static readonly AnnotationPropertyDescriptor EntityLinks = new AnnotationPropertyDescriptor(AnnotationPropertyId.EntityLinks, e => null, null);
+
+		AnnotationPropertyDescriptor(AnnotationPropertyId id, System.Func<Annotation, object> getter, System.Action<Annotation, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static AnnotationPropertyDescriptor GetPropertyDescriptor(AnnotationPropertyId propertyId) => (AnnotationPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out AnnotationPropertyDescriptor descriptor)
+		{
+			descriptor = (AnnotationPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<AnnotationPropertyDescriptor> GetChanges(Annotation current, Annotation edited) => GetChangedDescriptors(current, edited).Cast<AnnotationPropertyDescriptor>();
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum LocationPropertyId
+	{
+		CallNumber,
+		Notes,
+		LocationType,
+		Address,
+		Library,
+		Reference,
+		Annotations,
+		EntityLinks
+	}
+
+	public sealed class LocationPropertyDescriptor : GarvetroPropertyDescriptor<Location, LocationPropertyId>
+	{
+		public static readonly LocationPropertyDescriptor CallNumber = new LocationPropertyDescriptor(LocationPropertyId.CallNumber, e => e.CallNumber, (e, v) => e.CallNumber = (string)v);
+		public static readonly LocationPropertyDescriptor Notes = new LocationPropertyDescriptor(LocationPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly LocationPropertyDescriptor LocationType = new LocationPropertyDescriptor(LocationPropertyId.LocationType, e => e.LocationType, (e, v) => e.LocationType = (LocationType)v);
+		public static readonly LocationPropertyDescriptor Address = new LocationPropertyDescriptor(LocationPropertyId.Address, e => e.Address, (e, v) => e.Address = v as LinkedResource ?? (LinkedResource)(v as string));
+		public static readonly LocationPropertyDescriptor Library = new LocationPropertyDescriptor(LocationPropertyId.Library, e => e.Library, (e, v) => e.Library = (Library)v);
+		public static readonly LocationPropertyDescriptor Reference = new LocationPropertyDescriptor(LocationPropertyId.Reference, e => e.Reference, null);
+		public static readonly LocationPropertyDescriptor Annotations = new LocationPropertyDescriptor(LocationPropertyId.Annotations, e => e.Annotations.ToList(), null);
+		public static readonly LocationPropertyDescriptor EntityLinks = new LocationPropertyDescriptor(LocationPropertyId.EntityLinks, e => null, null);
+
+		LocationPropertyDescriptor(LocationPropertyId id, System.Func<Location, object> getter, System.Action<Location, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static LocationPropertyDescriptor GetPropertyDescriptor(LocationPropertyId propertyId) => (LocationPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out LocationPropertyDescriptor descriptor)
+		{
+			descriptor = (LocationPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+
+		internal static IEnumerable<LocationPropertyDescriptor> GetChanges(Location current, Location edited) => GetChangedDescriptors(current, edited).Cast<LocationPropertyDescriptor>();
+	}
+}

@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+
+namespace ZenlaNia.Garvetro
+{
+	public enum LinkedResourceType
+	{
+		Empty,
+		AbsoluteFileUri,
+		RelativeFileUri,
+		RemoteUri,
+		AttachmentFile,
+		AttachmentRemote,
+		AttachmentLink,
+		Attachment,
+		EmbeddedFile,
+		File,
+		NotAnUri,
+		RemotePdf
+	}
+
+	/// <summary>
+	/// The address of a file or web resource that a location or knowledge item points to, as typed: an absolute or
+	/// relative path, a file name in the project's attachments folder, or a URI.
+	/// </summary>
+	[Serializable]
+	public sealed class LinkedResource : IEquatable<LinkedResource>
+	{
+		public LinkedResource(string originalString)
+		{
+			OriginalString = originalString?.Trim() ?? string.Empty;
+			LinkedResourceType = Classify(OriginalString);
+		}
+
+		public string OriginalString { get; }
+
+		public LinkedResourceType LinkedResourceType { get; }
+
+		/// <summary>The address as URI text (file paths as file: URIs); the original text when it is no URI.</summary>
+		public string UriString => Resolve(true)?.ToString() ?? OriginalString;
+
+		public static bool IsNullOrEmpty(LinkedResource linkedResource) => linkedResource == null || linkedResource.LinkedResourceType == LinkedResourceType.Empty;
+
+		public Uri Resolve() => Resolve(false);
+
+		/// <summary>The address as URI; relative paths and attachment names stay relative.</summary>
+		/// <param name="ignoreErrors">Return null instead of throwing when the text is no address.</param>
+		public Uri Resolve(bool ignoreErrors)
+		{
+			switch (LinkedResourceType)
+			{
+				case LinkedResourceType.Empty:
+					return null;
+				case LinkedResourceType.RemoteUri:
+					return new Uri(OriginalString, UriKind.Absolute);
+				case LinkedResourceType.AbsoluteFileUri:
+					return Uri.TryCreate(OriginalString, UriKind.Absolute, out var uri) && uri.IsFile ? uri : new Uri(Path.GetFullPath(OriginalString));
+				case LinkedResourceType.RelativeFileUri:
+				case LinkedResourceType.AttachmentFile:
+					return new Uri(OriginalString.Replace('\\', '/'), UriKind.Relative);
+				default:
+					if (ignoreErrors) return null;
+					throw new UriFormatException("Not an address: " + OriginalString);
+			}
+		}
+
+		static LinkedResourceType Classify(string text)
+		{
+			if (text.Length == 0) return LinkedResourceType.Empty;
+			if (text.IndexOfAny(Path.GetInvalidPathChars()) >= 0) return LinkedResourceType.NotAnUri;
+			var hasDrive = text.Length > 2 && char.IsLetter(text[0]) && text[1] == ':' && (text[2] == '\\' || text[2] == '/');
+			if (hasDrive || text.StartsWith("\\\\", StringComparison.Ordinal) || text.StartsWith("/", StringComparison.Ordinal)) return LinkedResourceType.AbsoluteFileUri;
+			if (Uri.TryCreate(text, UriKind.Absolute, out var uri))
+				return uri.IsFile ? LinkedResourceType.AbsoluteFileUri : LinkedResourceType.RemoteUri;
+			if (text.IndexOf('/') >= 0 || text.IndexOf('\\') >= 0) return LinkedResourceType.RelativeFileUri;
+			return Path.HasExtension(text) ? LinkedResourceType.AttachmentFile : LinkedResourceType.NotAnUri;
+		}
+
+		public static implicit operator LinkedResource(string text) => string.IsNullOrEmpty(text) ? null : new LinkedResource(text);
+
+		public static bool operator ==(LinkedResource a, LinkedResource b) => ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b));
+
+		public static bool operator !=(LinkedResource a, LinkedResource b) => !(a == b);
+
+		public bool Equals(LinkedResource other) => !ReferenceEquals(other, null) && string.Equals(OriginalString, other.OriginalString, StringComparison.Ordinal);
+
+		public override bool Equals(object obj) => Equals(obj as LinkedResource);
+
+		public override int GetHashCode() => OriginalString.GetHashCode();
+
+		public override string ToString() => OriginalString;
+	}
+}
