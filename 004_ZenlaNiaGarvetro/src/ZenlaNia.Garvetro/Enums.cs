@@ -75,3 +75,54 @@ namespace ZenlaNia.Garvetro
 		Year
 	}
 }
+
+namespace ZenlaNia.Garvetro
+{
+	public enum TaskState
+	{
+		NotStarted,
+		InProgress,
+		Done
+	}
+
+	public enum TaskImportance
+	{
+		Normal,
+		Low,
+		High
+	}
+
+	/// <summary>Tasks that every user sees in their own language (the task's name holds the member name).</summary>
+	public enum KnownTaskName
+	{
+		Borrow,
+		BuyOrOrder,
+		Custom,
+		EnterLocations,
+		ExamineAndAssess,
+		ExcerptQuotations,
+		GoThroughBibliography,
+		Other,
+		Photocopy,
+		Read,
+		Recall,
+		Return,
+		VerifyBibliographicInformation,
+		WriteOrEditAbstract
+	}
+
+	public enum ImportGroupType
+	{
+		Custom
+	}
+
+	/// <summary>How the source of a link relates to its target.</summary>
+	public enum EntityLinkRelationType
+	{
+		Neutral,
+		Positive,
+		SomewhatPositive,
+		SomewhatNegative,
+		Negative
+	}
+}

@@ -124,6 +124,12 @@ namespace ZenlaNia.Garvetro
 			base.OnBeforeInsert(index, item);
 		}
 
+		protected override void OnAfterInsertAfterChangeNotification(int index, T item)
+		{
+			base.OnAfterInsertAfterChangeNotification(index, item);
+			Project.OnEntityAdded(item);
+		}
+
 		protected override void OnBeforeRemove(T item)
 		{
 			Project.PersistenceManager?.TrackDeleted(item);

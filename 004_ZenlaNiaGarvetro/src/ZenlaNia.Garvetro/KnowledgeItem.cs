@@ -37,6 +37,7 @@ namespace ZenlaNia.Garvetro
 		{
 			_valueData = template._valueData.Clone();
 			BeginInitialize();
+			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);

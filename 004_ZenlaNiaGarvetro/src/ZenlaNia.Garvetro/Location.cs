@@ -37,6 +37,7 @@ namespace ZenlaNia.Garvetro
 		{
 			_valueData = template._valueData.Clone();
 			_annotations = new LocationAnnotationCollection(this);
+			_library = template._library == null ? null : (Library)ClonePool.Instance.Clone(template._library, project, options, true);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
 

@@ -199,6 +199,21 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>An entity joined its project collection: its sub-entities join theirs.</summary>
+		internal void OnEntityAdded(GarvetroEntity entity)
+		{
+			switch (entity)
+			{
+				case Reference reference:
+					AllKnowledgeItems.AddRange(reference.Quotations.Where(item => !AllKnowledgeItems.Contains(item)).ToList());
+					AllLocations.AddRange(reference.Locations.Where(location => !AllLocations.Contains(location)).ToList());
+					break;
+				case Location location:
+					AllAnnotations.AddRange(location.Annotations.Where(annotation => !AllAnnotations.Contains(annotation)).ToList());
+					break;
+			}
+		}
+
 		/// <summary>An entity left its project collection: nothing may point to it any more.</summary>
 		internal void OnEntityRemoved(GarvetroEntity entity)
 		{

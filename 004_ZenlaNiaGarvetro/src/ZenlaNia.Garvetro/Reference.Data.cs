@@ -73,7 +73,17 @@ namespace ZenlaNia.Garvetro
 			_referenceType = template._referenceType;
 			BeginInitialize();
 			SuspendAndMergeFrom(template, true);
-			if (ReferenceEquals(project, template.Project)) _parentReference = template._parentReference;
+			_abstract._valueData = template._abstract._valueData.Clone();
+			_evaluation._valueData = template._evaluation._valueData.Clone();
+			_tableOfContents._valueData = template._tableOfContents._valueData.Clone();
+			if (ReferenceEquals(project, template.Project))
+			{
+				_parentReference = template._parentReference;
+				_categories.AddRange(template._categories);
+			}
+			// Sub-entities are copied in the same copying run; they join the project with the copy.
+			_locations.AddRange(template._locations.Select(location => (Location)ClonePool.Instance.Clone(location, project, options, false)).ToList());
+			_quotations.AddRange(template._quotations.Select(item => (KnowledgeItem)ClonePool.Instance.Clone(item, project, options, false)).ToList());
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
 

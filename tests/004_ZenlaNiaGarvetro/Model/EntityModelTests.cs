@@ -140,6 +140,38 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void CopiesOfAReferenceShareKeyedEntitiesAndCopyTheirSubEntities()
+		{
+			using (var project = new Project())
+			using (var other = new Project())
+			{
+				var reference = NewBook(project, "Title", "Author");
+				reference.Keywords.Add(new Keyword(project, "Topic"));
+				reference.Locations.Add(new Location(reference, LocationType.Library, string.Empty, "B 7") { Library = new Library(project, "City Library") });
+				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Claim" });
+
+				ClonePool.Reset();
+				var copy = reference.Clone(project, new GarvetroEntityCloneOptions { MatchById = false });
+				project.References.Add(copy);
+				Assert.NotEqual(reference.Id, copy.Id);
+				Assert.Same(reference.Authors[0], copy.Authors[0]);
+				Assert.Same(reference.Locations[0].Library, copy.Locations[0].Library);
+				Assert.NotSame(reference.Quotations[0], copy.Quotations[0]);
+				Assert.Equal(2, project.AllKnowledgeItems.Count);
+				Assert.Equal(2, project.AllLocations.Count);
+
+				ClonePool.Reset();
+				var moved = reference.Clone(other, GarvetroEntityCloneOptions.RetainOriginalId);
+				other.References.Add(moved);
+				Assert.Equal(reference.Id, moved.Id);
+				Assert.Same(other, moved.Authors[0].Project);
+				Assert.Equal("City Library", other.Libraries.Single().Name);
+				Assert.Equal("Claim", other.AllKnowledgeItems.Single().CoreStatement);
+				Assert.Single(project.Persons);
+			}
+		}
+
+		[Fact]
 		public void KeysAreBuiltFromNameAndYearAndMadeUnique()
 		{
 			using (var project = new Project())
