@@ -16,6 +16,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Keywords,
 		Categories,
 		Groups,
+		Address,
 		EntityLinks
 	}
 
@@ -28,6 +29,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor KnowledgeItemType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.KnowledgeItemType, e => e.KnowledgeItemType, (e, v) => e.KnowledgeItemType = (KnowledgeItemType)v);
 		public static readonly KnowledgeItemPropertyDescriptor QuotationType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationType, e => e.QuotationType, (e, v) => e.QuotationType = (QuotationType)v);
 		public static readonly KnowledgeItemPropertyDescriptor CoreStatementUpdateType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.CoreStatementUpdateType, e => e.CoreStatementUpdateType, (e, v) => e.CoreStatementUpdateType = (UpdateType)v);
+		public static readonly KnowledgeItemPropertyDescriptor Address = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Address, e => e.Address, (e, v) => e.Address = v as LinkedResource ?? (LinkedResource)(v as string));
 		public static readonly KnowledgeItemPropertyDescriptor Reference = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Reference, e => e.Reference, null);
 		public static readonly KnowledgeItemPropertyDescriptor Keywords = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Keywords, e => e.Keywords.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor Categories = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Categories, e => e.Categories.ToList(), null);

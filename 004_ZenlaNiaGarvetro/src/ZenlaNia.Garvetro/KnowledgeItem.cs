@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A knowledge item (quotation, idea, comment...), usually of a reference.</summary>
 	[DataContract]
-	public sealed partial class KnowledgeItem : GarvetroEntity, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
+	public sealed partial class KnowledgeItem : GarvetroEntity, IHasLinkedResource, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
 	{
 		internal KnowledgeItemData _valueData;
 
@@ -137,6 +137,19 @@ namespace ZenlaNia.Garvetro
 
 		public NotificationCollection<Category> Categories => _categories;
 
+		/// <summary>The file or web address of a file knowledge item.</summary>
+		public LinkedResource Address
+		{
+			get => _valueData.Address;
+			set
+			{
+				if (_valueData.Address == value) return;
+				var oldValue = _valueData.Address;
+				_valueData.Address = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Address, oldValue);
+			}
+		}
+
 		public KnowledgeItemType KnowledgeItemType
 		{
 			get => _valueData.KnowledgeItemType;
@@ -239,6 +252,8 @@ namespace ZenlaNia.Garvetro
 		public KnowledgeItemType KnowledgeItemType;
 		public QuotationType QuotationType;
 		public UpdateType CoreStatementUpdateType;
+		public LinkedResource Address;
+		public ReferencePropertyId? MirrorsReferencePropertyId;
 
 		public KnowledgeItemData Clone() => (KnowledgeItemData)MemberwiseClone();
 	}

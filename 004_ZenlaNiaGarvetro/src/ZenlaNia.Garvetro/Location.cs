@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>Where a reference can be found: a library (with call number) or an electronic address.</summary>
 	[DataContract]
-	public sealed partial class Location : GarvetroEntity, IComparable, IComparable<Location>, INotifyPropertyChanged<Location>, IResortAfterItemChange<Location>
+	public sealed partial class Location : GarvetroEntity, IHasLinkedResource, IComparable, IComparable<Location>, INotifyPropertyChanged<Location>, IResortAfterItemChange<Location>
 	{
 		internal LocationData _valueData;
 
