@@ -63,6 +63,7 @@ CREATE TABLE Category (
     ModifiedByUserId TEXT,
     ModifiedOn DATETIME,
     [Name] TEXT,
+    Notes TEXT,
     StaticIDs TEXT,
     ReservedData TEXT);
 
@@ -153,6 +154,7 @@ CREATE TABLE KnowledgeItem (
     CoreStatementUpdateType INT NOT NULL CONSTRAINT DF_KnowledgeItem_CoreStatementUpdateType DEFAULT 0,
     ImageDescription TEXT,
     KnowledgeItemType INT NOT NULL CONSTRAINT DF_KnowledgeItem_KnowledgeItemType DEFAULT 0,
+    Notes TEXT,
     PageRange TEXT,
     QuotationIndex INT,
     QuotationType INT NOT NULL CONSTRAINT DF_KnowledgeItem_QuotationType DEFAULT 0,

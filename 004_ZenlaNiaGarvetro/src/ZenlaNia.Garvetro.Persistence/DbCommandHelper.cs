@@ -1,0 +1,43 @@
+using System;
+
+namespace ZenlaNia.Garvetro.Persistence
+{
+	/// <summary>The SQL that reads the subsets of a project.</summary>
+	public static class DbCommandHelper
+	{
+		/// <summary>The table that a subset reads.</summary>
+		public static string GetTableName(CloudProjectSubset subset)
+		{
+			var name = subset.ToString();
+			if (name.EndsWith("SQLite", StringComparison.Ordinal)) name = name.Substring(0, name.Length - "SQLite".Length);
+			if (name.EndsWith("Full", StringComparison.Ordinal)) name = name.Substring(0, name.Length - "Full".Length);
+			return name;
+		}
+
+		/// <summary>
+		/// The SELECT of one subset, for the given schema (null for SQLite). Categories come with
+		/// their place in the hierarchy (ParentCategoryID, Index); link rows with an index come in
+		/// list order.
+		/// </summary>
+		public static string GetSelectStatement(string schema, CloudProjectSubset subset)
+		{
+			string sql;
+			switch (subset)
+			{
+				case CloudProjectSubset.Category:
+					sql = "SELECT [Category].*, [CategoryCategory].[ParentCategoryID], [CategoryCategory].[Index] FROM [Schema].[Category] " +
+						"LEFT JOIN [Schema].[CategoryCategory] ON [CategoryCategory].[SubcategoryID] = [Category].[ID] " +
+						"ORDER BY [CategoryCategory].[Index]";
+					break;
+
+				default:
+					var table = GetTableName(subset);
+					var link = LinkTable.ForTable(table);
+					sql = $"SELECT * FROM [Schema].[{table}]";
+					if (link?.IndexColumn != null) sql += $" ORDER BY [{link.OwnerColumn}], [{link.IndexColumn}]";
+					break;
+			}
+			return PersistenceManager.ReplaceSchema(sql, schema);
+		}
+	}
+}

@@ -1,0 +1,222 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Data.SQLite;
+using System.Data.SqlClient;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Transactions;
+using ZenlaNia.ApplicationInsights;
+using DatabaseType = System.Data.DatabaseType;
+
+namespace ZenlaNia.Garvetro.Persistence
+{
+	/// <summary>
+	/// The database side of the persistence manager: which database holds the project, its
+	/// connections, loading the project from it and saving the tracked changes into it.
+	/// </summary>
+	public partial class PersistenceManager
+	{
+		/// <summary>
+		/// The subsets a desktop project is loaded from, in the order of DesktopProjectLoader: an
+		/// entity's rows come after the rows of the entities it points at.
+		/// </summary>
+		internal static readonly CloudProjectSubset[] DesktopDbSubsets =
+		{
+			CloudProjectSubset.Category,
+			CloudProjectSubset.GroupFull,
+			CloudProjectSubset.ImportGroupFull,
+			CloudProjectSubset.KeywordFull,
+			CloudProjectSubset.LibraryFull,
+			CloudProjectSubset.PeriodicalFull,
+			CloudProjectSubset.PersonFull,
+			CloudProjectSubset.PublisherFull,
+			CloudProjectSubset.SeriesTitleFull,
+			CloudProjectSubset.ReferenceFullSQLite,
+			CloudProjectSubset.ReferenceReference,
+			CloudProjectSubset.LocationFullSQLite,
+			CloudProjectSubset.AnnotationFull,
+			CloudProjectSubset.KnowledgeItemFullSQLite,
+			CloudProjectSubset.KnowledgeItemCategory,
+			CloudProjectSubset.KnowledgeItemGroup,
+			CloudProjectSubset.KnowledgeItemKeyword,
+			CloudProjectSubset.TaskItemFull,
+			CloudProjectSubset.ReferenceAuthor,
+			CloudProjectSubset.ReferenceCategory,
+			CloudProjectSubset.ReferenceCollaborator,
+			CloudProjectSubset.ReferenceEditor,
+			CloudProjectSubset.ReferenceOrganization,
+			CloudProjectSubset.ReferenceGroup,
+			CloudProjectSubset.ReferenceKeyword,
+			CloudProjectSubset.ReferenceOthersInvolved,
+			CloudProjectSubset.ReferencePublisher,
+			CloudProjectSubset.ReferenceTranslator,
+			CloudProjectSubset.SeriesTitleEditor,
+			CloudProjectSubset.ImportGroupReference,
+			CloudProjectSubset.EntityLinkFullSQLite
+		};
+
+		#region Properties
+
+		/// <summary>The engine of the project's database; Unknown for a project kept in memory only.</summary>
+		public DatabaseType DatabaseType { get; private set; }
+
+		/// <summary>The project file (SQLite) or the connection string with schema (SQL Server).</summary>
+		public string ConnectionString { get; private set; }
+
+		/// <summary>The project's schema on a SQL Server; null for SQLite.</summary>
+		public string Schema { get; private set; }
+
+		/// <summary>The number of the last change set that this project has loaded or saved.</summary>
+		public long Changeset { get; internal set; }
+
+		#endregion
+
+		#region Methods
+
+		/// <summary>
+		/// Binds the project to its database. Called with the project's configuration when the
+		/// project is opened or created.
+		/// </summary>
+		internal void SetDatabase(DatabaseType databaseType, string connectionString)
+		{
+			DatabaseType = databaseType;
+			ConnectionString = connectionString;
+			Schema = databaseType == DatabaseType.SqlServer ? new SqlCSBuilder(connectionString).Schema : null;
+		}
+
+		/// <summary>
+		/// Puts the schema in place of the "[Schema]" placeholder. SQLite has no schemas: there
+		/// "[Schema]." is dropped.
+		/// </summary>
+		public static string ReplaceSchema(string sql, string schema)
+		{
+			if (sql == null) return null;
+			return string.IsNullOrEmpty(schema)
+				? sql.Replace("[Schema].", string.Empty)
+				: sql.Replace("[Schema]", schema.QuoteName());
+		}
+
+		public string ReplaceSchema(string sql) => ReplaceSchema(sql, Schema);
+
+		public DbConnection CreateAndOpenConnection()
+		{
+			switch (DatabaseType)
+			{
+				case DatabaseType.Sqlite: return SasSQLiteConnection.CreateAndOpen(ConnectionString);
+				case DatabaseType.SqlServer: return SasSqlConnection.CreateAndOpen(ConnectionString);
+				default: throw new ProjectTypeNotImplementedException();
+			}
+		}
+
+		public async Task<DbConnection> CreateAndOpenConnectionAsync(CancellationToken cancellationToken)
+		{
+			switch (DatabaseType)
+			{
+				case DatabaseType.Sqlite: return await SasSQLiteConnection.CreateAndOpenAsync(ConnectionString, cancellationToken);
+				case DatabaseType.SqlServer: return await SasSqlConnection.CreateAndOpenAsync(ConnectionString, cancellationToken);
+				default: throw new ProjectTypeNotImplementedException();
+			}
+		}
+
+		/// <summary>
+		/// Loads the project's entities from its database in one transaction and takes the
+		/// change-set number that they belong to. A project kept in memory has nothing to load.
+		/// </summary>
+		public async Task LoadAsync(IProgress<PercentageAndTextProgressInfo> progress, CancellationToken cancellationToken)
+		{
+			if (DatabaseType == DatabaseType.Unknown) return;
+
+			var isolationLevel = DatabaseType == DatabaseType.Sqlite ? IsolationLevel.Serializable : IsolationLevel.Serializable;
+			using (var transactionScope = SasTransaction.CreateTransactionScope(DatabaseType, TransactionScopeOption.Required, isolationLevel))
+			using (var connection = await CreateAndOpenConnectionAsync(cancellationToken))
+			{
+				var changeset = await GetDatabaseChangesetAsync(connection, cancellationToken);
+
+				var sql = new StringBuilder();
+				foreach (var subset in DesktopDbSubsets)
+					sql.AppendLine(DbCommandHelper.GetSelectStatement(Schema, subset) + ";");
+
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = sql.ToString();
+					using (var reader = await command.ExecuteReaderAsync(cancellationToken))
+					{
+						await new ProjectLoader(Project) { DataReader = reader }.LoadAsync(cancellationToken, progress, DesktopDbSubsets);
+					}
+				}
+
+				Changeset = changeset;
+				AcceptChanges();
+				transactionScope.Complete();
+			}
+			Telemetry.TrackTrace("Project loaded", SeverityLevel.Verbose, ("Changeset", Changeset));
+		}
+
+		/// <summary>
+		/// Writes the added, changed and deleted entities into the project's database in one
+		/// transaction and records them as the next change set. Throws
+		/// <see cref="ChangesetMismatchException"/> when another writer saved since this project
+		/// was loaded or last saved; nothing is written then.
+		/// </summary>
+		public async Task SaveAsync(CancellationToken cancellationToken)
+		{
+			if (DatabaseType == DatabaseType.Unknown) return;
+
+			List<KeyValuePair<GarvetroEntity, Breeze.ContextProvider.EntityState>> changes;
+			Dictionary<GarvetroEntity, List<string>> modifiedProperties;
+			lock (_entityStatesLock)
+			{
+				changes = _entityStates.ToList();
+				modifiedProperties = _modifiedProperties.ToDictionary(pair => pair.Key, pair => pair.Value.Select(property => property.PropertyName).ToList());
+			}
+			if (changes.Count == 0) return;
+
+			using (var transactionScope = SasTransaction.CreateTransactionScope(DatabaseType, TransactionScopeOption.Required, IsolationLevel.Serializable))
+			using (var connection = await CreateAndOpenConnectionAsync(cancellationToken))
+			{
+				var databaseChangeset = await GetDatabaseChangesetAsync(connection, cancellationToken);
+				if (databaseChangeset > Changeset)
+				{
+					Telemetry.TrackTrace("Changeset mismatch", SeverityLevel.Warning, ("Local", Changeset), ("Database", databaseChangeset));
+					throw new ChangesetMismatchException();
+				}
+
+				var number = Changeset + 1;
+				await new DesktopDatabaseSaver(Project, connection).SaveAsync(changes, modifiedProperties, number, cancellationToken);
+
+				transactionScope.Complete();
+				Changeset = number;
+			}
+
+			lock (_entityStatesLock)
+			{
+				foreach (var change in changes)
+				{
+					if (_entityStates.TryGetValue(change.Key, out var state) && state == change.Value)
+					{
+						_entityStates.Remove(change.Key);
+						_modifiedProperties.Remove(change.Key);
+					}
+				}
+			}
+		}
+
+		/// <summary>The highest change-set number in the database; 0 for a database without change sets.</summary>
+		async Task<long> GetDatabaseChangesetAsync(DbConnection connection, CancellationToken cancellationToken)
+		{
+			using (var command = connection.CreateCommand())
+			{
+				command.CommandText = DatabaseType == DatabaseType.Sqlite
+					? ReplaceSchema("SELECT MAX(Number) FROM [Schema].Changeset;")
+					: ReplaceSchema("SELECT MAX(Number) FROM [Schema].ChangesetConstraint (nolock);");
+				var output = await command.ExecuteScalarAsync(cancellationToken);
+				return output == null || output == DBNull.Value ? 0 : Convert.ToInt64(output);
+			}
+		}
+
+		#endregion
+	}
+}

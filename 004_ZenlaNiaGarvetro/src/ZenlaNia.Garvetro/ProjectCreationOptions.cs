@@ -1,0 +1,12 @@
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>
+	/// What a new project is created with (<see cref="ProjectCreationParameters"/>: type,
+	/// connection string or file, known-projects entry) and its name.
+	/// </summary>
+	public class ProjectCreationOptions : ProjectCreationParameters
+	{
+		/// <summary>Gets or sets the name of the new project.</summary>
+		public string ProjectName { get; set; }
+	}
+}

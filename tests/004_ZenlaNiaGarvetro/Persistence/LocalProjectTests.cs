@@ -1,0 +1,148 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Persistence;
+
+namespace Garvetro.Tests.Persistence
+{
+	/// <summary>A local (SQLite) project: create, fill, save, close, reopen; the rules the save rests on.</summary>
+	public class LocalProjectTests : IDisposable
+	{
+		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
+
+		public void Dispose()
+		{
+			SQLiteConnection.ClearAllPools();
+			if (File.Exists(_path)) File.Delete(_path);
+		}
+
+		async Task<Project> OpenAsync(string connectionString = null)
+		{
+			var project = new Project();
+			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, connectionString ?? _path);
+			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
+			return project;
+		}
+
+		async Task<Project> CreateWithBookAsync()
+		{
+			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			var project = await OpenAsync();
+			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924" };
+			project.References.Add(reference);
+			reference.Authors.Add(new Person(project, "Mann", "Thomas"));
+			reference.Keywords.Add(new Keyword(project, "Novel"));
+			await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			return project;
+		}
+
+		int Count(string sql)
+		{
+			using (var connection = SasSQLiteConnection.CreateAndOpen(_path))
+			using (var command = connection.CreateCommand())
+			{
+				command.CommandText = sql;
+				return Convert.ToInt32(command.ExecuteScalar());
+			}
+		}
+
+		[Fact]
+		public async Task CreatedProjectKeepsReferenceWithPersonAndKeywordAcrossCloseAndReopen()
+		{
+			using (var project = await CreateWithBookAsync())
+			{
+				Assert.False(project.IsDirty);
+				Assert.Equal(1, project.PersistenceManager.Changeset);
+			}
+
+			using (var project = await OpenAsync())
+			{
+				var reference = project.References.Single();
+				Assert.Equal("Der Zauberberg", reference.Title);
+				Assert.Equal(ReferenceType.Book, reference.ReferenceType);
+				Assert.Equal("Thomas", reference.Authors.Single().FirstName);
+				Assert.Same(project.Persons.Single(), reference.Authors.Single());
+				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
+				Assert.False(project.IsDirty);
+
+				// A change and a removal are written as the next change set.
+				reference.Title = "The Magic Mountain";
+				var keyword = reference.Keywords.Single();
+				reference.Keywords.Remove(keyword);
+				project.Keywords.Remove(keyword);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			}
+
+			using (var project = await OpenAsync())
+			{
+				Assert.Equal("The Magic Mountain", project.References.Single().Title);
+				Assert.Empty(project.Keywords);
+				Assert.Empty(project.References.Single().Keywords);
+				Assert.Equal(2, project.PersistenceManager.Changeset);
+			}
+			Assert.Equal(0, Count("SELECT COUNT(*) FROM ReferenceKeyword"));
+		}
+
+		[Fact]
+		public async Task SaveAfterAnotherWriterFailsWithChangesetMismatchAndWritesNothing()
+		{
+			(await CreateWithBookAsync()).Dispose();
+			using (var first = await OpenAsync())
+			using (var second = await OpenAsync())
+			{
+				first.References.Single().Title = "First";
+				await first.PersistenceManager.SaveAsync(CancellationToken.None);
+
+				second.References.Add(new Reference(second, ReferenceType.Book) { Title = "Second" });
+				await Assert.ThrowsAsync<ChangesetMismatchException>(() => second.PersistenceManager.SaveAsync(CancellationToken.None));
+				Assert.True(second.IsDirty);
+			}
+			Assert.Equal(1, Count("SELECT COUNT(*) FROM Reference"));
+		}
+
+		[Fact]
+		public async Task SaveIntoLockedFileFailsAndKeepsTheChangesForLater()
+		{
+			(await CreateWithBookAsync()).Dispose();
+			using (var project = await OpenAsync("Data Source=" + _path + ";Default Timeout=1"))
+			{
+				project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Waiting" });
+
+				using (var locker = SasSQLiteConnection.CreateAndOpen(_path))
+				using (var command = locker.CreateCommand())
+				{
+					command.CommandText = "BEGIN EXCLUSIVE";
+					command.ExecuteNonQuery();
+					await Assert.ThrowsAnyAsync<SQLiteException>(() => project.PersistenceManager.SaveAsync(CancellationToken.None));
+					command.CommandText = "ROLLBACK";
+					command.ExecuteNonQuery();
+				}
+
+				Assert.True(project.IsDirty);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+				Assert.False(project.IsDirty);
+			}
+			Assert.Equal(2, Count("SELECT COUNT(*) FROM Reference"));
+		}
+
+		[Fact]
+		public async Task UnusedKeywordsAreTheOnesNoReferenceOrKnowledgeItemUses()
+		{
+			using (var project = await CreateWithBookAsync())
+			{
+				project.Keywords.Add(new Keyword(project, "Unused"));
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+
+				var unused = DbQuery.GetUnusedKeywords(project);
+				Assert.Equal("Unused", unused.Single().Name);
+				Assert.Empty(DbQuery.GetUnusedPersons(project));
+			}
+		}
+	}
+}
