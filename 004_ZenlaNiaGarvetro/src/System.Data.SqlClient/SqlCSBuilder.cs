@@ -91,7 +91,7 @@ namespace System.Data.SqlClient
 
 		public override string ToString() => ToString(_builder.PersistSecurityInfo, PasswordHandling.Plaintext);
 
-		public string ToString(bool usePersistedSecurityInfo, PasswordHandling passwordHandling)
+		public string ToString(bool usePersistedSecurityInfo = false, PasswordHandling passwordHandling = PasswordHandling.Plaintext)
 		{
 			var builder = new SqlConnectionStringBuilder(_builder.ConnectionString);
 			if (usePersistedSecurityInfo) builder.PersistSecurityInfo = true;

@@ -15,6 +15,20 @@ namespace ZenlaNia.Garvetro.Persistence
 		}
 
 		/// <summary>
+		/// The SELECT of one subset with an optional filter (the condition of a WHERE clause),
+		/// order (the columns of an ORDER BY clause) and DISTINCT; the ID column holds the id that
+		/// <paramref name="targetIdType"/> names.
+		/// </summary>
+		public static string GetSelectStatement(string schema, CloudProjectSubset subset, string filter, string orderBy, bool distinct, TargetIdType targetIdType)
+		{
+			var table = GetTableName(subset);
+			var sql = $"SELECT {(distinct ? "DISTINCT " : string.Empty)}[{table}].* FROM [Schema].[{table}]";
+			if (!string.IsNullOrEmpty(filter)) sql += " WHERE " + filter;
+			if (!string.IsNullOrEmpty(orderBy)) sql += " ORDER BY " + orderBy;
+			return PersistenceManager.ReplaceSchema(sql, schema);
+		}
+
+		/// <summary>
 		/// The SELECT of one subset, for the given schema (null for SQLite). Categories come with
 		/// their place in the hierarchy (ParentCategoryID, Index); link rows with an index come in
 		/// list order.

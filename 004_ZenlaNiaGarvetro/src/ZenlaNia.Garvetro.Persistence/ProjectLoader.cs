@@ -129,6 +129,20 @@ namespace ZenlaNia.Garvetro.Persistence
 				Project.Categories.Add(entry.Item1);
 		}
 
+		/// <summary>
+		/// Builds the entity of the reader's current row (a row of <paramref name="subset"/>)
+		/// without putting it into the project.
+		/// </summary>
+		public T LoadEntity<T>(Func<Project, Guid, T> create, CloudProjectSubset subset) where T : GarvetroEntity
+		{
+			var table = EntityTable.ForTable(DbCommandHelper.GetTableName(subset));
+			var id = EntityTable.GetGuid(DataReader["ID"]) ?? Guid.Empty;
+			var entity = create(Project, id);
+			for (var column = 0; column < DataReader.FieldCount; column++)
+				table?.SetColumnValue(entity, DataReader.GetName(column), DataReader.GetValue(column), Find);
+			return entity;
+		}
+
 		GarvetroEntity Find(Guid id) => _loaded.TryGetValue(id, out var entity) ? entity : null;
 
 		GarvetroEntity Find(Guid? id) => id == null ? null : Find(id.Value);

@@ -64,7 +64,7 @@ CREATE TABLE Category (
     ModifiedOn DATETIME,
     [Name] TEXT,
     Notes TEXT,
-    StaticIDs TEXT,
+    StaticIDs TEXT NOT NULL CONSTRAINT DF_Category_StaticIDs DEFAULT '[]',
     ReservedData TEXT);
 
 CREATE TABLE CategoryCategory (
@@ -160,7 +160,7 @@ CREATE TABLE KnowledgeItem (
     QuotationType INT NOT NULL CONSTRAINT DF_KnowledgeItem_QuotationType DEFAULT 0,
     ReferenceID GUID,
     Relevance INT NOT NULL CONSTRAINT DF_KnowledgeItem_Relevance DEFAULT 0,
-    StaticIDs TEXT,
+    StaticIDs TEXT NOT NULL CONSTRAINT DF_KnowledgeItem_StaticIDs DEFAULT '[]',
     [Text] TEXT,
     TextFormatted TEXT,
     TextComplexity TINYINT NOT NULL CONSTRAINT DF_KnowledgeItem_TextComplexity DEFAULT 0,
@@ -345,7 +345,7 @@ CREATE TABLE Reference (
     SpecificField5 TEXT,
     SpecificField6 TEXT,
     SpecificField7 TEXT,
-    StaticIDs TEXT,
+    StaticIDs TEXT NOT NULL CONSTRAINT DF_Reference_StaticIDs DEFAULT '[]',
     StorageMedium TEXT,
     Subtitle TEXT,
     SubtitleTagged TEXT,
