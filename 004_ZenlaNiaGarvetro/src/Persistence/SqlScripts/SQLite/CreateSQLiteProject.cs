@@ -63,7 +63,8 @@ CREATE TABLE Category (
     ModifiedByUserId TEXT,
     ModifiedOn DATETIME,
     [Name] TEXT,
-    StaticIDs TEXT,
+    Notes TEXT,
+    StaticIDs TEXT NOT NULL CONSTRAINT DF_Category_StaticIDs DEFAULT '[]',
     ReservedData TEXT);
 
 CREATE TABLE CategoryCategory (
@@ -153,12 +154,13 @@ CREATE TABLE KnowledgeItem (
     CoreStatementUpdateType INT NOT NULL CONSTRAINT DF_KnowledgeItem_CoreStatementUpdateType DEFAULT 0,
     ImageDescription TEXT,
     KnowledgeItemType INT NOT NULL CONSTRAINT DF_KnowledgeItem_KnowledgeItemType DEFAULT 0,
+    Notes TEXT,
     PageRange TEXT,
     QuotationIndex INT,
     QuotationType INT NOT NULL CONSTRAINT DF_KnowledgeItem_QuotationType DEFAULT 0,
     ReferenceID GUID,
     Relevance INT NOT NULL CONSTRAINT DF_KnowledgeItem_Relevance DEFAULT 0,
-    StaticIDs TEXT,
+    StaticIDs TEXT NOT NULL CONSTRAINT DF_KnowledgeItem_StaticIDs DEFAULT '[]',
     [Text] TEXT,
     TextFormatted TEXT,
     TextComplexity TINYINT NOT NULL CONSTRAINT DF_KnowledgeItem_TextComplexity DEFAULT 0,
@@ -343,7 +345,7 @@ CREATE TABLE Reference (
     SpecificField5 TEXT,
     SpecificField6 TEXT,
     SpecificField7 TEXT,
-    StaticIDs TEXT,
+    StaticIDs TEXT NOT NULL CONSTRAINT DF_Reference_StaticIDs DEFAULT '[]',
     StorageMedium TEXT,
     Subtitle TEXT,
     SubtitleTagged TEXT,
