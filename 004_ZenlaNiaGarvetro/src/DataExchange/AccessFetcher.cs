@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
-using ZenlaNia.Garvetro.Data;
 using ZenlaNia.Controls;
 using System.Runtime.CompilerServices;
 using Gibraltar.Agent;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Gibraltar.Agent;
 using ZenlaNia.Resources;
 

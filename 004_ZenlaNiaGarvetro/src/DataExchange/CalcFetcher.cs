@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Runtime.CompilerServices;
 using Gibraltar.Agent;
-using ZenlaNia.Garvetro.Data;
 using ZenlaNia.Controls;
 
 namespace ZenlaNia.Garvetro.DataExchange
@@ -89,13 +88,15 @@ namespace ZenlaNia.Garvetro.DataExchange
             return _resultSet;
         }
 
+        public System.Threading.Tasks.Task<IFetchResultSet> FetchAsync(System.Threading.CancellationToken token) => System.Threading.Tasks.Task.FromResult(Fetch());
+
         private DataTable Load()
         {
             var dataTable = new DataTable();
 
             try
             {
-                dataTable = ExcelFetcher.Sheet2DataTable(Query, SheetName);
+                dataTable = ExcelFetcher.Sheet2DataTable(Query, SheetName, -1);
 
                 // Drops the header row. On an empty sheet RemoveAt throws, and the error is logged
                 // while the empty table is still returned.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Collections;
 
@@ -7,7 +8,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 {
 	/// <summary>
 	/// Short forms that the data exchange code calls: ex.TrackException() (tracked as an error and
-	/// eaten) and items.ToString(separator).
+	/// eaten), items.ToString(separator) and progress.ReportSafe(percentage).
 	/// </summary>
 	internal static class DataExchangeExtensions
 	{
@@ -19,6 +20,11 @@ namespace ZenlaNia.Garvetro.DataExchange
 		internal static string ToString<T>(this IEnumerable<T> items, string separator)
 		{
 			return CollectionUtility.ToString(items, separator);
+		}
+
+		internal static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, int percentage)
+		{
+			progress?.Report(new PercentageAndTextProgressInfo { Percentage = percentage });
 		}
 	}
 }

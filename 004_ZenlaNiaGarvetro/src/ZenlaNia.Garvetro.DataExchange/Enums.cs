@@ -64,18 +64,6 @@ namespace ZenlaNia.Garvetro.DataExchange
 		UnpublishedWork
 	}
 
-	[Flags]
-	public enum TransformerType
-	{
-		None = 0,
-		FileImport = 1,
-		FileExport = 2,
-		OnlineImport = 4,
-		OnlineExport = 8,
-		ApplicationImport = 16,
-		Garvetro = 32
-	}
-
 	public enum SearchAttributeType
 	{
 		None,

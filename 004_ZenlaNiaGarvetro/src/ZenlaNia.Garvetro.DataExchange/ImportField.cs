@@ -246,6 +246,15 @@ namespace ZenlaNia.Garvetro.DataExchange
 		}
 
 		/// <summary>
+		/// Notes to a person taken from the line. The transformer format read here holds no notes
+		/// rule, so there are none.
+		/// </summary>
+		internal ImportItem GetPersonNotes(string subfield, string line, string subfieldDelimiter)
+		{
+			return ImportItem.Empty;
+		}
+
+		/// <summary>
 		/// For a web address field: None where the subfield holds no address, Abstract or
 		/// TableOfContents where the line says the address leads to one, else LocationElectronic.
 		/// </summary>

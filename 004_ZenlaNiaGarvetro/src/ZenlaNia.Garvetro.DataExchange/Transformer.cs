@@ -51,6 +51,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public RecordLayout RecordLayout { get; set; }
 
+		public Mapping Mapping { get; set; }
+
 		public TransformerFileImportSettings FileImportSettings { get; set; }
 
 		public TransformerFileExportSettings FileExportSettings { get; set; }
@@ -73,13 +75,14 @@ namespace ZenlaNia.Garvetro.DataExchange
 		}
 
 		/// <summary>
-		/// Has an id and a record layout.
+		/// Has an id and a record layout, and an import transformer has a mapping too.
 		/// </summary>
 		public bool IsValid
 		{
 			get
 			{
 				if(Id == Guid.Empty || RecordLayout == null) return false;
+				if((FileImportSettings != null || OnlineImportSettings != null) && Mapping == null) return false;
 				return true;
 			}
 		}
@@ -89,7 +92,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 		#region Load and Save
 
 		/// <summary>
-		/// Reads a Transformer element.
+		/// Reads a Transformer element. RecordLayout must come before Mapping, which reads the
+		/// layout's format.
 		/// </summary>
 		public void Load(Stream stream, string fileName)
 		{
@@ -127,6 +131,10 @@ namespace ZenlaNia.Garvetro.DataExchange
 							using(var subtree = reader.ReadSubtree())
 								RecordLayout = new RecordLayout(subtree, this);
 							break;
+						case "Mapping":
+							using(var subtree = reader.ReadSubtree())
+								Mapping = new Mapping(subtree, RecordLayout ?? new RecordLayout(this));
+							break;
 						case "FileImportSettings":
 							using(var subtree = reader.ReadSubtree())
 								FileImportSettings = new TransformerFileImportSettings(subtree);
@@ -142,6 +150,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 					}
 				}
 			}
+			Mapping?.Validate();
 		}
 
 		public void Save(Stream stream)
@@ -158,6 +167,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				writer.WriteElementString("GarvetroVersion", GarvetroVersion.ToString());
 				writer.WriteElementString("Provider", Provider.ToString());
 				RecordLayout?.Save(writer);
+				Mapping?.Save(writer);
 				FileImportSettings?.Save(writer);
 				FileExportSettings?.Save(writer);
 				OnlineImportSettings?.Save(writer);
