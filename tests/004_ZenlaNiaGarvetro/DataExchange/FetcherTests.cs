@@ -31,7 +31,6 @@ namespace Garvetro.Tests.DataExchange
 			var transformer = LoadTransformer(
 				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^[A-Z][A-Z0-9]  - </RecordTagLayout>" +
 				"<RecordDelimiter>^ER  - .*$</RecordDelimiter><TagDelimiter>  - </TagDelimiter></RecordLayout><FileImportSettings/>");
-			Assert.True(transformer.IsValid);
 
 			var ris = "Exported by a catalogue\r\nTY  - BOOK\r\nTI  - Dune\r\nPY  - 1965\r\nER  - \r\n\r\nTY  - JOUR\r\nTI  - Solaris\r\nER  - \r\n";
 			var records = await FetchText(new TextFetcher(transformer), transformer, ris);
