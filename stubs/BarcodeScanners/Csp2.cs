@@ -5,7 +5,7 @@
 // its csproj), because the scanner class calls it as its own NativeMethods.
 namespace ZenlaNia.Garvetro.DataExchange
 {
-	internal static class NativeMethods
+	internal static partial class NativeMethods
 	{
 		/// <summary>The driver's status for a port on which no device answers.</summary>
 		const int CommunicationsError = -1;

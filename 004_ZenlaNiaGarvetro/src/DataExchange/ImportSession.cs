@@ -9,7 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using ZenlaNia.Garvetro.BackOffice;
 using ZenlaNia.ApplicationInsights;
-using ZenlaNia.Garvetro.Collections;
 using ZenlaNia.Collections;
 using ZenlaNia.Resources;
 

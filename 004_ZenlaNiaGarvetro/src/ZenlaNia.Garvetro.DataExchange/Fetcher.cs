@@ -22,7 +22,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public DataExchangeProperty DataExchangeProperty { get; set; }
 
-		public bool IsDisposed { get; private set; }
+		public bool IsDisposed { get; protected set; }
 
 		public virtual string Query
 		{

@@ -4,7 +4,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 {
 	/// <summary>
 	/// Picks the fetcher for a transformer: for a catalogue search by its database type (Aleph,
-	/// PICA, SunRise/TouchPoint, else Z39.50), for a file by the record layout's format.
+	/// PICA, SunRise/TouchPoint, else Z39.50 on any port but 80), for a file by the record layout's format.
 	/// </summary>
 	public class FetcherFactory
 	{
@@ -18,7 +18,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 				if(settings.DatabaseType == "Aleph") fetcher = new AlephFetcher();
 				else if(settings.DatabaseType == "PICA") fetcher = new PICAFetcher();
 				else if(SunRiseFetcher.MatchDbType(transformer)) fetcher = new SunRiseFetcher();
-				else throw new NotSupportedException(transformer.Name + ": Z39.50 catalogues are not available in this build.");
+				else if(settings.Port != 80) fetcher = new Z3950Fetcher(transformer);
+				else throw new NotSupportedException(transformer.Name + ": no catalogue search for database type " + settings.DatabaseType + ".");
 			}
 			else
 			{

@@ -49,6 +49,11 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public InformationProviderType Provider { get; set; }
 
+		/// <summary>
+		/// The character set of a Z39.50 catalogue's records.
+		/// </summary>
+		public SubEncoding SubEncoding { get; set; }
+
 		public RecordLayout RecordLayout { get; set; }
 
 		public Mapping Mapping { get; set; }
@@ -127,6 +132,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 						case "Provider":
 							Provider = (InformationProviderType)Enum.Parse(typeof(InformationProviderType), reader.ReadString());
 							break;
+						case "SubEncoding":
+							SubEncoding = (SubEncoding)Enum.Parse(typeof(SubEncoding), reader.ReadString());
+							break;
 						case "RecordLayout":
 							using(var subtree = reader.ReadSubtree())
 								RecordLayout = new RecordLayout(subtree, this);
@@ -166,6 +174,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				writer.WriteElementString("BuiltIn", BuiltIn.ToString().ToLowerInvariant());
 				writer.WriteElementString("GarvetroVersion", GarvetroVersion.ToString());
 				writer.WriteElementString("Provider", Provider.ToString());
+				if(SubEncoding != SubEncoding.None) writer.WriteElementString("SubEncoding", SubEncoding.ToString());
 				RecordLayout?.Save(writer);
 				Mapping?.Save(writer);
 				FileImportSettings?.Save(writer);
