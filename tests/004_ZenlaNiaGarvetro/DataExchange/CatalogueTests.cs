@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro.DataExchange;
+
+namespace Garvetro.Tests.DataExchange
+{
+	// D3: a PICA catalogue search, against a catalogue on this machine, imported into references.
+	public class CatalogueTests
+	{
+		static int FreePort()
+		{
+			var socket = new TcpListener(IPAddress.Loopback, 0);
+			socket.Start();
+			var port = ((IPEndPoint)socket.LocalEndpoint).Port;
+			socket.Stop();
+			return port;
+		}
+
+		[Fact]
+		public async Task PicaSearchIsImportedRecordByRecord()
+		{
+			var server = "http://localhost:" + FreePort();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(server + "/");
+			listener.Start();
+			var requests = new List<string>();
+			var serving = Task.Run(() =>
+			{
+				for(int i = 0; i < 3; i++)
+				{
+					var context = listener.GetContext();
+					var path = context.Request.Url.PathAndQuery;
+					requests.Add(path);
+					var body = path.Contains("/CMD?")
+						? "<html>2 Treffer. <a href=\"/DB=2.1/SET=7/TTL=1/SHW?FRST=1\">1</a></html>"
+						: path.Contains("FRST=1&") ? "Titel: Dune\nVerfasser: Herbert, Frank\n" : "Titel: Solaris\nVerfasser: Lem, Stanisław\n";
+					var bytes = Encoding.UTF8.GetBytes(body);
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					context.Response.Close();
+				}
+			});
+			try
+			{
+				var transformer = PicaCatalogue(server);
+				var property = new OnlineImportDataExchangeProperty();
+				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "science fiction" });
+
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(2, await importer.StartAsync(CancellationToken.None));
+					Assert.Equal(new[] { "Dune", "Solaris" }, importer.References.Select(reference => reference.Title));
+					Assert.Equal("Lem", importer.References[1].Authors.Single().LastName);
+				}
+				await serving;
+
+				Assert.Equal("/DB=2.1/CMD?ACT=SRCHA&IKT=4&TRM=science+fiction", requests[0]);
+				Assert.Equal("/DB=2.1/SET=7/TTL=1/DWN?FRST=2&LAST=2&PRS=DEFAULT", requests[2]);
+			}
+			finally
+			{
+				listener.Close();
+			}
+		}
+
+		static Transformer PicaCatalogue(string server) => FetcherTests.LoadTransformer(
+			"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
+			"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +
+			"<Field type=\"Title\" tag=\"Titel: \"/><Field type=\"Author\" tag=\"Verfasser: \"/></FieldMapping></FieldMappingTable></Mapping>" +
+			"<OnlineImportSettings><ServerAddress>" + server + "</ServerAddress><Port>80</Port><DatabaseName>2.1</DatabaseName><ElementSet>F</ElementSet>" +
+			"<DatabaseType>PICA</DatabaseType><QuerySettings><Encoding>65001</Encoding><SearchAttributes><SearchAttribute type=\"Title\" value=\"4\"/>" +
+			"<SearchAttribute type=\"AnyField\" value=\"1016\"/></SearchAttributes></QuerySettings></OnlineImportSettings>");
+	}
+}
