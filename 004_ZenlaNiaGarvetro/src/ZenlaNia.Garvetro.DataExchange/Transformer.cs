@@ -49,7 +49,14 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public InformationProviderType Provider { get; set; }
 
+		/// <summary>
+		/// The character set of a Z39.50 catalogue's records.
+		/// </summary>
+		public SubEncoding SubEncoding { get; set; }
+
 		public RecordLayout RecordLayout { get; set; }
+
+		public Mapping Mapping { get; set; }
 
 		public TransformerFileImportSettings FileImportSettings { get; set; }
 
@@ -73,13 +80,14 @@ namespace ZenlaNia.Garvetro.DataExchange
 		}
 
 		/// <summary>
-		/// Has an id and a record layout.
+		/// Has an id and a record layout, and an import transformer has a mapping too.
 		/// </summary>
 		public bool IsValid
 		{
 			get
 			{
 				if(Id == Guid.Empty || RecordLayout == null) return false;
+				if((FileImportSettings != null || OnlineImportSettings != null) && Mapping == null) return false;
 				return true;
 			}
 		}
@@ -89,7 +97,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 		#region Load and Save
 
 		/// <summary>
-		/// Reads a Transformer element.
+		/// Reads a Transformer element. RecordLayout must come before Mapping, which reads the
+		/// layout's format.
 		/// </summary>
 		public void Load(Stream stream, string fileName)
 		{
@@ -123,9 +132,16 @@ namespace ZenlaNia.Garvetro.DataExchange
 						case "Provider":
 							Provider = (InformationProviderType)Enum.Parse(typeof(InformationProviderType), reader.ReadString());
 							break;
+						case "SubEncoding":
+							SubEncoding = (SubEncoding)Enum.Parse(typeof(SubEncoding), reader.ReadString());
+							break;
 						case "RecordLayout":
 							using(var subtree = reader.ReadSubtree())
 								RecordLayout = new RecordLayout(subtree, this);
+							break;
+						case "Mapping":
+							using(var subtree = reader.ReadSubtree())
+								Mapping = new Mapping(subtree, RecordLayout ?? new RecordLayout(this));
 							break;
 						case "FileImportSettings":
 							using(var subtree = reader.ReadSubtree())
@@ -142,6 +158,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 					}
 				}
 			}
+			Mapping?.Validate();
 		}
 
 		public void Save(Stream stream)
@@ -157,7 +174,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 				writer.WriteElementString("BuiltIn", BuiltIn.ToString().ToLowerInvariant());
 				writer.WriteElementString("GarvetroVersion", GarvetroVersion.ToString());
 				writer.WriteElementString("Provider", Provider.ToString());
+				if(SubEncoding != SubEncoding.None) writer.WriteElementString("SubEncoding", SubEncoding.ToString());
 				RecordLayout?.Save(writer);
+				Mapping?.Save(writer);
 				FileImportSettings?.Save(writer);
 				FileExportSettings?.Save(writer);
 				OnlineImportSettings?.Save(writer);
