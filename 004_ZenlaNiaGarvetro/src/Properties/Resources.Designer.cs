@@ -69,5 +69,120 @@ namespace ZenlaNia.Garvetro.Properties {
                 return ResourceManager.GetString("XmlNsText", resourceCulture);
             }
         }
+        
+        internal static string OpenDocumentFontStyles {
+            get {
+                return ResourceManager.GetString("OpenDocumentFontStyles", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsAnimation {
+            get {
+                return ResourceManager.GetString("XmlNsAnimation", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsChart {
+            get {
+                return ResourceManager.GetString("XmlNsChart", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsConfig {
+            get {
+                return ResourceManager.GetString("XmlNsConfig", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsDataStyle {
+            get {
+                return ResourceManager.GetString("XmlNsDataStyle", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsDr3d {
+            get {
+                return ResourceManager.GetString("XmlNsDr3d", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsDrawing {
+            get {
+                return ResourceManager.GetString("XmlNsDrawing", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsForm {
+            get {
+                return ResourceManager.GetString("XmlNsForm", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsManifest {
+            get {
+                return ResourceManager.GetString("XmlNsManifest", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsMathML {
+            get {
+                return ResourceManager.GetString("XmlNsMathML", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsMeta {
+            get {
+                return ResourceManager.GetString("XmlNsMeta", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsPresentation {
+            get {
+                return ResourceManager.GetString("XmlNsPresentation", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsPurl {
+            get {
+                return ResourceManager.GetString("XmlNsPurl", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsScript {
+            get {
+                return ResourceManager.GetString("XmlNsScript", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsSmilCompatible {
+            get {
+                return ResourceManager.GetString("XmlNsSmilCompatible", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsSvgCompatible {
+            get {
+                return ResourceManager.GetString("XmlNsSvgCompatible", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsTable {
+            get {
+                return ResourceManager.GetString("XmlNsTable", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsXForms {
+            get {
+                return ResourceManager.GetString("XmlNsXForms", resourceCulture);
+            }
+        }
+        
+        internal static string XmlNsXLink {
+            get {
+                return ResourceManager.GetString("XmlNsXLink", resourceCulture);
+            }
+        }
+
     }
 }

@@ -307,7 +307,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 							foreach (XmlAttribute attr in styleTemplateNode.Attributes)
 							{
 								var attrClone = (XmlAttribute)doc.ImportNode(attr, false);
-								node.Attributes.Append(attrClone);
+								child.Attributes.Append(attrClone);
 							}
 						}
 					}

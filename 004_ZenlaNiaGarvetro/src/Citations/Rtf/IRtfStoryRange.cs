@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZenlaNia.WordProcessing.Wordprocessing;
+//using ZenlaNia.WordProcessing.Wordprocessing; (nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {

@@ -4,7 +4,7 @@ using System.Text;
 using ZenlaNia.Garvetro.Citations.Rtf.ControlWords;
 using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 using ZenlaNia.Drawing;
-using ZenlaNia.Extensions;
+//using ZenlaNia.Extensions; (nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {

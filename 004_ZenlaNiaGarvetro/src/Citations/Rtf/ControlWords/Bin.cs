@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ZenlaNia.Garvetro.Citations.Rtf.Segmentations;
+//using ZenlaNia.Garvetro.Citations.Rtf.Segmentations; (no such namespace: Segmentation is in .Rtf)
 
 namespace ZenlaNia.Garvetro.Citations.Rtf.ControlWords
 {

@@ -25,7 +25,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf.ControlWords
             get { return ControlWordType.Plain; }
         }
 
-        internal override F Font
+        internal override Groups.F Font
         {
             get { return Root.DefaultFont; }
         }
