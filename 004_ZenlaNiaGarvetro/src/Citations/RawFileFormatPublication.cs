@@ -361,7 +361,7 @@ namespace ZenlaNia.Garvetro.Citations
             // The cast requires every non-ODT document to hold an RtfDocument, otherwise it throws
             // InvalidCastException.
             RtfDocument formattableDocument = (RtfDocument) document.FormattableDocument;
-            StaticRange textEndRange = formattableDocument.GetTextEndRange(false);
+            Rtf.StaticRange textEndRange = formattableDocument.GetTextEndRange(false);
             textEndRange.Emit(p);
         }
         

@@ -21,10 +21,10 @@ namespace ZenlaNia.Garvetro.Citations
         public CitationManager CitationManager { get; private set; }
 
         /// <summary>
-        /// True when every entry that cites the reference says /nobib; such a reference gets no
-        /// bibliography entry.
+        /// True when every entry that cites the reference says /nobib (no bibliography entry), false
+        /// when none does, null when they disagree, until the user settles it.
         /// </summary>
-        public bool? NoBib { get; internal set; }
+        public bool? NoBib { get; set; }
 
         public bool HasMergedReferences
         {

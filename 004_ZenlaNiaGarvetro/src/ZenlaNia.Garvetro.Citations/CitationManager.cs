@@ -8,6 +8,8 @@ namespace ZenlaNia.Garvetro.Citations
     public class CitationManager
     {
         readonly BibliographyCitationCollection _bibliographyCitations = new BibliographyCitationCollection();
+        readonly List<PlaceholderCitation> _inTextCitations = new List<PlaceholderCitation>();
+        readonly List<PlaceholderCitation> _footnoteCitations = new List<PlaceholderCitation>();
 
         internal CitationManager(Publication publication)
         {
@@ -26,6 +28,24 @@ namespace ZenlaNia.Garvetro.Citations
             get { return _bibliographyCitations; }
         }
 
+        public List<PlaceholderCitation> InTextCitations
+        {
+            get { return _inTextCitations; }
+        }
+
+        public List<PlaceholderCitation> FootnoteCitations
+        {
+            get { return _footnoteCitations; }
+        }
+
+        /// <summary>
+        /// The bibliography entries of references that are cited both with and without /nobib.
+        /// </summary>
+        public List<BibliographyCitation> GetConflictingNoBibParameters()
+        {
+            return _bibliographyCitations.Items.FindAll(item => item.NoBib == null);
+        }
+
         /// <summary>
         /// Builds the bibliography from the entries in document order. A numbered bibliography
         /// keeps the order of first citation, any other is sorted by author, year and title.
@@ -34,10 +54,17 @@ namespace ZenlaNia.Garvetro.Citations
         {
             var items = _bibliographyCitations.Items;
             items.Clear();
+            _inTextCitations.Clear();
+            _footnoteCitations.Clear();
 
             foreach (var entry in entries)
             {
                 if (entry.Reference == null) continue;
+                if (!entry.BibOnly)
+                {
+                    var isFootnote = entry.Placeholder != null && entry.Placeholder.StoryRangeType == StoryRangeType.Footnote;
+                    (isFootnote ? _footnoteCitations : _inTextCitations).Add(entry.GetCitation());
+                }
                 var index = _bibliographyCitations.IndexOf(entry.Reference);
                 BibliographyCitation citation;
                 if (index == -1)
@@ -49,7 +76,8 @@ namespace ZenlaNia.Garvetro.Citations
                 else
                 {
                     citation = items[index];
-                    citation.NoBib = citation.NoBib.GetValueOrDefault(false) && entry.NoBib;
+                    // Cited with and without /nobib: a conflict, left open (null) for the user.
+                    if (citation.NoBib.HasValue && citation.NoBib.Value != entry.NoBib) citation.NoBib = null;
                 }
             }
 

@@ -7,10 +7,10 @@ using System.Text;
 using System.Xml;
 using Gibraltar.Agent;
 using ICSharpCode.SharpZipLib.Zip;
-using ZenlaNia.Garvetro.Properties;
 
 namespace ZenlaNia.Garvetro.Citations.OpenDocument
 {
+	using ZenlaNia.Garvetro.Properties; // inside the namespace, so Resources is this class, not the ZenlaNia.Resources namespace
 	/// <summary>
 	/// Works on an extracted copy of the file in a temp directory; Dispose, or failing that the
 	/// finalizer, deletes that directory.

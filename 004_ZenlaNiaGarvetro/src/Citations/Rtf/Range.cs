@@ -653,7 +653,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 				controlWord = new Destination(_emitGroup);
 				break;
 			case "f":
-				controlWord = new F(_emitGroup);
+				controlWord = new ControlWords.F(_emitGroup);
 				if (hasParameter)
 				{
 					controlWord.HasParameter = true;

@@ -659,7 +659,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 					controlWord = new Destination(CurrentGroup);
 					break;
 				case "f":
-					controlWord = new F(CurrentGroup);
+					controlWord = new ControlWords.F(CurrentGroup);
 
 					if (hasParameter)
 					{
