@@ -7,6 +7,7 @@ using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
     /// <summary>
     /// Reads RTF bytes into the sequence tree that RtfWriter writes back. Pictures, \bin data and
     /// \* destinations that the model does not need are not parsed: the words keep the position

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace ZenlaNia.Garvetro.Citations
@@ -46,6 +47,11 @@ namespace ZenlaNia.Garvetro.Citations
             return _bibliographyCitations.Items.FindAll(item => item.NoBib == null);
         }
 
+        static string SortKey(Reference reference)
+        {
+            return Citation.GetPersons(reference, " ") + "\t" + Citation.GetYear(reference) + "\t" + Citation.GetTitle(reference);
+        }
+
         /// <summary>
         /// Builds the bibliography from the entries in document order. A numbered bibliography
         /// keeps the order of first citation, any other is sorted by author, year and title.
@@ -83,7 +89,7 @@ namespace ZenlaNia.Garvetro.Citations
 
             if (CitationStyle.BibliographyRuleSet.ListFormat != CitationStyleListFormat.OrderedList)
             {
-                items.Sort((x, y) => ReferenceComparer.AuthorYearTitle.Compare(x.Reference, y.Reference));
+                items.Sort((x, y) => string.Compare(SortKey(x.Reference), SortKey(y.Reference), StringComparison.CurrentCultureIgnoreCase));
             }
         }
     }

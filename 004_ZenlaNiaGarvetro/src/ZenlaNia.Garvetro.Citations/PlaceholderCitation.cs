@@ -5,8 +5,9 @@ namespace ZenlaNia.Garvetro.Citations
 {
     /// <summary>
     /// The citation of one placeholder entry. The entries of a placeholder print one after the
-    /// other: in the text they share one pair of parentheses and are separated by "; ", in a
-    /// footnote they are separated by "; " and the last ends with a full stop.
+    /// other: in the text they share one pair of parentheses (none inside parentheses or with
+    /// /nopar) and are separated by "; ", in a footnote they are separated by "; " and the last
+    /// ends with a full stop.
     /// </summary>
     public class PlaceholderCitation : Citation
     {
@@ -44,7 +45,8 @@ namespace ZenlaNia.Garvetro.Citations
             }
 
             var isFootnote = ruleSet == RuleSetOverride.Footcit;
-            var parentheses = !isFootnote && !Entry.NoPar && placeholder != null && !placeholder.IsInsideParentheses;
+            // One /nopar leaves out the parentheses around all entries of the placeholder.
+            var parentheses = !isFootnote && !Entry.NoPar && !printingEntries.Any(entry => entry.NoPar) && placeholder != null && !placeholder.IsInsideParentheses;
 
             if (isFirst)
             {

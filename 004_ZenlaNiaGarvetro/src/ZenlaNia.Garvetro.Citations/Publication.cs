@@ -7,19 +7,16 @@ namespace ZenlaNia.Garvetro.Citations
     /// <summary>
     /// A text with placeholders in one or more documents, formatted with a citation style.
     /// </summary>
-    public abstract class Publication
+    public abstract partial class Publication
     {
-        protected Publication(GarvetroEngine engine)
-        {
-            Engine = engine;
-            CitationManager = new CitationManager(this);
-        }
-
-        public GarvetroEngine Engine { get; private set; }
+        CitationManager _citationManager;
 
         public CitationStyle CitationStyle { get; set; }
 
-        public CitationManager CitationManager { get; private set; }
+        public CitationManager CitationManager
+        {
+            get { return _citationManager ?? (_citationManager = new CitationManager(this)); }
+        }
 
         /// <summary>
         /// Replaces every ready placeholder by its citations, adds the bibliography and saves.

@@ -257,7 +257,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 
 				foreach (ZenlaNia.Drawing.FontStyle item in System.Enum.GetValues(typeof(ZenlaNia.Drawing.FontStyle)))
 				{
-					if (item != ZenlaNia.Drawing.FontStyle.Regular && (fontStyle & item) == item) styleName.Append(item);
+					if (item != ZenlaNia.Drawing.FontStyle.Regular && (fontStyle & item) == item) styleName.Append(System.Enum.GetName(typeof(ZenlaNia.Drawing.FontStyle), item)); // GetName: Mono's ToString() of a flag adds the names of FontStyle's zero members
 				}
 
 				var name = "Garvetro-OOo-10-" + styleName;
@@ -292,7 +292,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 					{
 						if (item != ZenlaNia.Drawing.FontStyle.Regular && (fontStyle & item) == item)
 						{
-							var name2 = "Garvetro-OOo-10-" + item;
+							var name2 = "Garvetro-OOo-10-" + System.Enum.GetName(typeof(ZenlaNia.Drawing.FontStyle), item);
 							xpath = "office:document-styles/office:styles/style:style[@style:name=\"" + name2 + "\"]/style:text-properties";
 							var styleTemplateNode = OpenDocumentDoc.FontStyles.SelectSingleNode(xpath, OpenDocumentDoc.NamespaceManager);
 

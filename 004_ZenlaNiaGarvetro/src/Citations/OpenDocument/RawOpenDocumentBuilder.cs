@@ -142,7 +142,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 
                     if ((fontStyle & value) == value)
                     {
-                        fontStyleNameBuilder.Append(value.ToString());
+                        fontStyleNameBuilder.Append(Enum.GetName(typeof(FontStyle), value)); // GetName: Mono's ToString() of a flag adds the names of FontStyle's zero members
                     }
                 }
 
@@ -173,7 +173,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 
                         if ((fontStyle & value) == value)
                         {
-                            var propertyName = "Garvetro-OOo-10-" + value.ToString();
+                            var propertyName = "Garvetro-OOo-10-" + Enum.GetName(typeof(FontStyle), value);
                             xpath = @"office:document-styles/office:styles/style:style[@style:name=""" + propertyName + @"""]/style:text-properties";
                             var stylestyleTextPropertiesNodeSourceNode = OpenDocumentDoc.FontStyles.SelectSingleNode(xpath, OpenDocumentDoc.NamespaceManager);
 

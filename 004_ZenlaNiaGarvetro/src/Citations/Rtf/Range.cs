@@ -8,6 +8,7 @@ using ZenlaNia.Drawing;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
 	/// <summary>
 	/// Base for a stretch of story text between Start and End. Edits are made on the sequence tree
 	/// of the story range, and new markup goes into one emit group inserted where Start lies.

@@ -3,6 +3,7 @@ using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
 	/// <summary>
 	/// Zero-width marker that brackets a DynamicRange in the sequence tree. Its empty text and zero
 	/// UcTextLength keep text indexes unchanged.

@@ -10,6 +10,7 @@ using ZenlaNia.Drawing;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
 	/// <summary>
 	/// Builds an RTF group tree incrementally: text is escaped into control words and plain-text
 	/// runs, and font styles become either enclosing groups or paired on/off control words. The

@@ -10,6 +10,7 @@ using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
     #region Footnote
 
     /// <summary>

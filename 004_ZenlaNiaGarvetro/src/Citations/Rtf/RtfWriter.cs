@@ -7,6 +7,7 @@ using ZenlaNia.Garvetro.Citations.Rtf.ControlWords;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
     /// <summary>
     /// Writes a sequence tree back out as RTF, copying the binary, picture and destination payloads
     /// byte for byte from the source at their recorded positions.

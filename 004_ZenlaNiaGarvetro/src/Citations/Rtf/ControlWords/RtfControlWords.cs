@@ -3,6 +3,7 @@ using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf.ControlWords
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
     #region Plain
 
     [Serializable]
