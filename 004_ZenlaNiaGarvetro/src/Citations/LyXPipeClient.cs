@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
-using ZenlaNia.Logging;
+//using ZenlaNia.Logging; (nothing of it is used here)
 
 
 namespace ZenlaNia.Garvetro.Citations;
