@@ -13,6 +13,9 @@ namespace ZenlaNia.Garvetro
         Margin,
         Other,
         Col = Column,
-        Par = Paragraph
+        Par = Paragraph,
+        /// <summary>The names of the first two values in the old (Access) format.</summary>
+        No = None,
+        Start = Page
     }
 }

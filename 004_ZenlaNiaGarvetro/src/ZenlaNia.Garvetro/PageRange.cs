@@ -1,5 +1,4 @@
 using System;
-using ZenlaNia.Garvetro.Citations;
 
 namespace ZenlaNia.Garvetro
 {

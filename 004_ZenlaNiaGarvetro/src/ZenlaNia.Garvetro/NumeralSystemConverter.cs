@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-namespace ZenlaNia.Garvetro.Citations
+namespace ZenlaNia.Garvetro
 {
     public static class NumeralSystemConverter
     {
@@ -42,6 +42,16 @@ namespace ZenlaNia.Garvetro.Citations
                     break;
             }
             return minimumLength > text.Length && fillWith != '\0' ? text.PadLeft(minimumLength, fillWith) : text;
+        }
+
+        /// <summary>
+        /// Writes a number given in Arabic digits as an upper-case Roman numeral; other text is
+        /// returned as it is.
+        /// </summary>
+        public static string ToRomanNumber(string number)
+        {
+            int value;
+            return int.TryParse(number, out value) && value > 0 ? IntToString(value, NumeralSystem.RomanUC) : number;
         }
 
         /// <summary>
