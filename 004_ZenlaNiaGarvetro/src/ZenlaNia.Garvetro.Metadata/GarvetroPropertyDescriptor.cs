@@ -20,7 +20,7 @@ namespace ZenlaNia.Garvetro.Metadata
 	/// reads and writes the value, cleans text input and compares entities by the property.
 	/// Each entity type has one subclass holding a static instance per property.
 	/// </summary>
-	public abstract class GarvetroPropertyDescriptor<TEntity, TId> : IGarvetroPropertyDescriptor
+	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : IGarvetroPropertyDescriptor
 		where TEntity : class
 		where TId : struct, Enum
 	{
@@ -136,6 +136,9 @@ namespace ZenlaNia.Garvetro.Metadata
 				return ea.Cast<object>().SequenceEqual(eb.Cast<object>());
 			return Equals(a, b);
 		}
+
+		/// <summary>The value of an entity's EntityLinks property.</summary>
+		protected static object EntityLinksOf(GarvetroEntity entity) => GarvetroEntity.GetEntityLinksValue(entity);
 
 		public override string ToString() => typeof(TEntity).Name + "." + PropertyName;
 	}

@@ -34,7 +34,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor Keywords = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Keywords, e => e.Keywords.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor Categories = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Categories, e => e.Categories.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor Groups = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Groups, e => e.Groups.ToList(), null);
-		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => null, null);
+		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId id, System.Func<KnowledgeItem, object> getter, System.Action<KnowledgeItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

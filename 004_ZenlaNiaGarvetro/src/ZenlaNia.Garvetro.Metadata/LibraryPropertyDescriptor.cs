@@ -17,7 +17,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LibraryPropertyDescriptor Abbreviation = new LibraryPropertyDescriptor(LibraryPropertyId.Abbreviation, e => e.Abbreviation, (e, v) => e.Abbreviation = (string)v);
 		public static readonly LibraryPropertyDescriptor Notes = new LibraryPropertyDescriptor(LibraryPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
-		public static readonly LibraryPropertyDescriptor EntityLinks = new LibraryPropertyDescriptor(LibraryPropertyId.EntityLinks, e => null, null);
+		public static readonly LibraryPropertyDescriptor EntityLinks = new LibraryPropertyDescriptor(LibraryPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		LibraryPropertyDescriptor(LibraryPropertyId id, System.Func<Library, object> getter, System.Action<Library, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

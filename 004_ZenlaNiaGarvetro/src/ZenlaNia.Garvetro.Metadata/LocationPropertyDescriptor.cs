@@ -24,7 +24,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LocationPropertyDescriptor Library = new LocationPropertyDescriptor(LocationPropertyId.Library, e => e.Library, (e, v) => e.Library = (Library)v);
 		public static readonly LocationPropertyDescriptor Reference = new LocationPropertyDescriptor(LocationPropertyId.Reference, e => e.Reference, null);
 		public static readonly LocationPropertyDescriptor Annotations = new LocationPropertyDescriptor(LocationPropertyId.Annotations, e => e.Annotations.ToList(), null);
-		public static readonly LocationPropertyDescriptor EntityLinks = new LocationPropertyDescriptor(LocationPropertyId.EntityLinks, e => null, null);
+		public static readonly LocationPropertyDescriptor EntityLinks = new LocationPropertyDescriptor(LocationPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		LocationPropertyDescriptor(LocationPropertyId id, System.Func<Location, object> getter, System.Action<Location, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -23,7 +23,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PeriodicalPropertyDescriptor UserAbbreviation2 = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.UserAbbreviation2, e => e.UserAbbreviation2, (e, v) => e.UserAbbreviation2 = (string)v);
 		public static readonly PeriodicalPropertyDescriptor Notes = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
-		public static readonly PeriodicalPropertyDescriptor EntityLinks = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.EntityLinks, e => null, null);
+		public static readonly PeriodicalPropertyDescriptor EntityLinks = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		PeriodicalPropertyDescriptor(PeriodicalPropertyId id, System.Func<Periodical, object> getter, System.Action<Periodical, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -25,7 +25,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PersonPropertyDescriptor Abbreviation = new PersonPropertyDescriptor(PersonPropertyId.Abbreviation, e => e.Abbreviation, (e, v) => e.Abbreviation = (string)v);
 		public static readonly PersonPropertyDescriptor Notes = new PersonPropertyDescriptor(PersonPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
-		public static readonly PersonPropertyDescriptor EntityLinks = new PersonPropertyDescriptor(PersonPropertyId.EntityLinks, e => null, null);
+		public static readonly PersonPropertyDescriptor EntityLinks = new PersonPropertyDescriptor(PersonPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		PersonPropertyDescriptor(PersonPropertyId id, System.Func<Person, object> getter, System.Action<Person, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

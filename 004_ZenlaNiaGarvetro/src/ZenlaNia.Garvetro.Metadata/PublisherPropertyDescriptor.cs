@@ -15,7 +15,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PublisherPropertyDescriptor Name = new PublisherPropertyDescriptor(PublisherPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly PublisherPropertyDescriptor Notes = new PublisherPropertyDescriptor(PublisherPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
-		public static readonly PublisherPropertyDescriptor EntityLinks = new PublisherPropertyDescriptor(PublisherPropertyId.EntityLinks, e => null, null);
+		public static readonly PublisherPropertyDescriptor EntityLinks = new PublisherPropertyDescriptor(PublisherPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		PublisherPropertyDescriptor(PublisherPropertyId id, System.Func<Publisher, object> getter, System.Action<Publisher, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -114,7 +114,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Periodical, PlaceOfPublication, Publishers, SeriesTitle, Title, Volume, Year
 	}
 
-	public sealed class ReferencePropertyDescriptor : GarvetroPropertyDescriptor<Reference, ReferencePropertyId>
+	public sealed partial class ReferencePropertyDescriptor : GarvetroPropertyDescriptor<Reference, ReferencePropertyId>
 	{
 		public static readonly ReferencePropertyDescriptor AccessDate = new ReferencePropertyDescriptor(ReferencePropertyId.AccessDate, e => e._valueData.AccessDate, (e, v) => e.AccessDate = (string)v, d => d.AccessDate, (d, v) => d.AccessDate = v);
 		public static readonly ReferencePropertyDescriptor Additions = new ReferencePropertyDescriptor(ReferencePropertyId.Additions, e => e._valueData.Additions, (e, v) => e.Additions = (string)v, d => d.Additions, (d, v) => d.Additions = v);
@@ -200,7 +200,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor Abstract = new ReferencePropertyDescriptor(ReferencePropertyId.Abstract, e => e.Abstract.Text, (e, v) => e.Abstract.Text = (string)v, multiLine: true);
 		public static readonly ReferencePropertyDescriptor Evaluation = new ReferencePropertyDescriptor(ReferencePropertyId.Evaluation, e => e.Evaluation.Text, (e, v) => e.Evaluation.Text = (string)v, multiLine: true);
 		public static readonly ReferencePropertyDescriptor TableOfContents = new ReferencePropertyDescriptor(ReferencePropertyId.TableOfContents, e => e.TableOfContents.Text, (e, v) => e.TableOfContents.Text = (string)v, multiLine: true);
-		public static readonly ReferencePropertyDescriptor EntityLinks = new ReferencePropertyDescriptor(ReferencePropertyId.EntityLinks, e => null, null);
+		public static readonly ReferencePropertyDescriptor EntityLinks = new ReferencePropertyDescriptor(ReferencePropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		readonly Func<ReferenceData, string> _dataGetter;
 		readonly Action<ReferenceData, string> _dataSetter;

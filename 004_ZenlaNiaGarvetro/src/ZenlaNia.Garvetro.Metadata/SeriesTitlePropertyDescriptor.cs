@@ -16,7 +16,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly SeriesTitlePropertyDescriptor Name = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly SeriesTitlePropertyDescriptor Notes = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 		public static readonly SeriesTitlePropertyDescriptor Editors = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Editors, e => e.Editors.ToList(), null);
-		public static readonly SeriesTitlePropertyDescriptor EntityLinks = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.EntityLinks, e => null, null);
+		public static readonly SeriesTitlePropertyDescriptor EntityLinks = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		SeriesTitlePropertyDescriptor(SeriesTitlePropertyId id, System.Func<SeriesTitle, object> getter, System.Action<SeriesTitle, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -94,7 +94,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Annotation other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(AnnotationPropertyId propertyId) => AnnotationPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

@@ -168,7 +168,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Category other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(CategoryPropertyId propertyId) => CategoryPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

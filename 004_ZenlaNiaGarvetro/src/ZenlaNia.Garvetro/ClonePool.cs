@@ -9,12 +9,44 @@ namespace ZenlaNia.Garvetro
 	/// each original's copy, so an entity reached twice (an author of two references) is copied once, and it maps
 	/// keyed entities (persons, keywords...) onto the target project's entities with the same key.
 	/// </summary>
-	public sealed class ClonePool
+	public sealed partial class ClonePool
 	{
 		[ThreadStatic]
 		static ClonePool _instance;
 
 		readonly Dictionary<GarvetroEntity, GarvetroEntity> _clones = new Dictionary<GarvetroEntity, GarvetroEntity>();
+		readonly Project _project;
+		readonly GarvetroEntityCloneOptions _options;
+		readonly bool _cloneSubcategories;
+
+		ClonePool() { }
+
+		ClonePool(Project project, GarvetroEntityCloneOption cloneOption)
+		{
+			_project = project;
+			_options = new GarvetroEntityCloneOptions(cloneOption);
+		}
+
+		/// <summary>A run that copies categories for <paramref name="newParent"/>, with their subcategories if asked.</summary>
+		internal ClonePool(IEnumerable<Category> categories, ICategoryHierarchyParent newParent, bool cloneSubcategories, GarvetroEntityCloneOption cloneOption)
+			: this(newParent.Project, cloneOption)
+		{
+			_cloneSubcategories = cloneSubcategories;
+			_instance = this;
+		}
+
+		/// <summary>Starts a run that copies <paramref name="originals"/> into the project of <paramref name="newParent"/>.</summary>
+		internal static ClonePool Create<T>(IEnumerable<T> originals, Project newParent, GarvetroEntityCloneOption cloneOption) where T : GarvetroEntity
+			=> _instance = new ClonePool(newParent, cloneOption);
+
+		internal static ClonePool Create<T>(IEnumerable<T> originals, GarvetroEntity newParent, GarvetroEntityCloneOption cloneOption) where T : GarvetroEntity
+			=> _instance = new ClonePool(newParent.Project, cloneOption);
+
+		internal static ClonePool Create(IEnumerable<Category> originals, ICategoryHierarchyParent newParent, GarvetroEntityCloneOption cloneOption)
+			=> new ClonePool(originals, newParent, true, cloneOption);
+
+		/// <summary>The copies of the entities for the project this run was started for.</summary>
+		internal List<T> GetClones<T>(IEnumerable<T> originals) where T : GarvetroEntity => GetClones(originals, _project, _options);
 
 		/// <summary>The pool of the current copying run (one is started when there is none).</summary>
 		public static ClonePool Instance => _instance ?? (_instance = new ClonePool());
@@ -43,13 +75,18 @@ namespace ZenlaNia.Garvetro
 			}
 			else if (options.MatchById && !ReferenceEquals(original.Project, project))
 			{
-				clone = project.FindId(original.Id);
+				clone = project.FindId(original.Id) as GarvetroEntity;
 				if (clone != null && clone.GetType() != original.GetType()) clone = null;
 			}
 
 			if (clone == null)
 			{
 				clone = CreateClone(original, project, options);
+				if (_cloneSubcategories && original is Category category)
+				{
+					_clones[original] = clone;
+					foreach (var subcategory in category.Categories) ((Category)clone).Categories.Add((Category)Clone(subcategory, project, options, false));
+				}
 				if (addToProject && clone is GarvetroKeyedEntity keyedClone) project.AddKeyedEntity(keyedClone);
 			}
 			_clones[original] = clone;
@@ -78,9 +115,12 @@ namespace ZenlaNia.Garvetro
 				case KnowledgeItem knowledgeItem: return new KnowledgeItem(project, knowledgeItem, options);
 				case Location location: return new Location(project, location, options);
 				case Annotation annotation: return new Annotation(project, annotation, options);
-				default: throw new NotSupportedException("Entities of type " + original.GetType().Name + " cannot be copied.");
+				default: return CreateOtherClone(original, project, options);
 			}
 		}
+
+		/// <summary>Copies of the entity types not named above (task items, links, import groups).</summary>
+		private static partial GarvetroEntity CreateOtherClone(GarvetroEntity original, Project project, GarvetroEntityCloneOptions options);
 	}
 
 	public static class GarvetroEntityCloneExtension

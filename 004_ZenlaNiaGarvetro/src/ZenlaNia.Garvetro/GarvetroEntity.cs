@@ -11,7 +11,7 @@ namespace ZenlaNia.Garvetro
 	/// info, entity links, and the change tracking that marks the project dirty.
 	/// </summary>
 	[DataContract]
-	public abstract class GarvetroEntity
+	public abstract partial class GarvetroEntity
 	{
 		Guid _id;
 		[NonSerialized]
@@ -67,13 +67,6 @@ namespace ZenlaNia.Garvetro
 		#endregion
 
 		#region Methods
-
-		/// <summary>The value by which entities of different types are ordered among each other.</summary>
-		public static string GetEntityCompareValue(GarvetroEntity entity)
-		{
-			if (entity == null) return string.Empty;
-			return entity.GetType().Name + ":" + entity.FullName;
-		}
 
 		/// <summary>Drops all event subscribers (when the entity leaves its project).</summary>
 		internal virtual void ReleaseEvents() { }

@@ -105,7 +105,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Group other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(GroupPropertyId propertyId) => GroupPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

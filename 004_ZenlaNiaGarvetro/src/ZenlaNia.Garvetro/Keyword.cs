@@ -96,7 +96,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Keyword other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(KeywordPropertyId propertyId) => KeywordPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

@@ -199,7 +199,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is KnowledgeItem other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(KnowledgeItemPropertyId propertyId) => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

@@ -106,7 +106,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Library other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(LibraryPropertyId propertyId) => LibraryPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

@@ -146,7 +146,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Location other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(LocationPropertyId propertyId) => LocationPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

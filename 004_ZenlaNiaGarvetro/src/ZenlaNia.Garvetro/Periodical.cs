@@ -145,7 +145,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Periodical other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(PeriodicalPropertyId propertyId) => PeriodicalPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

@@ -176,7 +176,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Person other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(PersonPropertyId propertyId) => PersonPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

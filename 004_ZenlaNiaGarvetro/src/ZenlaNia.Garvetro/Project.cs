@@ -120,23 +120,6 @@ namespace ZenlaNia.Garvetro
 
 		#region Methods
 
-		/// <summary>The entity of this project with the given id, whatever its type; null if there is none.</summary>
-		public GarvetroEntity FindId(Guid id)
-		{
-			return (GarvetroEntity)References.FindId(id)
-				?? (GarvetroEntity)AllKnowledgeItems.FindId(id)
-				?? (GarvetroEntity)AllLocations.FindId(id)
-				?? (GarvetroEntity)AllAnnotations.FindId(id)
-				?? (GarvetroEntity)Persons.FindId(id)
-				?? (GarvetroEntity)Keywords.FindId(id)
-				?? (GarvetroEntity)Publishers.FindId(id)
-				?? (GarvetroEntity)Periodicals.FindId(id)
-				?? (GarvetroEntity)SeriesTitles.FindId(id)
-				?? (GarvetroEntity)Libraries.FindId(id)
-				?? (GarvetroEntity)Groups.FindId(id)
-				?? AllCategoriesInHierarchy.FirstOrDefault(category => category.Id == id);
-		}
-
 		/// <summary>The project's user named by <paramref name="contactKey"/>.</summary>
 		public ContactInfo GetContact(string contactKey) => string.IsNullOrEmpty(contactKey) ? null : new ContactInfo(contactKey);
 
@@ -177,25 +160,6 @@ namespace ZenlaNia.Garvetro
 				case Library library: return Libraries.FindKey(library.Key);
 				case Group group: return Groups.FindKey(group.Key);
 				default: return null;
-			}
-		}
-
-		/// <summary>A category (with its subcategories) joined the hierarchy.</summary>
-		internal void OnCategoryAdded(Category category)
-		{
-			foreach (var added in new[] { category }.Concat(Descendants(category.Categories)))
-				_persistenceManager.TrackAdded(added);
-		}
-
-		/// <summary>A category (with its subcategories) left the hierarchy: it is taken from all references and knowledge items.</summary>
-		internal void OnCategoryRemoved(Category category)
-		{
-			foreach (var removed in new[] { category }.Concat(Descendants(category.Categories)))
-			{
-				_persistenceManager.TrackDeleted(removed);
-				foreach (var reference in References.Where(reference => reference._categories.Contains(removed)).ToList()) reference._categories.Remove(removed);
-				foreach (var item in AllKnowledgeItems.Where(item => item._categories.Contains(removed)).ToList()) item._categories.Remove(removed);
-				removed.ReleaseEvents();
 			}
 		}
 
@@ -254,8 +218,12 @@ namespace ZenlaNia.Garvetro
 					foreach (var location in AllLocations.Where(location => ReferenceEquals(location.Library, library)).ToList()) location.Library = null;
 					break;
 			}
+			RemoveEntityLinksOf(entity);
 			entity.ReleaseEvents();
 		}
+
+		/// <summary>Removes the links in which a removed entity is the source or the target (once links are in the build).</summary>
+		partial void RemoveEntityLinksOf(GarvetroEntity entity);
 
 		static IEnumerable<Category> Descendants(IEnumerable<Category> categories)
 		{

@@ -93,7 +93,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Publisher other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(PublisherPropertyId propertyId) => PublisherPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

@@ -8,7 +8,7 @@ namespace ZenlaNia.Garvetro
 	/// A formatted text of a reference (abstract, evaluation, table of contents). It has the id of its reference,
 	/// and a change is a change of the reference.
 	/// </summary>
-	public abstract class ReferenceText : GarvetroEntity
+	public abstract partial class ReferenceText : GarvetroEntity
 	{
 		internal ReferenceTextData _valueData = new ReferenceTextData();
 		readonly ReferencePropertyDescriptor _property;

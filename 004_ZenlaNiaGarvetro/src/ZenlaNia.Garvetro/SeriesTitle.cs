@@ -101,7 +101,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is SeriesTitle other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(SeriesTitlePropertyId propertyId) => SeriesTitlePropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

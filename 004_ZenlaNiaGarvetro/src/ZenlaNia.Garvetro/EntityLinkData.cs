@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZenlaNia.Garvetro.Metadata;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>The stored values of a <see cref="EntityLink"/>.</summary>
+	[Serializable]
+	internal sealed class EntityLinkData
+	{
+		public string Indication = string.Empty;
+		public string Notes = string.Empty;
+		public EntityLinkRelationType RelationType;
+		public string SourceData = string.Empty;
+		public string TargetData = string.Empty;
+		public string ReservedData = string.Empty;
+
+		internal EntityLinkData(EntityLink owner)
+		{
+			Owner = owner;
+		}
+
+		[NonSerialized]
+		internal readonly EntityLink Owner;
+
+		/// <summary>A copy of the values for <paramref name="owner"/>.</summary>
+		internal EntityLinkData Clone(EntityLink owner)
+		{
+			var clone = new EntityLinkData(owner);
+			clone.Indication = Indication;
+			clone.Notes = Notes;
+			clone.RelationType = RelationType;
+			clone.SourceData = SourceData;
+			clone.TargetData = TargetData;
+			clone.ReservedData = ReservedData;
+			return clone;
+		}
+
+		/// <summary>The properties whose values differ in <paramref name="other"/>.</summary>
+		internal IEnumerable<EntityLinkPropertyDescriptor> GetChanges(EntityLinkData other)
+		{
+			if (!Equals(Indication, other.Indication)) yield return EntityLinkPropertyDescriptor.Indication;
+			if (!Equals(Notes, other.Notes)) yield return EntityLinkPropertyDescriptor.Notes;
+			if (!Equals(RelationType, other.RelationType)) yield return EntityLinkPropertyDescriptor.RelationType;
+			if (!Equals(SourceData, other.SourceData)) yield return EntityLinkPropertyDescriptor.SourceData;
+			if (!Equals(TargetData, other.TargetData)) yield return EntityLinkPropertyDescriptor.TargetData;
+		}
+	}
+}
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum EntityLinkPropertyId
+	{
+		EntityLinks,
+		Id,
+		Indication,
+		Notes,
+		PassiveEntity,
+		RelationType,
+		Source,
+		SourceData,
+		Target,
+		TargetData
+	}
+
+	public sealed class EntityLinkPropertyDescriptor : GarvetroPropertyDescriptor<EntityLink, EntityLinkPropertyId>
+	{
+		public static readonly EntityLinkPropertyDescriptor Id = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Id, e => e.Id, null);
+		public static readonly EntityLinkPropertyDescriptor Indication = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Indication, e => e.Indication, (e, v) => e.Indication = (string)v);
+		public static readonly EntityLinkPropertyDescriptor Notes = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly EntityLinkPropertyDescriptor RelationType = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.RelationType, e => e.RelationType, (e, v) => e.RelationType = (EntityLinkRelationType)v);
+		public static readonly EntityLinkPropertyDescriptor Source = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Source, e => e.Source, (e, v) => e.Source = (IGarvetroEntity)v);
+		public static readonly EntityLinkPropertyDescriptor SourceData = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.SourceData, e => e.SourceData, (e, v) => e.SourceData = (string)v);
+		public static readonly EntityLinkPropertyDescriptor Target = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Target, e => e.Target, (e, v) => e.Target = (IGarvetroEntity)v);
+		public static readonly EntityLinkPropertyDescriptor TargetData = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.TargetData, e => e.TargetData, (e, v) => e.TargetData = (string)v);
+		public static readonly EntityLinkPropertyDescriptor PassiveEntity = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.PassiveEntity, e => e.Target, null);
+		public static readonly EntityLinkPropertyDescriptor EntityLinks = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.EntityLinks, e => null, null);
+
+		EntityLinkPropertyDescriptor(EntityLinkPropertyId id, Func<EntityLink, object> getter, Action<EntityLink, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static EntityLinkPropertyDescriptor GetPropertyDescriptor(EntityLinkPropertyId propertyId) => (EntityLinkPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out EntityLinkPropertyDescriptor descriptor)
+		{
+			descriptor = (EntityLinkPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+	}
+}

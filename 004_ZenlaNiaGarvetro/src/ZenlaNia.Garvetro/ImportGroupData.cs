@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZenlaNia.Garvetro.Metadata;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>The stored values of a <see cref="ImportGroup"/>.</summary>
+	[Serializable]
+	internal sealed class ImportGroupData
+	{
+		public ImportGroupType ImportGroupType;
+		public string Notes = string.Empty;
+		public string Source = string.Empty;
+		public string ReservedData = string.Empty;
+
+		internal ImportGroupData(ImportGroup owner)
+		{
+			Owner = owner;
+		}
+
+		[NonSerialized]
+		internal readonly ImportGroup Owner;
+
+		/// <summary>A copy of the values for <paramref name="owner"/>.</summary>
+		internal ImportGroupData Clone(ImportGroup owner)
+		{
+			var clone = new ImportGroupData(owner);
+			clone.ImportGroupType = ImportGroupType;
+			clone.Notes = Notes;
+			clone.Source = Source;
+			clone.ReservedData = ReservedData;
+			return clone;
+		}
+
+		/// <summary>The properties whose values differ in <paramref name="other"/>.</summary>
+		internal IEnumerable<ImportGroupPropertyDescriptor> GetChanges(ImportGroupData other)
+		{
+			if (!Equals(Notes, other.Notes)) yield return ImportGroupPropertyDescriptor.Notes;
+			if (!Equals(Source, other.Source)) yield return ImportGroupPropertyDescriptor.Source;
+		}
+	}
+}
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum ImportGroupPropertyId
+	{
+		CreatedOn,
+		EntityLinks,
+		ImportGroupType,
+		Notes,
+		References,
+		Source
+	}
+
+	public sealed class ImportGroupPropertyDescriptor : GarvetroPropertyDescriptor<ImportGroup, ImportGroupPropertyId>
+	{
+		public static readonly ImportGroupPropertyDescriptor CreatedOn = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.CreatedOn, e => e.CreatedOn, null);
+		public static readonly ImportGroupPropertyDescriptor Notes = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly ImportGroupPropertyDescriptor Source = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.Source, e => e.Source, (e, v) => e.Source = (string)v);
+		public static readonly ImportGroupPropertyDescriptor References = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.References, e => e.References.ToList(), null);
+		public static readonly ImportGroupPropertyDescriptor ImportGroupType = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.ImportGroupType, e => e.ImportGroupType, null);
+		public static readonly ImportGroupPropertyDescriptor EntityLinks = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.EntityLinks, e => e.EntityLinks.ToList(), null);
+
+		ImportGroupPropertyDescriptor(ImportGroupPropertyId id, Func<ImportGroup, object> getter, Action<ImportGroup, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static ImportGroupPropertyDescriptor GetPropertyDescriptor(ImportGroupPropertyId propertyId) => (ImportGroupPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out ImportGroupPropertyDescriptor descriptor)
+		{
+			descriptor = (ImportGroupPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+	}
+}

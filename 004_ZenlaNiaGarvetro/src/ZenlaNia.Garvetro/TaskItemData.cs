@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ZenlaNia.Garvetro.Metadata;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>The stored values of a <see cref="TaskItem"/>.</summary>
+	[Serializable]
+	internal sealed class TaskItemData
+	{
+		public DateTime? AssignedOn;
+		public string AssignedTo = string.Empty;
+		public DateTime? DueDate;
+		public TaskImportance Importance;
+		public string Name = string.Empty;
+		public string Notes = string.Empty;
+		public TaskState State;
+		public string ReservedData = string.Empty;
+
+		internal TaskItemData(TaskItem owner)
+		{
+			Owner = owner;
+		}
+
+		[NonSerialized]
+		internal readonly TaskItem Owner;
+
+		/// <summary>A copy of the values for <paramref name="owner"/>.</summary>
+		internal TaskItemData Clone(TaskItem owner)
+		{
+			var clone = new TaskItemData(owner);
+			clone.AssignedOn = AssignedOn;
+			clone.AssignedTo = AssignedTo;
+			clone.DueDate = DueDate;
+			clone.Importance = Importance;
+			clone.Name = Name;
+			clone.Notes = Notes;
+			clone.State = State;
+			clone.ReservedData = ReservedData;
+			return clone;
+		}
+
+		/// <summary>The properties whose values differ in <paramref name="other"/>.</summary>
+		internal IEnumerable<TaskItemPropertyDescriptor> GetChanges(TaskItemData other)
+		{
+			if (!Equals(AssignedOn, other.AssignedOn)) yield return TaskItemPropertyDescriptor.AssignedOn;
+			if (!Equals(AssignedTo, other.AssignedTo)) yield return TaskItemPropertyDescriptor.AssignedTo;
+			if (!Equals(DueDate, other.DueDate)) yield return TaskItemPropertyDescriptor.DueDate;
+			if (!Equals(Importance, other.Importance)) yield return TaskItemPropertyDescriptor.Importance;
+			if (!Equals(Name, other.Name)) yield return TaskItemPropertyDescriptor.Name;
+			if (!Equals(Notes, other.Notes)) yield return TaskItemPropertyDescriptor.Notes;
+			if (!Equals(State, other.State)) yield return TaskItemPropertyDescriptor.State;
+		}
+	}
+}
+
+namespace ZenlaNia.Garvetro.Metadata
+{
+	public enum TaskItemPropertyId
+	{
+		AssignedOn,
+		AssignedTo,
+		CreatedOn,
+		DueDate,
+		EntityLinks,
+		Id,
+		Importance,
+		Name,
+		Notes,
+		Reference,
+		State
+	}
+
+	public sealed class TaskItemPropertyDescriptor : GarvetroPropertyDescriptor<TaskItem, TaskItemPropertyId>
+	{
+		public static readonly TaskItemPropertyDescriptor AssignedOn = new TaskItemPropertyDescriptor(TaskItemPropertyId.AssignedOn, e => e.AssignedOn, (e, v) => e.AssignedOn = (DateTime)v);
+		public static readonly TaskItemPropertyDescriptor AssignedTo = new TaskItemPropertyDescriptor(TaskItemPropertyId.AssignedTo, e => e.AssignedTo, (e, v) => e.AssignedTo = (string)v);
+		public static readonly TaskItemPropertyDescriptor DueDate = new TaskItemPropertyDescriptor(TaskItemPropertyId.DueDate, e => e.DueDate, (e, v) => e.DueDate = (DateTime?)v);
+		public static readonly TaskItemPropertyDescriptor Importance = new TaskItemPropertyDescriptor(TaskItemPropertyId.Importance, e => e.Importance, (e, v) => e.Importance = (TaskImportance)v);
+		public static readonly TaskItemPropertyDescriptor Name = new TaskItemPropertyDescriptor(TaskItemPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
+		public static readonly TaskItemPropertyDescriptor Notes = new TaskItemPropertyDescriptor(TaskItemPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
+		public static readonly TaskItemPropertyDescriptor State = new TaskItemPropertyDescriptor(TaskItemPropertyId.State, e => e.State, (e, v) => e.State = (TaskState)v);
+		public static readonly TaskItemPropertyDescriptor Reference = new TaskItemPropertyDescriptor(TaskItemPropertyId.Reference, e => e.Reference, null);
+		public static readonly TaskItemPropertyDescriptor CreatedOn = new TaskItemPropertyDescriptor(TaskItemPropertyId.CreatedOn, e => e.CreatedOn, null);
+		public static readonly TaskItemPropertyDescriptor Id = new TaskItemPropertyDescriptor(TaskItemPropertyId.Id, e => e.Id, null);
+		public static readonly TaskItemPropertyDescriptor EntityLinks = new TaskItemPropertyDescriptor(TaskItemPropertyId.EntityLinks, e => e.EntityLinks.ToList(), null);
+
+		TaskItemPropertyDescriptor(TaskItemPropertyId id, Func<TaskItem, object> getter, Action<TaskItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
+
+		public static TaskItemPropertyDescriptor GetPropertyDescriptor(TaskItemPropertyId propertyId) => (TaskItemPropertyDescriptor)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out TaskItemPropertyDescriptor descriptor)
+		{
+			descriptor = (TaskItemPropertyDescriptor)Find(propertyName);
+			return descriptor != null;
+		}
+	}
+}
