@@ -87,11 +87,11 @@ namespace System.Data.SqlClient
 		/// <summary>
 		/// The string that SqlClient accepts: everything but the schema.
 		/// </summary>
-		public string ConnectionStringWithoutSchema => _builder.ConnectionString;
+		public string ConnectionString => _builder.ConnectionString;
 
 		public override string ToString() => ToString(_builder.PersistSecurityInfo, PasswordHandling.Plaintext);
 
-		public string ToString(bool usePersistedSecurityInfo, PasswordHandling passwordHandling)
+		public string ToString(bool usePersistedSecurityInfo = false, PasswordHandling passwordHandling = PasswordHandling.Plaintext)
 		{
 			var builder = new SqlConnectionStringBuilder(_builder.ConnectionString);
 			if (usePersistedSecurityInfo) builder.PersistSecurityInfo = true;

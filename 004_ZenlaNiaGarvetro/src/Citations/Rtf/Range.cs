@@ -4,10 +4,11 @@ using System.Text;
 using ZenlaNia.Garvetro.Citations.Rtf.ControlWords;
 using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 using ZenlaNia.Drawing;
-using ZenlaNia.Extensions;
+//using ZenlaNia.Extensions; (nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
 	/// <summary>
 	/// Base for a stretch of story text between Start and End. Edits are made on the sequence tree
 	/// of the story range, and new markup goes into one emit group inserted where Start lies.
@@ -653,7 +654,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 				controlWord = new Destination(_emitGroup);
 				break;
 			case "f":
-				controlWord = new F(_emitGroup);
+				controlWord = new ControlWords.F(_emitGroup);
 				if (hasParameter)
 				{
 					controlWord.HasParameter = true;

@@ -3,6 +3,7 @@ using ZenlaNia.Garvetro.Citations.Rtf.Groups;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf.ControlWords
 {
+    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
     #region Plain
 
     [Serializable]
@@ -25,7 +26,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf.ControlWords
             get { return ControlWordType.Plain; }
         }
 
-        internal override F Font
+        internal override Groups.F Font
         {
             get { return Root.DefaultFont; }
         }
