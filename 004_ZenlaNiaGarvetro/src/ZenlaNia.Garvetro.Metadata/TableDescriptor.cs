@@ -66,6 +66,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ModifiedByUserId", typeof(string)),
 			F("ModifiedOn", typeof(DateTime?)),
 			F("LocationID", typeof(Guid)),
+			F("Notes", typeof(string)),
 			F("OriginalColor", typeof(string)),
 			F("Quads", typeof(string)),
 			F("Visible", typeof(bool)),

@@ -122,6 +122,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				case null: return DBNull.Value;
 				case Enum enumValue: return Convert.ToInt32(enumValue);
 				case List<Guid> ids: return JsonConvert.SerializeObject(ids);
+				case LinkedResource linkedResource: return LinkedResource.IsNullOrEmpty(linkedResource) ? (object)DBNull.Value : linkedResource.ToString();
 				default: return value;
 			}
 		}
@@ -130,6 +131,7 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			if (type == typeof(string)) return Convert.ToString(value);
 			if (type.IsEnum) return Enum.ToObject(type, Convert.ToInt32(value));
+			if (type == typeof(LinkedResource)) return (LinkedResource)Convert.ToString(value);
 			if (type == typeof(List<Guid>)) return JsonConvert.DeserializeObject<List<Guid>>(Convert.ToString(value)) ?? new List<Guid>();
 			return Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
 		}
@@ -194,7 +196,35 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 				})
 				.Special("ReferenceID", entity => ((KnowledgeItem)entity)._reference?.Id,
-					(entity, value, find) => ((KnowledgeItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null)
+					(entity, value, find) => ((KnowledgeItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null),
+			new EntityTable("Location", typeof(Location), (project, id) => new Location(project, id, false),
+				entity =>
+				{
+					var location = (Location)entity;
+					if (location._reference != null && location._reference.IsBound) location._reference.Locations.Add(location);
+					else
+					{
+						location._reference = null;
+						entity.Project.AllLocations.Add(location);
+					}
+				})
+				.Special("ReferenceID", entity => ((Location)entity)._reference?.Id,
+					(entity, value, find) => ((Location)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null)
+				.Special("LibraryID", entity => ((Location)entity)._library?.Id,
+					(entity, value, find) => ((Location)entity)._library = GetGuid(value) is Guid id ? find(id) as Library : null),
+			new EntityTable("Annotation", typeof(Annotation), (project, id) => new Annotation(project, id, false),
+				entity =>
+				{
+					var annotation = (Annotation)entity;
+					if (annotation._location != null && annotation._location.IsBound) annotation._location._annotations.Add(annotation);
+					else
+					{
+						annotation._location = null;
+						entity.Project.AllAnnotations.Add(annotation);
+					}
+				})
+				.Special("LocationID", entity => ((Annotation)entity)._location?.Id,
+					(entity, value, find) => ((Annotation)entity)._location = GetGuid(value) is Guid id ? find(id) as Location : null)
 		};
 
 		public static EntityTable ForEntity(GarvetroEntity entity) => All.FirstOrDefault(table => table.EntityType == entity.GetType());

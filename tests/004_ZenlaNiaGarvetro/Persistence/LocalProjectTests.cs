@@ -38,6 +38,7 @@ namespace Garvetro.Tests.Persistence
 			project.References.Add(reference);
 			reference.Authors.Add(new Person(project, "Mann", "Thomas"));
 			reference.Keywords.Add(new Keyword(project, "Novel"));
+			reference.Locations.Add(new Location(reference, LocationType.ElectronicAddress, @"C:\Books\Zauberberg.pdf", null));
 			await project.PersistenceManager.SaveAsync(CancellationToken.None);
 			return project;
 		}
@@ -69,6 +70,7 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal("Thomas", reference.Authors.Single().FirstName);
 				Assert.Same(project.Persons.Single(), reference.Authors.Single());
 				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
+				Assert.Equal(@"C:\Books\Zauberberg.pdf", reference.Locations.Single().Address.ToString());
 				Assert.False(project.IsDirty);
 
 				// A change and a removal are written as the next change set.

@@ -47,6 +47,7 @@ CREATE TABLE Annotation (
     ModifiedByUserId TEXT,
     ModifiedOn DATETIME,
     LocationID GUID NOT NULL,
+    Notes TEXT,
     OriginalColor TEXT,
     Quads TEXT,
     Visible BOOL NOT NULL CONSTRAINT DF_Annotation_Visible DEFAULT 1,
