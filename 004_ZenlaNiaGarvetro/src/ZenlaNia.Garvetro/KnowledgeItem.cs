@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A knowledge item (quotation, idea, comment...), usually of a reference.</summary>
 	[DataContract]
-	public sealed partial class KnowledgeItem : GarvetroEntity, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
+	public sealed partial class KnowledgeItem : GarvetroEntity, IHasLinkedResource, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
 	{
 		internal KnowledgeItemData _valueData;
 
@@ -37,6 +37,7 @@ namespace ZenlaNia.Garvetro
 		{
 			_valueData = template._valueData.Clone();
 			BeginInitialize();
+			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
@@ -135,6 +136,19 @@ namespace ZenlaNia.Garvetro
 		public ParentedKeyedGarvetroEntityCollection<Group, KnowledgeItem> Groups => _groups;
 
 		public NotificationCollection<Category> Categories => _categories;
+
+		/// <summary>The file or web address of a file knowledge item.</summary>
+		public LinkedResource Address
+		{
+			get => _valueData.Address;
+			set
+			{
+				if (_valueData.Address == value) return;
+				var oldValue = _valueData.Address;
+				_valueData.Address = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Address, oldValue);
+			}
+		}
 
 		public KnowledgeItemType KnowledgeItemType
 		{
@@ -238,6 +252,8 @@ namespace ZenlaNia.Garvetro
 		public KnowledgeItemType KnowledgeItemType;
 		public QuotationType QuotationType;
 		public UpdateType CoreStatementUpdateType;
+		public LinkedResource Address;
+		public ReferencePropertyId? MirrorsReferencePropertyId;
 
 		public KnowledgeItemData Clone() => (KnowledgeItemData)MemberwiseClone();
 	}

@@ -32,6 +32,8 @@ namespace ZenlaNia.Garvetro
 
 			References = new ProjectEntityCollection<Reference>(this);
 			AllKnowledgeItems = new ProjectEntityCollection<KnowledgeItem>(this);
+			AllLocations = new ProjectEntityCollection<Location>(this);
+			AllAnnotations = new ProjectEntityCollection<Annotation>(this);
 			Persons = new KeyedProjectEntityCollection<Person>(this);
 			Keywords = new KeyedProjectEntityCollection<Keyword>(this);
 			Publishers = new KeyedProjectEntityCollection<Publisher>(this);
@@ -40,6 +42,8 @@ namespace ZenlaNia.Garvetro
 			Libraries = new KeyedProjectEntityCollection<Library>(this);
 			Groups = new KeyedProjectEntityCollection<Group>(this);
 			_categories = new CategoryHierarchyCollection(this);
+			BibTeXKeyAssistant = new BibTeXKeyAssistant(this);
+			CitationKeyAssistant = new CitationKeyAssistant(this);
 		}
 
 		#endregion
@@ -68,6 +72,12 @@ namespace ZenlaNia.Garvetro
 		/// <summary>All knowledge items, of references and of the project itself.</summary>
 		public ProjectEntityCollection<KnowledgeItem> AllKnowledgeItems { get; }
 
+		/// <summary>The locations of all references.</summary>
+		public ProjectEntityCollection<Location> AllLocations { get; }
+
+		/// <summary>The annotations of all locations.</summary>
+		public ProjectEntityCollection<Annotation> AllAnnotations { get; }
+
 		public KeyedProjectEntityCollection<Person> Persons { get; }
 
 		public KeyedProjectEntityCollection<Keyword> Keywords { get; }
@@ -81,6 +91,10 @@ namespace ZenlaNia.Garvetro
 		public KeyedProjectEntityCollection<Library> Libraries { get; }
 
 		public KeyedProjectEntityCollection<Group> Groups { get; }
+
+		public BibTeXKeyAssistant BibTeXKeyAssistant { get; }
+
+		public CitationKeyAssistant CitationKeyAssistant { get; }
 
 		/// <summary>The top-level categories.</summary>
 		public CategoryHierarchyCollection Categories => _categories;
@@ -111,6 +125,8 @@ namespace ZenlaNia.Garvetro
 		{
 			return (GarvetroEntity)References.FindId(id)
 				?? (GarvetroEntity)AllKnowledgeItems.FindId(id)
+				?? (GarvetroEntity)AllLocations.FindId(id)
+				?? (GarvetroEntity)AllAnnotations.FindId(id)
 				?? (GarvetroEntity)Persons.FindId(id)
 				?? (GarvetroEntity)Keywords.FindId(id)
 				?? (GarvetroEntity)Publishers.FindId(id)
@@ -183,6 +199,21 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>An entity joined its project collection: its sub-entities join theirs.</summary>
+		internal void OnEntityAdded(GarvetroEntity entity)
+		{
+			switch (entity)
+			{
+				case Reference reference:
+					AllKnowledgeItems.AddRange(reference.Quotations.Where(item => !AllKnowledgeItems.Contains(item)).ToList());
+					AllLocations.AddRange(reference.Locations.Where(location => !AllLocations.Contains(location)).ToList());
+					break;
+				case Location location:
+					AllAnnotations.AddRange(location.Annotations.Where(annotation => !AllAnnotations.Contains(annotation)).ToList());
+					break;
+			}
+		}
+
 		/// <summary>An entity left its project collection: nothing may point to it any more.</summary>
 		internal void OnEntityRemoved(GarvetroEntity entity)
 		{
@@ -214,6 +245,13 @@ namespace ZenlaNia.Garvetro
 				case Reference removedReference:
 					foreach (var child in References.Where(reference => ReferenceEquals(reference.ParentReference, removedReference)).ToList()) child.ParentReference = null;
 					AllKnowledgeItems.RemoveRange(AllKnowledgeItems.Where(item => ReferenceEquals(item.Reference, removedReference)).ToList());
+					AllLocations.RemoveRange(AllLocations.Where(location => ReferenceEquals(location.Reference, removedReference)).ToList());
+					break;
+				case Location removedLocation:
+					AllAnnotations.RemoveRange(AllAnnotations.Where(annotation => ReferenceEquals(annotation.Location, removedLocation)).ToList());
+					break;
+				case Library library:
+					foreach (var location in AllLocations.Where(location => ReferenceEquals(location.Library, library)).ToList()) location.Library = null;
 					break;
 			}
 			entity.ReleaseEvents();

@@ -108,6 +108,90 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void SubEntitiesOfAReferenceJoinAndLeaveTheProjectWithIt()
+		{
+			using (var project = new Project())
+			{
+				var reference = NewBook(project, "Title", "Author");
+				var location = new Location(reference, LocationType.ElectronicAddress, "https://example.org/a.pdf", string.Empty);
+				reference.Locations.Add(location);
+				location.Annotations.Add(new Annotation(location) { Notes = "important" });
+				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Thesis" });
+				var shelf = new Location(reference, LocationType.Library, string.Empty, "A 12") { Library = new Library(project, "State Library") };
+				reference.Locations.Add(shelf);
+
+				Assert.Equal(LinkedResourceType.RemoteUri, location.Address.LinkedResourceType);
+				Assert.Equal("State Library A 12", shelf.FullName);
+				Assert.Same(reference, project.AllKnowledgeItems.Single().Reference);
+				Assert.Equal(2, project.AllLocations.Count);
+				Assert.Single(project.AllAnnotations);
+				Assert.Single(project.Libraries);
+
+				project.PersistenceManager.AcceptChanges();
+				reference.Abstract.Text = "Short abstract";
+				Assert.Equal(EntityState.Modified, project.PersistenceManager.GetEntityState(reference));
+
+				project.References.Remove(reference);
+				Assert.Empty(project.AllLocations);
+				Assert.Empty(project.AllAnnotations);
+				Assert.Empty(project.AllKnowledgeItems);
+				Assert.Equal(EntityState.Deleted, project.PersistenceManager.GetEntityState(location));
+			}
+		}
+
+		[Fact]
+		public void CopiesOfAReferenceShareKeyedEntitiesAndCopyTheirSubEntities()
+		{
+			using (var project = new Project())
+			using (var other = new Project())
+			{
+				var reference = NewBook(project, "Title", "Author");
+				reference.Keywords.Add(new Keyword(project, "Topic"));
+				reference.Locations.Add(new Location(reference, LocationType.Library, string.Empty, "B 7") { Library = new Library(project, "City Library") });
+				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Claim" });
+
+				ClonePool.Reset();
+				var copy = reference.Clone(project, new GarvetroEntityCloneOptions { MatchById = false });
+				project.References.Add(copy);
+				Assert.NotEqual(reference.Id, copy.Id);
+				Assert.Same(reference.Authors[0], copy.Authors[0]);
+				Assert.Same(reference.Locations[0].Library, copy.Locations[0].Library);
+				Assert.NotSame(reference.Quotations[0], copy.Quotations[0]);
+				Assert.Equal(2, project.AllKnowledgeItems.Count);
+				Assert.Equal(2, project.AllLocations.Count);
+
+				ClonePool.Reset();
+				var moved = reference.Clone(other, GarvetroEntityCloneOptions.RetainOriginalId);
+				other.References.Add(moved);
+				Assert.Equal(reference.Id, moved.Id);
+				Assert.Same(other, moved.Authors[0].Project);
+				Assert.Equal("City Library", other.Libraries.Single().Name);
+				Assert.Equal("Claim", other.AllKnowledgeItems.Single().CoreStatement);
+				Assert.Single(project.Persons);
+			}
+		}
+
+		[Fact]
+		public void KeysAreBuiltFromNameAndYearAndMadeUnique()
+		{
+			using (var project = new Project())
+			{
+				var first = NewBook(project, "Erster Band", "Müller");
+				first.Date = "12.3.1924";
+				var second = NewBook(project, "Zweiter Band", "Müller");
+				second.Date = "1924";
+				var anonymous = NewBook(project, "Ohne Autor");
+
+				first.BibTeXKey = project.BibTeXKeyAssistant.GenerateKey(first, true);
+				Assert.Equal("Muller1924", first.BibTeXKey);
+				Assert.Equal("Muller1924a", project.BibTeXKeyAssistant.GenerateKey(second, true));
+				Assert.Equal("Muller 1924", project.CitationKeyAssistant.GenerateKey(second));
+				Assert.False(project.BibTeXKeyAssistant.CanGenerateKey(anonymous));
+				Assert.Equal(string.Empty, project.BibTeXKeyAssistant.GenerateKey(anonymous, true));
+			}
+		}
+
+		[Fact]
 		public void CategoriesFormAHierarchyAndLeaveReferencesWhenRemoved()
 		{
 			using (var project = new Project())
