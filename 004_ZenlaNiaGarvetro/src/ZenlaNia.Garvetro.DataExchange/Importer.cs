@@ -12,7 +12,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 	/// Runs a fetcher and turns each record it found into a reference through the transformer's
 	/// mapping: the record's lines become import items (field type and value), the detected
 	/// reference type becomes the reference's type, and each item is set on the reference, its
-	/// persons, publishers, keywords, periodical, series or parent reference. Without a project the
+	/// persons, publishers, keywords, periodical, series, locations or parent reference. Without a project the
 	/// references go into a volatile project of the importer's own.
 	/// </summary>
 	public class Importer : IDisposable
@@ -160,7 +160,27 @@ namespace ZenlaNia.Garvetro.DataExchange
 					return;
 				case ImportFieldType.LocationElectronic:
 				case ImportFieldType.DownloadPdf:
-					if(string.IsNullOrEmpty(reference.OnlineAddress)) reference.OnlineAddress = value;
+					if(!reference.Locations.Any(location => location.LocationType == LocationType.ElectronicAddress && string.Equals(location.Address?.ToString(), value, StringComparison.OrdinalIgnoreCase)))
+						reference.Locations.Add(new Location(reference, LocationType.ElectronicAddress, value, null));
+					return;
+				case ImportFieldType.LocationElectronicNotes:
+					var electronic = reference.Locations.LastOrDefault(location => location.LocationType == LocationType.ElectronicAddress);
+					if(electronic != null) electronic.Notes = value;
+					return;
+				case ImportFieldType.LocationLibrary:
+					reference.Locations.Add(new Location(reference, LocationType.Library, null, null)).Library = Project.Libraries.Add(new Library(Project, value));
+					return;
+				case ImportFieldType.LocationCallNumber:
+					// The call number belongs to the library named before it in the record.
+					var library = reference.Locations.LastOrDefault(location => location.LocationType == LocationType.Library);
+					if(library != null && string.IsNullOrEmpty(library.CallNumber)) library.CallNumber = value;
+					else reference.Locations.Add(new Location(reference, LocationType.Library, null, value));
+					return;
+				case ImportFieldType.Abstract:
+					reference.Abstract.Text = string.IsNullOrEmpty(reference.Abstract.Text) ? value : reference.Abstract.Text + "\r\n" + value;
+					return;
+				case ImportFieldType.TableOfContents:
+					reference.TableOfContents.Text = string.IsNullOrEmpty(reference.TableOfContents.Text) ? value : reference.TableOfContents.Text + "\r\n" + value;
 					return;
 				case ImportFieldType.Notes:
 					reference.Notes = string.IsNullOrEmpty(reference.Notes) ? value : reference.Notes + "\r\n" + value;

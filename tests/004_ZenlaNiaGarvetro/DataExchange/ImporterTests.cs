@@ -19,6 +19,7 @@ namespace Garvetro.Tests.DataExchange
 			"</ReferenceTypeMapping><FieldMappingTable><FieldMapping referenceType=\"Unknown\">" +
 			"<Field type=\"Title\" tag=\"TI  - \"/><Field type=\"Author\" tag=\"AU  - \"/><Field type=\"Publisher\" tag=\"PB  - \"/>" +
 			"<Field type=\"Keywords\" tag=\"KW  - \"/><Field type=\"Periodical\" tag=\"JO  - \"/>" +
+			"<Field type=\"LocationElectronic\" tag=\"UR  - \"/><Field type=\"Abstract\" tag=\"AB  - \"/>" +
 			"<Field type=\"Doi\" tag=\"DO  - \"><Substitution pattern=\"^https?://doi.org/\" replaceBy=\"\"/></Field>" +
 			"</FieldMapping></FieldMappingTable></Mapping><FileImportSettings/>";
 
@@ -28,7 +29,7 @@ namespace Garvetro.Tests.DataExchange
 			var transformer = FetcherTests.LoadTransformer(RisTransformer);
 			Assert.True(transformer.IsValid);
 
-			var ris = "TY  - BOOK\r\nAU  - Herbert, Frank Patrick\r\nTI  - Dune\r\nPB  - Chilton\r\nKW  - desert; ecology\r\nER  - \r\n" +
+			var ris = "TY  - BOOK\r\nAU  - Herbert, Frank Patrick\r\nTI  - Dune\r\nPB  - Chilton\r\nKW  - desert; ecology\r\nAB  - A desert planet.\r\nUR  - http://example.org/dune\r\nER  - \r\n" +
 			          "TY  - JOUR\r\nAU  - Stanisław Lem\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nDO  - https://doi.org/10.1000/xyz\r\nER  - \r\n";
 			var property = new FileImportDataExchangeProperty { Content = ris };
 
@@ -44,6 +45,8 @@ namespace Garvetro.Tests.DataExchange
 				Assert.Equal("Patrick", dune.Authors.Single().MiddleName);
 				Assert.Equal("Chilton", dune.Publishers.Single().Name);
 				Assert.Equal(2, dune.Keywords.Count);
+				Assert.Equal("A desert planet.", dune.Abstract.Text);
+				Assert.Equal("http://example.org/dune", dune.Locations.Single(location => location.LocationType == LocationType.ElectronicAddress).Address.ToString());
 
 				var solaris = importer.References[1];
 				Assert.Same(ReferenceType.JournalArticle, solaris.ReferenceType);
