@@ -1,0 +1,4 @@
+namespace ZenlaNia.Garvetro
+{
+	public delegate void SettingsEventHandler(object sender, SettingsEventArgs e);
+}
