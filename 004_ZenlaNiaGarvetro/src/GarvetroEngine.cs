@@ -395,6 +395,7 @@ namespace ZenlaNia.Garvetro
         {
             var engine = new GarvetroEngine();
             engine._id = Guid.NewGuid().ToString();
+            GarvetroEngineSerializationHelper.Register(engine);
             await engine.InitializeAsync(desktopEngineConfiguration, cancellationToken);
             return engine;
         }
@@ -413,6 +414,7 @@ namespace ZenlaNia.Garvetro
             var engine = new GarvetroEngine();
             engine._id = Guid.NewGuid().ToString();
             engine.User = pricipal;
+            GarvetroEngineSerializationHelper.Register(engine);
             // Only Volatile is supported here. Desktop engines go through
             // CreateDesktopEngineAsync.
             switch (engineType)
@@ -451,6 +453,7 @@ namespace ZenlaNia.Garvetro
             if (IsDisposed)
                 return;
             IsDisposed = true;
+            GarvetroEngineSerializationHelper.Unregister(this);
 
             if (disposing)
             {
