@@ -662,6 +662,29 @@ namespace ZenlaNia.Garvetro
 		/// Last member, with value 592. Add new topics after this line so no existing value
 		/// changes.
 		/// </summary>
-		Year
+		Year,
+		// The topics of the desktop program's forms and dialogs.
+		CitOrgEditor_Intro,
+		ConvertDesktopProjectDialog,
+		CreateNewDesktopProjectDialog,
+		FormatPublication_DocumentSelected_DocumentWithoutCitations,
+		FormatPublication_DocumentSelected_NothingToSee,
+		FormatPublication_DocumentSelected_ReplacementNecessary,
+		FormatPublication_DoubleClickToActivate_Empty,
+		FormatPublication_DoubleClickToActivate_NoReferenceMatched,
+		FormatPublication_DoubleClickToActivate_OneReferenceMatched,
+		FormatPublication_DoubleClickToActivate_SelectEntry,
+		FormatPublication_DoubleClickToActivate_SelectMatching,
+		FormatPublication_DoubleClickToActivate_SelectOne,
+		FormatPublication_DoubleClickToActivate_SelectedManuallyAndAssigned,
+		FormatPublication_DoubleClickToActivate_SelectedManuallyAndNotAssigned,
+		SaveProjectAsNewDesktopLocalProjectDialog,
+		SaveProjectAsNewDesktopLocalProjectDialog_Progress,
+		SelectOpenUrl,
+		TaskPlanner_Intro,
+		TeXPublicationForm,
+		TeXPublicationFormMissingFields,
+		TeXPublicationFormReference,
+		TeXPublicationFormUnresolvedCitation
 	}
 }
