@@ -1,3 +1,6 @@
+using System;
+using System.Xml;
+
 namespace ZenlaNia.Garvetro.Citations
 {
     /// <summary>
@@ -13,6 +16,8 @@ namespace ZenlaNia.Garvetro.Citations
             FootnoteRuleSet = new FootnoteRuleSet();
         }
 
+        public Guid Id { get; set; }
+
         public string Name { get; set; }
 
         /// <summary>
@@ -25,6 +30,25 @@ namespace ZenlaNia.Garvetro.Citations
         public InTextCitationRuleSet InTextCitationRuleSet { get; private set; }
 
         public FootnoteRuleSet FootnoteRuleSet { get; private set; }
+
+        /// <summary>
+        /// Reads a style file: the root element CitationStyle with the attributes Id and Name, e.g.
+        /// &lt;CitationStyle Id="..." Name="Author Year"/&gt;.
+        /// </summary>
+        public static CitationStyle Load(string fileName)
+        {
+            var document = new XmlDocument();
+            document.Load(fileName);
+            var root = document.DocumentElement;
+            if (root == null || root.Name != "CitationStyle") throw new FormatException("\"" + fileName + "\" is no citation style file.");
+
+            return new CitationStyle
+            {
+                Id = new Guid(root.GetAttribute("Id")),
+                Name = root.GetAttribute("Name"),
+                FileName = fileName
+            };
+        }
 
         public override string ToString()
         {
