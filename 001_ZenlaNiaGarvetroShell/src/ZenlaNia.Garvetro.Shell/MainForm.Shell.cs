@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
+
+namespace ZenlaNia.Garvetro.Shell
+{
+	/// <summary>The window of an open project: its menus and toolbars, the workspaces' tabs, the status bar.</summary>
+	public sealed partial class MainForm : ProjectShellForm
+	{
+		public MainForm()
+		{
+			InitializeComponent();
+		}
+
+		/// <summary>Gives the window the shell of its project (after <see cref="ProjectShell.RegisterAsyncMainForm"/>, before it is shown).</summary>
+		public void SetProjectShell(ProjectShell projectShell)
+		{
+			ProjectShell = projectShell;
+			Text = $"{projectShell.Project.Name} - {Application.ProductName}";
+			RefreshReferences();
+		}
+
+		/// <summary>Keeps the window's state in the Shell's settings.</summary>
+		public void SaveSettings()
+		{
+			Program.Settings?.Save();
+		}
+
+		void RefreshReferences()
+		{
+			referenceListView.BeginUpdate();
+			try
+			{
+				referenceListView.Items.Clear();
+				foreach (var reference in Project?.References ?? Enumerable.Empty<Reference>())
+					referenceListView.Items.Add(new ListViewItem(reference.ToString()) { Tag = reference });
+			}
+			finally
+			{
+				referenceListView.EndUpdate();
+			}
+			statusBar.Panels["NumberOfReferencesAll"].Text = $"{referenceListView.Items.Count} references";
+		}
+
+		protected override void PerformCommand(string key, ToolBase tool, ListToolItem listToolItem, object tag)
+		{
+			switch (key)
+			{
+				case "FileCloseProject":
+					ProjectShell?.Close();
+					return;
+
+				case "FileExit":
+					Program.ShowStartFormAfterLastProjectShellQuit = false;
+					foreach (var shell in Program.ProjectShells.ToArray()) shell.Close();
+					return;
+			}
+			base.PerformCommand(key, tool, listToolItem, tag);
+		}
+	}
+}

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using ZenlaNia.ApplicationInsights;
+
+namespace ZenlaNia.Garvetro.Shell
+{
+	/// <summary>
+	/// The settings of the desktop program itself (not the engine's): the groups that its windows read and write
+	/// (<see cref="Program.Settings"/>). They are kept as XML in the user's settings folder, loaded at the start and saved when
+	/// they change and at the end.
+	/// </summary>
+	[XmlRoot("ShellSettings")]
+	public class ShellSettings
+	{
+		/// <summary>%APPDATA%\Garvetro\Settings\Shell.xml.</summary>
+		public static string DefaultFilePath => Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Garvetro", "Settings", "Shell.xml");
+
+		[XmlIgnore]
+		public string FilePath { get; private set; }
+
+		public MainFormSettings MainForm { get; set; } = new MainFormSettings();
+		public BackupSettings Backup { get; set; } = new BackupSettings();
+		public ElectronicLocationsSettings ElectronicLocations { get; set; } = new ElectronicLocationsSettings();
+		public PreviewSettings Preview { get; set; } = new PreviewSettings();
+		public PublicationAssistantSettings PublicationAssistant { get; set; } = new PublicationAssistantSettings();
+		public WarningsSettings Warnings { get; set; } = new WarningsSettings();
+
+		static readonly XmlSerializer Serializer = new XmlSerializer(typeof(ShellSettings));
+
+		/// <summary>Reads the settings from the file; a missing or damaged file gives the defaults (a damaged one is logged).</summary>
+		public static ShellSettings Load(string filePath)
+		{
+			ShellSettings settings = null;
+			if (File.Exists(filePath))
+			{
+				try
+				{
+					using (var reader = XmlReader.Create(filePath))
+						settings = (ShellSettings)Serializer.Deserialize(reader);
+				}
+				catch (Exception e) when (e is InvalidOperationException || e is XmlException || e is IOException || e is UnauthorizedAccessException)
+				{
+					Telemetry.TrackException(e, SeverityLevel.Warning);
+				}
+			}
+			settings = settings ?? new ShellSettings();
+			settings.FilePath = filePath;
+			return settings;
+		}
+
+		/// <summary>Writes the settings to their file (through a temporary file, so a failed write leaves the old one).</summary>
+		public void Save()
+		{
+			if (string.IsNullOrEmpty(FilePath)) return;
+			try
+			{
+				Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
+				var temporaryPath = FilePath + ".tmp";
+				using (var writer = XmlWriter.Create(temporaryPath, new XmlWriterSettings { Indent = true }))
+					Serializer.Serialize(writer, this);
+				if (File.Exists(FilePath)) File.Delete(FilePath);
+				File.Move(temporaryPath, FilePath);
+			}
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+			{
+				Telemetry.TrackException(e, SeverityLevel.Warning);
+			}
+		}
+	}
+
+	public class MainFormSettings
+	{
+		public RightPaneTab ReferencesActiveRightPaneTab { get; set; } = RightPaneTab.Preview;
+		public RightPaneTab KnowledgeOrganizerActiveRightPaneTab { get; set; } = RightPaneTab.Preview;
+		public bool ScriptErrorsSuppressed { get; set; } = true;
+	}
+
+	public class BackupSettings
+	{
+		/// <summary>Whether a backup of a local project is made when its window closes.</summary>
+		public bool CreateBackup { get; set; } = true;
+
+		/// <summary>The folder of the backups; each project gets a subfolder.</summary>
+		public string FolderPath { get; set; } = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Backup");
+
+		/// <summary>How many backups of a project are kept; the oldest beyond are deleted.</summary>
+		public int NumberOfGenerations { get; set; } = 5;
+	}
+
+	public class ElectronicLocationsSettings
+	{
+		public bool RenameWithGarvetroShortTitle { get; set; }
+	}
+
+	public class PreviewSettings
+	{
+		public bool IsSidebarVisible { get; set; } = true;
+		public bool IsBitmapScalingActive { get; set; }
+	}
+
+	public class PublicationAssistantSettings
+	{
+		public Guid DefaultBibTeXTransformerId { get; set; }
+	}
+
+	public class WarningsSettings
+	{
+		/// <summary>Whether to warn when a project is put into a synchronized folder (Dropbox and the like).</summary>
+		public bool DropBox { get; set; } = true;
+	}
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ZenlaNia.Controls;
+
+namespace ZenlaNia.Garvetro.Shell
+{
+	/// <summary>
+	/// The window that shows while no project is open: the projects opened before (double-click opens one), opening a project
+	/// file, and quitting. It hides while a project window is open and comes back when the last one closes from its
+	/// "Close project" command.
+	/// </summary>
+	public partial class StartForm : FormBase
+	{
+		readonly ListBox _projectsListBox;
+		readonly ZenlaNia.Controls.Button _openButton;
+
+		public StartForm()
+		{
+			Text = Application.ProductName;
+			ClientSize = new Size(560, 380);
+			StartPosition = FormStartPosition.CenterScreen;
+			var heading = new ZenlaNia.Controls.Label { Text = "Recent projects", Location = new Point(12, 12), AutoSize = true };
+			_projectsListBox = new ListBox { Location = new Point(12, 36), Size = new Size(400, 332), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, IntegralHeight = false };
+			_projectsListBox.DoubleClick += (sender, e) => OpenSelectedProject();
+			_openButton = new ZenlaNia.Controls.Button { Text = "&Open project...", Location = new Point(424, 36), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+			_openButton.Click += (sender, e) => OpenProjectFile();
+			var quitButton = new ZenlaNia.Controls.Button { Text = "&Quit", Location = new Point(424, 340), Size = new Size(124, 28), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+			quitButton.Click += (sender, e) => Close();
+			Controls.AddRange(new Control[] { heading, _projectsListBox, _openButton, quitButton });
+		}
+
+		/// <summary>Opens a project (file path or server connection identifier) into its window.</summary>
+		public void OpenProject(string connectionString)
+		{
+			Program.OpenProject(this, connectionString);
+		}
+
+		/// <summary>Lists the projects opened before, newest first.</summary>
+		public void RefreshProjects(System.Collections.Generic.IEnumerable<string> connectionStrings)
+		{
+			_projectsListBox.BeginUpdate();
+			_projectsListBox.Items.Clear();
+			_projectsListBox.Items.AddRange(connectionStrings.Cast<object>().ToArray());
+			_projectsListBox.EndUpdate();
+		}
+
+		void OpenSelectedProject()
+		{
+			if (_projectsListBox.SelectedItem is string connectionString) OpenProject(connectionString);
+		}
+
+		void OpenProjectFile()
+		{
+			using (var dialog = new OpenFileDialog { Filter = "Garvetro projects (*.ctv6)|*.ctv6|All files (*.*)|*.*" })
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK) OpenProject(dialog.FileName);
+			}
+		}
+
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (Visible) ShowingProjects();
+		}
+
+		partial void ShowingProjects();
+	}
+}

@@ -1,0 +1,120 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Shell;
+using ZenlaNia.Garvetro.Shell.Backup;
+
+namespace Garvetro.Tests.Part001
+{
+	[Collection("Shell")]
+	public class ShellCoreTests
+	{
+		static string NewFolder()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			return folder;
+		}
+
+		[Fact]
+		public void ProjectOpensIntoItsWindowAndClosingTheLastWindowBringsBackTheStartForm()
+		{
+			Program.Settings = ShellSettings.Load(Path.Combine(NewFolder(), "Shell.xml"));
+			var project = new Project { Name = "Thesis" };
+
+			var shell = Program.CreateShell(project);
+			try
+			{
+				Assert.Same(shell, ProjectShell.GetShell(project));
+				Assert.Contains(shell, Program.ProjectShells);
+				Assert.Same(shell, shell.PrimaryMainForm.ProjectShell);
+				Assert.StartsWith("Thesis", shell.PrimaryMainForm.Text);
+
+				// A form opened from the project window belongs to the project and closes with it.
+				var dialog = new QuitGarvetroDialog(shell.PrimaryMainForm);
+				Assert.Same(shell, dialog.ProjectShell);
+				dialog.Show(shell.PrimaryMainForm);
+
+				Program.ShowStartFormAfterLastProjectShellQuit = true;
+				shell.Close();
+
+				Assert.True(dialog.IsDisposed);
+				Assert.True(project.IsDisposed);
+				Assert.Empty(Program.ProjectShells);
+				Assert.True(Program.StartForm.Visible);
+			}
+			finally
+			{
+				Program.ShowStartFormAfterLastProjectShellQuit = false;
+				Program.StartForm?.Close();
+			}
+		}
+
+		[Fact]
+		public void BackupZipsTheProjectFileAndKeepsTheNewestGenerations()
+		{
+			var folder = NewFolder();
+			var projectFile = Path.Combine(folder, "Thesis.ctv6");
+			File.WriteAllText(projectFile, "project data");
+			var backupFolder = Path.Combine(folder, "Backup");
+			var projectBackups = Directory.CreateDirectory(Path.Combine(backupFolder, "Thesis")).FullName;
+			File.WriteAllText(Path.Combine(projectBackups, "Thesis 2020-01-01 10-00-00.zip"), "");
+			File.WriteAllText(Path.Combine(projectBackups, "Thesis 2021-01-01 10-00-00.zip"), "");
+
+			var backup = new GarvetroBackup("Thesis", projectFile);
+			Assert.Equal(BackupWorkerErrorCodes.None, backup.Create(backupFolder, 2));
+
+			var left = Directory.GetFiles(projectBackups).Select(Path.GetFileName).OrderBy(name => name).ToArray();
+			Assert.Equal(new[] { "Thesis 2021-01-01 10-00-00.zip", Path.GetFileName(backup.BackupFilePath) }, left);
+			using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(backup.BackupFilePath))
+			using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry("Thesis.ctv6"))))
+				Assert.Equal("project data", reader.ReadToEnd());
+
+			Assert.Equal(BackupWorkerErrorCodes.ProjectFileNotFound, new GarvetroBackup("Gone", Path.Combine(folder, "gone.ctv6")).Create(backupFolder, 2));
+			Assert.Equal(BackupWorkerErrorCodes.InvalidPath, backup.Create("relative" + Path.DirectorySeparatorChar + "folder", 2));
+		}
+
+		[Fact]
+		public void UnusableBackupFolderAsksTheUserBeforeTheWindowCloses()
+		{
+			Program.Settings = ShellSettings.Load(Path.Combine(NewFolder(), "Shell.xml"));
+			var ask = Program.AskBackupFolder;
+			try
+			{
+				Program.Settings.Backup.FolderPath = NewFolder();
+				Program.AskBackupFolder = (form, message) => throw new InvalidOperationException("asked for a usable folder");
+				Assert.Equal(DialogResult.OK, Program.ValidateBackupOptions(null));
+
+				Program.Settings.Backup.FolderPath = "";
+				Program.AskBackupFolder = (form, message) => DialogResult.No;
+				Assert.Equal(DialogResult.Abort, Program.ValidateBackupOptions(null));
+				Program.AskBackupFolder = (form, message) => DialogResult.Cancel;
+				Assert.Equal(DialogResult.Cancel, Program.ValidateBackupOptions(null));
+			}
+			finally
+			{
+				Program.AskBackupFolder = ask;
+			}
+		}
+
+		[Fact]
+		public void ShellSettingsSurviveARestartAndADamagedFileGivesTheDefaults()
+		{
+			var file = Path.Combine(NewFolder(), "Settings", "Shell.xml");
+			var settings = ShellSettings.Load(file);
+			settings.Backup.NumberOfGenerations = 9;
+			settings.MainForm.KnowledgeOrganizerActiveRightPaneTab = RightPaneTab.QuickHelp;
+			settings.Save();
+
+			var loaded = ShellSettings.Load(file);
+			Assert.Equal(9, loaded.Backup.NumberOfGenerations);
+			Assert.Equal(RightPaneTab.QuickHelp, loaded.MainForm.KnowledgeOrganizerActiveRightPaneTab);
+
+			File.WriteAllText(file, "<ShellSettings><Backup>");
+			Assert.Equal(5, ShellSettings.Load(file).Backup.NumberOfGenerations);
+		}
+	}
+}
