@@ -127,6 +127,27 @@ namespace Garvetro.Tests.Picker
         }
 
         [Fact]
+        public void OptionsDialog_ShowsTheVersion_AndOkSavesTheSettings()
+        {
+            var before = PickerSettings.ShowImportMsgBox;
+            try
+            {
+                using (var dialog = new ZenlaNia.Garvetro.IEPicker.Dialogs.OptionsDialog())
+                {
+                    dialog.Show();
+                    Assert.EndsWith(" 2012.09.25", dialog.Controls.Find("versionLabel", true).Single().Text);
+                    ((System.Windows.Forms.CheckBox)dialog.Controls.Find("showImportMsgboxCheckBox", true).Single()).Checked = !before;
+                    ((System.Windows.Forms.Button)dialog.Controls.Find("okButton", true).Single()).PerformClick();
+                }
+                Assert.Equal(!before, PickerSettings.ShowImportMsgBox);
+            }
+            finally
+            {
+                PickerSettings.ShowImportMsgBox = before;
+            }
+        }
+
+        [Fact]
         public void PipeMessage_HasTheFixedWireSize()
         {
             var pipeData = typeof(TransformerData).Assembly.GetType("ZenlaNia.Garvetro.IEPicker.GarvetroBridge+GarvetroPickerPipeData");
