@@ -4,8 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
 using System.Text;
 using Jint;
 using Jint.Native;
@@ -213,24 +211,11 @@ namespace PickerHost
         public IEnumerable<Element> All(Node node) =>
             node.childNodes.OfType<Element>().SelectMany(element => new[] { element }.Concat(All(element)));
 
-        /// <summary>The user right-clicks an element: the page's onmousedown handler runs (its default member).</summary>
-        public void RightClick(Element element)
-        {
-            Window.CurrentEvent = new EventObj { button = 2, srcElement = element };
-            onmousedown?.GetType().GetMethods().First(method => method.GetCustomAttribute<DispIdAttribute>()?.Value == 0).Invoke(onmousedown, null);
-        }
-
         // No text is selected in the model.
         string mshtml.IHTMLSelectionObject.type => "None";
         object mshtml.IHTMLSelectionObject.createRange() => null;
 
         public void GetWindow(out IntPtr phwnd) { phwnd = IntPtr.Zero; }
-    }
-
-    public class EventObj : IHTMLEventObj
-    {
-        public int button { get; set; }
-        public IHTMLElement srcElement { get; set; }
     }
 
     public class NoFrames : FramesCollection
@@ -262,8 +247,7 @@ namespace PickerHost
 
         public object location => _document.location;
         public IHTMLDocument2 document => _document;
-        public IHTMLEventObj @event => CurrentEvent;
-        public IHTMLEventObj CurrentEvent;
+        public IHTMLEventObj @event => null;
         public ScriptObject Script { get; }
 
         /// <summary>The scripts run on this page, in order.</summary>
