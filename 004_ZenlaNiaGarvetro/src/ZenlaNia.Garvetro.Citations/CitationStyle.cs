@@ -1,0 +1,58 @@
+using System;
+using System.Xml;
+
+namespace ZenlaNia.Garvetro.Citations
+{
+    /// <summary>
+    /// How citations and the bibliography are formatted: one rule set each for citations in the
+    /// text, in footnotes and for the bibliography.
+    /// </summary>
+    public class CitationStyle
+    {
+        public CitationStyle()
+        {
+            BibliographyRuleSet = new BibliographyRuleSet();
+            InTextCitationRuleSet = new InTextCitationRuleSet();
+            FootnoteRuleSet = new FootnoteRuleSet();
+        }
+
+        public Guid Id { get; set; }
+
+        public string Name { get; set; }
+
+        /// <summary>
+        /// The style file; its name without extension goes into the names of formatted documents.
+        /// </summary>
+        public string FileName { get; set; }
+
+        public BibliographyRuleSet BibliographyRuleSet { get; private set; }
+
+        public InTextCitationRuleSet InTextCitationRuleSet { get; private set; }
+
+        public FootnoteRuleSet FootnoteRuleSet { get; private set; }
+
+        /// <summary>
+        /// Reads a style file: the root element CitationStyle with the attributes Id and Name, e.g.
+        /// &lt;CitationStyle Id="..." Name="Author Year"/&gt;.
+        /// </summary>
+        public static CitationStyle Load(string fileName)
+        {
+            var document = new XmlDocument();
+            document.Load(fileName);
+            var root = document.DocumentElement;
+            if (root == null || root.Name != "CitationStyle") throw new FormatException("\"" + fileName + "\" is no citation style file.");
+
+            return new CitationStyle
+            {
+                Id = new Guid(root.GetAttribute("Id")),
+                Name = root.GetAttribute("Name"),
+                FileName = fileName
+            };
+        }
+
+        public override string ToString()
+        {
+            return Name;
+        }
+    }
+}
