@@ -36,10 +36,6 @@ namespace SHDocVw
 
     public enum tagREADYSTATE
     {
-        READYSTATE_UNINITIALIZED = 0,
-        READYSTATE_LOADING = 1,
-        READYSTATE_LOADED = 2,
-        READYSTATE_INTERACTIVE = 3,
         READYSTATE_COMPLETE = 4
     }
 
@@ -53,16 +49,11 @@ namespace SHDocVw
     public enum OLECMDF
     {
         OLECMDF_SUPPORTED = 1,
-        OLECMDF_ENABLED = 2,
-        OLECMDF_LATCHED = 4,
-        OLECMDF_NINCHED = 8
+        OLECMDF_ENABLED = 2
     }
 
     public enum OLECMDEXECOPT
     {
-        OLECMDEXECOPT_DODEFAULT = 0,
-        OLECMDEXECOPT_PROMPTUSER = 1,
-        OLECMDEXECOPT_DONTPROMPTUSER = 2,
-        OLECMDEXECOPT_SHOWHELP = 3
+        OLECMDEXECOPT_DODEFAULT = 0
     }
 }
