@@ -17,6 +17,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Categories,
 		Groups,
 		Address,
+		PageRange,
 		EntityLinks
 	}
 
@@ -29,6 +30,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor KnowledgeItemType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.KnowledgeItemType, e => e.KnowledgeItemType, (e, v) => e.KnowledgeItemType = (KnowledgeItemType)v);
 		public static readonly KnowledgeItemPropertyDescriptor QuotationType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationType, e => e.QuotationType, (e, v) => e.QuotationType = (QuotationType)v);
 		public static readonly KnowledgeItemPropertyDescriptor CoreStatementUpdateType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.CoreStatementUpdateType, e => e.CoreStatementUpdateType, (e, v) => e.CoreStatementUpdateType = (UpdateType)v);
+		public static readonly KnowledgeItemPropertyDescriptor PageRange = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.PageRange, e => e.PageRange, (e, v) => e.PageRange = v as PageRange ?? Garvetro.PageRange.Empty.Update(v?.ToString()));
 		public static readonly KnowledgeItemPropertyDescriptor Address = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Address, e => e.Address, (e, v) => e.Address = v as LinkedResource ?? (LinkedResource)(v as string));
 		public static readonly KnowledgeItemPropertyDescriptor Reference = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Reference, e => e.Reference, null);
 		public static readonly KnowledgeItemPropertyDescriptor Keywords = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Keywords, e => e.Keywords.ToList(), null);

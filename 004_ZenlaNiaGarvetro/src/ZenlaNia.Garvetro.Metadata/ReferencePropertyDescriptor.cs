@@ -74,6 +74,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Quotations,
 		Rating,
 		ReferenceType,
+		SequenceNumber,
 		SeriesTitle,
 		ShortTitle,
 		ShortTitleUpdateType,
@@ -143,7 +144,6 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor OriginalCheckedBy = new ReferencePropertyDescriptor(ReferencePropertyId.OriginalCheckedBy, e => e._valueData.OriginalCheckedBy, (e, v) => e.OriginalCheckedBy = (string)v, d => d.OriginalCheckedBy, (d, v) => d.OriginalCheckedBy = v);
 		public static readonly ReferencePropertyDescriptor OriginalPublication = new ReferencePropertyDescriptor(ReferencePropertyId.OriginalPublication, e => e._valueData.OriginalPublication, (e, v) => e.OriginalPublication = (string)v, d => d.OriginalPublication, (d, v) => d.OriginalPublication = v);
 		public static readonly ReferencePropertyDescriptor PageCount = new ReferencePropertyDescriptor(ReferencePropertyId.PageCount, e => e._valueData.PageCount, (e, v) => e.PageCount = (string)v, d => d.PageCount, (d, v) => d.PageCount = v);
-		public static readonly ReferencePropertyDescriptor PageRange = new ReferencePropertyDescriptor(ReferencePropertyId.PageRange, e => e._valueData.PageRangeText, null, d => d.PageRangeText, (d, v) => d.PageRangeText = v);
 		public static readonly ReferencePropertyDescriptor ParallelTitle = new ReferencePropertyDescriptor(ReferencePropertyId.ParallelTitle, e => e._valueData.ParallelTitle, (e, v) => e.ParallelTitle = (string)v, d => d.ParallelTitle, (d, v) => d.ParallelTitle = v);
 		public static readonly ReferencePropertyDescriptor PlaceOfPublication = new ReferencePropertyDescriptor(ReferencePropertyId.PlaceOfPublication, e => e._valueData.PlaceOfPublication, (e, v) => e.PlaceOfPublication = (string)v, d => d.PlaceOfPublication, (d, v) => d.PlaceOfPublication = v);
 		public static readonly ReferencePropertyDescriptor PmcId = new ReferencePropertyDescriptor(ReferencePropertyId.PmcId, e => e._valueData.PmcId, (e, v) => e.PmcId = (string)v, d => d.PmcId, (d, v) => d.PmcId = v);
@@ -186,6 +186,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor SeriesTitle = new ReferencePropertyDescriptor(ReferencePropertyId.SeriesTitle, e => e.SeriesTitle, (e, v) => e.SeriesTitle = (SeriesTitle)v);
 		public static readonly ReferencePropertyDescriptor ParentReference = new ReferencePropertyDescriptor(ReferencePropertyId.ParentReference, e => e.ParentReference, (e, v) => e.ParentReference = (Reference)v);
 		public static readonly ReferencePropertyDescriptor ReferenceType = new ReferencePropertyDescriptor(ReferencePropertyId.ReferenceType, e => e.ReferenceType, (e, v) => e.ReferenceType = (ReferenceType)v);
+		public static readonly ReferencePropertyDescriptor PageRange = new ReferencePropertyDescriptor(ReferencePropertyId.PageRange, e => e.PageRange, (e, v) => e.PageRange = v as PageRange ?? Garvetro.PageRange.Empty.Update(v?.ToString()));
+		public static readonly ReferencePropertyDescriptor SequenceNumber = new ReferencePropertyDescriptor(ReferencePropertyId.SequenceNumber, e => e.SequenceNumber, null);
 		public static readonly ReferencePropertyDescriptor ShortTitle = new ReferencePropertyDescriptor(ReferencePropertyId.ShortTitle, e => e.ShortTitle, null);
 		public static readonly ReferencePropertyDescriptor ShortTitleUpdateType = new ReferencePropertyDescriptor(ReferencePropertyId.ShortTitleUpdateType, e => e.ShortTitleUpdateType, (e, v) => e.ShortTitleUpdateType = (UpdateType)v);
 		public static readonly ReferencePropertyDescriptor HasLabel1 = new ReferencePropertyDescriptor(ReferencePropertyId.HasLabel1, e => e.HasLabel1, (e, v) => e.HasLabel1 = (bool)v);

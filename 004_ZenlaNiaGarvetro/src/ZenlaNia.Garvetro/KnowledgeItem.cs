@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A knowledge item (quotation, idea, comment...), usually of a reference.</summary>
 	[DataContract]
-	public sealed partial class KnowledgeItem : GarvetroEntity, IHasLinkedResource, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
+	public sealed partial class KnowledgeItem : GarvetroEntity, IHasLinkedResource, IHasPageRange, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
 	{
 		internal KnowledgeItemData _valueData;
 
@@ -137,6 +137,23 @@ namespace ZenlaNia.Garvetro
 
 		public NotificationCollection<Category> Categories => _categories;
 
+		/// <summary>The pages of the reference the knowledge item is about.</summary>
+		public PageRange PageRange
+		{
+			get => _valueData.PageRange;
+			set
+			{
+				value = value ?? PageRange.Empty;
+				if (value == _valueData.PageRange) return;
+				var oldValue = _valueData.PageRange;
+				_valueData.PageRange = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.PageRange, oldValue);
+			}
+		}
+
+		/// <summary>Pages of a knowledge item follow the numbering of its reference.</summary>
+		public bool UseNumberingTypeOfParentDocument => _reference != null;
+
 		/// <summary>The file or web address of a file knowledge item.</summary>
 		public LinkedResource Address
 		{
@@ -249,6 +266,7 @@ namespace ZenlaNia.Garvetro
 		public string Text = string.Empty;
 		public string ImageDescription = string.Empty;
 		public string Notes = string.Empty;
+		public PageRange PageRange = PageRange.Empty;
 		public KnowledgeItemType KnowledgeItemType;
 		public QuotationType QuotationType;
 		public UpdateType CoreStatementUpdateType;

@@ -169,6 +169,7 @@ namespace ZenlaNia.Garvetro
 			switch (entity)
 			{
 				case Reference reference:
+					reference.AssignSequenceNumber();
 					AllKnowledgeItems.AddRange(reference.Quotations.Where(item => !AllKnowledgeItems.Contains(item)).ToList());
 					AllLocations.AddRange(reference.Locations.Where(location => !AllLocations.Contains(location)).ToList());
 					break;

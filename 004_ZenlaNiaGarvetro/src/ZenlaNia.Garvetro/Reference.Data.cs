@@ -11,7 +11,7 @@ namespace ZenlaNia.Garvetro
 	/// The fields, constructors and the properties and methods of <see cref="Reference"/> that Reference.cs and
 	/// Reference.2.cs (slices of the same class) do not hold.
 	/// </summary>
-	public sealed partial class Reference : GarvetroEntity, INotifyPropertyChanged<Reference>, IResortAfterItemChange<Reference>
+	public sealed partial class Reference : GarvetroEntity, INotifyPropertyChanged<Reference>, IResortAfterItemChange<Reference>, IHasPageRange
 	{
 		#region Fields
 
@@ -452,6 +452,26 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>The pages the reference covers (a contribution in its book, an article in its journal).</summary>
+		public PageRange PageRange
+		{
+			get => _valueData.PageRange;
+			set
+			{
+				value = value ?? PageRange.Empty;
+				if (value == _valueData.PageRange) return;
+				var oldValue = _valueData.PageRange;
+				_valueData.PageRange = value;
+				OnPropertyChanged(ReferencePropertyDescriptor.PageRange, oldValue);
+			}
+		}
+
+		/// <summary>A contribution cites its pages in the numbering of the book that holds it.</summary>
+		public bool UseNumberingTypeOfParentDocument => _parentReference != null;
+
+		/// <summary>The reference's number in its project (1, 2, ...), used in placeholders ("#12").</summary>
+		public int SequenceNumber => _valueData.SequenceNumber;
+
 		public ReferenceType ReferenceType
 		{
 			get => _referenceType;
@@ -612,6 +632,9 @@ namespace ZenlaNia.Garvetro
 				}
 			}
 
+			if (!omit.Contains(ReferencePropertyId.PageRange) && reference._valueData.PageRange != PageRange.Empty && (overrideData || _valueData.PageRange == PageRange.Empty))
+				PageRange = reference._valueData.PageRange;
+
 			if (!omit.Contains(ReferencePropertyId.Isbn) && !string.IsNullOrEmpty(reference._valueData.Isbn) && (overrideData || string.IsNullOrEmpty(_valueData.Isbn)))
 				Isbn = new Isbn(reference._valueData.Isbn);
 
@@ -679,6 +702,48 @@ namespace ZenlaNia.Garvetro
 				case PersonRole.OthersInvolved: return ReferencePropertyId.OthersInvolved;
 				default: return ReferencePropertyId.Translators;
 			}
+		}
+
+		/// <summary>
+		/// The placeholder text for a publication: {"prefix" ShortTitle #SequenceNumber[D|I|S|C]: pages /switches "suffix"}, the form
+		/// that the placeholder scanner reads back.
+		/// </summary>
+		public string GetPlaceholder(Citations.PlaceholderParameters parameters)
+		{
+			var builder = new System.Text.StringBuilder("{");
+			if (!string.IsNullOrEmpty(parameters?.Prefix)) builder.Append('"').Append(parameters.Prefix.Replace("\"", "\\\"")).Append("\" ");
+			builder.Append(ShortTitle.Replace("{", "(").Replace("}", ")")).Append(" #").Append(SequenceNumber);
+			switch (parameters?.QuotationType)
+			{
+				case QuotationType.DirectQuotation: builder.Append('D'); break;
+				case QuotationType.IndirectQuotation: builder.Append('I'); break;
+				case QuotationType.Summary: builder.Append('S'); break;
+				case QuotationType.Comment: builder.Append('C'); break;
+			}
+			if (parameters != null)
+			{
+				if (parameters.PageRange != null && parameters.PageRange != PageRange.Empty) builder.Append(": ").Append(parameters.PageRange.OriginalString);
+				switch (parameters.RuleSetOverride)
+				{
+					case Citations.RuleSetOverride.Bibcit: builder.Append(" /bibcit"); break;
+					case Citations.RuleSetOverride.Textcit: builder.Append(" /textcit"); break;
+					case Citations.RuleSetOverride.Footcit: builder.Append(" /footcit"); break;
+				}
+				if (parameters.PersonOnly) builder.Append(" /persononly");
+				if (parameters.YearOnly) builder.Append(" /yearonly");
+				if (parameters.NoPar) builder.Append(" /nopar");
+				if (parameters.NoBib) builder.Append(" /nobib");
+				if (parameters.BibOnly) builder.Append(" /bibonly");
+				if (!string.IsNullOrEmpty(parameters.Suffix)) builder.Append(" \"").Append(parameters.Suffix.Replace("\"", "\\\"")).Append('"');
+			}
+			return builder.Append('}').ToString();
+		}
+
+		/// <summary>Gives the reference the next free sequence number of its project (when it joins it without one).</summary>
+		internal void AssignSequenceNumber()
+		{
+			if (_valueData.SequenceNumber > 0 && !Project.References.Any(other => !ReferenceEquals(other, this) && other._valueData.SequenceNumber == _valueData.SequenceNumber)) return;
+			_valueData.SequenceNumber = Project.References.Where(other => !ReferenceEquals(other, this)).Select(other => other._valueData.SequenceNumber).DefaultIfEmpty(0).Max() + 1;
 		}
 
 		public void SetValue(ReferencePropertyId propertyId, object value)
@@ -848,7 +913,6 @@ namespace ZenlaNia.Garvetro
 		public string OriginalCheckedBy = string.Empty;
 		public string OriginalPublication = string.Empty;
 		public string PageCount = string.Empty;
-		public string PageRangeText = string.Empty;
 		public string ParallelTitle = string.Empty;
 		public string PlaceOfPublication = string.Empty;
 		public string PmcId = string.Empty;
@@ -875,6 +939,8 @@ namespace ZenlaNia.Garvetro
 		public string Volume = string.Empty;
 		public string Year = string.Empty;
 		public string Isbn = string.Empty;
+		public PageRange PageRange = PageRange.Empty;
+		public int SequenceNumber;
 		/// <summary>Null while the automatic short title is still to be built.</summary>
 		public string ShortTitle;
 		public UpdateType ShortTitleUpdateType;

@@ -192,6 +192,27 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void ReferencesAreNumberedAndWrittenAsPlaceholders()
+		{
+			using (var project = new Project())
+			{
+				var first = NewBook(project, "Zauberberg", "Mann");
+				var second = NewBook(project, "Abendland", "Adorno");
+				Assert.Equal(new[] { 1, 2 }, new[] { first.SequenceNumber, second.SequenceNumber });
+				Assert.Equal(new[] { second, first }, project.References.OrderBy(r => r, ReferenceComparer.AuthorYearTitle));
+
+				var parameters = new ZenlaNia.Garvetro.Citations.PlaceholderParameters
+				{
+					Prefix = "see",
+					PageRange = PageRange.Empty.Update("12-14"),
+					QuotationType = QuotationType.DirectQuotation,
+					NoBib = true
+				};
+				Assert.Equal("{\"see\" Mann – Zauberberg #1D: 12-14 /nobib}", first.GetPlaceholder(parameters));
+			}
+		}
+
+		[Fact]
 		public void CategoriesFormAHierarchyAndLeaveReferencesWhenRemoved()
 		{
 			using (var project = new Project())
