@@ -37,6 +37,12 @@ namespace ZenlaNia.Garvetro
 
 	public sealed partial class Project
 	{
+		/// <summary>The project's user named by <paramref name="contactKey"/>.</summary>
+		public ContactInfo GetContact(string contactKey) => string.IsNullOrEmpty(contactKey) ? null : new ContactInfo(contactKey);
+
+		/// <summary>The user of this computer.</summary>
+		string ResolveCurrentUserContactKey() => ContactInfo.BuildKey(System.Environment.UserName, ContactInfoType.Desktop);
+
 		/// <summary>The entity of this project with the given id, whatever its type; null if there is none.</summary>
 		public GarvetroEntity FindId(Guid id)
 		{

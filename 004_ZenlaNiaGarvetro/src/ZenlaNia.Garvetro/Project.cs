@@ -22,12 +22,13 @@ namespace ZenlaNia.Garvetro
 		#region Constructors
 
 		/// <summary>A volatile project: it lives in memory only (imports, conversions, tests).</summary>
-		public Project()
+		public Project() : this(ProjectType.Volatile) { }
+
+		Project(ProjectType projectType)
 		{
-			ProjectType = ProjectType.Volatile;
+			ProjectType = projectType;
 			Key = Guid.NewGuid().ToString();
 			Name = string.Empty;
-			CurrentUserContactKey = ContactInfo.BuildKey(System.Environment.UserName, ContactInfoType.Desktop);
 			_persistenceManager = new PersistenceManager(this);
 
 			References = new ProjectEntityCollection<Reference>(this);
@@ -42,6 +43,8 @@ namespace ZenlaNia.Garvetro
 			Libraries = new KeyedProjectEntityCollection<Library>(this);
 			Groups = new KeyedProjectEntityCollection<Group>(this);
 			_categories = new CategoryHierarchyCollection(this);
+			AllKnowledgeItemsFiltered = new ZenlaNia.Collections.NotificationCollection<KnowledgeItem>(false, false, false, false);
+			AllKnowledgeItems.CollectionChanged += AllKnowledgeItems_CollectionChanged;
 			BibTeXKeyAssistant = new BibTeXKeyAssistant(this);
 			CitationKeyAssistant = new CitationKeyAssistant(this);
 		}
@@ -52,8 +55,8 @@ namespace ZenlaNia.Garvetro
 
 		public string Name { get; set; }
 
-		/// <summary>Identifies the project (its database) among all projects.</summary>
-		public string Key { get; }
+		/// <summary>Identifies the project (its database) among all projects; the loader sets the stored one.</summary>
+		public string Key { get; internal set; }
 
 		public ProjectType ProjectType { get; }
 
@@ -65,7 +68,13 @@ namespace ZenlaNia.Garvetro
 		public bool IsDisposed => _isDisposed;
 
 		/// <summary>The key (see <see cref="ContactInfo.BuildKey"/>) of the user working with the project.</summary>
-		public string CurrentUserContactKey { get; internal set; }
+		public string CurrentUserContactKey
+		{
+			get => _currentUserContactKey ?? (_currentUserContactKey = ResolveCurrentUserContactKey());
+			internal set => _currentUserContactKey = value;
+		}
+
+		string _currentUserContactKey;
 
 		public ProjectEntityCollection<Reference> References { get; }
 
@@ -77,6 +86,9 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The annotations of all locations.</summary>
 		public ProjectEntityCollection<Annotation> AllAnnotations { get; }
+
+		/// <summary>The knowledge items that the user works with: all but those that mirror a text of their reference (abstract...).</summary>
+		public ZenlaNia.Collections.NotificationCollection<KnowledgeItem> AllKnowledgeItemsFiltered { get; }
 
 		public KeyedProjectEntityCollection<Person> Persons { get; }
 
@@ -120,8 +132,6 @@ namespace ZenlaNia.Garvetro
 
 		#region Methods
 
-		/// <summary>The project's user named by <paramref name="contactKey"/>.</summary>
-		public ContactInfo GetContact(string contactKey) => string.IsNullOrEmpty(contactKey) ? null : new ContactInfo(contactKey);
 
 		public void Dispose()
 		{
@@ -130,6 +140,34 @@ namespace ZenlaNia.Garvetro
 			foreach (var reference in References) reference.ReleaseEvents();
 			Disposed?.Invoke(this, EventArgs.Empty);
 			Disposed = null;
+		}
+
+		/// <summary>The addresses held by entities of the given types (Location, KnowledgeItem: their addresses; Reference: their covers).</summary>
+		public IEnumerable<LinkedResource> GetLinkedResources(params Type[] entityTypes)
+		{
+			var types = new HashSet<Type>(entityTypes);
+			var resources = Enumerable.Empty<LinkedResource>();
+			if (types.Contains(typeof(Location))) resources = resources.Concat(AllLocations.Select(location => location.Address));
+			if (types.Contains(typeof(KnowledgeItem))) resources = resources.Concat(AllKnowledgeItems.Select(item => item.Address));
+			if (types.Contains(typeof(Reference))) resources = resources.Concat(References.Select(reference => (LinkedResource)reference.CoverPath));
+			return resources.Where(resource => !LinkedResource.IsNullOrEmpty(resource)).ToList();
+		}
+
+		void AllKnowledgeItems_CollectionChanged(object sender, ZenlaNia.Collections.CollectionChangedEventArgs<KnowledgeItem> e)
+		{
+			switch (e.ChangeType)
+			{
+				case ZenlaNia.Collections.CollectionChangeType.Add:
+					AllKnowledgeItemsFiltered.AddRange(e.Records.Select(record => record.Item).Where(item => item._valueData.MirrorsReferencePropertyId == null));
+					break;
+				case ZenlaNia.Collections.CollectionChangeType.Remove:
+				case ZenlaNia.Collections.CollectionChangeType.CollectionCleared:
+					AllKnowledgeItemsFiltered.RemoveRange(e.Records.Select(record => record.Item));
+					break;
+				case ZenlaNia.Collections.CollectionChangeType.Refresh:
+					AllKnowledgeItemsFiltered.InitializeBulk(AllKnowledgeItems.Where(item => item._valueData.MirrorsReferencePropertyId == null));
+					break;
+			}
 		}
 
 		/// <summary>Adds a keyed entity to its project collection (when it is first used by another entity).</summary>
