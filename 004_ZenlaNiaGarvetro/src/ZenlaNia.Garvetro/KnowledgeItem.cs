@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A knowledge item (quotation, idea, comment...), usually of a reference.</summary>
 	[DataContract]
-	public sealed partial class KnowledgeItem : GarvetroEntity, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
+	public sealed partial class KnowledgeItem : GarvetroEntity, IHasLinkedResource, IHasPageRange, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
 	{
 		internal KnowledgeItemData _valueData;
 
@@ -37,6 +37,7 @@ namespace ZenlaNia.Garvetro
 		{
 			_valueData = template._valueData.Clone();
 			BeginInitialize();
+			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
@@ -136,6 +137,36 @@ namespace ZenlaNia.Garvetro
 
 		public NotificationCollection<Category> Categories => _categories;
 
+		/// <summary>The pages of the reference the knowledge item is about.</summary>
+		public PageRange PageRange
+		{
+			get => _valueData.PageRange;
+			set
+			{
+				value = value ?? PageRange.Empty;
+				if (value == _valueData.PageRange) return;
+				var oldValue = _valueData.PageRange;
+				_valueData.PageRange = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.PageRange, oldValue);
+			}
+		}
+
+		/// <summary>Pages of a knowledge item follow the numbering of its reference.</summary>
+		public bool UseNumberingTypeOfParentDocument => _reference != null;
+
+		/// <summary>The file or web address of a file knowledge item.</summary>
+		public LinkedResource Address
+		{
+			get => _valueData.Address;
+			set
+			{
+				if (_valueData.Address == value) return;
+				var oldValue = _valueData.Address;
+				_valueData.Address = value;
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Address, oldValue);
+			}
+		}
+
 		public KnowledgeItemType KnowledgeItemType
 		{
 			get => _valueData.KnowledgeItemType;
@@ -185,7 +216,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is KnowledgeItem other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(KnowledgeItemPropertyId propertyId) => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);
@@ -235,9 +266,12 @@ namespace ZenlaNia.Garvetro
 		public string Text = string.Empty;
 		public string ImageDescription = string.Empty;
 		public string Notes = string.Empty;
+		public PageRange PageRange = PageRange.Empty;
 		public KnowledgeItemType KnowledgeItemType;
 		public QuotationType QuotationType;
 		public UpdateType CoreStatementUpdateType;
+		public LinkedResource Address;
+		public ReferencePropertyId? MirrorsReferencePropertyId;
 
 		public KnowledgeItemData Clone() => (KnowledgeItemData)MemberwiseClone();
 	}

@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>Where a reference can be found: a library (with call number) or an electronic address.</summary>
 	[DataContract]
-	public sealed partial class Location : GarvetroEntity, IComparable, IComparable<Location>, INotifyPropertyChanged<Location>, IResortAfterItemChange<Location>
+	public sealed partial class Location : GarvetroEntity, IHasLinkedResource, IComparable, IComparable<Location>, INotifyPropertyChanged<Location>, IResortAfterItemChange<Location>
 	{
 		internal LocationData _valueData;
 
@@ -37,6 +37,7 @@ namespace ZenlaNia.Garvetro
 		{
 			_valueData = template._valueData.Clone();
 			_annotations = new LocationAnnotationCollection(this);
+			_library = template._library == null ? null : (Library)ClonePool.Instance.Clone(template._library, project, options, true);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
 
@@ -145,7 +146,7 @@ namespace ZenlaNia.Garvetro
 		int IComparable.CompareTo(object obj)
 		{
 			if (obj is Location other) return CompareTo(other);
-			return GetEntityCompareValue(this).CompareTo(GetEntityCompareValue(obj as GarvetroEntity));
+			return CompareToOtherEntity(obj);
 		}
 
 		public object GetValue(LocationPropertyId propertyId) => LocationPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);

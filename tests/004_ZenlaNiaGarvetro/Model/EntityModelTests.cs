@@ -140,6 +140,38 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void CopiesOfAReferenceShareKeyedEntitiesAndCopyTheirSubEntities()
+		{
+			using (var project = new Project())
+			using (var other = new Project())
+			{
+				var reference = NewBook(project, "Title", "Author");
+				reference.Keywords.Add(new Keyword(project, "Topic"));
+				reference.Locations.Add(new Location(reference, LocationType.Library, string.Empty, "B 7") { Library = new Library(project, "City Library") });
+				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Claim" });
+
+				ClonePool.Reset();
+				var copy = reference.Clone(project, new GarvetroEntityCloneOptions { MatchById = false });
+				project.References.Add(copy);
+				Assert.NotEqual(reference.Id, copy.Id);
+				Assert.Same(reference.Authors[0], copy.Authors[0]);
+				Assert.Same(reference.Locations[0].Library, copy.Locations[0].Library);
+				Assert.NotSame(reference.Quotations[0], copy.Quotations[0]);
+				Assert.Equal(2, project.AllKnowledgeItems.Count);
+				Assert.Equal(2, project.AllLocations.Count);
+
+				ClonePool.Reset();
+				var moved = reference.Clone(other, GarvetroEntityCloneOptions.RetainOriginalId);
+				other.References.Add(moved);
+				Assert.Equal(reference.Id, moved.Id);
+				Assert.Same(other, moved.Authors[0].Project);
+				Assert.Equal("City Library", other.Libraries.Single().Name);
+				Assert.Equal("Claim", other.AllKnowledgeItems.Single().CoreStatement);
+				Assert.Single(project.Persons);
+			}
+		}
+
+		[Fact]
 		public void KeysAreBuiltFromNameAndYearAndMadeUnique()
 		{
 			using (var project = new Project())
@@ -156,6 +188,27 @@ namespace Garvetro.Tests.Model
 				Assert.Equal("Muller 1924", project.CitationKeyAssistant.GenerateKey(second));
 				Assert.False(project.BibTeXKeyAssistant.CanGenerateKey(anonymous));
 				Assert.Equal(string.Empty, project.BibTeXKeyAssistant.GenerateKey(anonymous, true));
+			}
+		}
+
+		[Fact]
+		public void ReferencesAreNumberedAndWrittenAsPlaceholders()
+		{
+			using (var project = new Project())
+			{
+				var first = NewBook(project, "Zauberberg", "Mann");
+				var second = NewBook(project, "Abendland", "Adorno");
+				Assert.Equal(new[] { 1, 2 }, new[] { first.SequenceNumber, second.SequenceNumber });
+				Assert.Equal(new[] { second, first }, project.References.OrderBy(r => r, ReferenceComparer.AuthorYearTitle));
+
+				var parameters = new ZenlaNia.Garvetro.Citations.PlaceholderParameters
+				{
+					Prefix = "see",
+					PageRange = PageRange.Empty.Update("12-14"),
+					QuotationType = QuotationType.DirectQuotation,
+					NoBib = true
+				};
+				Assert.Equal("{\"see\" Mann – Zauberberg #1D: 12-14 /nobib}", first.GetPlaceholder(parameters));
 			}
 		}
 
