@@ -222,7 +222,8 @@ namespace ZenlaNia.Garvetro.DataExchange
         #region Methods
 
 
-        public abstract Task<IEnumerable<Reference>> ImportAsync(CancellationToken cancellationToken = default, IProgress<System.Threading.Tasks.PercentageAndTextProgressInfo> progress = null);
+        public virtual Task<IEnumerable<Reference>> ImportAsync(CancellationToken cancellationToken = default, IProgress<System.Threading.Tasks.PercentageAndTextProgressInfo> progress = null) => Task.Run(() => { ImportAll(); return References.AsEnumerable(); }, cancellationToken);
+        public abstract void ImportAll();
         /// <summary>
         /// Cancels an ongoing import.
         /// </summary>

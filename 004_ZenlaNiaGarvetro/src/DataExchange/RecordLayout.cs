@@ -161,6 +161,10 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		#region Constructors
 
+		public RecordLayout()
+			{
+			}
+
 		public RecordLayout(Transformer transformer)
 			{
 			Transformer = transformer;

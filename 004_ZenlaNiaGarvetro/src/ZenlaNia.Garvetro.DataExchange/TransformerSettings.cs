@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Xml;
 
 namespace ZenlaNia.Garvetro.DataExchange
@@ -89,6 +90,16 @@ namespace ZenlaNia.Garvetro.DataExchange
 		/// For tabular files: the first line names the columns and is no record.
 		/// </summary>
 		public bool FirstLineIsHeader { get; set; }
+
+		/// <summary>
+		/// The file dialog filter of the files this import reads, per two-letter language.
+		/// </summary>
+		public Dictionary<string, string> SupportedFileTypeStrings { get; } = new Dictionary<string, string>();
+
+		public void AddSupportedFileTypeString(string fileDialogFilter, string language)
+		{
+			SupportedFileTypeStrings[language] = fileDialogFilter;
+		}
 
 		internal void Save(XmlWriterSafe writer)
 		{
