@@ -75,5 +75,28 @@ namespace Garvetro.Tests.DataExchange
 			Assert.Equal(ImportReferenceType.JournalArticle, reloaded.Mapping.ReferenceTypeMapping.FieldList[1].ReferenceTypeId);
 			Assert.Equal("^https?://doi.org/", reloaded.Mapping.FieldMappingCollection.DefaultFieldMapping.FieldList.Last().Substitutions.Single().Pattern);
 		}
+
+		[Fact]
+		public async Task MarcSubfieldsRolesAndControlFieldDecideFieldsAndType()
+		{
+			var transformer = FetcherTests.LoadTransformer(
+				"<RecordLayout><Format>Usmarc</Format><Encoding>65001</Encoding><RecordTagLayout>^\\d\\d\\d </RecordTagLayout>" +
+				"<RecordDelimiter>^$</RecordDelimiter><SubfieldDelimiter>\\$</SubfieldDelimiter></RecordLayout>" +
+				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping referenceType=\"Book\">" +
+				"<Field type=\"Title\" tag=\"245\" tagAddition=\"a\"/><Field type=\"Author\" tag=\"100\" tagAddition=\"a\"/><Field type=\"Author\" tag=\"700\" tagAddition=\"a\"/>" +
+				"</FieldMapping></FieldMappingTable><PersonRoleMappings><PersonRoleMapping type=\"Editor\" pattern=\"editor|hrsg\"/></PersonRoleMappings></Mapping><FileImportSettings/>");
+			var marc = "007 aj canzn\r\n100 1 $aHerbert, Frank$eauthor\r\n245 10$aDune$bnovel\r\n700 1 $aLem, Stanisław$eeditor\r\n";
+
+			using(var importer = new Importer(new FetcherFactory().Create(transformer, new FileImportDataExchangeProperty { Content = marc }), null))
+			{
+				Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+				var reference = importer.References.Single();
+
+				Assert.Same(ReferenceType.Map, reference.ReferenceType);
+				Assert.Equal("Dune", reference.Title);
+				Assert.Equal("Herbert", reference.Authors.Single().LastName);
+				Assert.Equal("Lem", reference.Editors.Single().LastName);
+			}
+		}
 	}
 }
