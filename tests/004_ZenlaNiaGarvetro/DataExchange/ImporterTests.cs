@@ -98,5 +98,45 @@ namespace Garvetro.Tests.DataExchange
 				Assert.Equal("Lem", reference.Editors.Single().LastName);
 			}
 		}
+
+		[Fact]
+		public async Task ExcelSheetRowsBecomeReferencesWithoutExcel()
+		{
+			var transformer = FetcherTests.LoadTransformer(
+				"<RecordLayout><Format>Excel</Format><RecordTagLayout>^£\\d+:</RecordTagLayout></RecordLayout>" +
+				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping referenceType=\"Book\">" +
+				"<Field type=\"Title\" tag=\"£0:\"/><Field type=\"Author\" tag=\"£1:\"/></FieldMapping></FieldMappingTable></Mapping>" +
+				"<FileImportSettings><FirstLineIsHeader>true</FirstLineIsHeader></FileImportSettings>");
+			var workbook = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".xlsx");
+			using(var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(System.IO.File.Create(workbook)))
+			{
+				void Add(string name, string xml)
+				{
+					zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(name));
+					var bytes = System.Text.Encoding.UTF8.GetBytes(xml);
+					zip.Write(bytes, 0, bytes.Length);
+				}
+				Add("xl/workbook.xml", "<workbook xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Notes\" r:id=\"rId1\"/><sheet name=\"Books\" r:id=\"rId2\"/></sheets></workbook>");
+				Add("xl/_rels/workbook.xml.rels", "<Relationships><Relationship Id=\"rId1\" Target=\"worksheets/sheet1.xml\"/><Relationship Id=\"rId2\" Target=\"worksheets/sheet2.xml\"/></Relationships>");
+				Add("xl/sharedStrings.xml", "<sst><si><t>Title</t></si><si><t>Author</t></si><si><t>Dune</t></si><si><t>Herbert, Frank</t></si></sst>");
+				Add("xl/worksheets/sheet1.xml", "<worksheet><sheetData/></worksheet>");
+				Add("xl/worksheets/sheet2.xml", "<worksheet><sheetData><row r=\"1\"><c r=\"A1\" t=\"s\"><v>0</v></c><c r=\"B1\" t=\"s\"><v>1</v></c></row>" +
+					"<row r=\"2\"><c r=\"A2\" t=\"s\"><v>2</v></c><c r=\"B2\" t=\"s\"><v>3</v></c></row></sheetData></worksheet>");
+			}
+			try
+			{
+				var property = new FileImportDataExchangeProperty { FileName = workbook, Args = new object[] { "Books" } };
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+					Assert.Equal("Dune", importer.References[0].Title);
+					Assert.Equal("Herbert", importer.References[0].Authors.Single().LastName);
+				}
+			}
+			finally
+			{
+				System.IO.File.Delete(workbook);
+			}
+		}
 	}
 }
