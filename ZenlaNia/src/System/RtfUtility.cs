@@ -1,4 +1,7 @@
 using System.Globalization;
+using System.IO;
+using Aspose.Words;
+using Aspose.Words.Saving;
 using System.Text;
 using NUglify;
 using NUglify.Html;
@@ -191,6 +194,47 @@ namespace System
 			// A document's text ends with a paragraph mark that is no line of its own.
 			var text = result.ToString();
 			return text.EndsWith("\r\n") ? text.Substring(0, text.Length - 2) : text;
+		}
+
+		/// <summary>A blank document (one section, one empty paragraph).</summary>
+		public static Document CreateDocument() => new Document();
+
+		/// <summary>The document written as RTF.</summary>
+		public static string DocumentToRtf(Document document)
+		{
+			using (var stream = new MemoryStream())
+			{
+				document.Save(stream, new RtfSaveOptions());
+				return Encoding.ASCII.GetString(stream.ToArray());
+			}
+		}
+
+		/// <summary>
+		/// A document with the paragraphs of the RTF, each as one run of its text in the given font (null: the document's
+		/// default); empty paragraphs are left out unless <paramref name="keepEmptyParagraphs"/> is true. Text that is no RTF
+		/// is taken as plain text.
+		/// </summary>
+		public static Document RtfToDocument(string rtf, string fontName, bool keepEmptyParagraphs)
+		{
+			var document = new Document();
+			var body = document.Sections[0].Body;
+			var paragraph = body.Paragraphs[0];
+			bool first = true;
+			var text = IsRtf(rtf) ? rtf.RtfToPlainText() : rtf ?? string.Empty;
+			foreach (var line in text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'))
+			{
+				if (line.Length == 0 && !keepEmptyParagraphs) continue;
+				// The blank document's paragraph takes the first line.
+				if (!first) paragraph = (Paragraph)body.AppendChild(new Paragraph(document));
+				first = false;
+				if (line.Length > 0)
+				{
+					var run = new Run(document, line);
+					if (!string.IsNullOrEmpty(fontName)) run.Font.Name = fontName;
+					paragraph.AppendChild(run);
+				}
+			}
+			return document;
 		}
 
 		/// <summary>The text of an HTML fragment, by NUglify: optionally keeping the block structure as line breaks and the HTML escapes.</summary>
