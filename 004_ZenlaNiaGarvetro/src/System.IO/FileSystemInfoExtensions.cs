@@ -1,3 +1,6 @@
+using System.Threading;
+using System.Threading.Tasks;
+
 namespace System.IO
 {
 	/// <summary>The extension forms of the <see cref="Path2"/> checks that the engine's folder code calls.</summary>
@@ -39,6 +42,15 @@ namespace System.IO
 			if (throwOnError)
 				throw exception;
 			return false;
+		}
+
+		/// <summary>Copies the file's content into <paramref name="destination"/>.</summary>
+		public static async Task CopyToAsync(this FileInfo file, Stream destination, CancellationToken cancellationToken)
+		{
+			using (var source = new FileStream(file.FullName, FileMode.Open, FileAccess.Read, FileShare.Read, 81920, useAsync: true))
+			{
+				await source.CopyToAsync(destination, 81920, cancellationToken).ConfigureAwait(false);
+			}
 		}
 	}
 }

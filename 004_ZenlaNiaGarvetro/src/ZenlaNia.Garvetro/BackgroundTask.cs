@@ -32,6 +32,8 @@ namespace ZenlaNia.Garvetro
 	{
 		readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
 		internal TaskCompletionSource<bool> _slot;
+		/// <summary>Set once the runner has dealt with the ended task (error information, fault event, list).</summary>
+		internal readonly TaskCompletionSource<bool> _ended = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 
 		protected BackgroundTask() : this(null)
 		{
@@ -93,20 +95,12 @@ namespace ZenlaNia.Garvetro
 
 		#region Methods
 
-		/// <summary>Completes when the task has ended, however it ended.</summary>
-		public async Task AwaitBackgroundTask()
-		{
-			if (Task == null)
-				return;
-			try
-			{
-				await Task.ConfigureAwait(false);
-			}
-			catch
-			{
-				// the outcome is read from Task
-			}
-		}
+		/// <summary>
+		/// Completes when the task has ended, however it ended, and the runner has recorded the end
+		/// (<see cref="ErrorInfo"/> set, the fault reported, the list updated). The outcome is read
+		/// from <see cref="Task"/>.
+		/// </summary>
+		public Task AwaitBackgroundTask() => Task == null ? Task.CompletedTask : _ended.Task;
 
 		/// <summary>Asks the task to stop. A task that is not cancelable goes on.</summary>
 		public void Cancel()
@@ -138,7 +132,7 @@ namespace ZenlaNia.Garvetro
 		/// <summary>Hands the task to <see cref="GarvetroEngine.BackgroundTasks"/>. A task starts once; a refused start leaves <see cref="Task"/> null.</summary>
 		public void Start()
 		{
-			lock (GarvetroEngine.BackgroundTasks.SyncRoot)
+			lock (BackgroundTaskCollection.SyncRoot)
 			{
 				if (Task != null)
 					throw new InvalidOperationException($"{GetType().Name} has already been started.");
@@ -146,7 +140,7 @@ namespace ZenlaNia.Garvetro
 				if (!ValidateStart())
 					return;
 
-				Task = GarvetroEngine.BackgroundTasks.Run(this);
+				Task = BackgroundTaskCollection.Run(this);
 			}
 		}
 
@@ -186,7 +180,7 @@ namespace ZenlaNia.Garvetro
 		{
 			if (AllowPending)
 				return true;
-			return GarvetroEngine.BackgroundTasks.CountParallel(this) < AllowedNumberOfParallelTasks;
+			return BackgroundTaskCollection.CountParallel(this) < AllowedNumberOfParallelTasks;
 		}
 
 		public override string ToString() => LongName;

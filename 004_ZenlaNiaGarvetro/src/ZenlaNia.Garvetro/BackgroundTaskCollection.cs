@@ -25,18 +25,27 @@ namespace ZenlaNia.Garvetro
 	/// The runner of all background tasks of the process (<see cref="GarvetroEngine.BackgroundTasks"/>).
 	/// It lists the tasks that are pending, running or faulted: a task that ends well or is canceled
 	/// leaves the list, a faulted one stays (with its <see cref="BackgroundTask.ErrorInfo"/>) until a
-	/// handler of <see cref="BackgroundTaskFaulted"/> removes it.
+	/// handler of <see cref="BackgroundTaskFaulted"/> removes it. There is one runner per process:
+	/// every instance works on the same list.
 	/// </summary>
 	public class BackgroundTaskCollection : IEnumerable<BackgroundTask>
 	{
-		readonly List<BackgroundTask> _tasks = new List<BackgroundTask>();
+		static readonly List<BackgroundTask> _tasks = new List<BackgroundTask>();
+		static EventHandler<BackgroundTaskRemoveableEventArgs> _backgroundTaskFaulted;
 
-		internal object SyncRoot { get; } = new object();
+		internal static object SyncRoot { get; } = new object();
 
-		public event EventHandler<BackgroundTaskRemoveableEventArgs> BackgroundTaskFaulted;
+		/// <summary>The instance through which tasks start themselves and that raises the events.</summary>
+		internal static BackgroundTaskCollection Process { get; } = new BackgroundTaskCollection();
+
+		public event EventHandler<BackgroundTaskRemoveableEventArgs> BackgroundTaskFaulted
+		{
+			add { lock (SyncRoot) _backgroundTaskFaulted += value; }
+			remove { lock (SyncRoot) _backgroundTaskFaulted -= value; }
+		}
 
 		/// <summary>Counts the tasks that hold a slot of the same kind as <paramref name="task"/>.</summary>
-		internal int CountParallel(BackgroundTask task)
+		internal static int CountParallel(BackgroundTask task)
 		{
 			lock (SyncRoot)
 			{
@@ -80,7 +89,7 @@ namespace ZenlaNia.Garvetro
 		}
 
 		/// <summary>Lists the task and runs it on the thread pool; called by <see cref="BackgroundTask.Start"/>.</summary>
-		internal Task Run(BackgroundTask task)
+		internal static Task Run(BackgroundTask task)
 		{
 			lock (SyncRoot)
 			{
@@ -94,7 +103,19 @@ namespace ZenlaNia.Garvetro
 			return run;
 		}
 
-		void OnEnded(BackgroundTask task, Task run)
+		static void OnEnded(BackgroundTask task, Task run)
+		{
+			try
+			{
+				RecordEnd(task, run);
+			}
+			finally
+			{
+				task._ended.TrySetResult(true);
+			}
+		}
+
+		static void RecordEnd(BackgroundTask task, Task run)
 		{
 			if (run.IsFaulted)
 			{
@@ -122,11 +143,11 @@ namespace ZenlaNia.Garvetro
 
 			if (run.IsFaulted)
 			{
-				var handler = BackgroundTaskFaulted;
+				var handler = _backgroundTaskFaulted;
 				if (handler == null)
 					return;
 				var e = new BackgroundTaskRemoveableEventArgs(task);
-				Environment.SendEvent(d => handler(this, e));
+				Environment.SendEvent(d => handler(Process, e));
 				if (e.RemoveFromList)
 				{
 					lock (SyncRoot)

@@ -1,0 +1,20 @@
+using System;
+using ZenlaNia.ApplicationInsights;
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>The short forms ex.TrackException() and "text".TrackTrace() that the engine's code calls.</summary>
+	public static class TelemetryExtensions
+	{
+		/// <summary>Tracks the exception as an error that the caller has handled.</summary>
+		public static void TrackException(this Exception exception)
+		{
+			Telemetry.TrackException(exception, SeverityLevel.Error, ExceptionFlow.Eat);
+		}
+
+		public static void TrackTrace(this string message)
+		{
+			Telemetry.TrackTrace(message);
+		}
+	}
+}
