@@ -90,6 +90,7 @@ namespace ZenlaNia.Garvetro.Shell
 			this.Controls.Add(this.headingLabel);
 			this.Controls.Add(this._MainForm_Toolbars_Dock_Area_Top);
 			this.Controls.Add(this.statusBar);
+			this.Icon = Properties.Resources.GarvetroProgramIcon;
 			this.Name = "MainForm";
 			this.StartPosition = FormStartPosition.WindowsDefaultBounds;
 			((ISupportInitialize)this.MainTBM).EndInit();

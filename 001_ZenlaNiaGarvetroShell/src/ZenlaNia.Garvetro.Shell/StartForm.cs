@@ -20,6 +20,7 @@ namespace ZenlaNia.Garvetro.Shell
 		public StartForm()
 		{
 			Text = Application.ProductName;
+			Icon = Properties.Resources.GarvetroProgramIcon;
 			ClientSize = new Size(560, 380);
 			StartPosition = FormStartPosition.CenterScreen;
 			var heading = new ZenlaNia.Controls.Label { Text = "Recent projects", Location = new Point(12, 12), AutoSize = true };
