@@ -86,6 +86,9 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 		}
 
+		/// <summary>The program's update (see <see cref="CheckForGarvetroUpdate"/>).</summary>
+		public static Update.GarvetroUpdate GarvetroUpdate { get; } = new Update.GarvetroUpdate();
+
 		#endregion
 
 		#region Start form and project windows
@@ -174,6 +177,17 @@ namespace ZenlaNia.Garvetro.Shell
 		public static void OnSettingsChanged(object sender, string settingName)
 		{
 			Settings?.Save();
+		}
+
+		/// <summary>
+		/// Checks for a newer version of the program. With <paramref name="showResult"/> (the user asked) the outcome is shown,
+		/// also when there is nothing new; <paramref name="showError"/> false keeps a failed check quiet.
+		/// </summary>
+		public static void CheckForGarvetroUpdate(Form owner, bool showResult, bool showError = true)
+		{
+			var state = GarvetroUpdate.Check();
+			if (showResult && showError && state == Update.UpdateInfoState.ServiceUnavailable)
+				MessageBox.Show(owner, "The update service cannot be reached.", owner?.ProductName ?? Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 		}
 
 		static void ShowUnhandledException(Exception exception)
