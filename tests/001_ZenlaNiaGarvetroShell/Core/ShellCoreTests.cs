@@ -20,7 +20,7 @@ namespace Garvetro.Tests.Part001
 		}
 
 		[Fact]
-		public void ProjectOpensIntoItsWindowAndClosingTheLastWindowBringsBackTheStartForm()
+		public void ProjectOpensIntoItsWindowAndClosingTheLastWindowReturnsToTheStartFormOrEndsTheProgram()
 		{
 			Program.Settings = ShellSettings.Load(Path.Combine(NewFolder(), "Shell.xml"));
 			var project = new Project { Name = "Thesis" };
@@ -45,6 +45,13 @@ namespace Garvetro.Tests.Part001
 				Assert.True(project.IsDisposed);
 				Assert.Empty(Program.ProjectShells);
 				Assert.True(Program.StartForm.Visible);
+
+				// Quitting the last window without asking for the start form ends the program: the start form closes too.
+				var second = Program.CreateShell(new Project { Name = "Notes" });
+				Assert.False(Program.StartForm.Visible);
+				Program.ShowStartFormAfterLastProjectShellQuit = false;
+				second.Close();
+				Assert.Null(Program.StartForm);
 			}
 			finally
 			{
