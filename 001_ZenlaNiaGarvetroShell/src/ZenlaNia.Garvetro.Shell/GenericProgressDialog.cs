@@ -56,6 +56,9 @@ namespace ZenlaNia.Garvetro.Shell
 		public static Task RunTask(Form owner, Func<IProgress<PercentageAndTextProgressInfo>, CancellationToken, Task> func, string text = null) =>
 			Run(owner, text, (progress, cancellationToken) => ToObjectTask(func(progress, cancellationToken)));
 
+		public static Task<T> RunTask<T>(Form owner, Func<IProgress<PercentageAndTextProgressInfo>, CancellationToken, Task<T>> func, string text = null) =>
+			Run(owner, text, func);
+
 		public static Task RunAction(Form owner, Action action, string text = null) => Run(owner, text, (progress, cancellationToken) => ToObjectTask(Task.Run(action)));
 
 		public static Task<TResult> RunFunc<T1, T2, TResult>(Form owner, Func<T1, T2, TResult> func, T1 argument1, T2 argument2) =>
