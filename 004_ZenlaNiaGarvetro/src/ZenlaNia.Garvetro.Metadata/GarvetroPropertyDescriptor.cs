@@ -15,12 +15,67 @@ namespace ZenlaNia.Garvetro.Metadata
 		object GetValue(object entity);
 	}
 
+	/// <summary>The descriptor of one property of <typeparamref name="TEntity"/>, whatever enum identifies it.</summary>
+	public abstract class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor where TEntity : class
+	{
+		public abstract Enum PropertyEnum { get; }
+		public abstract string PropertyName { get; }
+		public string Name => PropertyName;
+		public Type EntityType => typeof(TEntity);
+		/// <summary>False for read-only properties (ids, lists, derived values).</summary>
+		public abstract bool CanSetValue { get; }
+		public abstract object GetValue(TEntity entity);
+		public abstract void SetValue(TEntity entity, object value);
+		object IGarvetroPropertyDescriptor.GetValue(object entity) => GetValue((TEntity)entity);
+	}
+
+	/// <summary>Finds the property descriptors of the entity types.</summary>
+	public static class GarvetroPropertyDescriptor
+	{
+		static readonly Dictionary<Type, List<IGarvetroPropertyDescriptor>> _byEntityType = new Dictionary<Type, List<IGarvetroPropertyDescriptor>>();
+
+		internal static void Register(IGarvetroPropertyDescriptor descriptor)
+		{
+			lock (_byEntityType)
+			{
+				if (!_byEntityType.TryGetValue(descriptor.EntityType, out var list)) _byEntityType[descriptor.EntityType] = list = new List<IGarvetroPropertyDescriptor>();
+				list.Add(descriptor);
+			}
+		}
+
+		/// <summary>The descriptors of all properties of the entity type.</summary>
+		public static IEnumerable<IGarvetroPropertyDescriptor> GetPropertyDescriptors(Type entityType)
+		{
+			// The descriptors register when their class is first used ("PersonPropertyDescriptor" for Person).
+			var descriptorType = typeof(GarvetroPropertyDescriptor).Assembly.GetType(typeof(GarvetroPropertyDescriptor).Namespace + "." + entityType.Name + "PropertyDescriptor");
+			if (descriptorType != null) System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(descriptorType.TypeHandle);
+			lock (_byEntityType) return _byEntityType.TryGetValue(entityType, out var list) ? list.ToList() : new List<IGarvetroPropertyDescriptor>();
+		}
+
+		/// <summary>The descriptor of a property, by the entity and the property's name; null if there is none.</summary>
+		public static IGarvetroPropertyDescriptor GetPropertyDescriptor(GarvetroEntityId entityId, string propertyId)
+		{
+			var entityType = typeof(Project).Assembly.GetType(typeof(Project).Namespace + "." + entityId);
+			if (entityType == null) return null;
+			return GetPropertyDescriptors(entityType).FirstOrDefault(descriptor => string.Equals(descriptor.PropertyName, propertyId, StringComparison.Ordinal));
+		}
+
+		/// <summary>The entity type of a JSON entity type name ("Reference:#ZenlaNia.Garvetro" or "Reference").</summary>
+		public static Type GetTypeFromJsonEntityTypeName(string entityTypeName)
+		{
+			if (string.IsNullOrEmpty(entityTypeName)) throw new ArgumentNullException(nameof(entityTypeName));
+			var parts = entityTypeName.Split(new[] { ":#" }, StringSplitOptions.None);
+			var ns = parts.Length > 1 ? parts[1] : typeof(Project).Namespace;
+			return typeof(Project).Assembly.GetType(ns + "." + parts[0]) ?? throw new ArgumentException("Unknown entity type: " + entityTypeName, nameof(entityTypeName));
+		}
+	}
+
 	/// <summary>
 	/// The descriptor of one property of <typeparamref name="TEntity"/>, identified by a member of <typeparamref name="TId"/>:
 	/// reads and writes the value, cleans text input and compares entities by the property.
 	/// Each entity type has one subclass holding a static instance per property.
 	/// </summary>
-	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : IGarvetroPropertyDescriptor
+	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : GarvetroPropertyDescriptor<TEntity>
 		where TEntity : class
 		where TId : struct, Enum
 	{
@@ -36,15 +91,15 @@ namespace ZenlaNia.Garvetro.Metadata
 			_setter = setter;
 			IsMultiLine = multiLine;
 			lock (_byId) _byId[propertyId] = this;
+			GarvetroPropertyDescriptor.Register(this);
 		}
 
 		public TId PropertyId { get; }
-		public Enum PropertyEnum => PropertyId;
-		public string PropertyName => PropertyId.ToString();
-		public string Name => PropertyName;
-		public Type EntityType => typeof(TEntity);
+		public override Enum PropertyEnum => PropertyId;
+		public override string PropertyName => PropertyId.ToString();
 		public bool IsMultiLine { get; }
 		public bool IsReadOnly => _setter == null;
+		public override bool CanSetValue => _setter != null;
 
 		/// <summary>All descriptors of the entity type registered so far.</summary>
 		protected static IEnumerable<GarvetroPropertyDescriptor<TEntity, TId>> AllDescriptors
@@ -82,9 +137,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			return builder.ToString().Trim();
 		}
 
-		public object GetValue(TEntity entity) => _getter(entity);
-
-		object IGarvetroPropertyDescriptor.GetValue(object entity) => _getter((TEntity)entity);
+		public override object GetValue(TEntity entity) => _getter(entity);
 
 		public string GetValueAsString(TEntity entity)
 		{
@@ -94,7 +147,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			return value?.ToString() ?? string.Empty;
 		}
 
-		public void SetValue(TEntity entity, object value)
+		public override void SetValue(TEntity entity, object value)
 		{
 			if (_setter == null) throw new NotSupportedException($"{typeof(TEntity).Name}.{PropertyName} is read-only.");
 			_setter(entity, value);

@@ -26,7 +26,8 @@ namespace ZenlaNia.Garvetro
 			_valueData = new LibraryData();
 		}
 
-		internal Library(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
+		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
+		internal Library(Project project, Guid id, bool loadData) : base(project, id, false)
 		{
 			_valueData = new LibraryData();
 		}

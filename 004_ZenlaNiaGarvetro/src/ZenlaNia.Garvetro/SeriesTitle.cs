@@ -27,7 +27,8 @@ namespace ZenlaNia.Garvetro
 			_editors = new ParentedKeyedGarvetroEntityCollection<Person, SeriesTitle>(this, e => OnPropertyChanged(SeriesTitlePropertyDescriptor.Editors, null, e));
 		}
 
-		internal SeriesTitle(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
+		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
+		internal SeriesTitle(Project project, Guid id, bool loadData) : base(project, id, false)
 		{
 			_valueData = new SeriesTitleData();
 			_editors = new ParentedKeyedGarvetroEntityCollection<Person, SeriesTitle>(this, e => OnPropertyChanged(SeriesTitlePropertyDescriptor.Editors, null, e));
