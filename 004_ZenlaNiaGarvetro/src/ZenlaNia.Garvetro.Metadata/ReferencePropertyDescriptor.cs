@@ -193,7 +193,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor HasLabel1 = new ReferencePropertyDescriptor(ReferencePropertyId.HasLabel1, e => e.HasLabel1, (e, v) => e.HasLabel1 = (bool)v);
 		public static readonly ReferencePropertyDescriptor HasLabel2 = new ReferencePropertyDescriptor(ReferencePropertyId.HasLabel2, e => e.HasLabel2, (e, v) => e.HasLabel2 = (bool)v);
 		public static readonly ReferencePropertyDescriptor Rating = new ReferencePropertyDescriptor(ReferencePropertyId.Rating, e => e.Rating, (e, v) => e.Rating = Convert.ToInt16(v));
-		public static readonly ReferencePropertyDescriptor AuthorsOrEditorsOrOrganizations = new ReferencePropertyDescriptor(ReferencePropertyId.AuthorsOrEditorsOrOrganizations, e => e.AuthorsOrEditorsOrOrganizations, null);
+		public static readonly ReferencePropertyDescriptor AuthorsOrEditorsOrOrganizations = new ReferencePropertyDescriptor(ReferencePropertyId.AuthorsOrEditorsOrOrganizations, e => e.AuthorsOrEditorsOrOrganizations.ToList(), null);
 		public static readonly ReferencePropertyDescriptor Id = new ReferencePropertyDescriptor(ReferencePropertyId.Id, e => e.Id, null);
 		public static readonly ReferencePropertyDescriptor CreatedBy = new ReferencePropertyDescriptor(ReferencePropertyId.CreatedBy, e => e.CreatedBy, null);
 		public static readonly ReferencePropertyDescriptor CreatedOn = new ReferencePropertyDescriptor(ReferencePropertyId.CreatedOn, e => e.CreatedOn, null);

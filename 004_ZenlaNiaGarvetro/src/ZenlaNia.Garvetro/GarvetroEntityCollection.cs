@@ -88,6 +88,9 @@ namespace ZenlaNia.Garvetro
 			ResumeNotification(false, false);
 		}
 
+		/// <summary>The items' names, joined by "; ".</summary>
+		public override string ToString() => ToString("; ");
+
 		protected override void OnAfterInsert(int index, T item)
 		{
 			_ids[item.Id] = item;

@@ -133,6 +133,9 @@ namespace ZenlaNia.Garvetro
 			_valueData.Name = PeriodicalPropertyDescriptor.Name.Clean(name);
 		}
 
+		/// <summary>The standard abbreviation, or the name where there is none.</summary>
+		public string StandardAbbreviationAuto => string.IsNullOrEmpty(StandardAbbreviation) ? Name : StandardAbbreviation;
+
 
 		#region Methods
 

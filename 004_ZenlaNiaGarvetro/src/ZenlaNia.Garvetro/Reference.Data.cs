@@ -582,15 +582,8 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
-		/// <summary>The authors, or else the editors, or else the organizations, as "Last, First; Last, First".</summary>
-		public string AuthorsOrEditorsOrOrganizations
-		{
-			get
-			{
-				var persons = _authors.Any() ? _authors : _editors.Any() ? _editors : _organizations;
-				return string.Join("; ", persons.Select(person => person.FullName));
-			}
-		}
+		/// <summary>The authors, or else the editors, or else the organizations.</summary>
+		public ParentedKeyedGarvetroEntityCollection<Person, Reference> AuthorsOrEditorsOrOrganizations => _authors.Any() ? _authors : _editors.Any() ? _editors : _organizations;
 
 		public override string FullName => ShortTitle;
 
