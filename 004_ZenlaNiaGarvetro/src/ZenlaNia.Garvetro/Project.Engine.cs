@@ -65,3 +65,12 @@ namespace ZenlaNia.Garvetro
 		}
 	}
 }
+
+namespace ZenlaNia.Garvetro
+{
+	public static partial class PersonTextParser
+	{
+		/// <summary>The engine whose settings the parser follows (set when the engine starts).</summary>
+		public static GarvetroEngine GarvetroEngine { get; set; }
+	}
+}

@@ -24,6 +24,23 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void PersonTextParserReadsNamePartsAndReusesProjectPersons()
+		{
+			using (var project = new Project())
+			{
+				var mann = project.Persons.Add(new Person(project, "Mann", "Thomas"));
+
+				var persons = PersonTextParser.ParseJoinedPersonNames("Mann, Thomas; Goethe, Johann Wolfgang von / Ludwig van Beethoven; Smith, John, Jr.", "[;/]", project);
+
+				Assert.Same(mann, persons[0]);
+				Assert.Equal(new[] { "Goethe", "Johann", "Wolfgang", "von" }, new[] { persons[1].LastName, persons[1].FirstName, persons[1].MiddleName, persons[1].Prefix });
+				Assert.Equal(new[] { "Beethoven", "Ludwig", "van" }, new[] { persons[2].LastName, persons[2].FirstName, persons[2].Prefix });
+				Assert.Equal("Jr.", persons[3].Suffix);
+				Assert.Single(PersonTextParser.ParseJoinedPersonNames("Thomas Mann", new PersonTextParserSettings(";", PersonNameSequence.FirstnameLastname), project), mann);
+			}
+		}
+
+		[Fact]
 		public void PublisherTextParserSplitsOnTheGivenPattern()
 		{
 			using (var project = new Project())
