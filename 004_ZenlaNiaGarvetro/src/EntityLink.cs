@@ -8,9 +8,6 @@ using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Serialization;
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
-using ZenlaNia.Diagnostics;
-using ZenlaNia.Web;
-using ZenlaNia.XmlUtility;
 
 namespace ZenlaNia.Garvetro
 {

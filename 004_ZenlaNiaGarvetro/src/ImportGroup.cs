@@ -1,13 +1,8 @@
 using ZenlaNia.Garvetro.Collections;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.Metadata.Constants;
-using ZenlaNia.Garvetro.Metadata.Serialization;
 using ZenlaNia.Garvetro.Serialization;
-using ZenlaNia.Garvetro.Tasks;
 using ZenlaNia.Collections;
-using ZenlaNia.Data;
 using ZenlaNia.Resources;
-using ZenlaNia.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;
