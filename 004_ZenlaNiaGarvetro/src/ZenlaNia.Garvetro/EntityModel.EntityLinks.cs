@@ -214,6 +214,22 @@ namespace ZenlaNia.Garvetro
 
 		IGarvetroPropertyDescriptor IGroupable.Property => ReferencePropertyDescriptor.Groups;
 
+		/// <summary>Takes over the values that another user saved (multi-user projects).</summary>
+		internal void UpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Reference>> propertyValues)
+		{
+			foreach (var propertyValue in propertyValues)
+			{
+				var property = (ReferencePropertyDescriptor)propertyValue.Property;
+				if (property.CanSetValue) property.SetValue(this, propertyValue.Value);
+			}
+		}
+
+		/// <summary>Tells for each value of another user whether taking it over would change this reference.</summary>
+		internal IEnumerable<(Persistence.PropertyValuePair<Reference> Pair, bool Result)> WillUpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Reference>> propertyValues)
+		{
+			return propertyValues.Select(propertyValue => (propertyValue, ((ReferencePropertyDescriptor)propertyValue.Property).CanSetValue && ((ReferencePropertyDescriptor)propertyValue.Property).WillUpdate(this, propertyValue.Value))).ToList();
+		}
+
 		/// <summary>A reference is detached when it was removed from its project while something still holds it.</summary>
 		bool IDetachable.IsDetached() => Project != null && !IsBound;
 	}
