@@ -161,10 +161,25 @@ namespace ZenlaNia.Garvetro
 		/// <summary>Adds the entity, unless one with the same key is there already: then that one is returned.</summary>
 		public override T Add(T item)
 		{
-			if (Contains(item)) return item;
-			var existing = FindKey(item.Key);
-			if (existing != null) return existing;
-			return base.Add(item);
+			base.Add(item);
+			return Contains(item) ? item : FindKey(item.Key);
+		}
+
+		/// <summary>An entity whose key another entity of the collection has is not added.</summary>
+		protected override void InsertItem(int index, T item, bool performChecks)
+		{
+			if (performChecks && !Contains(item) && FindKey(item.Key) != null) return;
+			base.InsertItem(index, item, performChecks);
+		}
+
+		protected override void InsertItemRange(int index, IEnumerable<T> collection, bool performChecks)
+		{
+			if (performChecks)
+			{
+				var keys = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+				collection = collection.Where(item => Contains(item) || (FindKey(item.Key) == null && keys.Add(item.Key))).ToList();
+			}
+			base.InsertItemRange(index, collection, performChecks);
 		}
 	}
 
@@ -214,17 +229,39 @@ namespace ZenlaNia.Garvetro
 
 		public T FindKey(string key) => this.FirstOrDefault(item => string.Equals(item.Key, key, StringComparison.OrdinalIgnoreCase));
 
-		/// <summary>Adds the entity; a new entity whose key the project knows is replaced by the project's one.</summary>
+		/// <summary>Adds the entity and returns the one in the list: a new entity whose key the project knows is replaced by the project's one.</summary>
 		public override T Add(T item)
 		{
-			if (!item.IsBound)
-			{
-				var existing = Project.FindKeyedEntity(item);
-				if (existing != null) item = (T)existing;
-			}
-			if (Contains(item)) return item;
-			return base.Add(item);
+			item = Resolve(item);
+			base.Add(item);
+			return item;
 		}
+
+		protected override void InsertItem(int index, T item, bool performChecks)
+		{
+			base.InsertItem(index, performChecks ? Resolve(item) : item, performChecks);
+		}
+
+		protected override void InsertItemRange(int index, IEnumerable<T> collection, bool performChecks)
+		{
+			if (performChecks)
+			{
+				// New entities with the same key within the batch become one.
+				var batch = new Dictionary<string, T>(StringComparer.OrdinalIgnoreCase);
+				collection = collection.Select(item =>
+				{
+					item = Resolve(item);
+					if (item.IsBound) return item;
+					if (batch.TryGetValue(item.Key, out var first)) return first;
+					batch[item.Key] = item;
+					return item;
+				}).ToList();
+			}
+			base.InsertItemRange(index, collection, performChecks);
+		}
+
+		/// <summary>The project's entity with the key of a new entity, or the entity itself.</summary>
+		T Resolve(T item) => item == null || item.IsBound ? item : (T)Project.FindKeyedEntity(item) ?? item;
 	}
 }
 

@@ -85,6 +85,7 @@ namespace Garvetro.Tests.Model
 			{
 				var reference = NewBook(project, "Own title", "Mann");
 				reference.Notes = "own note";
+				var fischer = project.Persons.Add(new Person(project, "Fischer"));
 				var found = NewBook(online, "Found title", "Mann", "Fischer");
 				found.PlaceOfPublication = "Berlin";
 				found.Notes = "found note";
@@ -96,7 +97,8 @@ namespace Garvetro.Tests.Model
 				Assert.Equal("978-3-10-048159-0", (string)reference.Isbn);
 				Assert.Equal("own note // found note", reference.Notes);
 				Assert.Equal(new[] { "Mann", "Fischer" }, reference.Authors.Select(a => a.LastName));
-				Assert.All(reference.Authors, a => Assert.Same(project, a.Project));
+				Assert.Same(fischer, reference.Authors[1]);
+				Assert.Equal(2, project.Persons.Count);
 
 				// Merging again changes nothing; with override the found values win, except omitted ones.
 				reference.MergeReference(found, false);
