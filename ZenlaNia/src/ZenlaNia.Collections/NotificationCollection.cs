@@ -117,6 +117,19 @@ namespace ZenlaNia.Collections
 			return toRemove.Count;
 		}
 
+		/// <summary>Makes the collection hold the given items (in their order, unless it is sorted), changing only what differs.</summary>
+		public void ReplaceBy(IEnumerable<T> items)
+		{
+			var target = items.ToList();
+			RemoveRange(_items.Where(item => !target.Contains(item)).ToList());
+			for (var i = 0; i < target.Count; i++)
+			{
+				var index = IndexOf(target[i]);
+				if (index < 0) InsertItem(Math.Min(i, Count), target[i], true);
+				else if (index != i && i < Count) Move(index, i);
+			}
+		}
+
 		public void Clear()
 		{
 			if (Count == 0) return;

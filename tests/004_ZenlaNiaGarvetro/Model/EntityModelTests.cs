@@ -118,7 +118,11 @@ namespace Garvetro.Tests.Model
 				var location = new Location(reference, LocationType.ElectronicAddress, "https://example.org/a.pdf", string.Empty);
 				reference.Locations.Add(location);
 				location.Annotations.Add(new Annotation(location) { Notes = "important" });
-				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Thesis" });
+				var quotation = new KnowledgeItem(reference) { CoreStatement = "Thesis" };
+				reference.Quotations.Add(quotation);
+				quotation.Keywords.AddRange(new[] { new Keyword(project, "A"), new Keyword(project, "B") });
+				quotation.Keywords.ReplaceBy(new[] { new Keyword(project, "C"), project.Keywords.FindKey("a") });
+				Assert.Equal(new[] { "C", "A" }, quotation.Keywords.Select(k => k.Name));
 				var shelf = new Location(reference, LocationType.Library, string.Empty, "A 12") { Library = new Library(project, "State Library") };
 				reference.Locations.Add(shelf);
 
