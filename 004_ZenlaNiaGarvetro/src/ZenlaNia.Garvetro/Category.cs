@@ -155,6 +155,9 @@ namespace ZenlaNia.Garvetro
 			OnPropertyChanged(CategoryPropertyDescriptor.Parent, null);
 		}
 
+		/// <summary>The categories' list of knowledge items, as it is stored (a navigation property).</summary>
+		public static IGarvetroPropertyDescriptor NPropertyKnowledgeItems => CategoryPropertyDescriptor.KnowledgeItems;
+
 
 		#region Methods
 

@@ -137,6 +137,21 @@ namespace ZenlaNia.Garvetro
 
 		public NotificationCollection<Category> Categories => _categories;
 
+		/// <summary>The text as RTF; setting it also sets <see cref="Text"/> to the RTF's plain text.</summary>
+		public string TextRtf
+		{
+			get => _valueData.TextRtf;
+			set
+			{
+				value = value ?? string.Empty;
+				if (string.CompareOrdinal(value, _valueData.TextRtf) == 0) return;
+				var oldValue = _valueData.Text;
+				_valueData.TextRtf = value;
+				_valueData.Text = KnowledgeItemPropertyDescriptor.Text.Clean(value.RtfToPlainText());
+				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Text, oldValue);
+			}
+		}
+
 		/// <summary>The pages of the reference the knowledge item is about.</summary>
 		public PageRange PageRange
 		{
@@ -266,6 +281,7 @@ namespace ZenlaNia.Garvetro
 		public string Text = string.Empty;
 		public string ImageDescription = string.Empty;
 		public string Notes = string.Empty;
+		public string TextRtf = string.Empty;
 		public PageRange PageRange = PageRange.Empty;
 		public KnowledgeItemType KnowledgeItemType;
 		public QuotationType QuotationType;

@@ -13,8 +13,6 @@ namespace ZenlaNia.Garvetro
 		internal ReferenceTextData _valueData = new ReferenceTextData();
 		readonly ReferencePropertyDescriptor _property;
 
-		static readonly Regex _rtfControlRegex = new Regex(@"\\[a-z]+-?\d* ?|\\[^a-z]|[{}]", RegexOptions.CultureInvariant);
-
 		internal ReferenceText(Reference reference, ReferencePropertyDescriptor property) : base(reference.Project, reference.Id, false)
 		{
 			Reference = reference;
@@ -50,7 +48,7 @@ namespace ZenlaNia.Garvetro
 				if (string.CompareOrdinal(value, _valueData.TextRtf) == 0) return;
 				var oldValue = _valueData.Text;
 				_valueData.TextRtf = value;
-				_valueData.Text = _property.Clean(_rtfControlRegex.Replace(value, string.Empty));
+				_valueData.Text = _property.Clean(value.RtfToPlainText());
 				Reference.OnPropertyChanged(_property, oldValue);
 			}
 		}
