@@ -318,6 +318,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("PubMedID", typeof(string)),
 			F("Rating", typeof(int)),
 			F("ReferenceType", typeof(string)),
+			F("SequenceNumber", typeof(int?)),
 			F("SeriesTitleID", typeof(Guid?)),
 			F("ShortTitle", typeof(string)),
 			F("ShortTitleUpdateType", typeof(int)),

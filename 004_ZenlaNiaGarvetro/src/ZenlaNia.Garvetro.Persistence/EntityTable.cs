@@ -17,7 +17,6 @@ namespace ZenlaNia.Garvetro.Persistence
 		/// <summary>Columns whose value-data field has another name.</summary>
 		static readonly Dictionary<string, string> FieldAliases = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 		{
-			["PageRange"] = "PageRangeText",
 			["StaticIDs"] = "StaticIds"
 		};
 
@@ -122,6 +121,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				case null: return DBNull.Value;
 				case Enum enumValue: return Convert.ToInt32(enumValue);
 				case List<Guid> ids: return JsonConvert.SerializeObject(ids);
+				case PageRange pageRange: return string.IsNullOrEmpty(pageRange.OriginalString) ? (object)DBNull.Value : pageRange.OriginalString;
 				case LinkedResource linkedResource: return LinkedResource.IsNullOrEmpty(linkedResource) ? (object)DBNull.Value : linkedResource.ToString();
 				default: return value;
 			}
@@ -132,6 +132,9 @@ namespace ZenlaNia.Garvetro.Persistence
 			if (type == typeof(string)) return Convert.ToString(value);
 			if (type.IsEnum) return Enum.ToObject(type, Convert.ToInt32(value));
 			if (type == typeof(LinkedResource)) return (LinkedResource)Convert.ToString(value);
+			if (type == typeof(PageRange)) return PageRange.Empty.Update(Convert.ToString(value));
+			var underlying = Nullable.GetUnderlyingType(type);
+			if (underlying != null && underlying.IsEnum) return Enum.ToObject(underlying, Convert.ToInt32(value));
 			if (type == typeof(List<Guid>)) return JsonConvert.DeserializeObject<List<Guid>>(Convert.ToString(value)) ?? new List<Guid>();
 			return Convert.ChangeType(value, Nullable.GetUnderlyingType(type) ?? type);
 		}

@@ -34,7 +34,7 @@ namespace Garvetro.Tests.Persistence
 		{
 			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
 			var project = await OpenAsync();
-			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924" };
+			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924", PageRange = PageRange.Empty.Update("12-15") };
 			project.References.Add(reference);
 			reference.Authors.Add(new Person(project, "Mann", "Thomas"));
 			reference.Keywords.Add(new Keyword(project, "Novel"));
@@ -67,6 +67,7 @@ namespace Garvetro.Tests.Persistence
 				var reference = project.References.Single();
 				Assert.Equal("Der Zauberberg", reference.Title);
 				Assert.Equal(ReferenceType.Book, reference.ReferenceType);
+				Assert.Equal("12-15", reference.PageRange.OriginalString);
 				Assert.Equal("Thomas", reference.Authors.Single().FirstName);
 				Assert.Same(project.Persons.Single(), reference.Authors.Single());
 				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());

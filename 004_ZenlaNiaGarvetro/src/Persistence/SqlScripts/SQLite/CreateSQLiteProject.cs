@@ -335,6 +335,7 @@ CREATE TABLE Reference (
     PubMedID TEXT,
     Rating INT NOT NULL CONSTRAINT DF_Reference_Rating DEFAULT 0 CONSTRAINT CK_Reference_Rating CHECK (Rating >= 0 AND Rating <= 5),
     ReferenceType TEXT,
+    SequenceNumber INT,
     SeriesTitleID GUID,
     ShortTitle TEXT,
     ShortTitleUpdateType INT NOT NULL CONSTRAINT DF_Reference_ShortTitleUpdateType DEFAULT 0,
