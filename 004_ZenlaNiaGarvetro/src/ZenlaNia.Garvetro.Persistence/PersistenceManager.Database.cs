@@ -60,14 +60,39 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		#region Properties
 
+		DatabaseType _databaseType;
+		string _connectionString;
+		string _schema;
+
 		/// <summary>The engine of the project's database; Unknown for a project kept in memory only.</summary>
-		public DatabaseType DatabaseType { get; private set; }
+		public DatabaseType DatabaseType
+		{
+			get
+			{
+				EnsureDatabase();
+				return _databaseType;
+			}
+		}
 
 		/// <summary>The project file (SQLite) or the connection string with schema (SQL Server).</summary>
-		public string ConnectionString { get; private set; }
+		public string ConnectionString
+		{
+			get
+			{
+				EnsureDatabase();
+				return _connectionString;
+			}
+		}
 
 		/// <summary>The project's schema on a SQL Server; null for SQLite.</summary>
-		public string Schema { get; private set; }
+		public string Schema
+		{
+			get
+			{
+				EnsureDatabase();
+				return _schema;
+			}
+		}
 
 		/// <summary>The number of the last change set that this project has loaded or saved.</summary>
 		public long Changeset { get; internal set; }
@@ -82,9 +107,22 @@ namespace ZenlaNia.Garvetro.Persistence
 		/// </summary>
 		internal void SetDatabase(DatabaseType databaseType, string connectionString)
 		{
-			DatabaseType = databaseType;
-			ConnectionString = connectionString;
-			Schema = databaseType == DatabaseType.SqlServer ? new SqlCSBuilder(connectionString).Schema : null;
+			_databaseType = databaseType;
+			_connectionString = connectionString;
+			_schema = databaseType == DatabaseType.SqlServer ? new SqlCSBuilder(connectionString).Schema : null;
+		}
+
+		/// <summary>A project opened with a configuration takes its database from there (PersistenceManager.Configuration.cs).</summary>
+		partial void GetConfiguredDatabase(ref DatabaseType databaseType, ref string connectionString);
+
+		void EnsureDatabase()
+		{
+			if (_databaseType != DatabaseType.Unknown) return;
+
+			var databaseType = DatabaseType.Unknown;
+			string connectionString = null;
+			GetConfiguredDatabase(ref databaseType, ref connectionString);
+			if (databaseType != DatabaseType.Unknown) SetDatabase(databaseType, connectionString);
 		}
 
 		/// <summary>
