@@ -7,8 +7,11 @@ namespace ZenlaNia.Garvetro
 	/// <summary>
 	/// Licence details of a database server, shown as display text via ToString.
 	/// </summary>
-	public class DbServerLicense
+	public class DbServerLicense : Licensing.GarvetroLicense
 	{
+		/// <summary>Not expired.</summary>
+		public override bool IsValid => ExpiryDate == null || ExpiryDate.Value.Date >= DateTime.Today;
+
 		public bool AllowUnlimitedReaders { get; internal set; }
 
 		public int ConcurrentCount { get; internal set; }
@@ -18,6 +21,9 @@ namespace ZenlaNia.Garvetro
 		public DateTime? ExpiryDate { get; internal set; }
 
 		public Guid Id { get; internal set; }
+
+		/// <summary>The key under which the server's licence requests its online credentials.</summary>
+		public string RequestKey { get; internal set; }
 
 		public string Organization { get; internal set; }
 

@@ -16,6 +16,12 @@ namespace ZenlaNia.Garvetro.Persistence
 {
   internal static class SQLiteProjectCreator
   {
+    /// <summary>Creates the project file and its schema, for callers that do not await.</summary>
+    public static void Create(ProjectCreationParameters parameters)
+    {
+      CreateAsync(new ProjectCreationOptions { ConnectionString = parameters.ConnectionString }, CancellationToken.None).GetAwaiter().GetResult();
+    }
+
     public static async Task CreateAsync(ProjectCreationOptions options, CancellationToken cancellationToken)
     {
       // The file is created before the transaction, so a failed schema script does not remove it.
