@@ -93,6 +93,36 @@ namespace Garvetro.Tests.Persistence
 		}
 
 		[Fact]
+		public async Task CategoryHierarchyAndItsOrderSurviveReopening()
+		{
+			using (var project = await CreateWithBookAsync())
+			{
+				var history = new Category(project, "History");
+				var literature = new Category(project, "Literature");
+				project.Categories.Add(history);
+				project.Categories.Add(literature);
+				var novels = new Category(project, "Novels");
+				literature.Categories.Add(novels);
+				project.References.Single().Categories.Add(novels);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+
+				// A removed category leaves the hierarchy; a new one goes to its end.
+				project.Categories.Remove(history);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+				project.Categories.Add(new Category(project, "Art"));
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			}
+
+			using (var project = await OpenAsync())
+			{
+				Assert.Equal(new[] { "Literature", "Art" }, project.Categories.Select(category => category.Name));
+				var novels = project.Categories[0].Categories.Single();
+				Assert.Equal("Novels", novels.Name);
+				Assert.Same(novels, project.References.Single().Categories.Single());
+			}
+		}
+
+		[Fact]
 		public async Task SaveAfterAnotherWriterFailsWithChangesetMismatchAndWritesNothing()
 		{
 			(await CreateWithBookAsync()).Dispose();
