@@ -43,8 +43,7 @@ namespace ZenlaNia.Garvetro.Settings
 					PropertyType = propertyInfo.PropertyType,
 					SerializeAs = IsSimpleType(propertyInfo.PropertyType) ? GarvetroSettingsSerializeAs.String : GarvetroSettingsSerializeAs.Json,
 					JsonConverterType = propertyInfo.GetCustomAttribute<JsonConverterAttribute>(true)?.ConverterType,
-					DefaultValue = propertyInfo.GetCustomAttribute<DefaultValueAttribute>(true)?.Value
-						?? (propertyInfo.PropertyType.IsValueType ? Activator.CreateInstance(propertyInfo.PropertyType) : null),
+					DefaultValue = propertyInfo.GetCustomAttribute<DefaultValueAttribute>(true)?.Value,
 					IsReadOnly = !propertyInfo.CanWrite,
 					Provider = provider,
 					CloudSync = settingsAttribute?.CloudSync ?? false,
@@ -54,6 +53,14 @@ namespace ZenlaNia.Garvetro.Settings
 				};
 				Properties.Add(property);
 				PropertyValues.Add(new GarvetroSettingsPropertyValue(property));
+			}
+
+			// Without a [DefaultValue], a simple setting's default is what its getter gives while
+			// nothing is set (the default passed to GetValueOrGetDefault).
+			foreach (GarvetroSettingsProperty property in Properties)
+			{
+				if (property.DefaultValue == null && property.SerializeAs == GarvetroSettingsSerializeAs.String && property.PropertyInfo.CanRead)
+					property.DefaultValue = property.PropertyInfo.GetValue(this);
 			}
 		}
 
@@ -155,15 +162,13 @@ namespace ZenlaNia.Garvetro.Settings
 		public Task SaveAsync(CancellationToken cancellationToken = default) => Provider.WriteSettingsAsync(null, false, cancellationToken, this);
 
 		/// <summary>
-		/// Puts every setting of the group back to its default and removes the stored values.
+		/// Puts every setting of the group back to its default: the stored values are removed.
 		/// </summary>
 		public async Task ResetAsync(CancellationToken cancellationToken = default)
 		{
+			// Unset values are removed from the store; the getters then give their defaults.
 			foreach (GarvetroSettingsProperty property in Properties)
-			{
-				var propertyValue = PropertyValues[property.Name];
-				propertyValue.PropertyValue = property.PropertyType.IsValueType ? property.DefaultValue : null;
-			}
+				PropertyValues[property.Name].PropertyValue = null;
 
 			await Provider.WriteSettingsAsync(null, true, cancellationToken, this);
 
