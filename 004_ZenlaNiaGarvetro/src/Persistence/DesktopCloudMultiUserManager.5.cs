@@ -8,7 +8,7 @@ using ZenlaNia.Garvetro.Comparers;
 
 namespace ZenlaNia.Garvetro.Persistence;
 
-internal class DesktopCloudMultiUserManager : DesktopMultiUserManager
+internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
 {
     protected override void UpdateCategoryKnowledgeItemsWithConflictHandling()
     {

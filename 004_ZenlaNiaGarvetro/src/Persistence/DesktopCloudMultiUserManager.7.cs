@@ -13,7 +13,7 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// <summary>
 	/// Handles multi-user synchronizations for Garvetro Desktop.
 	/// </summary>
-	internal class DesktopCloudMultiUserManager : DesktopMultiUserManager
+	internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
 	{
 		/// <summary>
 		/// Merges remote keyword-to-knowledge-item links with local edits, then prunes "Keywords"
