@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Drawing;
 
 namespace ZenlaNia.Garvetro.Citations
@@ -24,9 +26,18 @@ namespace ZenlaNia.Garvetro.Citations
             return string.Join(separator, names);
         }
 
+        /// <summary>
+        /// The year field, else the first four-digit year of the date, else "n.d.".
+        /// </summary>
         internal static string GetYear(Reference reference)
         {
-            return string.IsNullOrEmpty(reference.YearResolved) ? "o.J." : reference.YearResolved;
+            var year = ReferencePropertyDescriptor.Year.GetValueAsString(reference);
+            if (string.IsNullOrEmpty(year))
+            {
+                var match = Regex.Match(reference.Date ?? string.Empty, @"\b\d{4}\b");
+                if (match.Success) year = match.Value;
+            }
+            return string.IsNullOrEmpty(year) ? "n.d." : year;
         }
 
         internal static string GetTitle(Reference reference)

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using ICSharpCode.SharpZipLib.Zip;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Citations;
+using ZenlaNia.Garvetro.Citations.Rtf;
+
+namespace Garvetro.Tests.Citations
+{
+    public class FormatPublicationTests : IDisposable
+    {
+        readonly string _folder = Path.Combine(Path.GetTempPath(), "citations-" + Guid.NewGuid().ToString("N"));
+        readonly Project _project = new Project();
+        readonly List<Reference> _references = new List<Reference>();
+
+        public FormatPublicationTests()
+        {
+            Directory.CreateDirectory(_folder);
+            AddReference("Miller", "Apples and Pears", "2019", 1);
+            AddReference("Smith", "Bananas", "2020", 2);
+        }
+
+        void AddReference(string author, string title, string year, int sequenceNumber)
+        {
+            var reference = new Reference(_project, ReferenceType.Book) { Title = title, Date = year };
+            reference.Authors.Add(new Person(_project, author));
+            reference.ShortTitle = author + " " + year + " \u2013 " + title;
+            _project.References.Add(reference);
+            Assert.Equal(sequenceNumber, reference.SequenceNumber);
+            _references.Add(reference);
+        }
+
+        public void Dispose()
+        {
+            _project.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        RawFileFormatPublication Scan(string fileName, out RawFileFormatCitationDocument document)
+        {
+            var publication = new RawFileFormatPublication(null) { CitationStyle = new CitationStyle { Name = "Author Year", FileName = "AuthorYear.ccs" } };
+            document = new RawFileFormatCitationDocument(publication, Path.Combine(_folder, fileName));
+            publication.RawFileFormatCitationDocuments.Add(document);
+            document.FindPlaceholders(_references);
+            return publication;
+        }
+
+        [Fact]
+        public void ScansAnRtfDocumentAndFormatsItWithCitationsAndBibliography()
+        {
+            File.WriteAllText(Path.Combine(_folder, "paper.rtf"), @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0 Arial;}}\pard\f0 As shown \{""see ""Miller 2019: 12-14\} and\{#2\}.{\super\chftn}{\footnote\pard {\super\chftn} \{Smith 2020 /yearonly\}}\par}");
+
+            RawFileFormatCitationDocument document;
+            var publication = Scan("paper.rtf", out document);
+
+            var placeholders = document.RawFileFormatPlaceholders;
+            Assert.Equal(3, placeholders.Count);
+            Assert.Equal(StoryRangeType.Footnote, placeholders[2].StoryRangeType);
+            var entry = placeholders[0].EntriesSorted.Single();
+            Assert.Equal("see ", entry.Prefix);
+            Assert.Equal("12-14", entry.PageRange.ToString());
+            Assert.Same(_references[0], entry.Reference);
+            Assert.Same(_references[1], placeholders[1].EntriesSorted.Single().Reference);
+            Assert.True(publication.HasCitations);
+            var preview = placeholders[0].GetPreviewRtf(entry, 20);
+            Assert.Contains(@"\highlight1 (see Miller 2019, 12\u8211?14)}", preview);
+            Assert.Contains(@"\highlight2 (Smith 2020)}", preview);
+
+            publication.RefreshCitationManager();
+            Assert.Equal(2, publication.CitationManager.BibliographyCitations.Count);
+            publication.Format();
+
+            var output = new RtfDocument();
+            output.ReadFile(Path.Combine(_folder, "paper-AuthorYear.rtf"));
+            Assert.StartsWith("As shown (see Miller 2019, 12\u201314) and(Smith 2020).", output.BodyText);
+            Assert.Contains("Miller (2019): Apples and Pears.", output.BodyText);
+            Assert.Contains("Smith (2020): Bananas.", output.BodyText);
+            Assert.Equal("2020.", output.Footnotes[0].Text.Trim());
+        }
+    
+        [Fact]
+        public void ScansAnOdtDocumentAndFormatsItWithCitationsAndBibliography()
+        {
+            const string office = "urn:oasis:names:tc:opendocument:xmlns:office:1.0", text = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
+            var content = "<office:document-content xmlns:office=\"" + office + "\" xmlns:text=\"" + text + "\"><office:body><office:text>" +
+                "<text:p>As shown {Miller 2019} here.<text:note text:note-class=\"footnote\"><text:note-citation>1</text:note-citation><text:note-body><text:p>{#2: 7}</text:p></text:note-body></text:note></text:p>" +
+                "</office:text></office:body></office:document-content>";
+            var styles = "<office:document-styles xmlns:office=\"" + office + "\"><office:styles/></office:document-styles>";
+            using (var zip = new ZipOutputStream(File.Create(Path.Combine(_folder, "paper.odt"))))
+            {
+                foreach (var part in new[] { Tuple.Create("mimetype", "application/vnd.oasis.opendocument.text"), Tuple.Create("content.xml", content), Tuple.Create("styles.xml", styles) })
+                {
+                    zip.PutNextEntry(new ZipEntry(part.Item1));
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(part.Item2);
+                    zip.Write(bytes, 0, bytes.Length);
+                }
+            }
+
+            RawFileFormatCitationDocument document;
+            var publication = Scan("paper.odt", out document);
+            Assert.Equal(new[] { "{Miller 2019}", "{#2: 7}" }, document.RawFileFormatPlaceholders.Select(placeholder => placeholder.Text));
+            Assert.True(document.RawFileFormatPlaceholders.All(placeholder => placeholder.IsReady));
+
+            publication.RefreshCitationManager();
+            publication.Format();
+
+            string result;
+            using (var zip = new ZipFile(Path.Combine(_folder, "paper-AuthorYear.odt")))
+            using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry("content.xml"))))
+            {
+                result = reader.ReadToEnd();
+            }
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml(result);
+            var body = xml.DocumentElement.InnerText;
+            Assert.StartsWith("As shown (Miller 2019) here.", body);
+            Assert.Contains("Smith 2020: Bananas, 7.", body);
+            Assert.Contains("Miller (2019): Apples and Pears.Smith (2020): Bananas.", body);
+        }
+    
+        RawFileFormatPublication ScanRtf(string body, out RawFileFormatCitationDocument document)
+        {
+            File.WriteAllText(Path.Combine(_folder, "rules.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard " + string.Concat(body.Replace("{", @"\{").Replace("}", @"\}").Select(c => c > 127 ? string.Format(@"\'{0:x2}", (int)c) : c.ToString())) + @"\par}");
+            return Scan("rules.rtf", out document);
+        }
+
+        [Fact]
+        public void ParsesTheSwitchesOfAPlaceholderEntry()
+        {
+            RawFileFormatCitationDocument document;
+            ScanRtf("{#1D: 12-14 /footcit /bibcit /persononly /nobib /pagecol /pageroman /opt2 \"ff.\"} and {Miller /textcit /yearonly /nopar /bibonly /page\u00a7 /pageromanuc}", out document);
+
+            var first = document.RawFileFormatPlaceholders[0].EntriesSorted.Single();
+            Assert.Equal(1, first.SequenceNumber);
+            Assert.Equal(QuotationType.DirectQuotation, first.QuotationType);
+            Assert.Equal(RuleSetOverride.Bibcit, first.RuleSetOverride);
+            Assert.True(first.PersonOnly && first.NoBib && first.Option2 && !first.YearOnly && !first.BibOnly);
+            Assert.Equal(NumberingType.Column, first.PageRange.NumberingType);
+            Assert.Equal(NumeralSystem.RomanLC, first.PageRange.NumeralSystem);
+            Assert.False(first.UseNumberingTypeOfParentDocument);
+            Assert.Equal("ff.", first.Suffix);
+            Assert.False(first.UseStandardSuffix);
+
+            var second = document.RawFileFormatPlaceholders[1].EntriesSorted.Single();
+            Assert.Equal(RuleSetOverride.Textcit, second.RuleSetOverride);
+            Assert.True(second.YearOnly && second.NoPar && second.BibOnly);
+            Assert.Equal(NumberingType.Paragraph, second.PageRange.NumberingType);
+            Assert.Equal(NumeralSystem.RomanUC, second.PageRange.NumeralSystem);
+            Assert.Equal(-1, second.Year);
+            Assert.Same(_references[0], second.Reference);
+        }
+
+        [Fact]
+        public void MatchesByTitleAndYearOrSequenceNumberAndLeavesAmbiguousEntriesOpen()
+        {
+            AddReference("Miller", "Cherries", "2021", 3);
+            RawFileFormatCitationDocument document;
+            var publication = ScanRtf("{Miller}, {Miller 2021}, {#2}, {Nobody 2019}", out document);
+
+            var entries = document.RawFileFormatPlaceholders.Select(placeholder => placeholder.EntriesSorted.Single()).ToList();
+            Assert.Null(entries[0].Reference);
+            Assert.Equal(2, entries[0].ReferenceMatches.Count);
+            Assert.Same(_references[2], entries[1].Reference);
+            Assert.Same(_references[1], entries[2].Reference);
+            Assert.Null(entries[3].Reference);
+            Assert.False(document.RawFileFormatPlaceholders[0].IsReady);
+
+            publication.IgnoreSequenceNumbers = true;
+            publication.RefreshReferenceMatches(_references);
+            Assert.Null(entries[2].Reference);
+        }
+
+        [Fact]
+        public void FormatsSeveralEntriesOfAPlaceholderAndLeavesNoBibAndBibOnlyReferencesWhereTheyBelong()
+        {
+            RawFileFormatCitationDocument document;
+            var publication = ScanRtf("Text {Miller 2019 /nopar}{Smith 2020 /nobib} and {Miller 2019 /bibonly}.", out document);
+            publication.RefreshCitationManager();
+            Assert.Equal(new[] { "Miller", "Smith" }, publication.CitationManager.BibliographyCitations.Select(citation => citation.Reference.Authors[0].LastName));
+            Assert.True(publication.CitationManager.BibliographyCitations[1].NoBib);
+            Assert.Empty(publication.CitationManager.GetConflictingNoBibParameters());
+            publication.Format();
+
+            var output = new RtfDocument();
+            output.ReadFile(Path.Combine(_folder, "rules-AuthorYear.rtf"));
+            Assert.StartsWith("Text Miller 2019; Smith 2020 and .", output.BodyText);
+            Assert.Contains("Miller (2019): Apples and Pears.", output.BodyText);
+            Assert.DoesNotContain("Bananas", output.BodyText);
+        }
+    }
+}
