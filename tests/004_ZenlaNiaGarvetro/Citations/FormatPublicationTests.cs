@@ -84,20 +84,7 @@ namespace Garvetro.Tests.Citations
         [Fact]
         public void ScansAnOdtDocumentAndFormatsItWithCitationsAndBibliography()
         {
-            const string office = "urn:oasis:names:tc:opendocument:xmlns:office:1.0", text = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
-            var content = "<office:document-content xmlns:office=\"" + office + "\" xmlns:text=\"" + text + "\"><office:body><office:text>" +
-                "<text:p>As shown {Miller 2019} here.<text:note text:note-class=\"footnote\"><text:note-citation>1</text:note-citation><text:note-body><text:p>{#2: 7}</text:p></text:note-body></text:note></text:p>" +
-                "</office:text></office:body></office:document-content>";
-            var styles = "<office:document-styles xmlns:office=\"" + office + "\"><office:styles/></office:document-styles>";
-            using (var zip = new ZipOutputStream(File.Create(Path.Combine(_folder, "paper.odt"))))
-            {
-                foreach (var part in new[] { Tuple.Create("mimetype", "application/vnd.oasis.opendocument.text"), Tuple.Create("content.xml", content), Tuple.Create("styles.xml", styles) })
-                {
-                    zip.PutNextEntry(new ZipEntry(part.Item1));
-                    var bytes = System.Text.Encoding.UTF8.GetBytes(part.Item2);
-                    zip.Write(bytes, 0, bytes.Length);
-                }
-            }
+            OpenDocumentTests.WriteOdt(Path.Combine(_folder, "paper.odt"), "<text:p>As shown {Miller 2019} here.<text:note text:note-class=\"footnote\"><text:note-citation>1</text:note-citation><text:note-body><text:p>{#2: 7}</text:p></text:note-body></text:note></text:p>");
 
             RawFileFormatCitationDocument document;
             var publication = Scan("paper.odt", out document);
