@@ -68,6 +68,55 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
+		// D5: works found in the CrossRef register (here one on this machine) become references.
+		[Fact]
+		public async Task CrossRefWorksBecomeReferences()
+		{
+			var server = "http://localhost:" + FreePort();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(server + "/");
+			listener.Start();
+			string request = null;
+			var serving = Task.Run(() =>
+			{
+				var context = listener.GetContext();
+				request = context.Request.Url.PathAndQuery;
+				var bytes = Encoding.UTF8.GetBytes("{\"status\":\"ok\",\"message\":{\"items\":[" +
+					"{\"type\":\"journal-article\",\"title\":[\"Solaris revisited\"],\"author\":[{\"given\":\"Anna\",\"family\":\"Berg\"}],\"container-title\":[\"Science Fiction Studies\"],\"DOI\":\"10.1000/sfs.1\"}," +
+					"{\"type\":\"book-chapter\",\"title\":[\"On Dune\"],\"author\":[{\"given\":\"Ola\",\"family\":\"Lind\"}],\"editor\":[{\"given\":\"Eva\",\"family\":\"Dahl\"}],\"container-title\":[\"Desert Worlds\"]}]}}");
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			});
+			var transformer = CrossRefFetcher.CrossRefTransformer;
+			var address = transformer.OnlineImportSettings.ServerAddress;
+			try
+			{
+				transformer.OnlineImportSettings.ServerAddress = server;
+				var property = new OnlineImportDataExchangeProperty();
+				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "science fiction" });
+
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(2, await importer.StartAsync(CancellationToken.None));
+					var article = importer.References[0];
+					Assert.Same(ZenlaNia.Garvetro.ReferenceType.JournalArticle, article.ReferenceType);
+					Assert.Equal("Science Fiction Studies", article.Periodical.Name);
+					Assert.Equal("10.1000/sfs.1", article.Doi);
+					var chapter = importer.References[1];
+					Assert.Same(ZenlaNia.Garvetro.ReferenceType.Contribution, chapter.ReferenceType);
+					Assert.Equal("Desert Worlds", chapter.ParentReference.Title);
+					Assert.Equal("Dahl", chapter.ParentReference.Editors.Single().LastName);
+				}
+				await serving;
+				Assert.Equal("/works?query.bibliographic=science%20fiction&rows=20", request);
+			}
+			finally
+			{
+				transformer.OnlineImportSettings.ServerAddress = address;
+				listener.Close();
+			}
+		}
+
 		static Transformer PicaCatalogue(string server) => FetcherTests.LoadTransformer(
 			"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
 			"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +
