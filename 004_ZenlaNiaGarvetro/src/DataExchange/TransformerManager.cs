@@ -199,7 +199,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 			else
 			{
 				// Transformer support for DataExchange
-				var response = await this._serviceManager.GetResponseByIdAsync(id.ToString());
+				var response = await this._serviceManager.GetResponseByIdAsync(id.ToString(), System.Threading.CancellationToken.None);
 
 				if (response == null)
 					return null;
@@ -367,13 +367,13 @@ namespace ZenlaNia.Garvetro.DataExchange
 				// Create TransformerInfo-Objects from all built-in Transformers, so the response info only contains the GUID and Version.
 				var updateArguments = this.AllTransformers.Where(transformer => !hardcodedTransformers.Contains(transformer.Id) && transformer.BuiltIn).Select(transformer => new TransformerInfo { Id = transformer.Id.ToString(), Version = transformer.Version, Status = transformer.Status });
 
-				var transformers = await _serviceManager.GetUpdatesAsync<TransformerInfo>(updateArguments);
+				var transformers = await _serviceManager.GetUpdatesAsync<TransformerInfo>(updateArguments, System.Threading.CancellationToken.None);
 
 				if (transformers != null)
 				{
 					foreach (var transformer in transformers)
 					{
-						var response = await _serviceManager.GetResponseByIdAsync(transformer.Id, "&isFileUpdate=true");
+						var response = await _serviceManager.GetResponseByIdAsync(transformer.Id, System.Threading.CancellationToken.None, "&isFileUpdate=true");
 
 						// A missing response ends the whole update loop, while a failed save below
 						// only skips that one transformer.
