@@ -1,0 +1,32 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro.DataExchange;
+
+namespace Garvetro.Tests.DataExchange
+{
+	// D7: with no scanner attached, the automatic search tries every port, reports each, and finds none.
+	public class BarcodeScannerTests
+	{
+		class Recorder : IProgress<PercentageAndTextProgressInfo>
+		{
+			public readonly List<PercentageAndTextProgressInfo> Reports = new List<PercentageAndTextProgressInfo>();
+			public void Report(PercentageAndTextProgressInfo value) => Reports.Add(value);
+		}
+
+		[Fact]
+		public void AutoConnectTriesAllPortsAndFindsNoScanner()
+		{
+			var scanner = BarcodeScannerFactory.Create(BarcodeScannerType.Opticon2001);
+			var progress = new Recorder();
+
+			Assert.False(scanner.AutoConnect(progress, CancellationToken.None));
+			Assert.Equal(-1, scanner.Port);
+			Assert.Equal(200, progress.Reports.Count);
+			Assert.Equal(99, progress.Reports[199].Percentage);
+			Assert.Equal(string.Empty, scanner.ReadData());
+		}
+	}
+}
