@@ -6,8 +6,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 {
 	/// <summary>
 	/// Base of the fetchers. A fetcher overrides Fetch or FetchAsync; each default runs the other.
-	/// Query defaults to what the property asks for: the built query text of an online search, the
-	/// file name of a file import.
+	/// Query defaults to what the property asks for: the query built from the search terms (each
+	/// term's text cleaned by the catalogue's rules), or the file name of a file import.
 	/// </summary>
 	public abstract class Fetcher : MarshalByRefObject, IFetcher
 	{
@@ -31,7 +31,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				if(_query == null)
 				{
 					if(DataExchangeProperty is OnlineImportDataExchangeProperty online && Transformer?.OnlineImportSettings != null)
-						_query = Transformer.OnlineImportSettings.QuerySettings.CleanUpQuery(online.SearchTerms.ToQueryString(Transformer));
+						_query = online.SearchTerms.ToQueryString(Transformer);
 					else if(DataExchangeProperty is FileImportDataExchangeProperty file)
 						return file.FileName;
 				}

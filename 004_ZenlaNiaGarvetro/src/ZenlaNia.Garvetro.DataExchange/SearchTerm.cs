@@ -87,13 +87,18 @@ namespace ZenlaNia.Garvetro.DataExchange
 		}
 
 		/// <summary>
-		/// The text, URL-encoded in the catalogue's code page where it names one.
+		/// The text after the catalogue's query rules (substitutions) have run on it.
 		/// </summary>
-		static string EncodeText(string text, Transformer transformer)
+		string CleanText(Transformer transformer) => transformer.OnlineImportSettings.QuerySettings.CleanUpQuery(Text ?? string.Empty).Trim();
+
+		/// <summary>
+		/// The cleaned text, URL-encoded in the catalogue's code page where it names one.
+		/// </summary>
+		string EncodeText(Transformer transformer)
 		{
 			var codePage = transformer.OnlineImportSettings.QuerySettings.Encoding;
 			var encoding = codePage > 0 ? Encoding.GetEncoding(codePage) : Encoding.UTF8;
-			return HttpUtility.UrlEncode(text ?? string.Empty, encoding);
+			return HttpUtility.UrlEncode(CleanText(transformer), encoding);
 		}
 
 		/// <summary>
@@ -107,7 +112,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				format = "{0}=\"{1}\"";
 			else
 				format = format.Replace("{Term}", "{1}").Replace("{SearchAttribute}", "{0}");
-			return string.Format(format, ResolveAttribute(transformer).Value, EncodeText(Text, transformer));
+			return string.Format(format, ResolveAttribute(transformer).Value, EncodeText(transformer));
 		}
 
 		/// <summary>
@@ -134,7 +139,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 					case SearchTermOperator.Not: action = "-"; break;
 					default: action = "*"; break;
 				}
-			return string.Format("&ACT{0}={1}&IKT{0}={2}&TRM{0}={3}", index, action, ResolveAttribute(transformer).Value, EncodeText(Text, transformer));
+			return string.Format("&ACT{0}={1}&IKT{0}={2}&TRM{0}={3}", index, action, ResolveAttribute(transformer).Value, EncodeText(transformer));
 		}
 
 		/// <summary>
@@ -146,7 +151,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 			var builder = new StringBuilder();
 			foreach(var attribute in (ResolveAttribute(transformer).Value ?? string.Empty).Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
 				builder.Append("@attr ").Append(attribute).Append(' ');
-			builder.Append('"').Append((Text ?? string.Empty).Replace("\"", string.Empty)).Append('"');
+			builder.Append('"').Append(CleanText(transformer).Replace("\"", string.Empty)).Append('"');
 			return builder.ToString();
 		}
 
