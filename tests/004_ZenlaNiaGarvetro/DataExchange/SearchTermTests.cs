@@ -15,13 +15,13 @@ namespace Garvetro.Tests.DataExchange
 
 		static SearchTermCollection Terms() => new SearchTermCollection
 		{
-			new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "Dune" },
+			new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "\"Dune\"" },
 			new SearchTerm { SearchAttributeType = SearchAttributeType.Year, Text = "1990" },
 			new SearchTerm { SearchAttributeType = SearchAttributeType.Year, Text = "1995" }
 		};
 
 		[Fact]
-		public void TwoLimitersBecomeOneRangeInTheWebQuery()
+		public void TwoLimitersBecomeOneRangeAndTermQuotesGoInTheWebQuery()
 		{
 			Assert.Equal("WTI=\"Dune\" AND WYR=\"1990-1995\"", Terms().ToQueryString(Catalogue("Aleph", 80)));
 		}
