@@ -17,6 +17,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Categories,
 		Groups,
 		Address,
+		PageRange,
 		EntityLinks
 	}
 
@@ -29,12 +30,13 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor KnowledgeItemType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.KnowledgeItemType, e => e.KnowledgeItemType, (e, v) => e.KnowledgeItemType = (KnowledgeItemType)v);
 		public static readonly KnowledgeItemPropertyDescriptor QuotationType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationType, e => e.QuotationType, (e, v) => e.QuotationType = (QuotationType)v);
 		public static readonly KnowledgeItemPropertyDescriptor CoreStatementUpdateType = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.CoreStatementUpdateType, e => e.CoreStatementUpdateType, (e, v) => e.CoreStatementUpdateType = (UpdateType)v);
+		public static readonly KnowledgeItemPropertyDescriptor PageRange = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.PageRange, e => e.PageRange, (e, v) => e.PageRange = v as PageRange ?? Garvetro.PageRange.Empty.Update(v?.ToString()));
 		public static readonly KnowledgeItemPropertyDescriptor Address = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Address, e => e.Address, (e, v) => e.Address = v as LinkedResource ?? (LinkedResource)(v as string));
 		public static readonly KnowledgeItemPropertyDescriptor Reference = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Reference, e => e.Reference, null);
 		public static readonly KnowledgeItemPropertyDescriptor Keywords = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Keywords, e => e.Keywords.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor Categories = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Categories, e => e.Categories.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor Groups = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Groups, e => e.Groups.ToList(), null);
-		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => null, null);
+		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId id, System.Func<KnowledgeItem, object> getter, System.Action<KnowledgeItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -22,12 +22,13 @@ namespace ZenlaNia.Garvetro
 		#region Constructors
 
 		/// <summary>A volatile project: it lives in memory only (imports, conversions, tests).</summary>
-		public Project()
+		public Project() : this(ProjectType.Volatile) { }
+
+		Project(ProjectType projectType)
 		{
-			ProjectType = ProjectType.Volatile;
+			ProjectType = projectType;
 			Key = Guid.NewGuid().ToString();
 			Name = string.Empty;
-			CurrentUserContactKey = ContactInfo.BuildKey(System.Environment.UserName, ContactInfoType.Desktop);
 			_persistenceManager = new PersistenceManager(this);
 
 			References = new ProjectEntityCollection<Reference>(this);
@@ -42,6 +43,8 @@ namespace ZenlaNia.Garvetro
 			Libraries = new KeyedProjectEntityCollection<Library>(this);
 			Groups = new KeyedProjectEntityCollection<Group>(this);
 			_categories = new CategoryHierarchyCollection(this);
+			AllKnowledgeItemsFiltered = new ZenlaNia.Collections.NotificationCollection<KnowledgeItem>(false, false, false, false);
+			AllKnowledgeItems.CollectionChanged += AllKnowledgeItems_CollectionChanged;
 			BibTeXKeyAssistant = new BibTeXKeyAssistant(this);
 			CitationKeyAssistant = new CitationKeyAssistant(this);
 		}
@@ -52,8 +55,8 @@ namespace ZenlaNia.Garvetro
 
 		public string Name { get; set; }
 
-		/// <summary>Identifies the project (its database) among all projects.</summary>
-		public string Key { get; }
+		/// <summary>Identifies the project (its database) among all projects; the loader sets the stored one.</summary>
+		public string Key { get; internal set; }
 
 		public ProjectType ProjectType { get; }
 
@@ -65,7 +68,13 @@ namespace ZenlaNia.Garvetro
 		public bool IsDisposed => _isDisposed;
 
 		/// <summary>The key (see <see cref="ContactInfo.BuildKey"/>) of the user working with the project.</summary>
-		public string CurrentUserContactKey { get; internal set; }
+		public string CurrentUserContactKey
+		{
+			get => _currentUserContactKey ?? (_currentUserContactKey = ResolveCurrentUserContactKey());
+			internal set => _currentUserContactKey = value;
+		}
+
+		string _currentUserContactKey;
 
 		public ProjectEntityCollection<Reference> References { get; }
 
@@ -77,6 +86,9 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The annotations of all locations.</summary>
 		public ProjectEntityCollection<Annotation> AllAnnotations { get; }
+
+		/// <summary>The knowledge items that the user works with: all but those that mirror a text of their reference (abstract...).</summary>
+		public ZenlaNia.Collections.NotificationCollection<KnowledgeItem> AllKnowledgeItemsFiltered { get; }
 
 		public KeyedProjectEntityCollection<Person> Persons { get; }
 
@@ -120,25 +132,6 @@ namespace ZenlaNia.Garvetro
 
 		#region Methods
 
-		/// <summary>The entity of this project with the given id, whatever its type; null if there is none.</summary>
-		public GarvetroEntity FindId(Guid id)
-		{
-			return (GarvetroEntity)References.FindId(id)
-				?? (GarvetroEntity)AllKnowledgeItems.FindId(id)
-				?? (GarvetroEntity)AllLocations.FindId(id)
-				?? (GarvetroEntity)AllAnnotations.FindId(id)
-				?? (GarvetroEntity)Persons.FindId(id)
-				?? (GarvetroEntity)Keywords.FindId(id)
-				?? (GarvetroEntity)Publishers.FindId(id)
-				?? (GarvetroEntity)Periodicals.FindId(id)
-				?? (GarvetroEntity)SeriesTitles.FindId(id)
-				?? (GarvetroEntity)Libraries.FindId(id)
-				?? (GarvetroEntity)Groups.FindId(id)
-				?? AllCategoriesInHierarchy.FirstOrDefault(category => category.Id == id);
-		}
-
-		/// <summary>The project's user named by <paramref name="contactKey"/>.</summary>
-		public ContactInfo GetContact(string contactKey) => string.IsNullOrEmpty(contactKey) ? null : new ContactInfo(contactKey);
 
 		public void Dispose()
 		{
@@ -147,6 +140,34 @@ namespace ZenlaNia.Garvetro
 			foreach (var reference in References) reference.ReleaseEvents();
 			Disposed?.Invoke(this, EventArgs.Empty);
 			Disposed = null;
+		}
+
+		/// <summary>The addresses held by entities of the given types (Location, KnowledgeItem: their addresses; Reference: their covers).</summary>
+		public IEnumerable<LinkedResource> GetLinkedResources(params Type[] entityTypes)
+		{
+			var types = new HashSet<Type>(entityTypes);
+			var resources = Enumerable.Empty<LinkedResource>();
+			if (types.Contains(typeof(Location))) resources = resources.Concat(AllLocations.Select(location => location.Address));
+			if (types.Contains(typeof(KnowledgeItem))) resources = resources.Concat(AllKnowledgeItems.Select(item => item.Address));
+			if (types.Contains(typeof(Reference))) resources = resources.Concat(References.Select(reference => (LinkedResource)reference.CoverPath));
+			return resources.Where(resource => !LinkedResource.IsNullOrEmpty(resource)).ToList();
+		}
+
+		void AllKnowledgeItems_CollectionChanged(object sender, ZenlaNia.Collections.CollectionChangedEventArgs<KnowledgeItem> e)
+		{
+			switch (e.ChangeType)
+			{
+				case ZenlaNia.Collections.CollectionChangeType.Add:
+					AllKnowledgeItemsFiltered.AddRange(e.Records.Select(record => record.Item).Where(item => item._valueData.MirrorsReferencePropertyId == null));
+					break;
+				case ZenlaNia.Collections.CollectionChangeType.Remove:
+				case ZenlaNia.Collections.CollectionChangeType.CollectionCleared:
+					AllKnowledgeItemsFiltered.RemoveRange(e.Records.Select(record => record.Item));
+					break;
+				case ZenlaNia.Collections.CollectionChangeType.Refresh:
+					AllKnowledgeItemsFiltered.InitializeBulk(AllKnowledgeItems.Where(item => item._valueData.MirrorsReferencePropertyId == null));
+					break;
+			}
 		}
 
 		/// <summary>Adds a keyed entity to its project collection (when it is first used by another entity).</summary>
@@ -180,31 +201,13 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
-		/// <summary>A category (with its subcategories) joined the hierarchy.</summary>
-		internal void OnCategoryAdded(Category category)
-		{
-			foreach (var added in new[] { category }.Concat(Descendants(category.Categories)))
-				_persistenceManager.TrackAdded(added);
-		}
-
-		/// <summary>A category (with its subcategories) left the hierarchy: it is taken from all references and knowledge items.</summary>
-		internal void OnCategoryRemoved(Category category)
-		{
-			foreach (var removed in new[] { category }.Concat(Descendants(category.Categories)))
-			{
-				_persistenceManager.TrackDeleted(removed);
-				foreach (var reference in References.Where(reference => reference._categories.Contains(removed)).ToList()) reference._categories.Remove(removed);
-				foreach (var item in AllKnowledgeItems.Where(item => item._categories.Contains(removed)).ToList()) item._categories.Remove(removed);
-				removed.ReleaseEvents();
-			}
-		}
-
 		/// <summary>An entity joined its project collection: its sub-entities join theirs.</summary>
 		internal void OnEntityAdded(GarvetroEntity entity)
 		{
 			switch (entity)
 			{
 				case Reference reference:
+					reference.AssignSequenceNumber();
 					AllKnowledgeItems.AddRange(reference.Quotations.Where(item => !AllKnowledgeItems.Contains(item)).ToList());
 					AllLocations.AddRange(reference.Locations.Where(location => !AllLocations.Contains(location)).ToList());
 					break;
@@ -254,8 +257,12 @@ namespace ZenlaNia.Garvetro
 					foreach (var location in AllLocations.Where(location => ReferenceEquals(location.Library, library)).ToList()) location.Library = null;
 					break;
 			}
+			RemoveEntityLinksOf(entity);
 			entity.ReleaseEvents();
 		}
+
+		/// <summary>Removes the links in which a removed entity is the source or the target (once links are in the build).</summary>
+		partial void RemoveEntityLinksOf(GarvetroEntity entity);
 
 		static IEnumerable<Category> Descendants(IEnumerable<Category> categories)
 		{
