@@ -19,7 +19,7 @@ namespace Garvetro.Tests.DataExchange
 			"</ReferenceTypeMapping><FieldMappingTable><FieldMapping referenceType=\"Unknown\">" +
 			"<Field type=\"Title\" tag=\"TI  - \"/><Field type=\"Author\" tag=\"AU  - \"/><Field type=\"Publisher\" tag=\"PB  - \"/>" +
 			"<Field type=\"Keywords\" tag=\"KW  - \"/><Field type=\"Periodical\" tag=\"JO  - \"/>" +
-			"<Field type=\"LocationElectronic\" tag=\"UR  - \"/><Field type=\"Abstract\" tag=\"AB  - \"/>" +
+			"<Field type=\"LocationElectronic\" tag=\"UR  - \"/><Field type=\"Abstract\" tag=\"AB  - \"/><Field type=\"PageRange\" tag=\"SP  - \"/>" +
 			"<Field type=\"Doi\" tag=\"DO  - \"><Substitution pattern=\"^https?://doi.org/\" replaceBy=\"\"/></Field>" +
 			"</FieldMapping></FieldMappingTable></Mapping><FileImportSettings/>";
 
@@ -30,7 +30,7 @@ namespace Garvetro.Tests.DataExchange
 			Assert.True(transformer.IsValid);
 
 			var ris = "TY  - BOOK\r\nAU  - Herbert, Frank Patrick\r\nTI  - Dune\r\nPB  - Chilton\r\nKW  - desert; ecology\r\nAB  - A desert planet.\r\nUR  - http://example.org/dune\r\nER  - \r\n" +
-			          "TY  - JOUR\r\nAU  - Stanisław Lem\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nDO  - https://doi.org/10.1000/xyz\r\nER  - \r\n";
+			          "TY  - JOUR\r\nAU  - Stanisław Lem\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nSP  - 5-9\r\nDO  - https://doi.org/10.1000/xyz\r\nER  - \r\n";
 			var property = new FileImportDataExchangeProperty { Content = ris };
 
 			using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
@@ -53,6 +53,7 @@ namespace Garvetro.Tests.DataExchange
 				Assert.Equal("Lem", solaris.Authors.Single().LastName);
 				Assert.Equal("Science Fiction Studies", solaris.Periodical.Name);
 				Assert.Equal("10.1000/xyz", solaris.Doi);
+				Assert.Equal("5-9", solaris.PageRange.ToString());
 				Assert.Equal(2, importer.Project.References.Count);
 
 				Assert.Equal(new[] { "Solaris" }, await importer.GetImportFieldValueAsync(ImportFieldType.Title, 1, CancellationToken.None));
