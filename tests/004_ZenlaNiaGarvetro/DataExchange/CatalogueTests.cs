@@ -117,6 +117,57 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
+		[Fact]
+		public async Task AlephSearchFollowsTheSessionAndTheExportFile()
+		{
+			var server = "http://localhost:" + FreePort();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(server + "/");
+			listener.Start();
+			var requests = new List<string>();
+			var serving = Task.Run(() =>
+			{
+				for(int i = 0; i < 3; i++)
+				{
+					var context = listener.GetContext();
+					var path = context.Request.Url.PathAndQuery;
+					requests.Add(path);
+					var body = path.StartsWith("/F/?")
+						? "<html>Records 1 - 1 of 1 <a href=\"" + server + "/F/S1234?func=short-0\">next</a></html>"
+						: path.StartsWith("/F/S1234") ? "<html><a href=\"" + server + "/export/r1.txt\">save</a></html>" : "Titel: Dune\nVerfasser: Herbert, Frank\n";
+					var bytes = Encoding.UTF8.GetBytes(body);
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					context.Response.Close();
+				}
+			});
+			try
+			{
+				var transformer = FetcherTests.LoadTransformer(
+					"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
+					"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +
+					"<Field type=\"Title\" tag=\"Titel: \"/><Field type=\"Author\" tag=\"Verfasser: \"/></FieldMapping></FieldMappingTable></Mapping>" +
+					"<OnlineImportSettings><ServerAddress>" + server + "</ServerAddress><Port>80</Port><DatabaseName>BIB01</DatabaseName>" +
+					"<DatabaseType>Aleph</DatabaseType><QuerySettings><Encoding>65001</Encoding><SearchAttributes><SearchAttribute type=\"Title\" value=\"WTI\"/>" +
+					"<SearchAttribute type=\"AnyField\" value=\"WRD\"/></SearchAttributes></QuerySettings></OnlineImportSettings>");
+				var property = new OnlineImportDataExchangeProperty();
+				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "dune" });
+
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+					Assert.Equal("Herbert", importer.References[0].Authors.Single().LastName);
+				}
+				await serving;
+
+				Assert.Equal("/F/?func=find-c&local_base=BIB01&ccl_term=WTI=dune", requests[0]);
+				Assert.StartsWith("/F/S1234?func=short-mail&records=RANGE&range=1&format=999", requests[1]);
+			}
+			finally
+			{
+				listener.Close();
+			}
+		}
+
 		class Repository : ITransformerRepository
 		{
 			public Task<Transformer> GetByIdAsync(System.Guid id, CancellationToken cancellationToken) =>
