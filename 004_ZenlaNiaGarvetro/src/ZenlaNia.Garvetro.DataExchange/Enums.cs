@@ -102,4 +102,16 @@ namespace ZenlaNia.Garvetro.DataExchange
 		Table,
 		View
 	}
+
+	/// <summary>
+	/// Which references an export takes: all of the project, the selected ones, or those the
+	/// current filter shows. Unknown: not chosen yet.
+	/// </summary>
+	public enum ReferenceSelection
+	{
+		Unknown,
+		All,
+		Selected,
+		Filtered
+	}
 }
