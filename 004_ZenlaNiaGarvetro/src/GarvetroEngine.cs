@@ -184,6 +184,8 @@ namespace ZenlaNia.Garvetro
         }
 
         public GarvetroDesktopEngineConfiguration DesktopEngineConfiguration { get; private set; }
+        /// <summary>The name under which the Shell asks for <see cref="DesktopEngineConfiguration"/>.</summary>
+        public GarvetroDesktopEngineConfiguration EngineInfo => DesktopEngineConfiguration;
         public GarvetroEngineType EngineType { get; internal set; }
 
         public bool HasDbServerConfiguration

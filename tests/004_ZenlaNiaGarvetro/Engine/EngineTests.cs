@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro;
+
+namespace Garvetro.Tests.Engine
+{
+	public class EngineTests
+	{
+		[Fact]
+		public void VolatileEngineTakesSettingsButNoDbServer()
+		{
+			var engine = GarvetroEngine.CreateVolatileEngine();
+
+			Assert.Equal(GarvetroEngineType.Volatile, engine.EngineType);
+			Assert.Null(engine.DesktopEngineConfiguration);
+			var settings = engine.Settings;
+			engine.Settings = settings;
+			Assert.Same(settings, engine.Settings);
+			Assert.Throws<InvalidOperationException>(() => engine.SqlServerInfo = null);
+
+			engine.Dispose();
+			Assert.True(engine.IsDisposed);
+		}
+
+		[Fact]
+		public async Task DesktopEngineStartsFromTheStartupPathsItSaved()
+		{
+			var root = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
+			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+			try
+			{
+				var userData = Path.Combine(root, "data", "Garvetro 6");
+				var first = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, userData, null);
+				Assert.True(first.IsFirstStart);
+				Assert.Equal(UserDataFolderState.OK, first.UserDataFolderState);
+				Assert.True(Directory.Exists(userData));
+				first.Save();
+				Assert.True(File.Exists(Path.Combine(root, "config", "ZenlaNia Software", "StartupSettings6.xml")));
+
+				var configuration = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop);
+				Assert.False(configuration.IsFirstStart);
+				Assert.Equal(userData, configuration.UserDataFolder);
+				Assert.Equal(Path.Combine(userData, "Projects"), configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder));
+
+				var engine = await GarvetroEngine.CreateDesktopEngineAsync(configuration, CancellationToken.None);
+				Assert.Equal(GarvetroEngineType.Desktop, engine.EngineType);
+				Assert.Same(engine, configuration.Engine);
+				Assert.NotNull(engine.CitationStyleManager);
+				Assert.NotNull(engine.TransformerManager);
+				Assert.Throws<InvalidOperationException>(() => configuration.UserDataFolder = root);
+				string deleted = null;
+				engine.CloudProjectDeleted += (s, key) => deleted = key;
+				GenericSignalRCallbackFactory.ExecuteCallbacks("ProjectDeleted", "project-1");
+				Assert.Equal("project-1", deleted);
+				engine.Dispose();
+
+				Directory.Delete(userData, true);
+				var lost = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop);
+				Assert.Equal(UserDataFolderState.UserDataFolderForInstallationNotFound, lost.UserDataFolderState);
+				await Assert.ThrowsAsync<InvalidOperationException>(() => GarvetroEngine.CreateDesktopEngineAsync(lost, CancellationToken.None));
+				Assert.Throws<InvalidOperationException>(() => new GarvetroDesktopEngineConfiguration(GarvetroEngineType.WordAddIn, null, "wrong code"));
+				Assert.Throws<InvalidOperationException>(() => new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Volatile));
+			}
+			finally
+			{
+				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+				GenericSignalRCallbackFactory.ClearCallbacks();
+				try { Directory.Delete(root, true); } catch (IOException) { }
+			}
+		}
+	}
+}
