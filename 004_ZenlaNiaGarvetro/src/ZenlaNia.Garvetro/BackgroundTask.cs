@@ -96,11 +96,20 @@ namespace ZenlaNia.Garvetro
 		#region Methods
 
 		/// <summary>
-		/// Completes when the task has ended, however it ended, and the runner has recorded the end
-		/// (<see cref="ErrorInfo"/> set, the fault reported, the list updated). The outcome is read
-		/// from <see cref="Task"/>.
+		/// Completes when the task has ended and the runner has recorded the end (<see cref="ErrorInfo"/>
+		/// set, the fault reported, the list updated), with the task's outcome: a fault or cancellation
+		/// is thrown.
 		/// </summary>
-		public Task AwaitBackgroundTask() => Task == null ? Task.CompletedTask : _ended.Task;
+		public async Task AwaitBackgroundTask()
+		{
+			if (Task == null)
+				return;
+			await Ended.ConfigureAwait(false);
+			await Task.ConfigureAwait(false);
+		}
+
+		/// <summary>Like <see cref="AwaitBackgroundTask"/>, but completes without the outcome.</summary>
+		internal Task Ended => Task == null ? Task.CompletedTask : _ended.Task;
 
 		/// <summary>Asks the task to stop. A task that is not cancelable goes on.</summary>
 		public void Cancel()
@@ -151,7 +160,7 @@ namespace ZenlaNia.Garvetro
 			{
 				var awaited = settings.TasksToAwait.Where(t => t != null && t != this && t.Task != null).ToList();
 				foreach (var task in awaited)
-					await task.AwaitBackgroundTask().ConfigureAwait(false);
+					await task.Ended.ConfigureAwait(false);
 
 				if (settings.OnlyOnRanToCompletion && awaited.Any(t => t.Task.Status != TaskStatus.RanToCompletion))
 					throw new OperationCanceledException(CancellationToken);
@@ -193,7 +202,7 @@ namespace ZenlaNia.Garvetro
 		/// <summary>Completes when every task in the list has ended; null entries count as ended.</summary>
 		public static Task WaitBackgroundTasks(this IEnumerable<BackgroundTask> tasks)
 		{
-			return Task.WhenAll(tasks.Where(t => t != null).Select(t => t.AwaitBackgroundTask()).ToList());
+			return Task.WhenAll(tasks.Where(t => t != null).Select(t => t.Ended).ToList());
 		}
 	}
 }

@@ -81,7 +81,7 @@ namespace Garvetro.Tests.Engine
 				Assert.True(running);
 
 				task.Gate.SetResult(true);
-				await task.AwaitBackgroundTask();
+				await Assert.ThrowsAsync<IOException>(() => task.AwaitBackgroundTask());
 
 				Assert.Same(task, reported);
 				Assert.IsType<IOException>(task.Task.Exception.InnerException);
@@ -96,7 +96,7 @@ namespace Garvetro.Tests.Engine
 				var second = new GateTask(project, error: new InvalidOperationException());
 				second.Start();
 				second.Gate.SetResult(true);
-				await second.AwaitBackgroundTask();
+				await tasks.WaitAllTasks();
 				Assert.Same(second, reported);
 				Assert.DoesNotContain(second, tasks);
 				Assert.Contains(task, tasks);
@@ -104,6 +104,41 @@ namespace Garvetro.Tests.Engine
 			finally
 			{
 				tasks.BackgroundTaskFaulted -= handler;
+			}
+		}
+
+		[Fact]
+		public async Task ZipTaskPacksTheFolderAndKeepsAnExistingArchiveUnlessAllowed()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "zip-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Path.Combine(folder, "source", "Attachments"));
+			File.WriteAllText(Path.Combine(folder, "source", "ArchiveInfo.json"), "{}");
+			File.WriteAllText(Path.Combine(folder, "source", "Attachments", "a.txt"), "attachment");
+			var zipFile = Path.Combine(folder, "archive.zip");
+			try
+			{
+				var zip = new ZipDirectoryBackgroundTask(Path.Combine(folder, "source"), zipFile, true, false, null);
+				zip.Start();
+				await zip.AwaitBackgroundTask();
+				using (var archive = System.IO.Compression.ZipFile.OpenRead(zipFile))
+					Assert.Equal(new[] { "ArchiveInfo.json", "Attachments/a.txt" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
+				Assert.Equal(100, zip.LastProgress.Percentage);
+
+				var again = new ZipDirectoryBackgroundTask(Path.Combine(folder, "source"), zipFile, false, false, null);
+				again.Start();
+				await Assert.ThrowsAsync<IOException>(() => again.AwaitBackgroundTask());
+				Assert.True(File.Exists(zipFile));
+				Assert.Contains(again, new BackgroundTaskCollection());
+
+				var replace = new ZipDirectoryBackgroundTask(Path.Combine(folder, "source"), zipFile, false, true, null);
+				replace.Start();
+				await replace.AwaitBackgroundTask();
+				using (var archive = System.IO.Compression.ZipFile.OpenRead(zipFile))
+					Assert.Equal("ArchiveInfo.json", archive.Entries.Single().FullName);
+			}
+			finally
+			{
+				Directory.Delete(folder, true);
 			}
 		}
 
@@ -156,7 +191,8 @@ namespace Garvetro.Tests.Engine
 
 			lenient.Gate.SetResult(true);
 			failing.Gate.SetResult(true);
-			await Task.WhenAll(strict.AwaitBackgroundTask(), lenient.AwaitBackgroundTask());
+			await Assert.ThrowsAnyAsync<OperationCanceledException>(() => strict.AwaitBackgroundTask());
+			await lenient.AwaitBackgroundTask();
 
 			Assert.Equal(TaskStatus.Canceled, strict.Task.Status);
 			Assert.False(strict.Ran);
