@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ZenlaNia.Garvetro.Licensing;
-using ZenlaNia.Logging;
 
 namespace ZenlaNia.Garvetro
 {

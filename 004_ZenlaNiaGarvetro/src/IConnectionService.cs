@@ -1,5 +1,4 @@
 using Microsoft.AspNet.SignalR.Client;
-using SAI = ZenlaNia.AI;
 
 namespace ZenlaNia.Garvetro
 {

@@ -6,17 +6,35 @@ using ZenlaNia.Azure;
 
 namespace ZenlaNia.Garvetro
 {
-	/// <summary>The state of the connection to the cloud.</summary>
+	/// <summary>
+	/// The state of the connection to the cloud. The first four share their values with the SignalR
+	/// client's ConnectionState (see Extensions.ToCloudConnectivityState).
+	/// </summary>
 	public enum CloudConnectivityState
 	{
-		/// <summary>Not checked yet.</summary>
+		/// <summary>Not settled yet (the client is connecting).</summary>
 		Pending = 0,
 		Connected = 1,
-		Disconnected = 2,
+		Reconnecting = 2,
+		Disconnected = 3,
 		/// <summary>The user works offline on purpose.</summary>
-		Offline = 3,
+		Offline = 4,
 		/// <summary>The Shell's name for <see cref="Connected"/>.</summary>
 		Online = Connected
+	}
+
+	/// <summary>Raised by <see cref="CloudConnectivity.ConnectivityChanged"/>.</summary>
+	public class CloudConnectivityChangedEventArgs : System.EventArgs
+	{
+		public CloudConnectivityChangedEventArgs(CloudConnectivityState oldState, CloudConnectivityState newState)
+		{
+			OldState = oldState;
+			NewState = newState;
+		}
+
+		public CloudConnectivityState NewState { get; }
+
+		public CloudConnectivityState OldState { get; }
 	}
 
 	public static class AblyConnectivity
