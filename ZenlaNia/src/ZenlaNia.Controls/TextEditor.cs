@@ -383,6 +383,16 @@ namespace ZenlaNia.Controls
 			if (SelectionMode == SelectionMode.Control && SelectionLength > 0) Select(0, 0);
 		}
 
+		/// <summary>Shows a document as the editor's text, written as RTF with the given options (null: RTF defaults).</summary>
+		public void SetDocumentTextDirect(Aspose.Words.Document document, Aspose.Words.Saving.SaveOptions saveOptions)
+		{
+			using (var stream = new System.IO.MemoryStream())
+			{
+				document.Save(stream, saveOptions ?? new Aspose.Words.Saving.RtfSaveOptions());
+				Rtf = System.Text.Encoding.ASCII.GetString(stream.ToArray());
+			}
+		}
+
 		public void InvokeSetText(string text)
 		{
 			if (InvokeRequired) Invoke(new Action(() => Text = text));
