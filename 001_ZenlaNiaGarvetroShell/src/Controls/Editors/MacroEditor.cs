@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor;
@@ -184,6 +185,10 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Editors
 				_compilerParameters.ReferencedAssemblies.Add(Path.Combine(startupPath, "ZenlaNia.Resources.dll"));
 				_compilerParameters.ReferencedAssemblies.Add(Path.Combine(startupPath, "ZenlaNia.Wordprocessing.dll"));
 				_compilerParameters.ReferencedAssemblies.Add(Path.Combine(startupPath, "Garvetro.exe"));
+				// This build has no ZenlaNia.Controls, ZenlaNia.Resources or ZenlaNia.Wordprocessing assembly (their
+				// namespaces are in ZenlaNia.dll); a reference to a missing file would fail every compile.
+				foreach (var reference in _compilerParameters.ReferencedAssemblies.Cast<string>().Where(path => Path.IsPathRooted(path) && !File.Exists(path)).ToList())
+					_compilerParameters.ReferencedAssemblies.Remove(reference);
 
 				_dotNetProjectResolver.CachePath = Path.Combine(Path.GetTempPath(), @"ZenlaNia Software\Garvetro\MacroEditor Cache");
 				// Must follow the references added above, because the resolver is rebuilt from the
