@@ -5,7 +5,6 @@ using Gibraltar.Agent;
 using Infragistics.Win.UltraWinProgressBar;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.Controls;
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Controls;
 using ZenlaNia.Resources;
