@@ -7,9 +7,9 @@ using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Shell;
 using ZenlaNia.Garvetro.Shell.Backup;
 
-namespace Garvetro.Tests.Part001
+namespace Garvetro.Tests.Shell
 {
-	[Collection("Shell")]
+	[Collection("WinForms")]
 	public class ShellCoreTests
 	{
 		static string NewFolder()

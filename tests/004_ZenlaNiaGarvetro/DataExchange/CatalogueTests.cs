@@ -68,6 +68,152 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
+		// D5: works found in the CrossRef register (here one on this machine) become references.
+		[Fact]
+		public async Task CrossRefWorksBecomeReferences()
+		{
+			var server = "http://localhost:" + FreePort();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(server + "/");
+			listener.Start();
+			string request = null;
+			var serving = Task.Run(() =>
+			{
+				var context = listener.GetContext();
+				request = context.Request.Url.PathAndQuery;
+				var bytes = Encoding.UTF8.GetBytes("{\"status\":\"ok\",\"message\":{\"items\":[" +
+					"{\"type\":\"journal-article\",\"title\":[\"Solaris revisited\"],\"author\":[{\"given\":\"Anna\",\"family\":\"Berg\"}],\"container-title\":[\"Science Fiction Studies\"],\"DOI\":\"10.1000/sfs.1\"}," +
+					"{\"type\":\"book-chapter\",\"title\":[\"On Dune\"],\"author\":[{\"given\":\"Ola\",\"family\":\"Lind\"}],\"editor\":[{\"given\":\"Eva\",\"family\":\"Dahl\"}],\"container-title\":[\"Desert Worlds\"]}]}}");
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			});
+			var transformer = CrossRefFetcher.CrossRefTransformer;
+			var address = transformer.OnlineImportSettings.ServerAddress;
+			try
+			{
+				transformer.OnlineImportSettings.ServerAddress = server;
+				var property = new OnlineImportDataExchangeProperty();
+				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "science fiction" });
+
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(2, await importer.StartAsync(CancellationToken.None));
+					var article = importer.References[0];
+					Assert.Same(ZenlaNia.Garvetro.ReferenceType.JournalArticle, article.ReferenceType);
+					Assert.Equal("Science Fiction Studies", article.Periodical.Name);
+					Assert.Equal("10.1000/sfs.1", article.Doi);
+					var chapter = importer.References[1];
+					Assert.Same(ZenlaNia.Garvetro.ReferenceType.Contribution, chapter.ReferenceType);
+					Assert.Equal("Desert Worlds", chapter.ParentReference.Title);
+					Assert.Equal("Dahl", chapter.ParentReference.Editors.Single().LastName);
+				}
+				await serving;
+				Assert.Equal("/works?query.bibliographic=science%20fiction&rows=20", request);
+			}
+			finally
+			{
+				transformer.OnlineImportSettings.ServerAddress = address;
+				listener.Close();
+			}
+		}
+
+		[Fact]
+		public async Task AlephSearchFollowsTheSessionAndTheExportFile()
+		{
+			var server = "http://localhost:" + FreePort();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(server + "/");
+			listener.Start();
+			var requests = new List<string>();
+			var serving = Task.Run(() =>
+			{
+				for(int i = 0; i < 3; i++)
+				{
+					var context = listener.GetContext();
+					var path = context.Request.Url.PathAndQuery;
+					requests.Add(path);
+					var body = path.StartsWith("/F/?")
+						? "<html>Records 1 - 1 of 1 <a href=\"" + server + "/F/S1234?func=short-0\">next</a></html>"
+						: path.StartsWith("/F/S1234") ? "<html><a href=\"" + server + "/export/r1.txt\">save</a></html>" : "Titel: Dune\nVerfasser: Herbert, Frank\n";
+					var bytes = Encoding.UTF8.GetBytes(body);
+					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+					context.Response.Close();
+				}
+			});
+			try
+			{
+				var transformer = FetcherTests.LoadTransformer(
+					"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
+					"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +
+					"<Field type=\"Title\" tag=\"Titel: \"/><Field type=\"Author\" tag=\"Verfasser: \"/></FieldMapping></FieldMappingTable></Mapping>" +
+					"<OnlineImportSettings><ServerAddress>" + server + "</ServerAddress><Port>80</Port><DatabaseName>BIB01</DatabaseName>" +
+					"<DatabaseType>Aleph</DatabaseType><QuerySettings><Encoding>65001</Encoding><SearchAttributes><SearchAttribute type=\"Title\" value=\"WTI\"/>" +
+					"<SearchAttribute type=\"AnyField\" value=\"WRD\"/></SearchAttributes></QuerySettings></OnlineImportSettings>");
+				var property = new OnlineImportDataExchangeProperty();
+				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "dune" });
+
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+					Assert.Equal("Herbert", importer.References[0].Authors.Single().LastName);
+				}
+				await serving;
+
+				Assert.Equal("/F/?func=find-c&local_base=BIB01&ccl_term=WTI=dune", requests[0]);
+				Assert.StartsWith("/F/S1234?func=short-mail&records=RANGE&range=1&format=999", requests[1]);
+			}
+			finally
+			{
+				listener.Close();
+			}
+		}
+
+		class Repository : ITransformerRepository
+		{
+			public Task<Transformer> GetByIdAsync(System.Guid id, CancellationToken cancellationToken) =>
+				Task.FromResult(id == Transformer.CrossRefTransformerId ? CrossRefFetcher.CrossRefTransformer : null);
+		}
+
+		// D5: a reference is looked up by its DOI (the identifier taken out of an address) to complete its data.
+		[Fact]
+		public async Task DoiLookupFindsTheWork()
+		{
+			var server = "http://localhost:" + FreePort();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(server + "/");
+			listener.Start();
+			string request = null;
+			var serving = Task.Run(() =>
+			{
+				var context = listener.GetContext();
+				request = context.Request.Url.AbsolutePath;
+				var bytes = Encoding.UTF8.GetBytes("{\"status\":\"ok\",\"message\":{\"type\":\"book\",\"title\":[\"Dune\"],\"author\":[{\"given\":\"Frank\",\"family\":\"Herbert\"}],\"DOI\":\"10.1000/dune\"}}");
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			});
+			var transformer = CrossRefFetcher.CrossRefTransformer;
+			var address = transformer.OnlineImportSettings.ServerAddress;
+			try
+			{
+				transformer.OnlineImportSettings.ServerAddress = server;
+				var support = new ReferenceIdentifierSupport(null);
+				var identifier = new ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifier("https://doi.org/10.1000/dune", ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifierType.Doi);
+
+				var found = await support.FindReferenceAsync(new Repository(), null, identifier, CancellationToken.None);
+				await serving;
+
+				Assert.Equal("/works/10.1000/dune", request);
+				Assert.Equal("Dune", found.Title);
+				Assert.Same(ZenlaNia.Garvetro.ReferenceType.Book, found.ReferenceType);
+				Assert.Null(await support.FindReferenceAsync(new Repository(), null, new ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifier("9780441013593", ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifierType.Isbn), CancellationToken.None));
+			}
+			finally
+			{
+				transformer.OnlineImportSettings.ServerAddress = address;
+				listener.Close();
+			}
+		}
+
 		static Transformer PicaCatalogue(string server) => FetcherTests.LoadTransformer(
 			"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
 			"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +

@@ -85,6 +85,7 @@ namespace Garvetro.Tests.Model
 			{
 				var reference = NewBook(project, "Own title", "Mann");
 				reference.Notes = "own note";
+				var fischer = project.Persons.Add(new Person(project, "Fischer"));
 				var found = NewBook(online, "Found title", "Mann", "Fischer");
 				found.PlaceOfPublication = "Berlin";
 				found.Notes = "found note";
@@ -96,7 +97,8 @@ namespace Garvetro.Tests.Model
 				Assert.Equal("978-3-10-048159-0", (string)reference.Isbn);
 				Assert.Equal("own note // found note", reference.Notes);
 				Assert.Equal(new[] { "Mann", "Fischer" }, reference.Authors.Select(a => a.LastName));
-				Assert.All(reference.Authors, a => Assert.Same(project, a.Project));
+				Assert.Same(fischer, reference.Authors[1]);
+				Assert.Equal(2, project.Persons.Count);
 
 				// Merging again changes nothing; with override the found values win, except omitted ones.
 				reference.MergeReference(found, false);
@@ -116,7 +118,11 @@ namespace Garvetro.Tests.Model
 				var location = new Location(reference, LocationType.ElectronicAddress, "https://example.org/a.pdf", string.Empty);
 				reference.Locations.Add(location);
 				location.Annotations.Add(new Annotation(location) { Notes = "important" });
-				reference.Quotations.Add(new KnowledgeItem(reference) { CoreStatement = "Thesis" });
+				var quotation = new KnowledgeItem(reference) { CoreStatement = "Thesis" };
+				reference.Quotations.Add(quotation);
+				quotation.Keywords.AddRange(new[] { new Keyword(project, "A"), new Keyword(project, "B") });
+				quotation.Keywords.ReplaceBy(new[] { new Keyword(project, "C"), project.Keywords.FindKey("a") });
+				Assert.Equal(new[] { "C", "A" }, quotation.Keywords.Select(k => k.Name));
 				var shelf = new Location(reference, LocationType.Library, string.Empty, "A 12") { Library = new Library(project, "State Library") };
 				reference.Locations.Add(shelf);
 
