@@ -17,6 +17,12 @@ namespace ZenlaNia.Garvetro.Shell.Backup
 		readonly string _projectName;
 		readonly string _projectFilePath;
 
+		/// <summary>The backup of a local project: its database file.</summary>
+		public GarvetroBackup(Project project)
+			: this(project.Name, project.PersistenceManager.DatabaseType == System.Data.DatabaseType.Sqlite ? project.PersistenceManager.ConnectionString : null)
+		{
+		}
+
 		internal GarvetroBackup(string projectName, string projectFilePath)
 		{
 			_projectName = projectName;

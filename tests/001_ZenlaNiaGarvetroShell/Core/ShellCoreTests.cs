@@ -1,9 +1,13 @@
 using System;
 using System.IO;
+using System.Data;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Persistence;
 using ZenlaNia.Garvetro.Shell;
 using ZenlaNia.Garvetro.Shell.Backup;
 
@@ -57,6 +61,37 @@ namespace Garvetro.Tests.Shell
 			{
 				Program.ShowStartFormAfterLastProjectShellQuit = false;
 				Program.StartForm?.Close();
+			}
+		}
+
+		[Fact]
+		public async Task LocalProjectOpensIntoItsWindowAndItsFileIsBackedUp()
+		{
+			var folder = NewFolder();
+			var path = Path.Combine(folder, "Local.ctv6");
+			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None);
+			var project = new Project { Name = "Local" };
+			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, path);
+			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
+			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+			await project.PersistenceManager.SaveAsync(CancellationToken.None);
+
+			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
+			var shell = Program.CreateShell(project);
+			try
+			{
+				var list = shell.PrimaryMainForm.Controls.OfType<ListView>().Single();
+				Assert.Contains(list.Items.Cast<ListViewItem>(), item => item.Tag == project.References[0]);
+
+				var backup = new GarvetroBackup(project);
+				Assert.Equal(BackupWorkerErrorCodes.None, backup.Create(Path.Combine(folder, "Backup"), 3));
+				using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(backup.BackupFilePath))
+					Assert.NotNull(zip.GetEntry("Local.ctv6"));
+			}
+			finally
+			{
+				shell.Close();
+				System.Data.SQLite.SQLiteConnection.ClearAllPools();
 			}
 		}
 
