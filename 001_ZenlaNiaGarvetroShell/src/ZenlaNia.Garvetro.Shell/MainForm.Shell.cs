@@ -48,6 +48,8 @@ namespace ZenlaNia.Garvetro.Shell
 			switch (key)
 			{
 				case "FileCloseProject":
+					// Closing a project (rather than quitting) goes back to the start form.
+					Program.ShowStartFormAfterLastProjectShellQuit = true;
 					ProjectShell?.Close();
 					return;
 

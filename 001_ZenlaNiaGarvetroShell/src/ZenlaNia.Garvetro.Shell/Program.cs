@@ -126,6 +126,8 @@ namespace ZenlaNia.Garvetro.Shell
 			if (_projectShells.Count > 0 || FormBase.SystemShutdown) return;
 			if (ShowStartFormAfterLastProjectShellQuit)
 			{
+				// The choice holds for this close; the next last window quits unless asked again.
+				ShowStartFormAfterLastProjectShellQuit = false;
 				ShowStartForm();
 			}
 			else

@@ -53,7 +53,6 @@ namespace Garvetro.Tests.Shell
 				// Quitting the last window without asking for the start form ends the program: the start form closes too.
 				var second = Program.CreateShell(new Project { Name = "Notes" });
 				Assert.False(Program.StartForm.Visible);
-				Program.ShowStartFormAfterLastProjectShellQuit = false;
 				second.Close();
 				Assert.Null(Program.StartForm);
 			}
