@@ -34,6 +34,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		CustomField9,
 		Date,
 		Date2,
+		DateForSorting,
 		Doi,
 		Edition,
 		Editors,
@@ -187,6 +188,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ReferencePropertyDescriptor ParentReference = new ReferencePropertyDescriptor(ReferencePropertyId.ParentReference, e => e.ParentReference, (e, v) => e.ParentReference = (Reference)v);
 		public static readonly ReferencePropertyDescriptor ReferenceType = new ReferencePropertyDescriptor(ReferencePropertyId.ReferenceType, e => e.ReferenceType, (e, v) => e.ReferenceType = (ReferenceType)v);
 		public static readonly ReferencePropertyDescriptor PageRange = new ReferencePropertyDescriptor(ReferencePropertyId.PageRange, e => e.PageRange, (e, v) => e.PageRange = v as PageRange ?? Garvetro.PageRange.Empty.Update(v?.ToString()));
+		public static readonly ReferencePropertyDescriptor YearResolved = new ReferencePropertyDescriptor(ReferencePropertyId.YearResolved, e => GetByName(e, nameof(YearResolved)), null);
+		public static readonly ReferencePropertyDescriptor DateForSorting = new ReferencePropertyDescriptor(ReferencePropertyId.DateForSorting, e => e.DateForSorting, null);
 		public static readonly ReferencePropertyDescriptor SequenceNumber = new ReferencePropertyDescriptor(ReferencePropertyId.SequenceNumber, e => e.SequenceNumber, null);
 		public static readonly ReferencePropertyDescriptor ShortTitle = new ReferencePropertyDescriptor(ReferencePropertyId.ShortTitle, e => e.ShortTitle, null);
 		public static readonly ReferencePropertyDescriptor ShortTitleUpdateType = new ReferencePropertyDescriptor(ReferencePropertyId.ShortTitleUpdateType, e => e.ShortTitleUpdateType, (e, v) => e.ShortTitleUpdateType = (UpdateType)v);
@@ -225,6 +228,14 @@ namespace ZenlaNia.Garvetro.Metadata
 		internal string GetData(ReferenceData data) => _dataGetter(data);
 
 		internal void SetData(ReferenceData data, string value) => _dataSetter(data, value);
+
+		/// <summary>Reads a property that Reference.cs declares (YearResolved), through the property itself.</summary>
+		static object GetByName(Reference reference, string propertyName)
+		{
+			var property = typeof(Reference).GetProperty(propertyName);
+			if (property == null) throw new NotSupportedException("Reference." + propertyName + " is not available.");
+			return property.GetValue(reference);
+		}
 
 		/// <summary>Sets a property that Reference.cs declares (UniformTitle, Volume, Year), through the property itself.</summary>
 		static void SetByName(Reference reference, string propertyName, object value)

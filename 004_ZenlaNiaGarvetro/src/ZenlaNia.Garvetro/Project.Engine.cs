@@ -74,3 +74,19 @@ namespace ZenlaNia.Garvetro
 		public static GarvetroEngine GarvetroEngine { get; set; }
 	}
 }
+
+namespace ZenlaNia.Garvetro
+{
+	public sealed partial class Reference
+	{
+		/// <summary>Stores the image as the reference's cover (a JPEG file in the project's covers folder).</summary>
+		void SetCoverFromBitmap(System.Drawing.Bitmap bitmap)
+		{
+			var folder = Project.Addresses.GetFolderPath(GarvetroFolder.Covers);
+			System.IO.Directory.CreateDirectory(folder);
+			var fileName = Id.ToString() + ".jpg";
+			bitmap.Save(System.IO.Path.Combine(folder, fileName), System.Drawing.Imaging.ImageFormat.Jpeg);
+			CoverPath = fileName;
+		}
+	}
+}

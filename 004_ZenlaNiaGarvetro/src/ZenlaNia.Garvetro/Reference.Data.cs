@@ -37,6 +37,9 @@ namespace ZenlaNia.Garvetro
 		internal ReferenceEvaluation _evaluation;
 		internal ReferenceTableOfContents _tableOfContents;
 
+		/// <summary>A four-digit year in a date or text ("12.3.1924" → 1924); see <see cref="YearResolvedHelper"/>.</summary>
+		static readonly Regex YearResolvedFilter = new Regex(@"(?<!\d)\d{4}(?!\d)", RegexOptions.CultureInvariant);
+
 		/// <summary>A formatting tag of tagged text, e.g. &lt;i&gt;.</summary>
 		static readonly Regex _tagRegex = new Regex("</?[a-zA-Z][^<>]*>", RegexOptions.CultureInvariant);
 
@@ -469,6 +472,17 @@ namespace ZenlaNia.Garvetro
 		/// <summary>A contribution cites its pages in the numbering of the book that holds it.</summary>
 		public bool UseNumberingTypeOfParentDocument => _parentReference != null;
 
+		/// <summary>The date by which references are ordered in time: the date if it can be read, else January 1 of the year found in year or date.</summary>
+		public DateTime? DateForSorting
+		{
+			get
+			{
+				if (DateTime.TryParse(_valueData.Date, System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out var date)) return date.Date;
+				var match = YearResolvedFilter.Match(string.IsNullOrEmpty(_valueData.Year) ? _valueData.Date : _valueData.Year);
+				return match.Success ? new DateTime(int.Parse(match.Value), 1, 1) : (DateTime?)null;
+			}
+		}
+
 		/// <summary>The reference's number in its project (1, 2, ...), used in placeholders ("#12").</summary>
 		public int SequenceNumber => _valueData.SequenceNumber;
 
@@ -831,6 +845,14 @@ namespace ZenlaNia.Garvetro
 			var oldValue = field;
 			field = value;
 			OnPropertyChanged(property, oldValue);
+		}
+
+		/// <summary>Marks the values derived from the year and date (year resolved, sort date) as changed for saving.</summary>
+		void TrackDateForSortingAndYearResolvedAsDirty()
+		{
+			if (!IsBound) return;
+			Project.PersistenceManager?.TrackModified(this, ReferencePropertyDescriptor.YearResolved);
+			Project.PersistenceManager?.TrackModified(this, ReferencePropertyDescriptor.DateForSorting);
 		}
 
 		/// <summary>An automatic short title is built again when next read.</summary>
