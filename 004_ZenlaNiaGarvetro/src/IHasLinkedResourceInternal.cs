@@ -1,5 +1,4 @@
 using System;
-using ZenlaNia.Encryption;
 
 namespace ZenlaNia.Garvetro
 {

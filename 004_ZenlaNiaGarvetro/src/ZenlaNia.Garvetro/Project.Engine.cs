@@ -90,3 +90,65 @@ namespace ZenlaNia.Garvetro
 		}
 	}
 }
+
+namespace ZenlaNia.Garvetro
+{
+	/// <summary>Attachments of entities with a linked file: a unique new file in the project's folder for it.</summary>
+	internal static class LinkedResourceOwner
+	{
+		/// <summary>Reserves (creates empty) a new file in the attachments folder, named as <paramref name="naming"/> says.</summary>
+		public static string CreateUniqueAttachmentFile(object owner, string fileNameOrExtension, AttachmentNaming naming)
+		{
+			var path = FileNameUtility.ProposeLocalFilePath(owner, fileNameOrExtension, naming != AttachmentNaming.OriginalFileName);
+			System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(path));
+			using (System.IO.File.Create(path)) { }
+			return path;
+		}
+	}
+
+	public sealed partial class Location : IHasLinkedResourceInternal
+	{
+		GarvetroFolder IHasLinkedResourceInternal.GarvetroFolder => GarvetroFolder.Attachments;
+
+		GarvetroEntity IHasLinkedResourceInternal.GarvetroEntity => this;
+
+		string IHasLinkedResourceInternal.CreateUniqueAttachmentFile(string fileNameOrExtension, AttachmentNaming naming)
+			=> LinkedResourceOwner.CreateUniqueAttachmentFile(_reference, fileNameOrExtension, naming);
+
+		void IHasLinkedResourceInternal.NotifyChange(bool track, bool updateModificationInfo)
+			=> OnPropertyChanged(Metadata.LocationPropertyDescriptor.Address, null, null, track);
+	}
+
+	public sealed partial class KnowledgeItem : IHasLinkedResourceInternal
+	{
+		GarvetroFolder IHasLinkedResourceInternal.GarvetroFolder => GarvetroFolder.Attachments;
+
+		GarvetroEntity IHasLinkedResourceInternal.GarvetroEntity => this;
+
+		string IHasLinkedResourceInternal.CreateUniqueAttachmentFile(string fileNameOrExtension, AttachmentNaming naming)
+			=> LinkedResourceOwner.CreateUniqueAttachmentFile(this, fileNameOrExtension, naming);
+
+		void IHasLinkedResourceInternal.NotifyChange(bool track, bool updateModificationInfo)
+			=> OnPropertyChanged(Metadata.KnowledgeItemPropertyDescriptor.Address, null, null, track);
+	}
+
+	public sealed partial class Reference : IHasLinkedResourceInternal
+	{
+		/// <summary>A reference's linked file is its cover.</summary>
+		LinkedResource IHasLinkedResource.Address
+		{
+			get => CoverPath;
+			set => CoverPath = value?.OriginalString;
+		}
+
+		GarvetroFolder IHasLinkedResourceInternal.GarvetroFolder => GarvetroFolder.Covers;
+
+		GarvetroEntity IHasLinkedResourceInternal.GarvetroEntity => this;
+
+		string IHasLinkedResourceInternal.CreateUniqueAttachmentFile(string fileNameOrExtension, AttachmentNaming naming)
+			=> LinkedResourceOwner.CreateUniqueAttachmentFile(this, fileNameOrExtension, naming);
+
+		void IHasLinkedResourceInternal.NotifyChange(bool track, bool updateModificationInfo)
+			=> OnPropertyChanged(Metadata.ReferencePropertyDescriptor.CoverPath, null, null, track, updateModificationInfo);
+	}
+}
