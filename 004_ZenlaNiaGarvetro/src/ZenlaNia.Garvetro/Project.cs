@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using ZenlaNia.Garvetro.Persistence;
 
 namespace ZenlaNia.Garvetro
@@ -67,6 +69,12 @@ namespace ZenlaNia.Garvetro
 
 		public bool IsDisposed => _isDisposed;
 
+		/// <summary>True while the project is being saved.</summary>
+		public bool IsSaving { get; private set; }
+
+		/// <summary>True when the last save failed (the changes are still unsaved).</summary>
+		public bool IsSaveFaulted { get; private set; }
+
 		/// <summary>The key (see <see cref="ContactInfo.BuildKey"/>) of the user working with the project.</summary>
 		public string CurrentUserContactKey
 		{
@@ -132,6 +140,29 @@ namespace ZenlaNia.Garvetro
 
 		#region Methods
 
+
+		public Task SaveAsync() => SaveAsync(CancellationToken.None);
+
+		/// <summary>Writes the unsaved changes into the project's database (nothing to do for a volatile project).</summary>
+		public async Task SaveAsync(CancellationToken cancellationToken)
+		{
+			if (_isDisposed) throw new ObjectDisposedException(nameof(Project));
+			IsSaving = true;
+			try
+			{
+				await _persistenceManager.SaveAsync(cancellationToken);
+				IsSaveFaulted = false;
+			}
+			catch
+			{
+				IsSaveFaulted = true;
+				throw;
+			}
+			finally
+			{
+				IsSaving = false;
+			}
+		}
 
 		public void Dispose()
 		{
