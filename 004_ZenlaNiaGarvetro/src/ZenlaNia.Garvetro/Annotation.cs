@@ -124,8 +124,9 @@ namespace ZenlaNia.Garvetro
 				TrackModification(e);
 			}
 			if (IsPropertyChangeNotificationSuspended) return;
-			PropertyChanged?.Invoke(this, e);
-			_entityPropertyChanged?.Invoke(this, e);
+			// Raised on the UI thread when the change comes from another thread (as the other entities do).
+			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
+			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
 		}
 
 		bool IResortAfterItemChange<Annotation>.SuppressResort(PropertyChangedEventArgs<Annotation> e)
