@@ -34,7 +34,7 @@ namespace Garvetro.Tests.Persistence
 		{
 			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
 			var project = await OpenAsync();
-			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924" };
+			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924", PageRange = PageRange.Empty.Update("12-15") };
 			project.References.Add(reference);
 			reference.Authors.Add(new Person(project, "Mann", "Thomas"));
 			reference.Keywords.Add(new Keyword(project, "Novel"));
@@ -67,6 +67,7 @@ namespace Garvetro.Tests.Persistence
 				var reference = project.References.Single();
 				Assert.Equal("Der Zauberberg", reference.Title);
 				Assert.Equal(ReferenceType.Book, reference.ReferenceType);
+				Assert.Equal("12-15", reference.PageRange.OriginalString);
 				Assert.Equal("Thomas", reference.Authors.Single().FirstName);
 				Assert.Same(project.Persons.Single(), reference.Authors.Single());
 				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
@@ -89,6 +90,36 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(2, project.PersistenceManager.Changeset);
 			}
 			Assert.Equal(0, Count("SELECT COUNT(*) FROM ReferenceKeyword"));
+		}
+
+		[Fact]
+		public async Task CategoryHierarchyAndItsOrderSurviveReopening()
+		{
+			using (var project = await CreateWithBookAsync())
+			{
+				var history = new Category(project, "History");
+				var literature = new Category(project, "Literature");
+				project.Categories.Add(history);
+				project.Categories.Add(literature);
+				var novels = new Category(project, "Novels");
+				literature.Categories.Add(novels);
+				project.References.Single().Categories.Add(novels);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+
+				// A removed category leaves the hierarchy; a new one goes to its end.
+				project.Categories.Remove(history);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+				project.Categories.Add(new Category(project, "Art"));
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			}
+
+			using (var project = await OpenAsync())
+			{
+				Assert.Equal(new[] { "Literature", "Art" }, project.Categories.Select(category => category.Name));
+				var novels = project.Categories[0].Categories.Single();
+				Assert.Equal("Novels", novels.Name);
+				Assert.Same(novels, project.References.Single().Categories.Single());
+			}
 		}
 
 		[Fact]
