@@ -15,7 +15,7 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// changed ones updated with all their columns; the link rows of added and changed owners are
 	/// written anew, and each change gets a row in Changeset under the save's number.
 	/// </summary>
-	internal class DesktopDatabaseSaver
+	internal class DesktopDatabaseSaver : IDbProjectSaver
 	{
 		readonly Dictionary<string, string[]> _tableColumns = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 
@@ -31,6 +31,12 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		PersistenceManager PersistenceManager => Project.PersistenceManager;
 
+		/// <summary>The entities written by this save, with their changes.</summary>
+		public Dictionary<object, EntityChange> SaveMap { get; } = new Dictionary<object, EntityChange>();
+
+		/// <summary>The entities that the change set records (those of the save that the tables hold).</summary>
+		public Dictionary<object, EntityChange> ChangesetMap { get; } = new Dictionary<object, EntityChange>();
+
 		public async Task SaveAsync(IList<KeyValuePair<GarvetroEntity, EntityState>> changes, IDictionary<GarvetroEntity, List<string>> modifiedProperties, long changesetNumber, CancellationToken cancellationToken)
 		{
 			var tables = EntityTable.All.ToList();
@@ -39,6 +45,15 @@ namespace ZenlaNia.Garvetro.Persistence
 			var known = changes.Where(change => EntityTable.ForEntity(change.Key) != null).ToList();
 			foreach (var change in changes.Except(known))
 				Telemetry.TrackTrace("Entity type not stored", SeverityLevel.Warning, ("Type", change.Key.GetType().Name));
+
+			foreach (var change in known)
+			{
+				var entityChange = new EntityChange(change.Value);
+				if (change.Value == EntityState.Modified && modifiedProperties.TryGetValue(change.Key, out var names))
+					foreach (var name in names) entityChange.OriginalValuesMap[name] = null;
+				SaveMap[change.Key] = entityChange;
+				ChangesetMap[change.Key] = entityChange;
+			}
 
 			// Deletions first, dependent entities before the ones they point at.
 			foreach (var change in known.Where(change => change.Value == EntityState.Deleted).OrderByDescending(change => Order(change.Key)))
@@ -56,7 +71,7 @@ namespace ZenlaNia.Garvetro.Persistence
 			if (known.Any(change => change.Key is Category))
 				await WriteCategoryHierarchyAsync(cancellationToken);
 
-			await WriteChangesetAsync(known, modifiedProperties, changesetNumber, cancellationToken);
+			await WriteChangesetAsync(changesetNumber, cancellationToken);
 		}
 
 		async Task<string[]> GetColumnsAsync(string tableName, CancellationToken cancellationToken)
@@ -179,20 +194,25 @@ namespace ZenlaNia.Garvetro.Persistence
 			}
 		}
 
-		async Task WriteChangesetAsync(IEnumerable<KeyValuePair<GarvetroEntity, EntityState>> changes, IDictionary<GarvetroEntity, List<string>> modifiedProperties, long changesetNumber, CancellationToken cancellationToken)
+		/// <summary>
+		/// One Changeset row per entity of <see cref="ChangesetMap"/> under the save's number: an
+		/// insert or delete, or an update with its changed property names sorted and joined by
+		/// "|". A change of no recorded property writes no row.
+		/// </summary>
+		async Task WriteChangesetAsync(long changesetNumber, CancellationToken cancellationToken)
 		{
-			foreach (var change in changes)
+			foreach (var pair in ChangesetMap.OfKeyType<GarvetroEntity>())
 			{
 				DbOperation operation;
-				object updatedFields = null;
-				switch (change.Value)
+				object updatedFields = DBNull.Value;
+				switch (pair.EntityChange.EntityState)
 				{
 					case EntityState.Added: operation = DbOperation.Insert; break;
 					case EntityState.Deleted: operation = DbOperation.Delete; break;
 					case EntityState.Modified:
+						if (!pair.EntityChange.OriginalValuesMap.Any()) continue;
 						operation = DbOperation.Update;
-						if (modifiedProperties.TryGetValue(change.Key, out var names) && names.Count != 0)
-							updatedFields = string.Join("|", names.OrderBy(name => name, StringComparer.Ordinal));
+						updatedFields = string.Join("|", pair.EntityChange.OriginalValuesMap.Keys.OrderBy(key => key, StringComparer.Ordinal));
 						break;
 					default: continue;
 				}
@@ -200,8 +220,8 @@ namespace ZenlaNia.Garvetro.Persistence
 				using (var command = CreateCommand("INSERT INTO [Schema].[Changeset] ([Number], [EntityName], [ID], [ChangeType], [UpdatedFields]) VALUES (@Number, @EntityName, @ID, @ChangeType, @UpdatedFields)"))
 				{
 					AddParameter(command, "@Number", changesetNumber);
-					AddParameter(command, "@EntityName", change.Key.GetType().Name);
-					AddParameter(command, "@ID", change.Key.Id);
+					AddParameter(command, "@EntityName", pair.Entity.GetType().Name);
+					AddParameter(command, "@ID", pair.Entity.Id);
 					AddParameter(command, "@ChangeType", (int)operation);
 					AddParameter(command, "@UpdatedFields", updatedFields);
 					await command.ExecuteNonQueryAsync(cancellationToken);

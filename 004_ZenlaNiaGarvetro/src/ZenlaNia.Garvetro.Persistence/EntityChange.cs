@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using Breeze.ContextProvider;
+
+namespace ZenlaNia.Garvetro.Persistence
+{
+	/// <summary>
+	/// One entity's part of a save: its state and the properties (or table fields) that changed,
+	/// with their original values.
+	/// </summary>
+	public class EntityChange
+	{
+		public EntityChange(EntityState entityState)
+		{
+			EntityState = entityState;
+		}
+
+		public EntityState EntityState { get; set; }
+
+		/// <summary>Property or field name → value before the change.</summary>
+		public Dictionary<string, object> OriginalValuesMap { get; } = new Dictionary<string, object>();
+
+		public bool IsDirty(Enum property) => OriginalValuesMap.ContainsKey(property.ToString());
+
+		public void SetDirty(Enum property, object originalValue = null) => OriginalValuesMap[property.ToString()] = originalValue;
+
+		public void ResetDirty(Enum property) => OriginalValuesMap.Remove(property.ToString());
+	}
+
+	/// <summary>An entry of a change map, typed by its entity.</summary>
+	public class EntityChangePair<T>
+	{
+		public EntityChangePair(T entity, EntityChange entityChange)
+		{
+			Entity = entity;
+			EntityChange = entityChange;
+		}
+
+		public T Entity { get; }
+
+		public EntityChange EntityChange { get; }
+	}
+
+	/// <summary>Queries over change maps (entity → change).</summary>
+	public static class ChangeMapUtility
+	{
+		/// <summary>The entries whose entity is a <typeparamref name="T"/>, in map order.</summary>
+		public static IEnumerable<EntityChangePair<T>> OfKeyType<T>(this IDictionary<object, EntityChange> map)
+		{
+			return map.Where(pair => pair.Key is T).Select(pair => new EntityChangePair<T>((T)pair.Key, pair.Value));
+		}
+	}
+
+	/// <summary>A save into a project database on an open connection: what is written, and what the change set records.</summary>
+	internal interface IDbProjectSaver
+	{
+		Dictionary<object, EntityChange> SaveMap { get; }
+
+		Dictionary<object, EntityChange> ChangesetMap { get; }
+
+		DbConnection Connection { get; }
+
+		Project Project { get; }
+	}
+}
