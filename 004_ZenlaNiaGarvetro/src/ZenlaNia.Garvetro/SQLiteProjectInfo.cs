@@ -170,6 +170,8 @@ namespace ZenlaNia.Garvetro
 				}
 			}
 			permissions.DbPermission = writable ? ProjectDbPermission.Write : ProjectDbPermission.Read;
+			// A local project file needs no server licence.
+			permissions.LicensePermission = LicensePermission.Write;
 		}
 
 		/// <summary>The cached copy of a cloud project is opened for reading while the cloud cannot be reached.</summary>
