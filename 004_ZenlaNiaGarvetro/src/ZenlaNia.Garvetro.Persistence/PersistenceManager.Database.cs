@@ -167,8 +167,8 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			if (DatabaseType == DatabaseType.Unknown) return;
 
-			var isolationLevel = DatabaseType == DatabaseType.Sqlite ? IsolationLevel.Serializable : IsolationLevel.Serializable;
-			using (var transactionScope = SasTransaction.CreateTransactionScope(DatabaseType, TransactionScopeOption.Required, isolationLevel))
+			// One serializable transaction: the rows read and the change-set number belong together.
+			using (var transactionScope = SasTransaction.CreateTransactionScope(DatabaseType, TransactionScopeOption.Required, IsolationLevel.Serializable))
 			using (var connection = await CreateAndOpenConnectionAsync(cancellationToken))
 			{
 				var changeset = await GetDatabaseChangesetAsync(connection, cancellationToken);
