@@ -372,7 +372,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
             if (_root.FonttblGroup == null) return;
             var encoding = hex.Font.Encoding;
             if (encoding.IsSingleByte) return;
-            if (encoding.GetDecoder().GetCharCount(new[] { (byte)hex.Parameter }, 0, 1, false) != 0) return;
+            if (!IsLeadByte(encoding.CodePage, hex.Parameter)) return;
 
             Sequence trailingSequence;
             if (_position + 1 < _data.Length && _data[_position] == '\\' && _data[_position + 1] == '\'')
@@ -575,6 +575,22 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
                 if (_data[position + i] != text[i]) return false;
             }
             return true;
+        }
+
+        /// <summary>
+        /// The first bytes of two-byte characters in the East Asian code pages.
+        /// </summary>
+        static bool IsLeadByte(int codePage, int b)
+        {
+            switch (codePage)
+            {
+                case 932: return (b >= 0x81 && b <= 0x9F) || (b >= 0xE0 && b <= 0xFC);
+                case 936:
+                case 949:
+                case 950: return b >= 0x81 && b <= 0xFE;
+                case 1361: return (b >= 0x84 && b <= 0xD3) || (b >= 0xD8 && b <= 0xDE) || (b >= 0xE0 && b <= 0xF9);
+                default: return false;
+            }
         }
 
         static bool IsLetter(byte b)

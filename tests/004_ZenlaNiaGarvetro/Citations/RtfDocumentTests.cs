@@ -70,5 +70,18 @@ namespace Garvetro.Tests.Citations
                 File.Delete(target);
             }
         }
+    
+        [Fact]
+        public void ReadsFieldResultsUnicodeGroupsAndDoubleByteCharactersAndWritesThemUnchanged()
+        {
+            const string rtf = @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\froman\fcharset0{\*\panose 02020603050405020304}Times New Roman;}{\f1\fmodern\fcharset128 MS Gothic;}}{\stylesheet{\ql Normal;}}{\info{\title T}}" +
+                @"\pard\plain \f0 A {\field{\*\fldinst HYPERLINK ""x""}{\fldrslt {\ul link}}} B {\upr{\f0 abc}{\*\ud{\f0 abc}}} \f1\'82\'a0 \f0\{X 2019\}\par}";
+            var document = new RtfDocument();
+            document.ReadRtfString(rtf);
+
+            Assert.Equal("A link B abc \u3042 {X 2019}", document.BodyText.TrimEnd('\r', '\n'));
+            Assert.Equal("{X 2019}", document.Range.FindPlaceholders()[0].Text);
+            Assert.Equal(rtf, document.Rtf);
+        }
     }
 }
