@@ -26,6 +26,19 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
+		public void OfflineModeClosesTheCloudChannelOnceAndReopensIt()
+		{
+			GarvetroEngine.ActivateOfflineMode();
+			GarvetroEngine.ActivateOfflineMode();
+			Assert.True(GarvetroEngine.IsOfflineModeActive);
+			Assert.False(GarvetroEngine.AblyClient.IsOpen);
+
+			GarvetroEngine.DeactivateOfflineMode();
+			Assert.False(GarvetroEngine.IsOfflineModeActive);
+			Assert.True(GarvetroEngine.AblyClient.IsOpen);
+		}
+
+		[Fact]
 		public async Task DesktopEngineStartsFromTheStartupPathsItSaved()
 		{
 			var root = Path.Combine(Path.GetTempPath(), "engine-" + Guid.NewGuid().ToString("N"));
