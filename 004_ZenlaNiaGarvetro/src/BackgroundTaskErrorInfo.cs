@@ -81,6 +81,18 @@ namespace ZenlaNia.Garvetro
             ///</summary>
             WebApiRequestTooLarge = 416,
             /// <summary>
+            /// A cloud project could not be saved offline because its cache file is locked
+            /// </summary>
+            CloudProjectSaveOfflineExceptionFileLocked = 417,
+            /// <summary>
+            /// A cloud project could not be saved offline because it exceeds the size a Pro account allows
+            /// </summary>
+            CloudProjectSaveOfflineExceptionFileTooLargeMaxAllowedSizePro = 418,
+            /// <summary>
+            /// A cloud project could not be saved offline because it exceeds the size a Basic account allows
+            /// </summary>
+            CloudProjectSaveOfflineExceptionFileTooLargeMaxAllowedSizeBasic = 419,
+            /// <summary>
             /// Unknown error
             /// </summary>
             UnknownError = 999
