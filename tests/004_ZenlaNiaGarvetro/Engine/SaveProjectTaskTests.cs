@@ -1,0 +1,55 @@
+using System;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Persistence;
+
+namespace Garvetro.Tests.Engine
+{
+	public class SaveProjectTaskTests : IDisposable
+	{
+		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
+
+		public void Dispose()
+		{
+			SQLiteConnection.ClearAllPools();
+			if (File.Exists(_path)) File.Delete(_path);
+		}
+
+		[Fact]
+		public async Task SaveTaskWritesTheChangesAndReportsADamagedProjectFileAsCritical()
+		{
+			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			var project = new Project();
+			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, _path);
+			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
+			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+
+			var save = new SaveProjectBackgroundTask(project);
+			save.Start();
+			await save.AwaitBackgroundTask();
+			Assert.False(project.IsDirty);
+			Assert.Empty(new BackgroundTaskCollection().GetByProject(project, out _, out _));
+
+			project.References.Single().Title = "The Magic Mountain";
+			SQLiteConnection.ClearAllPools();
+			File.WriteAllBytes(_path, Enumerable.Repeat((byte)'x', 8192).ToArray());
+
+			var failing = new SaveProjectBackgroundTask(project);
+			failing.Start();
+			await Assert.ThrowsAnyAsync<Exception>(() => failing.AwaitBackgroundTask());
+
+			Assert.Equal(BackgroundTaskErrorInfo.BackgroundTaskErrorCode.SQLiteFileCorrupt, failing.ErrorInfo.ErrorCode);
+			Assert.Equal(BackgroundTaskErrorInfo.BackgroundTaskErrorSeverityLevel.Critical, failing.ErrorInfo.SeverityLevel);
+			Assert.StartsWith("C410 - ", (string)failing.ErrorInfo);
+			Assert.Same(failing, new BackgroundTaskCollection().GetByProject(project, out var running, out var faulted).Single());
+			Assert.True(faulted && !running);
+			Assert.True(project.IsDirty);
+		}
+	}
+}
