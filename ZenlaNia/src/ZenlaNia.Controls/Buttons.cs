@@ -14,7 +14,11 @@ namespace ZenlaNia.Controls
 	{
 	}
 
-	public class GroupBox : System.Windows.Forms.GroupBox
+	/// <summary>The designers initialize it as a supporting-initialize control (BeginInit/EndInit around its set-up); layout waits until EndInit.</summary>
+	public class GroupBox : System.Windows.Forms.GroupBox, System.ComponentModel.ISupportInitialize
 	{
+		void System.ComponentModel.ISupportInitialize.BeginInit() => SuspendLayout();
+
+		void System.ComponentModel.ISupportInitialize.EndInit() => ResumeLayout(true);
 	}
 }
