@@ -11,11 +11,8 @@ using Infragistics.Win.UltraWinToolbars;
 using Infragistics.Win.UltraWinTree;
 using Microsoft.Office.Interop.Word;
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.Library;
 using ZenlaNia.Controls;
-using ZenlaNia.Controls.AdvancedTextBoxControl;
 using ZenlaNia.Resources;
-using ZenlaNia.Text;
 using ZenlaNia.WordProcessing;
 using ZenlaNia.WordProcessing.WinWord;
 namespace ZenlaNia.Garvetro.Shell

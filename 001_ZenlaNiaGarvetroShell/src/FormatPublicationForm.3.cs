@@ -10,8 +10,6 @@ using ZenlaNia.Controls;
 using ZenlaNia.Garvetro.Citations;
 using ZenlaNia.Garvetro.Shell.Controls.Help;
 using ZenlaNia.Garvetro.Shell.Properties;
-using ZenlaNia.Garvetro.Controls;
-using ZenlaNia.Garvetro.Controls.Wpf.ViewModels;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinToolbars;

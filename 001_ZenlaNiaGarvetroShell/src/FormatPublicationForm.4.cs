@@ -1,7 +1,6 @@
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.BackOffice;
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.Controls;
 using ZenlaNia.Controls;
 using ZenlaNia.Resources;
 using System;
@@ -22,7 +21,7 @@ namespace ZenlaNia.Garvetro.Shell
         /// formats on a background worker and offers to open the results; any failure is logged and
         /// shown as a warning, and the form stays open.
         /// </summary>
-        private async void formatButton_Click(object sender, EventArgs e)
+        private async void FormatPublication()
         {
             try
             {

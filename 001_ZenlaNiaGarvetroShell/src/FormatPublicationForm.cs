@@ -10,7 +10,6 @@ using ZenlaNia.Garvetro.Citations;
 using Infragistics.Win.UltraWinTree;
 using Infragistics.Win.UltraWinToolbars;
 
-using ZenlaNia.Extensions;
 
 using ZenlaNia.Controls;
 
@@ -24,6 +23,8 @@ using ZenlaNia.Garvetro.Shell.Properties;
 
 namespace ZenlaNia.Garvetro.Shell
 {
+	using Resources = ZenlaNia.Garvetro.Shell.Properties.Resources;
+
 	public partial class FormatPublicationForm : ProjectShellForm
 	{
 		#region Methods
