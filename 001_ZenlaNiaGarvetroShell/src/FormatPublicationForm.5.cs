@@ -351,8 +351,9 @@ namespace ZenlaNia.Garvetro.Shell
 		}
 
 		/// <summary>
-		/// The check box of a found reference takes effect at once: the row is written to its item, whose change
-		/// <see cref="displayCollection_ListChanged"/> turns into the entry's reference.
+		/// The user's check box on a found reference takes effect at once: the item takes the cell's value, and the
+		/// collection reports the change (after the grid has finished its edit) to <see cref="displayCollection_ListChanged"/>,
+		/// which makes it the entry's reference. Checks set by the form itself report nothing.
 		/// </summary>
 		void referenceGrid_CellChange(object sender, CellEventArgs e)
 		{
@@ -363,9 +364,8 @@ namespace ZenlaNia.Garvetro.Shell
 			if (item == null)
 				return;
 
-			var isChecked = e.Cell.Value is bool && (bool)e.Cell.Value;
-			if (item.Checked != isChecked)
-				item.Checked = isChecked;
+			item.Checked = e.Cell.Value is bool && (bool)e.Cell.Value;
+			BeginInvoke((MethodInvoker)(() => _displayCollection.OnItemCheckedChanged(item)));
 		}
 
 		void startTimer_Tick(object sender, EventArgs e)
@@ -413,6 +413,16 @@ namespace ZenlaNia.Garvetro.Shell
 			_references.CollectionChanged += (sender, e) => Rebuild();
 		}
 
+		static readonly PropertyDescriptor CheckedProperty = TypeDescriptor.GetProperties(typeof(FormatPublicationDisplayItem))[nameof(FormatPublicationDisplayItem.Checked)];
+
+		/// <summary>Reports that the user checked or unchecked the item.</summary>
+		public void OnItemCheckedChanged(FormatPublicationDisplayItem item)
+		{
+			var index = IndexOf(item);
+			if (index >= 0)
+				OnListChanged(new ListChangedEventArgs(ListChangedType.ItemChanged, index, CheckedProperty));
+		}
+
 		void Rebuild()
 		{
 			RaiseListChangedEvents = false;
@@ -430,30 +440,15 @@ namespace ZenlaNia.Garvetro.Shell
 		}
 	}
 
-	public class FormatPublicationDisplayItem : INotifyPropertyChanged
+	public class FormatPublicationDisplayItem
 	{
-		bool _checked;
-
 		public FormatPublicationDisplayItem(Reference reference, string formattedReference)
 		{
 			Reference = reference;
 			FormattedReference = formattedReference;
 		}
 
-		public event PropertyChangedEventHandler PropertyChanged;
-
-		public bool Checked
-		{
-			get { return _checked; }
-			set
-			{
-				if (_checked == value)
-					return;
-
-				_checked = value;
-				PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Checked)));
-			}
-		}
+		public bool Checked { get; set; }
 
 		public string FormattedReference { get; }
 
