@@ -424,7 +424,6 @@ namespace ZenlaNia.Garvetro.Shell
 					switch (document.FileFormat)
 					{
 						case DocumentFileFormat.OfficeOpenXml:
-						case DocumentFileFormat.OfficeOpenXmlTemplate:
 							documentNode.LeftImages.Add(Control2.ScaleBitmap(Resources.Word));
 							break;
 
