@@ -1,93 +1,87 @@
 using System;
-using System.Data.SqlClient;
+using System.Data.Common;
 using System.Drawing;
 using System.Windows.Forms;
 using ZenlaNia.Controls;
 
 namespace ZenlaNia.Garvetro.Shell
 {
-	/// <summary>
-	/// Asks for the SQL Server login (user name and password) when the stored connection string holds no usable
-	/// password. OK is enabled once a user name is given.
-	/// </summary>
+	/// <summary>Asks for the user name and password of a DB server login (SQL Server authentication).</summary>
 	public class LoginDialog : FormBase
 	{
-		protected readonly System.Windows.Forms.TextBox userNameTextBox = new System.Windows.Forms.TextBox();
-		protected readonly System.Windows.Forms.TextBox passwordTextBox = new System.Windows.Forms.TextBox { UseSystemPasswordChar = true };
-		protected readonly System.Windows.Forms.Button okButton = new System.Windows.Forms.Button { Text = "OK", DialogResult = DialogResult.OK, Width = 85 };
-		readonly System.Windows.Forms.Button cancelledButton = new System.Windows.Forms.Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Width = 85 };
-		int _nextTop = 16;
+		protected readonly TextBox UserNameTextBox;
+		readonly TextBox _passwordTextBox;
+		readonly ZenlaNia.Controls.Button _okButton;
+		protected readonly TableLayoutPanel Fields;
 
 		public LoginDialog(Form dialogOwner) : base(dialogOwner)
 		{
-			Text = "Log in to the DB server";
 			FormBorderStyle = FormBorderStyle.FixedDialog;
-			MinimizeBox = false;
-			MaximizeBox = false;
-			ClientSize = new Size(340, 120);
-			AddRow("User name:", userNameTextBox);
-			AddRow("Password:", passwordTextBox);
-			userNameTextBox.TextChanged += (sender, e) => UpdateGui();
-			Controls.Add(okButton);
-			Controls.Add(cancelledButton);
-			AcceptButton = okButton;
-			CancelButton = cancelledButton;
+			MinimizeBox = MaximizeBox = false;
+			Text = "Log in";
+			AutoSize = true;
+			AutoSizeMode = AutoSizeMode.GrowAndShrink;
+			Padding = new Padding(12);
+
+			Fields = new TableLayoutPanel { ColumnCount = 2, AutoSize = true, Dock = DockStyle.Top };
+			Fields.ColumnStyles.Add(new ColumnStyle(SizeType.AutoSize));
+			Fields.ColumnStyles.Add(new ColumnStyle(SizeType.Absolute, 240));
+			UserNameTextBox = AddField("User name:", new TextBox());
+			_passwordTextBox = AddField("Password:", new TextBox { UseSystemPasswordChar = true });
+
+			var buttons = new FlowLayoutPanel { FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Dock = DockStyle.Bottom, Padding = new Padding(0, 8, 0, 0) };
+			var cancelButton = new ZenlaNia.Controls.Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(88, 26) };
+			_okButton = new ZenlaNia.Controls.Button { Text = "OK", DialogResult = DialogResult.OK, Size = new Size(88, 26), Enabled = false };
+			buttons.Controls.AddRange(new Control[] { cancelButton, _okButton });
+			Controls.Add(Fields);
+			Controls.Add(buttons);
+			AcceptButton = _okButton;
+			CancelButton = cancelButton;
+			UserNameTextBox.TextChanged += (sender, e) => _okButton.Enabled = UserNameTextBox.Text.Trim().Length > 0;
 		}
 
-		/// <summary>Adds a labelled field under the ones there are and moves the buttons below it.</summary>
-		protected void AddRow(string label, Control field)
+		protected T AddField<T>(string label, T editor) where T : Control
 		{
-			Controls.Add(new System.Windows.Forms.Label { Text = label, Left = 16, Top = _nextTop + 3, AutoSize = true });
-			field.SetBounds(120, _nextTop, 204, 20);
-			Controls.Add(field);
-			_nextTop += 28;
-			ClientSize = new Size(ClientSize.Width, _nextTop + 44);
-			okButton.Location = new Point(ClientSize.Width - 16 - 2 * 85 - 6, _nextTop + 10);
-			cancelledButton.Location = new Point(ClientSize.Width - 16 - 85, _nextTop + 10);
+			editor.Dock = DockStyle.Fill;
+			Fields.Controls.Add(new System.Windows.Forms.Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
+			Fields.Controls.Add(editor);
+			return editor;
 		}
 
-		public string UserName => userNameTextBox.Text.Trim();
+		public string UserName => UserNameTextBox.Text.Trim();
 
-		public string Password => passwordTextBox.Text;
-
-		protected override void OnShown(EventArgs e)
-		{
-			base.OnShown(e);
-			UpdateGui();
-			(UserName.Length == 0 ? userNameTextBox : passwordTextBox).Focus();
-		}
-
-		protected override void UpdateGui()
-		{
-			okButton.Enabled = UserName.Length != 0;
-			base.UpdateGui();
-		}
+		public string Password => _passwordTextBox.Text;
 	}
 
-	/// <summary>
-	/// Asks for a Windows login (domain, user name, password) for a connection string that logs in as a domain user
-	/// (User ID "DOMAIN\user"); domain and user name are taken from the connection string.
-	/// </summary>
+	/// <summary>Asks for a Windows (domain) login to a DB server that is reached with integrated security; shows the server.</summary>
 	public class LoginDialogWithImpersonation : LoginDialog
 	{
-		readonly System.Windows.Forms.TextBox domainTextBox = new System.Windows.Forms.TextBox();
+		readonly TextBox _domainTextBox;
 
 		public LoginDialogWithImpersonation(Form dialogOwner, string connectionString) : base(dialogOwner)
 		{
-			AddRow("Domain:", domainTextBox);
-			var userId = new SqlConnectionStringBuilder(connectionString).UserID ?? string.Empty;
-			var separator = userId.IndexOf('\\');
-			domainTextBox.Text = separator > 0 ? userId.Substring(0, separator) : string.Empty;
-			userNameTextBox.Text = separator > 0 ? userId.Substring(separator + 1) : userId;
-			domainTextBox.TextChanged += (sender, e) => UpdateGui();
+			var server = GetServer(connectionString);
+			_domainTextBox = new TextBox { Text = System.Environment.UserDomainName };
+			Fields.Controls.Add(new System.Windows.Forms.Label { Text = "Domain:", AutoSize = true, Anchor = AnchorStyles.Left }, 0, 2);
+			Fields.Controls.Add(_domainTextBox, 1, 2);
+			_domainTextBox.Dock = DockStyle.Fill;
+			if (!string.IsNullOrEmpty(server)) Text = "Log in to " + server;
 		}
 
-		public string Domain => domainTextBox.Text.Trim();
+		public string Domain => _domainTextBox.Text.Trim();
 
-		protected override void UpdateGui()
+		static string GetServer(string connectionString)
 		{
-			base.UpdateGui();
-			okButton.Enabled &= Domain.Length != 0;
+			try
+			{
+				var builder = new DbConnectionStringBuilder { ConnectionString = connectionString ?? string.Empty };
+				foreach (var key in new[] { "Data Source", "Server", "Address" })
+					if (builder.TryGetValue(key, out var value)) return value?.ToString();
+			}
+			catch (ArgumentException)
+			{
+			}
+			return null;
 		}
 	}
 }
