@@ -192,6 +192,35 @@ namespace ZenlaNia.Garvetro.Shell
 				MessageBox.Show(owner, "The update service cannot be reached.", owner?.ProductName ?? Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 		}
 
+		/// <summary>Shows why a background task failed (its error code and message); with no task, the failures of all faulted tasks.</summary>
+		public static void ShowBackgroundTaskErrorDialog(BackgroundTask task)
+		{
+			var tasks = task != null ? new[] { task } : new BackgroundTaskCollection().Where(item => item.IsFaulted).ToArray();
+			if (tasks.Length == 0) return;
+			var owner = ActiveProjectShellForm ?? (Form)StartForm;
+			using (var messageBox = new GarvetroMessageBox(owner))
+			{
+				messageBox.Icon = MessageBoxIcon.Error;
+				messageBox.HideCancelButton();
+				messageBox.Description = string.Join(System.Environment.NewLine, tasks.Select(item => item.LongName + ": " + (item.ErrorInfo?.ToString() ?? item.Task?.Exception?.GetBaseException().Message)));
+				messageBox.ShowDialog(owner);
+			}
+		}
+
+		/// <summary>Shows the background tasks that still wait or run.</summary>
+		public static void ShowBackgroundTasksDialog()
+		{
+			var tasks = new BackgroundTaskCollection().Where(item => item.IsRunningOrPending && !item.Hidden).ToArray();
+			var owner = ActiveProjectShellForm ?? (Form)StartForm;
+			using (var messageBox = new GarvetroMessageBox(owner))
+			{
+				messageBox.Icon = MessageBoxIcon.Information;
+				messageBox.HideCancelButton();
+				messageBox.Description = tasks.Length == 0 ? "No background tasks are running." : string.Join(System.Environment.NewLine, tasks.Select(item => item.LongName + (item.IsRunning ? "" : " (waiting)")));
+				messageBox.ShowDialog(owner);
+			}
+		}
+
 		static void ShowUnhandledException(Exception exception)
 		{
 			ZenlaNia.ApplicationInsights.Telemetry.TrackException(exception, ZenlaNia.ApplicationInsights.SeverityLevel.Error);

@@ -23,6 +23,25 @@ namespace Garvetro.Tests.Shell
 			return folder;
 		}
 
+		// The window's work continues on the UI thread's message loop, which a test thread has to run itself.
+		static T Pump<T>(Task<T> task)
+		{
+			Pump((Task)task);
+			return task.Result;
+		}
+
+		static void Pump(Task task)
+		{
+			var timeout = DateTime.Now.AddSeconds(60);
+			while (!task.IsCompleted && DateTime.Now < timeout)
+			{
+				Application.DoEvents();
+				Thread.Sleep(5);
+			}
+			if (!task.IsCompleted) throw new TimeoutException();
+			task.GetAwaiter().GetResult();
+		}
+
 		[Fact]
 		public void ProjectOpensIntoItsWindowAndClosingTheLastWindowReturnsToTheStartFormOrEndsTheProgram()
 		{
@@ -64,28 +83,38 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
-		public async Task LocalProjectOpensIntoItsWindowAndItsFileIsBackedUp()
+		public void LocalProjectOpensIntoItsWindowIsSavedByItsShellAndBackedUp()
 		{
 			var folder = NewFolder();
 			var path = Path.Combine(folder, "Local.ctv6");
-			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None);
+			Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None));
 			var project = new Project { Name = "Local" };
 			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, path);
-			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
-			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
-			await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			Pump(project.PersistenceManager.LoadAsync(null, CancellationToken.None));
 
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			var shell = Program.CreateShell(project);
 			try
 			{
-				var list = shell.PrimaryMainForm.Controls.OfType<ListView>().Single();
-				Assert.Contains(list.Items.Cast<ListViewItem>(), item => item.Tag == project.References[0]);
+				project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+				Assert.True(project.IsDirty);
+				Assert.Equal(ProjectSaveFeedback.Saved, Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
+				Assert.False(project.IsDirty);
+				Assert.Equal(ProjectSaveFeedback.NothingToSave, Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
 
 				var backup = new GarvetroBackup(project);
 				Assert.Equal(BackupWorkerErrorCodes.None, backup.Create(Path.Combine(folder, "Backup"), 3));
 				using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(backup.BackupFilePath))
 					Assert.NotNull(zip.GetEntry("Local.ctv6"));
+
+				// A save that fails (the project file is damaged) is reported as faulted; the changes stay unsaved.
+				project.References[0].Title = "The Magic Mountain";
+				System.Data.SQLite.SQLiteConnection.ClearAllPools();
+				File.WriteAllBytes(path, Enumerable.Repeat((byte)'x', 8192).ToArray());
+				var failed = Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto));
+				Assert.Equal(ProjectSaveFeedback.Faulted, failed.Feedback);
+				Assert.True(failed.Task.IsFaulted);
+				Assert.True(project.IsDirty);
 			}
 			finally
 			{
