@@ -66,7 +66,6 @@ namespace ZenlaNia.Garvetro.Shell
 			//
 			this.headingLabel.Dock = DockStyle.Top;
 			this.headingLabel.Height = 28;
-			this.headingLabel.Padding = new Padding(6, 0, 0, 0);
 			this.headingLabel.TextAlign = ContentAlignment.MiddleLeft;
 			this.headingLabel.Text = "References";
 			this.headingLabel.Name = "headingLabel";
