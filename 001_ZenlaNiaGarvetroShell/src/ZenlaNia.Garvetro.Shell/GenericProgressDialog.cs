@@ -8,15 +8,13 @@ using ZenlaNia.Controls;
 namespace ZenlaNia.Garvetro.Shell
 {
 	/// <summary>
-	/// Runs a piece of work while its owner waits: a small modal window with a running progress bar (and the work's own progress
-	/// texts, where it reports any) shows once the work takes longer than a moment, and closes when it ends. Exceptions of the
-	/// work reach the caller.
+	/// Runs a piece of work while its owner waits: unless the work is done at once, a small modal window with a running progress
+	/// bar (and the work's own progress texts, where it reports any) shows until it ends. The caller is held in the modal window,
+	/// so it goes on in the same event (e.g. a FormClosing handler can still cancel after it). Exceptions of the work reach the
+	/// caller.
 	/// </summary>
 	public class GenericProgressDialog : FormBase
 	{
-		/// <summary>How long the work may take before the window shows.</summary>
-		internal static int ShowDelayMilliseconds = 300;
-
 		readonly System.Windows.Forms.Label _label;
 		readonly System.Windows.Forms.ProgressBar _progressBar;
 
@@ -80,7 +78,6 @@ namespace ZenlaNia.Garvetro.Shell
 				if (owner == null || owner.IsDisposed || !owner.IsHandleCreated || SynchronizationContext.Current == null)
 					return await task;
 
-				await Task.WhenAny(task, Task.Delay(ShowDelayMilliseconds));
 				if (!task.IsCompleted)
 				{
 					using (dialog = new GenericProgressDialog(owner, text))
