@@ -23,7 +23,8 @@ namespace Garvetro.Tests.Shell
 			return folder;
 		}
 
-		// The window's work continues on the UI thread's message loop, which a test thread has to run itself.
+		// The work's continuations run on the thread pool: a test thread pumps no message loop, and under Mono the Windows Forms
+		// context may post to a thread of an earlier test.
 		static T Pump<T>(Task<T> task)
 		{
 			Pump((Task)task);
@@ -93,6 +94,10 @@ namespace Garvetro.Tests.Shell
 			Pump(project.PersistenceManager.LoadAsync(null, CancellationToken.None));
 
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
+			var autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+			var context = SynchronizationContext.Current;
+			WindowsFormsSynchronizationContext.AutoInstall = false;
+			SynchronizationContext.SetSynchronizationContext(null);
 			var shell = Program.CreateShell(project);
 			try
 			{
@@ -120,6 +125,8 @@ namespace Garvetro.Tests.Shell
 			{
 				shell.Close();
 				System.Data.SQLite.SQLiteConnection.ClearAllPools();
+				WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+				SynchronizationContext.SetSynchronizationContext(context);
 			}
 		}
 
