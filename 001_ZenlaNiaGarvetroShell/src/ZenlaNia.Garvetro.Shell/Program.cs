@@ -23,6 +23,10 @@ namespace ZenlaNia.Garvetro.Shell
 		[STAThread]
 		static int Main(string[] args)
 		{
+			// The local telemetry log (the appSetting Log4NetConfigFileName names its file, next to the program).
+			System.Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+			ZenlaNia.ApplicationInsights.DesktopTelemetryClient.Initialize();
+
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 			Application.ThreadException += (sender, e) => ShowUnhandledException(e.Exception);
