@@ -30,6 +30,9 @@ namespace ZenlaNia.Garvetro.Shell
 			var fileMenuExit = new ButtonTool("FileExit");
 			var fileCloseProjectTool = new ButtonTool("FileCloseProject");
 			var fileExitTool = new ButtonTool("FileExit");
+			var windowMenu = new PopupMenuTool("WindowMenu");
+			var windowMenuWindowList = new ListTool("WindowList");
+			var windowListTool = new ListTool("WindowList");
 			var numberOfReferencesAllPanel = new UltraStatusPanel();
 			this.MainTBM = new ZenlaNia.Controls.ToolbarsManager(this.components);
 			this._MainForm_Toolbars_Dock_Area_Top = new UltraToolbarsDockArea();
@@ -48,12 +51,14 @@ namespace ZenlaNia.Garvetro.Shell
 			fileMenuExit.InstanceProps.IsFirstInGroup = true;
 			mainMenuBar.IsMainMenuBar = true;
 			mainMenuBar.DockedRow = 0;
-			mainMenuBar.NonInheritedTools.AddRange(new ToolBase[] { fileMenu });
+			windowMenu.SharedPropsInternal.Caption = "&Window";
+			windowMenu.Tools.AddRange(new ToolBase[] { windowMenuWindowList });
+			mainMenuBar.NonInheritedTools.AddRange(new ToolBase[] { fileMenu, windowMenu });
 			mainMenuBar.Text = "MainMenu";
 			this.MainTBM.Toolbars.AddRange(new UltraToolbar[] { mainMenuBar });
 			fileCloseProjectTool.SharedPropsInternal.Caption = "&Close project";
 			fileExitTool.SharedPropsInternal.Caption = "E&xit";
-			this.MainTBM.Tools.AddRange(new ToolBase[] { fileMenu, fileCloseProjectTool, fileExitTool });
+			this.MainTBM.Tools.AddRange(new ToolBase[] { fileMenu, fileCloseProjectTool, fileExitTool, windowMenu, windowListTool });
 			//
 			// _MainForm_Toolbars_Dock_Area_Top
 			//

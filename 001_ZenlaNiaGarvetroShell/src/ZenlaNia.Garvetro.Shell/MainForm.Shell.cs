@@ -53,6 +53,10 @@ namespace ZenlaNia.Garvetro.Shell
 					ProjectShell?.Close();
 					return;
 
+				case "WindowList":
+					ProjectShell?.ActivateWindowListForm(this, listToolItem);
+					return;
+
 				case "FileExit":
 					Program.ShowStartFormAfterLastProjectShellQuit = false;
 					foreach (var shell in Program.ProjectShells.ToArray()) shell.Close();

@@ -20,6 +20,7 @@ namespace ZenlaNia.Garvetro.Shell
 		readonly Timer _autoSaveTimer;
 		DateTime _lastSaveWarningMessage = DateTime.MinValue;
 		bool _isDisposed;
+		bool _closingWindows;
 
 		internal ProjectShell(Project project)
 		{
@@ -79,6 +80,7 @@ namespace ZenlaNia.Garvetro.Shell
 			if (_primaryMainForm == null) _primaryMainForm = mainForm;
 			AttachMainForm(mainForm);
 			mainForm.FormClosed += MainForm_FormClosed;
+			mainForm.Shown += (sender, e) => RefreshWindowLists();
 		}
 
 		partial void AttachMainForm(MainForm mainForm);
@@ -93,20 +95,26 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			if (form is MainForm || _openForms.Contains(form)) return;
 			_openForms.Add(form);
+			RefreshWindowLists();
 		}
 
 		internal void UnregisterForm(Form form)
 		{
-			_openForms.Remove(form);
+			if (_openForms.Remove(form) && !_closingWindows) RefreshWindowLists();
 		}
 
 		void MainForm_FormClosed(object sender, FormClosedEventArgs e)
 		{
 			var mainForm = (MainForm)sender;
 			_mainForms.Remove(mainForm);
-			if (mainForm != _primaryMainForm) return;
+			if (mainForm != _primaryMainForm)
+			{
+				RefreshWindowLists();
+				return;
+			}
 
 			// The project's other windows go with the primary one.
+			_closingWindows = true;
 			foreach (var form in _openForms.ToArray())
 				if (!form.IsDisposed) form.Close();
 			foreach (var other in _mainForms.ToArray())

@@ -62,6 +62,10 @@ namespace Garvetro.Tests.Shell
 				Assert.Same(shell, dialog.ProjectShell);
 				dialog.Show(shell.PrimaryMainForm);
 
+				// The main window's Window list holds the project's open windows.
+				var windowList = (Infragistics.Win.UltraWinToolbars.ListTool)shell.PrimaryMainForm.Controls.OfType<Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea>().First().ToolbarsManager.Tools["WindowList"];
+				Assert.Equal(new object[] { shell.PrimaryMainForm, dialog }, windowList.ListToolItems.Select(item => item.Tag).ToArray());
+
 				Program.ShowStartFormAfterLastProjectShellQuit = true;
 				shell.Close();
 
