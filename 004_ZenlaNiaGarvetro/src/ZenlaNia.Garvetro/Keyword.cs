@@ -26,7 +26,8 @@ namespace ZenlaNia.Garvetro
 			_valueData = new KeywordData();
 		}
 
-		internal Keyword(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
+		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
+		internal Keyword(Project project, Guid id, bool loadData) : base(project, id, false)
 		{
 			_valueData = new KeywordData();
 		}
@@ -126,8 +127,9 @@ namespace ZenlaNia.Garvetro
 				TrackModification(e);
 			}
 			if (IsPropertyChangeNotificationSuspended) return;
-			PropertyChanged?.Invoke(this, e);
-			_entityPropertyChanged?.Invoke(this, e);
+			// Raised on the UI thread when the change comes from another thread (as the other entities do).
+			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
+			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
 		}
 
 		bool IResortAfterItemChange<Keyword>.SuppressResort(PropertyChangedEventArgs<Keyword> e)
