@@ -91,6 +91,9 @@ namespace ZenlaNia.Garvetro.Shell
 
 	public class ElectronicLocationsSettings
 	{
+		/// <summary>What becomes of a local file that is attached to a reference: linked, copied or moved into the project's attachments folder.</summary>
+		public AttachmentAction AttachmentAction { get; set; } = AttachmentAction.Copy;
+
 		public bool RenameWithGarvetroShortTitle { get; set; }
 	}
 
