@@ -2,6 +2,7 @@ using ZenlaNia.Controls;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Windows.Forms;
+using ProgressBar = System.Windows.Forms.ProgressBar; // the marquee bar (Style) of Windows Forms, not ZenlaNia.Controls.ProgressBar
 
 namespace ZenlaNia.Garvetro.Shell
 {
