@@ -1,5 +1,5 @@
 using ZenlaNia.Garvetro.Shared;
-using ZenlaNia.Licensing;
+using ZenlaNia.Collections;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -14,11 +14,10 @@ using System.Threading.Tasks;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using ZenlaNia.AddOns;
+using ZenlaNia.Azure;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.Styles;
 using ZenlaNia.Garvetro.Licensing;
 
 namespace ZenlaNia.Garvetro.BackOffice

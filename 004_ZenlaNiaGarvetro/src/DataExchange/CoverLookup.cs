@@ -6,7 +6,6 @@ namespace ZenlaNia.Garvetro.DataExchange
 	using System.IO;
 	using System.Net;
 	using ApplicationInsights;
-	using Web;
 
 	public class CoverLookup
 	{
