@@ -29,6 +29,23 @@ namespace ZenlaNia.Garvetro
         }
 
         /// <summary>
+        /// The Shell's synchronous form of <see cref="OpenAsync(GarvetroEngine, string)"/>: the local project file is
+        /// examined before the constructor returns.
+        /// </summary>
+        public DesktopProjectConfiguration(GarvetroEngine engine, string filePath) : this(engine, ProjectType.DesktopSQLite, filePath)
+        {
+        }
+
+        /// <summary>
+        /// The Shell's synchronous form of <see cref="OpenAsync(GarvetroEngine, ProjectType, string)"/>.
+        /// </summary>
+        public DesktopProjectConfiguration(GarvetroEngine engine, ProjectType projectType, string connectionString)
+        {
+            // Run off the caller's synchronization context, so a UI thread waiting here cannot block the examination.
+            Task.Run(() => InitializeAsync(this, engine, projectType, connectionString, false, CancellationToken.None)).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
         /// Provides upper level information of a cloud project. Set if <see cref="DesktopProjectConfiguration.ProjectType"/> is ProjectType.DesktopCloud.
         /// </summary>
         public CloudProjectInfo CloudProjectInfo
@@ -115,7 +132,7 @@ namespace ZenlaNia.Garvetro
                                     else
                                         return SQLiteProjectInfo.ErrorMessage;                                    
                                     break;
-                                case SQLiteErrorCode.NotADatabase:
+                                case SQLiteErrorCode.NotADb:
                                     return Resources.Strings.CannotOpenGarvetroProjectFile;
                                 default:
                                     return SQLiteExceptionUtility.GetExtendedMessage(SQLiteProjectInfo.SQLiteErrorCode);
@@ -303,7 +320,10 @@ namespace ZenlaNia.Garvetro
         /// CloudProjectInfo gets assigned, and ProjectType later infers the type from whichever one
         /// is non-null.
         /// </summary>
-        static async Task<DesktopProjectConfiguration> InitializeAsync(GarvetroEngine engine, ProjectType projectType, string connectionString, bool ignoreLicense, CancellationToken cancellationToken)
+        static Task<DesktopProjectConfiguration> InitializeAsync(GarvetroEngine engine, ProjectType projectType, string connectionString, bool ignoreLicense, CancellationToken cancellationToken)
+            => InitializeAsync(new DesktopProjectConfiguration(), engine, projectType, connectionString, ignoreLicense, cancellationToken);
+
+        static async Task<DesktopProjectConfiguration> InitializeAsync(DesktopProjectConfiguration configuration, GarvetroEngine engine, ProjectType projectType, string connectionString, bool ignoreLicense, CancellationToken cancellationToken)
         {
             if (engine == null)
                 throw new ArgumentNullException(nameof(engine));
@@ -313,7 +333,6 @@ namespace ZenlaNia.Garvetro
             if (String.IsNullOrEmpty(connectionString))
                 throw new ArgumentNullException(nameof(connectionString));
 
-            var configuration = new DesktopProjectConfiguration();
 
             configuration._engine = engine;
             // Permissions must exist before the project info is initialized. Its telemetry reads
@@ -350,6 +369,9 @@ namespace ZenlaNia.Garvetro
         /// Provides an asynchronous method to evaluate whether a project connection is open and available.
         /// </summary>
         /// <returns>True if the connection is available. Otherwise False.</returns>
+        /// <summary>The Shell's synchronous form of <see cref="IsReadyToOpenAsync"/>.</summary>
+        public bool IsReadyToOpen => Task.Run(IsReadyToOpenAsync).GetAwaiter().GetResult();
+
         public async Task<bool> IsReadyToOpenAsync()
         {
             // Evaluate whether the project already set project property are reachable and not disposed.            

@@ -89,7 +89,7 @@ namespace ZenlaNia.Garvetro
 		public virtual string ShortName => GetType().Name;
 
 		/// <summary>The running task; null until <see cref="Start"/>. A fault's exception is its InnerException.</summary>
-		public Task Task { get; private set; }
+		public Task Task { get; internal set; }
 
 		#endregion
 
@@ -149,7 +149,7 @@ namespace ZenlaNia.Garvetro
 				if (!ValidateStart())
 					return;
 
-				Task = BackgroundTaskCollection.Run(this);
+				BackgroundTaskCollection.Run(this);
 			}
 		}
 

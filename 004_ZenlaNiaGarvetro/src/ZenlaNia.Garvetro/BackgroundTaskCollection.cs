@@ -88,8 +88,8 @@ namespace ZenlaNia.Garvetro
 			return b.AllowedNumberOfParallelTasksBehavior != AllowedNumberOfParallelTasksBehavior.ProjectSpecific || a.Project == b.Project;
 		}
 
-		/// <summary>Lists the task and runs it on the thread pool; called by <see cref="BackgroundTask.Start"/>.</summary>
-		internal static Task Run(BackgroundTask task)
+		/// <summary>Lists the task and runs it on the thread pool (its <see cref="BackgroundTask.Task"/>); called by <see cref="BackgroundTask.Start"/>.</summary>
+		internal static void Run(BackgroundTask task)
 		{
 			lock (SyncRoot)
 			{
@@ -99,8 +99,9 @@ namespace ZenlaNia.Garvetro
 			}
 
 			var run = Task.Run(() => task.RunCoreAsync());
+			// Set before the end is recorded: a task that ends at once is dealt with inside ContinueWith.
+			task.Task = run;
 			run.ContinueWith(t => OnEnded(task, t), CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously, TaskScheduler.Default);
-			return run;
 		}
 
 		static void OnEnded(BackgroundTask task, Task run)

@@ -7,6 +7,7 @@ using ZenlaNia.Garvetro;
 
 namespace Garvetro.Tests.Engine
 {
+	[Collection(nameof(SQLiteAlone))]
 	public class EngineTests
 	{
 		[Fact]
@@ -23,6 +24,36 @@ namespace Garvetro.Tests.Engine
 
 			engine.Dispose();
 			Assert.True(engine.IsDisposed);
+		}
+
+		[Fact]
+		public async Task ShellExaminesALocalProjectFileBeforeOpeningIt()
+		{
+			var path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
+			var damaged = path + ".damaged.ctv6";
+			try
+			{
+				await ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Test" }, CancellationToken.None);
+				File.WriteAllText(damaged, new string('x', 8192));
+				var engine = GarvetroEngine.CreateVolatileEngine();
+
+				var good = new DesktopProjectConfiguration(engine, path);
+				Assert.Equal(ProjectType.DesktopSQLite, good.ProjectType);
+				Assert.True(good.SQLiteProjectInfo.Success);
+				Assert.Equal(ProjectDbPermission.Write, good.Permissions.DbPermission);
+				// Ready to open only once the licence allows it (LicenseManager sets the licence permission).
+				Assert.Equal(good.Permissions.PermissionResolved != ProjectPermissionResolved.None, good.IsReadyToOpen);
+
+				var bad = new DesktopProjectConfiguration(engine, damaged);
+				Assert.False(bad.IsReadyToOpen);
+				Assert.False(string.IsNullOrEmpty(bad.ErrorMessage));
+			}
+			finally
+			{
+				System.Data.SQLite.SQLiteConnection.ClearAllPools();
+				File.Delete(path);
+				File.Delete(damaged);
+			}
 		}
 
 		[Fact]

@@ -11,6 +11,13 @@ using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Engine
 {
+	/// <summary>SQLite under Mono is not safe to start from several test classes at once, so these tests run alone.</summary>
+	[CollectionDefinition(nameof(SQLiteAlone), DisableParallelization = true)]
+	public class SQLiteAlone
+	{
+	}
+
+	[Collection(nameof(SQLiteAlone))]
 	public class SaveProjectTaskTests : IDisposable
 	{
 		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
