@@ -155,6 +155,9 @@ namespace ZenlaNia.Garvetro
 			OnPropertyChanged(CategoryPropertyDescriptor.Parent, null);
 		}
 
+		/// <summary>The categories' list of knowledge items, as it is stored (a navigation property).</summary>
+		public static IGarvetroPropertyDescriptor NPropertyKnowledgeItems => CategoryPropertyDescriptor.KnowledgeItems;
+
 
 		#region Methods
 
@@ -198,8 +201,9 @@ namespace ZenlaNia.Garvetro
 				TrackModification(e);
 			}
 			if (IsPropertyChangeNotificationSuspended) return;
-			PropertyChanged?.Invoke(this, e);
-			_entityPropertyChanged?.Invoke(this, e);
+			// Raised on the UI thread when the change comes from another thread (as the other entities do).
+			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
+			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
 		}
 
 		bool IResortAfterItemChange<Category>.SuppressResort(PropertyChangedEventArgs<Category> e)
