@@ -31,11 +31,23 @@ namespace System.Xml
 		/// <summary>
 		/// Loads the document from XML text without resolving DTDs or external entities.
 		/// </summary>
-		public static void LoadFromString(XmlDocument document, string xml)
+		public static void LoadFromString(this XmlDocument document, string xml)
 		{
 			var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
 			using(var stringReader = new IO.StringReader(xml))
 			using(var reader = XmlReader.Create(stringReader, settings))
+			{
+				document.Load(reader);
+			}
+		}
+
+		/// <summary>
+		/// Loads the document from a stream, as <see cref="LoadFromString"/> does from text.
+		/// </summary>
+		public static void LoadXmlSafe(this XmlDocument document, IO.Stream stream)
+		{
+			var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Ignore, XmlResolver = null };
+			using(var reader = XmlReader.Create(stream, settings))
 			{
 				document.Load(reader);
 			}
