@@ -11,9 +11,11 @@ namespace Garvetro.Tests.Dialogs
         [Fact]
         public void SaveAsDefaultStoresTheAttachmentOptionsInTheShellSettings()
         {
-            var previous = Program.Settings;
-            Program.Settings = new ShellSettings();
-            Program.Settings.ElectronicLocations.AttachmentAction = AttachmentAction.Copy;
+            // Other tests use the Shell settings at the same time: only the two values this dialog writes change.
+            var settings = (Program.Settings ?? (Program.Settings = new ShellSettings())).ElectronicLocations;
+            var (previousAction, previousRename) = (settings.AttachmentAction, settings.RenameWithGarvetroShortTitle);
+            settings.AttachmentAction = AttachmentAction.Copy;
+            settings.RenameWithGarvetroShortTitle = false;
             try
             {
                 using (var dialog = new LocalFileMoreOptionsDialog(null))
@@ -28,7 +30,7 @@ namespace Garvetro.Tests.Dialogs
                     renameCheckBox.Checked = true;
                     // The "settings saved" message box that follows is closed as a user would.
                     var timer = new Timer { Interval = 200 };
-                    timer.Tick += (s, e) => { foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList()) form.Close(); };
+                    timer.Tick += (s, e) => { foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.GetType().FullName.Contains("MessageBox")).ToList()) form.Close(); };
                     timer.Start();
                     ((Button)dialog.Controls.Find("saveAsDefaultButton", true)[0]).PerformClick();
                     timer.Stop();
@@ -39,7 +41,7 @@ namespace Garvetro.Tests.Dialogs
             }
             finally
             {
-                Program.Settings = previous;
+                (settings.AttachmentAction, settings.RenameWithGarvetroShortTitle) = (previousAction, previousRename);
             }
         }
     }
