@@ -8,6 +8,7 @@ using System.Threading;
 using Azure.Storage.Blobs.Specialized;
 using Newtonsoft.Json;
 using ZenlaNia.Azure;
+using ZenlaNia.Collections;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Licensing;
 using ZenlaNia.Garvetro.Persistence;
