@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Azure.Shared;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.CloudPlatform;
 using ZenlaNia.Security;
 using System;
 using System.Collections.Generic;

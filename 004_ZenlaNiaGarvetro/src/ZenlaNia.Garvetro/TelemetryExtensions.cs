@@ -6,10 +6,10 @@ namespace ZenlaNia.Garvetro
 	/// <summary>The short forms ex.TrackException() and "text".TrackTrace() that the engine's code calls.</summary>
 	public static class TelemetryExtensions
 	{
-		/// <summary>Tracks the exception as an error that the caller has handled.</summary>
-		public static void TrackException(this Exception exception)
+		/// <summary>Tracks the exception, by default as an error, that the caller has handled.</summary>
+		public static void TrackException(this Exception exception, SeverityLevel severityLevel = SeverityLevel.Error)
 		{
-			Telemetry.TrackException(exception, SeverityLevel.Error, ExceptionFlow.Eat);
+			Telemetry.TrackException(exception, severityLevel, ExceptionFlow.Eat);
 		}
 
 		public static void TrackTrace(this string message)

@@ -80,6 +80,8 @@ namespace ZenlaNia.Resources
 		public static string Duplicate => ResourceManager.GetString("Duplicate", Culture);
 		public static string DuplicateKeywordException => ResourceManager.GetString("DuplicateKeywordException", Culture);
 		public static string EMailClientProcessStartFailed => ResourceManager.GetString("EMailClientProcessStartFailed", Culture);
+		public static string EmailAddressDuplicate => ResourceManager.GetString("EmailAddressDuplicate", Culture);
+		public static string EmailAddressInvalid => ResourceManager.GetString("EmailAddressInvalid", Culture);
 		public static string ElectronicAddressInfo_Attachments_LocationLabel => ResourceManager.GetString("ElectronicAddressInfo_Attachments_LocationLabel", Culture);
 		public static string ElectronicAddressInfo_Attachments_LocationLabel_short => ResourceManager.GetString("ElectronicAddressInfo_Attachments_LocationLabel_short", Culture);
 		public static string ElectronicAddressInfo_Attachments_LocationPrefix => ResourceManager.GetString("ElectronicAddressInfo_Attachments_LocationPrefix", Culture);
