@@ -17,9 +17,6 @@ using ZenlaNia.Garvetro.DataExchange;
 using ZenlaNia.Garvetro.Licensing;
 using ZenlaNia.Garvetro.Search;
 using ZenlaNia.Net;
-using ZenlaNia.Search;
-using ZenlaNia.Synchronization;
-using ZenlaNia.Xml;
 
 namespace ZenlaNia.Garvetro.Settings
 {
@@ -1248,9 +1245,9 @@ namespace ZenlaNia.Garvetro.Settings
             if (Engine.EngineType == GarvetroEngineType.Desktop)
             {
                 if (String.IsNullOrEmpty(General.DbServerConnectionString))
-                    Engine.SetSqlServerInfo(null, force: true);
+                    Engine.SetSqlServerInfo(null, fromSettings: true);
                 else
-                    Engine.SetSqlServerInfo(new SqlServerInfo(this, true), force: true);
+                    Engine.SetSqlServerInfo(new SqlServerInfo(this, true), fromSettings: true);
 
                 // wait for license storage provider to finish loading
                 await GarvetroEngine.LicenseManager.WhenAllLicenseTasks;

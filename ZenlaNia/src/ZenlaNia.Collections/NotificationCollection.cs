@@ -162,6 +162,16 @@ namespace ZenlaNia.Collections
 			RaiseCollectionChanged(CollectionChangeType.Move, new[] { new CollectionChangeRecord<T>(item, oldIndex, newIndex) });
 		}
 
+		/// <summary>Moves an item to just after <paramref name="predecessor"/>; a null predecessor moves it to the front.</summary>
+		public void Move(T item, T predecessor)
+		{
+			var oldIndex = IndexOf(item);
+			if (oldIndex < 0) return;
+			var newIndex = predecessor == null ? 0 : IndexOf(predecessor) + 1;
+			if (newIndex > oldIndex) newIndex--;
+			Move(oldIndex, newIndex);
+		}
+
 		public void Sort(Comparison<T> comparison)
 		{
 			_items.Sort(comparison);
