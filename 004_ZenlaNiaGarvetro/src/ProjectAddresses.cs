@@ -8,6 +8,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Security;
+using PasswordGenerator = ZenlaNia.Security.PasswordGenerator;
 
 namespace ZenlaNia.Garvetro
 {
