@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -153,6 +154,22 @@ namespace ZenlaNia.Garvetro.Settings
 		internal void ResumeBroadcasting()
 		{
 			if (Interlocked.Decrement(ref _broadcastingSuspended) < 0) Interlocked.Exchange(ref _broadcastingSuspended, 0);
+		}
+
+		/// <summary>
+		/// Re-reads settings that were changed elsewhere: the cloud broadcasts the names of the changed
+		/// settings of a group (<see cref="GarvetroSettingsProvider.BroadcastSettingChangeAsync"/>). Names
+		/// that are no setting of this group are ignored.
+		/// </summary>
+		public async Task ApplyBroadcastChanges(IEnumerable<string> propertyNames)
+		{
+			var properties = propertyNames.Select(name => Properties[name]).Where(property => property != null).ToArray();
+			if (properties.Length == 0) return;
+
+			await Provider.ReadPropertiesAsync(CancellationToken.None, this, properties);
+
+			foreach (var property in properties)
+				OnPropertyChanged(property.Name);
 		}
 
 		/// <summary>Reads the group's values from its provider's stores.</summary>
