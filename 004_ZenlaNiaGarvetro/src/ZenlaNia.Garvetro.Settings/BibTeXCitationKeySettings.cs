@@ -18,6 +18,10 @@ namespace ZenlaNia.Garvetro.Settings
 		[DataMember]
 		public bool IsTeXEnabled { get { return GetValueOrGetDefault(false); } set { SetValue(value); } }
 
+		/// <summary>The folder TeX publications were last chosen from; empty when none was.</summary>
+		[DataMember]
+		public string TeXProjectFolder { get { return GetValueOrGetDefault(string.Empty); } set { SetValue(value); } }
+
 		/// <summary>
 		/// Reads to the end of the reader; "IsCitationKeyEnabled" and "IsTeXEnabled" elements are
 		/// taken wherever they appear, other elements are ignored.

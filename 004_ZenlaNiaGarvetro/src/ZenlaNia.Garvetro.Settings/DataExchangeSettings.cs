@@ -108,6 +108,22 @@ namespace ZenlaNia.Garvetro.Settings
 
 		#endregion
 
+		/// <summary>The BibTeX export transformer chosen last for TeX publications.</summary>
+		[DataMember]
+		public Guid ActiveBibTeXTransformerId { get { return GetValueOrGetDefault(Guid.Empty); } set { SetValue(value); } }
+
+		/// <summary>Whether an online import takes the records' keywords.</summary>
+		[DataMember]
+		public bool DownloadKeywords { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }
+
+		/// <summary>Whether an online import takes the records' library locations.</summary>
+		[DataMember]
+		public bool DownloadLocations { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }
+
+		/// <summary>Whether a search by ISBN takes the records' keywords.</summary>
+		[DataMember]
+		public bool IsbnDownloadKeywords { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }
+
 		/// <summary>The EZproxy address put before full-text links; empty when none is used.</summary>
 		[DataMember]
 		public string EZProxyUrl { get { return GetValue<string>(); } set { SetValue(value); } }

@@ -14,6 +14,10 @@ namespace ZenlaNia.Garvetro.Settings
 	{
 		internal GeneralSettings(GarvetroSettingsProvider provider) : base(provider) { }
 
+		/// <summary>Whether projects on network drives are cached locally.</summary>
+		[DataMember]
+		public bool AllowCache { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }
+
 		[DataMember]
 		public string AzureAuthenticationToken { get { return GetValue<string>(); } set { SetValue(value); } }
 
@@ -27,6 +31,10 @@ namespace ZenlaNia.Garvetro.Settings
 
 		[DataMember]
 		public string DefaultFontForRtf { get { return GetValue<string>(); } set { SetValue(value); } }
+
+		/// <summary>Whether placeholders may be used in publications when the service gives no verdict.</summary>
+		[DataMember]
+		public bool IsPlaceholdersFeatureAllowed { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }
 
 		[DataMember]
 		public string Initials { get { return GetValue<string>(); } set { SetValue(value); } }
@@ -50,6 +58,16 @@ namespace ZenlaNia.Garvetro.Settings
 
 		[DataMember]
 		public string UserName { get { return GetValue<string>(); } set { SetValue(value); } }
+
+		/// <summary>
+		/// "&lt;name&gt;, &lt;date&gt;" on one line; the date in <see cref="DateTimeFormat"/>, or the
+		/// culture's short date and time when none is set.
+		/// </summary>
+		public string GetCreationOrModificationText(string name, DateTime dateTime)
+		{
+			var date = string.IsNullOrEmpty(DateTimeFormat) ? dateTime.ToString("g") : dateTime.ToString(DateTimeFormat);
+			return string.IsNullOrEmpty(name) ? date : name + ", " + date;
+		}
 
 		/// <summary>Drops known projects whose file is gone and duplicates (<see cref="KnownProjectCollection.Validate"/>).</summary>
 		internal void ValidateKnownProjects() => KnownProjects.Validate();
