@@ -5,8 +5,6 @@ using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Azure;
 using ZenlaNia.Garvetro.Licensing;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.Shared.Extensions;
-using ZenlaNia.Data;
 using ZenlaNia.Net;
 using System;
 using System.Collections.Concurrent;

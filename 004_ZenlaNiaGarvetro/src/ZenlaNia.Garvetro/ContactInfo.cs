@@ -46,7 +46,14 @@ namespace ZenlaNia.Garvetro
 		/// <summary>False when another contact shows the same name.</summary>
 		public bool HasUniqueName { get; set; } = true;
 
+		/// <summary>The key of the member's role in a cloud project, as the web API sends it (ChangeProjectRoles answers per role key).</summary>
+		public string ProjectRoleKey { get; set; }
+
 		public bool IsCloudContact => ContactInfoType == ContactInfoType.Cloud;
+
+		public bool IsSQLServerADContact => ContactInfoType == ContactInfoType.SQLServer_AD;
+
+		public bool IsSQLServerSSUContact => ContactInfoType == ContactInfoType.SQLServer_SSU;
 
 		public bool IsUnknown => ContactInfoType == ContactInfoType.Unknown;
 

@@ -12,6 +12,9 @@ namespace ZenlaNia.Garvetro
 			Telemetry.TrackException(exception, severityLevel, ExceptionFlow.Eat);
 		}
 
+		/// <summary>The same under the name TaskItem and DesktopProjectContactCollection call.</summary>
+		public static void Track(this Exception exception) => TrackException(exception);
+
 		public static void TrackTrace(this string message)
 		{
 			Telemetry.TrackTrace(message);
