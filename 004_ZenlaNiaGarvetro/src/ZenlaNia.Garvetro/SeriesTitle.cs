@@ -72,6 +72,9 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>The series title's standard abbreviation (the table's StandardAbbreviation column).</summary>
+		public string StandardAbbreviation => _valueData.StandardAbbreviation;
+
 		public override string Key => Name;
 
 		public override string FullName => Name;
@@ -151,7 +154,7 @@ namespace ZenlaNia.Garvetro
 	{
 		public string Name = string.Empty;
 		public string Notes = string.Empty;
-
+		public string StandardAbbreviation = string.Empty;
 
 		public SeriesTitleData Clone() => (SeriesTitleData)MemberwiseClone();
 	}
