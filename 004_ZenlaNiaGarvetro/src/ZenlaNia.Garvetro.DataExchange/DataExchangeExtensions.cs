@@ -8,18 +8,13 @@ namespace ZenlaNia.Garvetro.DataExchange
 {
 	/// <summary>
 	/// Short forms that the data exchange code calls: ex.TrackException() (tracked as an error and
-	/// eaten), items.ToString(separator) and progress.ReportSafe(percentage).
+	/// eaten) and progress.ReportSafe(percentage).
 	/// </summary>
 	internal static class DataExchangeExtensions
 	{
 		internal static void TrackException(this Exception exception)
 		{
 			Telemetry.TrackException(exception, SeverityLevel.Error, ExceptionFlow.Eat);
-		}
-
-		internal static string ToString<T>(this IEnumerable<T> items, string separator)
-		{
-			return CollectionUtility.ToString(items, separator);
 		}
 
 		internal static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, int percentage)

@@ -12,6 +12,9 @@ namespace ZenlaNia.Garvetro.Licensing
 	{
 		/// <summary>Where the user's settings are kept in the cloud.</summary>
 		public AzureBlobAccess UserSettingsAccess { get; set; }
+
+		/// <summary>The data center where the user's new cloud projects are kept.</summary>
+		public DataCenter DataCenter { get; set; }
 	}
 
 	public static class GarvetroAccount

@@ -74,6 +74,12 @@ namespace ZenlaNia.ApplicationInsights
             Client?.TrackException(exception, severityLevel, flow, message, null);
         }
 
+        /// <summary>The properties are those of an anonymous object: new { Name = value, ... }.</summary>
+        public static void TrackException(Exception exception, object properties)
+        {
+            Client?.TrackException(exception, SeverityLevel.Error, ExceptionFlow.None, null, ToProperties(properties));
+        }
+
         public static void Warning(Exception exception)
         {
             Client?.TrackException(exception, SeverityLevel.Warning, ExceptionFlow.None, null, null);
@@ -101,6 +107,21 @@ namespace ZenlaNia.ApplicationInsights
         public static void TrackTrace(string message, string propertyName, object propertyValue, SeverityLevel severityLevel = SeverityLevel.Information)
         {
             Client?.TrackTrace(message, severityLevel, new[] { (propertyName, propertyValue) });
+        }
+
+        /// <summary>The properties are those of an anonymous object: new { Name = value, ... }.</summary>
+        public static void TrackTrace(string message, object properties)
+        {
+            Client?.TrackTrace(message, SeverityLevel.Information, ToProperties(properties));
+        }
+
+        static (string Name, object Value)[] ToProperties(object properties)
+        {
+            if (properties == null) return null;
+            var infos = properties.GetType().GetProperties();
+            var result = new (string Name, object Value)[infos.Length];
+            for (var i = 0; i < infos.Length; i++) result[i] = (infos[i].Name, infos[i].GetValue(properties));
+            return result;
         }
 
         public static void TrackTrace(SasTraceTelemetry telemetry)
