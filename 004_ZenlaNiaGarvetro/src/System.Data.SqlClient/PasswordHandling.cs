@@ -19,6 +19,8 @@ namespace System.Data.SqlClient
 		ShowAll = Plaintext,
 		/// <summary>The password is written as it is, after a masked one was replaced.</summary>
 		Unmasked = Plaintext,
+		/// <summary>The password is written as it is, for a connection that the program opens on its own behalf.</summary>
+		WithNativeSecretKey = Plaintext,
 		/// <summary>A password is replaced by the mask, for display.</summary>
 		ShowMinimal,
 		/// <summary>A password is replaced by the mask, for traces.</summary>

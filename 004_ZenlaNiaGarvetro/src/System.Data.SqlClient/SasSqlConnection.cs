@@ -33,7 +33,7 @@ namespace System.Data.SqlClient
 			return connection;
 		}
 
-		public static async Task<SasSqlConnection> CreateAndOpenAsync(string connectionString, CancellationToken cancellationToken)
+		public static async Task<SasSqlConnection> CreateAndOpenAsync(string connectionString, CancellationToken cancellationToken = default)
 		{
 			var connection = new SasSqlConnection(new SqlConnection(ToConnectionString(connectionString)));
 			try

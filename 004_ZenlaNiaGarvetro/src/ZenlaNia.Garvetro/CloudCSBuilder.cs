@@ -1,4 +1,5 @@
 using System.Data.Common;
+using System.Text.RegularExpressions;
 
 namespace ZenlaNia.Garvetro
 {
@@ -8,6 +9,9 @@ namespace ZenlaNia.Garvetro
 	/// </summary>
 	public class CloudCSBuilder : DbConnectionStringBuilder
 	{
+		/// <summary>What a cloud project's connection string must look like: it names the project's key.</summary>
+		public static readonly Regex CloudProjectNameRegex = new Regex(@"(^|;)\s*Key\s*=\s*[^;\s][^;]*(;|$)", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
+
 		public CloudCSBuilder()
 		{
 		}

@@ -42,11 +42,11 @@ namespace ZenlaNia.Garvetro
 
 		public Project Project => _project;
 
-		public string CreatedBy => _createdBy;
+		public string CreatedBy { get => _createdBy; internal set => _createdBy = value; }
 
 		public DateTime CreatedOn => _createdOn;
 
-		public string ModifiedBy => _modifiedBy;
+		public string ModifiedBy { get => _modifiedBy; internal set => _modifiedBy = value; }
 
 		public DateTime ModifiedOn => _modifiedOn;
 

@@ -18,6 +18,9 @@ namespace System.IO
 			_progress = progress;
 		}
 
+		/// <summary>The stream that this one passes the bytes to and from.</summary>
+		public Stream ParentStream => _inner;
+
 		/// <summary>Sets the expected number of bytes that the percentages refer to; the inner stream is left as it is.</summary>
 		public override void SetLength(long value)
 		{
