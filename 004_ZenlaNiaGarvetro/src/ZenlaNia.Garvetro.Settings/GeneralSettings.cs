@@ -32,6 +32,10 @@ namespace ZenlaNia.Garvetro.Settings
 		[DataMember]
 		public string DefaultFontForRtf { get { return GetValue<string>(); } set { SetValue(value); } }
 
+		/// <summary>Whether a reference's year resolved adds the year of its original publication in brackets ("1960 [1924]").</summary>
+		[DataMember]
+		public bool IncludeOriginalPublicationForYearResolved { get { return GetValueOrGetDefault(false); } set { SetValue(value); } }
+
 		/// <summary>Whether placeholders may be used in publications when the service gives no verdict.</summary>
 		[DataMember]
 		public bool IsPlaceholdersFeatureAllowed { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }
