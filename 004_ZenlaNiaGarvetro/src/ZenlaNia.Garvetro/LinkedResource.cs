@@ -24,20 +24,70 @@ namespace ZenlaNia.Garvetro
 	/// relative path, a file name in the project's attachments folder, or a URI.
 	/// </summary>
 	[Serializable]
-	public sealed class LinkedResource : IEquatable<LinkedResource>
+	public sealed partial class LinkedResource : IEquatable<LinkedResource>
 	{
 		public LinkedResource(string originalString)
 		{
 			OriginalString = originalString?.Trim() ?? string.Empty;
 			LinkedResourceType = Classify(OriginalString);
+			if (LinkedResourceType == LinkedResourceType.AttachmentFile || LinkedResourceType == LinkedResourceType.AttachmentRemote) LinkedResourceStatus = LinkedResourceStatus.Attached;
 		}
 
-		public string OriginalString { get; }
+		public string OriginalString { get; private set; }
 
-		public LinkedResourceType LinkedResourceType { get; }
+		/// <summary>Set by hand where the address turns out to be no path (e.g. <see cref="LinkedResourceType.NotAnUri"/>).</summary>
+		public LinkedResourceType LinkedResourceType { get; set; }
+
+		/// <summary>Where the file stands on its way into the project; set by the attaching tasks.</summary>
+		public LinkedResourceStatus LinkedResourceStatus { get; internal set; }
+
+		/// <summary>The file was attached while the project's attachments folder was the fallback folder; it is moved once the folder is back.</summary>
+		public bool AttachmentFolderWasInFallbackMode { get; set; }
+
+		/// <summary>Where a copy of the file stands for now (e.g. in a backup's temporary folder); overrides <see cref="UriString"/>.</summary>
+		public string TemporaryUriString { get; set; }
+
+		/// <summary>The local copy of a remote file, once caching has completed.</summary>
+		public string CacheFilePath { get; private set; }
+
+		public CachingStatus CachingStatus { get; set; }
 
 		/// <summary>The address as URI text (file paths as file: URIs); the original text when it is no URI.</summary>
-		public string UriString => Resolve(true)?.ToString() ?? OriginalString;
+		public string UriString => TemporaryUriString ?? Resolve(true)?.ToString() ?? OriginalString;
+
+		/// <summary>The file is now in the attachments folder at <paramref name="destinationPath"/>: the address becomes its file name.</summary>
+		internal void SetAttachingCompleted(string destinationPath)
+		{
+			OriginalString = Path.GetFileName(destinationPath);
+			LinkedResourceType = LinkedResourceType.AttachmentFile;
+			TemporaryUriString = null;
+			LinkedResourceStatus = LinkedResourceStatus.Attached;
+		}
+
+		/// <summary>Attaching failed or was cancelled; the address stays as it was and the status shows the error (the task reports the message).</summary>
+		internal void SetAttachingFailed(string message, Exception exception = null)
+		{
+			LinkedResourceStatus = LinkedResourceStatus.GenericError;
+		}
+
+		internal void SetCachingCompleted(string cacheFilePath)
+		{
+			CacheFilePath = cacheFilePath;
+			CachingStatus = CachingStatus.Cached;
+		}
+
+		internal void SetCachingFailed()
+		{
+			CacheFilePath = null;
+			CachingStatus = CachingStatus.NotCached;
+		}
+
+		/// <summary>Sets <see cref="CachingStatus"/> from whether the cached copy is still on disk; a running caching stays.</summary>
+		public void RefreshCachingStatus()
+		{
+			if (CachingStatus == CachingStatus.Caching) return;
+			CachingStatus = CacheFilePath != null && File.Exists(CacheFilePath) ? CachingStatus.Cached : CachingStatus.NotCached;
+		}
 
 		public static bool IsNullOrEmpty(LinkedResource linkedResource) => linkedResource == null || linkedResource.LinkedResourceType == LinkedResourceType.Empty;
 

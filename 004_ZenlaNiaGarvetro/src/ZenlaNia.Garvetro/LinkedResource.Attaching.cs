@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+
+namespace ZenlaNia.Garvetro
+{
+	// The attaching half of LinkedResource: it starts the tasks that copy, move or download a file into the
+	// project's attachments folder, so it comes in with the GarvetroEngine cycle and those task classes.
+	public sealed partial class LinkedResource
+	{
+		[NonSerialized]
+		BackgroundTask _attachingTask;
+
+		/// <summary>The entity that holds this address; its project decides the attachments folder.</summary>
+		internal IHasLinkedResourceInternal ParentInternal { get; set; }
+
+		internal AttachmentAction AttachmentAction { get; set; } = AttachmentAction.Copy;
+
+		internal AttachmentNaming AttachmentNaming { get; set; } = AttachmentNaming.Auto;
+
+		internal int LastProgress { get; set; }
+
+		/// <summary>
+		/// The task that brings the file into the attachments folder: the running one if any, else a new one that is started
+		/// (a download for cloud projects, a copy or move otherwise). Null when the file is attached already.
+		/// </summary>
+		public BackgroundTask GetAttachingTask()
+		{
+			if (_attachingTask != null && LinkedResourceStatus.HasFlag(LinkedResourceStatus.Attaching)) return _attachingTask;
+			if (LinkedResourceStatus == LinkedResourceStatus.Attached) return null;
+			var projectType = ParentInternal.GarvetroEntity.Project.ProjectType;
+			_attachingTask = projectType == ProjectType.DesktopCloudLocal || projectType == ProjectType.DesktopCloudRemote
+				? (BackgroundTask)new DownloadRemoteAttachmentTask(this)
+				: new CopyOrMoveFileAttachmentTask(this);
+			LinkedResourceStatus = LinkedResourceStatus.Attaching;
+			_attachingTask.Start();
+			return _attachingTask;
+		}
+
+		/// <summary>
+		/// Moves the attached file from <paramref name="oldAttachmentsFolderUri"/> into the project's current attachments
+		/// folder; <see cref="GetAttachingTask"/> gives the running move.
+		/// </summary>
+		public void MoveToNewAttachmentsFolderAsync(Uri oldAttachmentsFolderUri)
+		{
+			var folder = oldAttachmentsFolderUri.LocalPath;
+			OriginalString = Path.Combine(folder, OriginalString);
+			LinkedResourceType = LinkedResourceType.AbsoluteFileUri;
+			AttachmentFolderWasInFallbackMode = false;
+			AttachmentAction = AttachmentAction.Move;
+			AttachmentNaming = AttachmentNaming.OriginalFileName;
+			LinkedResourceStatus = LinkedResourceStatus.None;
+			GetAttachingTask();
+		}
+	}
+}
