@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Security;
 using PasswordGenerator = ZenlaNia.Security.PasswordGenerator;
+using ZenlaNia.Garvetro.DataExchange;
 
 namespace ZenlaNia.Garvetro
 {
