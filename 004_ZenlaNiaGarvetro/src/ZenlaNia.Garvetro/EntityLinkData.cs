@@ -78,6 +78,12 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly EntityLinkPropertyDescriptor PassiveEntity = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.PassiveEntity, e => e.Target, null);
 		public static readonly EntityLinkPropertyDescriptor EntityLinks = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.EntityLinks, e => null, null);
 
+		// The relation type is stored as its number: it goes past the setter, which refuses undefined values.
+		static EntityLinkPropertyDescriptor()
+		{
+			RelationType.CorrespondingTableFieldDescriptor = EntityLinkTableFieldDescriptor.RelationType;
+		}
+
 		EntityLinkPropertyDescriptor(EntityLinkPropertyId id, Func<EntityLink, object> getter, Action<EntityLink, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 
 		public static EntityLinkPropertyDescriptor GetPropertyDescriptor(EntityLinkPropertyId propertyId) => (EntityLinkPropertyDescriptor)Find(propertyId);
@@ -87,5 +93,13 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (EntityLinkPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
+	}
+
+	/// <summary>The columns of the EntityLink table whose stored form differs from the property's value.</summary>
+	public sealed class EntityLinkTableFieldDescriptor : EntityTableFieldDescriptor<EntityLink>
+	{
+		public static readonly EntityLinkTableFieldDescriptor RelationType = new EntityLinkTableFieldDescriptor("RelationType", e => (short?)(short)e._valueData.RelationType, (e, v) => e._valueData.RelationType = (EntityLinkRelationType)(v == null ? (short)0 : (short)v));
+
+		EntityLinkTableFieldDescriptor(string fieldName, Func<EntityLink, object> getStored, Action<EntityLink, object> setStored) : base(TableDescriptor.EntityLink, fieldName, getStored, setStored) { }
 	}
 }

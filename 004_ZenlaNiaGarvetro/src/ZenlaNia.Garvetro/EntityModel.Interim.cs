@@ -7,8 +7,8 @@ using System.Linq;
 // their full forms. To switch: in ZenlaNia.Garvetro.csproj drop the Remove lines that say "the entity-link half"
 // (EntityInterfaces.cs, EntityModel.EntityLinks.cs, EntityLinkCollection.cs, TaskItemData.cs, EntityLinkData.cs,
 // ImportGroupData.cs, CategoryChangeReproduction.cs, ImportGroupReferenceCollection.cs and the first-commit files
-// that join with it) and add one for this file. The table-field descriptors of TaskItem and EntityLink also need
-// GarvetroPropertyDescriptor.CorrespondingTableFieldDescriptor (ITableFieldDescriptor, persistence metadata).
+// that join with it) and add one for this file, but keep GetContact and ResolveCurrentUserContactKey (below) until
+// Project.Engine.cs comes in. Checked so (14:38): the only errors left are TaskItem.cs's GarvetroEngine-cycle ones.
 namespace ZenlaNia.Garvetro
 {
 	public abstract partial class GarvetroEntity

@@ -86,6 +86,14 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly TaskItemPropertyDescriptor Id = new TaskItemPropertyDescriptor(TaskItemPropertyId.Id, e => e.Id, null);
 		public static readonly TaskItemPropertyDescriptor EntityLinks = new TaskItemPropertyDescriptor(TaskItemPropertyId.EntityLinks, e => e.EntityLinks.ToList(), null);
 
+		// Due date is stored in UTC in projects loaded as UTC, the enums as their numbers: those go past the setters.
+		static TaskItemPropertyDescriptor()
+		{
+			DueDate.CorrespondingTableFieldDescriptor = TaskItemTableFieldDescriptor.DueDate;
+			Importance.CorrespondingTableFieldDescriptor = TaskItemTableFieldDescriptor.Importance;
+			State.CorrespondingTableFieldDescriptor = TaskItemTableFieldDescriptor.State;
+		}
+
 		TaskItemPropertyDescriptor(TaskItemPropertyId id, Func<TaskItem, object> getter, Action<TaskItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 
 		public static TaskItemPropertyDescriptor GetPropertyDescriptor(TaskItemPropertyId propertyId) => (TaskItemPropertyDescriptor)Find(propertyId);
@@ -95,5 +103,15 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (TaskItemPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
+	}
+
+	/// <summary>The columns of the TaskItem table whose stored form differs from the property's value.</summary>
+	public sealed class TaskItemTableFieldDescriptor : EntityTableFieldDescriptor<TaskItem>
+	{
+		public static readonly TaskItemTableFieldDescriptor DueDate = new TaskItemTableFieldDescriptor("DueDate", e => e._valueData.DueDate, (e, v) => e._valueData.DueDate = (DateTime?)v);
+		public static readonly TaskItemTableFieldDescriptor Importance = new TaskItemTableFieldDescriptor("Importance", e => (int)e._valueData.Importance, (e, v) => e._valueData.Importance = (TaskImportance)(int)v);
+		public static readonly TaskItemTableFieldDescriptor State = new TaskItemTableFieldDescriptor("State", e => (int)e._valueData.State, (e, v) => e._valueData.State = (TaskState)(int)v);
+
+		TaskItemTableFieldDescriptor(string fieldName, Func<TaskItem, object> getStored, Action<TaskItem, object> setStored) : base(TableDescriptor.TaskItem, fieldName, getStored, setStored) { }
 	}
 }
