@@ -315,7 +315,7 @@ namespace ZenlaNia.Garvetro
 
 			foreach (var propertySortDescriptor in ReferenceComparer.ShortTitleAscending.GetSortDescriptors())
 			{
-				var multiplier = propertySortDescriptor.SortDirection == SortDirection.Ascending ? 1 : -1;
+				var multiplier = propertySortDescriptor.SortDirection == System.ComponentModel.ListSortDirection.Ascending ? 1 : -1;
 
 				if (propertySortDescriptor.PropertyDescriptor is not ReferencePropertyDescriptor propertyDescriptor)
 				{
