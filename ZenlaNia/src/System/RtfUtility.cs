@@ -196,6 +196,9 @@ namespace System
 			return text.EndsWith("\r\n") ? text.Substring(0, text.Length - 2) : text;
 		}
 
+		/// <summary>True if the RTF (or plain text) holds any text other than white space; null, empty and blank documents have none.</summary>
+		public static bool HasRtfContent(this string rtf) => !string.IsNullOrWhiteSpace(RtfToPlainText(rtf));
+
 		/// <summary>A blank document (one section, one empty paragraph).</summary>
 		public static Document CreateDocument() => new Document();
 
@@ -238,7 +241,7 @@ namespace System
 		}
 
 		/// <summary>The text of an HTML fragment, by NUglify: optionally keeping the block structure as line breaks and the HTML escapes.</summary>
-		public static string HtmlToPlainTextNUglify(string html, bool keepStructure, bool keepHtmlEscapeCharacters)
+		public static string HtmlToPlainTextNUglify(this string html, bool keepStructure, bool keepHtmlEscapeCharacters)
 		{
 			if (string.IsNullOrEmpty(html)) return html;
 			var options = HtmlToTextOptions.None;
