@@ -9,14 +9,11 @@ namespace System.Data.SQLite
 	/// project or a full connection string; the wrapped SQLiteConnection is reachable through
 	/// <see cref="Connection"/>.
 	/// </summary>
-	public class SasSQLiteConnection : DbConnection
+	public class SasSQLiteConnection : WrappedDbConnection<SQLiteConnection>
 	{
-		SasSQLiteConnection(SQLiteConnection connection)
+		SasSQLiteConnection(SQLiteConnection connection) : base(connection)
 		{
-			Connection = connection;
 		}
-
-		public SQLiteConnection Connection { get; }
 
 		public static SasSQLiteConnection CreateAndOpen(string filePathOrConnectionString)
 		{
@@ -62,40 +59,6 @@ namespace System.Data.SQLite
 		public new SQLiteTransaction BeginTransaction() => Connection.BeginTransaction();
 
 		public new SQLiteTransaction BeginTransaction(IsolationLevel isolationLevel) => Connection.BeginTransaction(isolationLevel);
-
-		protected override DbCommand CreateDbCommand() => Connection.CreateCommand();
-
-		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => Connection.BeginTransaction(isolationLevel);
-
-		public override string ConnectionString
-		{
-			get => Connection.ConnectionString;
-			set => Connection.ConnectionString = value;
-		}
-
-		public override string Database => Connection.Database;
-
-		public override string DataSource => Connection.DataSource;
-
-		public override string ServerVersion => Connection.ServerVersion;
-
-		public override ConnectionState State => Connection.State;
-
-		public override void ChangeDatabase(string databaseName) => Connection.ChangeDatabase(databaseName);
-
-		public override void Close() => Connection.Close();
-
-		public override void Open() => Connection.Open();
-
-		public override Task OpenAsync(CancellationToken cancellationToken) => Connection.OpenAsync(cancellationToken);
-
-		public override void EnlistTransaction(Transactions.Transaction transaction) => Connection.EnlistTransaction(transaction);
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing) Connection.Dispose();
-			base.Dispose(disposing);
-		}
 
 		public static explicit operator SQLiteConnection(SasSQLiteConnection connection) => connection?.Connection;
 	}

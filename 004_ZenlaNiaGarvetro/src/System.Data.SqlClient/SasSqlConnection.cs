@@ -9,14 +9,11 @@ namespace System.Data.SqlClient
 	/// wrapped SqlConnection is reachable through
 	/// <see cref="Connection"/>.
 	/// </summary>
-	public class SasSqlConnection : DbConnection
+	public class SasSqlConnection : WrappedDbConnection<SqlConnection>
 	{
-		SasSqlConnection(SqlConnection connection)
+		SasSqlConnection(SqlConnection connection) : base(connection)
 		{
-			Connection = connection;
 		}
-
-		public SqlConnection Connection { get; }
 
 		public static SasSqlConnection CreateAndOpen(string connectionString)
 		{
@@ -63,40 +60,6 @@ namespace System.Data.SqlClient
 		public new SqlTransaction BeginTransaction() => Connection.BeginTransaction();
 
 		public new SqlTransaction BeginTransaction(IsolationLevel isolationLevel) => Connection.BeginTransaction(isolationLevel);
-
-		protected override DbCommand CreateDbCommand() => Connection.CreateCommand();
-
-		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel) => Connection.BeginTransaction(isolationLevel);
-
-		public override string ConnectionString
-		{
-			get => Connection.ConnectionString;
-			set => Connection.ConnectionString = value;
-		}
-
-		public override string Database => Connection.Database;
-
-		public override string DataSource => Connection.DataSource;
-
-		public override string ServerVersion => Connection.ServerVersion;
-
-		public override ConnectionState State => Connection.State;
-
-		public override void ChangeDatabase(string databaseName) => Connection.ChangeDatabase(databaseName);
-
-		public override void Close() => Connection.Close();
-
-		public override void Open() => Connection.Open();
-
-		public override Task OpenAsync(CancellationToken cancellationToken) => Connection.OpenAsync(cancellationToken);
-
-		public override void EnlistTransaction(Transactions.Transaction transaction) => Connection.EnlistTransaction(transaction);
-
-		protected override void Dispose(bool disposing)
-		{
-			if (disposing) Connection.Dispose();
-			base.Dispose(disposing);
-		}
 
 		public static explicit operator SqlConnection(SasSqlConnection connection) => connection?.Connection;
 	}
