@@ -20,14 +20,24 @@ namespace ZenlaNia.Garvetro.Metadata
 	/// </summary>
 	public sealed class TableDescriptor
 	{
-		static readonly string[] BaseFieldNames = { "ID", "CreatedBy", "CreatedByUserId", "CreatedOn", "ModifiedBy", "ModifiedByUserId", "ModifiedOn" };
+		/// <summary>The id, creation and modification columns that every table starts with.</summary>
+		static readonly Func<TableDescriptor, ITableFieldDescriptor>[] BaseFields =
+		{
+			F("ID", typeof(Guid)),
+			F("CreatedBy", typeof(string)),
+			F("CreatedByUserId", typeof(string)),
+			F("CreatedOn", typeof(DateTime?)),
+			F("ModifiedBy", typeof(string)),
+			F("ModifiedByUserId", typeof(string)),
+			F("ModifiedOn", typeof(DateTime?))
+		};
 
 		readonly List<ITableFieldDescriptor> _fields;
 
 		TableDescriptor(string tableName, params Func<TableDescriptor, ITableFieldDescriptor>[] fields)
 		{
 			TableName = tableName;
-			_fields = fields.Select(field => field(this)).ToList();
+			_fields = BaseFields.Concat(fields).Select(field => field(this)).ToList();
 		}
 
 		public string TableName { get; }
@@ -35,7 +45,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		/// <summary>The columns; with <paramref name="includeBaseFields"/> also the id, creation and modification columns.</summary>
 		public IEnumerable<ITableFieldDescriptor> GetTableFieldDescriptors(bool includeBaseFields)
 		{
-			return includeBaseFields ? _fields : _fields.Where(field => !BaseFieldNames.Contains(field.FieldName));
+			return includeBaseFields ? _fields : _fields.Skip(BaseFields.Length);
 		}
 
 		public override string ToString() => TableName;
@@ -58,13 +68,6 @@ namespace ZenlaNia.Garvetro.Metadata
 		}
 
 		public static readonly TableDescriptor Annotation = new TableDescriptor("Annotation",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("LocationID", typeof(Guid)),
 			F("Notes", typeof(string)),
 			F("OriginalColor", typeof(string)),
@@ -73,26 +76,12 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Category = new TableDescriptor("Category",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("StaticIDs", typeof(string)),
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor EntityLink = new TableDescriptor("EntityLink",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Indication", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Source", typeof(string)),
@@ -107,52 +96,24 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Group = new TableDescriptor("Group",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("DisplayType", typeof(int)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor ImportGroup = new TableDescriptor("ImportGroup",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("ImportGroupType", typeof(int)),
 			F("Notes", typeof(string)),
 			F("Source", typeof(string)),
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Keyword = new TableDescriptor("Keyword",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Protected", typeof(bool)),
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor KnowledgeItem = new TableDescriptor("KnowledgeItem",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Address", typeof(string)),
 			F("AddressInfo", typeof(int?)),
 			F("CoreStatement", typeof(string)),
@@ -173,13 +134,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Library = new TableDescriptor("Library",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Abbreviation", typeof(string)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
@@ -187,13 +141,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Location = new TableDescriptor("Location",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Address", typeof(string)),
 			F("AddressInfo", typeof(int?)),
 			F("CallNumber", typeof(string)),
@@ -207,13 +154,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Periodical = new TableDescriptor("Periodical",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("ISSN", typeof(string)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
@@ -224,13 +164,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Person = new TableDescriptor("Person",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Abbreviation", typeof(string)),
 			F("FirstName", typeof(string)),
 			F("LastName", typeof(string)),
@@ -245,26 +178,12 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Publisher = new TableDescriptor("Publisher",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Protected", typeof(bool)),
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor Reference = new TableDescriptor("Reference",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Abstract", typeof(string)),
 			F("AbstractFormatted", typeof(string)),
 			F("AbstractComplexity", typeof(byte)),
@@ -351,13 +270,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor SeriesTitle = new TableDescriptor("SeriesTitle",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Protected", typeof(bool)),
@@ -367,13 +279,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReservedData", typeof(string)));
 
 		public static readonly TableDescriptor TaskItem = new TableDescriptor("TaskItem",
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?)),
 			F("DueDate", typeof(DateTime?)),
 			F("FileLink", typeof(string)),
 			F("Importance", typeof(int)),
