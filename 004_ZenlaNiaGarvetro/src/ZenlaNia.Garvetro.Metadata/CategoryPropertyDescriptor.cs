@@ -9,7 +9,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Notes,
 		Parent,
 		KnowledgeItems,
-		EntityLinks
+		EntityLinks,
+		Index
 	}
 
 	public sealed class CategoryPropertyDescriptor : GarvetroPropertyDescriptor<Category, CategoryPropertyId>

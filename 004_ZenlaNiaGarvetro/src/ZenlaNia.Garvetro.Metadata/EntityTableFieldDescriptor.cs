@@ -26,6 +26,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public string FieldName => _field.FieldName;
 		public Type DataType => _field.DataType;
 		public TableDescriptor Table => _field.Table;
+		public object DefaultValue => _field.DefaultValue;
 
 		public void SetValueFromDb(TEntity entity, object value) => _setStored(entity, ToFieldValue(value));
 

@@ -7,7 +7,8 @@ namespace ZenlaNia.Garvetro.Metadata
 	{
 		Name,
 		Notes,
-		EntityLinks
+		EntityLinks,
+		KnowledgeItems
 	}
 
 	public sealed class KeywordPropertyDescriptor : GarvetroPropertyDescriptor<Keyword, KeywordPropertyId>
@@ -15,6 +16,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KeywordPropertyDescriptor Name = new KeywordPropertyDescriptor(KeywordPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly KeywordPropertyDescriptor Notes = new KeywordPropertyDescriptor(KeywordPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
+		public static readonly KeywordPropertyDescriptor KnowledgeItems = new KeywordPropertyDescriptor(KeywordPropertyId.KnowledgeItems, e => e.KnowledgeItems.ToList(), null);
 		public static readonly KeywordPropertyDescriptor EntityLinks = new KeywordPropertyDescriptor(KeywordPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
 		KeywordPropertyDescriptor(KeywordPropertyId id, System.Func<Keyword, object> getter, System.Action<Keyword, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }

@@ -18,7 +18,12 @@ namespace ZenlaNia.Garvetro.Metadata
 		Groups,
 		Address,
 		PageRange,
-		EntityLinks
+		EntityLinks,
+		QuotationIndex,
+		TextComplexity,
+		TextHtml,
+		TextRtf,
+		TextSourceTextFormat
 	}
 
 	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId>

@@ -12,7 +12,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Library,
 		Reference,
 		Annotations,
-		EntityLinks
+		EntityLinks,
+		MirrorsReferenceOnlineAddress
 	}
 
 	public sealed class LocationPropertyDescriptor : GarvetroPropertyDescriptor<Location, LocationPropertyId>

@@ -12,7 +12,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Suffix,
 		Abbreviation,
 		Notes,
-		EntityLinks
+		EntityLinks,
+		Title
 	}
 
 	public sealed class PersonPropertyDescriptor : GarvetroPropertyDescriptor<Person, PersonPropertyId>

@@ -12,11 +12,52 @@ namespace ZenlaNia.Garvetro.Metadata
 		Type DataType { get; }
 
 		TableDescriptor Table { get; }
+
+		/// <summary>The value a new row gets where none is given: the default of a non-nullable value type, else null.</summary>
+		object DefaultValue { get; }
+	}
+
+	/// <summary>The tables of a project database: entity tables and the link tables between entities.</summary>
+	public enum TableDescriptorId
+	{
+		Annotation,
+		Category,
+		CategoryCategory,
+		EntityLink,
+		Group,
+		ImportGroup,
+		ImportGroupReference,
+		Keyword,
+		KnowledgeItem,
+		KnowledgeItemCategory,
+		KnowledgeItemGroup,
+		KnowledgeItemKeyword,
+		Library,
+		Location,
+		Periodical,
+		Person,
+		Publisher,
+		Reference,
+		ReferenceAuthor,
+		ReferenceCategory,
+		ReferenceCollaborator,
+		ReferenceEditor,
+		ReferenceGroup,
+		ReferenceKeyword,
+		ReferenceOrganization,
+		ReferenceOthersInvolved,
+		ReferencePublisher,
+		ReferenceReference,
+		ReferenceTranslator,
+		SeriesTitle,
+		SeriesTitleEditor,
+		TaskItem
 	}
 
 	/// <summary>
-	/// An entity table of the project database (the SQLite project schema, CreateSQLiteProject)
-	/// with its columns.
+	/// A table of the project database (the SQLite project schema, CreateSQLiteProject) with its
+	/// columns: an entity table, or a link table (parent column, child column, index if any) that
+	/// stores list properties of its owner entity.
 	/// </summary>
 	public sealed class TableDescriptor
 	{
@@ -33,24 +74,97 @@ namespace ZenlaNia.Garvetro.Metadata
 		};
 
 		readonly List<ITableFieldDescriptor> _fields;
+		readonly int _baseFieldCount;
+		/// <summary>Link tables: the entity whose list properties the table stores, and those properties.</summary>
+		readonly string _ownerEntityName;
+		readonly string[] _ownerPropertyNames;
 
-		TableDescriptor(string tableName, params Func<TableDescriptor, ITableFieldDescriptor>[] fields)
+		TableDescriptor(TableDescriptorId tableName, params Func<TableDescriptor, ITableFieldDescriptor>[] fields)
 		{
 			TableName = tableName;
+			_baseFieldCount = BaseFields.Length;
 			_fields = BaseFields.Concat(fields).Select(field => field(this)).ToList();
 		}
 
-		public string TableName { get; }
+		TableDescriptor(TableDescriptorId tableName, string ownerEntityName, string[] ownerPropertyNames, params Func<TableDescriptor, ITableFieldDescriptor>[] fields)
+		{
+			TableName = tableName;
+			_ownerEntityName = ownerEntityName;
+			_ownerPropertyNames = ownerPropertyNames;
+			_fields = fields.Select(field => field(this)).ToList();
+		}
+
+		public TableDescriptorId TableName { get; }
+
+		/// <summary>The name of the table's rows in the plural, as the exchange XML and the entity resources name them (Categories, ReferenceAuthors).</summary>
+		public string TableNamePlural
+		{
+			get
+			{
+				var name = TableName.ToString();
+				if (name.EndsWith("y", StringComparison.Ordinal)) return name.Substring(0, name.Length - 1) + "ies";
+				return name.EndsWith("s", StringComparison.Ordinal) || name.EndsWith("Involved", StringComparison.Ordinal) ? name : name + "s";
+			}
+		}
 
 		/// <summary>The columns; with <paramref name="includeBaseFields"/> also the id, creation and modification columns.</summary>
 		public IEnumerable<ITableFieldDescriptor> GetTableFieldDescriptors(bool includeBaseFields)
 		{
-			return includeBaseFields ? _fields : _fields.Skip(BaseFields.Length);
+			return includeBaseFields ? _fields : _fields.Skip(_baseFieldCount);
 		}
 
-		public override string ToString() => TableName;
+		/// <summary>
+		/// The columns of the table's rows in the exchange XML, in XML order (ID first; link tables:
+		/// parent, child, index). The project tables have no computed or surrogate key columns, so
+		/// <paramref name="onlyStoredFields"/> and <paramref name="removePrimaryKeyFields"/> leave every column in.
+		/// </summary>
+		public IEnumerable<ITableFieldDescriptor> GetCloudDbXmlTableFieldDescriptors(bool onlyStoredFields, bool removePrimaryKeyFields)
+		{
+			return _fields;
+		}
+
+		/// <summary>The link tables that store the list properties of this table's entity (written with a new entity).</summary>
+		public IEnumerable<TableDescriptor> GetDependentTables()
+		{
+			return GetTableDescriptors().Where(table => table._ownerEntityName == TableName.ToString());
+		}
+
+		/// <summary>The link table that stores <paramref name="property"/>; null for a property kept in its entity's own table.</summary>
+		public static TableDescriptor GetDependentTable(IGarvetroPropertyDescriptor property)
+		{
+			return GetTableDescriptors().FirstOrDefault(table => table._ownerEntityName == property.EntityType.Name && table._ownerPropertyNames.Contains(property.Name));
+		}
+
+		/// <summary>All tables, each after the tables its rows point at (the order of inserting a whole project).</summary>
+		public static IEnumerable<TableDescriptor> GetTableDescriptors()
+		{
+			return new[]
+			{
+				Category, CategoryCategory, Group, Keyword, Library, Periodical, Person, Publisher, SeriesTitle, SeriesTitleEditor,
+				Reference, ReferenceAuthor, ReferenceCategory, ReferenceCollaborator, ReferenceEditor, ReferenceGroup, ReferenceKeyword,
+				ReferenceOrganization, ReferenceOthersInvolved, ReferencePublisher, ReferenceReference, ReferenceTranslator,
+				ImportGroup, ImportGroupReference, KnowledgeItem, KnowledgeItemCategory, KnowledgeItemGroup, KnowledgeItemKeyword,
+				Location, Annotation, TaskItem, EntityLink
+			};
+		}
+
+		/// <summary>The columns that a subset reads, in the order of <c>DbCommandHelper.GetSelectStatementFromFieldDescriptors</c>.</summary>
+		public static IEnumerable<ITableFieldDescriptor> GetSubsetTableFieldDescriptors(Garvetro.Persistence.CloudProjectSubset subset)
+		{
+			var tableName = (TableDescriptorId)Enum.Parse(typeof(TableDescriptorId), Garvetro.Persistence.DbCommandHelper.GetTableName(subset));
+			return GetTableDescriptors().Single(table => table.TableName == tableName).GetTableFieldDescriptors(true);
+		}
+
+		public override string ToString() => TableName.ToString();
 
 		static Func<TableDescriptor, ITableFieldDescriptor> F(string fieldName, Type dataType) => table => new TableFieldDescriptor(table, fieldName, dataType);
+
+		static TableDescriptor Link(TableDescriptorId tableName, string ownerEntityName, string[] ownerPropertyNames, string parentField, string childField, string indexField = null)
+		{
+			var fields = new List<Func<TableDescriptor, ITableFieldDescriptor>> { F(parentField, typeof(Guid?)), F(childField, typeof(Guid?)) };
+			if (indexField != null) fields.Add(F(indexField, typeof(int)));
+			return new TableDescriptor(tableName, ownerEntityName, ownerPropertyNames, fields.ToArray());
+		}
 
 		sealed class TableFieldDescriptor : ITableFieldDescriptor
 		{
@@ -64,10 +178,11 @@ namespace ZenlaNia.Garvetro.Metadata
 			public string FieldName { get; }
 			public Type DataType { get; }
 			public TableDescriptor Table { get; }
+			public object DefaultValue => DataType.IsValueType && Nullable.GetUnderlyingType(DataType) == null ? Activator.CreateInstance(DataType) : null;
 			public override string ToString() => Table.TableName + "." + FieldName;
 		}
 
-		public static readonly TableDescriptor Annotation = new TableDescriptor("Annotation",
+		public static readonly TableDescriptor Annotation = new TableDescriptor(TableDescriptorId.Annotation,
 			F("LocationID", typeof(Guid)),
 			F("Notes", typeof(string)),
 			F("OriginalColor", typeof(string)),
@@ -75,13 +190,13 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("Visible", typeof(bool)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Category = new TableDescriptor("Category",
+		public static readonly TableDescriptor Category = new TableDescriptor(TableDescriptorId.Category,
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("StaticIDs", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor EntityLink = new TableDescriptor("EntityLink",
+		public static readonly TableDescriptor EntityLink = new TableDescriptor(TableDescriptorId.EntityLink,
 			F("Indication", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Source", typeof(string)),
@@ -95,25 +210,25 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("RelationType", typeof(short?)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Group = new TableDescriptor("Group",
+		public static readonly TableDescriptor Group = new TableDescriptor(TableDescriptorId.Group,
 			F("DisplayType", typeof(int)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor ImportGroup = new TableDescriptor("ImportGroup",
+		public static readonly TableDescriptor ImportGroup = new TableDescriptor(TableDescriptorId.ImportGroup,
 			F("ImportGroupType", typeof(int)),
 			F("Notes", typeof(string)),
 			F("Source", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Keyword = new TableDescriptor("Keyword",
+		public static readonly TableDescriptor Keyword = new TableDescriptor(TableDescriptorId.Keyword,
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Protected", typeof(bool)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor KnowledgeItem = new TableDescriptor("KnowledgeItem",
+		public static readonly TableDescriptor KnowledgeItem = new TableDescriptor(TableDescriptorId.KnowledgeItem,
 			F("Address", typeof(string)),
 			F("AddressInfo", typeof(int?)),
 			F("CoreStatement", typeof(string)),
@@ -133,14 +248,14 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("TextSourceTextFormat", typeof(int)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Library = new TableDescriptor("Library",
+		public static readonly TableDescriptor Library = new TableDescriptor(TableDescriptorId.Library,
 			F("Abbreviation", typeof(string)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Priority", typeof(int?)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Location = new TableDescriptor("Location",
+		public static readonly TableDescriptor Location = new TableDescriptor(TableDescriptorId.Location,
 			F("Address", typeof(string)),
 			F("AddressInfo", typeof(int?)),
 			F("CallNumber", typeof(string)),
@@ -153,7 +268,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReferenceID", typeof(Guid?)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Periodical = new TableDescriptor("Periodical",
+		public static readonly TableDescriptor Periodical = new TableDescriptor(TableDescriptorId.Periodical,
 			F("ISSN", typeof(string)),
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
@@ -163,7 +278,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("UserAbbreviation2", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Person = new TableDescriptor("Person",
+		public static readonly TableDescriptor Person = new TableDescriptor(TableDescriptorId.Person,
 			F("Abbreviation", typeof(string)),
 			F("FirstName", typeof(string)),
 			F("LastName", typeof(string)),
@@ -177,13 +292,13 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("Title", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Publisher = new TableDescriptor("Publisher",
+		public static readonly TableDescriptor Publisher = new TableDescriptor(TableDescriptorId.Publisher,
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Protected", typeof(bool)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor Reference = new TableDescriptor("Reference",
+		public static readonly TableDescriptor Reference = new TableDescriptor(TableDescriptorId.Reference,
 			F("Abstract", typeof(string)),
 			F("AbstractFormatted", typeof(string)),
 			F("AbstractComplexity", typeof(byte)),
@@ -269,7 +384,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("Year", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor SeriesTitle = new TableDescriptor("SeriesTitle",
+		public static readonly TableDescriptor SeriesTitle = new TableDescriptor(TableDescriptorId.SeriesTitle,
 			F("Name", typeof(string)),
 			F("Notes", typeof(string)),
 			F("Protected", typeof(bool)),
@@ -278,7 +393,7 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("UserAbbreviation2", typeof(string)),
 			F("ReservedData", typeof(string)));
 
-		public static readonly TableDescriptor TaskItem = new TableDescriptor("TaskItem",
+		public static readonly TableDescriptor TaskItem = new TableDescriptor(TableDescriptorId.TaskItem,
 			F("DueDate", typeof(DateTime?)),
 			F("FileLink", typeof(string)),
 			F("Importance", typeof(int)),
@@ -287,5 +402,23 @@ namespace ZenlaNia.Garvetro.Metadata
 			F("ReferenceID", typeof(Guid?)),
 			F("State", typeof(int)),
 			F("ReservedData", typeof(string)));
+
+		public static readonly TableDescriptor CategoryCategory = Link(TableDescriptorId.CategoryCategory, "Category", new[] { "Parent", "Index" }, "ParentCategoryID", "SubcategoryID", "Index");
+		public static readonly TableDescriptor ImportGroupReference = Link(TableDescriptorId.ImportGroupReference, "ImportGroup", new[] { "References" }, "ImportGroupID", "ReferenceID");
+		public static readonly TableDescriptor KnowledgeItemCategory = Link(TableDescriptorId.KnowledgeItemCategory, "Category", new[] { "KnowledgeItems" }, "CategoryID", "KnowledgeItemID", "KnowledgeItemIndex");
+		public static readonly TableDescriptor KnowledgeItemGroup = Link(TableDescriptorId.KnowledgeItemGroup, "KnowledgeItem", new[] { "Groups" }, "KnowledgeItemID", "GroupID");
+		public static readonly TableDescriptor KnowledgeItemKeyword = Link(TableDescriptorId.KnowledgeItemKeyword, "Keyword", new[] { "KnowledgeItems" }, "KeywordID", "KnowledgeItemID", "KnowledgeItemIndex");
+		public static readonly TableDescriptor ReferenceAuthor = Link(TableDescriptorId.ReferenceAuthor, "Reference", new[] { "Authors" }, "ReferenceID", "PersonID", "Index");
+		public static readonly TableDescriptor ReferenceCategory = Link(TableDescriptorId.ReferenceCategory, "Reference", new[] { "Categories" }, "ReferenceID", "CategoryID");
+		public static readonly TableDescriptor ReferenceCollaborator = Link(TableDescriptorId.ReferenceCollaborator, "Reference", new[] { "Collaborators" }, "ReferenceID", "PersonID", "Index");
+		public static readonly TableDescriptor ReferenceEditor = Link(TableDescriptorId.ReferenceEditor, "Reference", new[] { "Editors" }, "ReferenceID", "PersonID", "Index");
+		public static readonly TableDescriptor ReferenceGroup = Link(TableDescriptorId.ReferenceGroup, "Reference", new[] { "Groups" }, "ReferenceID", "GroupID");
+		public static readonly TableDescriptor ReferenceKeyword = Link(TableDescriptorId.ReferenceKeyword, "Reference", new[] { "Keywords" }, "ReferenceID", "KeywordID", "Index");
+		public static readonly TableDescriptor ReferenceOrganization = Link(TableDescriptorId.ReferenceOrganization, "Reference", new[] { "Organizations" }, "ReferenceID", "PersonID", "Index");
+		public static readonly TableDescriptor ReferenceOthersInvolved = Link(TableDescriptorId.ReferenceOthersInvolved, "Reference", new[] { "OthersInvolved" }, "ReferenceID", "PersonID", "Index");
+		public static readonly TableDescriptor ReferencePublisher = Link(TableDescriptorId.ReferencePublisher, "Reference", new[] { "Publishers" }, "ReferenceID", "PublisherID", "Index");
+		public static readonly TableDescriptor ReferenceReference = Link(TableDescriptorId.ReferenceReference, "Reference", new[] { "ParentReference" }, "ParentReferenceID", "ChildReferenceID");
+		public static readonly TableDescriptor ReferenceTranslator = Link(TableDescriptorId.ReferenceTranslator, "Reference", new[] { "Translators" }, "ReferenceID", "PersonID", "Index");
+		public static readonly TableDescriptor SeriesTitleEditor = Link(TableDescriptorId.SeriesTitleEditor, "SeriesTitle", new[] { "Editors" }, "SeriesTitleID", "PersonID", "Index");
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro.Persistence
 {
@@ -26,6 +28,18 @@ namespace ZenlaNia.Garvetro.Persistence
 			if (!string.IsNullOrEmpty(filter)) sql += " WHERE " + filter;
 			if (!string.IsNullOrEmpty(orderBy)) sql += " ORDER BY " + orderBy;
 			return PersistenceManager.ReplaceSchema(sql, schema);
+		}
+
+		/// <summary>
+		/// The SELECT of one subset that names its columns, in the order of
+		/// <see cref="TableDescriptor.GetSubsetTableFieldDescriptors"/> (so that a reader's column i
+		/// is field i), for the given schema (null for SQLite).
+		/// </summary>
+		public static string GetSelectStatementFromFieldDescriptors(CloudProjectSubset subset, string schema)
+		{
+			var table = GetTableName(subset);
+			var columns = TableDescriptor.GetSubsetTableFieldDescriptors(subset).Select(field => $"[{table}].[{field.FieldName}]");
+			return PersistenceManager.ReplaceSchema($"SELECT {string.Join(", ", columns)} FROM [Schema].[{table}]", schema);
 		}
 
 		/// <summary>

@@ -134,6 +134,9 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The knowledge items in this category.</summary>
 		public IEnumerable<KnowledgeItem> KnowledgeItems => Project == null ? Enumerable.Empty<KnowledgeItem>() : Project.AllKnowledgeItems.Where(item => item.Categories.Contains(this));
 
+		/// <summary>The knowledge items in this category in their order there, as the save stores them.</summary>
+		internal IEnumerable<KnowledgeItem> _knowledgeItems => KnowledgeItems;
+
 		/// <summary>The names from the top-level category down to this one, joined by " > " (with classifications if asked).</summary>
 		public string GetPath(bool includeClassification)
 		{

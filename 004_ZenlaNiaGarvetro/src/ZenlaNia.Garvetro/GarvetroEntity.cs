@@ -44,11 +44,11 @@ namespace ZenlaNia.Garvetro
 
 		public string CreatedBy { get => _createdBy; internal set => _createdBy = value; }
 
-		public DateTime CreatedOn => _createdOn;
+		public DateTime CreatedOn { get => _createdOn; internal set => _createdOn = value; }
 
 		public string ModifiedBy { get => _modifiedBy; internal set => _modifiedBy = value; }
 
-		public DateTime ModifiedOn => _modifiedOn;
+		public DateTime ModifiedOn { get => _modifiedOn; internal set => _modifiedOn = value; }
 
 		/// <summary>The project member who created the entity (by <see cref="CreatedBy"/> key).</summary>
 		public ContactInfo Created => Project?.GetContact(_createdBy);

@@ -12,5 +12,11 @@ namespace ZenlaNia.Garvetro
 			if (key == null) return null;
 			return entities.FirstOrDefault(entity => entity != null && string.Equals(entity.Key, key, StringComparison.OrdinalIgnoreCase));
 		}
+
+		/// <summary>The ids of the entities, in their order.</summary>
+		public static IEnumerable<Guid> GetIds<T>(this IEnumerable<T> entities) where T : GarvetroEntity
+		{
+			return entities.Select(entity => entity.Id);
+		}
 	}
 }

@@ -84,6 +84,9 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The knowledge items that carry this keyword.</summary>
 		public IEnumerable<KnowledgeItem> KnowledgeItems => Project == null ? Enumerable.Empty<KnowledgeItem>() : Project.AllKnowledgeItems.Where(item => item.Keywords.Contains(this));
 
+		/// <summary>The knowledge items that carry this keyword in their order there, as the save stores them.</summary>
+		internal IEnumerable<KnowledgeItem> _knowledgeItems => KnowledgeItems;
+
 
 		#region Methods
 

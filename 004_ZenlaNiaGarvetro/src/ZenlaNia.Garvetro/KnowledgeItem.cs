@@ -123,9 +123,21 @@ namespace ZenlaNia.Garvetro
 
 		void BeginInitialize()
 		{
-			_keywords = new ParentedKeyedGarvetroEntityCollection<Keyword, KnowledgeItem>(this, e => OnPropertyChanged(KnowledgeItemPropertyDescriptor.Keywords, null, e));
+			_keywords = new ParentedKeyedGarvetroEntityCollection<Keyword, KnowledgeItem>(this, e => { OnPropertyChanged(KnowledgeItemPropertyDescriptor.Keywords, null, e); TrackLinkOwners(e, KeywordPropertyDescriptor.KnowledgeItems); });
 			_groups = new ParentedKeyedGarvetroEntityCollection<Group, KnowledgeItem>(this, e => OnPropertyChanged(KnowledgeItemPropertyDescriptor.Groups, null, e));
-			_categories = new ParentedGarvetroEntityCollection<Category, KnowledgeItem>(this, e => OnPropertyChanged(KnowledgeItemPropertyDescriptor.Categories, null, e));
+			_categories = new ParentedGarvetroEntityCollection<Category, KnowledgeItem>(this, e => { OnPropertyChanged(KnowledgeItemPropertyDescriptor.Categories, null, e); TrackLinkOwners(e, CategoryPropertyDescriptor.KnowledgeItems); });
+		}
+
+		/// <summary>
+		/// The links between knowledge items and their categories and keywords are stored from the
+		/// category's and keyword's side (their ordered knowledge-item lists): a change of this
+		/// item's list changes theirs.
+		/// </summary>
+		void TrackLinkOwners<T>(CollectionChangedEventArgs<T> e, IPropertyDescriptor ownerProperty) where T : GarvetroEntity
+		{
+			if (!IsBound) return;
+			foreach (var record in e.Records)
+				if (record.Item.IsBound) Project.PersistenceManager.TrackModified(record.Item, ownerProperty);
 		}
 
 		/// <summary>The reference the knowledge item belongs to; null for one of the project only.</summary>
@@ -136,6 +148,9 @@ namespace ZenlaNia.Garvetro
 		public ParentedKeyedGarvetroEntityCollection<Group, KnowledgeItem> Groups => _groups;
 
 		public NotificationCollection<Category> Categories => _categories;
+
+		/// <summary>The format the text was last given in: RTF where there is RTF, else plain text.</summary>
+		public TextFormat TextSourceTextFormat => string.IsNullOrEmpty(_valueData.TextRtf) ? TextFormat.Text : TextFormat.Rtf;
 
 		/// <summary>The text as RTF; setting it also sets <see cref="Text"/> to the RTF's plain text.</summary>
 		public string TextRtf

@@ -4,7 +4,7 @@ using ZenlaNia.Collections;
 
 namespace ZenlaNia.Garvetro
 {
-	/// <summary>Short forms that the engine's files call on sequences: items.ToString(separator) and array.ForEach(action).</summary>
+	/// <summary>Short forms that the engine's files call on sequences: items.ToString(separator) and items.ForEach(action).</summary>
 	internal static class SequenceExtensions
 	{
 		internal static string ToString<T>(this IEnumerable<T> items, string separator)
@@ -15,6 +15,11 @@ namespace ZenlaNia.Garvetro
 		internal static void ForEach<T>(this T[] array, Action<T> action)
 		{
 			Array.ForEach(array, action);
+		}
+
+		internal static void ForEach<T>(this IEnumerable<T> items, Action<T> action)
+		{
+			foreach (var item in items) action(item);
 		}
 	}
 }

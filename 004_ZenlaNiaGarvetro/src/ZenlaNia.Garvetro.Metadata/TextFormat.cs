@@ -1,0 +1,10 @@
+namespace ZenlaNia.Garvetro.Metadata
+{
+	/// <summary>The format a formatted text (knowledge item text, abstract, evaluation, table of contents) was given in.</summary>
+	public enum TextFormat
+	{
+		Text,
+		Rtf,
+		Html
+	}
+}
