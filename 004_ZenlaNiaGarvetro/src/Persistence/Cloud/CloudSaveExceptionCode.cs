@@ -1,5 +1,5 @@
 using ZenlaNia.Garvetro.Cloud;
-using static ZenlaNia.Cloud.CloudConstants;
+// using static ZenlaNia.Cloud.CloudConstants; (none of its members is named here)
 
 namespace ZenlaNia.Garvetro.Persistence.Cloud
 {
