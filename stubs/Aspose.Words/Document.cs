@@ -1,5 +1,5 @@
 // Stand-in for Aspose.Words (a paid document library): the node tree of a document, reduced to
-// what the placeholder preview uses. Written from its callers.
+// what the placeholder preview and the tagged-text conversion use. Written from its callers.
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -71,6 +71,10 @@ namespace Aspose.Words
         public double Size { get; set; }
         public Color HighlightColor { get; set; }
         public Underline Underline { get; set; }
+        public bool Bold { get; set; }
+        public bool Italic { get; set; }
+        public bool Subscript { get; set; }
+        public bool Superscript { get; set; }
 
         internal Font Clone()
         {
@@ -188,7 +192,11 @@ namespace Aspose.Words
                         if (!fonts.Contains(name)) fonts.Add(name);
                         body.Append("{\\f").Append(fonts.IndexOf(name));
                         if (font.Size > 0) body.Append("\\fs").Append((int)System.Math.Round(font.Size * 2));
+                        if (font.Bold) body.Append("\\b");
+                        if (font.Italic) body.Append("\\i");
                         if (font.Underline == Underline.Single) body.Append("\\ul");
+                        if (font.Subscript) body.Append("\\sub");
+                        else if (font.Superscript) body.Append("\\super");
                         if (!font.HighlightColor.IsEmpty)
                         {
                             var color = Color.FromArgb(font.HighlightColor.R, font.HighlightColor.G, font.HighlightColor.B);

@@ -240,6 +240,15 @@ namespace System
 			return document;
 		}
 
+		static readonly Text.RegularExpressions.Regex _htmlTagRegex = new Text.RegularExpressions.Regex(@"</?[a-zA-Z][a-zA-Z0-9]*(\s[^<>]*)?/?>|<!--|<!DOCTYPE", Text.RegularExpressions.RegexOptions.IgnoreCase | Text.RegularExpressions.RegexOptions.CultureInvariant);
+		static readonly ZenlaNia.RegularExpressions.TaggedTextRegex _taggedTextRegex = new ZenlaNia.RegularExpressions.TaggedTextRegex();
+
+		/// <summary>True if the text holds HTML markup: an element tag, a comment or a doctype. The formatting tags of tagged text (b, i, u, sub, sup, font) alone don't make it HTML.</summary>
+		public static bool IsHtml(this string text)
+		{
+			return !string.IsNullOrEmpty(text) && _htmlTagRegex.IsMatch(_taggedTextRegex.Replace(text, string.Empty));
+		}
+
 		/// <summary>The text of an HTML fragment, by NUglify: optionally keeping the block structure as line breaks and the HTML escapes.</summary>
 		public static string HtmlToPlainTextNUglify(this string html, bool keepStructure, bool keepHtmlEscapeCharacters)
 		{
