@@ -685,6 +685,7 @@ namespace ZenlaNia.Garvetro
 		TeXPublicationForm,
 		TeXPublicationFormMissingFields,
 		TeXPublicationFormReference,
-		TeXPublicationFormUnresolvedCitation
+		TeXPublicationFormUnresolvedCitation,
+		ImportWizardBibliographix
 	}
 }

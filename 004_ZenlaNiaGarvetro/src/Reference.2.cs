@@ -3,7 +3,7 @@ using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Persistence;
 using ZenlaNia.Garvetro.Serialization;
 using ZenlaNia.Collections;
-using ZenlaNia.Logging;
+//using ZenlaNia.Logging; (nothing of it is used here)
 using ZenlaNia.WordProcessing;
 using System;
 using System.Collections.Concurrent;

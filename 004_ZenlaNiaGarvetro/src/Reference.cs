@@ -3,13 +3,13 @@ using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.DataExchange;
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Persistence;
-using ZenlaNia.Garvetro.ReferenceDatabases;
-using ZenlaNia.Garvetro.Shared.Converters;
+//using ZenlaNia.Garvetro.ReferenceDatabases; (nothing of it is used here)
+//using ZenlaNia.Garvetro.Shared.Converters; (nothing of it is used here)
 using ZenlaNia.Garvetro.Shared.DataExchange;
 using ZenlaNia.Collections;
 using ZenlaNia.Drawing;
 using ZenlaNia.WordProcessing;
-using ZenlaNia.Xml;
+//using ZenlaNia.Xml; (nothing of it is used here)
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -18,7 +18,7 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Word = Microsoft.Office.Interop.Word;
+//using Word = Microsoft.Office.Interop.Word; (nothing of it is used here)
 using Resources = ZenlaNia.Resources;
 
 namespace ZenlaNia.Garvetro

@@ -12,8 +12,8 @@ using FenviRia.TurboDB;
 using Gibraltar.Agent;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.Shell;
-using ZenlaNia.Collections.Specialized;
+//using ZenlaNia.Garvetro.Shell; (nothing of it is used here)
+//using ZenlaNia.Collections.Specialized; (nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.DataExchange
 {

@@ -8,6 +8,8 @@ namespace ZenlaNia.Garvetro.Serialization
         Entities = 1,
         OnlineSearch = 2,
         DesktopCloud = 3,
-        WordAddIn = 4
+        WordAddIn = 4,
+        /// <summary>Entities with their change state, for the cloud sync and the offline change map.</summary>
+        ServerSync = 5
     }
 }

@@ -14,6 +14,12 @@ namespace System
         /// <summary>
         /// A blank document with one empty paragraph.
         /// </summary>
+        /// <summary>True if the text is an RTF document (as ZenlaNia's RtfUtility.IsRtf, which this assembly's class hides from its callers).</summary>
+        public static bool IsRtf(string text) => text != null && text.TrimStart().StartsWith(@"{\rtf", StringComparison.Ordinal);
+
+        /// <summary>The text of an RTF document (ZenlaNia's string extension, for callers here that name the class).</summary>
+        public static string RtfToPlainText(string rtf) => rtf.RtfToPlainText();
+
         public static Document CreateDocument()
         {
             return new Document();

@@ -1,6 +1,7 @@
 // Plain stand-in for the user's account with the maker's cloud (sign-in, access token, cloud
 // projects). Sign-in is not rebuilt: nobody is ever signed in, and a call that needs the cloud's
 // web API is refused with GarvetroAccountMissingException.
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Threading.Tasks;
 using ZenlaNia.Azure.Storage;
@@ -32,6 +33,9 @@ namespace ZenlaNia.Garvetro.Licensing
 		public static bool IsLoggedInAndConnected => IsLoggedIn && AblyConnectivity.CurrentConnectivityState == CloudConnectivityState.Connected;
 
 		public static GarvetroUserInfo UserInfo => null;
+
+		/// <summary>The signed-in user's cloud projects: none, as nobody is signed in.</summary>
+		public static List<CloudProjectEntry> Projects { get; } = new List<CloudProjectEntry>();
 
 		/// <exception cref="GarvetroAccountMissingException">Always: nobody is signed in.</exception>
 		public static HttpClient WebApiClient => throw new GarvetroAccountMissingException();

@@ -27,6 +27,13 @@ namespace ZenlaNia.Garvetro.Persistence
 		public void SetDirty(Enum property, object originalValue = null) => OriginalValuesMap[property.ToString()] = originalValue;
 
 		public void ResetDirty(Enum property) => OriginalValuesMap.Remove(property.ToString());
+
+		public EntityChange Clone()
+		{
+			var clone = new EntityChange(EntityState);
+			foreach (var pair in OriginalValuesMap) clone.OriginalValuesMap[pair.Key] = pair.Value;
+			return clone;
+		}
 	}
 
 	/// <summary>An entry of a change map, typed by its entity.</summary>
@@ -46,6 +53,37 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// <summary>Queries over change maps (entity → change).</summary>
 	public static class ChangeMapUtility
 	{
+		/// <summary>A copy of the map whose changes can be changed without touching the map's own.</summary>
+		public static Dictionary<object, EntityChange> Clone(IDictionary<object, EntityChange> map)
+		{
+			return map.ToDictionary(pair => pair.Key, pair => pair.Value.Clone());
+		}
+
+		/// <summary>
+		/// Adds the live map's changes to a change map: an entity of the live map only is taken over; one in both
+		/// keeps the change map's state and original values, gets the live map's further changed properties, and a
+		/// deletion in the live map deletes it (an entity that was added and then deleted drops out).
+		/// </summary>
+		public static void MergeLiveMapToChangeMap(IDictionary<object, EntityChange> changeMap, IDictionary<object, EntityChange> liveMap)
+		{
+			foreach (var pair in liveMap)
+			{
+				if (!changeMap.TryGetValue(pair.Key, out var change))
+				{
+					changeMap[pair.Key] = pair.Value.Clone();
+					continue;
+				}
+				if (pair.Value.EntityState == EntityState.Deleted)
+				{
+					if (change.EntityState == EntityState.Added) changeMap.Remove(pair.Key);
+					else changeMap[pair.Key] = new EntityChange(EntityState.Deleted);
+					continue;
+				}
+				foreach (var original in pair.Value.OriginalValuesMap)
+					if (!change.OriginalValuesMap.ContainsKey(original.Key)) change.OriginalValuesMap[original.Key] = original.Value;
+			}
+		}
+
 		/// <summary>The entries whose entity is a <typeparamref name="T"/>, in map order.</summary>
 		public static IEnumerable<EntityChangePair<T>> OfKeyType<T>(this IDictionary<object, EntityChange> map)
 		{

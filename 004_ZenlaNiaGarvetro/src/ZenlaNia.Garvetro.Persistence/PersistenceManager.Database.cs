@@ -207,8 +207,8 @@ namespace ZenlaNia.Garvetro.Persistence
 			Dictionary<GarvetroEntity, List<string>> modifiedProperties;
 			lock (_entityStatesLock)
 			{
-				changes = _entityStates.ToList();
-				modifiedProperties = _modifiedProperties.ToDictionary(pair => pair.Key, pair => pair.Value.Select(property => property.PropertyName).ToList());
+				changes = ChangeMap.Select(pair => new KeyValuePair<GarvetroEntity, Breeze.ContextProvider.EntityState>((GarvetroEntity)pair.Key, pair.Value.EntityState)).ToList();
+				modifiedProperties = ChangeMap.Where(pair => pair.Value.OriginalValuesMap.Count != 0).ToDictionary(pair => (GarvetroEntity)pair.Key, pair => pair.Value.OriginalValuesMap.Keys.ToList());
 			}
 			if (changes.Count == 0) return;
 
@@ -233,11 +233,8 @@ namespace ZenlaNia.Garvetro.Persistence
 			{
 				foreach (var change in changes)
 				{
-					if (_entityStates.TryGetValue(change.Key, out var state) && state == change.Value)
-					{
-						_entityStates.Remove(change.Key);
-						_modifiedProperties.Remove(change.Key);
-					}
+					if (ChangeMap.TryGetValue(change.Key, out var entityChange) && entityChange.EntityState == change.Value)
+						ChangeMap.Remove(change.Key);
 				}
 			}
 		}

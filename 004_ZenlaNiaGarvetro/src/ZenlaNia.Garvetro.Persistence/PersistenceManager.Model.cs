@@ -12,8 +12,6 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// </summary>
 	public partial class PersistenceManager
 	{
-		readonly Dictionary<GarvetroEntity, EntityState> _entityStates = new Dictionary<GarvetroEntity, EntityState>();
-		readonly Dictionary<GarvetroEntity, HashSet<IPropertyDescriptor>> _modifiedProperties = new Dictionary<GarvetroEntity, HashSet<IPropertyDescriptor>>();
 		readonly object _entityStatesLock = new object();
 
 		internal PersistenceManager(Project project)
@@ -23,10 +21,23 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		public Project Project { get; }
 
+		/// <summary>
+		/// The unsaved changes: each added, modified or deleted entity with its state and the names of its changed
+		/// properties. Changed under <see cref="ChangeMapSemaphore"/> by whoever copies it as a whole (the offline cache).
+		/// </summary>
+		public Dictionary<object, EntityChange> ChangeMap { get; } = new Dictionary<object, EntityChange>();
+
+		public System.Threading.SemaphoreSlim ChangeMapSemaphore { get; } = new System.Threading.SemaphoreSlim(1, 1);
+
+		/// <summary>The change map that entities being serialized for a save or the offline cache are looked up in.</summary>
+		public Func<IDictionary<object, EntityChange>> SaveMapExtractor { get; set; }
+
+		public System.Threading.SemaphoreSlim SaveMapExtractorSemaphore { get; } = new System.Threading.SemaphoreSlim(1, 1);
+
 		/// <summary>True while any entity is added, modified or deleted and not yet saved.</summary>
 		public bool HasChanges
 		{
-			get { lock (_entityStatesLock) return _entityStates.Count != 0; }
+			get { lock (_entityStatesLock) return ChangeMap.Count != 0; }
 		}
 
 		/// <summary>The unsaved state of an entity; null when it has none (unchanged or unknown).</summary>
@@ -35,7 +46,7 @@ namespace ZenlaNia.Garvetro.Persistence
 			if (!(entity is GarvetroEntity garvetroEntity)) return null;
 			lock (_entityStatesLock)
 			{
-				return _entityStates.TryGetValue(garvetroEntity, out var state) ? state : (EntityState?)null;
+				return ChangeMap.TryGetValue(garvetroEntity, out var change) ? change.EntityState : (EntityState?)null;
 			}
 		}
 
@@ -44,7 +55,8 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			lock (_entityStatesLock)
 			{
-				return _modifiedProperties.TryGetValue(entity, out var properties) ? properties.ToList() : new List<IPropertyDescriptor>();
+				if (!ChangeMap.TryGetValue(entity, out var change)) return new List<IPropertyDescriptor>();
+				return Metadata.GarvetroPropertyDescriptor.GetPropertyDescriptors(entity.GetType()).Where(descriptor => change.OriginalValuesMap.ContainsKey(descriptor.PropertyName)).ToList<IPropertyDescriptor>();
 			}
 		}
 
@@ -58,15 +70,8 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			lock (_entityStatesLock)
 			{
-				if (_entityStates.TryGetValue(entity, out var state) && state == EntityState.Added)
-				{
-					_entityStates.Remove(entity);
-					_modifiedProperties.Remove(entity);
-				}
-				else
-				{
-					_entityStates[entity] = EntityState.Deleted;
-				}
+				if (ChangeMap.TryGetValue(entity, out var change) && change.EntityState == EntityState.Added) ChangeMap.Remove(entity);
+				else SetState(entity, EntityState.Deleted);
 			}
 		}
 
@@ -75,40 +80,33 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			lock (_entityStatesLock)
 			{
-				if (!_entityStates.TryGetValue(entity, out var state)) _entityStates[entity] = EntityState.Modified;
-				else if (state != EntityState.Modified) return;
-				if (property == null) return;
-				if (!_modifiedProperties.TryGetValue(entity, out var properties)) _modifiedProperties[entity] = properties = new HashSet<IPropertyDescriptor>();
-				properties.Add(property);
+				if (!ChangeMap.TryGetValue(entity, out var change)) ChangeMap[entity] = change = new EntityChange(EntityState.Modified);
+				else if (change.EntityState != EntityState.Modified) return;
+				if (property != null && !change.OriginalValuesMap.ContainsKey(property.PropertyName)) change.OriginalValuesMap[property.PropertyName] = null;
 			}
+		}
+
+		/// <summary>As above, for the property named by its id (an entity's own property descriptor, or none for
+		/// <see cref="Metadata.GarvetroEntityPropertyId"/>'s common properties: the entity is then marked modified).</summary>
+		public void TrackModified(GarvetroEntity entity, Enum propertyId)
+		{
+			TrackModified(entity, Metadata.GarvetroPropertyDescriptor.GetPropertyDescriptors(entity.GetType()).FirstOrDefault(descriptor => Equals(descriptor.PropertyEnum, propertyId)));
 		}
 
 		public void TrackAsUnchanged(GarvetroEntity entity)
 		{
-			lock (_entityStatesLock)
-			{
-				_entityStates.Remove(entity);
-				_modifiedProperties.Remove(entity);
-			}
+			lock (_entityStatesLock) ChangeMap.Remove(entity);
 		}
 
 		/// <summary>Forgets all changes (after they were saved).</summary>
 		public void AcceptChanges()
 		{
-			lock (_entityStatesLock)
-			{
-				_entityStates.Clear();
-				_modifiedProperties.Clear();
-			}
+			lock (_entityStatesLock) ChangeMap.Clear();
 		}
 
 		void SetState(GarvetroEntity entity, EntityState state)
 		{
-			lock (_entityStatesLock)
-			{
-				_entityStates[entity] = state;
-				_modifiedProperties.Remove(entity);
-			}
+			lock (_entityStatesLock) ChangeMap[entity] = new EntityChange(state);
 		}
 	}
 }

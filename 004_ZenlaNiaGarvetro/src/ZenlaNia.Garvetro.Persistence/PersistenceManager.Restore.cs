@@ -16,6 +16,17 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		public object LiveMapLockingObj { get; } = new object();
 
+		/// <summary>
+		/// SignalR: another member saved the cloud project, up to the change set given (-1: not known). A newer
+		/// one than the project's makes it catch up: a save with the multi-user update.
+		/// </summary>
+		public void UpdateLocalRepositoryCallback(long changeset)
+		{
+			if (changeset != -1 && changeset <= Changeset) return;
+			Project.SaveAsync(new DesktopDatabaseSaveOptions { ForceMultiUserUpdate = true }, System.Threading.CancellationToken.None)
+				.ContinueWith(save => ApplicationInsights.Telemetry.TrackException(save.Exception), System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
+		}
+
 		/// <summary>The restore change map of the project: the unsaved changes kept on disk for after a crash.</summary>
 		public RestoreManager RestoreManager => _restoreManager ?? (_restoreManager = new RestoreManager(this));
 

@@ -14,6 +14,12 @@ namespace ZenlaNia.Garvetro.Settings
 	{
 		public ProjectSettings(Project project) : base(new GarvetroSettingsProvider(project, GarvetroSettingsType.Project)) { }
 
+		/// <summary>
+		/// Brings the project's bibliography grouping sets up to date when a project is opened. The project holds
+		/// none in this build (the first commit has no grouping-set model), so there is nothing to update.
+		/// </summary>
+		public System.Threading.Tasks.Task CheckForBibliographyGroupingSetUpdatesAsync() => System.Threading.Tasks.Task.CompletedTask;
+
 		/// <summary>The folder of the project's attachments; empty for the default folder beside the project.</summary>
 		[DataMember]
 		public string AttachmentsFolderPath { get { return GetValueOrGetDefault(string.Empty); } set { SetValue(value); } }

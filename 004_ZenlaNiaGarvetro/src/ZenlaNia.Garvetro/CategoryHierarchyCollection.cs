@@ -19,6 +19,9 @@ namespace ZenlaNia.Garvetro
 
 		public ICategoryHierarchyParent Parent { get; }
 
+		/// <summary>Adds a new category of the name and returns it.</summary>
+		public Category Add(string name) => Add(new Category(Project, name));
+
 		/// <summary>Inserts a category that moves here from another parent (no addition to the project).</summary>
 		internal void InsertWithoutAdding(int index, Category category)
 		{

@@ -4,7 +4,7 @@ using System.Linq;
 using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Metadata;
 
-// The entities' parts that need the entity-link types (IGarvetroEntity, EntityLink); see EntityModel.Interim.cs.
+// The entities' parts that need the entity-link types (IGarvetroEntity, EntityLink).
 namespace ZenlaNia.Garvetro
 {
 	public sealed partial class Person : IGarvetroKeyedEntity<Person>, IProjectEntity<Person>, IGarvetroEntity<Person>, IGarvetroEntity

@@ -5,7 +5,7 @@ using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Metadata;
 
 // The members of the object model that need the entity-link types (EntityLink, TaskItem, ImportGroup and the
-// IGarvetroEntity interfaces). They replace those of EntityModel.Interim.cs.
+// IGarvetroEntity interfaces).
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public sealed partial class ReferencePropertyDescriptor
@@ -198,6 +198,8 @@ namespace ZenlaNia.Garvetro
 		{
 			OnPropertyChanged(ReferencePropertyDescriptor.EntityLinks, null, trigger, false, false);
 		}
+
+		GarvetroEntityCollection<Reference> IProjectEntity<Reference>.ProjectCollection => Project.References;
 
 		int IComparable.CompareTo(object obj)
 		{

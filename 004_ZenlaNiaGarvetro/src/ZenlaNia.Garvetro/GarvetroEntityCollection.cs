@@ -158,6 +158,11 @@ namespace ZenlaNia.Garvetro
 			return this.FirstOrDefault(item => string.Equals(item.Key, key, StringComparison.OrdinalIgnoreCase));
 		}
 
+		public bool ContainsKey(string key) => FindKey(key) != null;
+
+		/// <summary>The entity with the key; null if there is none.</summary>
+		public T this[string key] => FindKey(key);
+
 		/// <summary>Adds the entity, unless one with the same key is there already: then that one is returned.</summary>
 		public override T Add(T item)
 		{

@@ -60,6 +60,9 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>The automatic core statement: the text's first eight words (see <see cref="ShortTitleHelper.Shorten"/>).</summary>
+		public string BuildAutoCoreStatement() => ShortTitleHelper.Shorten(Text, 8);
+
 		public string Text
 		{
 			get => _valueData.Text;
@@ -172,7 +175,7 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The file or web address of a file knowledge item.</summary>
 		public LinkedResource Address
 		{
-			get => _valueData.Address;
+			get => LinkedResource.WithParent(_valueData.Address, this);
 			set
 			{
 				if (_valueData.Address == value) return;

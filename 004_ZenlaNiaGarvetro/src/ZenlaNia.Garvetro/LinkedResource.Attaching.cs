@@ -13,6 +13,13 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The entity that holds this address; its project decides the attachments folder.</summary>
 		internal IHasLinkedResourceInternal ParentInternal { get; set; }
 
+		/// <summary>The entity's linked resource, handed out with the entity as its parent (the attaching tasks reach the project through it).</summary>
+		internal static LinkedResource WithParent(LinkedResource linkedResource, IHasLinkedResourceInternal parent)
+		{
+			if (linkedResource != null) linkedResource.ParentInternal = parent;
+			return linkedResource;
+		}
+
 		internal AttachmentAction AttachmentAction { get; set; } = AttachmentAction.Copy;
 
 		internal AttachmentNaming AttachmentNaming { get; set; } = AttachmentNaming.Auto;

@@ -128,6 +128,9 @@ namespace ZenlaNia.Garvetro
 
 		public static implicit operator LinkedResource(string text) => string.IsNullOrEmpty(text) ? null : new LinkedResource(text);
 
+		/// <summary>The resource as written (<see cref="ToString"/>); null for none.</summary>
+		public static explicit operator string(LinkedResource linkedResource) => linkedResource?.ToString();
+
 		public static bool operator ==(LinkedResource a, LinkedResource b) => ReferenceEquals(a, b) || (!ReferenceEquals(a, null) && a.Equals(b));
 
 		public static bool operator !=(LinkedResource a, LinkedResource b) => !(a == b);
@@ -139,5 +142,11 @@ namespace ZenlaNia.Garvetro
 		public override int GetHashCode() => OriginalString.GetHashCode();
 
 		public override string ToString() => OriginalString;
+	}
+
+	public static class LinkedResourceExtensions
+	{
+		/// <summary>As <see cref="LinkedResource.IsNullOrEmpty(LinkedResource)"/>, called on the resource.</summary>
+		public static bool IsNullOrEmpty(this LinkedResource linkedResource) => LinkedResource.IsNullOrEmpty(linkedResource);
 	}
 }

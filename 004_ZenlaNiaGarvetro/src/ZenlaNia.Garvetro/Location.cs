@@ -109,7 +109,7 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The file or web address of an electronic location.</summary>
 		public LinkedResource Address
 		{
-			get => _valueData.Address;
+			get => LinkedResource.WithParent(_valueData.Address, this);
 			set
 			{
 				if (_valueData.Address == value) return;

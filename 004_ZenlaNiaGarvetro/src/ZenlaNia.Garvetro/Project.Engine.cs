@@ -3,8 +3,7 @@ using System.Security.Cryptography;
 using System.Text;
 
 // The members of Project that need the engine's types (GarvetroEngine, DesktopProjectConfiguration, ProjectAddresses,
-// DesktopProjectContactCollection). They join with those files, together with EntityModel.EntityLinks.cs, and
-// replace GetContact and ResolveCurrentUserContactKey of EntityModel.Interim.cs.
+// DesktopProjectContactCollection).
 namespace ZenlaNia.Garvetro
 {
 	public sealed partial class Project
@@ -138,7 +137,7 @@ namespace ZenlaNia.Garvetro
 		LinkedResource IHasLinkedResource.Address
 		{
 			get => CoverPath;
-			set => CoverPath = value?.OriginalString;
+			set => CoverPath = value;
 		}
 
 		GarvetroFolder IHasLinkedResourceInternal.GarvetroFolder => GarvetroFolder.Covers;

@@ -143,6 +143,12 @@ namespace ZenlaNia.Garvetro
 
 		public Task SaveAsync() => SaveAsync(CancellationToken.None);
 
+		/// <summary>
+		/// As <see cref="SaveAsync(CancellationToken)"/>. The options ask for the cloud save's multi-user update
+		/// (<see cref="DesktopDatabaseSaveOptions.ForceMultiUserUpdate"/>), which a database save does not have.
+		/// </summary>
+		public Task SaveAsync(SaveOptions options, CancellationToken cancellationToken) => SaveAsync(cancellationToken);
+
 		/// <summary>Writes the unsaved changes into the project's database (nothing to do for a volatile project).</summary>
 		public async Task SaveAsync(CancellationToken cancellationToken)
 		{
@@ -180,7 +186,7 @@ namespace ZenlaNia.Garvetro
 			var resources = Enumerable.Empty<LinkedResource>();
 			if (types.Contains(typeof(Location))) resources = resources.Concat(AllLocations.Select(location => location.Address));
 			if (types.Contains(typeof(KnowledgeItem))) resources = resources.Concat(AllKnowledgeItems.Select(item => item.Address));
-			if (types.Contains(typeof(Reference))) resources = resources.Concat(References.Select(reference => (LinkedResource)reference.CoverPath));
+			if (types.Contains(typeof(Reference))) resources = resources.Concat(References.Select(reference => reference.CoverPath));
 			return resources.Where(resource => !LinkedResource.IsNullOrEmpty(resource)).ToList();
 		}
 

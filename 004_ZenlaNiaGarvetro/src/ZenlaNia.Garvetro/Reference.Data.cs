@@ -164,10 +164,17 @@ namespace ZenlaNia.Garvetro
 			set => SetText(ReferencePropertyDescriptor.ArxivId, value);
 		}
 
-		public string CoverPath
+		/// <summary>The reference's cover image (its linked file, see <see cref="IHasLinkedResource.Address"/>).</summary>
+		public LinkedResource CoverPath
 		{
-			get => _valueData.CoverPath;
-			set => SetText(ReferencePropertyDescriptor.CoverPath, value);
+			get => LinkedResource.WithParent(_valueData.CoverPath, this);
+			set
+			{
+				if (_valueData.CoverPath == value) return;
+				var oldValue = _valueData.CoverPath;
+				_valueData.CoverPath = value;
+				OnPropertyChanged(ReferencePropertyDescriptor.CoverPath, oldValue);
+			}
 		}
 
 		public string CustomField1
@@ -907,7 +914,7 @@ namespace ZenlaNia.Garvetro
 		public string ArxivId = string.Empty;
 		public string BibTeXKey = string.Empty;
 		public string CitationKey = string.Empty;
-		public string CoverPath = string.Empty;
+		public LinkedResource CoverPath;
 		public string CustomField1 = string.Empty;
 		public string CustomField2 = string.Empty;
 		public string CustomField3 = string.Empty;

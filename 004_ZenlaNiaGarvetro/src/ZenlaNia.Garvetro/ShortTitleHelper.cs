@@ -1,10 +1,18 @@
+using System;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro
 {
 	/// <summary>Builds the automatic short title of a reference: "Author Year – Title".</summary>
-	internal static class ShortTitleHelper
+	public static class ShortTitleHelper
 	{
+		/// <summary>The first <paramref name="words"/> words of the text, with an ellipsis (…) when more follow.</summary>
+		public static string Shorten(string text, int words)
+		{
+			var parts = (text ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+			return parts.Length <= words ? string.Join(" ", parts) : string.Join(" ", parts.Take(words)) + "\u2026";
+		}
+
 		/// <summary>
 		/// The last names of up to two authors (else editors, else organizations; "et al." for more), the year
 		/// (or the date, or the parent's year) and the title (or the subtitle), joined by " – " where present.

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Serialization;
+using Breeze.ContextProvider;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using ZenlaNia.Garvetro.Metadata;
+using ZenlaNia.Garvetro.Persistence;
+
+namespace ZenlaNia.Garvetro.Serialization
+{
+	/// <summary>
+	/// The JSON form of entities with their change state (cloud sync, offline change map): each entity an object with
+	/// its Id, its stored columns and an "entityAspect" with "entityTypeName" ("Reference:#ZenlaNia.Garvetro"),
+	/// "entityState" (from the change map that <see cref="PersistenceManager.SaveMapExtractor"/> hands out, else the
+	/// project's) and "originalValuesMap" (the changed properties).
+	/// </summary>
+	public static class GarvetroJsonConfig
+	{
+		public static void Configure(JsonSerializerSettings settings, GarvetroSerializationContextType contextType, StreamingContextStates states, GarvetroEntityCloneOption cloneOption, Project project)
+		{
+			settings.Context = new StreamingContext(states, contextType);
+			settings.Converters.Add(new EntityConverter(project));
+			settings.Converters.Add(new JsonGarvetroPropertyDescriptorConverter());
+		}
+
+		sealed class EntityConverter : JsonConverter
+		{
+			readonly Project _project;
+
+			public EntityConverter(Project project) => _project = project;
+
+			public override bool CanConvert(Type objectType) => typeof(GarvetroEntity).IsAssignableFrom(objectType);
+
+			public override bool CanRead => false;
+
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => throw new NotSupportedException();
+
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+			{
+				var entity = (GarvetroEntity)value;
+				var changeMap = _project.PersistenceManager.SaveMapExtractor?.Invoke();
+				var change = changeMap != null && changeMap.TryGetValue(entity, out var mapped) ? mapped : null;
+				var state = change?.EntityState ?? _project.PersistenceManager.GetEntityState(entity) ?? EntityState.Unchanged;
+
+				var json = new JObject { ["Id"] = entity.Id };
+				var entityTable = EntityTable.ForEntity(entity);
+				if (entityTable != null)
+				{
+					foreach (var column in ProjectToXml.GetColumns(entityTable))
+						if (column.FieldName != "ID" && entityTable.TryGetColumnValue(entity, column.FieldName, out var columnValue))
+							json[column.FieldName] = columnValue == null || columnValue == DBNull.Value ? JValue.CreateNull() : JToken.FromObject(columnValue);
+				}
+				var originalValues = new JObject();
+				if (change != null) foreach (var pair in change.OriginalValuesMap) originalValues[pair.Key] = pair.Value == null ? JValue.CreateNull() : JToken.FromObject(pair.Value);
+				json["entityAspect"] = new JObject
+				{
+					["entityTypeName"] = entity.GetType().Name + ":#" + entity.GetType().Namespace,
+					["entityState"] = state.ToString(),
+					["originalValuesMap"] = originalValues
+				};
+				json.WriteTo(writer);
+			}
+		}
+	}
+
+	public static class ChangeMapJsonExtensions
+	{
+		/// <summary>
+		/// The change map written as JSON (<see cref="GarvetroJsonConfig"/>, under "entities") of the project: each
+		/// entity found by its Id with its state and changed properties. A deleted entity that the project no longer
+		/// holds stands in the map as a new, unbound entity of its type and Id.
+		/// </summary>
+		public static Dictionary<object, EntityChange> ParseChangeMap(this JObject json, Project project)
+		{
+			var changeMap = new Dictionary<object, EntityChange>();
+			foreach (var token in json["entities"] ?? new JArray())
+			{
+				var type = GarvetroPropertyDescriptor.GetTypeFromJsonEntityTypeName(token["entityAspect"]["entityTypeName"].Value<string>());
+				var state = token["entityAspect"]["entityState"].Value<string>().ParseEnum<EntityState>();
+				var id = Guid.Parse(token["Id"].ToString());
+				var entity = (object)project.FindId(id) ?? (state == EntityState.Deleted ? EntityTable.ForTable(type.Name)?.Create(project, id) : null);
+				if (entity == null) continue;
+
+				var change = new EntityChange(state);
+				if (token["entityAspect"]["originalValuesMap"] is JObject originalValues)
+					foreach (var property in originalValues.Properties()) change.OriginalValuesMap[property.Name] = (property.Value as JValue)?.Value;
+				changeMap[entity] = change;
+			}
+			return changeMap;
+		}
+	}
+}
