@@ -413,7 +413,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly TableDescriptor ReferenceCollaborator = Link(TableDescriptorId.ReferenceCollaborator, "Reference", new[] { "Collaborators" }, "ReferenceID", "PersonID", "Index");
 		public static readonly TableDescriptor ReferenceEditor = Link(TableDescriptorId.ReferenceEditor, "Reference", new[] { "Editors" }, "ReferenceID", "PersonID", "Index");
 		public static readonly TableDescriptor ReferenceGroup = Link(TableDescriptorId.ReferenceGroup, "Reference", new[] { "Groups" }, "ReferenceID", "GroupID");
-		public static readonly TableDescriptor ReferenceKeyword = Link(TableDescriptorId.ReferenceKeyword, "Reference", new[] { "Keywords" }, "ReferenceID", "KeywordID", "Index");
+		public static readonly TableDescriptor ReferenceKeyword = Link(TableDescriptorId.ReferenceKeyword, "Reference", new[] { "Keywords" }, "ReferenceID", "KeywordID");
 		public static readonly TableDescriptor ReferenceOrganization = Link(TableDescriptorId.ReferenceOrganization, "Reference", new[] { "Organizations" }, "ReferenceID", "PersonID", "Index");
 		public static readonly TableDescriptor ReferenceOthersInvolved = Link(TableDescriptorId.ReferenceOthersInvolved, "Reference", new[] { "OthersInvolved" }, "ReferenceID", "PersonID", "Index");
 		public static readonly TableDescriptor ReferencePublisher = Link(TableDescriptorId.ReferencePublisher, "Reference", new[] { "Publishers" }, "ReferenceID", "PublisherID", "Index");

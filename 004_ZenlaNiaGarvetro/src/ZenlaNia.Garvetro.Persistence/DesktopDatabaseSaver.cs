@@ -6,36 +6,34 @@ using System.Threading;
 using System.Threading.Tasks;
 using Breeze.ContextProvider;
 using ZenlaNia.ApplicationInsights;
+using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro.Persistence
 {
 	/// <summary>
 	/// Writes the tracked changes of a desktop project (SQLite or SQL Server) on an open connection
-	/// inside the caller's transaction: rows of deleted entities go, added entities are inserted,
-	/// changed ones updated with all their columns; the link rows of added and changed owners are
-	/// written anew, and each change gets a row in Changeset under the save's number.
+	/// inside the caller's transaction. <see cref="ProjectSaver.ConsolidateAsync"/> prepares the
+	/// save map (link rows of changed lists, creation and modification stamps); then rows of deleted
+	/// entities go, added entities are inserted, changed ones updated with all their columns, the
+	/// link rows of the map are deleted and inserted, and each change gets a row in Changeset
+	/// under the save's number.
 	/// </summary>
-	internal class DesktopDatabaseSaver : IDbProjectSaver
+	internal class DesktopDatabaseSaver : ProjectSaver, IDbProjectSaver
 	{
 		readonly Dictionary<string, string[]> _tableColumns = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 
-		public DesktopDatabaseSaver(Project project, DbConnection connection)
+		public DesktopDatabaseSaver(Project project, DbConnection connection) : base(project)
 		{
-			Project = project;
 			Connection = connection;
+			// The entities written by this save with their changes, and the entities that the
+			// change set records (those of the save that the tables hold).
+			SaveMap = new Dictionary<object, EntityChange>();
+			ChangesetMap = new Dictionary<object, EntityChange>();
 		}
-
-		public Project Project { get; }
 
 		public DbConnection Connection { get; }
 
 		PersistenceManager PersistenceManager => Project.PersistenceManager;
-
-		/// <summary>The entities written by this save, with their changes.</summary>
-		public Dictionary<object, EntityChange> SaveMap { get; } = new Dictionary<object, EntityChange>();
-
-		/// <summary>The entities that the change set records (those of the save that the tables hold).</summary>
-		public Dictionary<object, EntityChange> ChangesetMap { get; } = new Dictionary<object, EntityChange>();
 
 		public async Task SaveAsync(IList<KeyValuePair<GarvetroEntity, EntityState>> changes, IDictionary<GarvetroEntity, List<string>> modifiedProperties, long changesetNumber, CancellationToken cancellationToken)
 		{
@@ -46,14 +44,34 @@ namespace ZenlaNia.Garvetro.Persistence
 			foreach (var change in changes.Except(known))
 				Telemetry.TrackTrace("Entity type not stored", SeverityLevel.Warning, ("Type", change.Key.GetType().Name));
 
-			foreach (var change in known)
+			// Two records per entity: the save's, which consolidation turns into columns and link
+			// rows, and the change set's, which keeps the properties the user changed.
+			EntityChange NewChange(KeyValuePair<GarvetroEntity, EntityState> change)
 			{
 				var entityChange = new EntityChange(change.Value);
 				if (change.Value == EntityState.Modified && modifiedProperties.TryGetValue(change.Key, out var names))
 					foreach (var name in names) entityChange.OriginalValuesMap[name] = null;
-				SaveMap[change.Key] = entityChange;
-				ChangesetMap[change.Key] = entityChange;
+				return entityChange;
 			}
+			foreach (var change in known)
+			{
+				SaveMap[change.Key] = NewChange(change);
+				ChangesetMap[change.Key] = NewChange(change);
+			}
+
+			// The links of knowledge items to categories and keywords are stored from the
+			// category's and keyword's side: a new item's categories and keywords write theirs.
+			foreach (var item in known.Where(change => change.Value == EntityState.Added).Select(change => change.Key).OfType<KnowledgeItem>())
+			{
+				foreach (var owner in item.Categories.Cast<GarvetroEntity>().Concat(item.Keywords))
+				{
+					if (!SaveMap.TryGetValue(owner, out var ownerChange)) SaveMap[owner] = ownerChange = new EntityChange(EntityState.Modified);
+					if (ownerChange.EntityState == EntityState.Modified) ownerChange.OriginalValuesMap[nameof(Category.KnowledgeItems)] = null;
+				}
+			}
+
+			await ConsolidateAsync(cancellationToken);
+			ConsolidateCreatedAndModified();
 
 			// Deletions first, dependent entities before the ones they point at.
 			foreach (var change in known.Where(change => change.Value == EntityState.Deleted).OrderByDescending(change => Order(change.Key)))
@@ -65,8 +83,11 @@ namespace ZenlaNia.Garvetro.Persistence
 			foreach (var change in known.Where(change => change.Value == EntityState.Modified))
 				await UpdateAsync(change.Key, cancellationToken);
 
-			foreach (var change in known.Where(change => change.Value == EntityState.Added || change.Value == EntityState.Modified))
-				await WriteLinksAsync(change.Key, cancellationToken);
+			var linkRows = SaveMap.OfKeyType<ParentSubitem>().ToList();
+			foreach (var row in linkRows.Where(row => row.EntityChange.EntityState == EntityState.Deleted))
+				await DeleteLinkRowAsync(row.Entity, row.EntityChange, cancellationToken);
+			foreach (var row in linkRows.Where(row => row.EntityChange.EntityState == EntityState.Added))
+				await InsertLinkRowAsync(row.Entity, cancellationToken);
 
 			if (known.Any(change => change.Key is Category))
 				await WriteCategoryHierarchyAsync(cancellationToken);
@@ -147,32 +168,49 @@ namespace ZenlaNia.Garvetro.Persistence
 			}
 		}
 
-		async Task WriteLinksAsync(GarvetroEntity owner, CancellationToken cancellationToken)
+		/// <summary>The link table of a link row (named after it) and its parent, child and index columns.</summary>
+		static IList<ITableFieldDescriptor> GetLinkFields(ParentSubitem row, out TableDescriptor table)
 		{
-			foreach (var link in LinkTable.All.Where(link => link.OwnerType == owner.GetType()))
+			var tableName = (TableDescriptorId)Enum.Parse(typeof(TableDescriptorId), row.GetType().Name);
+			table = TableDescriptor.GetTableDescriptors().Single(descriptor => descriptor.TableName == tableName);
+			return table.GetTableFieldDescriptors(true).ToList();
+		}
+
+		static object GetLinkValue(ParentSubitem row, int fieldIndex)
+		{
+			switch (fieldIndex)
 			{
-				using (var command = CreateCommand($"DELETE FROM [Schema].[{link.TableName}] WHERE [{link.OwnerColumn}] = @Owner"))
-				{
-					AddParameter(command, "@Owner", owner.Id);
-					await command.ExecuteNonQueryAsync(cancellationToken);
-				}
+				case 0: return row.ParentId;
+				case 1: return row.SubitemId;
+				default: return ((IParentSubitemWithIndex)row).Index;
+			}
+		}
 
-				var items = link.Items(owner).ToList();
-				if (items.Count == 0) continue;
+		/// <summary>
+		/// Deletes the rows of a link table that match a deleted link row in the columns its change
+		/// names (the parent column where it names none): all links of a parent, or of a child.
+		/// </summary>
+		async Task DeleteLinkRowAsync(ParentSubitem row, EntityChange change, CancellationToken cancellationToken)
+		{
+			var fields = GetLinkFields(row, out var table);
+			var keys = fields.Select((field, index) => (field, index)).Where(pair => change.OriginalValuesMap.ContainsKey(pair.field.FieldName)).ToList();
+			if (keys.Count == 0) keys.Add((fields[0], 0));
 
-				var sql = link.IndexColumn == null
-					? $"INSERT INTO [Schema].[{link.TableName}] ([{link.OwnerColumn}], [{link.ItemColumn}]) VALUES (@Owner, @Item)"
-					: $"INSERT INTO [Schema].[{link.TableName}] ([{link.OwnerColumn}], [{link.ItemColumn}], [{link.IndexColumn}]) VALUES (@Owner, @Item, @Index)";
-				for (var index = 0; index < items.Count; index++)
-				{
-					using (var command = CreateCommand(sql))
-					{
-						AddParameter(command, "@Owner", owner.Id);
-						AddParameter(command, "@Item", items[index].Id);
-						if (link.IndexColumn != null) AddParameter(command, "@Index", index);
-						await command.ExecuteNonQueryAsync(cancellationToken);
-					}
-				}
+			using (var command = CreateCommand($"DELETE FROM [Schema].[{table.TableName}] WHERE {string.Join(" AND ", keys.Select(key => $"[{key.field.FieldName}] = @p{key.index}"))}"))
+			{
+				foreach (var key in keys) AddParameter(command, "@p" + key.index, GetLinkValue(row, key.index));
+				await command.ExecuteNonQueryAsync(cancellationToken);
+			}
+		}
+
+		async Task InsertLinkRowAsync(ParentSubitem row, CancellationToken cancellationToken)
+		{
+			var fields = GetLinkFields(row, out var table);
+			using (var command = CreateCommand($"INSERT INTO [Schema].[{table.TableName}] ({string.Join(", ", fields.Select(field => "[" + field.FieldName + "]"))}) " +
+				$"VALUES ({string.Join(", ", fields.Select((field, index) => "@p" + index))})"))
+			{
+				for (var i = 0; i < fields.Count; i++) AddParameter(command, "@p" + i, GetLinkValue(row, i));
+				await command.ExecuteNonQueryAsync(cancellationToken);
 			}
 		}
 

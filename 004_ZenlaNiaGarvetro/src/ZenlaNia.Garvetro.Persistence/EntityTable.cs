@@ -279,7 +279,7 @@ namespace ZenlaNia.Garvetro.Persistence
 			ReferencePersons("ReferenceTranslator", reference => reference._translators),
 			new LinkTable("ReferencePublisher", typeof(Reference), "ReferenceID", "PublisherID", "Index",
 				owner => ((Reference)owner)._publishers, (owner, item) => { if (item is Publisher publisher) ((Reference)owner)._publishers.Add(publisher); }),
-			new LinkTable("ReferenceKeyword", typeof(Reference), "ReferenceID", "KeywordID", "Index",
+			new LinkTable("ReferenceKeyword", typeof(Reference), "ReferenceID", "KeywordID", null,
 				owner => ((Reference)owner)._keywords, (owner, item) => { if (item is Keyword keyword) ((Reference)owner)._keywords.Add(keyword); }),
 			new LinkTable("ReferenceGroup", typeof(Reference), "ReferenceID", "GroupID", null,
 				owner => ((Reference)owner)._groups, (owner, item) => { if (item is Group group) ((Reference)owner)._groups.Add(group); }),
