@@ -12,7 +12,7 @@ using System.Text;
 using System.Transactions;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Settings;
-using ZenlaNia.Extensions;
+// using ZenlaNia.Extensions; (none of its members is named here)
 using IsolationLevel = System.Transactions.IsolationLevel;
 
 namespace ZenlaNia.Garvetro.Persistence
