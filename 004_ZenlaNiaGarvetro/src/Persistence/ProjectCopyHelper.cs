@@ -384,7 +384,7 @@ namespace ZenlaNia.Garvetro.Persistence
                 progressHandler = new Progress<int>(action);
             }
 
-            await sqlServerProjectCreator.CreateAsync(cancellationToken, progressHandler).ConfigureAwait(false);
+            await sqlServerProjectCreator.CreateAsync(progressHandler, cancellationToken).ConfigureAwait(false);
         }
 
         #endregion
@@ -1001,7 +1001,7 @@ namespace ZenlaNia.Garvetro.Persistence
                 ids = GetIds(dataReader).ToList();
 			}
 
-			DestinationCommand.CommandText = "UPDATE [{0}] SET ID = @NewID WHERE ID = @OldID".FormatString(tableName);
+			DestinationCommand.CommandText = "UPDATE [{0}] SET ID = @NewId WHERE ID = @OldId".FormatString(tableName);
 
             // The old ID is parameter 0 and the new ID is parameter 1, matching the index
             // assignments in the loop.

@@ -46,6 +46,24 @@ namespace ZenlaNia.Garvetro.Properties {
             }
         }
         
+        internal static string SqliteDatabaseCreateUpdateTriggers {
+            get {
+                return ResourceManager.GetString("SqliteDatabaseCreateUpdateTriggers", resourceCulture);
+            }
+        }
+        
+        internal static string SqliteDatabaseDropUpdateTriggers {
+            get {
+                return ResourceManager.GetString("SqliteDatabaseDropUpdateTriggers", resourceCulture);
+            }
+        }
+        
+        internal static string SqlServerDatabaseCreateNewIds {
+            get {
+                return ResourceManager.GetString("SqlServerDatabaseCreateNewIds", resourceCulture);
+            }
+        }
+        
         internal static string XmlNsFoCompatible {
             get {
                 return ResourceManager.GetString("XmlNsFoCompatible", resourceCulture);

@@ -107,6 +107,9 @@ namespace ZenlaNia.Garvetro.Metadata
 			}
 		}
 
+		/// <summary>The table's share (percent) of copying a whole project table by table: an equal share each.</summary>
+		public int ProgressWeigh => 100 / GetTableDescriptors().Count();
+
 		/// <summary>The columns; with <paramref name="includeBaseFields"/> also the id, creation and modification columns.</summary>
 		public IEnumerable<ITableFieldDescriptor> GetTableFieldDescriptors(bool includeBaseFields)
 		{

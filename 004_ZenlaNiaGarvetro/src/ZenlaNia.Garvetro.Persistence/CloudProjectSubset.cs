@@ -36,6 +36,13 @@ namespace ZenlaNia.Garvetro.Persistence
 		ReferenceTranslator,
 		SeriesTitleEditor,
 		ImportGroupReference,
-		EntityLinkFullSQLite
+		EntityLinkFullSQLite,
+		CategoryCategory,
+		KeywordSQLite,
+		LibraryFullSQLite,
+		PeriodicalFullSQLite,
+		PersonFullSQLite,
+		PublisherFullSQLite,
+		SeriesTitleFullSQLite
 	}
 }

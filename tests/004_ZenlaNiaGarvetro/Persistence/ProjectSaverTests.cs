@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Persistence
 {
-	/// <summary>The link rows that ProjectSaver builds for a save of a local project.</summary>
+	/// <summary>The link rows that ProjectSaver builds for a save of a local project; copying a local project.</summary>
 	public class ProjectSaverTests : IDisposable
 	{
 		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
@@ -79,6 +79,48 @@ namespace Garvetro.Tests.Persistence
 			}
 			Assert.Equal("Second:0", Links("SELECT group_concat(CoreStatement || ':' || KnowledgeItemIndex, ' ') FROM KnowledgeItemCategory JOIN KnowledgeItem ON ID = KnowledgeItemID"));
 			Assert.Equal("0", Links("SELECT COUNT(*) FROM KnowledgeItemKeyword"));
+		}
+
+		[Fact]
+		public async Task CopyOfLocalProjectWithNewIdsKeepsContentAndLinksUnderOtherIds()
+		{
+			var copyPath = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
+			try
+			{
+				await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+				Guid referenceId;
+				using (var project = await OpenAsync())
+				{
+					var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+					project.References.Add(reference);
+					reference.Authors.Add(new Person(project, "Mann", "Thomas"));
+					reference.Keywords.Add(new Keyword(project, "Novel"));
+					var ideas = new Category(project, "Ideas");
+					project.Categories.Add(ideas);
+					reference.Categories.Add(ideas);
+					await project.PersistenceManager.SaveAsync(CancellationToken.None);
+					referenceId = reference.Id;
+				}
+
+				await new ProjectCopyHelper(_path, copyPath, null, null, ProjectCopyDirection.SqliteToSqlite) { CreateNewIds = true }.RunAsync(null, CancellationToken.None);
+
+				using (var copy = new Project())
+				{
+					copy.PersistenceManager.SetDatabase(DatabaseType.Sqlite, copyPath);
+					await copy.PersistenceManager.LoadAsync(null, CancellationToken.None);
+					var reference = copy.References.Single();
+					Assert.NotEqual(referenceId, reference.Id);
+					Assert.Equal("Der Zauberberg", reference.Title);
+					Assert.Equal("Mann", reference.Authors.Single().LastName);
+					Assert.Equal("Novel", reference.Keywords.Single().Name);
+					Assert.Same(copy.Categories.Single(), reference.Categories.Single());
+				}
+			}
+			finally
+			{
+				SQLiteConnection.ClearAllPools();
+				if (File.Exists(copyPath)) File.Delete(copyPath);
+			}
 		}
 	}
 }
