@@ -53,6 +53,15 @@ namespace ZenlaNia.Garvetro
         }
 
         /// <summary>
+        /// <para>Event handler called before inserting a new <see cref="TaskItem"/>: it is tracked as added, as the categories collection tracks its items.</para>
+        /// </summary>
+        protected override void OnBeforeInsert(int index, TaskItem item)
+        {
+            Project.PersistenceManager?.TrackAdded(item);
+            base.OnBeforeInsert(index, item);
+        }
+
+        /// <summary>
         /// <para>Event handler called after inserting a new <see cref="TaskItem"/>.</para>
         /// </summary>
         /// <param name="index">

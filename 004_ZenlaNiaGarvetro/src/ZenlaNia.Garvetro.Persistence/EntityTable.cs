@@ -227,7 +227,21 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 				})
 				.Special("LocationID", entity => ((Annotation)entity)._location?.Id,
-					(entity, value, find) => ((Annotation)entity)._location = GetGuid(value) is Guid id ? find(id) as Location : null)
+					(entity, value, find) => ((Annotation)entity)._location = GetGuid(value) is Guid id ? find(id) as Location : null),
+			new EntityTable("TaskItem", typeof(TaskItem), (project, id) => new TaskItem(project, id, false),
+				entity =>
+				{
+					var task = (TaskItem)entity;
+					if (task._reference != null && task._reference.IsBound) task._reference.Tasks.Add(task);
+					else
+					{
+						task._reference = null;
+						entity.Project.AllTaskItems.Add(task);
+					}
+				})
+				.Special("ReferenceID", entity => ((TaskItem)entity)._reference?.Id,
+					(entity, value, find) => ((TaskItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null),
+			new EntityTable("ImportGroup", typeof(ImportGroup), (project, id) => new ImportGroup(project, id, false), entity => entity.Project.ImportGroups.Add((ImportGroup)entity))
 		};
 
 		public static EntityTable ForEntity(GarvetroEntity entity) => All.FirstOrDefault(table => table.EntityType == entity.GetType());
@@ -294,6 +308,8 @@ namespace ZenlaNia.Garvetro.Persistence
 				owner => ((KnowledgeItem)owner)._groups, (owner, item) => { if (item is Group group) ((KnowledgeItem)owner)._groups.Add(group); }),
 			new LinkTable("KnowledgeItemKeyword", typeof(KnowledgeItem), "KnowledgeItemID", "KeywordID", null,
 				owner => ((KnowledgeItem)owner)._keywords, (owner, item) => { if (item is Keyword keyword) ((KnowledgeItem)owner)._keywords.Add(keyword); }),
+			new LinkTable("ImportGroupReference", typeof(ImportGroup), "ImportGroupID", "ReferenceID", null,
+				owner => ((ImportGroup)owner).References, (owner, item) => { if (item is Reference reference) ((ImportGroup)owner).References.Add(reference); }),
 			new LinkTable("SeriesTitleEditor", typeof(SeriesTitle), "SeriesTitleID", "PersonID", "Index",
 				owner => ((SeriesTitle)owner)._editors, (owner, item) => { if (item is Person person) ((SeriesTitle)owner)._editors.Add(person); })
 		};

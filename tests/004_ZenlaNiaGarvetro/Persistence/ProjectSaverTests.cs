@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Persistence
 {
-	/// <summary>The link rows that ProjectSaver builds for a save of a local project; copying a local project.</summary>
+	/// <summary>What a save of a local project through ProjectSaver writes (link rows, tasks, import groups); copying a local project.</summary>
 	public class ProjectSaverTests : IDisposable
 	{
 		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
@@ -120,6 +120,32 @@ namespace Garvetro.Tests.Persistence
 			{
 				SQLiteConnection.ClearAllPools();
 				if (File.Exists(copyPath)) File.Delete(copyPath);
+			}
+		}
+
+		[Fact]
+		public async Task TaskOfReferenceAndImportGroupAreSavedAndReopened()
+		{
+			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			using (var project = await OpenAsync())
+			{
+				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+				project.References.Add(reference);
+				reference.Tasks.Add(new TaskItem(reference, "Read again") { DueDate = new DateTime(2027, 3, 1), Importance = TaskImportance.High });
+				var importGroup = new ImportGroup(project, ImportGroupType.Custom);
+				importGroup.References.Add(reference);
+				project.ImportGroups.Add(importGroup);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			}
+
+			using (var project = await OpenAsync())
+			{
+				var reference = project.References.Single();
+				var task = reference.Tasks.Single();
+				Assert.Equal("Read again", task.Name);
+				Assert.Equal(new DateTime(2027, 3, 1), task.DueDate);
+				Assert.Equal(TaskImportance.High, task.Importance);
+				Assert.Same(reference, project.ImportGroups.Single().References.Single());
 			}
 		}
 	}
