@@ -50,6 +50,21 @@ namespace ZenlaNia.Garvetro.Persistence
 			return this;
 		}
 
+		/// <summary>
+		/// A formatted text of a reference (abstract, evaluation, table of contents) in its columns:
+		/// the plain text, the RTF (…Formatted) and the format it was given in (…SourceTextFormat).
+		/// </summary>
+		EntityTable Text(string column, Func<Reference, ReferenceText> text)
+		{
+			return Special(column, entity => NullIfEmpty(text((Reference)entity)._valueData.Text),
+					(entity, value, find) => text((Reference)entity)._valueData.Text = Convert.ToString(value))
+				.Special(column + "Formatted", entity => NullIfEmpty(text((Reference)entity)._valueData.TextRtf),
+					(entity, value, find) => text((Reference)entity)._valueData.TextRtf = Convert.ToString(value))
+				.Special(column + "SourceTextFormat", entity => (int)text((Reference)entity).TextSourceTextFormat, (entity, value, find) => { });
+		}
+
+		static object NullIfEmpty(string value) => string.IsNullOrEmpty(value) ? null : value;
+
 		/// <summary>The value to store in <paramref name="column"/>; false when the table map does not know the column.</summary>
 		public bool TryGetColumnValue(GarvetroEntity entity, string column, out object value)
 		{
@@ -186,7 +201,10 @@ namespace ZenlaNia.Garvetro.Persistence
 				.Special("PeriodicalID", entity => ((Reference)entity)._periodical?.Id,
 					(entity, value, find) => ((Reference)entity)._periodical = GetGuid(value) is Guid id ? find(id) as Periodical : null)
 				.Special("SeriesTitleID", entity => ((Reference)entity)._seriesTitle?.Id,
-					(entity, value, find) => ((Reference)entity)._seriesTitle = GetGuid(value) is Guid id ? find(id) as SeriesTitle : null),
+					(entity, value, find) => ((Reference)entity)._seriesTitle = GetGuid(value) is Guid id ? find(id) as SeriesTitle : null)
+				.Text("Abstract", reference => reference._abstract)
+				.Text("Evaluation", reference => reference._evaluation)
+				.Text("TableOfContents", reference => reference._tableOfContents),
 			new EntityTable("KnowledgeItem", typeof(KnowledgeItem), (project, id) => new KnowledgeItem(project, id, false),
 				entity =>
 				{
@@ -199,7 +217,10 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 				})
 				.Special("ReferenceID", entity => ((KnowledgeItem)entity)._reference?.Id,
-					(entity, value, find) => ((KnowledgeItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null),
+					(entity, value, find) => ((KnowledgeItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null)
+				.Special("TextFormatted", entity => NullIfEmpty(((KnowledgeItem)entity)._valueData.TextRtf),
+					(entity, value, find) => ((KnowledgeItem)entity)._valueData.TextRtf = Convert.ToString(value))
+				.Special("TextSourceTextFormat", entity => (int)((KnowledgeItem)entity).TextSourceTextFormat, (entity, value, find) => { }),
 			new EntityTable("Location", typeof(Location), (project, id) => new Location(project, id, false),
 				entity =>
 				{

@@ -50,7 +50,7 @@ namespace Garvetro.Tests.Persistence
 				project.References.Add(reference);
 				var ideas = new Category(project, "Ideas");
 				project.Categories.Add(ideas);
-				var first = new KnowledgeItem(reference) { CoreStatement = "First" };
+				var first = new KnowledgeItem(reference) { CoreStatement = "First", TextRtf = @"{\rtf1 {\b Time} stands still.}" };
 				var second = new KnowledgeItem(reference) { CoreStatement = "Second" };
 				first.Categories.Add(ideas);
 				first.Keywords.Add(new Keyword(project, "Time"));
@@ -64,6 +64,7 @@ namespace Garvetro.Tests.Persistence
 			using (var project = await OpenAsync())
 			{
 				var first = project.AllKnowledgeItems.Single(item => item.CoreStatement == "First");
+				Assert.Equal(@"{\rtf1 {\b Time} stands still.}", first.TextRtf);
 				Assert.Equal("Ideas", first.Categories.Single().Name);
 				Assert.Equal("Time", first.Keywords.Single().Name);
 				first.Categories.Clear();
@@ -124,13 +125,14 @@ namespace Garvetro.Tests.Persistence
 		}
 
 		[Fact]
-		public async Task TaskOfReferenceAndImportGroupAreSavedAndReopened()
+		public async Task AbstractTaskAndImportGroupOfReferenceAreSavedAndReopened()
 		{
 			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
 			using (var project = await OpenAsync())
 			{
 				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 				project.References.Add(reference);
+				reference.Abstract.Text = "A sanatorium in the mountains.";
 				reference.Tasks.Add(new TaskItem(reference, "Read again") { DueDate = new DateTime(2027, 3, 1), Importance = TaskImportance.High });
 				var importGroup = new ImportGroup(project, ImportGroupType.Custom);
 				importGroup.References.Add(reference);
@@ -141,6 +143,7 @@ namespace Garvetro.Tests.Persistence
 			using (var project = await OpenAsync())
 			{
 				var reference = project.References.Single();
+				Assert.Equal("A sanatorium in the mountains.", reference.Abstract.Text);
 				var task = reference.Tasks.Single();
 				Assert.Equal("Read again", task.Name);
 				Assert.Equal(new DateTime(2027, 3, 1), task.DueDate);
