@@ -262,7 +262,26 @@ namespace ZenlaNia.Garvetro.Persistence
 				})
 				.Special("ReferenceID", entity => ((TaskItem)entity)._reference?.Id,
 					(entity, value, find) => ((TaskItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null),
-			new EntityTable("ImportGroup", typeof(ImportGroup), (project, id) => new ImportGroup(project, id, false), entity => entity.Project.ImportGroups.Add((ImportGroup)entity))
+			new EntityTable("ImportGroup", typeof(ImportGroup), (project, id) => new ImportGroup(project, id, false), entity => entity.Project.ImportGroups.Add((ImportGroup)entity)),
+			// An entity link's ends are stored as id and entity name (and both as "id:name"); the
+			// loaded link finds them when it is initialized, after every other table is loaded.
+			new EntityTable("EntityLink", typeof(EntityLink), (project, id) => new EntityLink(project, id, false),
+				entity =>
+				{
+					var link = (EntityLink)entity;
+					link.EndInitialize();
+					entity.Project.EntityLinks.Add(link);
+				})
+				.Special("SourceID", entity => ((EntityLink)entity)._source?.Id ?? ((EntityLink)entity)._dataContractSourceId,
+					(entity, value, find) => ((EntityLink)entity)._dataContractSourceId = GetGuid(value))
+				.Special("SourceType", entity => ((EntityLink)entity)._source?.GetType().Name ?? ((EntityLink)entity)._dataContractSourceTypeName,
+					(entity, value, find) => ((EntityLink)entity)._dataContractSourceTypeName = value as string)
+				.Special("Source", entity => ((EntityLink)entity)._source is IGarvetroEntity source ? source.Id + ":" + source.GetType().Name : null, (entity, value, find) => { })
+				.Special("TargetID", entity => ((EntityLink)entity)._target?.Id ?? ((EntityLink)entity)._dataContractTargetId,
+					(entity, value, find) => ((EntityLink)entity)._dataContractTargetId = GetGuid(value))
+				.Special("TargetType", entity => ((EntityLink)entity)._target?.GetType().Name ?? ((EntityLink)entity)._dataContractTargetTypeName,
+					(entity, value, find) => ((EntityLink)entity)._dataContractTargetTypeName = value as string)
+				.Special("Target", entity => ((EntityLink)entity)._target is IGarvetroEntity target ? target.Id + ":" + target.GetType().Name : null, (entity, value, find) => { })
 		};
 
 		public static EntityTable ForEntity(GarvetroEntity entity) => All.FirstOrDefault(table => table.EntityType == entity.GetType());

@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Persistence
 {
-	/// <summary>What a save of a local project through ProjectSaver writes (link rows, tasks, import groups); copying a local project.</summary>
+	/// <summary>What a save of a local project through ProjectSaver writes (link rows, formatted texts, tasks, entity links, import groups); copying a local project.</summary>
 	public class ProjectSaverTests : IDisposable
 	{
 		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
@@ -125,7 +125,7 @@ namespace Garvetro.Tests.Persistence
 		}
 
 		[Fact]
-		public async Task AbstractTaskAndImportGroupOfReferenceAreSavedAndReopened()
+		public async Task AbstractTaskEntityLinkAndImportGroupOfReferenceAreSavedAndReopened()
 		{
 			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
 			using (var project = await OpenAsync())
@@ -134,6 +134,7 @@ namespace Garvetro.Tests.Persistence
 				project.References.Add(reference);
 				reference.Abstract.Text = "A sanatorium in the mountains.";
 				reference.Tasks.Add(new TaskItem(reference, "Read again") { DueDate = new DateTime(2027, 3, 1), Importance = TaskImportance.High });
+				project.EntityLinks.Add(new EntityLink(project) { Source = reference, Target = reference.Tasks.Single(), Indication = "ReadingTask" });
 				var importGroup = new ImportGroup(project, ImportGroupType.Custom);
 				importGroup.References.Add(reference);
 				project.ImportGroups.Add(importGroup);
@@ -149,6 +150,10 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(new DateTime(2027, 3, 1), task.DueDate);
 				Assert.Equal(TaskImportance.High, task.Importance);
 				Assert.Same(reference, project.ImportGroups.Single().References.Single());
+				var link = project.EntityLinks.Single();
+				Assert.Equal("ReadingTask", link.Indication);
+				Assert.Same(reference, link.Source);
+				Assert.Same(task, link.Target);
 			}
 		}
 	}
