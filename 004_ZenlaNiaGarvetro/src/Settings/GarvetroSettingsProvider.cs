@@ -437,6 +437,7 @@ namespace ZenlaNia.Garvetro.Settings
 					break;
 
 				case GarvetroEngineType.WordAddIn:
+				case GarvetroEngineType.Volatile:
 					LocalStore = new InMemorySettingsStore(IdentityType.Windows);
 					break;
 

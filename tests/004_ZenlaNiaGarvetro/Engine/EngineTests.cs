@@ -2,8 +2,10 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Linq;
 using Xunit;
 using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Settings;
 
 namespace Garvetro.Tests.Engine
 {
@@ -24,6 +26,38 @@ namespace Garvetro.Tests.Engine
 
 			engine.Dispose();
 			Assert.True(engine.IsDisposed);
+		}
+
+		[Fact]
+		public async Task EngineSettingsAreWrittenReadBackAndReset()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
+			var engine = GarvetroEngine.CreateVolatileEngine();
+			GarvetroEngineSettings Open() => new GarvetroEngineSettings(engine, null,
+				new GarvetroSettingsProvider(new XmlSettingsStore(Path.Combine(folder, GarvetroEngineSettings.FileName), IdentityType.Windows), GarvetroSettingsType.Engine));
+			try
+			{
+				var settings = Open();
+				settings.General.Initials = "TM";
+				settings.General.AllowCache = false;
+				await settings.SaveAsync();
+
+				var reread = Open();
+				await reread.LoadAsync();
+				Assert.Equal("TM", reread.General.Initials);
+				Assert.False(reread.General.AllowCache);
+
+				await reread.ResetAsync();
+				var reset = Open();
+				await reset.LoadAsync();
+				Assert.True(string.IsNullOrEmpty(reset.General.Initials));
+				Assert.True(reset.General.AllowCache);
+			}
+			finally
+			{
+				engine.Dispose();
+				try { Directory.Delete(folder, true); } catch (IOException) { }
+			}
 		}
 
 		[Fact]
@@ -96,11 +130,24 @@ namespace Garvetro.Tests.Engine
 				Assert.NotNull(engine.CitationStyleManager);
 				Assert.NotNull(engine.TransformerManager);
 				Assert.Throws<InvalidOperationException>(() => configuration.UserDataFolder = root);
+
+				// A new local project (no licence needed) holds a reference with its author and keyword.
+				var file = engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Test");
+				var project = await engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Test" });
+				Assert.Same(engine, project.Engine);
+				Assert.Contains(project, engine.Projects);
+				var reference = project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
+				reference.Authors.Add(new Person(project, "Mann"));
+				reference.Keywords.Add(new Keyword(project, "Novel"));
+				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
+				await project.SaveAsync();
+				Assert.False(project.IsDirty);
 				string deleted = null;
 				engine.CloudProjectDeleted += (s, key) => deleted = key;
 				GenericSignalRCallbackFactory.ExecuteCallbacks("ProjectDeleted", "project-1");
 				Assert.Equal("project-1", deleted);
 				engine.Dispose();
+				System.Data.SQLite.SQLiteConnection.ClearAllPools();
 
 				Directory.Delete(userData, true);
 				var lost = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop);
