@@ -10,15 +10,21 @@ using ZenlaNia.Garvetro.Citations.Rtf;
 
 namespace Garvetro.Tests.Citations
 {
+    [Collection(nameof(Engine.SQLiteAlone))]
     public class FormatPublicationTests : IDisposable
     {
         readonly string _folder = Path.Combine(Path.GetTempPath(), "citations-" + Guid.NewGuid().ToString("N"));
-        readonly Project _project = new Project();
+        readonly Project _project;
         readonly List<Reference> _references = new List<Reference>();
 
         public FormatPublicationTests()
         {
             Directory.CreateDirectory(_folder);
+            // The project of an engine, as the program has it (a reference's YearResolved reads the engine's settings).
+            var path = Path.Combine(_folder, "Test.ctv6");
+            ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Test" }, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
+            var engine = GarvetroEngine.CreateVolatileEngine();
+            _project = new Project(engine, new DesktopProjectConfiguration(engine, path));
             AddReference("Miller", "Apples and Pears", "2019", 1);
             AddReference("Smith", "Bananas", "2020", 2);
         }
@@ -36,6 +42,7 @@ namespace Garvetro.Tests.Citations
         public void Dispose()
         {
             _project.Dispose();
+            System.Data.SQLite.SQLiteConnection.ClearAllPools();
             Directory.Delete(_folder, true);
         }
 
