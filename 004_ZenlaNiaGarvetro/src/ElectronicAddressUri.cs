@@ -3,7 +3,6 @@ using System.IO;
 using Gibraltar.Agent;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.Shared.Exceptions;
 using ZenlaNia.Resources;
 
 namespace ZenlaNia.Garvetro

@@ -1,4 +1,3 @@
-using ZenlaNia.Garvetro.ProjectFiles;
 
 namespace ZenlaNia.Garvetro
 {
