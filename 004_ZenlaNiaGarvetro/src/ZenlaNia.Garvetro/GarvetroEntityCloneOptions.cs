@@ -6,6 +6,17 @@ namespace ZenlaNia.Garvetro
 		RetainOriginalId
 	}
 
+	/// <summary>What a copy of an entity does with its linked file or address (<see cref="GarvetroEntityCloneOptions.LinkedResourceCloneOption"/>).</summary>
+	public enum LinkedResourceCloneOption
+	{
+		/// <summary>The copy gets the same address; attached files are copied into the target project.</summary>
+		Clone,
+		/// <summary>The copy keeps the address but not the file (it is to be fetched again).</summary>
+		Zeroout,
+		/// <summary>The copy gets no address.</summary>
+		Skip
+	}
+
 	/// <summary>How entities are copied (into the same or another project).</summary>
 	public sealed class GarvetroEntityCloneOptions
 	{
@@ -30,5 +41,10 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The links of the copied entities are copied as well.</summary>
 		public bool ResolveEntityLinks { get; set; }
+
+		public LinkedResourceCloneOption LinkedResourceCloneOption { get; set; }
+
+		/// <summary>A copy of these options, to change without touching the original.</summary>
+		public GarvetroEntityCloneOptions Clone() => (GarvetroEntityCloneOptions)MemberwiseClone();
 	}
 }
