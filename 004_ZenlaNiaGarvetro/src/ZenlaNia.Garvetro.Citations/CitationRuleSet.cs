@@ -29,6 +29,25 @@ namespace ZenlaNia.Garvetro.Citations
 
     public class InTextCitationRuleSet : CitationRuleSet
     {
+        /// <summary>
+        /// Whether consecutive bibliography index numbers in one citation are grouped into a range (1, 2, 3 as 1–3).
+        /// </summary>
+        public bool GroupIndexInBibliography { get; set; }
+
+        /// <summary>
+        /// How many consecutive numbers at least make a range (2 or more).
+        /// </summary>
+        public int GroupIndexInBibliographyMinConsecutiveNumbers { get; set; } = 3;
+
+        /// <summary>
+        /// What stands between the first and the last number of a range.
+        /// </summary>
+        public string GroupIndexInBibliographySeparator { get; set; } = "–";
+
+        /// <summary>
+        /// Whether references cited only once are merged into one entry where several stand in one citation.
+        /// </summary>
+        public bool MergeNonrecurringReferencesInMultipleCitations { get; set; }
     }
 
     public class FootnoteRuleSet : CitationRuleSet

@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro.Shell;
 using ZenlaNia.Garvetro.Shell.StyleEditor;
+using ZenlaNia.Garvetro.Citations;
 using ZenlaNia.Garvetro.Styles;
 using FontStyle = ZenlaNia.Drawing.FontStyle;
 
@@ -55,6 +56,29 @@ namespace Garvetro.Tests.Dialogs
                 Assert.True(result.UseDifferentFormatForLastPerson);
                 dialog.Close();
             }
+        }
+
+        [Fact]
+        public void IndexInBibliographySettingsDialogWritesTheNumberGroupingIntoTheStyle()
+        {
+            var style = new CitationStyle();
+            using (var dialog = new IndexInBibliographySettingsDialog(null, style))
+            {
+                dialog.Shown += (s, e) =>
+                {
+                    ((CheckBox)dialog.Controls.Find("groupIndexInBibliographyCheckBox", true)[0]).Checked = true;
+                    dialog.Controls.Find("groupIndexInBibliographyMinConsecutiveNumbersEditor", true)[0].Text = "1";
+                    dialog.Controls.Find("groupIndexInBibliographySeparatorEditor", true)[0].Text = "-";
+                    ((Button)dialog.Controls.Find("okButton", true)[0]).PerformClick();
+                };
+
+                Assert.Equal(DialogResult.OK, dialog.ShowDialog());
+            }
+            // Fewer than two numbers make no range: the style keeps 2.
+            Assert.True(style.InTextCitationRuleSet.GroupIndexInBibliography);
+            Assert.Equal(2, style.InTextCitationRuleSet.GroupIndexInBibliographyMinConsecutiveNumbers);
+            Assert.Equal("-", style.InTextCitationRuleSet.GroupIndexInBibliographySeparator);
+            Assert.False(style.InTextCitationRuleSet.MergeNonrecurringReferencesInMultipleCitations);
         }
     }
 }
