@@ -21,6 +21,20 @@ namespace ZenlaNia.Garvetro.Shell
 			RefreshReferences();
 		}
 
+		/// <summary>The reference selected in the window's reference list; setting it selects and shows the reference.</summary>
+		public Reference ActiveReference
+		{
+			get => referenceListView.SelectedItems.Count == 0 ? null : referenceListView.SelectedItems[0].Tag as Reference;
+			set
+			{
+				foreach (ListViewItem item in referenceListView.Items)
+				{
+					item.Selected = item.Tag == value;
+					if (item.Selected) item.EnsureVisible();
+				}
+			}
+		}
+
 		/// <summary>Keeps the window's state in the Shell's settings.</summary>
 		public void SaveSettings()
 		{

@@ -1,0 +1,213 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinGrid;
+using Infragistics.Win.UltraWinGrid.ExcelExport;
+using Infragistics.Win.UltraWinStatusBar;
+using Infragistics.Win.UltraWinToolbars;
+using ZenlaNia.Controls;
+
+namespace ZenlaNia.Garvetro.Shell
+{
+	/// <summary>
+	/// The reference table: the project's references in a grid, one column a field (the designer's layout), sortable and
+	/// groupable, the selection counted in the status bar, exported to an Excel file. This half holds the form's fields, its
+	/// constructor, the grid's and status bar's handlers and its commands; the designer half is ReferenceGridForm.Designer.cs.
+	/// </summary>
+	public sealed partial class ReferenceGridForm : ProjectShellForm
+	{
+		IContainer components;
+		ToolbarsManager toolbarsManager;
+		Panel redrawPanel;
+		Panel ReferenceGridForm_Fill_Panel;
+		ZenlaNia.Controls.UltraGrid mainGrid;
+		BindingSource gridBindingSource;
+		UltraStatusBar statusBar;
+		UltraToolbarsDockArea _redrawPanel_Toolbars_Dock_Area_Left;
+		UltraToolbarsDockArea _redrawPanel_Toolbars_Dock_Area_Right;
+		UltraToolbarsDockArea _redrawPanel_Toolbars_Dock_Area_Bottom;
+		UltraToolbarsDockArea _redrawPanel_Toolbars_Dock_Area_Top;
+		UltraGridExcelExporter gridExcelExporter;
+
+		readonly ReferenceTableDisplayCollection _displayItems = new ReferenceTableDisplayCollection();
+
+		/// <summary>The columns' places and widths as the user left them, kept when the table is filled again.</summary>
+		readonly List<ColumnDescriptor> _columnLayout = new List<ColumnDescriptor>();
+
+		/// <summary>The column under the mouse when the context menu opened (for HideColumn).</summary>
+		UltraGridColumn _contextColumn;
+
+		public ReferenceGridForm(ProjectShell projectShell) : base(projectShell)
+		{
+			InitializeComponent();
+			gridBindingSource.DataSource = _displayItems;
+			mainGrid.DataSource = gridBindingSource;
+			mainGrid.SelectionChanged += (sender, e) => RefreshStatusBar();
+			LoadReferences();
+		}
+
+		/// <summary>The references of the selected rows, in the table's order.</summary>
+		public IList<Reference> SelectedReferences => mainGrid.SelectedRows.Cast<DataGridViewRow>().OrderBy(row => row.Index)
+			.Select(row => (row.DataBoundItem as ReferenceTableDisplayItem)?.Reference).Where(reference => reference != null).ToList();
+
+		void LoadReferences()
+		{
+			KeepColumnLayout();
+			_displayItems.Load(Project?.References);
+			foreach (var descriptor in _columnLayout)
+			{
+				var column = mainGrid.DisplayLayout.Bands[0].Columns.FirstOrDefault(item => item.Key == descriptor.Key);
+				if (column == null) continue;
+				column.Header.VisiblePosition = descriptor.VisiblePostion;
+				column.Width = descriptor.Width;
+			}
+			RefreshStatusBar();
+		}
+
+		void KeepColumnLayout()
+		{
+			if (mainGrid.DisplayLayout.Bands.Count == 0) return;
+			_columnLayout.Clear();
+			foreach (DataGridViewColumn column in mainGrid.Columns)
+				if (!string.IsNullOrEmpty(column.DataPropertyName))
+					_columnLayout.Add(new ColumnDescriptor(column.DataPropertyName, column.DisplayIndex, column.Width));
+		}
+
+		void RefreshStatusBar()
+		{
+			statusBar.Panels["NumberOfReferencesAll"].Text = $"{_displayItems.Count} references";
+			statusBar.Panels["NumberOfReferencesSelected"].Text = $"{mainGrid.SelectedRows.Count} selected";
+			statusBar.Panels["ClearFilter"].Visible = mainGrid.SelectedRows.Count > 0;
+		}
+
+		/// <summary>Writes the table's visible columns and rows to an Excel file.</summary>
+		internal void ExportToExcel(string fileName)
+		{
+			gridExcelExporter.Export(mainGrid, fileName);
+		}
+
+		void ExportToExcel()
+		{
+			using (var dialog = new SaveFileDialog { Filter = "Excel (*.xls)|*.xls", FileName = (Project?.Name ?? Text) + ".xls", OverwritePrompt = true })
+			{
+				if (dialog.ShowDialog(this) != DialogResult.OK) return;
+				ExportToExcel(dialog.FileName);
+			}
+		}
+
+		protected override void PerformCommand(string key, ToolBase tool, ListToolItem listToolItem, object tag)
+		{
+			switch (key)
+			{
+				case "ReferencesExportToExcel":
+					ExportToExcel();
+					return;
+
+				case "ViewRefresh":
+					LoadReferences();
+					return;
+
+				case "SelectAll":
+					mainGrid.SelectAll();
+					return;
+
+				case "Copy":
+					var references = SelectedReferences;
+					if (references.Count > 0) Clipboard.SetText(string.Join(System.Environment.NewLine, references.Select(reference => reference.ToString())));
+					return;
+
+				case "ViewGroupByBox":
+					mainGrid.DisplayLayout.GroupByBox.Hidden = !((StateButtonTool)tool).Checked;
+					return;
+
+				case "HideColumn":
+					if (_contextColumn != null) _contextColumn.Hidden = true;
+					return;
+
+				case "WindowList":
+					ProjectShell?.ActivateWindowListForm(this, listToolItem);
+					return;
+			}
+
+			// The column tools (ColumnTitle, ColumnShortTitle...) show or hide their column.
+			if (key.StartsWith("Column", StringComparison.Ordinal) && tool is StateButtonTool stateButton)
+			{
+				var column = mainGrid.DisplayLayout.Bands[0].Columns.FirstOrDefault(item => item.Key == key.Substring("Column".Length));
+				if (column != null)
+				{
+					column.Hidden = !stateButton.Checked;
+					return;
+				}
+			}
+			base.PerformCommand(key, tool, listToolItem, tag);
+		}
+
+		void mainGrid_InitializeLayout(object sender, InitializeLayoutEventArgs e)
+		{
+			// The column tools show which columns are visible.
+			foreach (var column in e.Layout.Bands[0].Columns)
+				if (toolbarsManager.Tools.FirstOrDefault(tool => tool.Key == "Column" + column.Key) is StateButtonTool stateButton)
+					stateButton.Checked = !column.Hidden;
+		}
+
+		void mainGrid_DoubleClickRow(object sender, DoubleClickRowEventArgs e)
+		{
+			// The reference opens in the project window.
+			if (!(e.Row?.ListObject is ReferenceTableDisplayItem item)) return;
+			var mainForm = ProjectShell?.PrimaryMainForm;
+			if (mainForm == null) return;
+			mainForm.ActiveReference = item.Reference;
+			Program.ActivateForm(mainForm);
+		}
+
+		void mainGrid_BeforeSortChange(object sender, BeforeSortChangeEventArgs e)
+		{
+			// Sorting many rows takes a while.
+			Cursor = Cursors.WaitCursor;
+		}
+
+		void mainGrid_AfterSortChange(object sender, BandEventArgs e)
+		{
+			Cursor = Cursors.Default;
+		}
+
+		void mainGrid_BeforeColPosChanged(object sender, BeforeColPosChangedEventArgs e)
+		{
+			KeepColumnLayout();
+		}
+
+		void mainGrid_MouseDown(object sender, MouseEventArgs e)
+		{
+			if (e.Button != MouseButtons.Right) return;
+			// A right click selects the row under the mouse, unless it is already one of the selection.
+			var hit = mainGrid.HitTest(e.X, e.Y);
+			_contextColumn = hit.ColumnIndex >= 0 ? mainGrid.DisplayLayout.Bands[0].Columns.FirstOrDefault(column => column.Key == mainGrid.Columns[hit.ColumnIndex].DataPropertyName) : null;
+			if (hit.RowIndex < 0 || mainGrid.Rows[hit.RowIndex].Selected) return;
+			mainGrid.ClearSelection();
+			mainGrid.Rows[hit.RowIndex].Selected = true;
+		}
+
+		void mainGrid_MouseUp(object sender, MouseEventArgs e)
+		{
+			if (e.Button != MouseButtons.Right) return;
+			toolbarsManager.ShowPopup(mainGrid.HitTest(e.X, e.Y).Type == DataGridViewHitTestType.ColumnHeader ? "ColumnsMenu" : "ContextMenu");
+		}
+
+		void statusBar_ButtonClick(object sender, PanelEventArgs e)
+		{
+			if (e.Panel.Key == "ClearFilter")
+			{
+				mainGrid.ClearSelection();
+				RefreshStatusBar();
+			}
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) components?.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+}
