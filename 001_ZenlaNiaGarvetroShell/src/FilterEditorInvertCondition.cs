@@ -1,7 +1,7 @@
 using System;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
-using ZenlaNia.Garvetro.Shell.Controls.InspectorCards;
+//using ZenlaNia.Garvetro.Shell.Controls.InspectorCards; (the filter editor: a namespace no part has; nothing of it is used here)
 using ZenlaNia.Controls;
 
 namespace ZenlaNia.Garvetro.Shell

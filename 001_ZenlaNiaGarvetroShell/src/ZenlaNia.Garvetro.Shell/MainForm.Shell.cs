@@ -11,7 +11,11 @@ namespace ZenlaNia.Garvetro.Shell
 		public MainForm()
 		{
 			InitializeComponent();
+			ReferenceEditorFilterSet.Filters.CollectionChanged += (sender, e) => RefreshReferences();
 		}
+
+		/// <summary>The filters of the window's reference list (e.g. the references cited in a publication).</summary>
+		public ReferenceFilterSet ReferenceEditorFilterSet { get; } = new ReferenceFilterSet();
 
 		/// <summary>Gives the window the shell of its project (after <see cref="ProjectShell.RegisterAsyncMainForm"/>, before it is shown).</summary>
 		public void SetProjectShell(ProjectShell projectShell)
@@ -47,14 +51,16 @@ namespace ZenlaNia.Garvetro.Shell
 			try
 			{
 				referenceListView.Items.Clear();
-				foreach (var reference in Project?.References ?? Enumerable.Empty<Reference>())
+				foreach (var reference in ReferenceEditorFilterSet.Apply(Project?.References ?? Enumerable.Empty<Reference>()))
 					referenceListView.Items.Add(new ListViewItem(reference.ToString()) { Tag = reference });
 			}
 			finally
 			{
 				referenceListView.EndUpdate();
 			}
-			statusBar.Panels["NumberOfReferencesAll"].Text = $"{referenceListView.Items.Count} references";
+			statusBar.Panels["NumberOfReferencesAll"].Text = ReferenceEditorFilterSet.HasFilter
+				? $"{referenceListView.Items.Count} of {Project?.References.Count ?? 0} references"
+				: $"{referenceListView.Items.Count} references";
 		}
 
 		protected override void PerformCommand(string key, ToolBase tool, ListToolItem listToolItem, object tag)
