@@ -20,6 +20,7 @@ namespace ZenlaNia.Garvetro.Shell
 		[XmlIgnore]
 		public string FilePath { get; private set; }
 
+		public GeneralSettings General { get; set; } = new GeneralSettings();
 		public MainFormSettings MainForm { get; set; } = new MainFormSettings();
 		public BackupSettings Backup { get; set; } = new BackupSettings();
 		public ElectronicLocationsSettings ElectronicLocations { get; set; } = new ElectronicLocationsSettings();
@@ -68,6 +69,15 @@ namespace ZenlaNia.Garvetro.Shell
 				Telemetry.TrackException(e, SeverityLevel.Warning);
 			}
 		}
+	}
+
+	public class GeneralSettings
+	{
+		/// <summary>The documents (and sets of documents) last formatted with the format publication form.</summary>
+		public Settings.MruFileCollection FormatPublicationMruFiles { get; set; } = new Settings.MruFileCollection();
+
+		/// <summary>The manuscripts last opened in the TeX publication form.</summary>
+		public Settings.MruFileCollection TeXPublicationMruFiles { get; set; } = new Settings.MruFileCollection();
 	}
 
 	public class MainFormSettings
