@@ -344,6 +344,8 @@ namespace ZenlaNia.Garvetro.Shell
                                 break;
 
                             default:
+                                // The picker hands the text over in its import file or a file mapping; the message says where
+                                message.Content = NativeMethods.ReadPipeContent(message);
                                 // Ensure that the Pick We typed in the content
                                 if (!string.IsNullOrEmpty(message.ReferenceProperty) && !message.Content.StartsWith(message.ReferenceProperty))
                                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -147,12 +148,58 @@ namespace Garvetro.Tests.Picker
             }
         }
 
-        [Fact]
-        public void PipeMessage_HasTheFixedWireSize()
+        static byte[] Wire(object message)
         {
-            var pipeData = typeof(TransformerData).Assembly.GetType("ZenlaNia.Garvetro.IEPicker.GarvetroBridge+GarvetroPickerPipeData");
-            Assert.Equal(3076, Marshal.SizeOf(pipeData));
-            Assert.True(Marshal.SizeOf(typeof(TransformerData)) <= 3076);
+            var buffer = Marshal.AllocHGlobal(Marshal.SizeOf(message));
+            try
+            {
+                Marshal.StructureToPtr(message, buffer, false);
+                var bytes = new byte[Marshal.SizeOf(message)];
+                Marshal.Copy(buffer, bytes, 0, bytes.Length);
+                return bytes;
+            }
+            finally { Marshal.FreeHGlobal(buffer); }
+        }
+
+        static object Read(byte[] bytes, Type type)
+        {
+            var buffer = Marshal.AllocHGlobal(bytes.Length);
+            try
+            {
+                Marshal.Copy(bytes, 0, buffer, bytes.Length);
+                return Marshal.PtrToStructure(buffer, type);
+            }
+            finally { Marshal.FreeHGlobal(buffer); }
+        }
+
+        // The picker's import as GarvetroBridge.SendData writes it where the browser may write files (its text in
+        // PickerImport.tmp, the path in Argument), read with the desktop's PickerBridge message; and the desktop's duplicate
+        // answer read back as the picker reads it.
+        [Fact]
+        public void PipeMessage_IsReadByTheDesktopsBridge_AndItsAnswerByThePicker()
+        {
+            var bridge = typeof(TransformerData).Assembly.GetType("ZenlaNia.Garvetro.IEPicker.GarvetroBridge");
+            var pickerType = bridge.GetNestedType("GarvetroPickerPipeData", BindingFlags.NonPublic);
+            var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p008-" + Guid.NewGuid().ToString("N"));
+            System.IO.Directory.CreateDirectory(folder);
+            var path = System.IO.Path.Combine(folder, "PickerImport.tmp");
+            var text = "ImportFormat: RIS\r\nTY  - BOOK\r\nTI  - Dün\r\nER  - \r\n";
+            System.IO.File.WriteAllText(path, text);
+            var message = Activator.CreateInstance(pickerType);
+            pickerType.GetField("ClientId").SetValue(message, PickerEngine.Identifier);
+            pickerType.GetField("Message").SetValue(message, Enum.Parse(bridge.GetNestedType("PickerActionType", BindingFlags.NonPublic), "Import").ToString());
+            pickerType.GetField("Argument").SetValue(message, path);
+
+            var bytes = Wire(message);
+            Assert.Equal(Marshal.SizeOf(typeof(ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData)), bytes.Length);
+            var received = (ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData)Read(bytes, typeof(ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData));
+            Assert.Equal("220120925", received.ClientId);
+            Assert.Equal(ZenlaNia.Garvetro.Shell.PickerActionType.Import, System.StringUtility.ParseEnum<ZenlaNia.Garvetro.Shell.PickerActionType>(received.Message));
+            Assert.Equal(text, ZenlaNia.Garvetro.Shell.NativeMethods.ReadPipeContent(received));
+
+            var answer = Read(Wire(new ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData { ClientId = string.Empty, Content = "1", Message = "DuplicateCheck" }), pickerType);
+            Assert.Equal("1", pickerType.GetField("Argument").GetValue(answer));
+            System.IO.Directory.Delete(folder, true);
         }
     }
 }

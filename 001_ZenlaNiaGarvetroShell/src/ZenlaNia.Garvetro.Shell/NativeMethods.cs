@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace ZenlaNia.Garvetro.Shell
 {
 	/// <summary>The Shell's calls into the operating system.</summary>
-	internal static class NativeMethods
+	internal static partial class NativeMethods
 	{
 		[DllImport("user32.dll", EntryPoint = "EnableWindow")]
 		[return: MarshalAs(UnmanagedType.Bool)]

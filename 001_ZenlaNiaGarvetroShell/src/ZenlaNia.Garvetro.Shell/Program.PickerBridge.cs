@@ -4,8 +4,17 @@ namespace ZenlaNia.Garvetro.Shell
 	// Garvetro.csproj).
 	public static partial class Program
 	{
-		static partial void InitializePickerBridge() => PickerBridge.InitializePipeServer();
+		// The communication window opens on the program's thread: the pickers look for it, and it carries out their requests.
+		static partial void InitializePickerBridge()
+		{
+			GarvetroCommunicationWindow.Open();
+			PickerBridge.InitializePipeServer();
+		}
 
-		static partial void ClosePickerBridge() => PickerBridge.ClosePipeServer();
+		static partial void ClosePickerBridge()
+		{
+			PickerBridge.ClosePipeServer();
+			GarvetroCommunicationWindow.CloseWindow();
+		}
 	}
 }

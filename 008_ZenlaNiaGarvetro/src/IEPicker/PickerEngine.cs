@@ -90,9 +90,11 @@ namespace ZenlaNia.Garvetro.IEPicker
             {
                 if (string.IsNullOrEmpty(_identifier))
                 {
-                    // Prefixes "4" to the version string; for version 5.3.12 this gives "4" +
-                    // "50312" = "4" + "50312" as "450312".
-                    _identifier = "4" + VersionString;
+                    // Prefixes "2" to the version string; for version 2012.9.25 this gives "2" +
+                    // "20120925" as "220120925". The desktop's pipe server (PickerBridge) takes a
+                    // client id that starts with "2" as this picker's and reads the version from
+                    // the eight digits after it.
+                    _identifier = "2" + VersionString;
                 }
                 return _identifier;
             }
@@ -162,7 +164,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                     // is set first, so a failure is never retried and _version stays null.
                     _version = new Version(((AssemblyInformationalVersionAttribute)Assembly.GetAssembly(typeof(PickerEngine)).GetCustomAttributes(typeof(AssemblyInformationalVersionAttribute), false)[0]).InformationalVersion);
                     // Refreshes the identifier whenever the version is first read.
-                    _identifier = "4" + VersionString;
+                    _identifier = "2" + VersionString;
                 }
                 return _version;
             }
