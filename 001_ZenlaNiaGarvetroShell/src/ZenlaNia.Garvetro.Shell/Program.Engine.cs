@@ -9,8 +9,7 @@ using ZenlaNia.Resources;
 
 namespace ZenlaNia.Garvetro.Shell
 {
-	// The program's part that needs the engine (004 GarvetroEngine): left out of the build until GarvetroEngine.cs,
-	// DesktopProjectConfiguration.cs and Project.Close build (see the Remove line in Garvetro.csproj).
+	// The program's part that needs the engine (004 GarvetroEngine).
 	public static partial class Program
 	{
 		/// <summary>The desktop engine: settings, projects, background tasks.</summary>

@@ -170,6 +170,9 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>Closes the project: it is disposed and so leaves the engine's project list.</summary>
+		public void Close() => Dispose();
+
 		public void Dispose()
 		{
 			if (_isDisposed) return;
