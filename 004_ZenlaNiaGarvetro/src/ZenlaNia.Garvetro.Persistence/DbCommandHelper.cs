@@ -7,6 +7,9 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// <summary>The SQL that reads the subsets of a project.</summary>
 	public static class DbCommandHelper
 	{
+		/// <summary>True for a value that a reader gives for an empty column (null or DBNull).</summary>
+		public static bool IsNull(object value) => value == null || value is DBNull;
+
 		/// <summary>The table that a subset reads.</summary>
 		public static string GetTableName(CloudProjectSubset subset)
 		{
