@@ -1,4 +1,5 @@
 using ZenlaNia.ApplicationInsights;
+using ZenlaNia.Garvetro.Metadata;
 using System;
 using System.Collections.Generic;
 using System.Linq;
