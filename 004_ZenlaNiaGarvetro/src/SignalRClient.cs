@@ -3,6 +3,7 @@ using Newtonsoft.Json;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Azure;
 using ZenlaNia.Garvetro.Licensing;
+using ZenlaNia.Garvetro.Shared.Connect.SignalR;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -11,6 +11,12 @@ namespace ZenlaNia.Garvetro
 		public string                      ProjectKey           { get; set; }
 		public Dictionary<string, string>  AdditionalParameters { get; set; }
 
+		// The further keys of a hub message's properties (SignalRClient reads them by these names).
+		public long                        Changeset            { get; set; }
+		public bool                        IsProjectSaveEnabled { get; set; }
+		public IEnumerable<CloudUserInfo>  ProjectUsers         { get; set; }
+		public ChatMessage                 ChatMessage          { get; set; }
+
 		public SignalRPayload() : this(null)
 		{
 		}
