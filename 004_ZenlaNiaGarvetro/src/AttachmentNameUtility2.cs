@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.Models;
+//using ZenlaNia.Garvetro.Models; (nothing of it is used here)
 using ZenlaNia.Garvetro.Settings;
-using ZenlaNia.Storage.DataTransferObjects;
+//using ZenlaNia.Storage.DataTransferObjects; (nothing of it is used here)
 
 namespace ZenlaNia.Garvetro
 {

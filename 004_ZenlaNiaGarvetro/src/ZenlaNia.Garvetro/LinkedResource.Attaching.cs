@@ -10,6 +10,17 @@ namespace ZenlaNia.Garvetro
 		[NonSerialized]
 		BackgroundTask _attachingTask;
 
+		/// <summary>The stored attributes of the file: its file name (a cloud attachment's blob keeps it as its content disposition).</summary>
+		public LinkedResourceProperties Properties { get; } = new LinkedResourceProperties();
+
+		/// <summary>Reads a cloud attachment's attributes from its blob (<see cref="Properties"/>).</summary>
+		public void FetchAttributes()
+		{
+			if (LinkedResourceType != LinkedResourceType.AttachmentRemote) return;
+			var blobProperties = new global::Azure.Storage.Blobs.Specialized.BlockBlobClient(Resolve(true)).GetProperties().Value;
+			Properties.FileName = LinkedResourceUtility.FileNameFromContentDisposition(blobProperties.ContentDisposition);
+		}
+
 		/// <summary>The entity that holds this address; its project decides the attachments folder.</summary>
 		internal IHasLinkedResourceInternal ParentInternal { get; set; }
 
@@ -58,5 +69,11 @@ namespace ZenlaNia.Garvetro
 			LinkedResourceStatus = LinkedResourceStatus.None;
 			GetAttachingTask();
 		}
+	}
+
+	/// <summary>The stored attributes of a linked file (<see cref="LinkedResource.Properties"/>).</summary>
+	public sealed class LinkedResourceProperties
+	{
+		public string FileName { get; set; }
 	}
 }
