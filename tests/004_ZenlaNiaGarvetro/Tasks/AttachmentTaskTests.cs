@@ -1,0 +1,182 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro;
+
+namespace Garvetro.Tests.Tasks
+{
+	/// <summary>A desktop engine started from a temp folder with a new local project in it, as the program opens one.</summary>
+	sealed class TempProject : IDisposable
+	{
+		readonly string _config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+
+		public string Root { get; } = Path.Combine(Path.GetTempPath(), "tasks-" + Guid.NewGuid().ToString("N"));
+		public GarvetroEngine Engine { get; private set; }
+		public Project Project { get; private set; }
+
+		public static async Task<TempProject> CreateAsync()
+		{
+			var temp = new TempProject();
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(temp.Root, "config"));
+			var configuration = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, Path.Combine(temp.Root, "data"), null);
+			temp.Engine = await GarvetroEngine.CreateDesktopEngineAsync(configuration, CancellationToken.None);
+			var file = temp.Engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Test");
+			temp.Project = await temp.Engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Test" });
+			return temp;
+		}
+
+		public string WriteFile(string name, string text)
+		{
+			var path = Path.Combine(Root, "outside", name);
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.WriteAllText(path, text);
+			return path;
+		}
+
+		public void Dispose()
+		{
+			Engine?.Dispose();
+			System.Data.SQLite.SQLiteConnection.ClearAllPools();
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
+			try { Directory.Delete(Root, true); } catch (IOException) { }
+		}
+	}
+
+	[Collection(nameof(Engine.SQLiteAlone))]
+	public class AttachmentTaskTests
+	{
+		[Fact]
+		public async Task LinkedFileIsCopiedIntoTheAttachmentsFolderAndMovedWithIt()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var project = temp.Project;
+				var source = temp.WriteFile("paper.pdf", "%PDF paper");
+				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
+				var location = reference.Locations.Add(LocationType.ElectronicAddress, source, null);
+
+				var copy = location.Address.GetAttachingTask();
+				Assert.IsType<CopyOrMoveFileAttachmentTask>(copy);
+				await copy.AwaitBackgroundTask();
+
+				Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
+				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+				var attached = Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), location.Address.OriginalString);
+				Assert.Equal("%PDF paper", File.ReadAllText(attached));
+				Assert.True(File.Exists(source));
+				Assert.Equal(100, copy.LastProgress.Percentage);
+				Assert.Null(location.Address.GetAttachingTask());
+
+				// A new attachments folder: the attached file is moved there (as the program moves it).
+				var newFolder = Path.Combine(temp.Root, "new attachments");
+				await project.Addresses.ChangeAttachmentsFolderPath(newFolder);
+				Assert.Equal("%PDF paper", File.ReadAllText(Path.Combine(newFolder, location.Address.OriginalString)));
+				Assert.False(File.Exists(attached));
+				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+			}
+		}
+
+		[Fact]
+		public async Task DeletedAttachmentGoesToTheProjectsRecycleBinUnderAUniqueName()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var recycleBin = temp.Project.Addresses.GetFolderPath(GarvetroFolder.RecycleBin);
+				foreach (var text in new[] { "first", "second" })
+				{
+					var file = temp.WriteFile("old.pdf", text);
+					var task = new MoveFileToRecycleBinTask(temp.Project, file);
+					task.Start();
+					await task.AwaitBackgroundTask();
+					Assert.False(File.Exists(file));
+				}
+
+				var recycled = Directory.GetFiles(recycleBin).Select(File.ReadAllText).OrderBy(t => t);
+				Assert.Equal(new[] { "first", "second" }, recycled);
+			}
+		}
+
+		/// <summary>A blob store on 127.0.0.1 that serves one blob, as Azure blob storage answers HEAD and GET.</summary>
+		static HttpListener ServeBlob(string blobPath, byte[] content, string contentDisposition, out string baseUri)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			baseUri = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+			probe.Stop();
+			var listener = new HttpListener();
+			listener.Prefixes.Add(baseUri);
+			listener.Start();
+			Task.Run(async () =>
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext context;
+					try { context = await listener.GetContextAsync(); } catch (Exception) { return; }
+					var response = context.Response;
+					if (context.Request.Url.AbsolutePath != blobPath)
+						response.StatusCode = 404;
+					else
+					{
+						response.Headers["x-ms-blob-type"] = "BlockBlob";
+						response.Headers["ETag"] = "\"0x1\"";
+						response.Headers["Last-Modified"] = DateTime.UtcNow.ToString("R");
+						response.Headers["Content-Disposition"] = contentDisposition;
+						response.ContentType = "application/pdf";
+						response.ContentLength64 = content.Length;
+						if (context.Request.HttpMethod == "GET")
+							response.OutputStream.Write(content, 0, content.Length);
+					}
+					response.Close();
+				}
+			});
+			return listener;
+		}
+
+		[Fact]
+		public async Task RemoteAttachmentIsDownloadedUnderItsContentDispositionNameAndAMissingOneFaultsTheTask()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var listener = ServeBlob("/account/files/blob-1", Encoding.ASCII.GetBytes("%PDF remote"), "attachment; filename=\"remote paper.pdf\"", out var baseUri);
+				try
+				{
+					var project = temp.Project;
+					// No author or title to name the file after (AttachmentNaming.Auto): it keeps the blob's name.
+					var reference = project.References.Add(new Reference(project));
+					var location = reference.Locations.Add(LocationType.ElectronicAddress, baseUri + "account/files/blob-1", null);
+
+					var download = new DownloadRemoteAttachmentTask(location.Address);
+					download.Start();
+					await download.AwaitBackgroundTask();
+
+					Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
+					Assert.Equal("remote paper.pdf", location.Address.OriginalString);
+					Assert.Equal("%PDF remote", File.ReadAllText(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), "remote paper.pdf")));
+
+					// A blob that is not there: the task faults, reports its error and stays listed for the project.
+					var missing = reference.Locations.Add(LocationType.ElectronicAddress, baseUri + "account/files/gone", null);
+					var failing = new DownloadRemoteAttachmentTask(missing.Address);
+					failing.Start();
+					await Assert.ThrowsAnyAsync<Exception>(() => failing.AwaitBackgroundTask());
+
+					Assert.Equal(LinkedResourceStatus.GenericError, missing.Address.LinkedResourceStatus);
+					Assert.Equal(LinkedResourceType.RemoteUri, missing.Address.LinkedResourceType);
+					Assert.Equal(BackgroundTaskErrorInfo.BackgroundTaskErrorCode.UnknownError, failing.ErrorInfo.ErrorCode);
+					Assert.Equal(ProjectCloseBehaviorWhenFaulted.Warning, failing.ProjectCloseBehaviorWhenFaulted);
+					Assert.Same(failing, GarvetroEngine.BackgroundTasks.GetByProject(project, out var running, out var faulted).Single());
+					Assert.True(faulted && !running);
+				}
+				finally
+				{
+					listener.Close();
+				}
+			}
+		}
+	}
+}
