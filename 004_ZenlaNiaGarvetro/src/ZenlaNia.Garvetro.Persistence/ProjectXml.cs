@@ -72,7 +72,7 @@ namespace ZenlaNia.Garvetro.Persistence
 		internal static IEnumerable<ITableFieldDescriptor> GetColumns(EntityTable entityTable)
 		{
 			var descriptor = typeof(TableDescriptor).GetFields(BindingFlags.Public | BindingFlags.Static).Select(field => field.GetValue(null)).OfType<TableDescriptor>()
-				.First(candidate => string.Equals(candidate.TableName, entityTable.TableName, StringComparison.OrdinalIgnoreCase));
+				.First(candidate => string.Equals(candidate.TableName.ToString(), entityTable.TableName, StringComparison.OrdinalIgnoreCase));
 			var fields = descriptor.GetTableFieldDescriptors(true).ToList();
 			var writable = new HashSet<string>(entityTable.GetWritableColumns(fields.Select(field => field.FieldName)));
 			return fields.Where(field => writable.Contains(field.FieldName));
