@@ -238,7 +238,7 @@ namespace ZenlaNia.Garvetro.Shell
                                 var transformerCount = (actionType == PickerActionType.GetTransformerCount) ? Program.Engine.Settings.DataExchange.OnlineTransformerFavorites.Count : Program.Engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Count;
 
                                 // Add +1 for WorldCat Transformer for ISBN Transformer // which is currently not favorite but always returned by GetISBNTransformer()
-                                if( actionType == PickerActionType.GetISBNTransformerCount && ! Program.Engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Contains( FileImportSupport.WorldCatTransformerId ) )
+                                if( actionType == PickerActionType.GetISBNTransformerCount && ! Program.Engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Exists( favorite => favorite.Id == FileImportSupport.WorldCatTransformerId ) )
                                 {
                                     ++transformerCount;
                                 }
@@ -286,7 +286,7 @@ namespace ZenlaNia.Garvetro.Shell
                                 }
                                 else
                                 {
-                                    transformer = Program.Engine.TransformerManager.GetTransformer(transformerIdCollection[index]);
+                                    transformer = Program.Engine.TransformerManager.GetTransformer(transformerIdCollection[index].Id);
                                 }
 
                                 if (transformer == null) return;
@@ -300,7 +300,7 @@ namespace ZenlaNia.Garvetro.Shell
 
                                     transformerMessageTemp.DisplayName = credential.DisplayName;
 
-                                    credential.ApplyCredentials(ref transformerMessageTemp.Username, ref transformerMessageTemp.Password, ref transformerMessageTemp.Group);
+                                    credential.ApplyCredentials(username: out transformerMessageTemp.Username, password: out transformerMessageTemp.Password, group: out transformerMessageTemp.Group);
 
                                     if (string.IsNullOrEmpty(transformerMessageTemp.Username) && string.IsNullOrEmpty(transformerMessageTemp.Password))
                                         requestCredentials = false;

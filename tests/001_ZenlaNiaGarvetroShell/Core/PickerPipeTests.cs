@@ -1,0 +1,82 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Shell;
+using PipeData = ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData;
+
+namespace Garvetro.Tests.Shell
+{
+	// S18: the pipe server's reader takes the browser picker's requests. The pipe instance is played by a file that holds the
+	// request; the server's answer follows it there.
+	[Collection("WinForms")]
+	public class PickerPipeTests
+	{
+		static PipeData Answer(string folder, PipeData request)
+		{
+			var size = Marshal.SizeOf(typeof(PipeData));
+			var buffer = Marshal.AllocHGlobal(size);
+			var bytes = new byte[size];
+			Marshal.StructureToPtr(request, buffer, false);
+			Marshal.Copy(buffer, bytes, 0, size);
+			var pipe = Path.Combine(folder, Guid.NewGuid().ToString("N"));
+			File.WriteAllBytes(pipe, bytes);
+			var stream = new FileStream(pipe, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
+			GC.SuppressFinalize(stream);
+			typeof(PickerBridge).GetMethod("ReadPipeData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new NativeMethods.PipeClient { handle = stream.SafeFileHandle } });
+
+			bytes = File.ReadAllBytes(pipe);
+			Marshal.Copy(bytes, size, buffer, Math.Min(size, bytes.Length - size));
+			var answer = bytes.Length > size ? (PipeData)Marshal.PtrToStructure(buffer, typeof(PipeData)) : default(PipeData);
+			Marshal.FreeHGlobal(buffer);
+			return answer;
+		}
+
+		[Fact]
+		public void PickersRisImportLandsInTheOpenProjectAndTheDuplicateCheckFindsIt()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s18-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
+			var engine = GarvetroEngine.CreateVolatileEngine();
+			typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, engine);
+			var transformer = Garvetro.Tests.DataExchange.FetcherTests.LoadTransformer(
+				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^[A-Z][A-Z0-9]  - </RecordTagLayout><RecordDelimiter>^ER  - .*$</RecordDelimiter></RecordLayout>" +
+				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping referenceType=\"Book\">" +
+				"<Field type=\"Title\" tag=\"TI  - \"/><Field type=\"Author\" tag=\"AU  - \"/><Field type=\"Doi\" tag=\"DO  - \"/></FieldMapping></FieldMappingTable></Mapping><FileImportSettings/>");
+			transformer.Name = "RIS";
+			engine.TransformerManager = new ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager(engine);
+			engine.TransformerManager.Add(transformer);
+			var project = new Project { Name = "Picked" };
+			var shell = Program.CreateShell(project, false);
+			GarvetroCommunicationWindow.Open();
+			try
+			{
+				// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
+				var importFile = Path.Combine(folder, "PickerImport.tmp");
+				File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - BOOK\r\nAU  - Herbert, Frank\r\nTI  - Dune\r\nDO  - 10.1000/dune\r\nER  - \r\n");
+				Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile });
+
+				var reference = Assert.Single(project.References);
+				Assert.Equal("Dune", reference.Title);
+				Assert.Equal("Herbert", reference.Authors.Single().LastName);
+				Assert.Equal("1", Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "10.1000/DUNE" }).Content);
+				Assert.Equal("0", Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "978-0-441-17271-9" }).Content);
+
+				// A request the bridge does not know is refused: nothing is answered or imported.
+				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "FormatDisk", Content = importFile }).Content);
+				Assert.Single(project.References);
+			}
+			finally
+			{
+				GarvetroCommunicationWindow.CloseWindow();
+				shell.Close();
+				typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, null);
+				engine.Dispose();
+			}
+		}
+	}
+}
