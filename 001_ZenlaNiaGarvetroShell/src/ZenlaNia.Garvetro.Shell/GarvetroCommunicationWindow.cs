@@ -1,4 +1,6 @@
 using System;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -49,7 +51,8 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>
 		/// A picker's request with its text: Import (a first line "ImportFormat: html" for a web page, "xml" for the picker's
 		/// reference records, else the name of the transformer that reads the rest, e.g. RIS) or AddReferenceTitleData (a
-		/// first line naming the field: Abstract, TableOfContents, Keywords, QuotationText).
+		/// first line naming the field: Abstract, TableOfContents, Keywords, QuotationText, or for an image in base64
+		/// QuotationImage, CoverFilePath) into the reference that the picker made last.
 		/// </summary>
 		internal static void PerformMessage(PickerActionType action, string content, IntPtr clientId)
 		{
@@ -135,6 +138,16 @@ namespace ZenlaNia.Garvetro.Shell
 			return last ?? throw new InvalidDataException("The picker's records hold no reference.");
 		}
 
+		/// <summary>The picker's image (base64) as a JPEG file in the folder, named after its entity; its file name.</summary>
+		static string SaveImage(string folder, string name, string base64)
+		{
+			Directory.CreateDirectory(folder);
+			var fileName = name + ".jpg";
+			using (var image = Image.FromStream(new MemoryStream(Convert.FromBase64String(base64))))
+				image.Save(Path.Combine(folder, fileName), ImageFormat.Jpeg);
+			return fileName;
+		}
+
 		static void AddTitleData(Reference reference, string field, string text)
 		{
 			switch (field)
@@ -151,6 +164,14 @@ namespace ZenlaNia.Garvetro.Shell
 					break;
 				case "QuotationText":
 					reference.Quotations.Add(new KnowledgeItem(reference, QuotationType.DirectQuotation) { Text = text });
+					break;
+				case "QuotationImage":
+					var quotation = new KnowledgeItem(reference, QuotationType.DirectQuotation) { KnowledgeItemType = KnowledgeItemType.File };
+					quotation.Address = SaveImage(reference.Project.Addresses.GetFolderPath(GarvetroFolder.Attachments), quotation.Id.ToString(), text);
+					reference.Quotations.Add(quotation);
+					break;
+				case "CoverFilePath":
+					reference.CoverPath = SaveImage(reference.Project.Addresses.GetFolderPath(GarvetroFolder.Covers), reference.Id.ToString(), text);
 					break;
 				default:
 					throw new NotSupportedException("The picker's field " + field + " is not known.");
