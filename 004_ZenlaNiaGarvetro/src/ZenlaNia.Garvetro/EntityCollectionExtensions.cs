@@ -33,6 +33,12 @@ namespace ZenlaNia.Garvetro
 			return persons.Add(new Person(persons.Project) { LastName = name });
 		}
 
+		/// <summary>Adds a keyword of the name (the project's one, if it has a keyword of that name).</summary>
+		public static Keyword Add(this ParentedKeyedGarvetroEntityCollection<Keyword, Reference> keywords, string name)
+		{
+			return keywords.Add(new Keyword(keywords.Project, name));
+		}
+
 		/// <summary>The first category of the name (ignoring case); null if there is none.</summary>
 		public static Category FindName(this IEnumerable<Category> categories, string name)
 		{

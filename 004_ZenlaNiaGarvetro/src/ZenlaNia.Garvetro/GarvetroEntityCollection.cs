@@ -234,6 +234,8 @@ namespace ZenlaNia.Garvetro
 
 		public T FindKey(string key) => this.FirstOrDefault(item => string.Equals(item.Key, key, StringComparison.OrdinalIgnoreCase));
 
+		public bool ContainsKey(string key) => FindKey(key) != null;
+
 		/// <summary>Adds the entity and returns the one in the list: a new entity whose key the project knows is replaced by the project's one.</summary>
 		public override T Add(T item)
 		{
