@@ -39,3 +39,17 @@ namespace ZenlaNia.Garvetro.BackOffice
 		public bool EmbeddedPdf { get; set; }
 	}
 }
+
+namespace ZenlaNia.Garvetro.BackOffice
+{
+	/// <summary>
+	/// The full-text lookup's rules: the providers whose addresses lead to a PDF (and how), and the
+	/// blacklist of addresses that are never taken as full text.
+	/// </summary>
+	public class LookupFullTextInfo
+	{
+		public System.Collections.Generic.List<FulltextProviderBlacklistInfo> Providers { get; set; } = new System.Collections.Generic.List<FulltextProviderBlacklistInfo>();
+
+		public System.Collections.Generic.List<FulltextProviderBlacklistInfo> Blacklist { get; set; } = new System.Collections.Generic.List<FulltextProviderBlacklistInfo>();
+	}
+}
