@@ -1,5 +1,5 @@
 using System.IO.Compression;
-using ZenlaNia.Garvetro.ProjectFiles;
+// using ZenlaNia.Garvetro.ProjectFiles; (a namespace that nothing defines; nothing of it is used here)
 using System.Runtime.CompilerServices;
 
 namespace ZenlaNia.Garvetro.Settings

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Resources;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Isam.Esent.Collections.Generic;
 
 namespace ZenlaNia.Garvetro.Settings
@@ -49,11 +51,13 @@ namespace ZenlaNia.Garvetro.Settings
 			get { return SettingsStoreType.Esent; }
 		}
 
+		public override Uri Uri => _uri;
+
 		#endregion
 
 		#region Methods
 
-		internal override Dictionary<string, string> Read(IEnumerable<GarvetroSettingsProperty> collection)
+		internal override Dictionary<string, string> Read(IEnumerable<GarvetroSettingsProperty> collection, CancellationToken cancellationToken)
 		{
 			var result = new Dictionary<string, string>();
 			// The dictionary is opened and disposed on every call, so no handle to the database
@@ -80,7 +84,7 @@ namespace ZenlaNia.Garvetro.Settings
 			return result;
 		}
 
-		internal override int Write(IEnumerable<GarvetroSettingsPropertyValue> collection)
+		internal override int Write(IEnumerable<GarvetroSettingsPropertyValue> collection, CancellationToken cancellationToken)
 		{
 			int result = 0;
 			using (var dictionary = new PersistentDictionary<string, string>(_uri.LocalPath))
@@ -114,6 +118,16 @@ namespace ZenlaNia.Garvetro.Settings
 				}
 			}
 			return result;
+		}
+
+		internal override Task<Dictionary<string, string>> ReadAsync(IEnumerable<GarvetroSettingsProperty> collection, CancellationToken cancellationToken)
+		{
+			return Task.FromResult(Read(collection, cancellationToken));
+		}
+
+		internal override Task<int> WriteAsync(IEnumerable<GarvetroSettingsPropertyValue> collection, CancellationToken cancellationToken)
+		{
+			return Task.FromResult(Write(collection, cancellationToken));
 		}
 
 		#endregion

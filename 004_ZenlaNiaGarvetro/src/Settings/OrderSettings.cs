@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Xml;
-using ZenlaNia.Garvetro.ProjectFiles;
+// using ZenlaNia.Garvetro.ProjectFiles; (a namespace that nothing defines; nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Settings
 {
