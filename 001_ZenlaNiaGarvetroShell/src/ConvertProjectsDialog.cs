@@ -162,6 +162,9 @@ namespace ZenlaNia.Garvetro.Shell
             legacyProjectsFiles.AddRange(System.IO.Path2.GetFilesSafe(directoryInfo, "*.ctt3", SearchOption.AllDirectories));
             legacyProjectsFiles.AddRange(System.IO.Path2.GetFilesSafe(directoryInfo, "*.ctv4", SearchOption.AllDirectories));
             legacyProjectsFiles.AddRange(System.IO.Path2.GetFilesSafe(directoryInfo, "*.ctt4", SearchOption.AllDirectories));
+            // The dialog stays open with what happened when nothing was converted (see RunWorkerCompleted).
+            if (legacyProjectsFiles.Count == 0)
+                e.Result = string.Format("No projects of earlier versions were found in {0}.", directoryInfo.FullName);
             foreach (FileInfo fileInfo in legacyProjectsFiles.Distinct().ToList())
             {
                 DesktopProjectConfiguration projectConfiguration = new DesktopProjectConfiguration(Program.Engine, fileInfo.FullName);
@@ -201,6 +204,7 @@ namespace ZenlaNia.Garvetro.Shell
                         catch (Exception ex)
                         {
                             Log.Error(ex, string.Empty, ex.Message, null);
+                            e.Result = string.Format("{0}{1}: {2}\r\n", e.Result, fileInfo.Name, ex.Message);
                             try
                             {
                                 string directoryName = Path.GetDirectoryName(fileName);
@@ -220,6 +224,12 @@ namespace ZenlaNia.Garvetro.Shell
         }
         internal void localBackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            var report = e.Error?.Message ?? e.Result as string;
+            if (report != null)
+            {
+                infoLabel.Text = report;
+                return;
+            }
             this.Close();
         }
         private void localBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)

@@ -1,6 +1,8 @@
 using ZenlaNia.Garvetro;
 using ZenlaNia.Resources;
 using System;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace ZenlaNia.Garvetro
 {
@@ -30,6 +32,16 @@ namespace ZenlaNia.Garvetro
 		public int PerSeatCount { get; set; }
 
 		public Version Version { get; internal set; }
+
+		/// <summary>
+		/// The server's licence, compiled from its licence rows and confirmed by the licence service. No licence service is
+		/// reachable here (see <see cref="Licensing.LicenseManager"/>), so no licence is confirmed: the request is refused.
+		/// </summary>
+		public static Task<DbServerLicense> GetCompiledLicenseAsync(string connectionString, CancellationToken cancellationToken)
+		{
+			cancellationToken.ThrowIfCancellationRequested();
+			return Task.FromException<DbServerLicense>(new UnauthorizedAccessException("The DB server's licence could not be confirmed: the licence service cannot be reached."));
+		}
 
 		public override string ToString()
 		{

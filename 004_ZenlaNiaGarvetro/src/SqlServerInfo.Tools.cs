@@ -175,7 +175,7 @@ namespace ZenlaNia.Garvetro
         /// Async counterpart of GetProjectProxies that collects everything into a list before
         /// returning, so the connection is closed when the task completes.
         /// </summary>
-        public static async Task<List<DbServerProjectProxy>> GetProjectProxiesAsync(string connectionString, CancellationToken cancellationToken)
+        public static async Task<List<DbServerProjectProxy>> GetProjectProxiesAsync(string connectionString, CancellationToken cancellationToken = default)
         {
             var result = new List<DbServerProjectProxy>();
 

@@ -49,6 +49,8 @@ namespace ZenlaNia.Garvetro.Shell
 
 		public static Task RunTask(Form owner, Func<Task> func, string text = null) => Run(owner, text, (progress, cancellationToken) => ToObjectTask(func()));
 
+		public static Task RunTask(Form owner, Func<CancellationToken, Task> func, string text = null) => Run(owner, text, (progress, cancellationToken) => ToObjectTask(func(cancellationToken)));
+
 		public static Task<T> RunTask<T>(Form owner, Func<Task<T>> func, string text = null) => Run(owner, text, (progress, cancellationToken) => func());
 
 		public static Task RunTask(Form owner, Func<IProgress<PercentageAndTextProgressInfo>, CancellationToken, Task> func, string text = null) =>

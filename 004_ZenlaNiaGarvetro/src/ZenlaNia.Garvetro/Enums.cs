@@ -10,7 +10,11 @@ namespace ZenlaNia.Garvetro
 		DesktopCloud = 3,
 		WordAddIn = 4,
 		DesktopCloudLocal = 5,
-		DesktopCloudRemote = 6
+		DesktopCloudRemote = 6,
+		// The names the Shell's dialogs use for the same kinds (a local file, a DB-server project).
+		Sqlite = DesktopSQLite,
+		SqlServer = DesktopSqlServer,
+		DbServer = DesktopSqlServer
 	}
 
 	public enum KnowledgeItemType

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Data.SQLite;
 using System.IO;
 using System.Threading;
@@ -149,6 +150,23 @@ namespace ZenlaNia.Garvetro
 
 			Success = true;
 			EvaluatePermission();
+		}
+
+		/// <summary>
+		/// Converts this project of an earlier version into a new project file at <paramref name="filePath"/> (in the folder that
+		/// ProjectCollection.CreateProjectFolders made for it), reporting progress to <paramref name="worker"/>. A Garvetro 3
+		/// project goes through C3ToC5Converter (attachments and covers copied, their paths rewritten in a copy of the database).
+		/// A Garvetro 2 project (Access) needs Windows' Jet and AccessToSQLiteConverter, which is not in this build; no other
+		/// version has a converter here: those are refused.
+		/// </summary>
+		public void ConvertToCurrentVersion(GarvetroEngine engine, string filePath, BackgroundWorker worker)
+		{
+			if (NeedsConversionFromC3ToC5)
+			{
+				Persistence.C3ToC5Converter.ConvertToC5(DesktopProjectConfiguration, filePath, worker);
+				return;
+			}
+			throw new NotSupportedException($"{FilePath}: a project of version {Version?.ToString() ?? "unknown"} cannot be converted here.");
 		}
 
 		/// <summary>A file that is read-only, or in a folder that cannot be written, is opened for reading.</summary>
