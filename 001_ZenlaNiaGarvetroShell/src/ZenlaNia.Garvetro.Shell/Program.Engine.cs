@@ -81,13 +81,6 @@ namespace ZenlaNia.Garvetro.Shell
 		}
 	}
 
-	partial class ProjectShell
-	{
-		partial void CloseProjectInEngine(ref bool closed)
-		{
-			if (Program.Engine == null || _project.IsDisposed) return;
-			_project.Close();
-			closed = true;
-		}
-	}
+	// ProjectShell.CloseProjectInEngine stays unimplemented until Project.Close (004, Project.*.cs) is written: the shell then
+	// disposes the project, and the engine's project list lets it go (ProjectCollection.Project_Disposed).
 }

@@ -268,7 +268,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 		#region Engine and picker bridge (their own files, as their parts build)
 
-		static string StartEngine()
+		internal static string StartEngine()
 		{
 			string error = null;
 			CreateEngine(ref error);
@@ -277,7 +277,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 		static partial void CreateEngine(ref string error);
 
-		static void StopEngine() => DisposeEngine();
+		internal static void StopEngine() => DisposeEngine();
 
 		static partial void DisposeEngine();
 

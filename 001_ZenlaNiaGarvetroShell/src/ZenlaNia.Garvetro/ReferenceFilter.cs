@@ -35,7 +35,7 @@ namespace ZenlaNia.Garvetro
 	/// <summary>The filters of the project window's reference list: a reference is listed when every filter lets it through.</summary>
 	public class ReferenceFilterSet
 	{
-		public Collections.NotificationCollection<ReferenceFilter> Filters { get; } = new Collections.NotificationCollection<ReferenceFilter>();
+		public ZenlaNia.Collections.NotificationCollection<ReferenceFilter> Filters { get; } = new ZenlaNia.Collections.NotificationCollection<ReferenceFilter>();
 
 		public bool HasFilter => Filters.Count > 0;
 
