@@ -75,7 +75,7 @@ namespace ZenlaNia.Garvetro.Shell
             return dbServerProjectProxyControl;
           };
 
-          var projectProxies = await SqlServerInfo.GetProjectProxiesAsync(Program.Engine.SqlServerInfo.ConnectionString);
+          var projectProxies = await SqlServerInfo.GetProjectProxiesAsync(Program.Engine.SqlServerInfo.ConnectionString, System.Threading.CancellationToken.None);
           // ToList runs createControl once per proxy right away, so each control is added to the
           // panel exactly once, not again on every enumeration.
           _projectControls = projectProxies.Select(p => createControl(p)).ToList();
