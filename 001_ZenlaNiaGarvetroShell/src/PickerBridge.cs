@@ -354,6 +354,8 @@ namespace ZenlaNia.Garvetro.Shell
                                 
                                 // Picker
                                 GarvetroCommunicationWindow.PerformMessage(actionType, message.Content, new System.IntPtr(Convert.ToInt32(message.ClientId)));
+                                // The picker waits for the answer: "1" when the request was carried out
+                                NativeMethods.WritePipeData(pipeClient.stream, new NativeMethods.GarvetroPickerPipeData { ClientId = string.Empty, Content = "1", Message = message.Message });
                                 break;
                         }
                     }

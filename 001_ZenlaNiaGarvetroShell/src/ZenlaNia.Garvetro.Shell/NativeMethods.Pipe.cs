@@ -101,6 +101,28 @@ namespace ZenlaNia.Garvetro.Shell
 			return File.ReadAllText(message.Content);
 		}
 
+		/// <summary>
+		/// Answers a picker with one message; the picker reads it as its message or, where it waits for success, by its first
+		/// field ("1" is true).
+		/// </summary>
+		internal static void WritePipeData(Stream stream, GarvetroPickerPipeData answer)
+		{
+			var size = Marshal.SizeOf(typeof(GarvetroPickerPipeData));
+			var buffer = Marshal.AllocHGlobal(size);
+			try
+			{
+				Marshal.StructureToPtr(answer, buffer, false);
+				var bytes = new byte[size];
+				Marshal.Copy(buffer, bytes, 0, size);
+				stream.Write(bytes, 0, size);
+				stream.Flush();
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(buffer);
+			}
+		}
+
 		[StructLayout(LayoutKind.Sequential)]
 		internal struct SECURITY_ATTRIBUTES
 		{

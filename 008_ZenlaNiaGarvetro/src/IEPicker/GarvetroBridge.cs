@@ -286,8 +286,8 @@ namespace ZenlaNia.Garvetro.IEPicker
                         {
                             System.Runtime.InteropServices.Marshal.Copy(buf, 0, bufferResult, buf.Length);
                             // PtrToStructure needs T to be a class or struct with a marshalable
-                            // layout. A bool would not convert this way and ends in the catch
-                            // below.
+                            // layout. A bool reads the answer's first field: the desktop's "1"
+                            // (request carried out) is true, no answer is false.
                             result = (T)System.Runtime.InteropServices.Marshal.PtrToStructure(bufferResult, typeof(T));
                         }
                         finally

@@ -58,7 +58,7 @@ namespace Garvetro.Tests.Shell
 				// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
 				var importFile = Path.Combine(folder, "PickerImport.tmp");
 				File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - BOOK\r\nAU  - Herbert, Frank\r\nTI  - Dune\r\nDO  - 10.1000/dune\r\nER  - \r\n");
-				Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile });
+				Assert.Equal("1", Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile }).Content);
 
 				var reference = Assert.Single(project.References);
 				Assert.Equal("Dune", reference.Title);
