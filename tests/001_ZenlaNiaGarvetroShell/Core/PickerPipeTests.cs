@@ -15,7 +15,7 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class PickerPipeTests
 	{
-		static PipeData Answer(string folder, PipeData request)
+		static object Answer(string folder, PipeData request, Type answerType = null)
 		{
 			var size = Marshal.SizeOf(typeof(PipeData));
 			var buffer = Marshal.AllocHGlobal(size);
@@ -29,14 +29,17 @@ namespace Garvetro.Tests.Shell
 			typeof(PickerBridge).GetMethod("ReadPipeData", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new NativeMethods.PipeClient { handle = stream.SafeFileHandle } });
 
 			bytes = File.ReadAllBytes(pipe);
-			Marshal.Copy(bytes, size, buffer, Math.Min(size, bytes.Length - size));
-			var answer = bytes.Length > size ? (PipeData)Marshal.PtrToStructure(buffer, typeof(PipeData)) : default(PipeData);
+			Array.Clear(bytes, 0, size);
+			Marshal.Copy(bytes, size, buffer, bytes.Length - size);
+			var answer = bytes.Length > size ? Marshal.PtrToStructure(buffer, answerType ?? typeof(PipeData)) : null;
 			Marshal.FreeHGlobal(buffer);
 			return answer;
 		}
 
+		static string Content(object answer) => answer == null ? null : ((PipeData)answer).Content;
+
 		[Fact]
-		public void PickersRisImportLandsInTheOpenProjectAndTheDuplicateCheckFindsIt()
+		public void PickersRisImportLandsInTheOpenProjectTheDuplicateCheckFindsItAndTheCataloguesComeWithCredentials()
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "s18-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
@@ -58,16 +61,26 @@ namespace Garvetro.Tests.Shell
 				// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
 				var importFile = Path.Combine(folder, "PickerImport.tmp");
 				File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - BOOK\r\nAU  - Herbert, Frank\r\nTI  - Dune\r\nDO  - 10.1000/dune\r\nER  - \r\n");
-				Assert.Equal("1", Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile }).Content);
+				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
 
 				var reference = Assert.Single(project.References);
 				Assert.Equal("Dune", reference.Title);
 				Assert.Equal("Herbert", reference.Authors.Single().LastName);
-				Assert.Equal("1", Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "10.1000/DUNE" }).Content);
-				Assert.Equal("0", Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "978-0-441-17271-9" }).Content);
+				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "10.1000/DUNE" })));
+				Assert.Equal("0", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "978-0-441-17271-9" })));
+
+				// The picker's ISBN catalogues: the favourites, then WorldCat (always offered); each with its stored credentials.
+				engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Add(new ZenlaNia.Garvetro.Settings.DataExchangeFavorite(transformer.Id));
+				var credential = new ZenlaNia.Garvetro.Settings.OnlineRequestCredential { Id = transformer.Id, DisplayName = "Catalogue" };
+				credential.SetCredentials("ann", "secret", "staff");
+				engine.Settings.DataExchange.OnlineRequestCredentials.Add(credential);
+				Assert.Equal("2", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformerCount" })));
+				var transformerData = typeof(PickerBridge).GetNestedType("TransformerData", BindingFlags.NonPublic);
+				var catalogue = Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformer", Content = "0" }, transformerData);
+				Assert.Equal(new[] { transformer.Id.ToString(), "Catalogue", "ann", "secret", "staff" }, new[] { "Id", "DisplayName", "Username", "Password", "Group" }.Select(field => (string)transformerData.GetField(field).GetValue(catalogue)));
 
 				// A request the bridge does not know is refused: nothing is answered or imported.
-				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "FormatDisk", Content = importFile }).Content);
+				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "FormatDisk", Content = importFile }));
 				Assert.Single(project.References);
 			}
 			finally
