@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using ZenlaNia.Garvetro.DataExchange;
 
 namespace ZenlaNia.Garvetro.Shell
@@ -19,8 +18,9 @@ namespace ZenlaNia.Garvetro.Shell
 				?? throw new NotSupportedException("No transformer reads the picker's records (" + format + ").");
 			using (var importer = new Importer(new FetcherFactory().Create(transformer, new FileImportDataExchangeProperty { Content = text }), project))
 			{
-				// Off the window's thread: the import's continuations must not wait for it.
-				Task.Run(() => importer.StartAsync(CancellationToken.None)).GetAwaiter().GetResult();
+				// The picker waits while the project's window holds on in a progress window: the import runs on the program's
+				// thread, where the project's windows take its new references.
+				GenericProgressDialog.RunTask(Program.ActiveProjectShellForm, () => importer.StartAsync(CancellationToken.None)).GetAwaiter().GetResult();
 				imported = importer.References.LastOrDefault();
 			}
 		}

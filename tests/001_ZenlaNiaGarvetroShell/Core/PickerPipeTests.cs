@@ -10,8 +10,8 @@ using PipeData = ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData;
 
 namespace Garvetro.Tests.Shell
 {
-	// S18: the pipe server's reader takes the browser picker's requests. The pipe instance is played by a file that holds the
-	// request; the server's answer follows it there.
+	// S18: the pipe server's reader takes the browser picker's requests and carries them out in the open project. The pipe
+	// instance is played by a file that holds the request; the server's answer follows it there.
 	[Collection("WinForms")]
 	public class PickerPipeTests
 	{
@@ -39,12 +39,13 @@ namespace Garvetro.Tests.Shell
 		static string Content(object answer) => answer == null ? null : ((PipeData)answer).Content;
 
 		[Fact]
-		public void PickersRisImportLandsInTheOpenProjectTheDuplicateCheckFindsItAndTheCataloguesComeWithCredentials()
+		public void PickersImportsAndTitleDataLandInTheOpenProjectTheDuplicateCheckFindsThemAndTheCataloguesComeWithCredentials()
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "s18-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			var engine = GarvetroEngine.CreateVolatileEngine();
+			var programEngine = Program.Engine;
 			typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, engine);
 			var transformer = Garvetro.Tests.DataExchange.FetcherTests.LoadTransformer(
 				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^[A-Z][A-Z0-9]  - </RecordTagLayout><RecordDelimiter>^ER  - .*$</RecordDelimiter></RecordLayout>" +
@@ -54,7 +55,7 @@ namespace Garvetro.Tests.Shell
 			engine.TransformerManager = new ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager(engine);
 			engine.TransformerManager.Add(transformer);
 			var project = new Project { Name = "Picked" };
-			var shell = Program.CreateShell(project, false);
+			var shell = Program.CreateShell(project);
 			GarvetroCommunicationWindow.Open();
 			try
 			{
@@ -63,11 +64,20 @@ namespace Garvetro.Tests.Shell
 				File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - BOOK\r\nAU  - Herbert, Frank\r\nTI  - Dune\r\nDO  - 10.1000/dune\r\nER  - \r\n");
 				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
 
+				// A selection sent as the abstract goes into the reference the picker made last.
+				File.WriteAllText(importFile, "A desert planet.");
+				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "AddReferenceTitleData", ReferenceProperty = "Abstract", Content = importFile })));
 				var reference = Assert.Single(project.References);
-				Assert.Equal("Dune", reference.Title);
-				Assert.Equal("Herbert", reference.Authors.Single().LastName);
+				Assert.Equal(new[] { "Dune", "Herbert", "A desert planet." }, new[] { reference.Title, reference.Authors.Single().LastName, reference.Abstract.Text });
 				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "10.1000/DUNE" })));
 				Assert.Equal("0", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "978-0-441-17271-9" })));
+
+				// The picker's ISBN import: the catalogue's records.
+				File.WriteAllText(importFile, "ImportFormat: xml\r\n<References><Reference><Id>r1</Id><ReferenceTypeId>Book</ReferenceTypeId><Title>Solaris</Title>" +
+					"<Isbn>978-0-441-17271-9</Isbn><Persons><Person><LastName>Lem</LastName><FirstName>Stanisław</FirstName></Person></Persons></Reference></References>");
+				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
+				Assert.Equal("Lem", project.References.Single(item => item.Title == "Solaris").Authors.Single().LastName);
+				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "9780441172719" })));
 
 				// The picker's ISBN catalogues: the favourites, then WorldCat (always offered); each with its stored credentials.
 				engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Add(new ZenlaNia.Garvetro.Settings.DataExchangeFavorite(transformer.Id));
@@ -79,15 +89,18 @@ namespace Garvetro.Tests.Shell
 				var catalogue = Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformer", Content = "0" }, transformerData);
 				Assert.Equal(new[] { transformer.Id.ToString(), "Catalogue", "ann", "secret", "staff" }, new[] { "Id", "DisplayName", "Username", "Password", "Group" }.Select(field => (string)transformerData.GetField(field).GetValue(catalogue)));
 
-				// A request the bridge does not know is refused: nothing is answered or imported.
+				// Refused, with no answer and nothing imported: a request the bridge does not know, an import naming another file.
 				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "FormatDisk", Content = importFile }));
-				Assert.Single(project.References);
+				var otherFile = Path.Combine(folder, "Other.ris");
+				File.Copy(importFile, otherFile);
+				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = otherFile }));
+				Assert.Equal(2, project.References.Count);
 			}
 			finally
 			{
 				GarvetroCommunicationWindow.CloseWindow();
 				shell.Close();
-				typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, null);
+				typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, programEngine);
 				engine.Dispose();
 			}
 		}
