@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Threading.Tasks;
 
 namespace System
@@ -22,13 +21,6 @@ namespace System
 		public static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, string text)
 		{
 			progress?.Report(new PercentageAndTextProgressInfo { Text = text });
-		}
-
-		/// <summary>Reports progress only where the worker exists and reports progress (ReportProgress throws otherwise).</summary>
-		public static void ReportProgressSafe(this BackgroundWorker backgroundWorker, int percentProgress, object userState = null)
-		{
-			if (backgroundWorker != null && backgroundWorker.WorkerReportsProgress)
-				backgroundWorker.ReportProgress(percentProgress, userState);
 		}
 	}
 }

@@ -196,6 +196,22 @@ namespace System
 			return text.EndsWith("\r\n") ? text.Substring(0, text.Length - 2) : text;
 		}
 
+		// The font-table entry of the old default font (Windows' "MS Sans Serif", later "Microsoft Sans Serif") that
+		// RTF written by older versions names, e.g. "{\f0\fnil\fcharset0 Microsoft Sans Serif;}".
+		static readonly Text.RegularExpressions.Regex _oldDefaultFontRegex = new Text.RegularExpressions.Regex(@"(?<=\{\\f\d+(\\[a-z]+-?\d*)*\s?)(Microsoft Sans Serif|MS Sans Serif)(?=;)", Text.RegularExpressions.RegexOptions.CultureInvariant);
+
+		/// <summary>
+		/// The RTF with the old default font in its font table replaced by the default font for RTF;
+		/// <paramref name="foundForbiddenPhrases"/> tells whether there was any to replace (otherwise the text is returned as it is).
+		/// </summary>
+		public static string ChangeFont(this string rtf, out bool foundForbiddenPhrases)
+		{
+			foundForbiddenPhrases = IsRtf(rtf) && _oldDefaultFontRegex.IsMatch(rtf);
+			if (!foundForbiddenPhrases) return rtf;
+			var font = string.IsNullOrEmpty(ZenlaNia.Environment.DefaultFontForRtf) ? ZenlaNia.Environment.DefaultFont.Name : ZenlaNia.Environment.DefaultFontForRtf;
+			return _oldDefaultFontRegex.Replace(rtf, font);
+		}
+
 		/// <summary>True if the RTF (or plain text) holds any text other than white space; null, empty and blank documents have none.</summary>
 		public static bool HasRtfContent(this string rtf) => !string.IsNullOrWhiteSpace(RtfToPlainText(rtf));
 
