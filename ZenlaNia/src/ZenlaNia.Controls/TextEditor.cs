@@ -320,6 +320,34 @@ namespace ZenlaNia.Controls
 		/// <summary>Links whose address lies behind another text (RTF hyperlink fields) open in the browser when clicked.</summary>
 		public bool DetectHiddenLinks { get; set; }
 
+		/// <summary>Whether resting the mouse on a web address in the text shows the address as a tooltip.</summary>
+		public bool ShowLinkTooltips { get; set; } = true;
+
+		ToolTip _linkToolTip;
+		string _linkToolTipText;
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			var link = ShowLinkTooltips && (DetectLinks || DetectHiddenLinks) ? GetLinkAt(e.Location) : null;
+			if (link == _linkToolTipText) return;
+			_linkToolTipText = link;
+			(_linkToolTip ??= new ToolTip()).SetToolTip(this, link);
+		}
+
+		/// <summary>The web address (the word between white space) under the point; null if there is none.</summary>
+		string GetLinkAt(Point point)
+		{
+			var text = Text;
+			int index = GetCharIndexFromPosition(point);
+			if (index < 0 || index >= text.Length || char.IsWhiteSpace(text[index])) return null;
+			int start = index, end = index;
+			while (start > 0 && !char.IsWhiteSpace(text[start - 1])) start--;
+			while (end < text.Length && !char.IsWhiteSpace(text[end])) end++;
+			var word = text.Substring(start, end - start);
+			return Uri.IsWellFormedUriString(word, UriKind.Absolute) ? word : null;
+		}
+
 		protected override void OnLinkClicked(LinkClickedEventArgs e)
 		{
 			base.OnLinkClicked(e);
@@ -687,6 +715,7 @@ namespace ZenlaNia.Controls
 				Label = null;
 				_listDropDown?.Dispose();
 				_contextMenu?.Dispose();
+				_linkToolTip?.Dispose();
 			}
 			base.Dispose(disposing);
 		}
