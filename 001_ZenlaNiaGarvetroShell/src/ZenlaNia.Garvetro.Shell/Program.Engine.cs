@@ -9,8 +9,7 @@ using ZenlaNia.Resources;
 
 namespace ZenlaNia.Garvetro.Shell
 {
-	// The program's part that needs the engine (004 GarvetroEngine): left out of the build until GarvetroEngine.cs,
-	// DesktopProjectConfiguration.cs and Project.Close build (see the Remove line in Garvetro.csproj).
+	// The program's part that needs the engine (004 GarvetroEngine).
 	public static partial class Program
 	{
 		/// <summary>The desktop engine: settings, projects, background tasks.</summary>
@@ -81,13 +80,6 @@ namespace ZenlaNia.Garvetro.Shell
 		}
 	}
 
-	partial class ProjectShell
-	{
-		partial void CloseProjectInEngine(ref bool closed)
-		{
-			if (Program.Engine == null || _project.IsDisposed) return;
-			_project.Close();
-			closed = true;
-		}
-	}
+	// ProjectShell.CloseProjectInEngine stays unimplemented until Project.Close (004, Project.*.cs) is written: the shell then
+	// disposes the project, and the engine's project list lets it go (ProjectCollection.Project_Disposed).
 }

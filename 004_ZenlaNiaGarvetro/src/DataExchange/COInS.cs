@@ -1,8 +1,10 @@
 using ZenlaNia.ApplicationInsights;
+using ZenlaNia.Garvetro.Metadata;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro.DataExchange
 {
