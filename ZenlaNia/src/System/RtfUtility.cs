@@ -212,6 +212,42 @@ namespace System
 			return _oldDefaultFontRegex.Replace(rtf, font);
 		}
 
+		static readonly Text.RegularExpressions.Regex _pictRegex = new Text.RegularExpressions.Regex(@"\\pict(?![a-z])", Text.RegularExpressions.RegexOptions.CultureInvariant);
+
+		/// <summary>True if the RTF holds a picture (a \pict group).</summary>
+		public static bool ContainsRtfPict(this string rtf) => IsRtf(rtf) && _pictRegex.IsMatch(rtf);
+
+		// The groups that hold only data about the document, nothing that is shown: document information, the writing
+		// program, the theme, the data store, XML name spaces and the revision-save ids.
+		static readonly string[] _metadataGroups = { @"{\info", @"{\*\generator", @"{\*\themedata", @"{\*\colorschememapping", @"{\*\latentstyles", @"{\*\datastore", @"{\*\xmlnstbl", @"{\*\rsidtbl" };
+
+		/// <summary>The RTF without the groups that hold only data about the document (<see cref="_metadataGroups"/>); its text and formatting stay.</summary>
+		public static string StripRtf(this string rtf)
+		{
+			if (!IsRtf(rtf)) return rtf;
+			var result = new StringBuilder(rtf.Length);
+			int i = 0;
+			while (i < rtf.Length)
+			{
+				if (rtf[i] == '{' && Array.Exists(_metadataGroups, group => string.CompareOrdinal(rtf, i, group, 0, group.Length) == 0
+					&& (i + group.Length >= rtf.Length || !char.IsLetter(rtf[i + group.Length]))))
+				{
+					// Skip to the brace that closes the group; escaped braces (\{ \}) don't count.
+					int depth = 0;
+					for (; i < rtf.Length; i++)
+					{
+						if (rtf[i] == '\\') { i++; continue; }
+						if (rtf[i] == '{') depth++;
+						else if (rtf[i] == '}' && --depth == 0) { i++; break; }
+					}
+					continue;
+				}
+				result.Append(rtf[i]);
+				i++;
+			}
+			return result.ToString();
+		}
+
 		/// <summary>True if the RTF (or plain text) holds any text other than white space; null, empty and blank documents have none.</summary>
 		public static bool HasRtfContent(this string rtf) => !string.IsNullOrWhiteSpace(RtfToPlainText(rtf));
 
