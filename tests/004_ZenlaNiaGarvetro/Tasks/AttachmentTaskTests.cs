@@ -178,5 +178,58 @@ namespace Garvetro.Tests.Tasks
 				}
 			}
 		}
+
+		[Fact]
+		public async Task RemoteAddressIsCachedInTheProjectCacheUnderTheEntityId()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var listener = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline", out var baseUri);
+				try
+				{
+					var project = temp.Project;
+					var reference = project.References.Add(new Reference(project) { Title = "Web" });
+					var location = reference.Locations.Add(LocationType.ElectronicAddress, baseUri + "files/paper.pdf", null);
+
+					var cache = new CacheRemoteUriAttachmentTask(location.Address);
+					cache.Start();
+					Assert.Equal(CachingStatus.Caching, location.Address.CachingStatus);
+					await cache.AwaitBackgroundTask();
+
+					Assert.Equal(CachingStatus.Cached, location.Address.CachingStatus);
+					Assert.Equal(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.ProjectCacheRemoteAttachments), location.Id + ".pdf"), location.Address.CacheFilePath);
+					Assert.Equal("%PDF cached", File.ReadAllText(location.Address.CacheFilePath));
+					Assert.Equal("paper.pdf", location.Address.Properties.FileName);
+					Assert.Equal(LinkedResourceType.RemoteUri, location.Address.LinkedResourceType);
+					Assert.Throws<InvalidOperationException>(() => new CacheRemoteUriAttachmentTask(reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("local.pdf", "x"), null).Address));
+				}
+				finally
+				{
+					listener.Close();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task CloseTaskClosesTheProjectOnceItsOtherTasksHaveEnded()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var project = temp.Project;
+				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
+				var location = reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("paper.pdf", "%PDF paper"), null);
+				var copy = location.Address.GetAttachingTask();
+
+				var close = new CloseProjectTask(project, new BackgroundTaskSettings(GarvetroEngine.BackgroundTasks.GetByProject(project, out _, out _), false));
+				Assert.True(close.Hidden);
+				close.Start();
+				await close.AwaitBackgroundTask();
+
+				Assert.Equal(TaskStatus.RanToCompletion, copy.Task.Status);
+				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+				Assert.True(project.IsDisposed);
+				Assert.DoesNotContain(project, temp.Engine.Projects);
+			}
+		}
 	}
 }
