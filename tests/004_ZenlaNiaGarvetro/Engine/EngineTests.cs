@@ -61,6 +61,30 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
+		public void ExportedSettingsAreImportedByAnotherEngine()
+		{
+			var file = Path.GetTempFileName();
+			try
+			{
+				var engine = GarvetroEngine.CreateVolatileEngine();
+				engine.Settings.DataExchange.OpenUrl = new ZenlaNia.Garvetro.DataExchange.OpenUrl { Url = "https://resolver.example.org/openurl" };
+				engine.Settings.DataExchange.EZProxyUrl = "https://proxy.example.org/login?url=";
+				Assert.True(engine.Settings.Export(new SettingsImportExportOptions { OpenUrl = true }, file));
+
+				var other = GarvetroEngine.CreateVolatileEngine();
+				var document = new System.Xml.XmlDocument();
+				document.Load(file);
+				Assert.True(other.Settings.Import(new SettingsImportExportOptions { OpenUrl = true }, document));
+				Assert.Equal("https://resolver.example.org/openurl", other.Settings.DataExchange.OpenUrl.Url);
+				Assert.Equal("https://proxy.example.org/login?url=", other.Settings.DataExchange.EZProxyUrl);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public async Task ShellExaminesALocalProjectFileBeforeOpeningIt()
 		{
 			var path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
