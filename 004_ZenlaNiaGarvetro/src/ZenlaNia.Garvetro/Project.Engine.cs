@@ -30,6 +30,9 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The project's folders (attachments...).</summary>
 		public ProjectAddresses Addresses => _addresses ?? (_addresses = new ProjectAddresses(this));
 
+		/// <summary>The path of one of the project's folders (<see cref="ProjectAddresses.GetFolderPath"/>).</summary>
+		public string GetFolderPath(GarvetroFolder folder) => Addresses.GetFolderPath(folder);
+
 		/// <summary>The users of the project.</summary>
 		public DesktopProjectContactCollection Contacts => _contacts ?? (_contacts = new DesktopProjectContactCollection(this));
 
