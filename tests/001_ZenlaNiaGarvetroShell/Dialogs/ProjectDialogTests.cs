@@ -83,10 +83,15 @@ namespace Garvetro.Tests.Dialogs
 					dialog.Show();
 					Application.DoEvents();
 					Find<Control>(dialog, "folderEditor").Text = folder;
+					// Mono posts a worker's completion to the thread that first made a Windows Forms context, which an
+					// earlier test's thread may have been: here the completion runs on a pool thread instead.
+					var context = SynchronizationContext.Current;
+					SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
 					var infoLabel = Find<Label>(dialog, "infoLabel");
 					PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
+					SynchronizationContext.SetSynchronizationContext(context);
 					Assert.False(dialog.IsDisposed);
 					Assert.Equal($"No projects of earlier versions were found in {folder}.", infoLabel.Text);
 					dialog.Close();
