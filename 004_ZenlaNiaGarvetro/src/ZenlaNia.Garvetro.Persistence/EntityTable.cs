@@ -50,6 +50,21 @@ namespace ZenlaNia.Garvetro.Persistence
 			return this;
 		}
 
+		/// <summary>
+		/// A formatted text of a reference (abstract, evaluation, table of contents) in its columns:
+		/// the plain text, the RTF (…Formatted) and the format it was given in (…SourceTextFormat).
+		/// </summary>
+		EntityTable Text(string column, Func<Reference, ReferenceText> text)
+		{
+			return Special(column, entity => NullIfEmpty(text((Reference)entity)._valueData.Text),
+					(entity, value, find) => text((Reference)entity)._valueData.Text = Convert.ToString(value))
+				.Special(column + "Formatted", entity => NullIfEmpty(text((Reference)entity)._valueData.TextRtf),
+					(entity, value, find) => text((Reference)entity)._valueData.TextRtf = Convert.ToString(value))
+				.Special(column + "SourceTextFormat", entity => (int)text((Reference)entity).TextSourceTextFormat, (entity, value, find) => { });
+		}
+
+		static object NullIfEmpty(string value) => string.IsNullOrEmpty(value) ? null : value;
+
 		/// <summary>The value to store in <paramref name="column"/>; false when the table map does not know the column.</summary>
 		public bool TryGetColumnValue(GarvetroEntity entity, string column, out object value)
 		{
@@ -186,7 +201,10 @@ namespace ZenlaNia.Garvetro.Persistence
 				.Special("PeriodicalID", entity => ((Reference)entity)._periodical?.Id,
 					(entity, value, find) => ((Reference)entity)._periodical = GetGuid(value) is Guid id ? find(id) as Periodical : null)
 				.Special("SeriesTitleID", entity => ((Reference)entity)._seriesTitle?.Id,
-					(entity, value, find) => ((Reference)entity)._seriesTitle = GetGuid(value) is Guid id ? find(id) as SeriesTitle : null),
+					(entity, value, find) => ((Reference)entity)._seriesTitle = GetGuid(value) is Guid id ? find(id) as SeriesTitle : null)
+				.Text("Abstract", reference => reference._abstract)
+				.Text("Evaluation", reference => reference._evaluation)
+				.Text("TableOfContents", reference => reference._tableOfContents),
 			new EntityTable("KnowledgeItem", typeof(KnowledgeItem), (project, id) => new KnowledgeItem(project, id, false),
 				entity =>
 				{
@@ -199,7 +217,10 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 				})
 				.Special("ReferenceID", entity => ((KnowledgeItem)entity)._reference?.Id,
-					(entity, value, find) => ((KnowledgeItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null),
+					(entity, value, find) => ((KnowledgeItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null)
+				.Special("TextFormatted", entity => NullIfEmpty(((KnowledgeItem)entity)._valueData.TextRtf),
+					(entity, value, find) => ((KnowledgeItem)entity)._valueData.TextRtf = Convert.ToString(value))
+				.Special("TextSourceTextFormat", entity => (int)((KnowledgeItem)entity).TextSourceTextFormat, (entity, value, find) => { }),
 			new EntityTable("Location", typeof(Location), (project, id) => new Location(project, id, false),
 				entity =>
 				{
@@ -227,7 +248,40 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 				})
 				.Special("LocationID", entity => ((Annotation)entity)._location?.Id,
-					(entity, value, find) => ((Annotation)entity)._location = GetGuid(value) is Guid id ? find(id) as Location : null)
+					(entity, value, find) => ((Annotation)entity)._location = GetGuid(value) is Guid id ? find(id) as Location : null),
+			new EntityTable("TaskItem", typeof(TaskItem), (project, id) => new TaskItem(project, id, false),
+				entity =>
+				{
+					var task = (TaskItem)entity;
+					if (task._reference != null && task._reference.IsBound) task._reference.Tasks.Add(task);
+					else
+					{
+						task._reference = null;
+						entity.Project.AllTaskItems.Add(task);
+					}
+				})
+				.Special("ReferenceID", entity => ((TaskItem)entity)._reference?.Id,
+					(entity, value, find) => ((TaskItem)entity)._reference = GetGuid(value) is Guid id ? find(id) as Reference : null),
+			new EntityTable("ImportGroup", typeof(ImportGroup), (project, id) => new ImportGroup(project, id, false), entity => entity.Project.ImportGroups.Add((ImportGroup)entity)),
+			// An entity link's ends are stored as id and entity name (and both as "id:name"); the
+			// loaded link finds them when it is initialized, after every other table is loaded.
+			new EntityTable("EntityLink", typeof(EntityLink), (project, id) => new EntityLink(project, id, false),
+				entity =>
+				{
+					var link = (EntityLink)entity;
+					link.EndInitialize();
+					entity.Project.EntityLinks.Add(link);
+				})
+				.Special("SourceID", entity => ((EntityLink)entity)._source?.Id ?? ((EntityLink)entity)._dataContractSourceId,
+					(entity, value, find) => ((EntityLink)entity)._dataContractSourceId = GetGuid(value))
+				.Special("SourceType", entity => ((EntityLink)entity)._source?.GetType().Name ?? ((EntityLink)entity)._dataContractSourceTypeName,
+					(entity, value, find) => ((EntityLink)entity)._dataContractSourceTypeName = value as string)
+				.Special("Source", entity => ((EntityLink)entity)._source is IGarvetroEntity source ? source.Id + ":" + source.GetType().Name : null, (entity, value, find) => { })
+				.Special("TargetID", entity => ((EntityLink)entity)._target?.Id ?? ((EntityLink)entity)._dataContractTargetId,
+					(entity, value, find) => ((EntityLink)entity)._dataContractTargetId = GetGuid(value))
+				.Special("TargetType", entity => ((EntityLink)entity)._target?.GetType().Name ?? ((EntityLink)entity)._dataContractTargetTypeName,
+					(entity, value, find) => ((EntityLink)entity)._dataContractTargetTypeName = value as string)
+				.Special("Target", entity => ((EntityLink)entity)._target is IGarvetroEntity target ? target.Id + ":" + target.GetType().Name : null, (entity, value, find) => { })
 		};
 
 		public static EntityTable ForEntity(GarvetroEntity entity) => All.FirstOrDefault(table => table.EntityType == entity.GetType());
@@ -294,6 +348,8 @@ namespace ZenlaNia.Garvetro.Persistence
 				owner => ((KnowledgeItem)owner)._groups, (owner, item) => { if (item is Group group) ((KnowledgeItem)owner)._groups.Add(group); }),
 			new LinkTable("KnowledgeItemKeyword", typeof(KnowledgeItem), "KnowledgeItemID", "KeywordID", null,
 				owner => ((KnowledgeItem)owner)._keywords, (owner, item) => { if (item is Keyword keyword) ((KnowledgeItem)owner)._keywords.Add(keyword); }),
+			new LinkTable("ImportGroupReference", typeof(ImportGroup), "ImportGroupID", "ReferenceID", null,
+				owner => ((ImportGroup)owner).References, (owner, item) => { if (item is Reference reference) ((ImportGroup)owner).References.Add(reference); }),
 			new LinkTable("SeriesTitleEditor", typeof(SeriesTitle), "SeriesTitleID", "PersonID", "Index",
 				owner => ((SeriesTitle)owner)._editors, (owner, item) => { if (item is Person person) ((SeriesTitle)owner)._editors.Add(person); })
 		};

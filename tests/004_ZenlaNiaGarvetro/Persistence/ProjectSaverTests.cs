@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Persistence
 {
-	/// <summary>The link rows that ProjectSaver builds for a save of a local project.</summary>
+	/// <summary>What a save of a local project through ProjectSaver writes (link rows, formatted texts, tasks, entity links, import groups); copying a local project.</summary>
 	public class ProjectSaverTests : IDisposable
 	{
 		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
@@ -50,7 +50,7 @@ namespace Garvetro.Tests.Persistence
 				project.References.Add(reference);
 				var ideas = new Category(project, "Ideas");
 				project.Categories.Add(ideas);
-				var first = new KnowledgeItem(reference) { CoreStatement = "First" };
+				var first = new KnowledgeItem(reference) { CoreStatement = "First", TextRtf = @"{\rtf1 {\b Time} stands still.}" };
 				var second = new KnowledgeItem(reference) { CoreStatement = "Second" };
 				first.Categories.Add(ideas);
 				first.Keywords.Add(new Keyword(project, "Time"));
@@ -64,6 +64,7 @@ namespace Garvetro.Tests.Persistence
 			using (var project = await OpenAsync())
 			{
 				var first = project.AllKnowledgeItems.Single(item => item.CoreStatement == "First");
+				Assert.Equal(@"{\rtf1 {\b Time} stands still.}", first.TextRtf);
 				Assert.Equal("Ideas", first.Categories.Single().Name);
 				Assert.Equal("Time", first.Keywords.Single().Name);
 				first.Categories.Clear();
@@ -79,6 +80,81 @@ namespace Garvetro.Tests.Persistence
 			}
 			Assert.Equal("Second:0", Links("SELECT group_concat(CoreStatement || ':' || KnowledgeItemIndex, ' ') FROM KnowledgeItemCategory JOIN KnowledgeItem ON ID = KnowledgeItemID"));
 			Assert.Equal("0", Links("SELECT COUNT(*) FROM KnowledgeItemKeyword"));
+		}
+
+		[Fact]
+		public async Task CopyOfLocalProjectWithNewIdsKeepsContentAndLinksUnderOtherIds()
+		{
+			var copyPath = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
+			try
+			{
+				await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+				Guid referenceId;
+				using (var project = await OpenAsync())
+				{
+					var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+					project.References.Add(reference);
+					reference.Authors.Add(new Person(project, "Mann", "Thomas"));
+					reference.Keywords.Add(new Keyword(project, "Novel"));
+					var ideas = new Category(project, "Ideas");
+					project.Categories.Add(ideas);
+					reference.Categories.Add(ideas);
+					await project.PersistenceManager.SaveAsync(CancellationToken.None);
+					referenceId = reference.Id;
+				}
+
+				await new ProjectCopyHelper(_path, copyPath, null, null, ProjectCopyDirection.SqliteToSqlite) { CreateNewIds = true }.RunAsync(null, CancellationToken.None);
+
+				using (var copy = new Project())
+				{
+					copy.PersistenceManager.SetDatabase(DatabaseType.Sqlite, copyPath);
+					await copy.PersistenceManager.LoadAsync(null, CancellationToken.None);
+					var reference = copy.References.Single();
+					Assert.NotEqual(referenceId, reference.Id);
+					Assert.Equal("Der Zauberberg", reference.Title);
+					Assert.Equal("Mann", reference.Authors.Single().LastName);
+					Assert.Equal("Novel", reference.Keywords.Single().Name);
+					Assert.Same(copy.Categories.Single(), reference.Categories.Single());
+				}
+			}
+			finally
+			{
+				SQLiteConnection.ClearAllPools();
+				if (File.Exists(copyPath)) File.Delete(copyPath);
+			}
+		}
+
+		[Fact]
+		public async Task AbstractTaskEntityLinkAndImportGroupOfReferenceAreSavedAndReopened()
+		{
+			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			using (var project = await OpenAsync())
+			{
+				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+				project.References.Add(reference);
+				reference.Abstract.Text = "A sanatorium in the mountains.";
+				reference.Tasks.Add(new TaskItem(reference, "Read again") { DueDate = new DateTime(2027, 3, 1), Importance = TaskImportance.High });
+				project.EntityLinks.Add(new EntityLink(project) { Source = reference, Target = reference.Tasks.Single(), Indication = "ReadingTask" });
+				var importGroup = new ImportGroup(project, ImportGroupType.Custom);
+				importGroup.References.Add(reference);
+				project.ImportGroups.Add(importGroup);
+				await project.PersistenceManager.SaveAsync(CancellationToken.None);
+			}
+
+			using (var project = await OpenAsync())
+			{
+				var reference = project.References.Single();
+				Assert.Equal("A sanatorium in the mountains.", reference.Abstract.Text);
+				var task = reference.Tasks.Single();
+				Assert.Equal("Read again", task.Name);
+				Assert.Equal(new DateTime(2027, 3, 1), task.DueDate);
+				Assert.Equal(TaskImportance.High, task.Importance);
+				Assert.Same(reference, project.ImportGroups.Single().References.Single());
+				var link = project.EntityLinks.Single();
+				Assert.Equal("ReadingTask", link.Indication);
+				Assert.Same(reference, link.Source);
+				Assert.Same(task, link.Target);
+			}
 		}
 	}
 }
