@@ -635,6 +635,27 @@ namespace ZenlaNia.Garvetro
             return path.Equals(DefaultAttachmentsFolderPath, StringComparison.OrdinalIgnoreCase);
         }
 
+        /// <summary>
+        /// A relative address of the project made absolute: a bare file name is an attachment in the attachments
+        /// folder; any other relative path is taken from the attachments folder (NotAnUri when it has none).
+        /// </summary>
+        public Uri GetAbsoluteUri(Uri relativeUri, out ElectronicAddressInfo addressInfo)
+        {
+            var path = Uri.UnescapeDataString(relativeUri.OriginalString);
+            if (path.IndexOf('/') < 0 && path.IndexOf('\\') < 0)
+            {
+                addressInfo = ElectronicAddressInfo.Attachment;
+                return new Uri(Path.Combine(GetFolderPath(GarvetroFolder.Attachments), path));
+            }
+            if (AttachmentsUri == null)
+            {
+                addressInfo = ElectronicAddressInfo.NotAnUri;
+                return null;
+            }
+            addressInfo = ElectronicAddressInfo.RelativeFileUri;
+            return new Uri(AttachmentsUri, relativeUri);
+        }
+
         public Uri MakeRelativeUri(string uriString)
         {
             return MakeRelativeUri(new Uri(uriString));
