@@ -361,6 +361,9 @@ namespace ZenlaNia.Garvetro
             }
         }
 
+        /// <summary>The back office's lists (the OpenURL link resolvers).</summary>
+        public BackOffice.WebServiceManager WebServiceManager { get; } = new BackOffice.WebServiceManager();
+
         public ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager TransformerManager
         {
             get

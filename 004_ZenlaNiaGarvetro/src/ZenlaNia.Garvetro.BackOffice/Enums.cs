@@ -26,6 +26,7 @@ namespace ZenlaNia.Garvetro.BackOffice
 		DataExchange,
 		AddOns,
 		CitationStyle,
-		Hunter
+		Hunter,
+		OpenUrl
 	}
 }
