@@ -48,7 +48,7 @@ namespace ZenlaNia.Garvetro
                     // A null, empty or default setting goes straight to the default folder. This
                     // does not count as fallback mode, so IsAttachmentsFolderInFallbackMode stays
                     // false.
-                    bool folderFallback = IsDefaultAttachmentsFolderPath(Project.ProjectSettings.AttachmentsFolderPath);
+                    bool folderFallback = Project.IgnoreSharedAttachmentPath || IsDefaultAttachmentsFolderPath(Project.ProjectSettings.AttachmentsFolderPath);
 
                     if (!folderFallback)
                     {
@@ -561,6 +561,13 @@ namespace ZenlaNia.Garvetro
                 // The moves are started and not awaited, so the method returns before they finish.
                 attachment.MoveToNewAttachmentsFolderAsync(defaultAttachmentsStorageUri);
             }
+        }
+
+        /// <summary>The attachments folder is worked out again when next asked for (<see cref="Project.IgnoreSharedAttachmentPath"/> changed).</summary>
+        internal void ResetAttachmentsFolderPath()
+        {
+            _attachmentsFolderPath = null;
+            _attachmentsUri = null;
         }
 
         public void EnsureFolderExists(GarvetroFolder garvetroFolder)

@@ -36,6 +36,7 @@ namespace ZenlaNia.Garvetro
 		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
+			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
 			BeginInitialize();
 			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());

@@ -31,6 +31,20 @@ namespace ZenlaNia.Garvetro
 			return linkedResource;
 		}
 
+		/// <summary>The address for a copy of its entity (<see cref="GarvetroEntityCloneOptions.LinkedResourceCloneOption"/>): its own resource
+		/// with the same address (Clone, Zeroout: the file is not copied with it), or none (Skip).</summary>
+		internal LinkedResource CloneFor(LinkedResourceCloneOption option) => option == LinkedResourceCloneOption.Skip ? null : new LinkedResource(OriginalString);
+
+		/// <summary>Copies (or moves) the linked file into the project's attachments folder, named as <paramref name="naming"/> says; completes when it is there.</summary>
+		public async System.Threading.Tasks.Task AttachLinkedFileAsync(bool move, AttachmentNaming naming)
+		{
+			AttachmentAction = move ? AttachmentAction.Move : AttachmentAction.Copy;
+			AttachmentNaming = naming;
+			LinkedResourceStatus = LinkedResourceStatus.None;
+			var task = GetAttachingTask();
+			if (task != null) await task.AwaitBackgroundTask();
+		}
+
 		internal AttachmentAction AttachmentAction { get; set; } = AttachmentAction.Copy;
 
 		internal AttachmentNaming AttachmentNaming { get; set; } = AttachmentNaming.Auto;

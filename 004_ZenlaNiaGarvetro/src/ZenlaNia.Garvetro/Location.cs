@@ -36,6 +36,7 @@ namespace ZenlaNia.Garvetro
 		internal Location(Project project, Location template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
+			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
 			_annotations = new LocationAnnotationCollection(this);
 			_library = template._library == null ? null : (Library)ClonePool.Instance.Clone(template._library, project, options, true);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -32,6 +33,72 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The path of one of the project's folders (<see cref="ProjectAddresses.GetFolderPath"/>).</summary>
 		public string GetFolderPath(GarvetroFolder folder) => Addresses.GetFolderPath(folder);
+
+		bool _ignoreSharedAttachmentPath;
+
+		/// <summary>The attachments are kept in the default folder beside the project, not in the shared folder its settings name (a project archive keeps its own files).</summary>
+		public bool IgnoreSharedAttachmentPath
+		{
+			get => _ignoreSharedAttachmentPath;
+			set
+			{
+				_ignoreSharedAttachmentPath = value;
+				_addresses?.ResetAttachmentsFolderPath();
+			}
+		}
+
+		/// <summary>
+		/// A new project of the engine, created as <paramref name="options"/> say, that holds copies of this project's entities: the category
+		/// hierarchy, the persons, keywords, publishers, periodicals, series titles, libraries and groups, the references with their
+		/// locations and knowledge items (their categories and parent references copied along), and the knowledge items of no reference.
+		/// <paramref name="cloneOptions"/> say whether the copies keep the ids and what becomes of their linked files. The copy is not saved yet.
+		/// </summary>
+		public async System.Threading.Tasks.Task<Project> CopyToNewProjectAsync(ProjectCreationOptions options, GarvetroEntityCloneOptions cloneOptions, IProgress<System.Threading.Tasks.PercentageAndTextProgressInfo> progress, System.Threading.CancellationToken cancellationToken)
+		{
+			var target = await Engine.Projects.AddAsync(options, progress, cancellationToken);
+			ClonePool.Reset();
+			var pool = ClonePool.Instance;
+			pool.CopyEntireProject = true;
+			try
+			{
+				void CopyCategories(CategoryHierarchyCollection originals, CategoryHierarchyCollection copies)
+				{
+					foreach (var category in originals)
+					{
+						var copy = (Category)pool.Clone(category, target, cloneOptions, false);
+						copies.Add(copy);
+						CopyCategories(category.Categories, copy.Categories);
+					}
+				}
+				CopyCategories(Categories, target.Categories);
+
+				var keyed = Persons.Cast<GarvetroEntity>().Concat(Keywords).Concat(Publishers).Concat(Periodicals).Concat(SeriesTitles).Concat(Libraries).Concat(Groups);
+				foreach (var entity in keyed.ToList()) pool.Clone(entity, target, cloneOptions, true);
+
+				foreach (var reference in References.ToList())
+				{
+					cancellationToken.ThrowIfCancellationRequested();
+					target.References.Add((Reference)pool.Clone(reference, target, cloneOptions, false));
+				}
+				foreach (var reference in References.ToList())
+				{
+					var copy = (Reference)pool.Clone(reference, target, cloneOptions, false);
+					copy._categories.AddRange(reference._categories.Select(category => (Category)pool.Clone(category, target, cloneOptions, false)).ToList());
+					if (reference._parentReference != null) copy._parentReference = (Reference)pool.Clone(reference._parentReference, target, cloneOptions, false);
+				}
+				foreach (var item in AllKnowledgeItems.ToList())
+				{
+					var copy = (KnowledgeItem)pool.Clone(item, target, cloneOptions, false);
+					if (item.Reference == null) target.AllKnowledgeItems.Add(copy);
+					copy._categories.AddRange(item._categories.Select(category => (Category)pool.Clone(category, target, cloneOptions, false)).ToList());
+				}
+			}
+			finally
+			{
+				ClonePool.Reset();
+			}
+			return target;
+		}
 
 		/// <summary>The users of the project.</summary>
 		public DesktopProjectContactCollection Contacts => _contacts ?? (_contacts = new DesktopProjectContactCollection(this));

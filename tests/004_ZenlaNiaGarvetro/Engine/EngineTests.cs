@@ -166,6 +166,20 @@ namespace Garvetro.Tests.Engine
 				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
 				await project.SaveAsync();
 				Assert.False(project.IsDirty);
+
+				// Copied into a new project (as a project archive does): the same ids, the reference with its author, keyword and category.
+				reference.Categories.Add(project.Categories.Add(new Category(project, "Fiction")));
+				var copyFile = engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Copy");
+				using (var copy = await project.CopyToNewProjectAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = copyFile, ProjectName = "Copy", AddToKnownProjects = false },
+					GarvetroEntityCloneOptions.RetainOriginalId, null, CancellationToken.None))
+				{
+					var copied = copy.References.Single();
+					Assert.Equal(reference.Id, copied.Id);
+					Assert.Equal("Mann", copied.Authors.Single().LastName);
+					Assert.NotSame(reference.Authors.Single(), copied.Authors.Single());
+					Assert.Same(copy.Categories.Single(), copied.Categories.Single());
+					await copy.SaveAsync();
+				}
 				string deleted = null;
 				engine.CloudProjectDeleted += (s, key) => deleted = key;
 				GenericSignalRCallbackFactory.ExecuteCallbacks("ProjectDeleted", "project-1");
