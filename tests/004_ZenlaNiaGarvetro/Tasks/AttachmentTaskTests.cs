@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -8,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Shared.Kernel.Models;
 
 namespace Garvetro.Tests.Tasks
 {
@@ -229,6 +231,34 @@ namespace Garvetro.Tests.Tasks
 				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
 				Assert.True(project.IsDisposed);
 				Assert.DoesNotContain(project, temp.Engine.Projects);
+			}
+		}
+
+		[Fact]
+		public async Task ArchiveZipsACopyOfTheProjectWithItsLinkedFiles()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var project = temp.Project;
+				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
+				reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("linked.pdf", "%PDF linked"), null);
+				await project.SaveAsync();
+
+				Assert.Equal(temp.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Archive), new ProjectArchiveTaskSettings(temp.Engine).ArchiveDirectory);
+				var settings = new ProjectArchiveTaskSettings(temp.Engine) { ArchiveDirectory = Path.Combine(temp.Root, "archives"), NewProjectName = "Archived" };
+				var archive = new CreateProjectArchiveTask(project, settings);
+				archive.Start();
+				await archive.AwaitBackgroundTask();
+
+				Assert.Equal(Path.Combine(temp.Root, "archives", "Test Archive " + DateTime.Today.ToString("yyyy-MM-dd") + ".zip"), archive.ResultingFilePath);
+				using (var zip = ZipFile.OpenRead(archive.ResultingFilePath))
+				{
+					var names = zip.Entries.Select(e => e.FullName).ToList();
+					Assert.Contains("ArchiveInfo.json", names);
+					Assert.Contains(names, n => n.EndsWith("Archived.ctv6", StringComparison.Ordinal));
+					var texts = zip.Entries.Where(e => e.FullName.EndsWith(".pdf", StringComparison.Ordinal)).Select(e => new StreamReader(e.Open()).ReadToEnd()).OrderBy(t => t);
+					Assert.Equal(new[] { "%PDF linked" }, texts);
+				}
 			}
 		}
 	}
