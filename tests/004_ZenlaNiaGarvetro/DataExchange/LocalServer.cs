@@ -1,0 +1,64 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Garvetro.Tests.DataExchange
+{
+	/// <summary>
+	/// An HTTP server on this machine that answers each request with the handler's status, Content-Disposition
+	/// and body: on a free loopback port, or as the back office at the address of the BackOfficeUrl setting
+	/// (the tests' App.config).
+	/// </summary>
+	sealed class LocalServer : IDisposable
+	{
+		readonly HttpListener _listener = new HttpListener();
+
+		public LocalServer(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler, bool isBackOffice = false)
+		{
+			if (isBackOffice)
+			{
+				Address = ConfigurationManager.AppSettings["BackOfficeUrl"];
+			}
+			else
+			{
+				var socket = new TcpListener(IPAddress.Loopback, 0);
+				socket.Start();
+				Address = "http://127.0.0.1:" + ((IPEndPoint)socket.LocalEndpoint).Port;
+				socket.Stop();
+			}
+			_listener.Prefixes.Add(Address + "/");
+			_listener.Start();
+			Task.Run(() => Serve(handler));
+		}
+
+		public string Address { get; }
+
+		public List<string> Requests { get; } = new List<string>();
+
+		async Task Serve(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler)
+		{
+			while (_listener.IsListening)
+			{
+				HttpListenerContext context;
+				try { context = await _listener.GetContextAsync(); }
+				catch (Exception) { return; }
+				lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery);
+				var (status, body, contentDisposition) = handler(context.Request);
+				context.Response.StatusCode = status;
+				if (contentDisposition != null) context.Response.AddHeader("Content-Disposition", contentDisposition);
+				var bytes = body == null ? new byte[0] : body.StartsWith("base64:") ? Convert.FromBase64String(body.Substring(7)) : Encoding.UTF8.GetBytes(body);
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				context.Response.Close();
+			}
+		}
+
+		public void Dispose()
+		{
+			_listener.Close();
+		}
+	}
+}
