@@ -33,7 +33,7 @@ namespace ZenlaNia.Garvetro
 			return persons.Add(new Person(persons.Project) { LastName = name });
 		}
 
-		/// <summary>Adds a keyword of the name (the project's one, if it has a keyword of that name).</summary>
+		/// <summary>Adds the keyword of the name (the project's one, if it has it).</summary>
 		public static Keyword Add(this ParentedKeyedGarvetroEntityCollection<Keyword, Reference> keywords, string name)
 		{
 			return keywords.Add(new Keyword(keywords.Project, name));
