@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -21,7 +22,7 @@ namespace Garvetro.Tests.DataExchange
 		{
 			if (isBackOffice)
 			{
-				Address = ConfigurationManager.AppSettings["BackOfficeUrl"];
+				Address = ConfigurationManager.AppSettings["BackOfficeUrl"] ?? ReadAgainAsAProgram("BackOfficeUrl");
 			}
 			else
 			{
@@ -36,6 +37,20 @@ namespace Garvetro.Tests.DataExchange
 		}
 
 		public string Address { get; }
+
+		/// <summary>
+		/// Under Mono, once a test has used System.Web (its encoders), System.Web's configuration system stands in
+		/// ConfigurationManager, and in the test host it does not read the tests' App.config (a program such as
+		/// Garvetro.exe still reads its own). The client configuration system is put back, so the setting is read.
+		/// </summary>
+		static string ReadAgainAsAProgram(string key)
+		{
+			var clientSystem = typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem");
+			var field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static);
+			if (clientSystem == null || field == null) return null;
+			field.SetValue(null, Activator.CreateInstance(clientSystem, true));
+			return ConfigurationManager.AppSettings[key];
+		}
 
 		public List<string> Requests { get; } = new List<string>();
 
