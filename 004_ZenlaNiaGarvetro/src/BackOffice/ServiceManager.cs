@@ -245,6 +245,15 @@ namespace ZenlaNia.Garvetro.BackOffice
 
 		#region Public Methods
 
+		/// <summary>
+		/// Whether the account may format publications with placeholders, as the back office says; null when it
+		/// gives no answer (no network, an error), so the caller's stored setting decides.
+		/// </summary>
+		public static Task<bool?> IsPlaceholdersFeatureAllowed()
+		{
+			return new ServiceManager(ControllerType.CitationStyle).GetAsync<bool?>(nameof(IsPlaceholdersFeatureAllowed), CancellationToken.None, string.Empty);
+		}
+
 		public T Get<T>(string method, ServiceInfoQuery query = null)
 		{
 			var url = query == null ? string.Format("{0}/api/{1}/{2}?garvetroVersion={3}", ConfigurationManager.AppSettings["BackOfficeUrl"], _controllerType, method, ServiceManager.GarvetroVersion) :
