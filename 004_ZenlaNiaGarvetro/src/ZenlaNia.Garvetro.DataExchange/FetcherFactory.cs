@@ -3,8 +3,9 @@ using System;
 namespace ZenlaNia.Garvetro.DataExchange
 {
 	/// <summary>
-	/// Picks the fetcher for a transformer: for a catalogue search the CrossRef register or by its database type (Aleph,
-	/// PICA, SunRise/TouchPoint, else Z39.50 on any port but 80), for a file by the record layout's format.
+	/// Picks the fetcher for a transformer: for a catalogue search the CrossRef register, the back office's search
+	/// (a transformer that uses the web service) or by its database type (Aleph, PICA, SunRise/TouchPoint, else Z39.50
+	/// on any port but 80), for a file by the record layout's format.
 	/// </summary>
 	public class FetcherFactory
 	{
@@ -16,6 +17,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				var settings = transformer.OnlineImportSettings;
 				if(settings == null) throw new ArgumentException("The transformer has no catalogue settings.", nameof(transformer));
 				if(transformer.Id == Transformer.CrossRefTransformerId) fetcher = new CrossRefFetcher(transformer);
+				else if(settings.UseGarvetro4Webservice) fetcher = new BackOfficeFetcher(transformer);
 				else if(settings.DatabaseType == "Aleph") fetcher = new AlephFetcher();
 				else if(settings.DatabaseType == "PICA") fetcher = new PICAFetcher();
 				else if(SunRiseFetcher.MatchDbType(transformer)) fetcher = new SunRiseFetcher();

@@ -65,6 +65,7 @@ namespace Garvetro.Tests.DataExchange
 				var (status, body, contentDisposition) = handler(context.Request);
 				context.Response.StatusCode = status;
 				if (contentDisposition != null) context.Response.AddHeader("Content-Disposition", contentDisposition);
+				if (body != null && (body.StartsWith("{") || body.StartsWith("[") || body.StartsWith("\""))) context.Response.ContentType = "application/json";
 				var bytes = body == null ? new byte[0] : body.StartsWith("base64:") ? Convert.FromBase64String(body.Substring(7)) : Encoding.UTF8.GetBytes(body);
 				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
 				context.Response.Close();

@@ -131,5 +131,50 @@ namespace Garvetro.Tests.DataExchange
 			Assert.False(ServiceManager.ProxyAuthenticationRequired);
 			Assert.Equal(3, backOffice.Requests.Count(path => path.StartsWith("GET /api/Transformer/getById?id=")));
 		}
+
+		// D3: a catalogue that the transformer searches through the back office's web service; records come one by one
+		// (Base64, UTF-8) and the search is closed again. A failing search imports nothing.
+		[Fact]
+		public async Task BackOfficeSearchIsImportedRecordByRecordAndClosed()
+		{
+			string Raw(string record) => "[{\"Raw\":\"" + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(record)) + "\"}]";
+			string query = null;
+			using var backOffice = new LocalServer(request =>
+			{
+				switch (request.Url.AbsolutePath)
+				{
+					case "/api/OnlineSearch/Fetch":
+						query = new StreamReader(request.InputStream).ReadToEnd();
+						return query.Contains("\"Text\":\"fail\"") ? (500, null, null) : (200, "{\"Count\":2,\"Token\":\"t7\"}", null);
+					case "/api/OnlineSearch/GetRecords":
+						return (200, request.QueryString["index"] == "0" ? Raw("TY  - BOOK\r\nTI  - Dune\r\nER  - \r\n") : Raw("TY  - BOOK\r\nTI  - Solaris\r\nAU  - Lem, Stanisław\r\nER  - \r\n"), null);
+					default:
+						return (200, "true", null);
+				}
+			}, isBackOffice: true);
+			var transformer = FetcherTests.LoadTransformer(Ris + "<OnlineImportSettings><ServerAddress>catalogue</ServerAddress><Port>80</Port>" +
+				"<UseGarvetro4WebService>true</UseGarvetro4WebService><QuerySettings><SearchAttributes><SearchAttribute type=\"Title\" value=\"4\"/></SearchAttributes></QuerySettings></OnlineImportSettings>");
+
+			async Task<Importer> SearchAsync(string text)
+			{
+				var property = new OnlineImportDataExchangeProperty();
+				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = text });
+				var importer = new Importer(new FetcherFactory().Create(transformer, property), null);
+				await importer.StartAsync(CancellationToken.None);
+				return importer;
+			}
+
+			using (var importer = await SearchAsync("science fiction"))
+			{
+				Assert.Equal(new[] { "Dune", "Solaris" }, importer.References.Select(reference => reference.Title));
+				Assert.Equal("Lem", importer.References[1].Authors.Single().LastName);
+			}
+			Assert.Contains("\"TransformerId\":\"" + transformer.Id + "\"", query);
+			Assert.Contains("\"Text\":\"science fiction\"", query);
+			Assert.True(SpinWait.SpinUntil(() => backOffice.Requests.Contains("GET /api/OnlineSearch/Close?token=t7"), 5000));
+
+			using (var failed = await SearchAsync("fail"))
+				Assert.Empty(failed.References);
+		}
 	}
 }
