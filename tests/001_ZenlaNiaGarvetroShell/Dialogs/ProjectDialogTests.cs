@@ -19,6 +19,40 @@ namespace Garvetro.Tests.Dialogs
 
 		static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
 
+		// Each dialog runs on an STA thread of its own, whose message loop gets the work's continuations and the worker's
+		// reports (a test thread's context may belong to a thread of an earlier test).
+		class DialogContext : SynchronizationContext
+		{
+			readonly Control _control;
+			public DialogContext(Control control) { _control = control; }
+			public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
+			public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
+		}
+
+		static void RunDialog<T>(Func<T> create, Action<T> test) where T : Form
+		{
+			Exception failure = null;
+			var thread = new Thread(() =>
+			{
+				try
+				{
+					using (var dialog = create())
+					{
+						dialog.Show();
+						SynchronizationContext.SetSynchronizationContext(new DialogContext(dialog));
+						Application.DoEvents();
+						test(dialog);
+						dialog.Close();
+					}
+				}
+				catch (Exception e) { failure = e; }
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(120000));
+			if (failure != null) throw new Exception(failure.Message, failure);
+		}
+
 		static void PumpUntil(Func<bool> condition)
 		{
 			var timeout = DateTime.Now.AddSeconds(60);
@@ -44,10 +78,8 @@ namespace Garvetro.Tests.Dialogs
 			engineProperty.SetValue(null, GarvetroEngine.CreateVolatileEngine());
 			try
 			{
-				using (var dialog = new DbServerConnectionDialog(null))
+				RunDialog(() => new DbServerConnectionDialog(null), dialog =>
 				{
-					dialog.Show();
-					Application.DoEvents();
 					Find<Control>(dialog, "connectionStringEditor").Text = $"Data Source=127.0.0.1,{port};Initial Catalog=GarvetroDB;User ID=garvetro;Password=secret;Connect Timeout=5";
 
 					// What the test button runs (the button shows the exception's message in a message box).
@@ -61,8 +93,7 @@ namespace Garvetro.Tests.Dialogs
 					Assert.Equal(string.Empty, Find<Control>(dialog, "projectsEditor").Text);
 					Assert.False(Find<Control>(dialog, "okButton").Enabled);
 					Assert.False(Find<Control>(dialog, "testConnectionSucceededLabel").Visible);
-					dialog.Close();
-				}
+				});
 			}
 			finally
 			{
@@ -78,10 +109,8 @@ namespace Garvetro.Tests.Dialogs
 			File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a project");
 			try
 			{
-				using (var dialog = new ConvertProjectsDialog())
+				RunDialog(() => new ConvertProjectsDialog(), dialog =>
 				{
-					dialog.Show();
-					Application.DoEvents();
 					Find<Control>(dialog, "folderEditor").Text = folder;
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
@@ -89,8 +118,7 @@ namespace Garvetro.Tests.Dialogs
 					PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
 					Assert.False(dialog.IsDisposed);
 					Assert.Equal($"No projects of earlier versions were found in {folder}.", infoLabel.Text);
-					dialog.Close();
-				}
+				});
 			}
 			finally
 			{
