@@ -163,6 +163,10 @@ namespace ZenlaNia.Garvetro
 		{
 			if (NeedsConversionFromC3ToC5)
 			{
+				// The converter takes a target folder whose attachments folder is empty; ProjectCollection.CreateProjectFolders
+				// made an empty Covers folder in it, which the converter's version did not know.
+				var covers = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(filePath), "Garvetro Attachments", "Covers"));
+				if (covers.Exists && covers.GetFileSystemInfos().Length == 0) covers.Delete();
 				Persistence.C3ToC5Converter.ConvertToC5(DesktopProjectConfiguration, filePath, worker);
 				return;
 			}

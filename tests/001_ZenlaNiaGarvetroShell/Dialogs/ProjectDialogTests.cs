@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -98,6 +99,72 @@ namespace Garvetro.Tests.Dialogs
 			finally
 			{
 				engineProperty.SetValue(null, savedEngine);
+			}
+		}
+
+		[Fact]
+		public void ConvertingAFolderTurnsAGarvetro3ProjectIntoAProjectInTheProjectsFolder()
+		{
+			var root = Path.Combine(Path.GetTempPath(), "s001convert-" + Guid.NewGuid().ToString("N"));
+			var legacyFolder = Path.Combine(root, "legacy", "Old");
+			Directory.CreateDirectory(Path.Combine(legacyFolder, "GarvetroFiles"));
+			File.WriteAllText(Path.Combine(legacyFolder, "GarvetroFiles", "paper.pdf"), "%PDF");
+			var legacyFile = Path.Combine(legacyFolder, "Old.ctv3");
+			using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = legacyFile }.ToString()))
+			{
+				connection.Open();
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = @"CREATE TABLE DBVersion (Version TEXT, ServiceRelease INTEGER); INSERT INTO DBVersion VALUES ('3.0.0.0', 0);
+						CREATE TABLE ProjectSettings (Settings TEXT, BaseCtaSR INTEGER); INSERT INTO ProjectSettings VALUES ('<Settings><CacheId>old-cache</CacheId></Settings>', 3);
+						CREATE TABLE Location (ID TEXT, Address TEXT, LocationType INTEGER, AddressInfo INTEGER); INSERT INTO Location VALUES ('l1', 'GarvetroFiles/paper.pdf', 2, 4);
+						CREATE TABLE KnowledgeItem (ID TEXT, Address TEXT, KnowledgeItemType INTEGER, AddressInfo INTEGER);
+						CREATE TABLE Reference (ID TEXT, CoverPath TEXT);";
+					command.ExecuteNonQuery();
+				}
+			}
+			SQLiteConnection.ClearAllPools();
+
+			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
+			var savedEngine = Program.Engine;
+			var userData = Path.Combine(root, "Garvetro 6");
+			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, userData, null), CancellationToken.None)).Result;
+			engineProperty.SetValue(null, engine);
+			try
+			{
+				RunDialog(() => new ConvertProjectsDialog(), dialog =>
+				{
+					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
+					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
+
+					// A conversion that went through closes the dialog; one that failed says why.
+					var infoLabel = Find<Label>(dialog, "infoLabel");
+					PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Old.ctv3:"));
+					Assert.True(dialog.IsDisposed, infoLabel.Text);
+				});
+
+				var converted = Path.Combine(userData, "Projects", "Old", "Old.ctv6");
+				Assert.True(File.Exists(converted));
+				Assert.True(File.Exists(Path.Combine(userData, "Projects", "Old", "Garvetro Attachments", "paper.pdf")));
+				using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = converted }.ToString()))
+				{
+					connection.Open();
+					using (var command = connection.CreateCommand())
+					{
+						command.CommandText = "SELECT Settings FROM ProjectSettings";
+						Assert.DoesNotContain("old-cache", (string)command.ExecuteScalar());
+					}
+				}
+			}
+			finally
+			{
+				engineProperty.SetValue(null, savedEngine);
+				engine.Dispose();
+				SQLiteConnection.ClearAllPools();
+				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+				Directory.Delete(root, true);
 			}
 		}
 
