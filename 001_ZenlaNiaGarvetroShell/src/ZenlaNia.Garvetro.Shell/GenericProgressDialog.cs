@@ -51,6 +51,8 @@ namespace ZenlaNia.Garvetro.Shell
 
 		public static Task RunTask(Form owner, Func<CancellationToken, Task> func, string text = null) => Run(owner, text, (progress, cancellationToken) => ToObjectTask(func(cancellationToken)));
 
+		public static Task<TResult> RunTask<T, TResult>(Form owner, Func<T, Task<TResult>> func, T argument) => Run(owner, null, (progress, cancellationToken) => func(argument));
+
 		public static Task<T> RunTask<T>(Form owner, Func<Task<T>> func, string text = null) => Run(owner, text, (progress, cancellationToken) => func());
 
 		public static Task RunTask(Form owner, Func<IProgress<PercentageAndTextProgressInfo>, CancellationToken, Task> func, string text = null) =>

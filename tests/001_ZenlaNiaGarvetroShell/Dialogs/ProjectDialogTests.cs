@@ -54,6 +54,30 @@ namespace Garvetro.Tests.Dialogs
 			if (failure != null) throw new Exception(failure.Message, failure);
 		}
 
+		// The program's engine, a desktop engine whose settings and user data folder are under root.
+		static void WithDesktopEngine(string root, Action<GarvetroEngine, string> test)
+		{
+			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
+			var savedEngine = Program.Engine;
+			var userData = Path.Combine(root, "Garvetro 6");
+			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, userData, null), CancellationToken.None)).Result;
+			engineProperty.SetValue(null, engine);
+			try
+			{
+				test(engine, userData);
+			}
+			finally
+			{
+				engineProperty.SetValue(null, savedEngine);
+				engine.Dispose();
+				SQLiteConnection.ClearAllPools();
+				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+				Directory.Delete(root, true);
+			}
+		}
+
 		static void PumpUntil(Func<bool> condition)
 		{
 			var timeout = DateTime.Now.AddSeconds(60);
@@ -125,14 +149,7 @@ namespace Garvetro.Tests.Dialogs
 			}
 			SQLiteConnection.ClearAllPools();
 
-			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
-			var savedEngine = Program.Engine;
-			var userData = Path.Combine(root, "Garvetro 6");
-			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, userData, null), CancellationToken.None)).Result;
-			engineProperty.SetValue(null, engine);
-			try
+			WithDesktopEngine(root, (engine, userData) =>
 			{
 				RunDialog(() => new ConvertProjectsDialog(), dialog =>
 				{
@@ -157,15 +174,31 @@ namespace Garvetro.Tests.Dialogs
 						Assert.DoesNotContain("old-cache", (string)command.ExecuteScalar());
 					}
 				}
-			}
-			finally
+			});
+		}
+
+		[Fact]
+		public void SavingALocalProjectAsANewLocalProjectCopiesItAndTheCopyOpens()
+		{
+			WithDesktopEngine(Path.Combine(Path.GetTempPath(), "s001copy-" + Guid.NewGuid().ToString("N")), (engine, userData) =>
 			{
-				engineProperty.SetValue(null, savedEngine);
-				engine.Dispose();
-				SQLiteConnection.ClearAllPools();
-				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-				Directory.Delete(root, true);
-			}
+				var projects = engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.DefaultProjectFolder);
+				var file = engine.Projects.CreateProjectFolders(new DirectoryInfo(projects), "Thesis");
+				var project = Task.Run(() => engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Thesis" })).Result;
+				project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
+				Task.Run(() => project.SaveAsync()).Wait();
+				File.WriteAllText(Path.Combine(project.Addresses.AttachmentsFolderPath, "paper.pdf"), "%PDF");
+
+				// What the create-project dialog runs for a local project to copy (its folder and name as entered).
+				var copyPath = Task.Run(() => project.CreateDbServerToSqliteCopy(new ProjectCreationParameters { ConnectionString = Path.Combine(projects, "Thesis copy") })).Result;
+				Assert.Equal(Path.Combine(projects, "Thesis copy", "Thesis copy.ctv6"), copyPath);
+				Assert.True(File.Exists(Path.Combine(projects, "Thesis copy", "Garvetro Attachments", "paper.pdf")));
+
+				var copy = Task.Run(() => engine.Projects.OpenAsync(new DesktopProjectConfiguration(engine, copyPath))).Result;
+				Assert.Contains(copy, engine.Projects);
+				Assert.Equal("Der Zauberberg", Assert.Single(copy.References).Title);
+				Assert.NotEqual(project.References[0].Id, copy.References[0].Id);
+			});
 		}
 
 		[Fact]
