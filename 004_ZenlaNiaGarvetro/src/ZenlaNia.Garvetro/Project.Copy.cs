@@ -23,7 +23,7 @@ namespace ZenlaNia.Garvetro
 			var temporaryFilePath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(filePath));
 
 			worker?.ReportProgress(10, CopyProjectProgressStep.CopyingProjectTemporarily);
-			var progress = new Progress<PercentageAndTextProgressInfo>(info => worker?.ReportProgress(Math.Max(0, Math.Min(100, info.Percentage)), info.Text));
+			var progress = worker == null ? null : new WorkerProgress(worker);
 			Task.Run(() => CopyToLocalProjectAsync(temporaryFilePath, filePath, progress, CancellationToken.None)).GetAwaiter().GetResult();
 			if (worker?.CancellationPending == true)
 			{
@@ -46,6 +46,16 @@ namespace ZenlaNia.Garvetro
 			var filePath = CreateCopyFolders(parameters);
 			await CopyToLocalProjectAsync(filePath, filePath, null, CancellationToken.None);
 			return filePath;
+		}
+
+		/// <summary>Hands the copy's progress to the worker at once, on the copying thread (not after the worker ended).</summary>
+		sealed class WorkerProgress : IProgress<PercentageAndTextProgressInfo>
+		{
+			readonly BackgroundWorker _worker;
+
+			public WorkerProgress(BackgroundWorker worker) => _worker = worker;
+
+			public void Report(PercentageAndTextProgressInfo info) => _worker.ReportProgress(Math.Max(0, Math.Min(100, info.Percentage)), info.Text);
 		}
 
 		string CreateCopyFolders(ProjectCreationParameters parameters) =>

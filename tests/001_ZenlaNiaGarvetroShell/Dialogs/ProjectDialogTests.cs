@@ -198,6 +198,14 @@ namespace Garvetro.Tests.Dialogs
 				Assert.Contains(copy, engine.Projects);
 				Assert.Equal("Der Zauberberg", Assert.Single(copy.References).Title);
 				Assert.NotEqual(project.References[0].Id, copy.References[0].Id);
+
+				// The dialog's background worker (used for a DB-server project) goes through a temporary file, step by step.
+				var steps = new System.Collections.Generic.List<CopyProjectProgressStep>();
+				var worker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+				worker.ProgressChanged += (s, e) => { if (e.UserState is CopyProjectProgressStep step) steps.Add(step); };
+				Assert.Equal(Path.Combine(projects, "Thesis 2", "Thesis 2.ctv6"), project.CreateCopy(new ProjectCreationParameters { ConnectionString = Path.Combine(projects, "Thesis 2") }, worker));
+				Assert.Equal(new[] { CopyProjectProgressStep.CreatingProjectFolders, CopyProjectProgressStep.CopyingProjectTemporarily, CopyProjectProgressStep.CopyingProjectMoving }, steps.ToArray());
+				Assert.True(File.Exists(Path.Combine(projects, "Thesis 2", "Thesis 2.ctv6")));
 			});
 		}
 
