@@ -31,6 +31,12 @@ namespace ZenlaNia.Garvetro.Shell
 			var quitButton = new ZenlaNia.Controls.Button { Text = "&Quit", Location = new Point(424, 340), Size = new Size(124, 28), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
 			quitButton.Click += (sender, e) => Close();
 			Controls.AddRange(new Control[] { heading, _projectsListBox, _openButton, quitButton });
+			// The DB server's connection and the conversion of projects of earlier versions.
+			var dbServerButton = new ZenlaNia.Controls.Button { Text = "&DB server...", Location = new Point(424, 72), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+			dbServerButton.Click += (sender, e) => { using (var dialog = new DbServerConnectionDialog(this)) dialog.ShowDialog(this); };
+			var convertButton = new ZenlaNia.Controls.Button { Text = "&Convert projects...", Location = new Point(424, 108), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+			convertButton.Click += (sender, e) => { using (var dialog = new ConvertProjectsDialog()) dialog.ShowDialog(this); };
+			Controls.AddRange(new Control[] { dbServerButton, convertButton });
 		}
 
 		/// <summary>Opens a project (file path or server connection identifier) into its window.</summary>
