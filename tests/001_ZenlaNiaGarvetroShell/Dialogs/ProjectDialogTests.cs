@@ -127,7 +127,7 @@ namespace Garvetro.Tests.Dialogs
 		}
 
 		[Fact]
-		public void ConvertingAFolderTurnsAGarvetro3ProjectIntoAProjectInTheProjectsFolder()
+		public void ConvertingAFolderTurnsAGarvetro3ProjectIntoAProjectInTheProjectsFolderAndReportsWhatItCannotConvert()
 		{
 			var root = Path.Combine(Path.GetTempPath(), "s001convert-" + Guid.NewGuid().ToString("N"));
 			var legacyFolder = Path.Combine(root, "legacy", "Old");
@@ -147,6 +147,17 @@ namespace Garvetro.Tests.Dialogs
 					command.ExecuteNonQuery();
 				}
 			}
+			// A Garvetro 4 project beside it: no converter here takes it.
+			Directory.CreateDirectory(Path.Combine(root, "legacy", "Newer"));
+			using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = Path.Combine(root, "legacy", "Newer", "Newer.ctv4") }.ToString()))
+			{
+				connection.Open();
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = "CREATE TABLE DBVersion (Version TEXT, ServiceRelease INTEGER); INSERT INTO DBVersion VALUES ('4.0.0.0', 0);";
+					command.ExecuteNonQuery();
+				}
+			}
 			SQLiteConnection.ClearAllPools();
 
 			WithDesktopEngine(root, (engine, userData) =>
@@ -156,11 +167,13 @@ namespace Garvetro.Tests.Dialogs
 					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
-					// A conversion that went through closes the dialog; one that failed says why.
+					// The dialog stays open with what could not be converted.
 					var infoLabel = Find<Label>(dialog, "infoLabel");
-					PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Old.ctv3:"));
-					Assert.True(dialog.IsDisposed, infoLabel.Text);
+					PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
+					Assert.False(dialog.IsDisposed);
+					Assert.DoesNotContain("Old.ctv3", infoLabel.Text);
 				});
+				Assert.False(Directory.Exists(Path.Combine(userData, "Projects", "Newer")));
 
 				var converted = Path.Combine(userData, "Projects", "Old", "Old.ctv6");
 				Assert.True(File.Exists(converted));
