@@ -1,10 +1,15 @@
 using System;
+using System.Linq;
+using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro.Persistence
 {
 	/// <summary>The SQL that reads the subsets of a project.</summary>
 	public static class DbCommandHelper
 	{
+		/// <summary>True for a value that a reader gives for an empty column (null or DBNull).</summary>
+		public static bool IsNull(object value) => value == null || value is DBNull;
+
 		/// <summary>The table that a subset reads.</summary>
 		public static string GetTableName(CloudProjectSubset subset)
 		{
@@ -26,6 +31,18 @@ namespace ZenlaNia.Garvetro.Persistence
 			if (!string.IsNullOrEmpty(filter)) sql += " WHERE " + filter;
 			if (!string.IsNullOrEmpty(orderBy)) sql += " ORDER BY " + orderBy;
 			return PersistenceManager.ReplaceSchema(sql, schema);
+		}
+
+		/// <summary>
+		/// The SELECT of one subset that names its columns, in the order of
+		/// <see cref="TableDescriptor.GetSubsetTableFieldDescriptors"/> (so that a reader's column i
+		/// is field i), for the given schema (null for SQLite).
+		/// </summary>
+		public static string GetSelectStatementFromFieldDescriptors(CloudProjectSubset subset, string schema)
+		{
+			var table = GetTableName(subset);
+			var columns = TableDescriptor.GetSubsetTableFieldDescriptors(subset).Select(field => $"[{table}].[{field.FieldName}]");
+			return PersistenceManager.ReplaceSchema($"SELECT {string.Join(", ", columns)} FROM [Schema].[{table}]", schema);
 		}
 
 		/// <summary>

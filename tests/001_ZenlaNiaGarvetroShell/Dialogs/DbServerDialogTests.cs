@@ -12,6 +12,16 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class DbServerDialogTests
 	{
+		// The dialog's work continues in its own message loop (a test thread's Windows Forms context may belong to a thread of an
+		// earlier test).
+		class DialogContext : SynchronizationContext
+		{
+			readonly Control _control;
+			public DialogContext(Control control) { _control = control; }
+			public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
+			public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
+		}
+
 		[Fact]
 		public void ProjectListOfADbServerThatDoesNotAnswerOpensAndReportsTheFailedConnection()
 		{
@@ -26,35 +36,44 @@ namespace Garvetro.Tests.Shell
 				// No SQL Server runs here: a port on this machine where nothing listens.
 				Program.Engine.SqlServerInfo = new SqlServerInfo("Data Source=127.0.0.1,9;Initial Catalog=Garvetro;User ID=sa;Password=secret;Connect Timeout=2", false);
 
+				// The dialog runs on an STA thread of its own, whose message loop gets its work's continuations.
 				string reported = null;
-				Control.ControlCollection projects;
-				using (var dialog = new OpenDbServerProjectDialog(null))
+				var listed = -1;
+				var thread = new Thread(() =>
 				{
-					projects = dialog.Controls.Find("projectsFlowLayoutPanel", true)[0].Controls;
-					// The failure comes as a message box over the dialog: its text is read and it is closed, then the dialog.
-					var timer = new System.Windows.Forms.Timer { Interval = 100 };
-					var started = DateTime.Now;
-					timer.Tick += (s, e) =>
+					WindowsFormsSynchronizationContext.AutoInstall = false;
+					using (var dialog = new OpenDbServerProjectDialog(null))
 					{
-						var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
-						if (messageBox != null)
+						// The failure comes as a message box over the dialog: its caption is taken and it is closed, then the dialog.
+						var timer = new System.Windows.Forms.Timer { Interval = 100 };
+						var started = DateTime.Now;
+						timer.Tick += (s, e) =>
 						{
-							reported = messageBox.Text;
-							messageBox.Close();
-						}
-						if (reported != null || (DateTime.Now - started).TotalSeconds > 60)
-						{
-							timer.Stop();
-							dialog.Close();
-						}
-					};
-					dialog.Shown += (s, e) => timer.Start();
-					dialog.ShowDialog();
-				}
+							var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
+							if (messageBox != null)
+							{
+								reported = messageBox.Text;
+								messageBox.Close();
+							}
+							if (reported != null || (DateTime.Now - started).TotalSeconds > 60)
+							{
+								timer.Stop();
+								listed = dialog.Controls.Find("projectsFlowLayoutPanel", true)[0].Controls.Count;
+								dialog.Close();
+							}
+						};
+						dialog.Load += (s, e) => SynchronizationContext.SetSynchronizationContext(new DialogContext(dialog));
+						dialog.Shown += (s, e) => timer.Start();
+						dialog.ShowDialog();
+					}
+				});
+				thread.SetApartmentState(ApartmentState.STA);
+				thread.Start();
+				Assert.True(thread.Join(120000));
 
 				// The message box came (under the program's name), and no project was listed.
 				Assert.NotNull(reported);
-				Assert.Empty(projects);
+				Assert.Equal(0, listed);
 			}
 			finally
 			{
