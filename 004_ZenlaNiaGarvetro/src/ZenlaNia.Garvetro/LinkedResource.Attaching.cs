@@ -53,14 +53,13 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>
 		/// The task that brings the file into the attachments folder: the running one if any, else a new one that is started
-		/// (a download for cloud projects, a copy or move otherwise). Null when the file is attached already.
+		/// (a download for a remote address, a copy or move of a local file). Null when the file is attached already.
 		/// </summary>
 		public BackgroundTask GetAttachingTask()
 		{
 			if (_attachingTask != null && LinkedResourceStatus.HasFlag(LinkedResourceStatus.Attaching)) return _attachingTask;
 			if (LinkedResourceStatus == LinkedResourceStatus.Attached) return null;
-			var projectType = ParentInternal.GarvetroEntity.Project.ProjectType;
-			_attachingTask = projectType == ProjectType.DesktopCloudLocal || projectType == ProjectType.DesktopCloudRemote
+			_attachingTask = LinkedResourceType == LinkedResourceType.RemoteUri || LinkedResourceType == LinkedResourceType.AttachmentRemote
 				? (BackgroundTask)new DownloadRemoteAttachmentTask(this)
 				: new CopyOrMoveFileAttachmentTask(this);
 			LinkedResourceStatus = LinkedResourceStatus.Attaching;

@@ -62,6 +62,7 @@ namespace ZenlaNia.Garvetro
 			LinkedResourceType = LinkedResourceType.AttachmentFile;
 			TemporaryUriString = null;
 			LinkedResourceStatus = LinkedResourceStatus.Attached;
+			ParentInternal?.NotifyChange();
 		}
 
 		/// <summary>Attaching failed or was cancelled; the address stays as it was and the status shows the error (the task reports the message).</summary>

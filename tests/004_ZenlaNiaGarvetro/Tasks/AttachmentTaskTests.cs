@@ -62,6 +62,7 @@ namespace Garvetro.Tests.Tasks
 				var source = temp.WriteFile("paper.pdf", "%PDF paper");
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
 				var location = reference.Locations.Add(LocationType.ElectronicAddress, source, null);
+				await project.SaveAsync(CancellationToken.None);
 
 				var copy = location.Address.GetAttachingTask();
 				Assert.IsType<CopyOrMoveFileAttachmentTask>(copy);
@@ -69,6 +70,7 @@ namespace Garvetro.Tests.Tasks
 
 				Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
 				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+				Assert.True(project.PersistenceManager.HasChanges);
 				var attached = Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), location.Address.OriginalString);
 				Assert.Equal("%PDF paper", File.ReadAllText(attached));
 				Assert.True(File.Exists(source));
