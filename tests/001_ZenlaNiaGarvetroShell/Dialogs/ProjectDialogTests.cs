@@ -13,7 +13,8 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Dialogs
 {
-	[Collection("WinForms")]
+	// Desktop engines, SQLite and the process's settings folder: these run alone (see SQLiteAlone).
+	[Collection(nameof(Garvetro.Tests.Engine.SQLiteAlone))]
 	public class ProjectDialogTests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -165,11 +166,15 @@ namespace Garvetro.Tests.Dialogs
 				RunDialog(() => new ConvertProjectsDialog(), dialog =>
 				{
 					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
+					// The worker's completion runs on a pool thread (see the test below).
+					var context = SynchronizationContext.Current;
+					SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
 					// The dialog stays open with what could not be converted.
 					var infoLabel = Find<Label>(dialog, "infoLabel");
 					PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
+					SynchronizationContext.SetSynchronizationContext(context);
 					Assert.False(dialog.IsDisposed);
 					Assert.DoesNotContain("Old.ctv3", infoLabel.Text);
 				});
