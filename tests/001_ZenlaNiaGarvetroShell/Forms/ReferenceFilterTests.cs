@@ -43,5 +43,38 @@ namespace Garvetro.Tests.Shell
 				shell.Close();
 			}
 		}
+
+		class CellContext : Infragistics.Win.IConditionContextProvider
+		{
+			public object Context { get; set; }
+		}
+
+		[Fact]
+		public void FilterEditorMarksTheRowsOfInvertedFilters()
+		{
+			var filters = new[]
+			{
+				new ReferenceFilter(new Reference[0], ReferenceFilterTypeInternal.CitedReferences),
+				new ReferenceFilter(new Reference[0], ReferenceFilterTypeInternal.CitedReferences) { Invert = true },
+			};
+			using (var form = new Form())
+			{
+				var grid = new ZenlaNia.Controls.UltraGrid { Dock = DockStyle.Fill };
+				form.Controls.Add(grid);
+				grid.DataSource = filters;
+				form.Show();
+				Application.DoEvents();
+
+				Infragistics.Win.ICondition condition = new FilterEditorInvertCondition();
+				var context = new CellContext();
+				Assert.False(condition.Matches(null, context));
+				for (var row = 0; row < filters.Length; row++)
+				{
+					grid.CurrentCell = grid.Rows[row].Cells[0];
+					context.Context = grid.ActiveCell;
+					Assert.Equal(filters[row].Invert, condition.Matches(null, context));
+				}
+			}
+		}
 	}
 }
