@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -8,6 +9,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Shared.Kernel.Models;
 
 namespace Garvetro.Tests.Tasks
 {
@@ -60,6 +62,7 @@ namespace Garvetro.Tests.Tasks
 				var source = temp.WriteFile("paper.pdf", "%PDF paper");
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
 				var location = reference.Locations.Add(LocationType.ElectronicAddress, source, null);
+				await project.SaveAsync(CancellationToken.None);
 
 				var copy = location.Address.GetAttachingTask();
 				Assert.IsType<CopyOrMoveFileAttachmentTask>(copy);
@@ -67,6 +70,7 @@ namespace Garvetro.Tests.Tasks
 
 				Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
 				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+				Assert.True(project.PersistenceManager.HasChanges);
 				var attached = Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), location.Address.OriginalString);
 				Assert.Equal("%PDF paper", File.ReadAllText(attached));
 				Assert.True(File.Exists(source));
@@ -175,6 +179,87 @@ namespace Garvetro.Tests.Tasks
 				finally
 				{
 					listener.Close();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task RemoteAddressIsCachedInTheProjectCacheUnderTheEntityId()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var listener = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline", out var baseUri);
+				try
+				{
+					var project = temp.Project;
+					var reference = project.References.Add(new Reference(project) { Title = "Web" });
+					var location = reference.Locations.Add(LocationType.ElectronicAddress, baseUri + "files/paper.pdf", null);
+
+					var cache = new CacheRemoteUriAttachmentTask(location.Address);
+					cache.Start();
+					Assert.Equal(CachingStatus.Caching, location.Address.CachingStatus);
+					await cache.AwaitBackgroundTask();
+
+					Assert.Equal(CachingStatus.Cached, location.Address.CachingStatus);
+					Assert.Equal(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.ProjectCacheRemoteAttachments), location.Id + ".pdf"), location.Address.CacheFilePath);
+					Assert.Equal("%PDF cached", File.ReadAllText(location.Address.CacheFilePath));
+					Assert.Equal("paper.pdf", location.Address.Properties.FileName);
+					Assert.Equal(LinkedResourceType.RemoteUri, location.Address.LinkedResourceType);
+					Assert.Throws<InvalidOperationException>(() => new CacheRemoteUriAttachmentTask(reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("local.pdf", "x"), null).Address));
+				}
+				finally
+				{
+					listener.Close();
+				}
+			}
+		}
+
+		[Fact]
+		public async Task CloseTaskClosesTheProjectOnceItsOtherTasksHaveEnded()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var project = temp.Project;
+				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
+				var location = reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("paper.pdf", "%PDF paper"), null);
+				var copy = location.Address.GetAttachingTask();
+
+				var close = new CloseProjectTask(project, new BackgroundTaskSettings(GarvetroEngine.BackgroundTasks.GetByProject(project, out _, out _), false));
+				Assert.True(close.Hidden);
+				close.Start();
+				await close.AwaitBackgroundTask();
+
+				Assert.Equal(TaskStatus.RanToCompletion, copy.Task.Status);
+				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+				Assert.True(project.IsDisposed);
+				Assert.DoesNotContain(project, temp.Engine.Projects);
+			}
+		}
+
+		[Fact]
+		public async Task ArchiveZipsACopyOfTheProjectWithItsLinkedFiles()
+		{
+			using (var temp = await TempProject.CreateAsync())
+			{
+				var project = temp.Project;
+				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
+				reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("linked.pdf", "%PDF linked"), null);
+				await project.SaveAsync();
+
+				Assert.Equal(temp.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Archive), new ProjectArchiveTaskSettings(temp.Engine).ArchiveDirectory);
+				var settings = new ProjectArchiveTaskSettings(temp.Engine) { ArchiveDirectory = Path.Combine(temp.Root, "archives"), NewProjectName = "Archived" };
+				var archive = new CreateProjectArchiveTask(project, settings);
+				archive.Start();
+				await archive.AwaitBackgroundTask();
+
+				Assert.Equal(Path.Combine(temp.Root, "archives", "Test Archive " + DateTime.Today.ToString("yyyy-MM-dd") + ".zip"), archive.ResultingFilePath);
+				using (var zip = ZipFile.OpenRead(archive.ResultingFilePath))
+				{
+					var names = zip.Entries.Select(e => e.FullName).ToList();
+					Assert.Contains("ArchiveInfo.json", names);
+					Assert.Contains(names, n => n.EndsWith("Archived.ctv6", StringComparison.Ordinal));
+					var texts = zip.Entries.Where(e => e.FullName.EndsWith(".pdf", StringComparison.Ordinal)).Select(e => new StreamReader(e.Open()).ReadToEnd()).OrderBy(t => t);
+					Assert.Equal(new[] { "%PDF linked" }, texts);
 				}
 			}
 		}
