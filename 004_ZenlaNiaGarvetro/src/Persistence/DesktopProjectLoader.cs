@@ -203,7 +203,7 @@ namespace ZenlaNia.Garvetro.Persistence
 	  /// This order fixes the order of the result sets. Adding, removing or moving an entry changes
 	  /// what ProjectLoader reads at each position.
 	  /// </summary>
-	  private static IEnumerable<CloudProjectSubset> GetDesktopDbSubsets( )
+	  internal static IEnumerable<CloudProjectSubset> GetDesktopDbSubsets( )
 	  {
 	    yield return CloudProjectSubset.Category;
 	    yield return CloudProjectSubset.GroupFull;

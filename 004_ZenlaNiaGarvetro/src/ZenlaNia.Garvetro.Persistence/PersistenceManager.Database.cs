@@ -19,45 +19,6 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// </summary>
 	public partial class PersistenceManager
 	{
-		/// <summary>
-		/// The subsets a desktop project is loaded from, in the order of DesktopProjectLoader: an
-		/// entity's rows come after the rows of the entities it points at.
-		/// </summary>
-		internal static readonly CloudProjectSubset[] DesktopDbSubsets =
-		{
-			CloudProjectSubset.Category,
-			CloudProjectSubset.GroupFull,
-			CloudProjectSubset.ImportGroupFull,
-			CloudProjectSubset.KeywordFull,
-			CloudProjectSubset.LibraryFull,
-			CloudProjectSubset.PeriodicalFull,
-			CloudProjectSubset.PersonFull,
-			CloudProjectSubset.PublisherFull,
-			CloudProjectSubset.SeriesTitleFull,
-			CloudProjectSubset.ReferenceFullSQLite,
-			CloudProjectSubset.ReferenceReference,
-			CloudProjectSubset.LocationFullSQLite,
-			CloudProjectSubset.AnnotationFull,
-			CloudProjectSubset.KnowledgeItemFullSQLite,
-			CloudProjectSubset.KnowledgeItemCategory,
-			CloudProjectSubset.KnowledgeItemGroup,
-			CloudProjectSubset.KnowledgeItemKeyword,
-			CloudProjectSubset.TaskItemFull,
-			CloudProjectSubset.ReferenceAuthor,
-			CloudProjectSubset.ReferenceCategory,
-			CloudProjectSubset.ReferenceCollaborator,
-			CloudProjectSubset.ReferenceEditor,
-			CloudProjectSubset.ReferenceOrganization,
-			CloudProjectSubset.ReferenceGroup,
-			CloudProjectSubset.ReferenceKeyword,
-			CloudProjectSubset.ReferenceOthersInvolved,
-			CloudProjectSubset.ReferencePublisher,
-			CloudProjectSubset.ReferenceTranslator,
-			CloudProjectSubset.SeriesTitleEditor,
-			CloudProjectSubset.ImportGroupReference,
-			CloudProjectSubset.EntityLinkFullSQLite
-		};
-
 		#region Properties
 
 		DatabaseType _databaseType;
@@ -160,36 +121,16 @@ namespace ZenlaNia.Garvetro.Persistence
 		}
 
 		/// <summary>
-		/// Loads the project's entities from its database in one transaction and takes the
-		/// change-set number that they belong to. A project kept in memory has nothing to load.
+		/// Loads the project's entities and settings from its database through the
+		/// <see cref="DesktopProjectLoader"/> (one transaction, with the change-set number that they
+		/// belong to). A project kept in memory has nothing to load.
 		/// </summary>
 		public async Task LoadAsync(IProgress<PercentageAndTextProgressInfo> progress, CancellationToken cancellationToken)
 		{
 			if (DatabaseType == DatabaseType.Unknown) return;
 
-			// One serializable transaction: the rows read and the change-set number belong together.
-			using (var transactionScope = SasTransaction.CreateTransactionScope(DatabaseType, TransactionScopeOption.Required, IsolationLevel.Serializable))
-			using (var connection = await CreateAndOpenConnectionAsync(cancellationToken))
-			{
-				var changeset = await GetDatabaseChangesetAsync(connection, cancellationToken);
-
-				var sql = new StringBuilder();
-				foreach (var subset in DesktopDbSubsets)
-					sql.AppendLine(DbCommandHelper.GetSelectStatement(Schema, subset) + ";");
-
-				using (var command = connection.CreateCommand())
-				{
-					command.CommandText = sql.ToString();
-					using (var reader = await command.ExecuteReaderAsync(cancellationToken))
-					{
-						await new ProjectLoader(Project) { DataReader = reader }.LoadAsync(cancellationToken, progress, DesktopDbSubsets);
-					}
-				}
-
-				Changeset = changeset;
-				AcceptChanges();
-				transactionScope.Complete();
-			}
+			await new DesktopProjectLoader(Project).LoadAsync(progress, cancellationToken);
+			AcceptChanges();
 			Telemetry.TrackTrace("Project loaded", SeverityLevel.Verbose, ("Changeset", Changeset));
 		}
 
@@ -215,7 +156,7 @@ namespace ZenlaNia.Garvetro.Persistence
 			using (var transactionScope = SasTransaction.CreateTransactionScope(DatabaseType, TransactionScopeOption.Required, IsolationLevel.Serializable))
 			using (var connection = await CreateAndOpenConnectionAsync(cancellationToken))
 			{
-				var databaseChangeset = await GetDatabaseChangesetAsync(connection, cancellationToken);
+				var databaseChangeset = await ChangesetManager.GetDatabaseChangesetAsync(DatabaseType, connection, Schema, cancellationToken);
 				if (databaseChangeset > Changeset)
 				{
 					Telemetry.TrackTrace("Changeset mismatch", SeverityLevel.Warning, ("Local", Changeset), ("Database", databaseChangeset));
@@ -236,19 +177,6 @@ namespace ZenlaNia.Garvetro.Persistence
 					if (ChangeMap.TryGetValue(change.Key, out var entityChange) && entityChange.EntityState == change.Value)
 						ChangeMap.Remove(change.Key);
 				}
-			}
-		}
-
-		/// <summary>The highest change-set number in the database; 0 for a database without change sets.</summary>
-		async Task<long> GetDatabaseChangesetAsync(DbConnection connection, CancellationToken cancellationToken)
-		{
-			using (var command = connection.CreateCommand())
-			{
-				command.CommandText = DatabaseType == DatabaseType.Sqlite
-					? ReplaceSchema("SELECT MAX(Number) FROM [Schema].Changeset;")
-					: ReplaceSchema("SELECT MAX(Number) FROM [Schema].ChangesetConstraint (nolock);");
-				var output = await command.ExecuteScalarAsync(cancellationToken);
-				return output == null || output == DBNull.Value ? 0 : Convert.ToInt64(output);
 			}
 		}
 

@@ -21,7 +21,7 @@ namespace ZenlaNia.Garvetro.Persistence
 	/// <summary>
 	/// Writes a project as XML (the offline cache of a cloud project): a data set named GarvetroExchangeData with
 	/// its schema, one table per table of the project database, in the order the project is loaded from
-	/// (<see cref="PersistenceManager.DesktopDbSubsets"/>), holding the same columns and rows as the database would.
+	/// (<see cref="DesktopProjectLoader.GetDesktopDbSubsets"/>), holding the same columns and rows as the database would.
 	/// </summary>
 	public partial class ProjectToXml
 	{
@@ -31,7 +31,7 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			var dataSet = new DataSet(DataSetName) { Locale = CultureInfo.InvariantCulture };
 			dataSet.ExtendedProperties["Version"] = compatibility.ToString();
-			foreach (var subset in PersistenceManager.DesktopDbSubsets)
+			foreach (var subset in DesktopProjectLoader.GetDesktopDbSubsets())
 			{
 				var table = dataSet.Tables.Add(DbCommandHelper.GetTableName(subset));
 				var entityTable = EntityTable.ForTable(table.TableName);
@@ -142,10 +142,10 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			var dataSet = new DataSet { Locale = CultureInfo.InvariantCulture };
 			dataSet.ReadXml(stream, XmlReadMode.ReadSchema);
-			var tables = PersistenceManager.DesktopDbSubsets.Select(subset => dataSet.Tables[DbCommandHelper.GetTableName(subset)] ?? new DataTable()).ToArray();
+			var tables = DesktopProjectLoader.GetDesktopDbSubsets().Select(subset => dataSet.Tables[DbCommandHelper.GetTableName(subset)] ?? new DataTable()).ToArray();
 			using (var reader = dataSet.CreateDataReader(tables))
 			{
-				new ProjectLoader(_project) { DataReader = reader }.LoadAsync(CancellationToken.None, progress, PersistenceManager.DesktopDbSubsets).GetAwaiter().GetResult();
+				new ProjectLoader(_project) { DataReader = reader }.LoadAsync(CancellationToken.None, progress, DesktopProjectLoader.GetDesktopDbSubsets()).GetAwaiter().GetResult();
 			}
 			_project.PersistenceManager.AcceptChanges();
 		}

@@ -93,9 +93,7 @@ namespace Garvetro.Tests.Shell
 			var folder = NewFolder();
 			var path = Path.Combine(folder, "Local.ctv6");
 			Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None));
-			var project = new Project { Name = "Local" };
-			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, path);
-			Pump(project.PersistenceManager.LoadAsync(null, CancellationToken.None));
+			var project = Pump(Garvetro.Tests.Persistence.LocalProject.OpenAsync(path));
 
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			var autoInstall = WindowsFormsSynchronizationContext.AutoInstall;

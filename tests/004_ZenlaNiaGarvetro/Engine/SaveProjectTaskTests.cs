@@ -32,9 +32,7 @@ namespace Garvetro.Tests.Engine
 		public async Task SaveTaskWritesTheChangesAndReportsADamagedProjectFileAsCritical()
 		{
 			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
-			var project = new Project();
-			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, _path);
-			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
+			var project = await Garvetro.Tests.Persistence.LocalProject.OpenAsync(_path);
 			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
 
 			var save = new SaveProjectBackgroundTask(project);

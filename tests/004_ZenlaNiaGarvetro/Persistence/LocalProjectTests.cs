@@ -22,13 +22,7 @@ namespace Garvetro.Tests.Persistence
 			if (File.Exists(_path)) File.Delete(_path);
 		}
 
-		async Task<Project> OpenAsync(string connectionString = null)
-		{
-			var project = new Project();
-			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, connectionString ?? _path);
-			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
-			return project;
-		}
+		Task<Project> OpenAsync(string connectionString = null) => LocalProject.OpenAsync(_path, connectionString);
 
 		async Task<Project> CreateWithBookAsync()
 		{
@@ -90,6 +84,31 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(2, project.PersistenceManager.Changeset);
 			}
 			Assert.Equal(0, Count("SELECT COUNT(*) FROM ReferenceKeyword"));
+		}
+
+		[Fact]
+		public async Task EngineReopensAClosedProjectWithItsEntitiesAndSettings()
+		{
+			using (var temp = await Garvetro.Tests.DataExchange.EngineProject.StartAsync())
+			{
+				var project = temp.Project;
+				var path = project.DesktopProjectConfiguration.SQLiteProjectInfo.FilePath;
+				var reference = project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
+				reference.Authors.Add(new Person(project, "Mann"));
+				reference.Keywords.Add(new Keyword(project, "Novel"));
+				project.ProjectSettings.ColorSchemeIdentifier = ZenlaNia.Drawing.ColorSchemeIdentifier.Blue;
+				await project.ProjectSettings.SaveAsync();
+				await project.SaveAsync();
+				project.Close();
+				Assert.Empty(temp.Engine.Projects);
+
+				project = await temp.Engine.Projects.OpenAsync(await DesktopProjectConfiguration.OpenAsync(temp.Engine, path));
+				Assert.Equal("Mann", project.References.Single().Authors.Single().LastName);
+				Assert.Same(project.Keywords.FindKey("novel"), project.References.Single().Keywords.Single());
+				Assert.True(project.ProjectSettings.IsUtc);
+				Assert.Equal(ZenlaNia.Drawing.ColorSchemeIdentifier.Blue, project.ProjectSettings.ColorSchemeIdentifier);
+				Assert.False(project.IsDirty);
+			}
 		}
 
 		[Fact]

@@ -22,13 +22,7 @@ namespace Garvetro.Tests.Persistence
 			if (File.Exists(_path)) File.Delete(_path);
 		}
 
-		async Task<Project> OpenAsync()
-		{
-			var project = new Project();
-			project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, _path);
-			await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
-			return project;
-		}
+		Task<Project> OpenAsync() => LocalProject.OpenAsync(_path);
 
 		string Links(string sql)
 		{
@@ -105,10 +99,8 @@ namespace Garvetro.Tests.Persistence
 
 				await new ProjectCopyHelper(_path, copyPath, null, null, ProjectCopyDirection.SqliteToSqlite) { CreateNewIds = true }.RunAsync(null, CancellationToken.None);
 
-				using (var copy = new Project())
+				using (var copy = await LocalProject.OpenAsync(copyPath))
 				{
-					copy.PersistenceManager.SetDatabase(DatabaseType.Sqlite, copyPath);
-					await copy.PersistenceManager.LoadAsync(null, CancellationToken.None);
 					var reference = copy.References.Single();
 					Assert.NotEqual(referenceId, reference.Id);
 					Assert.Equal("Der Zauberberg", reference.Title);

@@ -37,10 +37,8 @@ namespace Garvetro.Tests.Persistence
 		{
 			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
 			Guid referenceId;
-			using (var project = new Project())
+			using (var project = await LocalProject.OpenAsync(_path))
 			{
-				project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, _path);
-				await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
 				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 				project.References.Add(reference);
 				reference.Authors.Add(new Person(project, "Mann", "Thomas"));
@@ -60,10 +58,8 @@ namespace Garvetro.Tests.Persistence
 			Assert.True(result.InconsistenciesFound);
 			Assert.Contains("RepairIntegrity_ReferenceAuthor_PersonOrphaned", result.Log);
 
-			using (var project = new Project())
+			using (var project = await LocalProject.OpenAsync(_path))
 			{
-				project.PersistenceManager.SetDatabase(DatabaseType.Sqlite, _path);
-				await project.PersistenceManager.LoadAsync(null, CancellationToken.None);
 				var keyword = project.Keywords.Single();
 				Assert.Equal("Novel", keyword.Name);
 				Assert.Equal("second copy", keyword.Notes);
