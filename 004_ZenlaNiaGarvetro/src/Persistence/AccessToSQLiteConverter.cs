@@ -11,6 +11,7 @@ using Gibraltar.Agent;
 using System.ComponentModel;
 using System.Data.SQLite;
 using ZenlaNia.Garvetro.Metadata;
+using BackgroundWorkerUtility = System.ProgressUtility;
 
 namespace ZenlaNia.Garvetro.Persistence
 {
@@ -819,7 +820,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, i == 0, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, i == 0, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
@@ -890,7 +891,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
@@ -950,7 +951,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
@@ -1022,7 +1023,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }

@@ -58,6 +58,24 @@ namespace ZenlaNia.Garvetro.Persistence
 
 			return dbParameter;
 		}
+
+		/// <summary>As for a <see cref="DbCommand"/>, for callers that hold the command as an <see cref="IDbCommand"/>.</summary>
+		public static IDbDataParameter AddParameterWithValue( this IDbCommand command, string parameterName )
+		{
+			IDbDataParameter dbParameter = command.CreateParameter();
+			dbParameter.ParameterName = parameterName;
+			command.Parameters.Add( dbParameter );
+
+			return dbParameter;
+		}
+
+		public static IDbDataParameter AddParameterWithValue( this IDbCommand command, string parameterName, Object value )
+		{
+			IDbDataParameter dbParameter = AddParameterWithValue( command, parameterName );
+			dbParameter.Value = value;
+
+			return dbParameter;
+		}
 		#endregion
 
 		#region Async ext
