@@ -48,7 +48,7 @@ namespace ZenlaNia.Garvetro
                     // A null, empty or default setting goes straight to the default folder. This
                     // does not count as fallback mode, so IsAttachmentsFolderInFallbackMode stays
                     // false.
-                    bool folderFallback = IsDefaultAttachmentsFolderPath(Project.ProjectSettings.AttachmentsFolderPath);
+                    bool folderFallback = Project.IgnoreSharedAttachmentPath || IsDefaultAttachmentsFolderPath(Project.ProjectSettings.AttachmentsFolderPath);
 
                     if (!folderFallback)
                     {
@@ -563,6 +563,13 @@ namespace ZenlaNia.Garvetro
             }
         }
 
+        /// <summary>The attachments folder is worked out again when next asked for (<see cref="Project.IgnoreSharedAttachmentPath"/> changed).</summary>
+        internal void ResetAttachmentsFolderPath()
+        {
+            _attachmentsFolderPath = null;
+            _attachmentsUri = null;
+        }
+
         public void EnsureFolderExists(GarvetroFolder garvetroFolder)
         {
             var folder = GetFolderPath(garvetroFolder);
@@ -633,6 +640,27 @@ namespace ZenlaNia.Garvetro
                 return true;
             path = Environment.ExpandEnvironmentVariables(path);
             return path.Equals(DefaultAttachmentsFolderPath, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// A relative address of the project made absolute: a bare file name is an attachment in the attachments
+        /// folder; any other relative path is taken from the attachments folder (NotAnUri when it has none).
+        /// </summary>
+        public Uri GetAbsoluteUri(Uri relativeUri, out ElectronicAddressInfo addressInfo)
+        {
+            var path = Uri.UnescapeDataString(relativeUri.OriginalString);
+            if (path.IndexOf('/') < 0 && path.IndexOf('\\') < 0)
+            {
+                addressInfo = ElectronicAddressInfo.Attachment;
+                return new Uri(Path.Combine(GetFolderPath(GarvetroFolder.Attachments), path));
+            }
+            if (AttachmentsUri == null)
+            {
+                addressInfo = ElectronicAddressInfo.NotAnUri;
+                return null;
+            }
+            addressInfo = ElectronicAddressInfo.RelativeFileUri;
+            return new Uri(AttachmentsUri, relativeUri);
         }
 
         public Uri MakeRelativeUri(string uriString)

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -12,12 +13,71 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Dialogs
 {
-	[Collection("WinForms")]
+	// Desktop engines, SQLite and the process's settings folder: these run alone (see SQLiteAlone).
+	[Collection(nameof(Garvetro.Tests.Engine.SQLiteAlone))]
 	public class ProjectDialogTests
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
 		static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
+
+		// Each dialog runs on an STA thread of its own, whose message loop gets the work's continuations and the worker's
+		// reports (a test thread's context may belong to a thread of an earlier test).
+		class DialogContext : SynchronizationContext
+		{
+			readonly Control _control;
+			public DialogContext(Control control) { _control = control; }
+			public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
+			public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
+		}
+
+		static void RunDialog<T>(Func<T> create, Action<T> test) where T : Form
+		{
+			Exception failure = null;
+			var thread = new Thread(() =>
+			{
+				try
+				{
+					using (var dialog = create())
+					{
+						dialog.Show();
+						SynchronizationContext.SetSynchronizationContext(new DialogContext(dialog));
+						Application.DoEvents();
+						test(dialog);
+						dialog.Close();
+					}
+				}
+				catch (Exception e) { failure = e; }
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(120000));
+			if (failure != null) throw new Exception(failure.Message, failure);
+		}
+
+		// The program's engine, a desktop engine whose settings and user data folder are under root.
+		static void WithDesktopEngine(string root, Action<GarvetroEngine, string> test)
+		{
+			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
+			var savedEngine = Program.Engine;
+			var userData = Path.Combine(root, "Garvetro 6");
+			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, userData, null), CancellationToken.None)).Result;
+			engineProperty.SetValue(null, engine);
+			try
+			{
+				test(engine, userData);
+			}
+			finally
+			{
+				engineProperty.SetValue(null, savedEngine);
+				engine.Dispose();
+				SQLiteConnection.ClearAllPools();
+				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+				Directory.Delete(root, true);
+			}
+		}
 
 		static void PumpUntil(Func<bool> condition)
 		{
@@ -44,10 +104,8 @@ namespace Garvetro.Tests.Dialogs
 			engineProperty.SetValue(null, GarvetroEngine.CreateVolatileEngine());
 			try
 			{
-				using (var dialog = new DbServerConnectionDialog(null))
+				RunDialog(() => new DbServerConnectionDialog(null), dialog =>
 				{
-					dialog.Show();
-					Application.DoEvents();
 					Find<Control>(dialog, "connectionStringEditor").Text = $"Data Source=127.0.0.1,{port};Initial Catalog=GarvetroDB;User ID=garvetro;Password=secret;Connect Timeout=5";
 
 					// What the test button runs (the button shows the exception's message in a message box).
@@ -61,13 +119,112 @@ namespace Garvetro.Tests.Dialogs
 					Assert.Equal(string.Empty, Find<Control>(dialog, "projectsEditor").Text);
 					Assert.False(Find<Control>(dialog, "okButton").Enabled);
 					Assert.False(Find<Control>(dialog, "testConnectionSucceededLabel").Visible);
-					dialog.Close();
-				}
+				});
 			}
 			finally
 			{
 				engineProperty.SetValue(null, savedEngine);
 			}
+		}
+
+		[Fact]
+		public void ConvertingAFolderTurnsAGarvetro3ProjectIntoAProjectInTheProjectsFolderAndReportsWhatItCannotConvert()
+		{
+			var root = Path.Combine(Path.GetTempPath(), "s001convert-" + Guid.NewGuid().ToString("N"));
+			var legacyFolder = Path.Combine(root, "legacy", "Old");
+			Directory.CreateDirectory(Path.Combine(legacyFolder, "GarvetroFiles"));
+			File.WriteAllText(Path.Combine(legacyFolder, "GarvetroFiles", "paper.pdf"), "%PDF");
+			var legacyFile = Path.Combine(legacyFolder, "Old.ctv3");
+			using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = legacyFile }.ToString()))
+			{
+				connection.Open();
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = @"CREATE TABLE DBVersion (Version TEXT, ServiceRelease INTEGER); INSERT INTO DBVersion VALUES ('3.0.0.0', 0);
+						CREATE TABLE ProjectSettings (Settings TEXT, BaseCtaSR INTEGER); INSERT INTO ProjectSettings VALUES ('<Settings><CacheId>old-cache</CacheId></Settings>', 3);
+						CREATE TABLE Location (ID TEXT, Address TEXT, LocationType INTEGER, AddressInfo INTEGER); INSERT INTO Location VALUES ('l1', 'GarvetroFiles/paper.pdf', 2, 4);
+						CREATE TABLE KnowledgeItem (ID TEXT, Address TEXT, KnowledgeItemType INTEGER, AddressInfo INTEGER);
+						CREATE TABLE Reference (ID TEXT, CoverPath TEXT);";
+					command.ExecuteNonQuery();
+				}
+			}
+			// A Garvetro 4 project beside it: no converter here takes it.
+			Directory.CreateDirectory(Path.Combine(root, "legacy", "Newer"));
+			using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = Path.Combine(root, "legacy", "Newer", "Newer.ctv4") }.ToString()))
+			{
+				connection.Open();
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = "CREATE TABLE DBVersion (Version TEXT, ServiceRelease INTEGER); INSERT INTO DBVersion VALUES ('4.0.0.0', 0);";
+					command.ExecuteNonQuery();
+				}
+			}
+			SQLiteConnection.ClearAllPools();
+
+			WithDesktopEngine(root, (engine, userData) =>
+			{
+				RunDialog(() => new ConvertProjectsDialog(), dialog =>
+				{
+					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
+					// The worker's completion runs on a pool thread (see the test below).
+					var context = SynchronizationContext.Current;
+					SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
+
+					// The dialog stays open with what could not be converted.
+					var infoLabel = Find<Label>(dialog, "infoLabel");
+					PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
+					SynchronizationContext.SetSynchronizationContext(context);
+					Assert.False(dialog.IsDisposed);
+					Assert.DoesNotContain("Old.ctv3", infoLabel.Text);
+				});
+				Assert.False(Directory.Exists(Path.Combine(userData, "Projects", "Newer")));
+
+				var converted = Path.Combine(userData, "Projects", "Old", "Old.ctv6");
+				Assert.True(File.Exists(converted));
+				Assert.True(File.Exists(Path.Combine(userData, "Projects", "Old", "Garvetro Attachments", "paper.pdf")));
+				using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = converted }.ToString()))
+				{
+					connection.Open();
+					using (var command = connection.CreateCommand())
+					{
+						command.CommandText = "SELECT Settings FROM ProjectSettings";
+						Assert.DoesNotContain("old-cache", (string)command.ExecuteScalar());
+					}
+				}
+			});
+		}
+
+		[Fact]
+		public void SavingALocalProjectAsANewLocalProjectCopiesItAndTheCopyOpens()
+		{
+			WithDesktopEngine(Path.Combine(Path.GetTempPath(), "s001copy-" + Guid.NewGuid().ToString("N")), (engine, userData) =>
+			{
+				var projects = engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.DefaultProjectFolder);
+				var file = engine.Projects.CreateProjectFolders(new DirectoryInfo(projects), "Thesis");
+				var project = Task.Run(() => engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Thesis" })).Result;
+				project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
+				Task.Run(() => project.SaveAsync()).Wait();
+				File.WriteAllText(Path.Combine(project.Addresses.AttachmentsFolderPath, "paper.pdf"), "%PDF");
+
+				// What the create-project dialog runs for a local project to copy (its folder and name as entered).
+				var copyPath = Task.Run(() => project.CreateDbServerToSqliteCopy(new ProjectCreationParameters { ConnectionString = Path.Combine(projects, "Thesis copy") })).Result;
+				Assert.Equal(Path.Combine(projects, "Thesis copy", "Thesis copy.ctv6"), copyPath);
+				Assert.True(File.Exists(Path.Combine(projects, "Thesis copy", "Garvetro Attachments", "paper.pdf")));
+
+				var copy = Task.Run(() => engine.Projects.OpenAsync(new DesktopProjectConfiguration(engine, copyPath))).Result;
+				Assert.Contains(copy, engine.Projects);
+				Assert.Equal("Der Zauberberg", Assert.Single(copy.References).Title);
+				Assert.NotEqual(project.References[0].Id, copy.References[0].Id);
+
+				// The dialog's background worker (used for a DB-server project) goes through a temporary file, step by step.
+				var steps = new System.Collections.Generic.List<CopyProjectProgressStep>();
+				var worker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
+				worker.ProgressChanged += (s, e) => { if (e.UserState is CopyProjectProgressStep step) steps.Add(step); };
+				Assert.Equal(Path.Combine(projects, "Thesis 2", "Thesis 2.ctv6"), project.CreateCopy(new ProjectCreationParameters { ConnectionString = Path.Combine(projects, "Thesis 2") }, worker));
+				Assert.Equal(new[] { CopyProjectProgressStep.CreatingProjectFolders, CopyProjectProgressStep.CopyingProjectTemporarily, CopyProjectProgressStep.CopyingProjectMoving }, steps.ToArray());
+				Assert.True(File.Exists(Path.Combine(projects, "Thesis 2", "Thesis 2.ctv6")));
+			});
 		}
 
 		[Fact]
@@ -78,10 +235,8 @@ namespace Garvetro.Tests.Dialogs
 			File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a project");
 			try
 			{
-				using (var dialog = new ConvertProjectsDialog())
+				RunDialog(() => new ConvertProjectsDialog(), dialog =>
 				{
-					dialog.Show();
-					Application.DoEvents();
 					Find<Control>(dialog, "folderEditor").Text = folder;
 					// Mono posts a worker's completion to the thread that first made a Windows Forms context, which an
 					// earlier test's thread may have been: here the completion runs on a pool thread instead.
@@ -94,8 +249,7 @@ namespace Garvetro.Tests.Dialogs
 					SynchronizationContext.SetSynchronizationContext(context);
 					Assert.False(dialog.IsDisposed);
 					Assert.Equal($"No projects of earlier versions were found in {folder}.", infoLabel.Text);
-					dialog.Close();
-				}
+				});
 			}
 			finally
 			{
