@@ -11,7 +11,6 @@ using Gibraltar.Agent;
 using System.ComponentModel;
 using System.Data.SQLite;
 using ZenlaNia.Garvetro.Metadata;
-using BackgroundWorkerUtility = System.ProgressUtility;
 
 namespace ZenlaNia.Garvetro.Persistence
 {
