@@ -20,6 +20,7 @@ namespace ZenlaNia.Garvetro.Shell
 		public static void ShowGarvetroOnlineFAQ(Form owner) => Open(owner, "faq");
 		public static void ShowGarvetroOnlineSupport(Form owner) => Open(owner, "support");
 		public static void ShowGarvetroOnlineFeedback(Form owner) => Open(owner, "feedback");
+		public static void BuyGarvetro(Form owner, bool showShop) => Open(owner, "buy");
 
 		/// <summary>Opens the page in the default browser; a failure (no browser) is reported to the user.</summary>
 		static void Open(Form owner, string page)
