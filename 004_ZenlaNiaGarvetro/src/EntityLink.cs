@@ -187,6 +187,18 @@ namespace ZenlaNia.Garvetro
 			}
 		}
 
+		/// <summary>The linking end (<see cref="Source"/>), as the link lists name it.</summary>
+		public IGarvetroEntity ActiveEntity => Source;
+
+		/// <summary>The pages of the linking end (<see cref="SourceData"/>; stored as ActiveEntityPages).</summary>
+		public string ActiveEntityPages => SourceData;
+
+		/// <summary>The linked end (<see cref="Target"/>), as the link lists name it.</summary>
+		public IGarvetroEntity PassiveEntity => Target;
+
+		/// <summary>The pages of the linked end (<see cref="TargetData"/>; stored as PassiveEntityPages).</summary>
+		public string PassiveEntityPages => TargetData;
+
 		public string SourceData
 		{
 			get { return _valueData.SourceData; }

@@ -8,6 +8,8 @@ using ZenlaNia.Garvetro.Shell.Properties;
 
 namespace ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters
 {
+	using Resources = ZenlaNia.Garvetro.Shell.Properties.Resources; // the bare name would bind to the namespace ZenlaNia.Resources
+
 	/// <summary>
 	/// Row of the outgoing-link list: relation icon, the linked (passive) item with its pages, then
 	/// notes when the link has any.

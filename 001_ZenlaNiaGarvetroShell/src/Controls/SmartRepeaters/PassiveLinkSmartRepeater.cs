@@ -8,6 +8,8 @@ using ZenlaNia.Garvetro.Shell.Properties;
 
 namespace ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters
 {
+	using Resources = ZenlaNia.Garvetro.Shell.Properties.Resources; // the bare name would bind to the namespace ZenlaNia.Resources
+
 	/// <summary>
 	/// Repeater for the incoming-link list; every row it creates is a PassiveLinkSmartRepeaterRow.
 	/// </summary>
