@@ -63,7 +63,7 @@ namespace Infragistics.Win.UltraWinTree
         internal IList<object> Items { get { return _images; } }
     }
 
-    public class UltraTreeNode : ICloneable
+    public class UltraTreeNode : ICloneable, IComparable
     {
         public UltraTreeNode() : this(null, null) { }
         public UltraTreeNode(string key, string text)
@@ -119,6 +119,9 @@ namespace Infragistics.Win.UltraWinTree
             return copy;
         }
 
+        /// <summary>Orders nodes by their text (a list of nodes is sorted before it is added to a tree).</summary>
+        public int CompareTo(object obj) { return string.Compare(Text, (obj as UltraTreeNode)?.Text, StringComparison.CurrentCulture); }
+
         internal void RefreshImage()
         {
             (Native.TreeView as UltraTree)?.ShowImages(this);
@@ -145,7 +148,9 @@ namespace Infragistics.Win.UltraWinTree
         public void Insert(int index, UltraTreeNode node)
         {
             var tree = _tree ?? (_parent?.Native.TreeView as UltraTree);
-            if (tree != null && tree.IsSorted(_parent)) index = this.TakeWhile(n => string.Compare(n.Text, node.Text, StringComparison.CurrentCulture) <= 0).Count();
+            // A node not yet in a tree keeps its children in its own sort order.
+            var sorted = tree != null ? tree.IsSorted(_parent) : _parent != null && (_parent.Nodes.Override.Sort == SortType.Ascending || _parent.Override.Sort == SortType.Ascending);
+            if (sorted) index = this.TakeWhile(n => string.Compare(n.Text, node.Text, StringComparison.CurrentCulture) <= 0).Count();
             Native.Insert(index, node.Native);
             tree?.OnNodeAdded(node);
         }
