@@ -364,6 +364,9 @@ namespace ZenlaNia.Garvetro
         /// <summary>The back office's lists (the OpenURL link resolvers).</summary>
         public BackOffice.WebServiceManager WebServiceManager { get; } = new BackOffice.WebServiceManager();
 
+        /// <summary>The back office's bookstores, from which the user picks favourites.</summary>
+        public ZenlaNia.Garvetro.DataExchange.BookstoreManager BookstoreManager { get; } = new ZenlaNia.Garvetro.DataExchange.BookstoreManager();
+
         public ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager TransformerManager
         {
             get

@@ -142,6 +142,8 @@ namespace Infragistics.Win.UltraWinTree
         public bool Exists(string key) { return this.Any(n => n.Key == key); }
         /// <summary>The nodes of this collection and all their descendants.</summary>
         public IEnumerable All { get { return this.SelectMany(n => new[] { n }.Concat(n.Nodes.All.Cast<UltraTreeNode>())).ToList(); } }
+        /// <summary>Adds a node whose text is its key.</summary>
+        public UltraTreeNode Add(string key) { return Add(key, key); }
         public UltraTreeNode Add(string key, string text) { var node = new UltraTreeNode(key, text); Add(node); return node; }
         public void Add(UltraTreeNode node) { Insert(Count, node); }
         public void AddRange(UltraTreeNode[] nodes) { foreach (var n in nodes) Add(n); }

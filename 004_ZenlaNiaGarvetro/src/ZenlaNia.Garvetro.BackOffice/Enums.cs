@@ -27,6 +27,7 @@ namespace ZenlaNia.Garvetro.BackOffice
 		AddOns,
 		CitationStyle,
 		Hunter,
-		OpenUrl
+		OpenUrl,
+		Bookstore
 	}
 }

@@ -34,6 +34,13 @@ namespace ZenlaNia.Garvetro.Settings
 
 		public IEnumerable<DataExchangeFavorite> DefaultOnlineTransformerLookupLocationsFavorites => Enumerable.Empty<DataExchangeFavorite>();
 
+		/// <summary>The favourite bookstores, in the user's order.</summary>
+		[DataMember]
+		public BookstoreFavoriteCollection BookstoreFavorites => GetValueOrCreateInstance<BookstoreFavoriteCollection>();
+
+		/// <summary>The stored list itself, which the favourites dialog refills.</summary>
+		public BookstoreFavoriteCollection _bookstoreFavorites => BookstoreFavorites;
+
 		[DataMember]
 		public List<DataExchangeFavorite> ExportTransformerFavorites => GetValueOrCreateInstance<List<DataExchangeFavorite>>();
 
