@@ -9,9 +9,10 @@ namespace Garvetro.Tests
 	{
 		/// <summary>
 		/// Keeps the test assembly's configuration (App.config: SqlCommandTimeout, which opening a project reads) for all
-		/// tests. Under Mono the first use of System.Web's HttpRuntime (JavaScriptSerializer, as the picker's fetcher
-		/// uses it) puts a web configuration system in place, which has no appSettings; here that happens once, first,
-		/// and the client configuration is put back.
+		/// tests. Under Mono the first use of System.Web's HttpRuntime (HttpUtility.UrlEncode with an encoding, as a
+		/// catalogue search's SearchTerm calls it) puts a web configuration system in place, which in an AppDomain other
+		/// than the first, as the test runner's, has no appSettings (the program runs in its first one and keeps them).
+		/// Here that happens once, before any test, and the client configuration is put back.
 		/// </summary>
 		[ModuleInitializer]
 		internal static void Keep()
