@@ -1312,6 +1312,7 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				transformerEditor.ListItems = transformerList.ToArray();
 				transformerEditor.SelectedIndex = i;
+				transformerEditor_AutoCompleted(transformerEditor, EventArgs.Empty);
 			}
 		}
 

@@ -364,6 +364,12 @@ namespace ZenlaNia.Garvetro
         /// <summary>The back office's lists (the OpenURL link resolvers).</summary>
         public BackOffice.WebServiceManager WebServiceManager { get; } = new BackOffice.WebServiceManager();
 
+        /// <summary>The saved data exchanges (e.g. automatic .bib exports of TeX publications).</summary>
+        public ZenlaNia.Garvetro.DataExchange.DataExchangePropertyCollection DataExchangeProperties { get; } = new ZenlaNia.Garvetro.DataExchange.DataExchangePropertyCollection();
+
+        /// <summary>The program's installation (change, repair, removable drive).</summary>
+        public GarvetroSetup GarvetroSetup { get; } = new GarvetroSetup();
+
         public ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager TransformerManager
         {
             get

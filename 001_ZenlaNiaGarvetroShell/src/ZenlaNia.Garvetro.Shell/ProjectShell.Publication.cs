@@ -8,19 +8,9 @@ namespace ZenlaNia.Garvetro.Shell
 {
 	// The screens that the publication forms (FormatPublicationForm, TeXPublicationForm) open through their project's shell.
 	// The tree holds no reference chooser, citation-style list, licence dialog or publication assistant of its own: each is
-	// here in its plainest working form.
+	// here (and in ProjectShell.FormatPublication.cs) in its plainest working form.
 	partial class ProjectShell
 	{
-		/// <summary>Lets the user pick references of the project; null when cancelled.</summary>
-		/// <param name="context">What the chosen references are for; it names the dialog.</param>
-		public List<Reference> ShowChooseReferenceDialog(Form owner, ChooseReferenceContext context)
-		{
-			var listBox = new ListBox { Dock = DockStyle.Fill, SelectionMode = SelectionMode.MultiExtended, IntegralHeight = false };
-			listBox.Items.AddRange(Project.References.OrderBy(reference => reference.ShortTitle, StringComparer.CurrentCultureIgnoreCase).ToArray<object>());
-			listBox.Format += (sender, e) => e.Value = ((Reference)e.ListItem).ShortTitle;
-			return ShowListDialog(owner, context.ToString(), listBox) ? listBox.SelectedItems.Cast<Reference>().ToList() : null;
-		}
-
 		/// <summary>
 		/// Lets the user pick the citation style to format the project's publications with; gives the chosen style, or
 		/// null when cancelled. The styles are edited in their files; <paramref name="edit"/> names the dialog.
@@ -48,13 +38,7 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 		}
 
-		/// <summary>The publication assistant: opens a form that formats a publication of the project (it asks for the manuscripts).</summary>
-		public void ShowPublicationAssistant()
-		{
-			new FormatPublicationForm(this).Show(PrimaryMainForm);
-		}
-
-		static bool ShowListDialog(Form owner, string title, Control list)
+		internal static bool ShowListDialog(Form owner, string title, Control list)
 		{
 			using (var dialog = new Form { Text = title, Width = 420, Height = 480, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false })
 			{

@@ -273,6 +273,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 					this._transformers.Add(BibliographixImport.Transformer);
 					this._transformers.Add(EndNoteImport.Transformer);
 					this._transformers.Add(EndNoteExport.Transformer);
+					this._transformers.Add(BibTeXExport.Transformer);
 					this._transformers.Add(LiteRatImport.Transformer);
 					this._transformers.Add(CopyOrMoveToProjectTransformer);
 

@@ -47,6 +47,17 @@ namespace ZenlaNia.Garvetro.Citations
             return _bibliographyCitations.Items.FindAll(item => item.NoBib == null);
         }
 
+        /// <summary>
+        /// The reference as it stands in the bibliography, as a document for a preview; the final full stop is left out
+        /// when includeFinalCharacter is false.
+        /// </summary>
+        public static Aspose.Words.Document ComposeSimplePreviewDocument(Reference reference, bool includeFinalCharacter)
+        {
+            var document = new Aspose.Words.Document();
+            new Aspose.Words.DocumentBuilder(document).Write(Citation.GetBibliographyTextUnits(reference, includeFinalCharacter).ToString());
+            return document;
+        }
+
         static string SortKey(Reference reference)
         {
             return Citation.GetPersons(reference, " ") + "\t" + Citation.GetYear(reference) + "\t" + Citation.GetTitle(reference);

@@ -14,6 +14,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public string ProjectName { get; set; }
 
+		/// <summary>The name a saved exchange is listed under.</summary>
+		public string Name { get; set; }
+
 		/// <summary>
 		/// Setting the transformer also sets its id; an id set alone leaves Transformer unset.
 		/// </summary>

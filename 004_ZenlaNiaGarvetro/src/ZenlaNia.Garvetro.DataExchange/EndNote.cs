@@ -38,4 +38,23 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public static Transformer Transformer => _transformer.Value;
 	}
+
+	/// <summary>
+	/// The built-in transformer of the export to BibTeX (.bib), for TeX publications.
+	/// </summary>
+	public class BibTeXExport
+	{
+		public static Guid Id = new Guid("5F6A2C14-9E3B-4D78-A1C5-3B8E7D2F9A46");
+
+		static readonly Lazy<Transformer> _transformer = new Lazy<Transformer>(() =>
+		{
+			var transformer = new Transformer { Id = Id, Name = "BibTeX", BuiltIn = true, RecordLayout = new RecordLayout { Format = ImportRecordFormat.TeX, Encoding = "65001" } };
+			transformer.FileExportSettings = new TransformerFileExportSettings();
+			transformer.FileExportSettings.HelpContext = new TransformerHelpContext { HelpContextEx = HelpContext.ExportWizardBibTeX };
+			transformer.BibTeXExportSettings = new BibTeXExportSettings { PlaceCapitalLettersInBraces = true };
+			return transformer;
+		});
+
+		public static Transformer Transformer => _transformer.Value;
+	}
 }

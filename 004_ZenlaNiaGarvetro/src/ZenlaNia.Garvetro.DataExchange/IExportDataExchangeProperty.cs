@@ -5,5 +5,6 @@ namespace ZenlaNia.Garvetro.DataExchange
 	/// </summary>
 	public interface IExportDataExchangeProperty
 	{
+		Transformer Transformer { get; set; }
 	}
 }

@@ -64,6 +64,12 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public TransformerOnlineImportSettings OnlineImportSettings { get; set; }
 
+		/// <summary>How a BibTeX export transformer writes its entries; null for the others.</summary>
+		public BibTeXExportSettings BibTeXExportSettings { get; set; }
+
+		/// <summary>How an export writes keywords and person names.</summary>
+		public TransformerFieldEditing FieldEditing { get; set; } = new TransformerFieldEditing();
+
 		/// <summary>
 		/// What this transformer can do, from the settings it has.
 		/// </summary>
@@ -151,6 +157,10 @@ namespace ZenlaNia.Garvetro.DataExchange
 							using(var subtree = reader.ReadSubtree())
 								FileExportSettings = new TransformerFileExportSettings(subtree);
 							break;
+						case "BibTeXExportSettings":
+							using(var subtree = reader.ReadSubtree())
+								BibTeXExportSettings = BibTeXExportSettings.Load(subtree);
+							break;
 						case "OnlineImportSettings":
 							using(var subtree = reader.ReadSubtree())
 								OnlineImportSettings = new TransformerOnlineImportSettings(this, subtree);
@@ -180,11 +190,36 @@ namespace ZenlaNia.Garvetro.DataExchange
 				FileImportSettings?.Save(writer);
 				FileExportSettings?.Save(writer);
 				OnlineImportSettings?.Save(writer);
+				BibTeXExportSettings?.Save(writer);
 				writer.WriteEndElement();
 			}
 		}
 
 		#endregion
+
+		/// <summary>A copy to customise: not built in, with its own BibTeX settings and field editing.</summary>
+		public Transformer Clone()
+		{
+			var clone = (Transformer)MemberwiseClone();
+			clone.BuiltIn = false;
+			clone.BibTeXExportSettings = BibTeXExportSettings?.Clone();
+			clone.FieldEditing = FieldEditing.Clone();
+			return clone;
+		}
+
+		/// <summary>Sets the help text of the transformer's file export (its language is the text's; one text is kept).</summary>
+		public void AddHelpContext(TransformerType transformerType, string text, string twoLetterISOLanguageName)
+		{
+			var settings = FileExportSettings ?? (FileExportSettings = new TransformerFileExportSettings());
+			if(settings.HelpContext == null) settings.HelpContext = new TransformerHelpContext();
+			settings.HelpContext.Text = text;
+		}
+
+		/// <summary>The transformer's file name from its name: "&lt;name&gt;.GarvetroTX".</summary>
+		public void GenerateFileName()
+		{
+			FileName = Path2.GetValidFileName(Name) + ".GarvetroTX";
+		}
 
 		public override string ToString() => DisplayName ?? Id.ToString();
 	}

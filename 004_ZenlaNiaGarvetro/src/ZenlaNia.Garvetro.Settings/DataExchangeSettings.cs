@@ -112,6 +112,15 @@ namespace ZenlaNia.Garvetro.Settings
 		[DataMember]
 		public Guid ActiveBibTeXTransformerId { get { return GetValueOrGetDefault(Guid.Empty); } set { SetValue(value); } }
 
+		/// <summary>The BibTeX export transformer chosen last (see <see cref="ActiveBibTeXTransformerId"/>); null while none is or it is gone.</summary>
+		public Transformer ActiveBibTeXExportTransfomer => ActiveBibTeXTransformerId == Guid.Empty ? null : Engine?.TransformerManager?.GetById(ActiveBibTeXTransformerId);
+
+		/// <summary>The quick BibTeX choices of the last export (braces, LaTeX packages), laid over the transformer's own settings.</summary>
+		public BibTeXExportSettings BibTeXExportSettings { get; set; }
+
+		/// <summary>The import and export profiles the user saved (of all projects; each names its project).</summary>
+		public List<DataExchangeProperty> SavedDataExchangeProperties { get; } = new List<DataExchangeProperty>();
+
 		/// <summary>Whether an online import takes the records' keywords.</summary>
 		[DataMember]
 		public bool DownloadKeywords { get { return GetValueOrGetDefault(true); } set { SetValue(value); } }

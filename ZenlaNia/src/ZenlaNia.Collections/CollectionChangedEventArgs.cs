@@ -36,12 +36,14 @@ namespace ZenlaNia.Collections
 		public CollectionChangedEventArgs(CollectionChangeType changeType, IEnumerable<CollectionChangeRecord<T>> records)
 		{
 			ChangeType = changeType;
-			Records = (records ?? Enumerable.Empty<CollectionChangeRecord<T>>()).ToList().AsReadOnly();
+			Records = (records ?? Enumerable.Empty<CollectionChangeRecord<T>>()).ToList();
 		}
 
 		public CollectionChangeType ChangeType { get; }
-		public IList<CollectionChangeRecord<T>> Records { get; }
+		public List<CollectionChangeRecord<T>> Records { get; }
 		public bool HasRecords => Records.Count != 0;
+		/// <summary>The property whose change caused the first record (of a refresh), or null.</summary>
+		public IPropertyDescriptor FirstRecordTriggerProperty => HasRecords ? (Records[0].Trigger as IPropertyChangedEventArgs)?.Property : null;
 	}
 
 	public delegate void CollectionChangedEventHandler<T>(object sender, CollectionChangedEventArgs<T> e);

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace ZenlaNia.Garvetro.DataExchange
+{
+	/// <summary>One field of a BibTeX entry; a field that the entry type requires and the reference leaves empty is missing.</summary>
+	public class BibTeXField
+	{
+		public BibTeXField(string name, string value, bool required)
+		{
+			Name = name;
+			Value = value ?? string.Empty;
+			Missing = required && Value.Length == 0;
+		}
+
+		public string Name { get; private set; }
+		public string Value { get; private set; }
+		public bool Missing { get; private set; }
+	}
+
+	/// <summary>A reference as a BibTeX entry (@type{key, field = {value}, …}), written with a transformer's BibTeX settings.</summary>
+	public class BibTeXEntry
+	{
+		readonly BibTeXExportSettings _settings;
+
+		internal BibTeXEntry(string entryType, string key, BibTeXExportSettings settings)
+		{
+			EntryType = entryType;
+			Key = key;
+			_settings = settings ?? new BibTeXExportSettings();
+		}
+
+		public string EntryType { get; private set; }
+		public string Key { get; private set; }
+		public List<BibTeXField> BibTeXFields { get; } = new List<BibTeXField>();
+
+		/// <summary>A field that the entry type requires is empty.</summary>
+		public bool HasMissingFields => BibTeXFields.Any(field => field.Missing);
+
+		/// <summary>The entry's text: one field a line, each line of a field beginning with one space, a missing field empty.</summary>
+		public override string ToString()
+		{
+			var newLine = _settings.UseUnixFormat ? "\n" : "\r\n";
+			var open = _settings.FieldDelimiter == BibTeXFieldDelimiter.Quotes ? "\"" : "{";
+			var close = _settings.FieldDelimiter == BibTeXFieldDelimiter.Quotes ? "\"" : "}";
+			var text = new StringBuilder();
+			text.Append('@').Append(EntryType).Append('{').Append(Key).Append(',');
+			foreach (var field in BibTeXFields)
+			{
+				var value = field.Missing ? string.Empty : Encode(field.Name, field.Value);
+				text.Append(newLine).Append(' ').Append(field.Name).Append(" = ").Append(field.Missing ? "{" : open).Append(value).Append(field.Missing ? "}" : close).Append(',');
+			}
+			if (BibTeXFields.Count > 0) text.Length--;
+			return text.Append(newLine).Append('}').Append(newLine).ToString();
+		}
+
+		string Encode(string name, string value)
+		{
+			if (_settings.MaxFieldLength > 0 && value.Length > _settings.MaxFieldLength) value = value.Substring(0, _settings.MaxFieldLength);
+			if (name == "year" && _settings.YearTwoDigits && value.Length == 4) value = value.Substring(2);
+			if (name == "url" || name == "doi") return _settings.UseLaTeXURLPackage && name == "url" ? "\\url{" + value + "}" : value;
+			var text = new StringBuilder();
+			foreach (var c in value)
+			{
+				if ("&%$#_".IndexOf(c) >= 0) text.Append('\\').Append(c);
+				else if (_settings.UseLaTeXPackage && c > 127) text.Append(ToLaTeX(c));
+				else if (_settings.PlaceCapitalLettersInBraces && name == "title" && char.IsUpper(c)) text.Append('{').Append(c).Append('}');
+				else text.Append(c);
+			}
+			return text.ToString();
+		}
+
+		static readonly Dictionary<char, string> Accents = new Dictionary<char, string> { { '\u0300', "`" }, { '\u0301', "'" }, { '\u0302', "^" }, { '\u0303', "~" }, { '\u0308', "\"" }, { '\u0327', "c " }, { '\u030C', "v " }, { '\u030A', "r " } };
+		static readonly Dictionary<char, string> Letters = new Dictionary<char, string> { { 'ß', "\\ss" }, { 'ø', "\\o" }, { 'Ø', "\\O" }, { 'æ', "\\ae" }, { 'Æ', "\\AE" }, { 'œ', "\\oe" }, { 'Œ', "\\OE" }, { 'ł', "\\l" }, { 'Ł', "\\L" } };
+
+		// ä gives {\"a}; a letter with no LaTeX form stays as it is.
+		static string ToLaTeX(char c)
+		{
+			string letter;
+			if (Letters.TryGetValue(c, out letter)) return "{" + letter + "}";
+			var decomposed = c.ToString().Normalize(NormalizationForm.FormD);
+			string accent;
+			if (decomposed.Length == 2 && Accents.TryGetValue(decomposed[1], out accent)) return "{\\" + accent + decomposed[0] + "}";
+			return c.ToString();
+		}
+	}
+
+	/// <summary>Makes the BibTeX entries of references for the BibTeX export transformers.</summary>
+	public static class BibTeXHelper
+	{
+		/// <summary>The reference's entry, with the fields its entry type requires (missing where empty) and those it has.</summary>
+		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer)
+		{
+			var type = reference.ReferenceType;
+			string entryType;
+			string[] required;
+			if (type == ReferenceType.JournalArticle || type == ReferenceType.NewspaperArticle) { entryType = "article"; required = new[] { "author", "title", "journal", "year" }; }
+			else if (type == ReferenceType.Book || type == ReferenceType.BookEdited) { entryType = "book"; required = new[] { "title", "publisher", "year" }; }
+			else if (type == ReferenceType.Contribution) { entryType = "incollection"; required = new[] { "author", "title", "booktitle", "year" }; }
+			else if (type == ReferenceType.ConferenceProceedings) { entryType = "proceedings"; required = new[] { "title", "year" }; }
+			else if (type == ReferenceType.Thesis) { entryType = "phdthesis"; required = new[] { "author", "title", "school", "year" }; }
+			else { entryType = "misc"; required = new string[0]; }
+
+			var parent = reference.ParentReference;
+			var fields = new List<KeyValuePair<string, string>>
+			{
+				Field("author", Persons(reference.Authors)),
+				Field("editor", Persons(reference.Editors.Any() || parent == null ? reference.Editors : parent.Editors)),
+				Field("title", reference.Title),
+				Field("booktitle", parent?.Title),
+				Field("journal", reference.Periodical?.Name),
+				Field("school", entryType == "phdthesis" ? Names(reference.Publishers) : null),
+				Field("publisher", entryType == "phdthesis" ? null : Names(reference.Publishers.Any() || parent == null ? reference.Publishers : parent.Publishers)),
+				Field("address", string.IsNullOrEmpty(reference.PlaceOfPublication) ? parent?.PlaceOfPublication : reference.PlaceOfPublication),
+				Field("edition", reference.Edition),
+				Field("year", string.IsNullOrEmpty(reference.YearResolved) ? parent?.YearResolved : reference.YearResolved),
+				Field("volume", reference.Volume),
+				Field("number", reference.Number),
+				Field("pages", reference.PageRange?.ToString()),
+				Field("isbn", reference.Isbn?.ToString()),
+				Field("doi", reference.Doi),
+				Field("url", reference.OnlineAddress),
+				Field("keywords", string.Join(", ", reference.Keywords.Select(keyword => keyword.Name))),
+			};
+			// BibTeX styles take an editor in place of a book's author.
+			var hasAuthor = fields.Any(field => field.Key == "author" && field.Value.Length > 0) || (entryType == "book" && fields.Any(field => field.Key == "editor" && field.Value.Length > 0));
+
+			var entry = new BibTeXEntry(entryType, reference.BibTeXKey, transformer?.BibTeXExportSettings);
+			foreach (var field in fields)
+			{
+				var isRequired = required.Contains(field.Key) && !(field.Key == "author" && hasAuthor);
+				if (field.Value.Length > 0 || isRequired) entry.BibTeXFields.Add(new BibTeXField(field.Key, field.Value, isRequired));
+			}
+			if (entryType == "book" && !hasAuthor) entry.BibTeXFields.Insert(0, new BibTeXField("author", string.Empty, true));
+			return entry;
+		}
+
+		static KeyValuePair<string, string> Field(string name, string value) => new KeyValuePair<string, string>(name, value?.Trim() ?? string.Empty);
+
+		static string Persons(IEnumerable<Person> persons) => string.Join(" and ", persons.Select(person => string.IsNullOrEmpty(person.FirstName) ? person.LastName : person.LastName + ", " + person.FirstName));
+
+		static string Names(IEnumerable<Publisher> publishers) => string.Join(" and ", publishers.Select(publisher => publisher.Name));
+	}
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinStatusBar;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Citations;
+using ZenlaNia.Garvetro.DataExchange;
+using ZenlaNia.Garvetro.Shell;
+
+namespace Garvetro.Tests.Shell
+{
+	// S8 and S9: a TeX manuscript's references go to a .bib file; the export wizard writes references with a transformer.
+	[Collection("WinForms")]
+	public class PublicationExportTests
+	{
+		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+		class FormContext : SynchronizationContext
+		{
+			readonly Control _control;
+			public FormContext(Control control) { _control = control; }
+			public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
+			public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
+		}
+
+		// A desktop engine (its transformers) and a project of it with two references that have BibTeX keys; the test runs
+		// on an STA thread of its own with the project's shell.
+		static void WithProject(Action<string, ProjectShell, Reference[]> test)
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s001bib-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
+			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
+			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
+			var savedEngine = Program.Engine;
+			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, Path.Combine(folder, "Garvetro 6"), null), CancellationToken.None)).Result;
+			engineProperty.SetValue(null, engine);
+			var path = Path.Combine(folder, "Thesis.ctv6");
+			ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, CancellationToken.None).GetAwaiter().GetResult();
+			var project = new Project(engine, new DesktopProjectConfiguration(engine, path));
+			var mann = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924", BibTeXKey = "mann1924" };
+			mann.Authors.Add(new Person(project, "Mann"));
+			mann.Publishers.Add(new Publisher(project) { Name = "S. Fischer" });
+			var fontane = new Reference(project, ReferenceType.JournalArticle) { Title = "Effi Briest", Date = "1895", BibTeXKey = "fontane1895" };
+			fontane.Authors.Add(new Person(project, "Fontane"));
+			project.References.Add(mann);
+			project.References.Add(fontane);
+
+			Exception failure = null;
+			var thread = new Thread(() =>
+			{
+				try
+				{
+					var shell = Program.CreateShell(project);
+					try { test(folder, shell, new[] { mann, fontane }); }
+					finally { shell.Close(); }
+				}
+				catch (Exception e) { failure = e; }
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			try
+			{
+				Assert.True(thread.Join(120000));
+				if (failure != null) throw new Exception(failure.ToString(), failure);
+			}
+			finally
+			{
+				engineProperty.SetValue(null, savedEngine);
+				project.Dispose();
+				engine.Dispose();
+				SQLiteConnection.ClearAllPools();
+				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+				Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void TeXManuscriptsKeysExportTheirReferencesToABibFileAndAnUnknownKeyIsReported()
+		{
+			WithProject((folder, shell, references) =>
+			{
+				var manuscript = Path.Combine(folder, "thesis.tex");
+				File.WriteAllText(manuscript, "See \\cite{mann1924} and \\citep{fontane1895,nobody2000}.\n\\bibliography{literature}\n");
+				using (var form = new TeXPublicationForm(shell, null, false))
+				{
+					form.Show();
+					SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+					Application.DoEvents();
+					typeof(TeXPublicationForm).GetMethod("LoadTeXFile", Private).Invoke(form, new object[] { manuscript });
+
+					// 3 keys: nobody2000 matches no reference (a problem), the article lacks its journal (a warning).
+					Assert.Equal(1, (int)typeof(TeXPublicationForm).GetField("_problemsCount", Private).GetValue(form));
+					Assert.Equal(1, (int)typeof(TeXPublicationForm).GetField("_warningsCount", Private).GetValue(form));
+					Assert.Contains("3", ((UltraStatusBar)form.Controls.Find("mainStatusBar", true)[0]).Panels["Info"].Text);
+
+					// What the format button writes once the .bib file's name is chosen, with the form's BibTeX transformer.
+					var transformer = (Transformer)typeof(TeXPublicationForm).GetField("_transformer", Private).GetValue(form);
+					Assert.Equal(BibTeXExport.Id, transformer.Id);
+					Assert.True(BibTeXDocument.Create(form.TeXDocument, transformer, shell.Project.References));
+					var bib = File.ReadAllText(Path.Combine(folder, "literature.bib"));
+					Assert.StartsWith("@book{mann1924,\r\n author = {Mann},\r\n title = {{D}er {Z}auberberg},\r\n publisher = {S. Fischer},\r\n year = {1924}\r\n}", bib);
+					Assert.Contains("@article{fontane1895,", bib);
+					Assert.Contains(" journal = {},", bib);
+					Assert.DoesNotContain("nobody2000", bib);
+					form.Close();
+				}
+			});
+		}
+
+		[Fact]
+		public void ExportWizardWritesTheProjectsReferencesWithTheChosenTransformerToAFile()
+		{
+			WithProject((folder, shell, references) =>
+			{
+				var file = Path.Combine(folder, "export.bib");
+				using (var wizard = new ExportWizardDialog(shell.PrimaryMainForm))
+				{
+					wizard.Show();
+					SynchronizationContext.SetSynchronizationContext(new FormContext(wizard));
+					Application.DoEvents();
+					var next = (Button)typeof(ExportWizardDialog).GetField("nextButton", Private).GetValue(wizard);
+					next.PerformClick(); // all references
+
+					// No format chosen: the wizard stays on the format page.
+					var list = (ListBox)((Control)typeof(ExportWizardDialog).GetField("transformerListControl1", Private).GetValue(wizard)).Controls[0];
+					list.SelectedIndex = -1;
+					next.PerformClick();
+					Assert.Equal(1, (int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
+
+					list.SelectedItem = list.Items.Cast<Transformer>().Single(transformer => transformer.Id == BibTeXExport.Id);
+					next.PerformClick();
+					Assert.Equal(2, (int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
+					wizard.Controls.Find("exportFileNameTextEditor", true)[0].Text = file;
+					next.PerformClick(); // the file
+					next.PerformClick(); // not saved as a profile: the export runs
+					Assert.Equal(DialogResult.OK, wizard.DialogResult);
+				}
+				var bib = File.ReadAllText(file);
+				Assert.Contains("@book{mann1924,", bib);
+				Assert.Contains("@article{fontane1895,", bib);
+			});
+		}
+	}
+}
