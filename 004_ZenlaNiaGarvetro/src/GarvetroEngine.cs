@@ -370,6 +370,9 @@ namespace ZenlaNia.Garvetro
         /// <summary>The program's installation (change, repair, removable drive).</summary>
         public GarvetroSetup GarvetroSetup { get; } = new GarvetroSetup();
 
+        /// <summary>The back office's bookstores, from which the user picks favourites.</summary>
+        public ZenlaNia.Garvetro.DataExchange.BookstoreManager BookstoreManager { get; } = new ZenlaNia.Garvetro.DataExchange.BookstoreManager();
+
         public ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager TransformerManager
         {
             get

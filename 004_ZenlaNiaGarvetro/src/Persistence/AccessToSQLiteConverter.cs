@@ -819,7 +819,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, i == 0, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, i == 0, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
@@ -890,7 +890,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
@@ -950,7 +950,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
@@ -1022,7 +1022,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                     {
                                         if (!addedLocations.Any(item => item.Equals(address, StringComparison.OrdinalIgnoreCase)))
                                         {
-                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.FilePath : ElectronicAddressInfo.WebUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
+                                            AddLocation(sqliteCommand, referenceId_, address, uri.IsFile ? ElectronicAddressInfo.AbsoluteFileUri : ElectronicAddressInfo.RemoteUri, false, id, addressParameter, addressInfo, referenceId, mirrorsReferencePropertyId);
                                             addedLocations.Add(address);
                                         }
                                     }
