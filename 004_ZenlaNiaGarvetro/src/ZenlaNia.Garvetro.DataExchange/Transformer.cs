@@ -197,12 +197,17 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		#endregion
 
-		/// <summary>A copy to customise: not built in, with its own BibTeX settings and field editing.</summary>
+		/// <summary>A copy to customise (written and read back, so that it shares no settings with this one); not built in.</summary>
 		public Transformer Clone()
 		{
-			var clone = (Transformer)MemberwiseClone();
+			var clone = new Transformer();
+			using(var stream = new MemoryStream())
+			{
+				Save(stream);
+				stream.Position = 0;
+				clone.Load(stream, FileName);
+			}
 			clone.BuiltIn = false;
-			clone.BibTeXExportSettings = BibTeXExportSettings?.Clone();
 			clone.FieldEditing = FieldEditing.Clone();
 			return clone;
 		}
