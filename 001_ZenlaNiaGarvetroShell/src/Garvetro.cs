@@ -180,9 +180,9 @@ namespace ZenlaNia.Garvetro.Shell
 		AssignPastedQuotationsToReference,
 		AssignPastedTasksToReference,
 		AssignQuotationToReference,
+		AssignReferenceToPlaceholder,
 		/// <summary>
-		/// AssignTaskToReference is pinned to 6, so the value 5 is unused and the members above it
-		/// run 0 to 4. Adding two members above it would make AssignQuotationToReference 6 as well.
+		/// AssignTaskToReference is pinned to 6; the members above it run 0 to 5.
 		/// </summary>
 		AssignTaskToReference = 6,
 	}
