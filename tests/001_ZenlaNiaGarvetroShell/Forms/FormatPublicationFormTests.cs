@@ -53,11 +53,13 @@ namespace Garvetro.Tests.Shell
 			{
 				try
 				{
-					var shell = Program.CreateShell(project, false);
+					var shell = Program.CreateShell(project);
 					using (var form = new FormatPublicationForm(shell, null, false))
 					{
-						form.Show();
+						// The form's workers, started from OnLoad on, report back through this thread's own loop.
+						WindowsFormsSynchronizationContext.AutoInstall = false;
 						SynchronizationContext.SetSynchronizationContext(new FormContext(form));
+						form.Show();
 						Application.DoEvents();
 						typeof(FormatPublicationForm).GetMethod("AddFiles", Private, null, new[] { typeof(string[]) }, null).Invoke(form, new object[] { new[] { manuscript } });
 
