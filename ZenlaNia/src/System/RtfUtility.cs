@@ -266,10 +266,10 @@ namespace System
 
 		/// <summary>
 		/// A document with the paragraphs of the RTF, each as one run of its text in the given font (null: the document's
-		/// default); empty paragraphs are left out unless <paramref name="keepEmptyParagraphs"/> is true. Text that is no RTF
+		/// default); empty paragraphs are left out if <paramref name="skipEmptyParagraphs"/> is true. Text that is no RTF
 		/// is taken as plain text.
 		/// </summary>
-		public static Document RtfToDocument(string rtf, string fontName, bool keepEmptyParagraphs)
+		public static Document RtfToDocument(string rtf, string fontName, bool skipEmptyParagraphs)
 		{
 			var document = new Document();
 			var body = document.Sections[0].Body;
@@ -278,7 +278,7 @@ namespace System
 			var text = IsRtf(rtf) ? rtf.RtfToPlainText() : rtf ?? string.Empty;
 			foreach (var line in text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'))
 			{
-				if (line.Length == 0 && !keepEmptyParagraphs) continue;
+				if (line.Length == 0 && skipEmptyParagraphs) continue;
 				// The blank document's paragraph takes the first line.
 				if (!first) paragraph = (Paragraph)body.AppendChild(new Paragraph(document));
 				first = false;
