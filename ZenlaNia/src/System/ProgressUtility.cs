@@ -17,6 +17,12 @@ namespace System
 			progress?.Report(new PercentageAndTextProgressInfo { Text = text, Percentage = percentage });
 		}
 
+		/// <summary>Reports a percentage (with no text) if there is a progress handler.</summary>
+		public static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, int percentage)
+		{
+			progress?.Report(new PercentageAndTextProgressInfo { Percentage = percentage });
+		}
+
 		/// <summary>Reports a text (at 0 percent) if there is a progress handler.</summary>
 		public static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, string text)
 		{
