@@ -2,18 +2,18 @@ using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Citations;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.Shell.Controls.Dialogs.TaskworldIntegration;
-using ZenlaNia.Garvetro.Shell.Controls.Dialogs.Update;
-using ZenlaNia.Garvetro.Shell.Controls.NewProjectWizard;
-using ZenlaNia.Garvetro.Shell.Controls.ProjectEvaluation;
+//using ZenlaNia.Garvetro.Shell.Controls.Dialogs.TaskworldIntegration; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Controls.Dialogs.Update; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Controls.NewProjectWizard; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Controls.ProjectEvaluation; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Controls;
 using ZenlaNia.Drawing;
 using ZenlaNia.Resources;
-using ZenlaNia.Search;
-using ZenlaNia.Search.Filters;
+//using ZenlaNia.Search; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Search.Filters; (a namespace no part has; nothing of it is used here)
 using System.Linq;
 using System.Windows.Forms;
-using INT = ZenlaNia.Garvetro.WordAddIn.Interop;
+//using INT = ZenlaNia.Garvetro.WordAddIn.Interop; (the Word add-in: in no part; nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Shell
 {

@@ -107,7 +107,7 @@ namespace ZenlaNia.Garvetro.Shell
 
         // Only the ShowPreview button gets the arrow, and only while the preview tab is active in
         // the right pane; every other button is left to default drawing.
-        if ((tool.Key.Equals("ShowPreview", StringComparison.Ordinal) && this.MainForm.ActiveRightPaneTab == RightPaneTabs.Preview))
+        if ((tool.Key.Equals("ShowPreview", StringComparison.Ordinal) && this.MainForm.ActiveRightPaneTab == RightPaneTab.Preview))
         {
           return DrawPhase.BeforeDrawBorders;
         }

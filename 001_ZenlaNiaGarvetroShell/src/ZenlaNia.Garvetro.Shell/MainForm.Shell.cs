@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
+using ZenlaNia.Controls;
 
 namespace ZenlaNia.Garvetro.Shell
 {
@@ -12,6 +15,9 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			InitializeComponent();
 			ReferenceEditorFilterSet.Filters.CollectionChanged += (sender, e) => RefreshReferences();
+			referenceListView.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
+			knowledgeOrganizerGrid.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
+			taskPlannerGrid.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
 		}
 
 		/// <summary>The filters of the window's reference list (e.g. the references cited in a publication).</summary>
@@ -23,6 +29,8 @@ namespace ZenlaNia.Garvetro.Shell
 			ProjectShell = projectShell;
 			Text = $"{projectShell.Project.Name} - {Application.ProductName}";
 			RefreshReferences();
+			referenceEditorCategoriesEditor.ShowCategories(projectShell.Project.Categories);
+			_referenceEditorFilterTabsInitialized = true;
 		}
 
 		/// <summary>The reference selected in the window's reference list; setting it selects and shows the reference.</summary>
@@ -38,6 +46,307 @@ namespace ZenlaNia.Garvetro.Shell
 				}
 			}
 		}
+
+		/// <summary>Whether the window's reference list is filtered.</summary>
+		public bool HasFilter => ReferenceEditorFilterSet.HasFilter;
+
+		/// <summary>Whether every reference of the list is selected.</summary>
+		public bool IsAllSelected => referenceListView.Items.Count != 0 && referenceListView.SelectedItems.Count == referenceListView.Items.Count;
+
+		/// <summary>The references the list shows, in its order.</summary>
+		public System.Collections.Generic.IList<Reference> GetFilteredReferences() => referenceListView.Items.Cast<ListViewItem>().Select(item => (Reference)item.Tag).ToList();
+
+		/// <summary>The references selected in the list, in its order.</summary>
+		public System.Collections.Generic.IList<Reference> GetSelectedReferences() => referenceListView.SelectedItems.Cast<ListViewItem>().Select(item => (Reference)item.Tag).ToList();
+
+		#region Workspaces
+
+		MainFormWorkspace _activeWorkspace;
+		bool _changingWorkspace;
+		bool _referenceEditorFilterTabsInitialized;
+		bool _knowledgeOrganizerInitialized;
+		bool _taskPlannerInitialized;
+		RightPaneTab _activeRightPaneTab = RightPaneTab.Preview;
+
+		/// <summary>The workspace the window shows: the references, the knowledge organizer or the task planner.</summary>
+		public MainFormWorkspace ActiveWorkspace
+		{
+			get => _activeWorkspace;
+			set
+			{
+				// Checking a workspace button during a switch clicks it: that click finds the switch under way.
+				if (value == _activeWorkspace || _changingWorkspace) return;
+				_changingWorkspace = true;
+				try
+				{
+					if (value == MainFormWorkspace.KnowledgeOrganizer) ChangeToKnowledgeOrganizer();
+					else if (value == MainFormWorkspace.TaskPlanner) ChangeToTaskPlanner();
+					else ChangeToReferenceEditor();
+					_activeWorkspace = value;
+				}
+				finally
+				{
+					_changingWorkspace = false;
+				}
+			}
+		}
+
+		/// <summary>What the knowledge organizer's navigation filters by.</summary>
+		public KnowledgeOrganizerFilterTab ActiveKnowledgeOrganizerFilterTab { get; set; }
+
+		/// <summary>What the right pane shows: the preview of the active item or the quick help.</summary>
+		public RightPaneTab ActiveRightPaneTab
+		{
+			get => _activeRightPaneTab;
+			set
+			{
+				_activeRightPaneTab = value;
+				previewPanel.Visible = value == RightPaneTab.Preview;
+				helpBox.Visible = value == RightPaneTab.QuickHelp;
+			}
+		}
+
+		/// <summary>The width under which the center pane collapses.</summary>
+		int CenterPaneMinExpandedWidth { get; set; }
+
+		void ChangeActiveRightPaneTab(RightPaneTab rightPaneTab)
+		{
+			ActiveRightPaneTab = rightPaneTab;
+			RefreshRightPanePreviewTools();
+		}
+
+		/// <summary>Checks the right pane button of the tab shown (without clicking it again).</summary>
+		void RefreshRightPanePreviewTools()
+		{
+			bool eventsIsEnabled = RightPaneTBM.EventManager.AllEventsEnabled;
+			try
+			{
+				RightPaneTBM.EventManager.AllEventsEnabled = false;
+				((StateButtonTool)RightPaneTBM.Tools["ShowPreview"]).Checked = ActiveRightPaneTab == RightPaneTab.Preview;
+				((StateButtonTool)RightPaneTBM.Tools["ShowQuickHelp"]).Checked = ActiveRightPaneTab == RightPaneTab.QuickHelp;
+			}
+			finally
+			{
+				RightPaneTBM.EventManager.AllEventsEnabled = eventsIsEnabled;
+			}
+		}
+
+		/// <summary>Shows the active item of the workspace in the preview (at once: the plain preview has no delay to bypass).</summary>
+		void RefreshPreview(bool prepare, bool bypassDelay)
+		{
+			// The tab of the workspace is selected before its switch refreshes the preview.
+			var key = mainTabControl.SelectedTab?.Key;
+			var list = key == MainFormWorkspace.KnowledgeOrganizer.ToString() ? knowledgeOrganizerGrid : key == MainFormWorkspace.TaskPlanner.ToString() ? taskPlannerGrid : referenceListView;
+			previewLabel.Text = list.SelectedItems.Count == 0 ? string.Empty : list.SelectedItems[0].Tag?.ToString();
+		}
+
+		void ChangeLeftPaneMinExpandedWidth(int width)
+		{
+			leftPanel.MinimumSize = new Size(width, 0);
+		}
+
+		/// <summary>Shows the panes the layout names.</summary>
+		void ChangeSplitterLayout(MainFormSplitterLayout layout)
+		{
+			leftPanel.Visible = layout == MainFormSplitterLayout.ShowAllPanes || layout == MainFormSplitterLayout.HideCenterPane || layout == MainFormSplitterLayout.HideRightPane || layout == MainFormSplitterLayout.ShowLeftPaneOnly;
+			centerPanel.Visible = layout == MainFormSplitterLayout.ShowAllPanes || layout == MainFormSplitterLayout.HideLeftPane || layout == MainFormSplitterLayout.HideRightPane || layout == MainFormSplitterLayout.ShowCenterPaneOnly;
+			rightPanel.Visible = layout == MainFormSplitterLayout.ShowAllPanes || layout == MainFormSplitterLayout.HideLeftPane || layout == MainFormSplitterLayout.HideCenterPane || layout == MainFormSplitterLayout.ShowRightPaneOnly;
+		}
+
+		static string ListName(MainFormWorkspace workspace) => workspace == MainFormWorkspace.KnowledgeOrganizer ? "knowledge item list" : workspace == MainFormWorkspace.TaskPlanner ? "task list" : "reference list";
+
+		/// <summary>Names the tools that act on the workspace's own list.</summary>
+		void LocalizeWorkspaceSpecificTools(MainFormWorkspace workspace, KnowledgeOrganizerFilterTab filterTab)
+		{
+			MainTBM.Tools["SwitchCenterPaneVisibility"].SharedProps.Caption = "Show or hide the " + ListName(workspace);
+		}
+
+		/// <summary>Names the panes after what they show; the knowledge organizer's navigation after its filter tab.</summary>
+		void LocalizeSplitterPanes(MainFormWorkspace workspace, KnowledgeOrganizerFilterTab filterTab)
+		{
+			leftPanel.AccessibleName = workspace == MainFormWorkspace.KnowledgeOrganizer ? filterTab.ToString() : workspace == MainFormWorkspace.TaskPlanner ? "Task filters" : "Categories";
+			centerPanel.AccessibleName = ListName(workspace);
+		}
+
+		void RefreshKnowledgeOrganizerHeadingLabelText()
+		{
+			headingLabel.Text = $"Knowledge items ({knowledgeOrganizerGrid.Items.Count})";
+		}
+
+		void RefreshTaskPlannerHeadingLabelText()
+		{
+			headingLabel.Text = $"Tasks ({taskPlannerGrid.Items.Count})";
+		}
+
+		/// <summary>Fills the knowledge organizer on its first use: the project's categories and knowledge items.</summary>
+		void InitializeKnowledgeOrganizer()
+		{
+			if (Project != null) knowledgeOrganizerCategoriesEditor.ShowCategories(Project.Categories);
+			FillList(knowledgeOrganizerGrid, Project?.AllKnowledgeItems ?? Enumerable.Empty<KnowledgeItem>());
+			statusBar.Panels["NumberOfKnowledgeItemsAll"].Text = $"{knowledgeOrganizerGrid.Items.Count} knowledge items";
+			_knowledgeOrganizerInitialized = true;
+		}
+
+		/// <summary>Fills the task planner on its first use: the project's tasks, counted by whether they are done.</summary>
+		void InitializeTaskPlanner()
+		{
+			var tasks = (Project?.Tasks ?? Enumerable.Empty<TaskItem>()).ToList();
+			FillList(taskPlannerGrid, tasks);
+			statusBar.Panels["NumberOfTasksAll"].Text = $"{tasks.Count} tasks";
+			statusBar.Panels["NumberOfTasksDone"].Text = $"{tasks.Count(task => task.State == TaskState.Done)} done";
+			statusBar.Panels["NumberOfTasksNotDone"].Text = $"{tasks.Count(task => task.State != TaskState.Done)} not done";
+			_taskPlannerInitialized = true;
+		}
+
+		static void FillList(ListView list, IEnumerable<object> items)
+		{
+			list.BeginUpdate();
+			try
+			{
+				list.Items.Clear();
+				foreach (var item in items) list.Items.Add(new ListViewItem(item.ToString()) { Tag = item });
+			}
+			finally
+			{
+				list.EndUpdate();
+			}
+		}
+
+		/// <summary>Back to the references: the counterpart of <see cref="ChangeToKnowledgeOrganizer"/> and <see cref="ChangeToTaskPlanner"/>.</summary>
+		void ChangeToReferenceEditor()
+		{
+			if (ActiveWorkspace == MainFormWorkspace.KnowledgeOrganizer)
+			{
+				knowledgeOrganizerCategoriesEditor.SaveSettings();
+				Program.Settings.MainForm.KnowledgeOrganizerActiveRightPaneTab = ActiveRightPaneTab;
+			}
+			ChangeLeftPaneMinExpandedWidth(200.ScaleX());
+			CenterPaneMinExpandedWidth = 300.ScaleX();
+			centerPanel.CollapseThreshold = CenterPaneMinExpandedWidth;
+			mainExplorerBar.SelectedGroup = mainExplorerBar.Groups[MainFormWorkspace.ReferenceEditor.ToString()];
+			mainTabControl.SelectedTab = mainTabControl.Tabs[MainFormWorkspace.ReferenceEditor.ToString()];
+			StateButtonTool button = (StateButtonTool)workspaceTBM.Tools["ShowReferenceEditor"];
+			if (!button.Checked) button.Checked = true;
+			headingLabel.Text = "References";
+			if (ActiveRightPaneTab != Program.Settings.MainForm.ReferencesActiveRightPaneTab) ChangeActiveRightPaneTab(Program.Settings.MainForm.ReferencesActiveRightPaneTab);
+			ChangeSplitterLayout(MainFormSplitterLayout.ShowAllPanes);
+			ReferenceEditorNavigationTBM.DockWithinContainer = outsourcedReferenceNavigationPanel;
+
+			bool toolbarIsUpdating = MainTBM.IsUpdating;
+			bool eventsIsEnabled = MainTBM.EventManager.AllEventsEnabled;
+			try
+			{
+				if (!toolbarIsUpdating) MainTBM.BeginUpdate();
+				MainTBM.EventManager.AllEventsEnabled = false;
+				MainTBM.Toolbars["KnowledgeOrganizer"].Visible = false;
+				MainTBM.Toolbars["TaskPlanner"].Visible = false;
+				MainTBM.Toolbars["ReferenceEditor"].Visible = true;
+				MainTBM.Toolbars["ReferenceEditor"].DockedRow = 1;
+				foreach (var menu in new[] { "FileMenu", "EditMenu", "ViewMenu" })
+				{
+					MainTBM.Tools[menu].SharedProps.Visible = true;
+					MainTBM.Tools[menu + "KnowledgeOrganizer"].SharedProps.Visible = false;
+					MainTBM.Tools[menu + "TaskPlanner"].SharedProps.Visible = false;
+				}
+				((StateButtonTool)MainTBM.Tools["ShowReferenceEditor"]).Checked = true;
+				MainTBM.Tools["ReferencesMenu"].SharedProps.Visible = true;
+				MainTBM.Tools["KnowledgeItemsMenu"].SharedProps.Visible = false;
+				MainTBM.Tools["TasksMenu"].SharedProps.Visible = false;
+				MainTBM.Tools["CitationMenu"].SharedProps.Visible = true;
+				MainTBM.Tools["SwitchCenterPaneVisibility"].SharedProps.Enabled = true;
+				LocalizeWorkspaceSpecificTools(MainFormWorkspace.ReferenceEditor, ActiveKnowledgeOrganizerFilterTab);
+			}
+			finally
+			{
+				MainTBM.EventManager.AllEventsEnabled = eventsIsEnabled;
+				if (!toolbarIsUpdating) MainTBM.EndUpdate();
+			}
+			LocalizeSplitterPanes(MainFormWorkspace.ReferenceEditor, ActiveKnowledgeOrganizerFilterTab);
+
+			// The counters of the references (the clear-filter panel while they are filtered); those of the others hidden.
+			try
+			{
+				statusBar.BeginUpdate();
+				foreach (var panel in statusBar.Panels)
+					panel.Visible = !panel.Key.StartsWith("NumberOfKnowledgeItems") && !panel.Key.StartsWith("NumberOfTasks") && (panel.Key != "ClearFilter" || HasFilter);
+			}
+			finally
+			{
+				statusBar.EndUpdate();
+			}
+			RefreshPreview(prepare: false, bypassDelay: true);
+			if (!leftPanel.ContainsFocus && !referenceListView.ContainsFocus && !helpBox.ContainsFocus) referenceListView.Select();
+		}
+
+		/// <summary>The center pane: its content is hidden while it is narrower than <see cref="CollapseThreshold"/>.</summary>
+		sealed class CollapsiblePanel : Panel
+		{
+			int _collapseThreshold;
+
+			public int CollapseThreshold
+			{
+				get => _collapseThreshold;
+				set { _collapseThreshold = value; OnResize(EventArgs.Empty); }
+			}
+
+			public bool IsCollapsed => Width < _collapseThreshold;
+
+			protected override void OnResize(EventArgs eventargs)
+			{
+				base.OnResize(eventargs);
+				foreach (Control control in Controls) control.Visible = !IsCollapsed;
+			}
+		}
+
+		/// <summary>The category tree of a workspace's navigation; which categories are expanded is kept in the Shell's settings.</summary>
+		sealed class CategoriesEditor : TreeView
+		{
+			readonly Func<MainFormSettings, List<Guid>> _expandedCategories;
+
+			public CategoriesEditor(Func<MainFormSettings, List<Guid>> expandedCategories)
+			{
+				_expandedCategories = expandedCategories;
+				Dock = DockStyle.Fill;
+				HideSelection = false;
+			}
+
+			IEnumerable<TreeNode> AllNodes(TreeNodeCollection nodes) => nodes.Cast<TreeNode>().SelectMany(node => new[] { node }.Concat(AllNodes(node.Nodes)));
+
+			public void ShowCategories(CategoryHierarchyCollection categories)
+			{
+				BeginUpdate();
+				try
+				{
+					Nodes.Clear();
+					Add(Nodes, categories);
+					var expanded = _expandedCategories(Program.Settings.MainForm);
+					foreach (var node in AllNodes(Nodes).Where(node => expanded.Contains(((Category)node.Tag).Id)).ToList()) node.Expand();
+				}
+				finally
+				{
+					EndUpdate();
+				}
+			}
+
+			static void Add(TreeNodeCollection nodes, CategoryHierarchyCollection categories)
+			{
+				foreach (var category in categories)
+				{
+					var node = nodes.Add(category.FullName);
+					node.Tag = category;
+					Add(node.Nodes, category.Categories);
+				}
+			}
+
+			public void SaveSettings()
+			{
+				var expanded = _expandedCategories(Program.Settings.MainForm);
+				expanded.Clear();
+				expanded.AddRange(AllNodes(Nodes).Where(node => node.IsExpanded).Select(node => ((Category)node.Tag).Id));
+			}
+		}
+
+		#endregion
 
 		/// <summary>Keeps the window's state in the Shell's settings.</summary>
 		public void SaveSettings()
@@ -75,6 +384,30 @@ namespace ZenlaNia.Garvetro.Shell
 
 				case "WindowList":
 					ProjectShell?.ActivateWindowListForm(this, listToolItem);
+					return;
+
+				case "ShowReferenceEditor":
+					ActiveWorkspace = MainFormWorkspace.ReferenceEditor;
+					return;
+
+				case "ShowKnowledgeOrganizer":
+					ActiveWorkspace = MainFormWorkspace.KnowledgeOrganizer;
+					return;
+
+				case "ShowTaskPlanner":
+					ActiveWorkspace = MainFormWorkspace.TaskPlanner;
+					return;
+
+				case "ShowPreview":
+					ChangeActiveRightPaneTab(RightPaneTab.Preview);
+					return;
+
+				case "ShowQuickHelp":
+					ChangeActiveRightPaneTab(RightPaneTab.QuickHelp);
+					return;
+
+				case "SwitchCenterPaneVisibility":
+					ChangeSplitterLayout(centerPanel.Visible ? MainFormSplitterLayout.HideCenterPane : MainFormSplitterLayout.ShowAllPanes);
 					return;
 
 				case "FileExit":

@@ -84,6 +84,12 @@ namespace ZenlaNia.Garvetro.Shell
 	{
 		public RightPaneTab ReferencesActiveRightPaneTab { get; set; } = RightPaneTab.Preview;
 		public RightPaneTab KnowledgeOrganizerActiveRightPaneTab { get; set; } = RightPaneTab.Preview;
+		/// <summary>Which of the three panes each workspace shows.</summary>
+		public MainFormSplitterLayout KnowledgeActiveSplitterLayout { get; set; }
+		public MainFormSplitterLayout TaskPlannerActiveSplitterLayout { get; set; }
+		/// <summary>The categories (their ids) expanded in each workspace's categories editor.</summary>
+		public System.Collections.Generic.List<Guid> ReferenceEditorExpandedCategories { get; set; } = new System.Collections.Generic.List<Guid>();
+		public System.Collections.Generic.List<Guid> KnowledgeOrganizerExpandedCategories { get; set; } = new System.Collections.Generic.List<Guid>();
 		public bool ScriptErrorsSuppressed { get; set; } = true;
 	}
 

@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinStatusBar;
+using Infragistics.Win.UltraWinToolbars;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Shell;
+
+namespace Garvetro.Tests.Shell
+{
+	[Collection("WinForms")]
+	public class MainFormWorkspaceTests
+	{
+		static T Field<T>(MainForm form, string name) => (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+		[Fact]
+		public void SwitchingToTheKnowledgeOrganizerAndTheTaskPlannerAndBackShowsEachWorkspacesToolbarsCountersAndRightPane()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
+			Program.Settings.MainForm.TaskPlannerActiveSplitterLayout = MainFormSplitterLayout.HideLeftPane;
+			var project = new Project { Name = "Thesis" };
+			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+			project.References.Add(reference);
+			project.AllKnowledgeItems.Add(new KnowledgeItem(reference) { CoreStatement = "Time" });
+			reference.Tasks.Add(new TaskItem(reference, "Read") { State = TaskState.Done });
+			reference.Tasks.Add(new TaskItem(reference, "Cite"));
+
+			Exception failure = null;
+			var thread = new Thread(() =>
+			{
+				try
+				{
+					var shell = Program.CreateShell(project);
+					try
+					{
+						var form = shell.PrimaryMainForm;
+						var mainTBM = Field<UltraToolbarsManager>(form, "MainTBM");
+						var statusBar = Field<UltraStatusBar>(form, "statusBar");
+						var heading = Field<Control>(form, "headingLabel");
+						Assert.Equal(MainFormWorkspace.ReferenceEditor, form.ActiveWorkspace);
+
+						// The workspace button in the navigation pane switches (its click reaches the form's command).
+						((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowKnowledgeOrganizer"]).Checked = true;
+						Assert.Equal(MainFormWorkspace.KnowledgeOrganizer, form.ActiveWorkspace);
+						Assert.True(mainTBM.Toolbars["KnowledgeOrganizer"].Visible);
+						Assert.False(mainTBM.Toolbars["ReferenceEditor"].Visible);
+						Assert.True(mainTBM.Tools["KnowledgeItemsMenu"].SharedProps.Visible);
+						Assert.False(mainTBM.Tools["ReferencesMenu"].SharedProps.Visible);
+						Assert.True(mainTBM.EventManager.AllEventsEnabled);
+						Assert.False(statusBar.Panels["NumberOfReferencesAll"].Visible);
+						Assert.True(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
+						Assert.Equal("1 knowledge items", statusBar.Panels["NumberOfKnowledgeItemsAll"].Text);
+						Assert.Equal("Knowledge items (1)", heading.Text);
+
+						// Quick help chosen in the right pane is kept for the knowledge organizer when the task planner opens (on quick help, in its layout).
+						((StateButtonTool)Field<UltraToolbarsManager>(form, "RightPaneTBM").Tools["ShowQuickHelp"]).Checked = true;
+						Assert.Equal(RightPaneTab.QuickHelp, form.ActiveRightPaneTab);
+						form.ActiveWorkspace = MainFormWorkspace.TaskPlanner;
+						Assert.Equal(RightPaneTab.QuickHelp, Program.Settings.MainForm.KnowledgeOrganizerActiveRightPaneTab);
+						Assert.True(mainTBM.Toolbars["TaskPlanner"].Visible);
+						Assert.False(mainTBM.Toolbars["KnowledgeOrganizer"].Visible);
+						Assert.False(mainTBM.Tools["SwitchCenterPaneVisibility"].SharedProps.Enabled);
+						Assert.False(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
+						Assert.Equal("1 done", statusBar.Panels["NumberOfTasksDone"].Text);
+						Assert.Equal("1 not done", statusBar.Panels["NumberOfTasksNotDone"].Text);
+						Assert.Equal(HelpContext.TaskPlanner_Intro, Field<ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox>(form, "helpBox").HelpContext);
+						Assert.False(Field<Control>(form, "leftPanel").Visible);
+						Assert.True(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowTaskPlanner"]).Checked);
+						Assert.False(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowKnowledgeOrganizer"]).Checked);
+
+						// Back to the references: their toolbar, menus, counters, panes and preview.
+						form.ActiveWorkspace = MainFormWorkspace.ReferenceEditor;
+						Assert.True(mainTBM.Toolbars["ReferenceEditor"].Visible);
+						Assert.False(mainTBM.Toolbars["TaskPlanner"].Visible);
+						Assert.True(mainTBM.Tools["ReferencesMenu"].SharedProps.Visible);
+						Assert.True(statusBar.Panels["NumberOfReferencesAll"].Visible);
+						Assert.False(statusBar.Panels["NumberOfTasksAll"].Visible);
+						Assert.True(Field<Control>(form, "leftPanel").Visible);
+						Assert.Equal(RightPaneTab.Preview, form.ActiveRightPaneTab);
+						Assert.Equal("References", heading.Text);
+					}
+					finally
+					{
+						shell.Close();
+					}
+				}
+				catch (Exception e) { failure = e; }
+			});
+			thread.SetApartmentState(ApartmentState.STA);
+			thread.Start();
+			Assert.True(thread.Join(120000));
+			if (failure != null) throw new Exception(failure.ToString(), failure);
+		}
+	}
+}
