@@ -17,9 +17,9 @@ namespace ZenlaNia.Garvetro.Shell
 
         // Collects every address the project still uses: library locations, file knowledge items
         // and reference cover paths.
-        var addresses = project.AllLocations.Where(location => location.LocationType == LocationType.Library).Select(location => location.Address)
-                        .Concat(project.AllKnowledgeItems.Where(knowledgeItem => knowledgeItem.KnowledgeItemType == KnowledgeItemType.File).Select(knowledgeItem => knowledgeItem.Address))
-                        .Concat(project.References.Where(reference => !string.IsNullOrEmpty(reference.CoverPath)).Select(reference => reference.CoverPath))
+        var addresses = project.AllLocations.Where(location => location.LocationType == LocationType.Library).Select(location => (string)location.Address)
+                        .Concat(project.AllKnowledgeItems.Where(knowledgeItem => knowledgeItem.KnowledgeItemType == KnowledgeItemType.File).Select(knowledgeItem => (string)knowledgeItem.Address))
+                        .Concat(project.References.Where(reference => !string.IsNullOrEmpty((string)reference.CoverPath)).Select(reference => (string)reference.CoverPath))
                         .Distinct().ToList();
 
         // Matching ignores case, so a file still in use under any spelling of its path is kept.
@@ -50,9 +50,9 @@ namespace ZenlaNia.Garvetro.Shell
         // for an empty or non-attachment input.
         if (!attachmentsUris.Any()) return;
 
-        var addresses = project.AllLocations.Where(location => location.LocationType == LocationType.Library).Select(location => location.Address)
-                        .Concat(project.AllKnowledgeItems.Where(knowledgeItem => knowledgeItem.KnowledgeItemType == KnowledgeItemType.File).Select(knowledgeItem => knowledgeItem.Address))
-                        .Concat(project.References.Where(reference => !string.IsNullOrEmpty(reference.CoverPath)).Select(reference => reference.CoverPath))
+        var addresses = project.AllLocations.Where(location => location.LocationType == LocationType.Library).Select(location => (string)location.Address)
+                        .Concat(project.AllKnowledgeItems.Where(knowledgeItem => knowledgeItem.KnowledgeItemType == KnowledgeItemType.File).Select(knowledgeItem => (string)knowledgeItem.Address))
+                        .Concat(project.References.Where(reference => !string.IsNullOrEmpty((string)reference.CoverPath)).Select(reference => (string)reference.CoverPath))
                         .Distinct().ToList();
 
         // The in-use list is built once and checked for every URI; a file is skipped if it is

@@ -10,6 +10,12 @@ namespace ZenlaNia.Garvetro
         AbsoluteFileUri,
         RelativeFileUri,
         RemoteUri,
-        NotAnUri
+        NotAnUri,
+        // Named by the Shell's address bar (BrowserAddressEditor) and its drop-down, which show only the host for the
+        // first two and only the file name for the last two; appended so that the values above keep their numbers.
+        FoundHostingSystemLocation,
+        NotFoundHostingSystemLocation,
+        RelativePath,
+        FileNotFound
     }
 }

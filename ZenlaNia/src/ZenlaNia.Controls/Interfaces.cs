@@ -10,6 +10,7 @@ namespace ZenlaNia.Controls
 	/// <summary>A control that watches its child controls itself (focus, keys), so its form leaves them alone.</summary>
 	public interface IObserveChildControls
 	{
+		bool ObserveChildControls { get; }
 	}
 
 	/// <summary>A text editor whose clipboard commands a form's toolbar can perform.</summary>

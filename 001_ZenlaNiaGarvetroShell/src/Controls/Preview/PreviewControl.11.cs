@@ -14,18 +14,18 @@ using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Collections;
-using ZenlaNia.Garvetro.Controls.Wpf;
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Shell.Controls.Editors;
-using ZenlaNia.Garvetro.Shell.Controls.Panels;
+//using ZenlaNia.Garvetro.Shell.Controls.Panels; (a namespace no part has)
 using ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters;
-using ZenlaNia.Garvetro.Shell.Defaults;
-using ZenlaNia.Garvetro.Web;
+//using ZenlaNia.Garvetro.Shell.Defaults; (a namespace no part has)
+//using ZenlaNia.Garvetro.Web; (a namespace no part has)
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
 using ZenlaNia.Drawing;
 using ZenlaNia.Resources;
-using ZenlaNia.Resources.Icons;
+//using ZenlaNia.Resources.Icons; (a namespace no part has)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

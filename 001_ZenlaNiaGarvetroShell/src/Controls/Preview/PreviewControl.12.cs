@@ -1,41 +1,41 @@
-using ZenlaNia.AI;
-using ZenlaNia.AI.Converters;
-using ZenlaNia.Annotations;
+//using ZenlaNia.AI; (a namespace no part has)
+//using ZenlaNia.AI.Converters; (a namespace no part has)
+//using ZenlaNia.Annotations; (a namespace no part has)
 using ZenlaNia.Azure.Shared;
-using ZenlaNia.Garvetro.Controls.Wpf;
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Garvetro.Controls;
-using ZenlaNia.Garvetro.Shell.Configurations;
-using ZenlaNia.Garvetro.Shell.Controls.Preview.PdfViewer;
-using ZenlaNia.Garvetro.Shell.Controls.Preview.Utils;
-using ZenlaNia.Garvetro.Shell.Controls.TaskPaneControls;
-using ZenlaNia.Garvetro.Shell.Controls.Wpf;
+//using ZenlaNia.Garvetro.Shell.Configurations; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Controls.Preview.PdfViewer; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Controls.Preview.Utils; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Controls.TaskPaneControls; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Garvetro.Shell.Controls;
-using ZenlaNia.Garvetro.Shell.Forms;
-using ZenlaNia.Garvetro.Shell.Helpers;
+//using ZenlaNia.Garvetro.Shell.Forms; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Helpers; (a namespace no part has)
 using ZenlaNia.Garvetro.Shell.Properties;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.ReferenceSources;
-using ZenlaNia.Garvetro.ReferenceSources.Epub;
-using ZenlaNia.Garvetro.ReferenceSources.Epub.NextGen;
-using ZenlaNia.Garvetro.Remote;
-using ZenlaNia.Garvetro.Reporting;
-using ZenlaNia.Garvetro.Security;
-using ZenlaNia.Garvetro.Shell.Win32;
-using ZenlaNia.Garvetro.Exceptions;
+//using ZenlaNia.Garvetro.ReferenceSources; (a namespace no part has)
+//using ZenlaNia.Garvetro.ReferenceSources.Epub; (a namespace no part has)
+//using ZenlaNia.Garvetro.ReferenceSources.Epub.NextGen; (a namespace no part has)
+//using ZenlaNia.Garvetro.Remote; (a namespace no part has)
+//using ZenlaNia.Garvetro.Reporting; (a namespace no part has)
+//using ZenlaNia.Garvetro.Security; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Win32; (a namespace no part has)
+//using ZenlaNia.Garvetro.Exceptions; (a namespace no part has)
 using ZenlaNia.Garvetro;
 using ZenlaNia.Collections;
-using ZenlaNia.Controls.BackStage;
-using ZenlaNia.Controls.Interfaces;
-using ZenlaNia.Controls.Wpf.PdfViewer;
+//using ZenlaNia.Controls.BackStage; (a namespace no part has)
+//using ZenlaNia.Controls.Interfaces; (a namespace no part has)
+//using ZenlaNia.Controls.Wpf.PdfViewer; (a namespace no part has)
 using ZenlaNia.Controls;
-using ZenlaNia.Epub;
-using ZenlaNia.Collaboration.I18N;
-using ZenlaNia.Net.Http;
-using ZenlaNia.Office.WordAddIn;
-using ZenlaNia.Pdf.Annotations;
+//using ZenlaNia.Epub; (a namespace no part has)
+//using ZenlaNia.Collaboration.I18N; (a namespace no part has)
+//using ZenlaNia.Net.Http; (a namespace no part has)
+//using ZenlaNia.Office.WordAddIn; (a namespace no part has)
+//using ZenlaNia.Pdf.Annotations; (a namespace no part has)
 using ZenlaNia.Pdf;
 using ZenlaNia.Resources;
-using ZenlaNia.Resources.Extensions;
+//using ZenlaNia.Resources.Extensions; (a namespace no part has)
 using ZenlaNia.Security;
 using ZenlaNia.WordProcessing;
 using ZenlaNia;
@@ -50,7 +50,7 @@ using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Web;
-using System.Windows.Documents;
+//using System.Windows.Documents; (a namespace no part has)
 using System.Windows.Forms;
 using Infragistics.Win;
 using Infragistics.Win.Misc;
@@ -58,10 +58,10 @@ using Infragistics.Win.UltraWinToolbars;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using ZenlaNia.ApplicationInsights;
-using ZenlaNia.Logging;
+//using ZenlaNia.Logging; (a namespace no part has)
 using Task = System.Threading.Tasks.Task;
-using Thinktecture.IdentityModel.Client;
-using SheetType = ZenlaNia.Garvetro.Shell.Configurations.SheetType;
+//using Thinktecture.IdentityModel.Client; (a namespace no part has)
+//using SheetType = ZenlaNia.Garvetro.Shell.Configurations.SheetType; (a namespace no part has)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

@@ -6,10 +6,10 @@ using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Garvetro.Controls;
-using ZenlaNia.Garvetro.Controls.Wpf;
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Controls;
 using ZenlaNia.Resources;
-using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode;
+//using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode; (a namespace no part has)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

@@ -6,20 +6,20 @@ using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.Citations.Widgets;
-using ZenlaNia.Garvetro.Citations.Widgets.ViewModels;
-using ZenlaNia.Garvetro.Controls.Wpf;
+//using ZenlaNia.Garvetro.Citations.Widgets; (a namespace no part has)
+//using ZenlaNia.Garvetro.Citations.Widgets.ViewModels; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Shell.Dialogs;
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
-using ZenlaNia.Diagnostics;
+//using ZenlaNia.Diagnostics; (a namespace no part has)
 using ZenlaNia.Pdf;
-using ZenlaNia.Pdf.Viewers;
+//using ZenlaNia.Pdf.Viewers; (a namespace no part has)
 using ZenlaNia.Resources;
-using ZenlaNia.Win32;
+//using ZenlaNia.Win32; (a namespace no part has)
 using Control = ZenlaNia.Controls.Control2;
-using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode;
+//using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode; (a namespace no part has)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

@@ -1,8 +1,8 @@
 using Infragistics.Win;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Garvetro.Controls;
-using ZenlaNia.Garvetro.Shell.Controls.ImageViewer;
-using ZenlaNia.Garvetro.Shell.Controls.Wpf.ImageViewer;
+//using ZenlaNia.Garvetro.Shell.Controls.ImageViewer; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Controls.Wpf.ImageViewer; (a namespace no part has)
 using ZenlaNia.Controls;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;

@@ -1,30 +1,30 @@
 using Infragistics.Win.UltraWinToolbars;
-using ZenlaNia.Garvetro.BrowserEngine;
-using ZenlaNia.Garvetro.Controls.Actipro;
-using ZenlaNia.Garvetro.Controls.Wpf;
+//using ZenlaNia.Garvetro.BrowserEngine; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Actipro; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Garvetro.Properties;
 using ZenlaNia.Garvetro.Shell.Properties;
-using ZenlaNia.Garvetro.Shell.ViewModels;
+//using ZenlaNia.Garvetro.Shell.ViewModels; (a namespace no part has)
 using ZenlaNia.Controls;
-using ZenlaNia.Controls.Actipro;
+//using ZenlaNia.Controls.Actipro; (a namespace no part has)
 using ZenlaNia.Drawing;
-using ZenlaNia.Logging;
-using ZenlaNia.PdfViewer;
+//using ZenlaNia.Logging; (a namespace no part has)
+//using ZenlaNia.PdfViewer; (a namespace no part has)
 using ZenlaNia.Pdf;
-using ZenlaNia.CollectionExtensions;
+//using ZenlaNia.CollectionExtensions; (a namespace no part has)
 using Infragistics.Win;
 using Infragistics.Win.UltraWinSchedule;
 using Infragistics.Win.UltraWinTree;
 using System.Drawing;
 using System.Windows;
-using System.Windows.Controls;
+//using System.Windows.Controls; (a namespace no part has)
 using System.Windows.Forms;
-using Application = ZenlaNia.Garvetro.Shell.Application;
+//using Application = ZenlaNia.Garvetro.Shell.Application; (a namespace no part has)
 using Point = System.Drawing.Point;
 using ZenlaNia.Net;
 using ZenlaNia.Garvetro.Citations;
 using ZenlaNia.Resources;
-using PREVIEW = ZenlaNia.Garvetro.Shell.Controls.Preview.Resources.Strings.PreviewControl;
+//using PREVIEW = ZenlaNia.Garvetro.Shell.Controls.Preview.Resources.Strings.PreviewControl; (a namespace no part has)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

@@ -13,48 +13,48 @@ using Infragistics.Win.UltraWinExplorerBar;
 using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinToolbars;
 using Newtonsoft.Json.Linq;
-using ZenlaNia.AI.Desktop;
-using ZenlaNia.ArticleIndexing.DataManagers;
-using ZenlaNia.Azure.Garvetro;
+//using ZenlaNia.AI.Desktop; (a namespace no part has)
+//using ZenlaNia.ArticleIndexing.DataManagers; (a namespace no part has)
+//using ZenlaNia.Azure.Garvetro; (a namespace no part has)
 using ZenlaNia.Garvetro;
-using ZenlaNia.Garvetro.WordAddIn.Interop;
+//using ZenlaNia.Garvetro.WordAddIn.Interop; (a namespace no part has)
 using ZenlaNia.Garvetro.Shell.Providers;
 using ZenlaNia.Garvetro.Settings;
 using ZenlaNia.Garvetro.Shell.Dialogs;
 using ZenlaNia.Garvetro.Shell.Properties;
-using ZenlaNia.Garvetro.Shell.ProjectPasswordProtectionForms;
-using ZenlaNia.Garvetro.Shell.Providers.Office;
-using ZenlaNia.Garvetro.Shell.Text;
-using ZenlaNia.Garvetro.Shell.Views;
-using ZenlaNia.Epub;
+//using ZenlaNia.Garvetro.Shell.ProjectPasswordProtectionForms; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Providers.Office; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Text; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Views; (a namespace no part has)
+//using ZenlaNia.Epub; (a namespace no part has)
 using ZenlaNia.Resources;
 using ZenlaNia.WordProcessing;
-using ZenlaNia.Garvetro.Controls.Wpf;
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using System.Windows;
-using ZenlaNia.Garvetro.Shell.Forms;
-using ZenlaNia.AI;
-using ZenlaNia.Garvetro.Shell.Dialogs.AIDialogs;
+//using ZenlaNia.Garvetro.Shell.Forms; (a namespace no part has)
+//using ZenlaNia.AI; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Dialogs.AIDialogs; (a namespace no part has)
 using System.Security.Cryptography;
-using ZenlaNia.Garvetro.ArticleIndexing;
-using ZenlaNia.Garvetro.Shell.Finalization;
+//using ZenlaNia.Garvetro.ArticleIndexing; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Finalization; (a namespace no part has)
 using CultureInfo = System.Globalization.CultureInfo;
 using KeyEventArgs = System.Windows.Forms.KeyEventArgs;
-using MessageBox = ZenlaNia.Controls.MessageBox;
-using ZenlaNia.Garvetro.Switches;
-using ZenlaNia.Garvetro.Shell.Controls.InternalTextEditor;
-using ZenlaNia.Garvetro.Shell.Commands;
-using ZenlaNia.Garvetro.Shell.Dialogs.AIExportDialogs;
+//using MessageBox = ZenlaNia.Controls.MessageBox; (unused: that type is in no part, and making it would make MessageBox ambiguous)
+//using ZenlaNia.Garvetro.Switches; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Controls.InternalTextEditor; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Commands; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Dialogs.AIExportDialogs; (a namespace no part has)
 using System.Net.Http;
 using Newtonsoft.Json;
 using Point = System.Drawing.Point;
 using ZenlaNia.Azure.Shared;
-using ZenlaNia.Garvetro.Shell.Dialogs.Export;
-using MetadataPdfHandler = ZenlaNia.Garvetro.Shell.Providers.MetadataPdfHandler;
-using MimeType = ZenlaNia.Garvetro.Shell.Providers.MimeType;
+//using ZenlaNia.Garvetro.Shell.Dialogs.Export; (a namespace no part has)
+//using MetadataPdfHandler = ZenlaNia.Garvetro.Shell.Providers.MetadataPdfHandler; (a namespace no part has)
+//using MimeType = ZenlaNia.Garvetro.Shell.Providers.MimeType; (a namespace no part has)
 using ProcessWindowStyle = System.Diagnostics.ProcessWindowStyle;
 using ZenlaNia.Pdf;
-using ZenlaNia.Pdf.ActiveStateOfTheArt;
-using GdPicture14;
+//using ZenlaNia.Pdf.ActiveStateOfTheArt; (a namespace no part has)
+//using GdPicture14; (a namespace no part has)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

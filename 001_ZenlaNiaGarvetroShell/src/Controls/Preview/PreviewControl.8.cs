@@ -1,8 +1,8 @@
 using GdPicture;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Shell.Controls.Editors;
-using ZenlaNia.Collections.Generic;
-using ZenlaNia.Cloud;
+//using ZenlaNia.Collections.Generic; (a namespace no part has)
+//using ZenlaNia.Cloud; (a namespace no part has)
 using ZenlaNia.Controls;
 using ZenlaNia.Resources;
 using System;

@@ -1,26 +1,26 @@
 using Infragistics.Win;
 using Infragistics.Win.UltraWinToolbars;
-using ZenlaNia.Garvetro.Collaboration;
-using ZenlaNia.Garvetro.Controls.Converter;
-using ZenlaNia.Garvetro.Controls.Wpf;
-using ZenlaNia.Garvetro.Controls.Wpf.Bookmark;
-using ZenlaNia.Garvetro.Controls.Wpf.Search;
-using ZenlaNia.Garvetro.Extensions;
-using ZenlaNia.Garvetro.Latex;
-using ZenlaNia.Garvetro.Metadata.Xml;
-using ZenlaNia.Garvetro.Models;
-using ZenlaNia.Garvetro.Models.Search;
-using ZenlaNia.Garvetro.Plugins;
-using ZenlaNia.Garvetro.Projects;
-using ZenlaNia.Garvetro.Search.Filters;
+//using ZenlaNia.Garvetro.Collaboration; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Converter; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Wpf.Bookmark; (a namespace no part has)
+//using ZenlaNia.Garvetro.Controls.Wpf.Search; (a namespace no part has)
+//using ZenlaNia.Garvetro.Extensions; (a namespace no part has)
+//using ZenlaNia.Garvetro.Latex; (a namespace no part has)
+//using ZenlaNia.Garvetro.Metadata.Xml; (a namespace no part has)
+//using ZenlaNia.Garvetro.Models; (a namespace no part has)
+//using ZenlaNia.Garvetro.Models.Search; (a namespace no part has)
+//using ZenlaNia.Garvetro.Plugins; (a namespace no part has)
+//using ZenlaNia.Garvetro.Projects; (a namespace no part has)
+//using ZenlaNia.Garvetro.Search.Filters; (a namespace no part has)
 using ZenlaNia.Garvetro.Shell.Dialogs;
-using ZenlaNia.Garvetro.Shell.Integration.Word.Controls;
-using ZenlaNia.Garvetro.Shell.Presentation.Styles;
+//using ZenlaNia.Garvetro.Shell.Integration.Word.Controls; (a namespace no part has)
+//using ZenlaNia.Garvetro.Shell.Presentation.Styles; (a namespace no part has)
 using ZenlaNia.Garvetro.Shell.Providers;
-using ZenlaNia.Garvetro.ViewModels;
+//using ZenlaNia.Garvetro.ViewModels; (a namespace no part has)
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
-using ZenlaNia.Pdf.Analysis;
+//using ZenlaNia.Pdf.Analysis; (a namespace no part has)
 using ZenlaNia.Resources;
 using System;
 using System.Collections;
