@@ -50,7 +50,7 @@ using System.Net.Http;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Web;
-//using System.Windows.Documents; (a namespace no part has)
+using System.Windows.Documents;
 using System.Windows.Forms;
 using Infragistics.Win;
 using Infragistics.Win.Misc;

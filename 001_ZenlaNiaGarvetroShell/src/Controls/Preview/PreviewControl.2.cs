@@ -9,7 +9,7 @@ using ZenlaNia.Garvetro.Controls;
 //using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
 using ZenlaNia.Controls;
 using ZenlaNia.Resources;
-//using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode; (a namespace no part has)
+using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode;
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

@@ -19,7 +19,7 @@ using ZenlaNia.Pdf;
 using ZenlaNia.Resources;
 //using ZenlaNia.Win32; (a namespace no part has)
 using Control = ZenlaNia.Controls.Control2;
-//using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode; (a namespace no part has)
+using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode;
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {

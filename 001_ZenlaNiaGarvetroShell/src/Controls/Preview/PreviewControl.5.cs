@@ -17,7 +17,7 @@ using Infragistics.Win.UltraWinSchedule;
 using Infragistics.Win.UltraWinTree;
 using System.Drawing;
 using System.Windows;
-//using System.Windows.Controls; (a namespace no part has)
+using System.Windows.Controls;
 using System.Windows.Forms;
 //using Application = ZenlaNia.Garvetro.Shell.Application; (a namespace no part has)
 using Point = System.Drawing.Point;

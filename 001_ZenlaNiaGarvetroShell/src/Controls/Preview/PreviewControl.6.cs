@@ -54,7 +54,7 @@ using ZenlaNia.Azure.Shared;
 using ProcessWindowStyle = System.Diagnostics.ProcessWindowStyle;
 using ZenlaNia.Pdf;
 //using ZenlaNia.Pdf.ActiveStateOfTheArt; (a namespace no part has)
-//using GdPicture14; (a namespace no part has)
+//using GdPicture14; (unused: no type of it is named here)
 
 namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 {
