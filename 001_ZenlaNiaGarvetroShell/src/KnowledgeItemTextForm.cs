@@ -220,7 +220,7 @@ namespace ZenlaNia.Garvetro.Shell
         {
             switch (id)
             {
-                case KnowledgeItemTextFormControlId.WordProcessor: return wordProcessor;
+                case KnowledgeItemTextFormControlId.TextEditor: return wordProcessor;
             }
             // Only the word processor is exposed. Any other id returns null.
             return null;

@@ -40,6 +40,9 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>The project that the form works on.</summary>
 		public Project Project => _projectShell?.Project;
 
+		/// <summary>Which of the forms that add-ons can extend this form is (<see cref="AddOnHostingForm.None"/>: none).</summary>
+		protected virtual AddOnHostingForm AddOnHostingForm => AddOnHostingForm.None;
+
 		/// <summary>
 		/// Shows a form owned by this one, at this form's place: centered over it, and kept within the screen that shows it.
 		/// </summary>

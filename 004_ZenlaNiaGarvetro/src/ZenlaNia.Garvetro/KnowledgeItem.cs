@@ -156,6 +156,9 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The format the text was last given in: RTF where there is RTF, else plain text.</summary>
 		public TextFormat TextSourceTextFormat => string.IsNullOrEmpty(_valueData.TextRtf) ? TextFormat.Text : TextFormat.Rtf;
 
+		/// <summary>Whether the text's RTF holds more than formatted text (pictures, tables, objects).</summary>
+		public TextComplexity TextComplexity => _valueData.TextRtf.ContainsRtfPict() || _valueData.TextRtf.Contains("\\trowd") || _valueData.TextRtf.Contains("\\object") ? TextComplexity.Complex : TextComplexity.Simple;
+
 		/// <summary>The text as RTF; setting it also sets <see cref="Text"/> to the RTF's plain text.</summary>
 		public string TextRtf
 		{

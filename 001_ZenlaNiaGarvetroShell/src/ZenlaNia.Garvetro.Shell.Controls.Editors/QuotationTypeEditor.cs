@@ -1,0 +1,28 @@
+using System.Drawing;
+using System.Windows.Forms;
+using ZenlaNia.Controls;
+
+namespace ZenlaNia.Garvetro.Shell.Controls.Editors
+{
+	/// <summary>The knowledge item forms' quotation type field: the selected type with its icon at the left.</summary>
+	public class QuotationTypeEditor : TextEditor
+	{
+		readonly PictureBox _iconBox = new PictureBox { Dock = DockStyle.Left, Width = 20, SizeMode = PictureBoxSizeMode.CenterImage, Cursor = Cursors.Default };
+
+		public QuotationTypeEditor()
+		{
+			Controls.Add(_iconBox);
+		}
+
+		/// <summary>The icon shown left of the text.</summary>
+		public Image LeftIcon
+		{
+			get => _iconBox.Image;
+			set
+			{
+				_iconBox.Image = value;
+				SelectionIndent = value == null ? 0 : _iconBox.Width;
+			}
+		}
+	}
+}

@@ -1,0 +1,142 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using ZenlaNia.Collections;
+
+namespace ZenlaNia.Garvetro.Shell
+{
+	/// <summary>
+	/// The knowledge item text form's other half: a working copy of the knowledge item takes the entries, and the knowledge
+	/// item takes the working copy's values when the entries are saved (<see cref="SaveChanges"/>, also on closing).
+	/// The designer half is KnowledgeItemTextForm.Designer.cs.
+	/// </summary>
+	partial class KnowledgeItemTextForm
+	{
+		readonly KnowledgeItem _originalKnowledgeItem;
+		KnowledgeItem _workingKnowledgeItem;
+		bool _dirty;
+		bool _eventsSuspended;
+		bool _wordProcessorEntered;
+		bool _gotUpdateToolbarsEventFromWordProcessor;
+		DateTime _lastTextEditorModified;
+
+		public KnowledgeItemTextForm(ProjectShell projectShell, KnowledgeItem knowledgeItem) : base(projectShell)
+		{
+			InitializeComponent();
+			_originalKnowledgeItem = knowledgeItem;
+			ClonePool.Reset();
+			_workingKnowledgeItem = (KnowledgeItem)ClonePool.Instance.Clone(knowledgeItem, knowledgeItem.Project, GarvetroEntityCloneOptions.RetainOriginalId, false);
+			ClonePool.Reset();
+
+			wordProcessor.Enter += wordProcessor_Enter;
+			wordProcessor.Modified += wordProcessor_Modified;
+			wordProcessor.MouseUp += wordProcessor_MouseUp;
+			wordProcessor.UpdateToolbar += wordProcessor_UpdateToolbar;
+			wordProcessor.Validating += (sender, e) => TakeText();
+			coreStatementEditor.Validating += (sender, e) =>
+			{
+				if (coreStatementEditor.Text.Equals(_workingKnowledgeItem.CoreStatement, StringComparison.Ordinal)) return;
+				_workingKnowledgeItem.CoreStatementUpdateType = UpdateType.Manual;
+				_workingKnowledgeItem.CoreStatement = coreStatementEditor.Text;
+			};
+			pageRangeEditor.Validating += (sender, e) =>
+			{
+				if (_workingKnowledgeItem.Reference != null) _workingKnowledgeItem.PageRange = _workingKnowledgeItem.PageRange.Update(pageRangeEditor.Text);
+			};
+			_workingKnowledgeItem.PropertyChanged += workingKnowledgeItem_PropertyChanged;
+
+			// Fill every editor from the working copy; the form starts unchanged.
+			workingKnowledgeItem_PropertyChanged(_workingKnowledgeItem, new PropertyChangedEventArgs<KnowledgeItem>());
+			_dirty = false;
+		}
+
+		/// <summary>The knowledge item the form edits.</summary>
+		public KnowledgeItem KnowledgeItem => _originalKnowledgeItem;
+
+		/// <summary>
+		/// Takes the entries into the knowledge item: the word processor's text and the fields into the working copy, then the
+		/// working copy's changed values into the knowledge item. Returns whether anything was changed.
+		/// </summary>
+		public bool SaveChanges()
+		{
+			if (!ValidateChildren()) return false;
+			TakeText();
+			_originalKnowledgeItem.ReplaceContentByEditItem(_workingKnowledgeItem, out var change);
+			// The text's descriptor carries the plain text only; the RTF goes with it.
+			if (string.CompareOrdinal(_originalKnowledgeItem.TextRtf, _workingKnowledgeItem.TextRtf) != 0)
+			{
+				_originalKnowledgeItem.TextRtf = _workingKnowledgeItem.TextRtf;
+				change = true;
+			}
+			_dirty = false;
+			return change;
+		}
+
+		/// <summary>The word processor's text, when it was edited, into the working copy (an empty text as no text).</summary>
+		void TakeText()
+		{
+			if (_lastTextEditorModified == default) return;
+			_eventsSuspended = true;
+			try
+			{
+				_workingKnowledgeItem.TextRtf = string.IsNullOrWhiteSpace(wordProcessor.Editor.Text) ? string.Empty : wordProcessor.Editor.Rtf;
+			}
+			finally
+			{
+				_eventsSuspended = false;
+			}
+		}
+
+		void LocalizeFormText()
+		{
+			Text = string.IsNullOrEmpty(_workingKnowledgeItem.CoreStatement) ? _workingKnowledgeItem.QuotationType.ToString() : _workingKnowledgeItem.CoreStatement;
+		}
+
+		void RefreshPageRangeLabel()
+		{
+			pageRangeLabel.Text = _workingKnowledgeItem.PageRange.NumberingType.ToString();
+		}
+
+		/// <summary>A click outside the word processor, once it has had the focus, takes its text into the working copy.</summary>
+		void EvaluateMessageFilterMouseDown()
+		{
+			if (!_wordProcessorEntered || !_dirty) return;
+			if (wordProcessor.ClientRectangle.Contains(wordProcessor.PointToClient(Cursor.Position))) return;
+			TakeText();
+		}
+
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			Application.AddMessageFilter(this);
+			_originalKnowledgeItem.Project.AllKnowledgeItems.CollectionChanged += AllKnowledgeItems_CollectionChanged;
+		}
+
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			if (_dirty && !e.Cancel) SaveChanges();
+			base.OnFormClosing(e);
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			Application.RemoveMessageFilter(this);
+			_originalKnowledgeItem.Project.AllKnowledgeItems.CollectionChanged -= AllKnowledgeItems_CollectionChanged;
+			_workingKnowledgeItem.PropertyChanged -= workingKnowledgeItem_PropertyChanged;
+			base.OnFormClosed(e);
+		}
+
+		/// <summary>A form whose knowledge item was removed closes without saving.</summary>
+		void AllKnowledgeItems_CollectionChanged(object sender, CollectionChangedEventArgs<KnowledgeItem> e)
+		{
+			if (e.ChangeType != CollectionChangeType.Remove || !e.HasRecords) return;
+			foreach (var record in e.Records)
+			{
+				if (record.Item != _originalKnowledgeItem) continue;
+				_dirty = false;
+				Close();
+				return;
+			}
+		}
+	}
+}
