@@ -26,6 +26,8 @@ namespace ZenlaNia.Garvetro.BackOffice
 		DataExchange,
 		AddOns,
 		CitationStyle,
-		Hunter
+		Hunter,
+		OpenUrl,
+		Bookstore
 	}
 }

@@ -36,6 +36,7 @@ namespace ZenlaNia.Garvetro
 		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
+			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
 			BeginInitialize();
 			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
@@ -154,6 +155,9 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The format the text was last given in: RTF where there is RTF, else plain text.</summary>
 		public TextFormat TextSourceTextFormat => string.IsNullOrEmpty(_valueData.TextRtf) ? TextFormat.Text : TextFormat.Rtf;
+
+		/// <summary>Whether the text's RTF holds more than formatted text (pictures, tables, objects).</summary>
+		public TextComplexity TextComplexity => _valueData.TextRtf.ContainsRtfPict() || _valueData.TextRtf.Contains("\\trowd") || _valueData.TextRtf.Contains("\\object") ? TextComplexity.Complex : TextComplexity.Simple;
 
 		/// <summary>The text as RTF; setting it also sets <see cref="Text"/> to the RTF's plain text.</summary>
 		public string TextRtf

@@ -1,4 +1,3 @@
-using System.ComponentModel;
 using System.Threading.Tasks;
 
 namespace System
@@ -18,17 +17,16 @@ namespace System
 			progress?.Report(new PercentageAndTextProgressInfo { Text = text, Percentage = percentage });
 		}
 
+		/// <summary>Reports a percentage (with no text) if there is a progress handler.</summary>
+		public static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, int percentage)
+		{
+			progress?.Report(new PercentageAndTextProgressInfo { Percentage = percentage });
+		}
+
 		/// <summary>Reports a text (at 0 percent) if there is a progress handler.</summary>
 		public static void ReportSafe(this IProgress<PercentageAndTextProgressInfo> progress, string text)
 		{
 			progress?.Report(new PercentageAndTextProgressInfo { Text = text });
-		}
-
-		/// <summary>Reports progress only where the worker exists and reports progress (ReportProgress throws otherwise).</summary>
-		public static void ReportProgressSafe(this BackgroundWorker backgroundWorker, int percentProgress, object userState = null)
-		{
-			if (backgroundWorker != null && backgroundWorker.WorkerReportsProgress)
-				backgroundWorker.ReportProgress(percentProgress, userState);
 		}
 	}
 }

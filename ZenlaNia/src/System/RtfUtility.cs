@@ -196,6 +196,58 @@ namespace System
 			return text.EndsWith("\r\n") ? text.Substring(0, text.Length - 2) : text;
 		}
 
+		// The font-table entry of the old default font (Windows' "MS Sans Serif", later "Microsoft Sans Serif") that
+		// RTF written by older versions names, e.g. "{\f0\fnil\fcharset0 Microsoft Sans Serif;}".
+		static readonly Text.RegularExpressions.Regex _oldDefaultFontRegex = new Text.RegularExpressions.Regex(@"(?<=\{\\f\d+(\\[a-z]+-?\d*)*\s?)(Microsoft Sans Serif|MS Sans Serif)(?=;)", Text.RegularExpressions.RegexOptions.CultureInvariant);
+
+		/// <summary>
+		/// The RTF with the old default font in its font table replaced by the default font for RTF;
+		/// <paramref name="foundForbiddenPhrases"/> tells whether there was any to replace (otherwise the text is returned as it is).
+		/// </summary>
+		public static string ChangeFont(this string rtf, out bool foundForbiddenPhrases)
+		{
+			foundForbiddenPhrases = IsRtf(rtf) && _oldDefaultFontRegex.IsMatch(rtf);
+			if (!foundForbiddenPhrases) return rtf;
+			var font = string.IsNullOrEmpty(ZenlaNia.Environment.DefaultFontForRtf) ? ZenlaNia.Environment.DefaultFont.Name : ZenlaNia.Environment.DefaultFontForRtf;
+			return _oldDefaultFontRegex.Replace(rtf, font);
+		}
+
+		static readonly Text.RegularExpressions.Regex _pictRegex = new Text.RegularExpressions.Regex(@"\\pict(?![a-z])", Text.RegularExpressions.RegexOptions.CultureInvariant);
+
+		/// <summary>True if the RTF holds a picture (a \pict group).</summary>
+		public static bool ContainsRtfPict(this string rtf) => IsRtf(rtf) && _pictRegex.IsMatch(rtf);
+
+		// The groups that hold only data about the document, nothing that is shown: document information, the writing
+		// program, the theme, the data store, XML name spaces and the revision-save ids.
+		static readonly string[] _metadataGroups = { @"{\info", @"{\*\generator", @"{\*\themedata", @"{\*\colorschememapping", @"{\*\latentstyles", @"{\*\datastore", @"{\*\xmlnstbl", @"{\*\rsidtbl" };
+
+		/// <summary>The RTF without the groups that hold only data about the document (<see cref="_metadataGroups"/>); its text and formatting stay.</summary>
+		public static string StripRtf(this string rtf)
+		{
+			if (!IsRtf(rtf)) return rtf;
+			var result = new StringBuilder(rtf.Length);
+			int i = 0;
+			while (i < rtf.Length)
+			{
+				if (rtf[i] == '{' && Array.Exists(_metadataGroups, group => string.CompareOrdinal(rtf, i, group, 0, group.Length) == 0
+					&& (i + group.Length >= rtf.Length || !char.IsLetter(rtf[i + group.Length]))))
+				{
+					// Skip to the brace that closes the group; escaped braces (\{ \}) don't count.
+					int depth = 0;
+					for (; i < rtf.Length; i++)
+					{
+						if (rtf[i] == '\\') { i++; continue; }
+						if (rtf[i] == '{') depth++;
+						else if (rtf[i] == '}' && --depth == 0) { i++; break; }
+					}
+					continue;
+				}
+				result.Append(rtf[i]);
+				i++;
+			}
+			return result.ToString();
+		}
+
 		/// <summary>True if the RTF (or plain text) holds any text other than white space; null, empty and blank documents have none.</summary>
 		public static bool HasRtfContent(this string rtf) => !string.IsNullOrWhiteSpace(RtfToPlainText(rtf));
 
@@ -214,10 +266,10 @@ namespace System
 
 		/// <summary>
 		/// A document with the paragraphs of the RTF, each as one run of its text in the given font (null: the document's
-		/// default); empty paragraphs are left out unless <paramref name="keepEmptyParagraphs"/> is true. Text that is no RTF
+		/// default); empty paragraphs are left out if <paramref name="skipEmptyParagraphs"/> is true. Text that is no RTF
 		/// is taken as plain text.
 		/// </summary>
-		public static Document RtfToDocument(string rtf, string fontName, bool keepEmptyParagraphs)
+		public static Document RtfToDocument(string rtf, string fontName, bool skipEmptyParagraphs)
 		{
 			var document = new Document();
 			var body = document.Sections[0].Body;
@@ -226,7 +278,7 @@ namespace System
 			var text = IsRtf(rtf) ? rtf.RtfToPlainText() : rtf ?? string.Empty;
 			foreach (var line in text.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n'))
 			{
-				if (line.Length == 0 && !keepEmptyParagraphs) continue;
+				if (line.Length == 0 && skipEmptyParagraphs) continue;
 				// The blank document's paragraph takes the first line.
 				if (!first) paragraph = (Paragraph)body.AppendChild(new Paragraph(document));
 				first = false;

@@ -61,6 +61,30 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
+		public void ExportedSettingsAreImportedByAnotherEngine()
+		{
+			var file = Path.GetTempFileName();
+			try
+			{
+				var engine = GarvetroEngine.CreateVolatileEngine();
+				engine.Settings.DataExchange.OpenUrl = new ZenlaNia.Garvetro.DataExchange.OpenUrl { Url = "https://resolver.example.org/openurl" };
+				engine.Settings.DataExchange.EZProxyUrl = "https://proxy.example.org/login?url=";
+				Assert.True(engine.Settings.Export(new SettingsImportExportOptions { OpenUrl = true }, file));
+
+				var other = GarvetroEngine.CreateVolatileEngine();
+				var document = new System.Xml.XmlDocument();
+				document.Load(file);
+				Assert.True(other.Settings.Import(new SettingsImportExportOptions { OpenUrl = true }, document));
+				Assert.Equal("https://resolver.example.org/openurl", other.Settings.DataExchange.OpenUrl.Url);
+				Assert.Equal("https://proxy.example.org/login?url=", other.Settings.DataExchange.EZProxyUrl);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public async Task ShellExaminesALocalProjectFileBeforeOpeningIt()
 		{
 			var path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
@@ -142,6 +166,20 @@ namespace Garvetro.Tests.Engine
 				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
 				await project.SaveAsync();
 				Assert.False(project.IsDirty);
+
+				// Copied into a new project (as a project archive does): the same ids, the reference with its author, keyword and category.
+				reference.Categories.Add(project.Categories.Add(new Category(project, "Fiction")));
+				var copyFile = engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Copy");
+				using (var copy = await project.CopyToNewProjectAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = copyFile, ProjectName = "Copy", AddToKnownProjects = false },
+					GarvetroEntityCloneOptions.RetainOriginalId, null, CancellationToken.None))
+				{
+					var copied = copy.References.Single();
+					Assert.Equal(reference.Id, copied.Id);
+					Assert.Equal("Mann", copied.Authors.Single().LastName);
+					Assert.NotSame(reference.Authors.Single(), copied.Authors.Single());
+					Assert.Same(copy.Categories.Single(), copied.Categories.Single());
+					await copy.SaveAsync();
+				}
 				string deleted = null;
 				engine.CloudProjectDeleted += (s, key) => deleted = key;
 				GenericSignalRCallbackFactory.ExecuteCallbacks("ProjectDeleted", "project-1");
