@@ -1,14 +1,14 @@
-using ZenlaNia.AzureApi;
+//using ZenlaNia.AzureApi; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Garvetro.Settings;
 using ZenlaNia.Garvetro.Shell.Backup;
 using ZenlaNia.Garvetro.Update;
-using ZenlaNia.Cloud;
-using ZenlaNia.Cloud.Ably;
-using ZenlaNia.Codes;
-using ZenlaNia.CommandProcessors;
+//using ZenlaNia.Cloud; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Cloud.Ably; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Codes; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.CommandProcessors; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Controls;
 using ZenlaNia.Drawing;
-using ZenlaNia.Logging;
+//using ZenlaNia.Logging; (a namespace no part has; nothing of it is used here)
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -16,65 +16,65 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinSchedule;
-using ZenlaNia.Garvetro.Controls.CSV;
-using ZenlaNia.Garvetro.Controls.Import;
-using ZenlaNia.Garvetro.Shell.Controls.Keyboard;
-using ZenlaNia.Garvetro.Shell.Controls.Keyboard.Keyboards;
-using EntryCollectionCommandProcessor = ZenlaNia.Garvetro.CollectionCommandProcessors.EntryCollectionCommandProcessor;
-using SettingsManager = ZenlaNia.Garvetro.SettingsManager;
+//using ZenlaNia.Garvetro.Controls.CSV; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Controls.Import; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Controls.Keyboard; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Controls.Keyboard.Keyboards; (a namespace no part has; nothing of it is used here)
+//using EntryCollectionCommandProcessor = ZenlaNia.Garvetro.CollectionCommandProcessors.EntryCollectionCommandProcessor; (a namespace no part has; nothing of it is used here)
+//using SettingsManager = ZenlaNia.Garvetro.SettingsManager; (a namespace no part has; nothing of it is used here)
 using System.Threading.Tasks;
 using ZenlaNia.ApplicationInsights;
-using ZenlaNia.Garvetro.Shell.Commands;
-using ZenlaNia.Garvetro.Shell.FileImportAndExport;
-using ZenlaNia.Garvetro.Shell.Metadata.Doi;
-using ZenlaNia.Garvetro.Shell.Pdf;
-using ZenlaNia.Pdf.Wpf;
+//using ZenlaNia.Garvetro.Shell.Commands; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.FileImportAndExport; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Metadata.Doi; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Pdf; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Pdf.Wpf; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Garvetro.Controls;
-using ZenlaNia.Garvetro.Controls.Wpf.CommandButtons;
-using ZenlaNia.Garvetro.Controls.Wpf.FormatChooser;
+//using ZenlaNia.Garvetro.Controls.Wpf.CommandButtons; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Controls.Wpf.FormatChooser; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Garvetro.Citations;
-using ZenlaNia.Garvetro.CollectionCommandProcessors;
-using ZenlaNia.Garvetro.Exceptions;
+//using ZenlaNia.Garvetro.CollectionCommandProcessors; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Exceptions; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Garvetro.Licensing;
-using ZenlaNia.Garvetro.Locations;
-using ZenlaNia.Garvetro.Shell.ViewModels;
-using ZenlaNia.Garvetro.Shell.Metadata;
+//using ZenlaNia.Garvetro.Locations; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.ViewModels; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Metadata; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Garvetro.Shell.Controls;
 using ZenlaNia.Garvetro.Shell.Properties;
-using ZenlaNia.Reporting;
+//using ZenlaNia.Reporting; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.WordProcessing;
 using System.Drawing;
-using ZenlaNia.Garvetro.Shell.Controls.BackgroundTask;
-using ZenlaNia.Controls.Interfaces;
-using ZenlaNia.Garvetro.Shell.Configuration;
+//using ZenlaNia.Garvetro.Shell.Controls.BackgroundTask; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Controls.Interfaces; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Configuration; (a namespace no part has; nothing of it is used here)
 using System.Media;
-using ZenlaNia.Garvetro.Shell.Forms;
+//using ZenlaNia.Garvetro.Shell.Forms; (a namespace no part has; nothing of it is used here)
 using System.Management;
-using ZenlaNia.Garvetro.Shell.Controls.PdfPerspective;
-using ZenlaNia.Garvetro.Shell.Metadata.Webpages;
+//using ZenlaNia.Garvetro.Shell.Controls.PdfPerspective; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Metadata.Webpages; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Net;
-using ZenlaNia.Garvetro.Shell.Controls.InplaceEditor;
-using ZenlaNia.Garvetro.Locations.Search;
-using ZenlaNia.Garvetro.Shell.Forms.BibliographyEditor;
-using ZenlaNia.Garvetro.Shell.Forms.Preview;
+//using ZenlaNia.Garvetro.Shell.Controls.InplaceEditor; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Locations.Search; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Forms.BibliographyEditor; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Forms.Preview; (a namespace no part has; nothing of it is used here)
 using ZenlaNia.Resources;
-using ZenlaNia.Garvetro.Shell.Exceptions;
+//using ZenlaNia.Garvetro.Shell.Exceptions; (a namespace no part has; nothing of it is used here)
 using Microsoft.Win32;
-using ZenlaNia.Garvetro.Shell.Configuration.WindowsRegistry;
-using static ZenlaNia.Garvetro.Constants;
-using ZenlaNia.Garvetro.Shell.FulltextServices;
+//using ZenlaNia.Garvetro.Shell.Configuration.WindowsRegistry; (a namespace no part has; nothing of it is used here)
+//using static ZenlaNia.Garvetro.Constants; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.FulltextServices; (a namespace no part has; nothing of it is used here)
 using System.Collections.Concurrent;
-using ZenlaNia.Desktop.Controls.System;
-using ZenlaNia.Garvetro.Shell.Commands.Shortcuts;
-using ZenlaNia.Garvetro.Controls.Wpf.Debug;
-using ZenlaNia.Garvetro.Shell.Forms.Projects;
-using ZenlaNia.Garvetro.Shell.Forms.SendTo;
-using ZenlaNia.Garvetro.Shell.Metadata.Contact;
+//using ZenlaNia.Desktop.Controls.System; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Commands.Shortcuts; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Controls.Wpf.Debug; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Forms.Projects; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Forms.SendTo; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.Garvetro.Shell.Metadata.Contact; (a namespace no part has; nothing of it is used here)
 using Microsoft.WindowsAPICodePack;
-using ZenlaNia.Reporting.Datasources;
-using ZenlaNia.AI;
+//using ZenlaNia.Reporting.Datasources; (a namespace no part has; nothing of it is used here)
+//using ZenlaNia.AI; (a namespace no part has; nothing of it is used here)
 using Action = System.Action;
-using ZenlaNia.AI.Desktop;
+//using ZenlaNia.AI.Desktop; (a namespace no part has; nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Shell
 {

@@ -71,6 +71,9 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>The start form (known projects, new project, open project). It is hidden while a project window is open.</summary>
 		public static StartForm StartForm { get; private set; }
 
+		/// <summary>The open citation style editor window, or null; closing a project window closes it (saving its style if the user wants).</summary>
+		public static StyleEditor.CitationStyleEditor CitationStyleEditor { get; internal set; }
+
 		/// <summary>Whether closing a project window asks about the backup (see <see cref="ValidateBackupOptions"/>).</summary>
 		public static bool AskForQuit { get; set; } = true;
 

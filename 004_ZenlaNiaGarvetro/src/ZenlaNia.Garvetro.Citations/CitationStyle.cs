@@ -32,6 +32,11 @@ namespace ZenlaNia.Garvetro.Citations
         public FootnoteRuleSet FootnoteRuleSet { get; private set; }
 
         /// <summary>
+        /// Set while the style has changes that are not in its file (the citation style editor sets it and clears it on saving).
+        /// </summary>
+        public bool Dirty { get; set; }
+
+        /// <summary>
         /// Reads a style file: the root element CitationStyle with the attributes Id and Name, e.g.
         /// &lt;CitationStyle Id="..." Name="Author Year"/&gt;.
         /// </summary>

@@ -14,7 +14,11 @@ namespace ZenlaNia.Garvetro
 		// The names the Shell's dialogs use for the same kinds (a local file, a DB-server project).
 		Sqlite = DesktopSQLite,
 		SqlServer = DesktopSqlServer,
-		DbServer = DesktopSqlServer
+		DbServer = DesktopSqlServer,
+		// The names the project shell's closing uses (a local file, a cloud project, a DB-server project).
+		File = DesktopSQLite,
+		CloudProject = DesktopCloud,
+		ServerProject = DesktopSqlServer
 	}
 
 	public enum KnowledgeItemType

@@ -75,6 +75,9 @@ namespace ZenlaNia.Garvetro
 		/// <summary>True when the last save failed (the changes are still unsaved).</summary>
 		public bool IsSaveFaulted { get; private set; }
 
+		/// <summary>The save task that ran last (<see cref="SaveProjectBackgroundTask"/>); its error information tells why a save failed.</summary>
+		public SaveProjectBackgroundTask SaveTask { get; internal set; }
+
 		/// <summary>The key (see <see cref="ContactInfo.BuildKey"/>) of the user working with the project.</summary>
 		public string CurrentUserContactKey
 		{

@@ -63,6 +63,11 @@ namespace ZenlaNia.Garvetro
 			return new BackgroundTaskErrorInfo(code, exception);
 		}
 
-		protected override Task RunAsync() => Project.PersistenceManager.SaveAsync(CancellationToken);
+		protected override Task RunAsync()
+		{
+			// The project keeps its last save task, and its own save marks it as saving and as faulted.
+			Project.SaveTask = this;
+			return Project.SaveAsync(CancellationToken);
+		}
 	}
 }

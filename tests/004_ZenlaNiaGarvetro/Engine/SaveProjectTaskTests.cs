@@ -55,6 +55,9 @@ namespace Garvetro.Tests.Engine
 			Assert.Same(failing, new BackgroundTaskCollection().GetByProject(project, out var running, out var faulted).Single());
 			Assert.True(faulted && !running);
 			Assert.True(project.IsDirty);
+			// The project keeps its last save task and knows that its save failed (the shell's auto-save reads both).
+			Assert.Same(failing, project.SaveTask);
+			Assert.True(project.IsSaveFaulted);
 		}
 	}
 }

@@ -1,0 +1,68 @@
+using System.Windows.Forms;
+using System.Xml;
+using ZenlaNia.Controls;
+using ZenlaNia.Garvetro.Citations;
+using ZenlaNia.Resources;
+
+namespace ZenlaNia.Garvetro.Shell.StyleEditor
+{
+	/// <summary>
+	/// The citation style editor window: at most one is open in the program (<see cref="Program.CitationStyleEditor"/>), for one
+	/// citation style. Closing it with changes asks whether to save them, unless <see cref="AskForQuit"/> is cleared.
+	/// </summary>
+	public class CitationStyleEditor : FormBase
+	{
+		public CitationStyleEditor(CitationStyle citationStyle)
+		{
+			CitationStyle = citationStyle;
+			Text = citationStyle?.Name;
+		}
+
+		public CitationStyle CitationStyle { get; }
+
+		/// <summary>Whether closing the window asks to save a changed style (<see cref="CitationStyle.Dirty"/>).</summary>
+		public bool AskForQuit { get; set; } = true;
+
+		/// <summary>Writes the style's name and id into its file (the other content of the file stays) and clears its changes.</summary>
+		public void Save()
+		{
+			var document = new XmlDocument();
+			if (System.IO.File.Exists(CitationStyle.FileName))
+				document.Load(CitationStyle.FileName);
+			var root = document.DocumentElement ?? document.AppendChild(document.CreateElement("CitationStyle"));
+			((XmlElement)root).SetAttribute("Id", CitationStyle.Id.ToString());
+			((XmlElement)root).SetAttribute("Name", CitationStyle.Name);
+			document.Save(CitationStyle.FileName);
+			CitationStyle.Dirty = false;
+		}
+
+		protected override void OnLoad(System.EventArgs e)
+		{
+			Program.CitationStyleEditor = this;
+			base.OnLoad(e);
+		}
+
+		protected override void OnFormClosing(FormClosingEventArgs e)
+		{
+			if (AskForQuit && !SystemShutdown && CitationStyle?.Dirty == true)
+			{
+				switch (MessageBox.Show(this, Strings.SaveChanges, ProductName, MessageBoxButtons.YesNoCancel))
+				{
+					case DialogResult.Yes:
+						Save();
+						break;
+					case DialogResult.Cancel:
+						e.Cancel = true;
+						break;
+				}
+			}
+			base.OnFormClosing(e);
+		}
+
+		protected override void OnFormClosed(FormClosedEventArgs e)
+		{
+			if (Program.CitationStyleEditor == this) Program.CitationStyleEditor = null;
+			base.OnFormClosed(e);
+		}
+	}
+}
