@@ -45,6 +45,9 @@ namespace ZenlaNia.Garvetro.Shell
 			Program.Settings?.Save();
 		}
 
+		/// <summary>Whether the command's tool is on the window's toolbars and enabled (the forms opened from the window mirror it).</summary>
+		internal bool IsCommandEnabled(MainFormCommand command) => MainTBM.Tools.FirstOrDefault(tool => tool.Key == command.ToString())?.SharedProps.Enabled == true;
+
 		void RefreshReferences()
 		{
 			referenceListView.BeginUpdate();

@@ -49,5 +49,9 @@ namespace ZenlaNia.Garvetro.Settings
 		/// <summary>Whether the project's times are stored as UTC (all projects made by this version).</summary>
 		[DataMember]
 		public bool IsUtc { get { return GetValueOrGetDefault(false); } set { SetValue(value); } }
+
+		/// <summary>The searches kept with the project (the search form's saved searches).</summary>
+		[DataMember]
+		public System.Collections.Generic.List<Search.SavedSearch> SavedSearches => GetValueOrCreateInstance<System.Collections.Generic.List<Search.SavedSearch>>();
 	}
 }

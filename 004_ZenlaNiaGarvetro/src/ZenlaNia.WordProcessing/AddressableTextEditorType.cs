@@ -1,4 +1,4 @@
-namespace ZenlaNia.Garvetro.Citations
+namespace ZenlaNia.WordProcessing
 {
     /// <summary>
     /// The word processors and TeX editors that placeholders can be inserted into.

@@ -1,0 +1,57 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Infragistics.Win.UltraWinTree;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Search;
+using ZenlaNia.Garvetro.Shell;
+
+namespace Garvetro.Tests.Shell
+{
+	[Collection("WinForms")]
+	public class SearchFormTests
+	{
+		[Fact]
+		public void QuickSearchFindsTheReferencesThatMatchInAnyFieldGroupedByField()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s001search-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
+			var project = new Project { Name = "Thesis" };
+			var novel = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+			var essay = new Reference(project, ReferenceType.Book) { Title = "Mann und die Moderne", Notes = "Reads the zauberberg as a novel of time" };
+			var other = new Reference(project, ReferenceType.Book) { Title = "Effi Briest", Notes = "Zauber des Nordens" };
+			project.References.Add(novel);
+			project.References.Add(essay);
+			project.References.Add(other);
+
+			var shell = Program.CreateShell(project);
+			try
+			{
+				var form = new SearchForm(shell);
+				form.Show(shell.PrimaryMainForm);
+				Application.DoEvents();
+
+				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
+				((Button)form.Controls.Find("quickSearchStartButton", true)[0]).PerformClick();
+				Application.DoEvents();
+
+				var tree = (UltraTree)form.Controls.Find("quickSearchResultGroupsTree", true)[0];
+				var groups = tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToList();
+				Assert.Equal(new[] { "Title", "Notes" }, groups.Select(group => group.Field.PropertyName));
+				Assert.Same(novel, Assert.Single(groups[0].References));
+				Assert.Same(essay, Assert.Single(groups[1].References));
+
+				// The grid shows the references of the selected group.
+				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
+				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
+			}
+			finally
+			{
+				shell.Close();
+			}
+		}
+	}
+}
