@@ -25,6 +25,9 @@ namespace ZenlaNia.Garvetro.Citations
         /// </summary>
         public string FileName { get; set; }
 
+        /// <summary>The user's notes on the style (edited in the style editor's property panel).</summary>
+        public string Notes { get; set; }
+
         public BibliographyRuleSet BibliographyRuleSet { get; private set; }
 
         public InTextCitationRuleSet InTextCitationRuleSet { get; private set; }
