@@ -174,6 +174,7 @@ namespace ZenlaNia.Garvetro.Shell
             // The link range is found by searching the formatted text, so it follows wherever the
             // localized format string places the link text.
             var startPosition = progressiveDisclosureLabel.Text.IndexOf(linkTextToDisplay);
+            progressiveDisclosureLabel.Links.Clear();
             progressiveDisclosureLabel.Links.Add(startPosition, linkTextToDisplay.Length);
             base.Localize();
         }

@@ -34,6 +34,9 @@ namespace ZenlaNia.Garvetro.Shell
 
 		public ProjectSaveFeedback Feedback { get; }
 
+		/// <summary>The project is saved: its changes were written, or there were none.</summary>
+		public bool Success => Feedback == ProjectSaveFeedback.Saved || Feedback == ProjectSaveFeedback.NothingToSave;
+
 		/// <summary>The save task that ran, if one did.</summary>
 		public SaveProjectBackgroundTask Task { get; }
 	}

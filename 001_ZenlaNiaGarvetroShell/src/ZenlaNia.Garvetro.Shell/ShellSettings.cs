@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
+using ZenlaNia.Garvetro.Settings;
 using ZenlaNia.ApplicationInsights;
 
 namespace ZenlaNia.Garvetro.Shell
@@ -27,6 +29,7 @@ namespace ZenlaNia.Garvetro.Shell
 		public PreviewSettings Preview { get; set; } = new PreviewSettings();
 		public PublicationAssistantSettings PublicationAssistant { get; set; } = new PublicationAssistantSettings();
 		public WarningsSettings Warnings { get; set; } = new WarningsSettings();
+		public InitialDirectoriesSettings InitialDirectories { get; set; } = new InitialDirectoriesSettings();
 
 		static readonly XmlSerializer Serializer = new XmlSerializer(typeof(ShellSettings));
 
@@ -122,5 +125,31 @@ namespace ZenlaNia.Garvetro.Shell
 	{
 		/// <summary>Whether to warn when a project is put into a synchronized folder (Dropbox and the like).</summary>
 		public bool DropBox { get; set; } = true;
+	}
+
+	/// <summary>The folder that each kind of file or folder dialog last showed (<see cref="InitialDirectoryContext"/>).</summary>
+	public class InitialDirectoriesSettings
+	{
+		public List<InitialDirectory> Items { get; set; } = new List<InitialDirectory>();
+
+		/// <summary>The folder last kept for the context, if it still exists; else <paramref name="defaultDirectory"/>.</summary>
+		public string GetInitialDirectory(InitialDirectoryContext context, string defaultDirectory)
+		{
+			var path = Items.Find(item => item.Context == context)?.Path;
+			return !string.IsNullOrEmpty(path) && Directory.Exists(path) ? path : defaultDirectory;
+		}
+
+		/// <summary>Keeps the folder for the context.</summary>
+		public void SetInitialDirectoryContext(InitialDirectoryContext context, string path)
+		{
+			Items.RemoveAll(item => item.Context == context);
+			Items.Add(new InitialDirectory { Context = context, Path = path });
+		}
+	}
+
+	public class InitialDirectory
+	{
+		public InitialDirectoryContext Context { get; set; }
+		public string Path { get; set; }
 	}
 }
