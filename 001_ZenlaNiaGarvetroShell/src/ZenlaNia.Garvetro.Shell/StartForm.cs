@@ -37,6 +37,31 @@ namespace ZenlaNia.Garvetro.Shell
 			var convertButton = new ZenlaNia.Controls.Button { Text = "&Convert projects...", Location = new Point(424, 108), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			convertButton.Click += (sender, e) => { using (var dialog = new ConvertProjectsDialog()) dialog.ShowDialog(this); };
 			Controls.AddRange(new Control[] { dbServerButton, convertButton });
+			var newButton = new ZenlaNia.Controls.Button { Text = "&New project...", Location = new Point(424, 144), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
+			newButton.Click += (sender, e) => CreateProject();
+			Controls.Add(newButton);
+		}
+
+		/// <summary>The new-project dialog gives a folder and a name: a local project is created there and opened into its window.</summary>
+		async void CreateProject()
+		{
+			string folderPath, projectName;
+			using (var dialog = new CreateProjectDialog())
+			{
+				if (dialog.ShowDialog(this) != DialogResult.OK) return;
+				folderPath = dialog.FolderPath;
+				projectName = dialog.ProjectName;
+			}
+			try
+			{
+				var options = new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ProjectName = projectName, ConnectionString = Program.Engine.Projects.CreateProjectFolders(new DirectoryInfo(folderPath), projectName) };
+				await Program.Engine.Projects.AddAsync(options);
+				OpenProject(options.ConnectionString);
+			}
+			catch (Exception exception) when (!(exception is OutOfMemoryException))
+			{
+				MessageBox.Show(this, exception.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 
 		/// <summary>Opens a project (file path or server connection identifier) into its window.</summary>
