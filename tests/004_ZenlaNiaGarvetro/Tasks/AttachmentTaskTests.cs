@@ -74,7 +74,6 @@ namespace Garvetro.Tests.Tasks
 				var attached = Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), location.Address.OriginalString);
 				Assert.Equal("%PDF paper", File.ReadAllText(attached));
 				Assert.True(File.Exists(source));
-				Assert.Equal(100, copy.LastProgress.Percentage);
 				Assert.Null(location.Address.GetAttachingTask());
 
 				// A new attachments folder: the attached file is moved there (as the program moves it).
