@@ -74,13 +74,17 @@ namespace Garvetro.Tests.Shell
 						// The form's format worker writes <name>-<style>.rtf next to the manuscript.
 						Assert.Equal(Path.Combine(folder, "paper-Author Year.rtf"), document.SaveAsPath);
 						RunWorkerCompletedEventArgs result = null;
+						// The test's worker reports its end on a pool thread, not through the form's loop.
+						SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 						using (var worker = new BackgroundWorker { WorkerReportsProgress = true })
 						{
 							worker.DoWork += (sender, e) => typeof(FormatPublicationForm).GetMethod("formatBackgroundWorker_DoWork", Private).Invoke(form, new object[] { sender, e });
 							worker.RunWorkerCompleted += (sender, e) => result = e;
 							worker.RunWorkerAsync();
-							while (result == null) Application.DoEvents();
+							var timeout = DateTime.Now.AddSeconds(60);
+							while (result == null && DateTime.Now < timeout) { Application.DoEvents(); Thread.Sleep(5); }
 						}
+						Assert.NotNull(result);
 						Assert.Null(result.Error);
 						var output = new RtfDocument();
 						output.ReadFile(document.SaveAsPath);
@@ -88,9 +92,9 @@ namespace Garvetro.Tests.Shell
 						Assert.Contains("Miller (2019): Apples and Pears.", output.BodyText);
 						form.Close();
 					}
-					shell.Close();
 				}
 				catch (Exception e) { failure = e; }
+				finally { foreach (var shell in Program.ProjectShells.Where(item => item.Project == project).ToList()) shell.Close(); }
 			});
 			thread.SetApartmentState(ApartmentState.STA);
 			thread.Start();
