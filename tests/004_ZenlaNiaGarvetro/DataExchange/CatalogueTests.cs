@@ -25,47 +25,24 @@ namespace Garvetro.Tests.DataExchange
 		[Fact]
 		public async Task PicaSearchIsImportedRecordByRecord()
 		{
-			var server = "http://localhost:" + FreePort();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(server + "/");
-			listener.Start();
-			var requests = new List<string>();
-			var serving = Task.Run(() =>
-			{
-				for(int i = 0; i < 3; i++)
-				{
-					var context = listener.GetContext();
-					var path = context.Request.Url.PathAndQuery;
-					requests.Add(path);
-					var body = path.Contains("/CMD?")
-						? "<html>2 Treffer. <a href=\"/DB=2.1/SET=7/TTL=1/SHW?FRST=1\">1</a></html>"
-						: path.Contains("FRST=1&") ? "Titel: Dune\nVerfasser: Herbert, Frank\n" : "Titel: Solaris\nVerfasser: Lem, Stanisław\n";
-					var bytes = Encoding.UTF8.GetBytes(body);
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-					context.Response.Close();
-				}
-			});
-			try
-			{
-				var transformer = PicaCatalogue(server);
-				var property = new OnlineImportDataExchangeProperty();
-				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "science fiction" });
+			using var catalogue = new LocalServer(request => (200, request.Url.PathAndQuery.Contains("/CMD?")
+				? "<html>2 Treffer. <a href=\"/DB=2.1/SET=7/TTL=1/SHW?FRST=1\">1</a></html>"
+				: request.Url.PathAndQuery.Contains("FRST=1&") ? "Titel: Dune\nVerfasser: Herbert, Frank\n" : "Titel: Solaris\nVerfasser: Lem, Stanisław\n", null));
+			var server = catalogue.Address;
+			var requests = catalogue.Requests;
+			var transformer = PicaCatalogue(server);
+			var property = new OnlineImportDataExchangeProperty();
+			property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "science fiction" });
 
-				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
-				{
-					Assert.Equal(2, await importer.StartAsync(CancellationToken.None));
-					Assert.Equal(new[] { "Dune", "Solaris" }, importer.References.Select(reference => reference.Title));
-					Assert.Equal("Lem", importer.References[1].Authors.Single().LastName);
-				}
-				await serving;
-
-				Assert.Equal("/DB=2.1/CMD?ACT=SRCHA&IKT=4&TRM=science+fiction", requests[0]);
-				Assert.Equal("/DB=2.1/SET=7/TTL=1/DWN?FRST=2&LAST=2&PRS=DEFAULT", requests[2]);
-			}
-			finally
+			using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
 			{
-				listener.Close();
+				Assert.Equal(2, await importer.StartAsync(CancellationToken.None));
+				Assert.Equal(new[] { "Dune", "Solaris" }, importer.References.Select(reference => reference.Title));
+				Assert.Equal("Lem", importer.References[1].Authors.Single().LastName);
 			}
+			Assert.Equal(3, requests.Count);
+			Assert.Equal("GET /DB=2.1/CMD?ACT=SRCHA&IKT=4&TRM=science+fiction", requests[0]);
+			Assert.Equal("GET /DB=2.1/SET=7/TTL=1/DWN?FRST=2&LAST=2&PRS=DEFAULT", requests[2]);
 		}
 
 		// D5: works found in the CrossRef register (here one on this machine) become references.
@@ -120,52 +97,33 @@ namespace Garvetro.Tests.DataExchange
 		[Fact]
 		public async Task AlephSearchFollowsTheSessionAndTheExportFile()
 		{
-			var server = "http://localhost:" + FreePort();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(server + "/");
-			listener.Start();
-			var requests = new List<string>();
-			var serving = Task.Run(() =>
+			using var catalogue = new LocalServer(request =>
 			{
-				for(int i = 0; i < 3; i++)
-				{
-					var context = listener.GetContext();
-					var path = context.Request.Url.PathAndQuery;
-					requests.Add(path);
-					var body = path.StartsWith("/F/?")
-						? "<html>Records 1 - 1 of 1 <a href=\"" + server + "/F/S1234?func=short-0\">next</a></html>"
-						: path.StartsWith("/F/S1234") ? "<html><a href=\"" + server + "/export/r1.txt\">save</a></html>" : "Titel: Dune\nVerfasser: Herbert, Frank\n";
-					var bytes = Encoding.UTF8.GetBytes(body);
-					context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-					context.Response.Close();
-				}
+				var origin = request.Url.GetLeftPart(System.UriPartial.Authority);
+				return (200, request.Url.PathAndQuery.StartsWith("/F/?")
+					? "<html>Records 1 - 1 of 1 <a href=\"" + origin + "/F/S1234?func=short-0\">next</a></html>"
+					: request.Url.PathAndQuery.StartsWith("/F/S1234") ? "<html><a href=\"" + origin + "/export/r1.txt\">save</a></html>" : "Titel: Dune\nVerfasser: Herbert, Frank\n", null);
 			});
-			try
-			{
-				var transformer = FetcherTests.LoadTransformer(
-					"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
-					"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +
-					"<Field type=\"Title\" tag=\"Titel: \"/><Field type=\"Author\" tag=\"Verfasser: \"/></FieldMapping></FieldMappingTable></Mapping>" +
-					"<OnlineImportSettings><ServerAddress>" + server + "</ServerAddress><Port>80</Port><DatabaseName>BIB01</DatabaseName>" +
-					"<DatabaseType>Aleph</DatabaseType><QuerySettings><Encoding>65001</Encoding><SearchAttributes><SearchAttribute type=\"Title\" value=\"WTI\"/>" +
-					"<SearchAttribute type=\"AnyField\" value=\"WRD\"/></SearchAttributes></QuerySettings></OnlineImportSettings>");
-				var property = new OnlineImportDataExchangeProperty();
-				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "dune" });
+			var server = catalogue.Address;
+			var requests = catalogue.Requests;
+			var transformer = FetcherTests.LoadTransformer(
+				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
+				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +
+				"<Field type=\"Title\" tag=\"Titel: \"/><Field type=\"Author\" tag=\"Verfasser: \"/></FieldMapping></FieldMappingTable></Mapping>" +
+				"<OnlineImportSettings><ServerAddress>" + server + "</ServerAddress><Port>80</Port><DatabaseName>BIB01</DatabaseName>" +
+				"<DatabaseType>Aleph</DatabaseType><QuerySettings><Encoding>65001</Encoding><SearchAttributes><SearchAttribute type=\"Title\" value=\"WTI\"/>" +
+				"<SearchAttribute type=\"AnyField\" value=\"WRD\"/></SearchAttributes></QuerySettings></OnlineImportSettings>");
+			var property = new OnlineImportDataExchangeProperty();
+			property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "dune" });
 
-				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
-				{
-					Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
-					Assert.Equal("Herbert", importer.References[0].Authors.Single().LastName);
-				}
-				await serving;
-
-				Assert.Equal("/F/?func=find-c&local_base=BIB01&ccl_term=WTI=dune", requests[0]);
-				Assert.StartsWith("/F/S1234?func=short-mail&records=RANGE&range=1&format=999", requests[1]);
-			}
-			finally
+			using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
 			{
-				listener.Close();
+				Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+				Assert.Equal("Herbert", importer.References[0].Authors.Single().LastName);
 			}
+			Assert.Equal(3, requests.Count);
+			Assert.Equal("GET /F/?func=find-c&local_base=BIB01&ccl_term=WTI=dune", requests[0]);
+			Assert.StartsWith("GET /F/S1234?func=short-mail&records=RANGE&range=1&format=999", requests[1]);
 		}
 
 		class Repository : ITransformerRepository
