@@ -190,6 +190,41 @@ namespace ZenlaNia.Garvetro.Metadata
 			return Equals(a, b);
 		}
 
+		internal static GarvetroPropertyDescriptor<TEntity, TId> Get(TId propertyId) => Find(propertyId);
+
+		internal static GarvetroPropertyDescriptor<TEntity, TId> Get(string propertyName) => Find(propertyName);
+
+		/// <summary>True for the entity's EntityLinks property (a change there does not move the entity in sorted lists).</summary>
+		internal static bool IsEntityLinks(IPropertyDescriptor property) => property is GarvetroPropertyDescriptor<TEntity, TId> descriptor && descriptor.PropertyName == "EntityLinks";
+
+		/// <summary>Takes over the writable values in which an edited copy differs; <paramref name="change"/> tells whether there were any.</summary>
+		internal static void ReplaceContent(TEntity entity, TEntity editItem, out bool change)
+		{
+			var changes = GetChangedDescriptors(entity, editItem).Where(d => !d.IsReadOnly).ToList();
+			change = changes.Any();
+			foreach (var property in changes) property.SetValue(entity, property.GetValue(editItem));
+		}
+
+		/// <summary>Takes over the values that another user saved (multi-user projects).</summary>
+		internal static void UpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
+		{
+			foreach (var propertyValue in propertyValues)
+			{
+				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
+				if (property.CanSetValue) property.SetValue(entity, propertyValue.Value);
+			}
+		}
+
+		/// <summary>Tells for each value of another user whether taking it over would change the entity.</summary>
+		internal static IEnumerable<(Garvetro.Persistence.PropertyValuePair<TEntity> Pair, bool Result)> WillUpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
+		{
+			return propertyValues.Select(propertyValue =>
+			{
+				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
+				return (propertyValue, property.CanSetValue && property.WillUpdate(entity, propertyValue.Value));
+			}).ToList();
+		}
+
 		/// <summary>The value of an entity's EntityLinks property.</summary>
 		protected static object EntityLinksOf(GarvetroEntity entity) => GarvetroEntity.GetEntityLinksValue(entity);
 

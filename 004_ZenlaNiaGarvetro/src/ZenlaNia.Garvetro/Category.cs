@@ -9,15 +9,9 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A category of the category hierarchy of a project; references and knowledge items are put in categories.</summary>
 	[DataContract]
-	public sealed partial class Category : GarvetroEntity, ICategoryHierarchyParent, IComparable, IComparable<Category>, INotifyPropertyChanged<Category>, IResortAfterItemChange<Category>
+	public sealed partial class Category : GarvetroEntity<Category, CategoryPropertyDescriptor, CategoryPropertyId>, ICategoryHierarchyParent
 	{
 		internal CategoryData _valueData;
-
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler<Category> PropertyChanged;
-
-		[field: NonSerialized]
-		event EventHandler _entityPropertyChanged;
 
 		#region Constructors
 
@@ -39,7 +33,6 @@ namespace ZenlaNia.Garvetro
 			_categories = new CategoryHierarchyCollection(this);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
-
 		#endregion
 
 		#region Properties
@@ -47,27 +40,13 @@ namespace ZenlaNia.Garvetro
 		public string Name
 		{
 			get => _valueData.Name;
-			set
-			{
-				value = CategoryPropertyDescriptor.Name.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Name) == 0) return;
-				var oldValue = _valueData.Name;
-				_valueData.Name = value;
-				OnPropertyChanged(CategoryPropertyDescriptor.Name, oldValue);
-			}
+			set => Set(ref _valueData.Name, value, CategoryPropertyDescriptor.Name);
 		}
 
 		public string Notes
 		{
 			get => _valueData.Notes;
-			set
-			{
-				value = CategoryPropertyDescriptor.Notes.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Notes) == 0) return;
-				var oldValue = _valueData.Notes;
-				_valueData.Notes = value;
-				OnPropertyChanged(CategoryPropertyDescriptor.Notes, oldValue);
-			}
+			set => Set(ref _valueData.Notes, value, CategoryPropertyDescriptor.Notes);
 		}
 
 		public override string FullName => string.IsNullOrEmpty(Classification) ? Name : Classification + " " + Name;
@@ -82,7 +61,6 @@ namespace ZenlaNia.Garvetro
 				return parent != null && ReferenceEquals(parent, Project);
 			}
 		}
-
 		#endregion
 
 		internal CategoryHierarchyCollection _categories;
@@ -161,59 +139,14 @@ namespace ZenlaNia.Garvetro
 		/// <summary>The categories' list of knowledge items, as it is stored (a navigation property).</summary>
 		public static IGarvetroPropertyDescriptor NPropertyKnowledgeItems => CategoryPropertyDescriptor.KnowledgeItems;
 
-
 		#region Methods
 
-		public int CompareTo(Category other)
+		public override int CompareTo(Category other)
 		{
 			if (other == null) return -1;
 			var result = Index.CompareTo(other.Index);
 			return result != 0 ? result : Id.CompareTo(other.Id);
 		}
-
-		int IComparable.CompareTo(object obj)
-		{
-			if (obj is Category other) return CompareTo(other);
-			return CompareToOtherEntity(obj);
-		}
-
-		public object GetValue(CategoryPropertyId propertyId) => CategoryPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);
-
-		public void SetValue(CategoryPropertyId propertyId, object value) => CategoryPropertyDescriptor.GetPropertyDescriptor(propertyId).SetValue(this, value);
-
-		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
-		public void ReplaceContentByEditItem(Category editItem, out bool change)
-		{
-			var changes = CategoryPropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
-			change = changes.Any();
-			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
-		}
-
-		internal override void ReleaseEvents()
-		{
-			PropertyChanged = null;
-			_entityPropertyChanged = null;
-		}
-
-		internal void OnPropertyChanged(CategoryPropertyDescriptor property, object oldValue, ICollectionChangedEventArgs collectionChangedTrigger = null, bool track = true)
-		{
-			var e = new PropertyChangedEventArgs<Category>(property, oldValue, collectionChangedTrigger, null);
-			if (track)
-			{
-				UpdateModificationInfo(false);
-				TrackModification(e);
-			}
-			if (IsPropertyChangeNotificationSuspended) return;
-			// Raised on the UI thread when the change comes from another thread (as the other entities do).
-			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
-			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
-		}
-
-		bool IResortAfterItemChange<Category>.SuppressResort(PropertyChangedEventArgs<Category> e)
-		{
-			return e.Property is CategoryPropertyDescriptor property && property.PropertyId == CategoryPropertyId.EntityLinks;
-		}
-
 		#endregion
 	}
 

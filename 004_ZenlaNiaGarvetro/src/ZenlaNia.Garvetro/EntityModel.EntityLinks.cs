@@ -217,20 +217,10 @@ namespace ZenlaNia.Garvetro
 		IGarvetroPropertyDescriptor IGroupable.Property => ReferencePropertyDescriptor.Groups;
 
 		/// <summary>Takes over the values that another user saved (multi-user projects).</summary>
-		internal void UpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Reference>> propertyValues)
-		{
-			foreach (var propertyValue in propertyValues)
-			{
-				var property = (ReferencePropertyDescriptor)propertyValue.Property;
-				if (property.CanSetValue) property.SetValue(this, propertyValue.Value);
-			}
-		}
+		internal void UpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Reference>> propertyValues) => ReferencePropertyDescriptor.UpdateMultiUserChanges(this, propertyValues);
 
 		/// <summary>Tells for each value of another user whether taking it over would change this reference.</summary>
-		internal IEnumerable<(Persistence.PropertyValuePair<Reference> Pair, bool Result)> WillUpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Reference>> propertyValues)
-		{
-			return propertyValues.Select(propertyValue => (propertyValue, ((ReferencePropertyDescriptor)propertyValue.Property).CanSetValue && ((ReferencePropertyDescriptor)propertyValue.Property).WillUpdate(this, propertyValue.Value))).ToList();
-		}
+		internal IEnumerable<(Persistence.PropertyValuePair<Reference> Pair, bool Result)> WillUpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Reference>> propertyValues) => ReferencePropertyDescriptor.WillUpdateMultiUserChanges(this, propertyValues);
 
 		/// <summary>A reference is detached when it was removed from its project while something still holds it.</summary>
 		bool IDetachable.IsDetached() => Project != null && !IsBound;

@@ -9,15 +9,9 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A keyword of a project.</summary>
 	[DataContract]
-	public sealed partial class Keyword : GarvetroKeyedEntity, IComparable, IComparable<Keyword>, INotifyPropertyChanged<Keyword>, IResortAfterItemChange<Keyword>
+	public sealed partial class Keyword : GarvetroKeyedEntity<Keyword, KeywordPropertyDescriptor, KeywordPropertyId>
 	{
 		internal KeywordData _valueData;
-
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler<Keyword> PropertyChanged;
-
-		[field: NonSerialized]
-		event EventHandler _entityPropertyChanged;
 
 		#region Constructors
 
@@ -37,7 +31,6 @@ namespace ZenlaNia.Garvetro
 			_valueData = template._valueData.Clone();
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
-
 		#endregion
 
 		#region Properties
@@ -45,27 +38,13 @@ namespace ZenlaNia.Garvetro
 		public string Name
 		{
 			get => _valueData.Name;
-			set
-			{
-				value = KeywordPropertyDescriptor.Name.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Name) == 0) return;
-				var oldValue = _valueData.Name;
-				_valueData.Name = value;
-				OnPropertyChanged(KeywordPropertyDescriptor.Name, oldValue);
-			}
+			set => Set(ref _valueData.Name, value, KeywordPropertyDescriptor.Name);
 		}
 
 		public string Notes
 		{
 			get => _valueData.Notes;
-			set
-			{
-				value = KeywordPropertyDescriptor.Notes.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Notes) == 0) return;
-				var oldValue = _valueData.Notes;
-				_valueData.Notes = value;
-				OnPropertyChanged(KeywordPropertyDescriptor.Notes, oldValue);
-			}
+			set => Set(ref _valueData.Notes, value, KeywordPropertyDescriptor.Notes);
 		}
 
 		public override string Key => Name;
@@ -73,7 +52,6 @@ namespace ZenlaNia.Garvetro
 		public override string FullName => Name;
 
 		public override bool IsBound => Project != null && Project.Keywords.Contains(this);
-
 		#endregion
 
 		public Keyword(Project project, string name) : this(project)
@@ -86,61 +64,6 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>The knowledge items that carry this keyword in their order there, as the save stores them.</summary>
 		internal IEnumerable<KnowledgeItem> _knowledgeItems => KnowledgeItems;
-
-
-		#region Methods
-
-		public int CompareTo(Keyword other)
-		{
-			if (other == null) return -1;
-			var result = string.Compare(FullName, other.FullName, StringComparison.CurrentCultureIgnoreCase);
-			return result != 0 ? result : Id.CompareTo(other.Id);
-		}
-
-		int IComparable.CompareTo(object obj)
-		{
-			if (obj is Keyword other) return CompareTo(other);
-			return CompareToOtherEntity(obj);
-		}
-
-		public object GetValue(KeywordPropertyId propertyId) => KeywordPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);
-
-		public void SetValue(KeywordPropertyId propertyId, object value) => KeywordPropertyDescriptor.GetPropertyDescriptor(propertyId).SetValue(this, value);
-
-		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
-		public void ReplaceContentByEditItem(Keyword editItem, out bool change)
-		{
-			var changes = KeywordPropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
-			change = changes.Any();
-			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
-		}
-
-		internal override void ReleaseEvents()
-		{
-			PropertyChanged = null;
-			_entityPropertyChanged = null;
-		}
-
-		internal void OnPropertyChanged(KeywordPropertyDescriptor property, object oldValue, ICollectionChangedEventArgs collectionChangedTrigger = null, bool track = true)
-		{
-			var e = new PropertyChangedEventArgs<Keyword>(property, oldValue, collectionChangedTrigger, null);
-			if (track)
-			{
-				UpdateModificationInfo(false);
-				TrackModification(e);
-			}
-			if (IsPropertyChangeNotificationSuspended) return;
-			// Raised on the UI thread when the change comes from another thread (as the other entities do).
-			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
-			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
-		}
-
-		bool IResortAfterItemChange<Keyword>.SuppressResort(PropertyChangedEventArgs<Keyword> e)
-		{
-			return e.Property is KeywordPropertyDescriptor property && property.PropertyId == KeywordPropertyId.EntityLinks;
-		}
-
-		#endregion
 	}
 
 	/// <summary>The stored values of a <see cref="Keyword"/>.</summary>
@@ -149,7 +72,6 @@ namespace ZenlaNia.Garvetro
 	{
 		public string Name = string.Empty;
 		public string Notes = string.Empty;
-
 
 		public KeywordData Clone() => (KeywordData)MemberwiseClone();
 	}

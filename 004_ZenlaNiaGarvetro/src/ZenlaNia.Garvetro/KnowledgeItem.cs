@@ -9,15 +9,9 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A knowledge item (quotation, idea, comment...), usually of a reference.</summary>
 	[DataContract]
-	public sealed partial class KnowledgeItem : GarvetroEntity, IHasLinkedResource, IHasPageRange, IComparable, IComparable<KnowledgeItem>, INotifyPropertyChanged<KnowledgeItem>, IResortAfterItemChange<KnowledgeItem>
+	public sealed partial class KnowledgeItem : GarvetroEntity<KnowledgeItem, KnowledgeItemPropertyDescriptor, KnowledgeItemPropertyId>, IHasLinkedResource, IHasPageRange
 	{
 		internal KnowledgeItemData _valueData;
-
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler<KnowledgeItem> PropertyChanged;
-
-		[field: NonSerialized]
-		event EventHandler _entityPropertyChanged;
 
 		#region Constructors
 
@@ -43,7 +37,6 @@ namespace ZenlaNia.Garvetro
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
-
 		#endregion
 
 		#region Properties
@@ -51,14 +44,7 @@ namespace ZenlaNia.Garvetro
 		public string CoreStatement
 		{
 			get => _valueData.CoreStatement;
-			set
-			{
-				value = KnowledgeItemPropertyDescriptor.CoreStatement.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.CoreStatement) == 0) return;
-				var oldValue = _valueData.CoreStatement;
-				_valueData.CoreStatement = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.CoreStatement, oldValue);
-			}
+			set => Set(ref _valueData.CoreStatement, value, KnowledgeItemPropertyDescriptor.CoreStatement);
 		}
 
 		/// <summary>The automatic core statement: the text's first eight words (see <see cref="ShortTitleHelper.Shorten"/>).</summary>
@@ -67,46 +53,24 @@ namespace ZenlaNia.Garvetro
 		public string Text
 		{
 			get => _valueData.Text;
-			set
-			{
-				value = KnowledgeItemPropertyDescriptor.Text.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Text) == 0) return;
-				var oldValue = _valueData.Text;
-				_valueData.Text = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Text, oldValue);
-			}
+			set => Set(ref _valueData.Text, value, KnowledgeItemPropertyDescriptor.Text);
 		}
 
 		public string ImageDescription
 		{
 			get => _valueData.ImageDescription;
-			set
-			{
-				value = KnowledgeItemPropertyDescriptor.ImageDescription.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.ImageDescription) == 0) return;
-				var oldValue = _valueData.ImageDescription;
-				_valueData.ImageDescription = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.ImageDescription, oldValue);
-			}
+			set => Set(ref _valueData.ImageDescription, value, KnowledgeItemPropertyDescriptor.ImageDescription);
 		}
 
 		public string Notes
 		{
 			get => _valueData.Notes;
-			set
-			{
-				value = KnowledgeItemPropertyDescriptor.Notes.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Notes) == 0) return;
-				var oldValue = _valueData.Notes;
-				_valueData.Notes = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Notes, oldValue);
-			}
+			set => Set(ref _valueData.Notes, value, KnowledgeItemPropertyDescriptor.Notes);
 		}
 
 		public override string FullName => string.IsNullOrEmpty(CoreStatement) ? Text : CoreStatement;
 
 		public override bool IsBound => Project != null && Project.AllKnowledgeItems.Contains(this);
-
 		#endregion
 
 		internal Reference _reference;
@@ -207,93 +171,20 @@ namespace ZenlaNia.Garvetro
 		public KnowledgeItemType KnowledgeItemType
 		{
 			get => _valueData.KnowledgeItemType;
-			set
-			{
-				if (_valueData.KnowledgeItemType == value) return;
-				var oldValue = _valueData.KnowledgeItemType;
-				_valueData.KnowledgeItemType = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.KnowledgeItemType, oldValue);
-			}
+			set => Set(ref _valueData.KnowledgeItemType, value, KnowledgeItemPropertyDescriptor.KnowledgeItemType);
 		}
 
 		public QuotationType QuotationType
 		{
 			get => _valueData.QuotationType;
-			set
-			{
-				if (_valueData.QuotationType == value) return;
-				var oldValue = _valueData.QuotationType;
-				_valueData.QuotationType = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.QuotationType, oldValue);
-			}
+			set => Set(ref _valueData.QuotationType, value, KnowledgeItemPropertyDescriptor.QuotationType);
 		}
 
 		public UpdateType CoreStatementUpdateType
 		{
 			get => _valueData.CoreStatementUpdateType;
-			set
-			{
-				if (_valueData.CoreStatementUpdateType == value) return;
-				var oldValue = _valueData.CoreStatementUpdateType;
-				_valueData.CoreStatementUpdateType = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.CoreStatementUpdateType, oldValue);
-			}
+			set => Set(ref _valueData.CoreStatementUpdateType, value, KnowledgeItemPropertyDescriptor.CoreStatementUpdateType);
 		}
-
-
-		#region Methods
-
-		public int CompareTo(KnowledgeItem other)
-		{
-			if (other == null) return -1;
-			var result = string.Compare(FullName, other.FullName, StringComparison.CurrentCultureIgnoreCase);
-			return result != 0 ? result : Id.CompareTo(other.Id);
-		}
-
-		int IComparable.CompareTo(object obj)
-		{
-			if (obj is KnowledgeItem other) return CompareTo(other);
-			return CompareToOtherEntity(obj);
-		}
-
-		public object GetValue(KnowledgeItemPropertyId propertyId) => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);
-
-		public void SetValue(KnowledgeItemPropertyId propertyId, object value) => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(propertyId).SetValue(this, value);
-
-		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
-		public void ReplaceContentByEditItem(KnowledgeItem editItem, out bool change)
-		{
-			var changes = KnowledgeItemPropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
-			change = changes.Any();
-			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
-		}
-
-		internal override void ReleaseEvents()
-		{
-			PropertyChanged = null;
-			_entityPropertyChanged = null;
-		}
-
-		internal void OnPropertyChanged(KnowledgeItemPropertyDescriptor property, object oldValue, ICollectionChangedEventArgs collectionChangedTrigger = null, bool track = true)
-		{
-			var e = new PropertyChangedEventArgs<KnowledgeItem>(property, oldValue, collectionChangedTrigger, null);
-			if (track)
-			{
-				UpdateModificationInfo(false);
-				TrackModification(e);
-			}
-			if (IsPropertyChangeNotificationSuspended) return;
-			// Raised on the UI thread when the change comes from another thread (as the other entities do).
-			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
-			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
-		}
-
-		bool IResortAfterItemChange<KnowledgeItem>.SuppressResort(PropertyChangedEventArgs<KnowledgeItem> e)
-		{
-			return e.Property is KnowledgeItemPropertyDescriptor property && property.PropertyId == KnowledgeItemPropertyId.EntityLinks;
-		}
-
-		#endregion
 	}
 
 	/// <summary>The stored values of a <see cref="KnowledgeItem"/>.</summary>

@@ -9,15 +9,9 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>A person or organization (author, editor, ...) of a project.</summary>
 	[DataContract]
-	public sealed partial class Person : GarvetroKeyedEntity, IComparable, IComparable<Person>, INotifyPropertyChanged<Person>, IResortAfterItemChange<Person>
+	public sealed partial class Person : GarvetroKeyedEntity<Person, PersonPropertyDescriptor, PersonPropertyId>
 	{
 		internal PersonData _valueData;
-
-		[field: NonSerialized]
-		public event PropertyChangedEventHandler<Person> PropertyChanged;
-
-		[field: NonSerialized]
-		event EventHandler _entityPropertyChanged;
 
 		#region Constructors
 
@@ -37,7 +31,6 @@ namespace ZenlaNia.Garvetro
 			_valueData = template._valueData.Clone();
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
-
 		#endregion
 
 		#region Properties
@@ -45,92 +38,43 @@ namespace ZenlaNia.Garvetro
 		public string LastName
 		{
 			get => _valueData.LastName;
-			set
-			{
-				value = PersonPropertyDescriptor.LastName.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.LastName) == 0) return;
-				var oldValue = _valueData.LastName;
-				_valueData.LastName = value;
-				OnPropertyChanged(PersonPropertyDescriptor.LastName, oldValue);
-			}
+			set => Set(ref _valueData.LastName, value, PersonPropertyDescriptor.LastName);
 		}
 
 		public string FirstName
 		{
 			get => _valueData.FirstName;
-			set
-			{
-				value = PersonPropertyDescriptor.FirstName.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.FirstName) == 0) return;
-				var oldValue = _valueData.FirstName;
-				_valueData.FirstName = value;
-				OnPropertyChanged(PersonPropertyDescriptor.FirstName, oldValue);
-			}
+			set => Set(ref _valueData.FirstName, value, PersonPropertyDescriptor.FirstName);
 		}
 
 		public string MiddleName
 		{
 			get => _valueData.MiddleName;
-			set
-			{
-				value = PersonPropertyDescriptor.MiddleName.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.MiddleName) == 0) return;
-				var oldValue = _valueData.MiddleName;
-				_valueData.MiddleName = value;
-				OnPropertyChanged(PersonPropertyDescriptor.MiddleName, oldValue);
-			}
+			set => Set(ref _valueData.MiddleName, value, PersonPropertyDescriptor.MiddleName);
 		}
 
 		public string Prefix
 		{
 			get => _valueData.Prefix;
-			set
-			{
-				value = PersonPropertyDescriptor.Prefix.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Prefix) == 0) return;
-				var oldValue = _valueData.Prefix;
-				_valueData.Prefix = value;
-				OnPropertyChanged(PersonPropertyDescriptor.Prefix, oldValue);
-			}
+			set => Set(ref _valueData.Prefix, value, PersonPropertyDescriptor.Prefix);
 		}
 
 		public string Suffix
 		{
 			get => _valueData.Suffix;
-			set
-			{
-				value = PersonPropertyDescriptor.Suffix.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Suffix) == 0) return;
-				var oldValue = _valueData.Suffix;
-				_valueData.Suffix = value;
-				OnPropertyChanged(PersonPropertyDescriptor.Suffix, oldValue);
-			}
+			set => Set(ref _valueData.Suffix, value, PersonPropertyDescriptor.Suffix);
 		}
 
 		public string Abbreviation
 		{
 			get => _valueData.Abbreviation;
-			set
-			{
-				value = PersonPropertyDescriptor.Abbreviation.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Abbreviation) == 0) return;
-				var oldValue = _valueData.Abbreviation;
-				_valueData.Abbreviation = value;
-				OnPropertyChanged(PersonPropertyDescriptor.Abbreviation, oldValue);
-			}
+			set => Set(ref _valueData.Abbreviation, value, PersonPropertyDescriptor.Abbreviation);
 		}
 
 		public string Notes
 		{
 			get => _valueData.Notes;
-			set
-			{
-				value = PersonPropertyDescriptor.Notes.Clean(value);
-				if (string.CompareOrdinal(value, _valueData.Notes) == 0) return;
-				var oldValue = _valueData.Notes;
-				_valueData.Notes = value;
-				OnPropertyChanged(PersonPropertyDescriptor.Notes, oldValue);
-			}
+			set => Set(ref _valueData.Notes, value, PersonPropertyDescriptor.Notes);
 		}
 
 		public override string Key => BuildKey(LastName, FirstName, MiddleName, Prefix, Suffix);
@@ -138,7 +82,6 @@ namespace ZenlaNia.Garvetro
 		public override string FullName => BuildFullName(LastName, FirstName, MiddleName, Prefix, Suffix);
 
 		public override bool IsBound => Project != null && Project.Persons.Contains(this);
-
 		#endregion
 
 		public Person(Project project, string lastName) : this(project, lastName, null) { }
@@ -163,61 +106,6 @@ namespace ZenlaNia.Garvetro
 		{
 			return string.Join("|", lastName ?? string.Empty, firstName ?? string.Empty, middleName ?? string.Empty, prefix ?? string.Empty, suffix ?? string.Empty);
 		}
-
-
-		#region Methods
-
-		public int CompareTo(Person other)
-		{
-			if (other == null) return -1;
-			var result = string.Compare(FullName, other.FullName, StringComparison.CurrentCultureIgnoreCase);
-			return result != 0 ? result : Id.CompareTo(other.Id);
-		}
-
-		int IComparable.CompareTo(object obj)
-		{
-			if (obj is Person other) return CompareTo(other);
-			return CompareToOtherEntity(obj);
-		}
-
-		public object GetValue(PersonPropertyId propertyId) => PersonPropertyDescriptor.GetPropertyDescriptor(propertyId).GetValue(this);
-
-		public void SetValue(PersonPropertyId propertyId, object value) => PersonPropertyDescriptor.GetPropertyDescriptor(propertyId).SetValue(this, value);
-
-		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
-		public void ReplaceContentByEditItem(Person editItem, out bool change)
-		{
-			var changes = PersonPropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
-			change = changes.Any();
-			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
-		}
-
-		internal override void ReleaseEvents()
-		{
-			PropertyChanged = null;
-			_entityPropertyChanged = null;
-		}
-
-		internal void OnPropertyChanged(PersonPropertyDescriptor property, object oldValue, ICollectionChangedEventArgs collectionChangedTrigger = null, bool track = true)
-		{
-			var e = new PropertyChangedEventArgs<Person>(property, oldValue, collectionChangedTrigger, null);
-			if (track)
-			{
-				UpdateModificationInfo(false);
-				TrackModification(e);
-			}
-			if (IsPropertyChangeNotificationSuspended) return;
-			// Raised on the UI thread when the change comes from another thread (as the other entities do).
-			if (PropertyChanged != null) Environment.SendEvent(d => PropertyChanged?.Invoke(this, e));
-			if (_entityPropertyChanged != null) Environment.SendEvent(d => _entityPropertyChanged?.Invoke(this, e));
-		}
-
-		bool IResortAfterItemChange<Person>.SuppressResort(PropertyChangedEventArgs<Person> e)
-		{
-			return e.Property is PersonPropertyDescriptor property && property.PropertyId == PersonPropertyId.EntityLinks;
-		}
-
-		#endregion
 	}
 
 	/// <summary>The stored values of a <see cref="Person"/>.</summary>
