@@ -61,17 +61,15 @@ namespace ZenlaNia.Garvetro.Metadata
 	/// </summary>
 	public sealed class TableDescriptor
 	{
-		/// <summary>The id, creation and modification columns that every table starts with.</summary>
-		static readonly Func<TableDescriptor, ITableFieldDescriptor>[] BaseFields =
+		/// <summary>The types of the columns that are not text, by the names the column lists below give them.</summary>
+		static readonly Dictionary<string, Type> ColumnTypes = new Dictionary<string, Type>
 		{
-			F("ID", typeof(Guid)),
-			F("CreatedBy", typeof(string)),
-			F("CreatedByUserId", typeof(string)),
-			F("CreatedOn", typeof(DateTime?)),
-			F("ModifiedBy", typeof(string)),
-			F("ModifiedByUserId", typeof(string)),
-			F("ModifiedOn", typeof(DateTime?))
+			["Guid"] = typeof(Guid), ["Guid?"] = typeof(Guid?), ["int"] = typeof(int), ["int?"] = typeof(int?), ["bool"] = typeof(bool),
+			["byte"] = typeof(byte), ["short?"] = typeof(short?), ["DateTime?"] = typeof(DateTime?)
 		};
+
+		/// <summary>The id, creation and modification columns that every table starts with.</summary>
+		static readonly Func<TableDescriptor, ITableFieldDescriptor>[] BaseFields = Columns("ID:Guid CreatedBy CreatedByUserId CreatedOn:DateTime? ModifiedBy ModifiedByUserId ModifiedOn:DateTime?");
 
 		readonly List<ITableFieldDescriptor> _fields;
 		readonly int _baseFieldCount;
@@ -85,6 +83,9 @@ namespace ZenlaNia.Garvetro.Metadata
 			_baseFieldCount = BaseFields.Length;
 			_fields = BaseFields.Concat(fields).Select(field => field(this)).ToList();
 		}
+
+		/// <summary>An entity table: its columns after the base columns, as "Name Notes Visible:bool ..." (text where no type follows), and ReservedData.</summary>
+		TableDescriptor(TableDescriptorId tableName, string columns) : this(tableName, Columns(columns + " ReservedData")) { }
 
 		TableDescriptor(TableDescriptorId tableName, string ownerEntityName, string[] ownerPropertyNames, params Func<TableDescriptor, ITableFieldDescriptor>[] fields)
 		{
@@ -162,6 +163,11 @@ namespace ZenlaNia.Garvetro.Metadata
 
 		static Func<TableDescriptor, ITableFieldDescriptor> F(string fieldName, Type dataType) => table => new TableFieldDescriptor(table, fieldName, dataType);
 
+		static Func<TableDescriptor, ITableFieldDescriptor>[] Columns(string columns)
+		{
+			return columns.Split(' ').Select(column => column.Split(':')).Select(column => F(column[0], column.Length == 1 ? typeof(string) : ColumnTypes[column[1]])).ToArray();
+		}
+
 		static TableDescriptor Link(TableDescriptorId tableName, string ownerEntityName, string[] ownerPropertyNames, string parentField, string childField, string indexField = null)
 		{
 			var fields = new List<Func<TableDescriptor, ITableFieldDescriptor>> { F(parentField, typeof(Guid?)), F(childField, typeof(Guid?)) };
@@ -185,226 +191,50 @@ namespace ZenlaNia.Garvetro.Metadata
 			public override string ToString() => Table.TableName + "." + FieldName;
 		}
 
-		public static readonly TableDescriptor Annotation = new TableDescriptor(TableDescriptorId.Annotation,
-			F("LocationID", typeof(Guid)),
-			F("Notes", typeof(string)),
-			F("OriginalColor", typeof(string)),
-			F("Quads", typeof(string)),
-			F("Visible", typeof(bool)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Annotation = new TableDescriptor(TableDescriptorId.Annotation, "LocationID:Guid Notes OriginalColor Quads Visible:bool");
 
-		public static readonly TableDescriptor Category = new TableDescriptor(TableDescriptorId.Category,
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("StaticIDs", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Category = new TableDescriptor(TableDescriptorId.Category, "Name Notes StaticIDs");
 
-		public static readonly TableDescriptor EntityLink = new TableDescriptor(TableDescriptorId.EntityLink,
-			F("Indication", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Source", typeof(string)),
-			F("SourceType", typeof(string)),
-			F("SourceID", typeof(Guid?)),
-			F("SourceData", typeof(string)),
-			F("Target", typeof(string)),
-			F("TargetType", typeof(string)),
-			F("TargetID", typeof(Guid?)),
-			F("TargetData", typeof(string)),
-			F("RelationType", typeof(short?)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor EntityLink = new TableDescriptor(TableDescriptorId.EntityLink, "Indication Notes Source SourceType SourceID:Guid? SourceData Target TargetType TargetID:Guid? TargetData " +
+			"RelationType:short?");
 
-		public static readonly TableDescriptor Group = new TableDescriptor(TableDescriptorId.Group,
-			F("DisplayType", typeof(int)),
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Group = new TableDescriptor(TableDescriptorId.Group, "DisplayType:int Name Notes");
 
-		public static readonly TableDescriptor ImportGroup = new TableDescriptor(TableDescriptorId.ImportGroup,
-			F("ImportGroupType", typeof(int)),
-			F("Notes", typeof(string)),
-			F("Source", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor ImportGroup = new TableDescriptor(TableDescriptorId.ImportGroup, "ImportGroupType:int Notes Source");
 
-		public static readonly TableDescriptor Keyword = new TableDescriptor(TableDescriptorId.Keyword,
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Protected", typeof(bool)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Keyword = new TableDescriptor(TableDescriptorId.Keyword, "Name Notes Protected:bool");
 
-		public static readonly TableDescriptor KnowledgeItem = new TableDescriptor(TableDescriptorId.KnowledgeItem,
-			F("Address", typeof(string)),
-			F("AddressInfo", typeof(int?)),
-			F("CoreStatement", typeof(string)),
-			F("CoreStatementUpdateType", typeof(int)),
-			F("ImageDescription", typeof(string)),
-			F("KnowledgeItemType", typeof(int)),
-			F("Notes", typeof(string)),
-			F("PageRange", typeof(string)),
-			F("QuotationIndex", typeof(int?)),
-			F("QuotationType", typeof(int)),
-			F("ReferenceID", typeof(Guid?)),
-			F("Relevance", typeof(int)),
-			F("StaticIDs", typeof(string)),
-			F("Text", typeof(string)),
-			F("TextFormatted", typeof(string)),
-			F("TextComplexity", typeof(byte)),
-			F("TextSourceTextFormat", typeof(int)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor KnowledgeItem = new TableDescriptor(TableDescriptorId.KnowledgeItem, "Address AddressInfo:int? CoreStatement CoreStatementUpdateType:int ImageDescription KnowledgeItemType:int " +
+			"Notes PageRange QuotationIndex:int? QuotationType:int ReferenceID:Guid? Relevance:int StaticIDs Text " +
+			"TextFormatted TextComplexity:byte TextSourceTextFormat:int");
 
-		public static readonly TableDescriptor Library = new TableDescriptor(TableDescriptorId.Library,
-			F("Abbreviation", typeof(string)),
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Priority", typeof(int?)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Library = new TableDescriptor(TableDescriptorId.Library, "Abbreviation Name Notes Priority:int?");
 
-		public static readonly TableDescriptor Location = new TableDescriptor(TableDescriptorId.Location,
-			F("Address", typeof(string)),
-			F("AddressInfo", typeof(int?)),
-			F("CallNumber", typeof(string)),
-			F("FullTextExtractionResult", typeof(string)),
-			F("LibraryID", typeof(Guid?)),
-			F("LocationType", typeof(int)),
-			F("MirrorsReferencePropertyId", typeof(string)),
-			F("Notes", typeof(string)),
-			F("PreviewBehaviour", typeof(int?)),
-			F("ReferenceID", typeof(Guid?)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Location = new TableDescriptor(TableDescriptorId.Location, "Address AddressInfo:int? CallNumber FullTextExtractionResult LibraryID:Guid? LocationType:int " +
+			"MirrorsReferencePropertyId Notes PreviewBehaviour:int? ReferenceID:Guid?");
 
-		public static readonly TableDescriptor Periodical = new TableDescriptor(TableDescriptorId.Periodical,
-			F("ISSN", typeof(string)),
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Protected", typeof(bool)),
-			F("StandardAbbreviation", typeof(string)),
-			F("UserAbbreviation1", typeof(string)),
-			F("UserAbbreviation2", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Periodical = new TableDescriptor(TableDescriptorId.Periodical, "ISSN Name Notes Protected:bool StandardAbbreviation UserAbbreviation1 UserAbbreviation2");
 
-		public static readonly TableDescriptor Person = new TableDescriptor(TableDescriptorId.Person,
-			F("Abbreviation", typeof(string)),
-			F("FirstName", typeof(string)),
-			F("LastName", typeof(string)),
-			F("LastNameForSorting", typeof(string)),
-			F("MiddleName", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Prefix", typeof(string)),
-			F("Protected", typeof(bool)),
-			F("Sex", typeof(int)),
-			F("Suffix", typeof(string)),
-			F("Title", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Person = new TableDescriptor(TableDescriptorId.Person, "Abbreviation FirstName LastName LastNameForSorting MiddleName Notes Prefix Protected:bool Sex:int Suffix Title");
 
-		public static readonly TableDescriptor Publisher = new TableDescriptor(TableDescriptorId.Publisher,
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Protected", typeof(bool)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Publisher = new TableDescriptor(TableDescriptorId.Publisher, "Name Notes Protected:bool");
 
-		public static readonly TableDescriptor Reference = new TableDescriptor(TableDescriptorId.Reference,
-			F("Abstract", typeof(string)),
-			F("AbstractFormatted", typeof(string)),
-			F("AbstractComplexity", typeof(byte)),
-			F("AbstractSourceTextFormat", typeof(int)),
-			F("AccessDate", typeof(string)),
-			F("Additions", typeof(string)),
-			F("Affiliation", typeof(string)),
-			F("ArxivID", typeof(string)),
-			F("BibTeXKey", typeof(string)),
-			F("CitationKey", typeof(string)),
-			F("CitationKeyUpdateType", typeof(int)),
-			F("CoverPath", typeof(string)),
-			F("CustomField1", typeof(string)),
-			F("CustomField2", typeof(string)),
-			F("CustomField3", typeof(string)),
-			F("CustomField4", typeof(string)),
-			F("CustomField5", typeof(string)),
-			F("CustomField6", typeof(string)),
-			F("CustomField7", typeof(string)),
-			F("CustomField8", typeof(string)),
-			F("CustomField9", typeof(string)),
-			F("Date", typeof(string)),
-			F("Date2", typeof(string)),
-			F("DOI", typeof(string)),
-			F("Edition", typeof(string)),
-			F("eISBN", typeof(string)),
-			F("Evaluation", typeof(string)),
-			F("EvaluationFormatted", typeof(string)),
-			F("EvaluationComplexity", typeof(byte)),
-			F("EvaluationSourceTextFormat", typeof(int)),
-			F("HasLabel1", typeof(bool)),
-			F("HasLabel2", typeof(bool)),
-			F("IEEEID", typeof(string)),
-			F("ISBN", typeof(string)),
-			F("Language", typeof(string)),
-			F("LanguageCode", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Number", typeof(string)),
-			F("NumberOfVolumes", typeof(string)),
-			F("OnlineAddress", typeof(string)),
-			F("OriginalCheckedBy", typeof(string)),
-			F("OriginalPublication", typeof(string)),
-			F("PageCount", typeof(string)),
-			F("PageRange", typeof(string)),
-			F("ParallelTitle", typeof(string)),
-			F("PeriodicalID", typeof(Guid?)),
-			F("PlaceOfPublication", typeof(string)),
-			F("PMCID", typeof(string)),
-			F("Price", typeof(string)),
-			F("PublicationType", typeof(string)),
-			F("PubMedID", typeof(string)),
-			F("Rating", typeof(int)),
-			F("ReferenceType", typeof(string)),
-			F("SequenceNumber", typeof(int?)),
-			F("SeriesTitleID", typeof(Guid?)),
-			F("ShortTitle", typeof(string)),
-			F("ShortTitleUpdateType", typeof(int)),
-			F("SourceOfBibliographicInformation", typeof(string)),
-			F("SpecificField1", typeof(string)),
-			F("SpecificField2", typeof(string)),
-			F("SpecificField3", typeof(string)),
-			F("SpecificField4", typeof(string)),
-			F("SpecificField5", typeof(string)),
-			F("SpecificField6", typeof(string)),
-			F("SpecificField7", typeof(string)),
-			F("StaticIDs", typeof(string)),
-			F("StorageMedium", typeof(string)),
-			F("Subtitle", typeof(string)),
-			F("SubtitleTagged", typeof(string)),
-			F("TableOfContents", typeof(string)),
-			F("TableOfContentsFormatted", typeof(string)),
-			F("TableOfContentsComplexity", typeof(byte)),
-			F("TableOfContentsSourceTextFormat", typeof(int)),
-			F("TextLinks", typeof(string)),
-			F("Title", typeof(string)),
-			F("TitleTagged", typeof(string)),
-			F("TitleInOtherLanguages", typeof(string)),
-			F("TitleSupplement", typeof(string)),
-			F("TitleSupplementTagged", typeof(string)),
-			F("TranslatedTitle", typeof(string)),
-			F("UniformTitle", typeof(string)),
-			F("Volume", typeof(string)),
-			F("Year", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor Reference = new TableDescriptor(TableDescriptorId.Reference, "Abstract AbstractFormatted AbstractComplexity:byte AbstractSourceTextFormat:int AccessDate Additions " +
+			"Affiliation ArxivID BibTeXKey CitationKey CitationKeyUpdateType:int CoverPath CustomField1 CustomField2 " +
+			"CustomField3 CustomField4 CustomField5 CustomField6 CustomField7 CustomField8 CustomField9 Date Date2 DOI " +
+			"Edition eISBN Evaluation EvaluationFormatted EvaluationComplexity:byte EvaluationSourceTextFormat:int " +
+			"HasLabel1:bool HasLabel2:bool IEEEID ISBN Language LanguageCode Notes Number NumberOfVolumes OnlineAddress " +
+			"OriginalCheckedBy OriginalPublication PageCount PageRange ParallelTitle PeriodicalID:Guid? PlaceOfPublication " +
+			"PMCID Price PublicationType PubMedID Rating:int ReferenceType SequenceNumber:int? SeriesTitleID:Guid? " +
+			"ShortTitle ShortTitleUpdateType:int SourceOfBibliographicInformation SpecificField1 SpecificField2 " +
+			"SpecificField3 SpecificField4 SpecificField5 SpecificField6 SpecificField7 StaticIDs StorageMedium Subtitle " +
+			"SubtitleTagged TableOfContents TableOfContentsFormatted TableOfContentsComplexity:byte " +
+			"TableOfContentsSourceTextFormat:int TextLinks Title TitleTagged TitleInOtherLanguages TitleSupplement " +
+			"TitleSupplementTagged TranslatedTitle UniformTitle Volume Year");
 
-		public static readonly TableDescriptor SeriesTitle = new TableDescriptor(TableDescriptorId.SeriesTitle,
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("Protected", typeof(bool)),
-			F("StandardAbbreviation", typeof(string)),
-			F("UserAbbreviation1", typeof(string)),
-			F("UserAbbreviation2", typeof(string)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor SeriesTitle = new TableDescriptor(TableDescriptorId.SeriesTitle, "Name Notes Protected:bool StandardAbbreviation UserAbbreviation1 UserAbbreviation2");
 
-		public static readonly TableDescriptor TaskItem = new TableDescriptor(TableDescriptorId.TaskItem,
-			F("DueDate", typeof(DateTime?)),
-			F("FileLink", typeof(string)),
-			F("Importance", typeof(int)),
-			F("Name", typeof(string)),
-			F("Notes", typeof(string)),
-			F("ReferenceID", typeof(Guid?)),
-			F("State", typeof(int)),
-			F("ReservedData", typeof(string)));
+		public static readonly TableDescriptor TaskItem = new TableDescriptor(TableDescriptorId.TaskItem, "DueDate:DateTime? FileLink Importance:int Name Notes ReferenceID:Guid? State:int");
 
 		public static readonly TableDescriptor CategoryCategory = Link(TableDescriptorId.CategoryCategory, "Category", new[] { "Parent", "Index" }, "ParentCategoryID", "SubcategoryID", "Index");
 		public static readonly TableDescriptor ImportGroupReference = Link(TableDescriptorId.ImportGroupReference, "ImportGroup", new[] { "References" }, "ImportGroupID", "ReferenceID");
