@@ -7,7 +7,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>The stored values of a <see cref="EntityLink"/>.</summary>
 	[Serializable]
-	internal sealed class EntityLinkData
+	internal sealed class EntityLinkData : EntityRowData<EntityLink, EntityLinkData, EntityLinkPropertyDescriptor, EntityLinkPropertyId>
 	{
 		public string Indication = string.Empty;
 		public string Notes = string.Empty;
@@ -16,36 +16,7 @@ namespace ZenlaNia.Garvetro
 		public string TargetData = string.Empty;
 		public string ReservedData = string.Empty;
 
-		internal EntityLinkData(EntityLink owner)
-		{
-			Owner = owner;
-		}
-
-		[NonSerialized]
-		internal readonly EntityLink Owner;
-
-		/// <summary>A copy of the values for <paramref name="owner"/>.</summary>
-		internal EntityLinkData Clone(EntityLink owner)
-		{
-			var clone = new EntityLinkData(owner);
-			clone.Indication = Indication;
-			clone.Notes = Notes;
-			clone.RelationType = RelationType;
-			clone.SourceData = SourceData;
-			clone.TargetData = TargetData;
-			clone.ReservedData = ReservedData;
-			return clone;
-		}
-
-		/// <summary>The properties whose values differ in <paramref name="other"/>.</summary>
-		internal IEnumerable<EntityLinkPropertyDescriptor> GetChanges(EntityLinkData other)
-		{
-			if (!Equals(Indication, other.Indication)) yield return EntityLinkPropertyDescriptor.Indication;
-			if (!Equals(Notes, other.Notes)) yield return EntityLinkPropertyDescriptor.Notes;
-			if (!Equals(RelationType, other.RelationType)) yield return EntityLinkPropertyDescriptor.RelationType;
-			if (!Equals(SourceData, other.SourceData)) yield return EntityLinkPropertyDescriptor.SourceData;
-			if (!Equals(TargetData, other.TargetData)) yield return EntityLinkPropertyDescriptor.TargetData;
-		}
+		internal EntityLinkData(EntityLink owner) : base(owner) { }
 	}
 }
 

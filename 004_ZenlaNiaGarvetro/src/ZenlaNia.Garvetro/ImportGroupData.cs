@@ -7,38 +7,14 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>The stored values of a <see cref="ImportGroup"/>.</summary>
 	[Serializable]
-	internal sealed class ImportGroupData
+	internal sealed class ImportGroupData : EntityRowData<ImportGroup, ImportGroupData, ImportGroupPropertyDescriptor, ImportGroupPropertyId>
 	{
 		public ImportGroupType ImportGroupType;
 		public string Notes = string.Empty;
 		public string Source = string.Empty;
 		public string ReservedData = string.Empty;
 
-		internal ImportGroupData(ImportGroup owner)
-		{
-			Owner = owner;
-		}
-
-		[NonSerialized]
-		internal readonly ImportGroup Owner;
-
-		/// <summary>A copy of the values for <paramref name="owner"/>.</summary>
-		internal ImportGroupData Clone(ImportGroup owner)
-		{
-			var clone = new ImportGroupData(owner);
-			clone.ImportGroupType = ImportGroupType;
-			clone.Notes = Notes;
-			clone.Source = Source;
-			clone.ReservedData = ReservedData;
-			return clone;
-		}
-
-		/// <summary>The properties whose values differ in <paramref name="other"/>.</summary>
-		internal IEnumerable<ImportGroupPropertyDescriptor> GetChanges(ImportGroupData other)
-		{
-			if (!Equals(Notes, other.Notes)) yield return ImportGroupPropertyDescriptor.Notes;
-			if (!Equals(Source, other.Source)) yield return ImportGroupPropertyDescriptor.Source;
-		}
+		internal ImportGroupData(ImportGroup owner) : base(owner) { }
 	}
 }
 

@@ -7,7 +7,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>The stored values of a <see cref="TaskItem"/>.</summary>
 	[Serializable]
-	internal sealed class TaskItemData
+	internal sealed class TaskItemData : EntityRowData<TaskItem, TaskItemData, TaskItemPropertyDescriptor, TaskItemPropertyId>
 	{
 		public DateTime? AssignedOn;
 		public string AssignedTo = string.Empty;
@@ -18,40 +18,7 @@ namespace ZenlaNia.Garvetro
 		public TaskState State;
 		public string ReservedData = string.Empty;
 
-		internal TaskItemData(TaskItem owner)
-		{
-			Owner = owner;
-		}
-
-		[NonSerialized]
-		internal readonly TaskItem Owner;
-
-		/// <summary>A copy of the values for <paramref name="owner"/>.</summary>
-		internal TaskItemData Clone(TaskItem owner)
-		{
-			var clone = new TaskItemData(owner);
-			clone.AssignedOn = AssignedOn;
-			clone.AssignedTo = AssignedTo;
-			clone.DueDate = DueDate;
-			clone.Importance = Importance;
-			clone.Name = Name;
-			clone.Notes = Notes;
-			clone.State = State;
-			clone.ReservedData = ReservedData;
-			return clone;
-		}
-
-		/// <summary>The properties whose values differ in <paramref name="other"/>.</summary>
-		internal IEnumerable<TaskItemPropertyDescriptor> GetChanges(TaskItemData other)
-		{
-			if (!Equals(AssignedOn, other.AssignedOn)) yield return TaskItemPropertyDescriptor.AssignedOn;
-			if (!Equals(AssignedTo, other.AssignedTo)) yield return TaskItemPropertyDescriptor.AssignedTo;
-			if (!Equals(DueDate, other.DueDate)) yield return TaskItemPropertyDescriptor.DueDate;
-			if (!Equals(Importance, other.Importance)) yield return TaskItemPropertyDescriptor.Importance;
-			if (!Equals(Name, other.Name)) yield return TaskItemPropertyDescriptor.Name;
-			if (!Equals(Notes, other.Notes)) yield return TaskItemPropertyDescriptor.Notes;
-			if (!Equals(State, other.State)) yield return TaskItemPropertyDescriptor.State;
-		}
+		internal TaskItemData(TaskItem owner) : base(owner) { }
 	}
 }
 
