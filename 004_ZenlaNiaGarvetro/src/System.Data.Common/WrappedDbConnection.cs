@@ -44,6 +44,36 @@ namespace System.Data.Common
 
 		public override void EnlistTransaction(Transactions.Transaction transaction) => Connection.EnlistTransaction(transaction);
 
+		/// <summary>Opens <paramref name="connection"/> and returns it; one that does not open is disposed.</summary>
+		protected static T OpenOrDispose<T>(T connection) where T : DbConnection
+		{
+			try
+			{
+				connection.Open();
+			}
+			catch
+			{
+				connection.Dispose();
+				throw;
+			}
+			return connection;
+		}
+
+		/// <summary>Opens <paramref name="connection"/> and returns it; one that does not open is disposed.</summary>
+		protected static async Task<T> OpenOrDisposeAsync<T>(T connection, CancellationToken cancellationToken) where T : DbConnection
+		{
+			try
+			{
+				await connection.OpenAsync(cancellationToken);
+			}
+			catch
+			{
+				connection.Dispose();
+				throw;
+			}
+			return connection;
+		}
+
 		protected override void Dispose(bool disposing)
 		{
 			if (disposing) Connection.Dispose();

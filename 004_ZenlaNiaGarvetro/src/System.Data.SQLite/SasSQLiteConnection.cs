@@ -15,35 +15,9 @@ namespace System.Data.SQLite
 		{
 		}
 
-		public static SasSQLiteConnection CreateAndOpen(string filePathOrConnectionString)
-		{
-			var connection = new SasSQLiteConnection(new SQLiteConnection(ToConnectionString(filePathOrConnectionString)));
-			try
-			{
-				connection.Open();
-			}
-			catch
-			{
-				connection.Dispose();
-				throw;
-			}
-			return connection;
-		}
+		public static SasSQLiteConnection CreateAndOpen(string filePathOrConnectionString) => OpenOrDispose(new SasSQLiteConnection(new SQLiteConnection(ToConnectionString(filePathOrConnectionString))));
 
-		public static async Task<SasSQLiteConnection> CreateAndOpenAsync(string filePathOrConnectionString, CancellationToken cancellationToken)
-		{
-			var connection = new SasSQLiteConnection(new SQLiteConnection(ToConnectionString(filePathOrConnectionString)));
-			try
-			{
-				await connection.OpenAsync(cancellationToken);
-			}
-			catch
-			{
-				connection.Dispose();
-				throw;
-			}
-			return connection;
-		}
+		public static async Task<SasSQLiteConnection> CreateAndOpenAsync(string filePathOrConnectionString, CancellationToken cancellationToken) => await OpenOrDisposeAsync(new SasSQLiteConnection(new SQLiteConnection(ToConnectionString(filePathOrConnectionString))), cancellationToken);
 
 		static string ToConnectionString(string filePathOrConnectionString)
 		{

@@ -15,35 +15,9 @@ namespace System.Data.SqlClient
 		{
 		}
 
-		public static SasSqlConnection CreateAndOpen(string connectionString)
-		{
-			var connection = new SasSqlConnection(new SqlConnection(ToConnectionString(connectionString)));
-			try
-			{
-				connection.Open();
-			}
-			catch
-			{
-				connection.Dispose();
-				throw;
-			}
-			return connection;
-		}
+		public static SasSqlConnection CreateAndOpen(string connectionString) => OpenOrDispose(new SasSqlConnection(new SqlConnection(ToConnectionString(connectionString))));
 
-		public static async Task<SasSqlConnection> CreateAndOpenAsync(string connectionString, CancellationToken cancellationToken = default)
-		{
-			var connection = new SasSqlConnection(new SqlConnection(ToConnectionString(connectionString)));
-			try
-			{
-				await connection.OpenAsync(cancellationToken);
-			}
-			catch
-			{
-				connection.Dispose();
-				throw;
-			}
-			return connection;
-		}
+		public static async Task<SasSqlConnection> CreateAndOpenAsync(string connectionString, CancellationToken cancellationToken = default) => await OpenOrDisposeAsync(new SasSqlConnection(new SqlConnection(ToConnectionString(connectionString))), cancellationToken);
 
 		/// <summary>
 		/// The product's connection strings may carry the project's schema, which SqlClient does
