@@ -55,10 +55,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 		[DllImport(Yaz86, EntryPoint = "ZOOM_resultset_destroy", CallingConvention = CallingConvention.Cdecl)]
 		internal static extern void DestroyResultSetX86(IntPtr resultSet);
 
-		[DllImport(Yaz64, EntryPoint = "ZOOM_resultset_destroy", CallingConvention = CallingConvention.Cdecl)]
-		internal static extern void DestroyResultsetX64(IntPtr resultSet);
-		[DllImport(Yaz86, EntryPoint = "ZOOM_resultset_destroy", CallingConvention = CallingConvention.Cdecl)]
-		internal static extern void DestroyResultsetX86(IntPtr resultSet);
+		// The fetchers call the same entry point under both spellings.
+		internal static void DestroyResultsetX64(IntPtr resultSet) => DestroyResultSetX64(resultSet);
+		internal static void DestroyResultsetX86(IntPtr resultSet) => DestroyResultSetX86(resultSet);
 
 		[DllImport(Yaz64, EntryPoint = "ZOOM_resultset_size", CallingConvention = CallingConvention.Cdecl)]
 		internal static extern uint GetCountX64(IntPtr resultSet);
