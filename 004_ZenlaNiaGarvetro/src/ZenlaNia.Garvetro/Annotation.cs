@@ -11,25 +11,16 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Annotation : GarvetroEntity<Annotation, AnnotationPropertyDescriptor, AnnotationPropertyId>
 	{
-		internal AnnotationData _valueData;
+		internal AnnotationData _valueData = new AnnotationData();
 
 		#region Constructors
 
-		public Annotation(Project project) : base(project)
-		{
-			_valueData = new AnnotationData();
-		}
+		public Annotation(Project project) : base(project) { }
 
-		internal Annotation(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
-		{
-			_valueData = new AnnotationData();
-		}
+		internal Annotation(Project project, Guid id, bool createNewId) : base(project, id, createNewId) { }
 
-		internal Annotation(Project project, Annotation template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Annotation(Project project, Annotation template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

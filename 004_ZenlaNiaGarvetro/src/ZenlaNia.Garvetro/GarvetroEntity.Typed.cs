@@ -64,6 +64,8 @@ namespace ZenlaNia.Garvetro
 
 		protected GarvetroEntity(Project project, Guid id, bool createNewId) : base(project, id, createNewId) { }
 
+		protected GarvetroEntity(Project project, TEntity template, GarvetroEntityCloneOptions options) : base(project, template, options) { }
+
 		event EventHandler IGarvetroEntity.PropertyChanged { add => _entityPropertyChanged += value; remove => _entityPropertyChanged -= value; }
 
 		void IGarvetroEntity.EntityLinkChanged(EntityLink entityLink, CollectionChangedEventArgs<EntityLink> trigger) => OnPropertyChanged((TDescriptor)GarvetroPropertyDescriptor<TEntity, TId>.Get(nameof(EntityLinks)), null, trigger, false);
@@ -128,6 +130,8 @@ namespace ZenlaNia.Garvetro
 		protected GarvetroKeyedEntity(Project project) : base(project) { }
 
 		protected GarvetroKeyedEntity(Project project, Guid id, bool createNewId) : base(project, id, createNewId) { }
+
+		protected GarvetroKeyedEntity(Project project, TEntity template, GarvetroEntityCloneOptions options) : base(project, template, options) { }
 
 		event EventHandler IGarvetroEntity.PropertyChanged { add => _entityPropertyChanged += value; remove => _entityPropertyChanged -= value; }
 

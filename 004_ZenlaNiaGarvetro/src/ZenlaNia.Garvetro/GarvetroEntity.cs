@@ -34,6 +34,12 @@ namespace ZenlaNia.Garvetro
 			_createdBy = _modifiedBy = project?.CurrentUserContactKey ?? string.Empty;
 		}
 
+		/// <summary>A copy of <paramref name="template"/>: its id unless the options ask for a new one, its creation and modification info unless they renew it.</summary>
+		protected GarvetroEntity(Project project, GarvetroEntity template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
+		{
+			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
+		}
+
 		#endregion
 
 		#region Properties
@@ -108,6 +114,8 @@ namespace ZenlaNia.Garvetro
 		protected GarvetroKeyedEntity(Project project) : base(project) { }
 
 		protected GarvetroKeyedEntity(Project project, Guid id, bool createNewId) : base(project, id, createNewId) { }
+
+		protected GarvetroKeyedEntity(Project project, GarvetroEntity template, GarvetroEntityCloneOptions options) : base(project, template, options) { }
 
 		/// <summary>The identity of the entity's content: entities with equal keys (ignoring case) are the same.</summary>
 		public abstract string Key { get; }

@@ -11,26 +11,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Group : GarvetroKeyedEntity<Group, GroupPropertyDescriptor, GroupPropertyId>
 	{
-		internal GroupData _valueData;
+		internal GroupData _valueData = new GroupData();
 
 		#region Constructors
 
-		public Group(Project project) : base(project)
-		{
-			_valueData = new GroupData();
-		}
+		public Group(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Group(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new GroupData();
-		}
+		internal Group(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Group(Project project, Group template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Group(Project project, Group template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

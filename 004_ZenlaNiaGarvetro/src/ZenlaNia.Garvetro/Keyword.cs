@@ -11,26 +11,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Keyword : GarvetroKeyedEntity<Keyword, KeywordPropertyDescriptor, KeywordPropertyId>
 	{
-		internal KeywordData _valueData;
+		internal KeywordData _valueData = new KeywordData();
 
 		#region Constructors
 
-		public Keyword(Project project) : base(project)
-		{
-			_valueData = new KeywordData();
-		}
+		public Keyword(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Keyword(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new KeywordData();
-		}
+		internal Keyword(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Keyword(Project project, Keyword template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Keyword(Project project, Keyword template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

@@ -11,26 +11,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Library : GarvetroKeyedEntity<Library, LibraryPropertyDescriptor, LibraryPropertyId>
 	{
-		internal LibraryData _valueData;
+		internal LibraryData _valueData = new LibraryData();
 
 		#region Constructors
 
-		public Library(Project project) : base(project)
-		{
-			_valueData = new LibraryData();
-		}
+		public Library(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Library(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new LibraryData();
-		}
+		internal Library(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Library(Project project, Library template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Library(Project project, Library template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

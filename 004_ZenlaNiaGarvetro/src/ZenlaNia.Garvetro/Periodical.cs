@@ -11,26 +11,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Periodical : GarvetroKeyedEntity<Periodical, PeriodicalPropertyDescriptor, PeriodicalPropertyId>
 	{
-		internal PeriodicalData _valueData;
+		internal PeriodicalData _valueData = new PeriodicalData();
 
 		#region Constructors
 
-		public Periodical(Project project) : base(project)
-		{
-			_valueData = new PeriodicalData();
-		}
+		public Periodical(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Periodical(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new PeriodicalData();
-		}
+		internal Periodical(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Periodical(Project project, Periodical template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Periodical(Project project, Periodical template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

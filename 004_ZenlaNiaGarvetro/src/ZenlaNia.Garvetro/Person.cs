@@ -11,26 +11,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Person : GarvetroKeyedEntity<Person, PersonPropertyDescriptor, PersonPropertyId>
 	{
-		internal PersonData _valueData;
+		internal PersonData _valueData = new PersonData();
 
 		#region Constructors
 
-		public Person(Project project) : base(project)
-		{
-			_valueData = new PersonData();
-		}
+		public Person(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Person(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new PersonData();
-		}
+		internal Person(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Person(Project project, Person template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Person(Project project, Person template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

@@ -11,26 +11,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Publisher : GarvetroKeyedEntity<Publisher, PublisherPropertyDescriptor, PublisherPropertyId>
 	{
-		internal PublisherData _valueData;
+		internal PublisherData _valueData = new PublisherData();
 
 		#region Constructors
 
-		public Publisher(Project project) : base(project)
-		{
-			_valueData = new PublisherData();
-		}
+		public Publisher(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Publisher(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new PublisherData();
-		}
+		internal Publisher(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Publisher(Project project, Publisher template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Publisher(Project project, Publisher template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties
