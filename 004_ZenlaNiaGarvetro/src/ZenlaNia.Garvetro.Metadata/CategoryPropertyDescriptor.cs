@@ -10,7 +10,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Parent,
 		KnowledgeItems,
 		EntityLinks,
-		Index
+		Index,
+		Id
 	}
 
 	public sealed class CategoryPropertyDescriptor : GarvetroPropertyDescriptor<Category, CategoryPropertyId>
@@ -20,6 +21,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly CategoryPropertyDescriptor Parent = new CategoryPropertyDescriptor(CategoryPropertyId.Parent, e => e.Parent, null);
 		public static readonly CategoryPropertyDescriptor KnowledgeItems = new CategoryPropertyDescriptor(CategoryPropertyId.KnowledgeItems, e => e.KnowledgeItems.ToList(), null);
 		public static readonly CategoryPropertyDescriptor EntityLinks = new CategoryPropertyDescriptor(CategoryPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly CategoryPropertyDescriptor Id = new CategoryPropertyDescriptor(CategoryPropertyId.Id, e => e.Id, null);
 
 		CategoryPropertyDescriptor(CategoryPropertyId id, System.Func<Category, object> getter, System.Action<Category, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -16,7 +16,7 @@ namespace ZenlaNia.Garvetro.Metadata
 	}
 
 	/// <summary>The descriptor of one property of <typeparamref name="TEntity"/>, whatever enum identifies it.</summary>
-	public abstract class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor
+	public abstract partial class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor
 	{
 		public abstract Enum PropertyEnum { get; }
 		public abstract string PropertyName { get; }

@@ -23,7 +23,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		TextComplexity,
 		TextHtml,
 		TextRtf,
-		TextSourceTextFormat
+		TextSourceTextFormat,
+		Id
 	}
 
 	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId>
@@ -42,6 +43,14 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor Categories = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Categories, e => e.Categories.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor Groups = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Groups, e => e.Groups.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		/// <summary>The knowledge item's position among its reference's quotations (null without a reference); setting it moves the item there.</summary>
+		public static readonly KnowledgeItemPropertyDescriptor QuotationIndex = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationIndex, e => e.Reference == null ? (int?)null : e.Reference.Quotations.IndexOf(e), (e, v) =>
+		{
+			if (e.Reference != null && int.TryParse(System.Convert.ToString(v), out var index) && e.Reference.Quotations.IndexOf(e) is var oldIndex && oldIndex >= 0)
+				e.Reference.Quotations.Move(oldIndex, System.Math.Max(0, System.Math.Min(index, e.Reference.Quotations.Count - 1)));
+		});
+		public static readonly KnowledgeItemPropertyDescriptor Id = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Id, e => e.Id, null);
 
 		KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId id, System.Func<KnowledgeItem, object> getter, System.Action<KnowledgeItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -8,7 +8,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Name,
 		Abbreviation,
 		Notes,
-		EntityLinks
+		EntityLinks,
+		Id
 	}
 
 	public sealed class LibraryPropertyDescriptor : GarvetroPropertyDescriptor<Library, LibraryPropertyId>
@@ -18,6 +19,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LibraryPropertyDescriptor Notes = new LibraryPropertyDescriptor(LibraryPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
 		public static readonly LibraryPropertyDescriptor EntityLinks = new LibraryPropertyDescriptor(LibraryPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly LibraryPropertyDescriptor Id = new LibraryPropertyDescriptor(LibraryPropertyId.Id, e => e.Id, null);
 
 		LibraryPropertyDescriptor(LibraryPropertyId id, System.Func<Library, object> getter, System.Action<Library, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

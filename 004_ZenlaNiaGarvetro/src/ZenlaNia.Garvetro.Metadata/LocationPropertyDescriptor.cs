@@ -13,7 +13,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Reference,
 		Annotations,
 		EntityLinks,
-		MirrorsReferenceOnlineAddress
+		MirrorsReferenceOnlineAddress,
+		Id
 	}
 
 	public sealed class LocationPropertyDescriptor : GarvetroPropertyDescriptor<Location, LocationPropertyId>
@@ -26,6 +27,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LocationPropertyDescriptor Reference = new LocationPropertyDescriptor(LocationPropertyId.Reference, e => e.Reference, null);
 		public static readonly LocationPropertyDescriptor Annotations = new LocationPropertyDescriptor(LocationPropertyId.Annotations, e => e.Annotations.ToList(), null);
 		public static readonly LocationPropertyDescriptor EntityLinks = new LocationPropertyDescriptor(LocationPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly LocationPropertyDescriptor Id = new LocationPropertyDescriptor(LocationPropertyId.Id, e => e.Id, null);
 
 		LocationPropertyDescriptor(LocationPropertyId id, System.Func<Location, object> getter, System.Action<Location, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

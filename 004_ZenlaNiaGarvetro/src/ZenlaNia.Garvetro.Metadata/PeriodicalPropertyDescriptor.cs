@@ -11,7 +11,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		UserAbbreviation1,
 		UserAbbreviation2,
 		Notes,
-		EntityLinks
+		EntityLinks,
+		Id
 	}
 
 	public sealed class PeriodicalPropertyDescriptor : GarvetroPropertyDescriptor<Periodical, PeriodicalPropertyId>
@@ -24,6 +25,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PeriodicalPropertyDescriptor Notes = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
 		public static readonly PeriodicalPropertyDescriptor EntityLinks = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly PeriodicalPropertyDescriptor Id = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Id, e => e.Id, null);
 
 		PeriodicalPropertyDescriptor(PeriodicalPropertyId id, System.Func<Periodical, object> getter, System.Action<Periodical, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

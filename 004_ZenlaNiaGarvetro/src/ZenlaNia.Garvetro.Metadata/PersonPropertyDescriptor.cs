@@ -13,7 +13,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Abbreviation,
 		Notes,
 		EntityLinks,
-		Title
+		Title,
+		Id
 	}
 
 	public sealed class PersonPropertyDescriptor : GarvetroPropertyDescriptor<Person, PersonPropertyId>
@@ -27,6 +28,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PersonPropertyDescriptor Notes = new PersonPropertyDescriptor(PersonPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
 		public static readonly PersonPropertyDescriptor EntityLinks = new PersonPropertyDescriptor(PersonPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly PersonPropertyDescriptor Id = new PersonPropertyDescriptor(PersonPropertyId.Id, e => e.Id, null);
 
 		PersonPropertyDescriptor(PersonPropertyId id, System.Func<Person, object> getter, System.Action<Person, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

@@ -7,7 +7,8 @@ namespace ZenlaNia.Garvetro.Metadata
 	{
 		Name,
 		Notes,
-		EntityLinks
+		EntityLinks,
+		Id
 	}
 
 	public sealed class PublisherPropertyDescriptor : GarvetroPropertyDescriptor<Publisher, PublisherPropertyId>
@@ -16,6 +17,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PublisherPropertyDescriptor Notes = new PublisherPropertyDescriptor(PublisherPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 
 		public static readonly PublisherPropertyDescriptor EntityLinks = new PublisherPropertyDescriptor(PublisherPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly PublisherPropertyDescriptor Id = new PublisherPropertyDescriptor(PublisherPropertyId.Id, e => e.Id, null);
 
 		PublisherPropertyDescriptor(PublisherPropertyId id, System.Func<Publisher, object> getter, System.Action<Publisher, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

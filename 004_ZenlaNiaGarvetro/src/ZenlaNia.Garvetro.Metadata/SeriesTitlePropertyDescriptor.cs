@@ -8,7 +8,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Name,
 		Notes,
 		Editors,
-		EntityLinks
+		EntityLinks,
+		Id
 	}
 
 	public sealed class SeriesTitlePropertyDescriptor : GarvetroPropertyDescriptor<SeriesTitle, SeriesTitlePropertyId>
@@ -17,6 +18,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly SeriesTitlePropertyDescriptor Notes = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 		public static readonly SeriesTitlePropertyDescriptor Editors = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Editors, e => e.Editors.ToList(), null);
 		public static readonly SeriesTitlePropertyDescriptor EntityLinks = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly SeriesTitlePropertyDescriptor Id = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Id, e => e.Id, null);
 
 		SeriesTitlePropertyDescriptor(SeriesTitlePropertyId id, System.Func<SeriesTitle, object> getter, System.Action<SeriesTitle, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
 

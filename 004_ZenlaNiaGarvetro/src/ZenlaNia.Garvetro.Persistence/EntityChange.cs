@@ -28,6 +28,18 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		public void ResetDirty(Enum property) => OriginalValuesMap.Remove(property.ToString());
 
+		/// <summary>Marks the properties changed (original value unknown).</summary>
+		public void SetDirty<TProperty>(IEnumerable<TProperty> properties) where TProperty : Enum
+		{
+			foreach (var property in properties) SetDirty(property);
+		}
+
+		/// <summary>
+		/// The values that another user's change brought in for this entity and that are not taken over yet
+		/// (<see cref="PropertyValuePair{T}"/> of the entity's type).
+		/// </summary>
+		public List<object> MultiUserChanges { get; } = new List<object>();
+
 		public EntityChange Clone()
 		{
 			var clone = new EntityChange(EntityState);
@@ -88,6 +100,38 @@ namespace ZenlaNia.Garvetro.Persistence
 		public static IEnumerable<EntityChangePair<T>> OfKeyType<T>(this IDictionary<object, EntityChange> map)
 		{
 			return map.Where(pair => pair.Key is T).Select(pair => new EntityChangePair<T>((T)pair.Key, pair.Value));
+		}
+
+		/// <summary>As above, only the entries in <paramref name="entityState"/> (all of them for null).</summary>
+		public static IEnumerable<EntityChangePair<T>> OfKeyType<T>(this IDictionary<object, EntityChange> map, EntityState? entityState)
+		{
+			return map.OfKeyType<T>().Where(pair => entityState == null || pair.EntityChange.EntityState == entityState.Value);
+		}
+
+		/// <summary>The entity's change in the map; null if it has none (or the entity is null).</summary>
+		public static EntityChange GetEntityChange(this IDictionary<object, EntityChange> map, object entity)
+		{
+			return entity != null && map.TryGetValue(entity, out var change) ? change : null;
+		}
+
+		/// <summary>The entry of the entity with the id; null if the map holds none.</summary>
+		public static EntityChangePair<object> GetEntityChange(this IDictionary<object, EntityChange> map, Guid id)
+		{
+			return map.Where(pair => pair.Key is GarvetroEntity entity && entity.Id == id).Select(pair => new EntityChangePair<object>(pair.Key, pair.Value)).FirstOrDefault();
+		}
+
+		/// <summary>The entity's state in the map; <see cref="EntityState.Detached"/> if the map holds no change of it.</summary>
+		public static EntityState GetEntityState(this IDictionary<object, EntityChange> map, object entity)
+		{
+			return map.GetEntityChange(entity)?.EntityState ?? EntityState.Detached;
+		}
+
+		/// <summary>Removes the entries that match; returns how many.</summary>
+		public static int RemoveAll(this IDictionary<object, EntityChange> map, Func<KeyValuePair<object, EntityChange>, bool> match)
+		{
+			var toRemove = map.Where(match).Select(pair => pair.Key).ToList();
+			foreach (var key in toRemove) map.Remove(key);
+			return toRemove.Count;
 		}
 	}
 

@@ -13,6 +13,7 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		public GarvetroPropertyDescriptor<T> Property { get; }
 
-		public object Value { get; }
+		/// <summary>The value; the multi-user merge replaces a list value by the reconciled one.</summary>
+		public object Value { get; set; }
 	}
 }

@@ -170,10 +170,13 @@ namespace ZenlaNia.Garvetro
 			return Contains(item) ? item : FindKey(item.Key);
 		}
 
-		/// <summary>An entity whose key another entity of the collection has is not added.</summary>
+		/// <summary>Adds the entity; while the multi-user sync allows it (<see cref="Persistence.PersistenceManager.AllowExistingKeys"/>), also one whose key another entity has.</summary>
+		internal void AddItem(T item) => Add(item);
+
+		/// <summary>An entity whose key another entity of the collection has is not added (unless the multi-user sync allows it for the moment).</summary>
 		protected override void InsertItem(int index, T item, bool performChecks)
 		{
-			if (performChecks && !Contains(item) && FindKey(item.Key) != null) return;
+			if (performChecks && !Contains(item) && !(Project.PersistenceManager?.AllowExistingKeys ?? false) && FindKey(item.Key) != null) return;
 			base.InsertItem(index, item, performChecks);
 		}
 
