@@ -117,7 +117,7 @@ namespace ZenlaNia.Garvetro.Persistence
         private bool HandleEntityLinkUpdates(JToken parentToken, JProperty childProperty, List<PropertyValuePair<EntityLink>> propertyValues)
         {
             bool handled = false;
-            EntityLinkPropertyDescriptor propertyDescriptor = EntityLinkPropertyDescriptor.TryGetPropertyDescriptor(childProperty.Name);
+            var propertyDescriptor = EntityLinkPropertyDescriptor.TryGetPropertyDescriptor(childProperty.Name);
             if (propertyDescriptor == null)
                 return false;
             switch (propertyDescriptor.PropertyId)
@@ -159,7 +159,7 @@ namespace ZenlaNia.Garvetro.Persistence
         private bool HandleReferenceUpdates(JToken parentToken, JProperty childProperty, List<PropertyValuePair<Reference>> propertyValues)
         {
             bool handled = false;
-            ReferencePropertyDescriptor propertyDescriptor = ReferencePropertyDescriptor.TryGetPropertyDescriptor(childProperty.Name);
+            var propertyDescriptor = ReferencePropertyDescriptor.TryGetPropertyDescriptor(childProperty.Name);
             if (propertyDescriptor == null)
                 return false;
             if (propertyDescriptor.PropertyId == ReferencePropertyId.ParentReference)
@@ -271,7 +271,7 @@ namespace ZenlaNia.Garvetro.Persistence
                         // keyword's items.
                         var keywordPropertyValues = this.KeywordKnowledgeItemsPropertyValuesMap
                                                                     .SelectMany(pV => pV, (pV, pair) => new { pV, pair })
-                                                                    .Where(a => a.pair.Property == KeywordPropertyDescriptor.Id && a.pair.Value.ToGuid() == conflict.newKeyword.Id)
+                                                                    .Where(a => a.pair.Property == KeywordPropertyDescriptor.Id && GuidUtility.ToGuid(a.pair.Value) == conflict.newKeyword.Id)
                                                                     .Select(a=>a.pV).FirstOrDefault();
                         if(keywordPropertyValues is not null)
                         {

@@ -101,6 +101,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				allSyncCategories.Add(syncCategory);
 			}
 			var root = new SyncCategory { IsRoot = true, Name = "SyncCategoryRoot" };
+			(_syncCategoryRoot, _allSyncCategories, _categorySynchronization) = (root, allSyncCategories, new CategorySynchronization(this, root, allSyncCategories));
 			//Create the hierarchy
 			foreach (var json in jsonCategoryHierarchy)
 			{

@@ -58,7 +58,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				{
 					p.Entity,
 					p.Change,
-					MultiUserChanges = willUpdateMultiUserChanges(p.Entity, p.Change.MultiUserChanges),
+					MultiUserChanges = willUpdateMultiUserChanges(p.Entity, p.Change.MultiUserChanges.OfType<PropertyValuePair<T>>().ToList()),
 				}).ToList();
 
 				foreach (var pr in verifyTable)
@@ -68,7 +68,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					{
 						// The CleanedChangeData accessor in `GarvetroUserPropertyDescriptor<EntityChange::CleanedChangeData>::GetValue()` creates these blank `EntityChange` objects keyed to entities with no actual data, (to facilitate caching - i think) so we need to find the correct entity for the multi user thing, and take away the value there. This is broadly per-property, so we can't just drop the entire entry.
 						var key = map.Keys.Single(t => Object.ReferenceEquals(t, pr.Entity));
-						if (map[key].MultiUserChanges.Remove(item))
+						if (map[key].MultiUserChanges.Remove(item.Property))
 						{
 							this.Project.SetChangedAndExecuteOnChanged();
 						}

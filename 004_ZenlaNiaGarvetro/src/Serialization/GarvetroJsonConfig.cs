@@ -14,28 +14,51 @@ namespace ZenlaNia.Garvetro.Serialization
 	/// The JSON form of entities with their change state (cloud sync, offline change map): each entity an object with
 	/// its Id, its stored columns and an "entityAspect" with "entityTypeName" ("Reference:#ZenlaNia.Garvetro"),
 	/// "entityState" (from the change map that <see cref="PersistenceManager.SaveMapExtractor"/> hands out, else the
-	/// project's) and "originalValuesMap" (the changed properties).
+	/// project's) and "originalValuesMap" (the changed properties). Read back (a cloud project's changeset diff), an
+	/// object becomes a new, unbound entity of the project with its columns' values (a column of an entity it points at
+	/// may be named without its "ID": "Reference", "LocationId").
 	/// </summary>
 	public static class GarvetroJsonConfig
 	{
-		public static void Configure(JsonSerializerSettings settings, GarvetroSerializationContextType contextType, StreamingContextStates states, GarvetroEntityCloneOption cloneOption, Project project)
+		/// <param name="findEntity">Finds the entities that read entities point at; null: the project's entities.</param>
+		public static void Configure(JsonSerializerSettings settings, GarvetroSerializationContextType contextType, StreamingContextStates states, GarvetroEntityCloneOption cloneOption, Project project, Func<Guid, GarvetroEntity> findEntity = null)
 		{
 			settings.Context = new StreamingContext(states, contextType);
-			settings.Converters.Add(new EntityConverter(project));
+			settings.Converters.Add(new EntityConverter(project, cloneOption, findEntity ?? (id => project.FindId(id) as GarvetroEntity ?? project.AllCategories.FindId(id))));
 			settings.Converters.Add(new JsonGarvetroPropertyDescriptorConverter());
 		}
 
 		sealed class EntityConverter : JsonConverter
 		{
 			readonly Project _project;
+			readonly GarvetroEntityCloneOption _cloneOption;
+			readonly Func<Guid, GarvetroEntity> _findEntity;
 
-			public EntityConverter(Project project) => _project = project;
+			public EntityConverter(Project project, GarvetroEntityCloneOption cloneOption, Func<Guid, GarvetroEntity> findEntity)
+			{
+				_project = project;
+				_cloneOption = cloneOption;
+				_findEntity = findEntity;
+			}
 
 			public override bool CanConvert(Type objectType) => typeof(GarvetroEntity).IsAssignableFrom(objectType);
 
-			public override bool CanRead => false;
-
-			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) => throw new NotSupportedException();
+			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+			{
+				if (reader.TokenType == JsonToken.Null) return null;
+				var json = JObject.Load(reader);
+				var entityTable = EntityTable.ForTable(objectType.Name) ?? throw new NotSupportedException("No table holds " + objectType.Name + ".");
+				var id = Guid.Parse(json["Id"].ToString());
+				var entity = entityTable.Create(_project, _cloneOption == GarvetroEntityCloneOption.RetainOriginalId ? id : Guid.NewGuid());
+				foreach (var property in json.Properties().Where(property => property.Name != "Id" && property.Name != "entityAspect" && !property.Name.StartsWith("$", StringComparison.Ordinal)))
+				{
+					var column = entityTable.GetWritableColumns(new[] { property.Name, property.Name + "ID", property.Name.EndsWith("Id", StringComparison.Ordinal) ? property.Name.Substring(0, property.Name.Length - 2) + "ID" : null }.Where(name => name != null)).FirstOrDefault();
+					if (column == null) continue;
+					var value = property.Value is JValue jValue ? jValue.Value : property.Value.ToString(Formatting.None);
+					entityTable.SetColumnValue(entity, column, value, _findEntity);
+				}
+				return entity;
+			}
 
 			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 			{

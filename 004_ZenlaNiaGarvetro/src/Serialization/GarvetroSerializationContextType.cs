@@ -10,6 +10,8 @@ namespace ZenlaNia.Garvetro.Serialization
         DesktopCloud = 3,
         WordAddIn = 4,
         /// <summary>Entities with their change state, for the cloud sync and the offline change map.</summary>
-        ServerSync = 5
+        ServerSync = 5,
+        /// <summary>Entities as the database holds them (their columns), read from a cloud project's changeset diff.</summary>
+        Persistence = 6
     }
 }
