@@ -52,10 +52,10 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                 category.ModifiedBy = sc.ModifiedBy;
                 category.ModifiedOn = sc.ModifiedOn;
                 category._valueData.ReservedData = sc.ReservedData;
-                category._valueData._staticIds = sc.StaticIds;
+                category._valueData.StaticIds = sc.StaticIds;
                 // Clamps the position so the insert never goes past the end: IndexDynamic(true) of
                 // 5 under a parent holding 3 categories inserts at 3, i.e. appends.
-                parent.Categories.InsertItem(Math.Min(sc.IndexDynamic(true), parent.Categories.Count), category);
+                parent.Categories.Insert(Math.Min(sc.IndexDynamic(true), parent.Categories.Count), category);
                 sc.ExistingCategory = category;
             }
         }

@@ -1,10 +1,10 @@
 using Breeze.ContextProvider;
 using Newtonsoft.Json.Linq;
 using ZenlaNia.ApplicationInsights;
-using ZenlaNia.Garvetro.Extensions;
+// using ZenlaNia.Garvetro.Extensions; (a class, not a namespace; its extension methods are in scope here)
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Collections;
-using ZenlaNia.Sync.Multiuser;
+// using ZenlaNia.Sync.Multiuser; (a namespace that nothing defines; nothing of it is used here)
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,9 +2,11 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
+using Breeze.ContextProvider;
 using ZenlaNia.ApplicationInsights;
-using ZenlaNia.Garvetro.ApplicationInsights;
+// using ZenlaNia.Garvetro.ApplicationInsights; (a namespace that nothing defines; nothing of it is used here)
 using ZenlaNia.Garvetro.Comparers;
+using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro.Persistence;
 
@@ -28,10 +30,10 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
         //1. Find which category's KnowledgeItem lists updated through local or remote collaboration
         foreach (var propertiesValuesMap in CategoryKnowledgeItemsPropertyValuesMap)
         {
-            // First throws InvalidOperationException if the map holds no KnowledgeItems entry.
+            // First throws InvalidOperationException if the map holds no Id entry.
             var categoryId = propertiesValuesMap
-                .Where(m => m.Property == Category.NPropertyKnowledgeItems)
-                .Select(m => m.CategoryId)
+                .Where(m => m.Property == CategoryPropertyDescriptor.Id)
+                .Select(m => GuidUtility.ToGuid(m.Value))
                 .First();
 
             var category = Project.AllCategories.FindId(categoryId);
@@ -166,7 +168,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                          .Select(m => m.Entity)
                          .ToList())
             {
-                Project.PersistenceManager.LiveMap.Remove(change);
+                Project.PersistenceManager.ChangeMap.Remove(change);
             }
 
             //1.6 Update Category.KnowledgeItems

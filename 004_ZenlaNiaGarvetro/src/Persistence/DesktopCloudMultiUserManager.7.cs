@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using Breeze.ContextProvider;
 using ZenlaNia.ApplicationInsights;
+using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Comparers;
 using ZenlaNia.Garvetro.Metadata;
 
@@ -213,7 +214,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					{
 						case EntityState.Unchanged:
 							// Drop sync values that will not update the local values
-							var syncEqualsLocalValue = knowledgeItemExists.WillUpdateMultiUserChanges(kiPropertyValuesMap).Where(item => !item.willUpdate).Select(item => item.pair.Property).ToList();
+							var syncEqualsLocalValue = knowledgeItemExists.WillUpdateMultiUserChanges(kiPropertyValuesMap).Where(item => !item.Result).Select(item => item.Pair.Property).ToList();
 							kiPropertyValuesMap.RemoveAll(pv => syncEqualsLocalValue.Contains(pv.Property));
 
 							// When only one pair remains, there is nothing worth applying.
@@ -225,7 +226,7 @@ namespace ZenlaNia.Garvetro.Persistence
 
 						case EntityState.Modified:
 							// Mark values as conflict if `willUpdate == false` (local and sync values conflict)
-							var allPairsMarkedAsConflict = knowledgeItemExists.WillUpdateMultiUserChanges(kiPropertyValuesMap).Where(item => !item.willUpdate).Select(item => item.pair.Property.ToString()).ToList();
+							var allPairsMarkedAsConflict = knowledgeItemExists.WillUpdateMultiUserChanges(kiPropertyValuesMap).Where(item => !item.Result).Select(item => item.Pair.Property.ToString()).ToList();
 
 							// Remove changed property from sync `OriginalValuesMap` because they are already applied locally. The `UpdateMultiUserChanges()` method will apply remote changes again if we do not remove them.
 							kiPropertyValuesMap.RemoveAll(pair => existingKnowledgeItemEntityChange.OriginalValuesMap.ContainsKey(pair.Property.ToString()));

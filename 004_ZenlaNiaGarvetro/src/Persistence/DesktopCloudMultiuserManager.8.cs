@@ -5,7 +5,7 @@ using Breeze.ContextProvider;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ZenlaNia.Garvetro.Metadata;
-using ZenlaNia.Garvetro.Shell;
+// using ZenlaNia.Garvetro.Shell; (part 001; nothing of it is used here)
 
 namespace ZenlaNia.Garvetro.Persistence
 {

@@ -224,6 +224,7 @@ namespace ZenlaNia.Garvetro
 		public string Name = string.Empty;
 		public string Notes = string.Empty;
 		public List<Guid> StaticIds = new List<Guid>();
+		public string ReservedData = string.Empty;
 
 		public CategoryData Clone()
 		{

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using ZenlaNia.Collections;
 
 namespace ZenlaNia.Garvetro
@@ -21,6 +22,21 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>Adds a new category of the name and returns it.</summary>
 		public Category Add(string name) => Add(new Category(Project, name));
+
+		/// <summary>
+		/// <paramref name="name"/> if no category here (other than <paramref name="except"/>) has it, ignoring case; else
+		/// the name with the first free number: "Name (2)", "Name (3)"...
+		/// </summary>
+		public string GetUniqueName(string name, Category except)
+		{
+			bool IsTaken(string candidate) => this.Any(category => !ReferenceEquals(category, except) && string.Equals(category.Name, candidate, StringComparison.OrdinalIgnoreCase));
+			if (!IsTaken(name)) return name;
+			for (var number = 2; ; number++)
+			{
+				var candidate = name + " (" + number + ")";
+				if (!IsTaken(candidate)) return candidate;
+			}
+		}
 
 		/// <summary>Inserts a category that moves here from another parent (no addition to the project).</summary>
 		internal void InsertWithoutAdding(int index, Category category)

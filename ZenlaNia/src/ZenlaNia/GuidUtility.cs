@@ -26,7 +26,7 @@ namespace ZenlaNia
 		}
 
 		/// <summary>The Guids of a list written as text separated by ';' or ',' (a collection of Guids is taken as it is); null for null.</summary>
-		public static List<Guid> ToGuids(object value)
+		public static List<Guid> ToGuids(this object value)
 		{
 			switch (value)
 			{
