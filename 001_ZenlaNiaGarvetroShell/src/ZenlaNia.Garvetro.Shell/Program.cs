@@ -59,6 +59,12 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>The Shell's own settings (windows, backup, attachments, warnings...), kept in the user's settings folder.</summary>
 		public static ShellSettings Settings { get; internal set; }
 
+		/// <summary>
+		/// The word processor or TeX editor that placeholders and knowledge items are inserted into. No setting of the engine
+		/// or the Shell chooses it yet, so it is Word, the editor <see cref="Citations.AddressableTextEditor"/> assumes too.
+		/// </summary>
+		public static Citations.AddressableTextEditor PreferredTextEditor { get; internal set; } = Citations.AddressableTextEditor.Word;
+
 		/// <summary>The project windows that are open, in the order they were opened.</summary>
 		public static IReadOnlyList<ProjectShell> ProjectShells => _projectShells;
 

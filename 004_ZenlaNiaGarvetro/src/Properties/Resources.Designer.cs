@@ -201,6 +201,66 @@ namespace ZenlaNia.Garvetro.Properties {
                 return ResourceManager.GetString("XmlNsXLink", resourceCulture);
             }
         }
+        
+        internal static global::System.Drawing.Bitmap InsertFootnote {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("InsertFootnote", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap InsertPlaceholder {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("InsertPlaceholder", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap LEd {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("LEd", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap LyX {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("LyX", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap TeXCntr {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("TeXCntr", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap TeXMaker {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("TeXMaker", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap TeXworks {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("TeXworks", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap WinEdt {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("WinEdt", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap WinShell {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("WinShell", resourceCulture)));
+            }
+        }
+        
+        internal static global::System.Drawing.Bitmap Word {
+            get {
+                return ((global::System.Drawing.Bitmap)(ResourceManager.GetObject("Word", resourceCulture)));
+            }
+        }
 
     }
 }

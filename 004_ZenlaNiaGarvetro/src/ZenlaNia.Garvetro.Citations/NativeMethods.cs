@@ -5,7 +5,7 @@ using Microsoft.Win32.SafeHandles;
 namespace ZenlaNia.Garvetro.Citations
 {
     /// <summary>
-    /// Windows functions for the LyX pipe and formula pictures (Windows only).
+    /// Windows functions for the LyX pipe, formula pictures and the TeX editors' windows (Windows only).
     /// </summary>
     internal static class NativeMethods
     {
@@ -20,6 +20,39 @@ namespace ZenlaNia.Garvetro.Citations
         /// </summary>
         [DllImport("MimeTeX.dll", CharSet = CharSet.Ansi)]
         internal static extern int CreateGifFromEq(string expression, string fileName);
+
+        /// <summary>Calls the callback for each top-level window (its handle) until it returns false.</summary>
+        [DllImport("user32.dll")]
+        internal static extern int EnumWindows(CallBack callback, IntPtr lParam);
+
+        /// <summary>1 for a window with the visible style, else 0.</summary>
+        [DllImport("user32.dll")]
+        internal static extern int IsWindowVisible(IntPtr hWnd);
+
+        /// <summary>The window's parent or owner; IntPtr.Zero for a top-level window without an owner.</summary>
+        [DllImport("user32.dll")]
+        internal static extern IntPtr GetParent(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        static extern bool IsIconic(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        static extern bool ShowWindow(IntPtr hWnd, int nCmdShow);
+
+        [DllImport("user32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        const int SW_RESTORE = 9;
+
+        /// <summary>Brings another program's main window to the front (restored if minimized), so that keystrokes go to it.</summary>
+        internal static void ActivateProcessByHandle(IntPtr hWnd)
+        {
+            if (IsIconic(hWnd)) ShowWindow(hWnd, SW_RESTORE);
+            SetForegroundWindow(hWnd);
+        }
     }
 
     internal enum EmfToWmfBitsFlags

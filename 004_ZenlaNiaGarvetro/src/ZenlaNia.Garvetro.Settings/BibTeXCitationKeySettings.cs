@@ -22,6 +22,10 @@ namespace ZenlaNia.Garvetro.Settings
 		[DataMember]
 		public string TeXProjectFolder { get { return GetValueOrGetDefault(string.Empty); } set { SetValue(value); } }
 
+		/// <summary>The LaTeX cite commands that placeholders for TeX editors are written with.</summary>
+		[DataMember]
+		public LaTeXCiteCommandCollection LaTeXCiteCommands => GetValueOrCreateInstance<LaTeXCiteCommandCollection>();
+
 		/// <summary>
 		/// Reads to the end of the reader; "IsCitationKeyEnabled" and "IsTeXEnabled" elements are
 		/// taken wherever they appear, other elements are ignored.

@@ -19,7 +19,11 @@ namespace Garvetro.Tests.Shell
 			var folder = Path.Combine(Path.GetTempPath(), "s001search-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
-			var project = new Project { Name = "Thesis" };
+			// A project as the program opens it (SearchForm.UpdateGui reads its permissions).
+			var engine = GarvetroEngine.CreateVolatileEngine();
+			var path = Path.Combine(folder, "Thesis.ctv6");
+			ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
+			var project = new Project(engine, new DesktopProjectConfiguration(engine, path));
 			var novel = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 			var essay = new Reference(project, ReferenceType.Book) { Title = "Mann und die Moderne", Notes = "Reads the zauberberg as a novel of time" };
 			var other = new Reference(project, ReferenceType.Book) { Title = "Effi Briest", Notes = "Zauber des Nordens" };
@@ -34,8 +38,11 @@ namespace Garvetro.Tests.Shell
 				form.Show(shell.PrimaryMainForm);
 				Application.DoEvents();
 
+				var startButton = (Button)form.Controls.Find("quickSearchStartButton", true)[0];
+				Assert.False(startButton.Enabled);
 				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
-				((Button)form.Controls.Find("quickSearchStartButton", true)[0]).PerformClick();
+				Assert.True(startButton.Enabled);
+				startButton.PerformClick();
 				Application.DoEvents();
 
 				var tree = (UltraTree)form.Controls.Find("quickSearchResultGroupsTree", true)[0];
