@@ -6,7 +6,8 @@ namespace ZenlaNia.Garvetro.Composition
 	/// <summary>
 	/// Puts entities of a project (references, knowledge items) together into a text: the Shell's output dialog
 	/// (<see cref="ZenlaNia.Garvetro.Shell.ComposerProgressDialog"/>) and its clipboard payload (ComposerDataObject) use it.
-	/// No composer of the program is in the tree yet.
+	/// No composer of the program implements it yet (004's KnowledgeItemCollectionComposer composes knowledge items for the
+	/// TeX editors only).
 	/// </summary>
 	public interface IComposer
 	{
