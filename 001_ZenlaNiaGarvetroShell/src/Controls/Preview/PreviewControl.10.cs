@@ -9,12 +9,12 @@ using Infragistics.Win.UltraWinSuperTip;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Garvetro.Controls;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Shell.Properties;
 using ZenlaNia.Controls;
 //using ZenlaNia.Controls.Interfaces; (a namespace no part has)
 using ZenlaNia.Drawing;
-//using ZenlaNia.Epub; (a namespace no part has)
+using ZenlaNia.Epub;
 using ZenlaNia.IO;
 using ZenlaNia.Resources;
 using ZenlaNia.WordProcessing;

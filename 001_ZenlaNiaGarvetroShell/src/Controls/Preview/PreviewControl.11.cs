@@ -14,7 +14,7 @@ using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Collections;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Shell.Controls.Editors;
 //using ZenlaNia.Garvetro.Shell.Controls.Panels; (a namespace no part has)

@@ -2,7 +2,7 @@
 //using ZenlaNia.AI.Converters; (a namespace no part has)
 //using ZenlaNia.Annotations; (a namespace no part has)
 using ZenlaNia.Azure.Shared;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Controls;
 //using ZenlaNia.Garvetro.Shell.Configurations; (a namespace no part has)
 //using ZenlaNia.Garvetro.Shell.Controls.Preview.PdfViewer; (a namespace no part has)
@@ -28,7 +28,7 @@ using ZenlaNia.Collections;
 //using ZenlaNia.Controls.Interfaces; (a namespace no part has)
 //using ZenlaNia.Controls.Wpf.PdfViewer; (a namespace no part has)
 using ZenlaNia.Controls;
-//using ZenlaNia.Epub; (a namespace no part has)
+using ZenlaNia.Epub;
 //using ZenlaNia.Collaboration.I18N; (a namespace no part has)
 //using ZenlaNia.Net.Http; (a namespace no part has)
 //using ZenlaNia.Office.WordAddIn; (a namespace no part has)

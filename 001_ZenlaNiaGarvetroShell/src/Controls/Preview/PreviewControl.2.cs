@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Integration;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Garvetro.Controls;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Controls;
 using ZenlaNia.Resources;
 using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode;

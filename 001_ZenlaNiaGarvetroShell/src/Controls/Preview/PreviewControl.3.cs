@@ -8,7 +8,7 @@ using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Citations;
 //using ZenlaNia.Garvetro.Citations.Widgets; (a namespace no part has)
 //using ZenlaNia.Garvetro.Citations.Widgets.ViewModels; (a namespace no part has)
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Shell.Dialogs;
 using ZenlaNia.Collections;

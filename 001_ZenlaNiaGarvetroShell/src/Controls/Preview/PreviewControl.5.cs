@@ -1,7 +1,7 @@
 using Infragistics.Win.UltraWinToolbars;
 //using ZenlaNia.Garvetro.BrowserEngine; (a namespace no part has)
 //using ZenlaNia.Garvetro.Controls.Actipro; (a namespace no part has)
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Properties;
 using ZenlaNia.Garvetro.Shell.Properties;
 //using ZenlaNia.Garvetro.Shell.ViewModels; (a namespace no part has)

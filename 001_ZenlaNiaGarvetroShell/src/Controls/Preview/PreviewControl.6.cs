@@ -26,10 +26,10 @@ using ZenlaNia.Garvetro.Shell.Properties;
 //using ZenlaNia.Garvetro.Shell.Providers.Office; (a namespace no part has)
 //using ZenlaNia.Garvetro.Shell.Text; (a namespace no part has)
 //using ZenlaNia.Garvetro.Shell.Views; (a namespace no part has)
-//using ZenlaNia.Epub; (a namespace no part has)
+using ZenlaNia.Epub;
 using ZenlaNia.Resources;
 using ZenlaNia.WordProcessing;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using System.Windows;
 //using ZenlaNia.Garvetro.Shell.Forms; (a namespace no part has)
 //using ZenlaNia.AI; (a namespace no part has)

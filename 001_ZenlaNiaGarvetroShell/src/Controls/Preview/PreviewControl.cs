@@ -2,7 +2,7 @@ using Infragistics.Win;
 using Infragistics.Win.UltraWinToolbars;
 //using ZenlaNia.Garvetro.Collaboration; (a namespace no part has)
 //using ZenlaNia.Garvetro.Controls.Converter; (a namespace no part has)
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 //using ZenlaNia.Garvetro.Controls.Wpf.Bookmark; (a namespace no part has)
 //using ZenlaNia.Garvetro.Controls.Wpf.Search; (a namespace no part has)
 //using ZenlaNia.Garvetro.Extensions; (a namespace no part has)
@@ -20,7 +20,7 @@ using ZenlaNia.Garvetro.Shell.Providers;
 //using ZenlaNia.Garvetro.ViewModels; (a namespace no part has)
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
-//using ZenlaNia.Pdf.Analysis; (a namespace no part has)
+using ZenlaNia.Pdf.Analysis;
 using ZenlaNia.Resources;
 using System;
 using System.Collections;

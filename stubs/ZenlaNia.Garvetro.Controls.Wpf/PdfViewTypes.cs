@@ -1,0 +1,230 @@
+// Stand-in for the product's WPF PDF view over PDFTron's PDFNet (a renderer, not rebuilt): the event arguments,
+// selection contents and search data that the preview pane takes from the view. Written from the preview's calls
+// (001 PreviewControl*.cs); only the members it reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
+
+namespace ZenlaNia.Garvetro.Controls.Wpf
+{
+	/// <summary>What the user asked to make of a selection or a marker in the PDF.</summary>
+	public enum AnnotationCreatingType
+	{
+		CreateReference,
+		CreateIdea,
+		CreateTask,
+		CreateBookmarksToc,
+		CreateBookmarkKeywords,
+		CreateKnowledgeItemColor
+	}
+
+	/// <summary>What is selected in the view.</summary>
+	public enum ContentType
+	{
+		/// <summary>Nothing is selected.</summary>
+		None,
+		/// <summary>Text selected with the quotation tool.</summary>
+		QuotationSelection
+	}
+
+	/// <summary>The tool the view's pointer works with.</summary>
+	public enum ToolType
+	{
+		TextSelection
+	}
+
+	public class Tool
+	{
+		public Tool(ToolType toolType)
+		{
+			ToolType = toolType;
+		}
+
+		public ToolType ToolType { get; }
+	}
+
+	/// <summary>A selection of the PDF: the annotation that marks it, the page range it spans and the annotations it covers.</summary>
+	public class Content
+	{
+		public Content(Annotation annotation, string pageRange, IEnumerable<Annotation> sources)
+		{
+			Annotation = annotation;
+			PageRange = pageRange;
+			Sources = sources ?? new Annotation[0];
+		}
+
+		public Annotation Annotation { get; }
+
+		public string PageRange { get; }
+
+		public IEnumerable<Annotation> Sources { get; }
+	}
+
+	/// <summary>The layer that draws an annotation over the page; a higher ZIndex lies on top.</summary>
+	public class AdornmentCanvas
+	{
+		public AdornmentCanvas(Annotation annotation, int zIndex)
+		{
+			Annotation = annotation;
+			ZIndex = zIndex;
+		}
+
+		public Annotation Annotation { get; }
+
+		public int ZIndex { get; }
+	}
+
+	/// <summary>A text search in the PDF.</summary>
+	public class PdfSearchInfo
+	{
+		public PdfSearchInfo(string text, bool matchCase, bool matchWholeWord)
+		{
+			Text = text;
+			MatchCase = matchCase;
+			MatchWholeWord = matchWholeWord;
+		}
+
+		public string Text { get; }
+
+		public bool MatchCase { get; }
+
+		public bool MatchWholeWord { get; }
+	}
+
+	/// <summary>The document open in the view, read with PDFsharp: its title, pages and the permissions its security denies.</summary>
+	public class PdfViewDocument
+	{
+		PdfViewDocument(string path, PdfDocument document)
+		{
+			Path = path;
+			Title = string.IsNullOrEmpty(document.Info.Title) ? System.IO.Path.GetFileName(path) : document.Info.Title;
+			PageCount = document.PageCount;
+			if (PageCount > 0)
+			{
+				PageWidth = document.Pages[0].Width.Point;
+				PageHeight = document.Pages[0].Height.Point;
+			}
+			var security = document.SecuritySettings;
+			IsAnyPermissionDenied = !(security.PermitPrint && security.PermitModifyDocument && security.PermitExtractContent
+				&& security.PermitAnnotations && security.PermitFormsFill && security.PermitAssembleDocument);
+		}
+
+		/// <summary>Reads the file at <paramref name="path"/>, giving <paramref name="password"/> if the file asks for one; null when the file
+		/// is protected and the password is missing or wrong.</summary>
+		internal static PdfViewDocument Open(string path, string password)
+		{
+			var passwordGiven = false;
+			var passwordRefused = false;
+			PdfDocument document;
+			try
+			{
+				document = PdfReader.Open(path, PdfDocumentOpenMode.InformationOnly, args =>
+				{
+					if (password is null || passwordGiven)
+					{
+						passwordRefused = true;
+						args.Abort = true;
+						return;
+					}
+					passwordGiven = true;
+					args.Password = password;
+				});
+			}
+			catch (PdfReaderException) when (passwordRefused)
+			{
+				return null;
+			}
+			if (document is null) return null;
+			using (document) return new PdfViewDocument(path, document) { Password = passwordGiven ? password : null };
+		}
+
+		public string Path { get; }
+
+		public string Title { get; }
+
+		public int PageCount { get; }
+
+		/// <summary>The first page's size in points.</summary>
+		internal double PageWidth { get; } = 595;
+
+		internal double PageHeight { get; } = 842;
+
+		public bool IsAnyPermissionDenied { get; }
+
+		/// <summary>The password that opened the file, or null when it asked for none.</summary>
+		internal string Password { get; private set; }
+	}
+
+	public class AnnotationCreatingArgs : EventArgs
+	{
+		public AnnotationCreatingArgs(AnnotationCreatingType type, Content contentInfo, short relevance, bool isSourceToolMarker)
+		{
+			Type = type;
+			ContentInfo = contentInfo;
+			Relevance = relevance;
+			IsSourceToolMarker = isSourceToolMarker;
+		}
+
+		public AnnotationCreatingType Type { get; }
+
+		public Content ContentInfo { get; }
+
+		public short Relevance { get; }
+
+		/// <summary>The annotation comes from a marker tool (a coloured highlight) rather than a plain selection.</summary>
+		public bool IsSourceToolMarker { get; }
+	}
+
+	public class AnnotationDeletingArgs : EventArgs
+	{
+		public AnnotationDeletingArgs(IEnumerable<Annotation> annotations, IEnumerable<EntityLink> entityLinks)
+		{
+			Annotations = annotations;
+			EntityLinks = entityLinks;
+		}
+
+		/// <summary>The selected annotations that nothing links to.</summary>
+		public IEnumerable<Annotation> Annotations { get; }
+
+		/// <summary>The links to the selected annotations.</summary>
+		public IEnumerable<EntityLink> EntityLinks { get; }
+	}
+
+	public class DocumentClosingArgs : EventArgs
+	{
+		public DocumentClosingArgs(Location location)
+		{
+			Location = location;
+		}
+
+		public Location Location { get; }
+	}
+
+	public class ExceptionThrowArgs : EventArgs
+	{
+		public ExceptionThrowArgs(Exception exception, bool showErrorMessage, bool rethrow)
+		{
+			Exception = exception;
+			ShowErrorMessage = showErrorMessage;
+			Rethrow = rethrow;
+		}
+
+		public Exception Exception { get; }
+
+		public bool ShowErrorMessage { get; }
+
+		public bool Rethrow { get; }
+	}
+
+	public class PdfSearchExecutedEventArgs : EventArgs
+	{
+		public PdfSearchExecutedEventArgs(PdfSearchInfo pdfSearchInfo)
+		{
+			PdfSearchInfo = pdfSearchInfo;
+		}
+
+		public PdfSearchInfo PdfSearchInfo { get; }
+	}
+}
