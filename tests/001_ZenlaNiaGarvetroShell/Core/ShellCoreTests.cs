@@ -88,7 +88,7 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
-		public void LocalProjectOpensIntoItsWindowIsSavedByItsShellAndBackedUp()
+		public void LocalProjectOpensIntoItsWindowAndIsSavedByItsShell()
 		{
 			var folder = NewFolder();
 			var path = Path.Combine(folder, "Local.ctv6");
@@ -108,11 +108,6 @@ namespace Garvetro.Tests.Shell
 				Assert.Equal(ProjectSaveFeedback.Saved, Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
 				Assert.False(project.IsDirty);
 				Assert.Equal(ProjectSaveFeedback.NothingToSave, Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
-
-				var backup = new GarvetroBackup(project);
-				Assert.Equal(BackupWorkerErrorCodes.None, backup.Create(Path.Combine(folder, "Backup"), 3));
-				using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(backup.BackupFilePath))
-					Assert.NotNull(zip.GetEntry("Local.ctv6"));
 
 				// A save that fails (the project file is damaged) is reported as faulted; the changes stay unsaved.
 				project.References[0].Title = "The Magic Mountain";

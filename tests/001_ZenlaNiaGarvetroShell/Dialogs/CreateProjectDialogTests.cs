@@ -58,6 +58,7 @@ namespace Garvetro.Tests.Shell
 				var original = originalShell.Project;
 				original.References.Add(new Reference(original, ReferenceType.Book) { Title = "Apples and Pears" });
 				Assert.True(originalShell.Save(null, SaveType.User, true, false, false).Success);
+				File.WriteAllText(Path.Combine(Directory.CreateDirectory(original.Addresses.AttachmentsFolderPath).FullName, "paper.pdf"), "%PDF");
 
 				answer.Start();
 				var folder = Path.Combine(root, "Copies");
@@ -82,6 +83,8 @@ namespace Garvetro.Tests.Shell
 				Assert.Contains(copy, engine.Projects);
 				Assert.StartsWith(folder, copy.DesktopProjectConfiguration.ConnectionString.Replace("Data Source=", string.Empty));
 				Assert.Equal("Apples and Pears", Assert.Single(copy.References).Title);
+				Assert.NotEqual(original.References[0].Id, copy.References[0].Id);
+				Assert.True(File.Exists(Path.Combine(folder, "Thesis copy", "Garvetro Attachments", "paper.pdf")));
 			}
 			finally
 			{

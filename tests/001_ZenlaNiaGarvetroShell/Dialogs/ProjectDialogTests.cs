@@ -196,28 +196,15 @@ namespace Garvetro.Tests.Dialogs
 		}
 
 		[Fact]
-		public void SavingALocalProjectAsANewLocalProjectCopiesItAndTheCopyOpens()
+		public void CopyOfAProjectByTheDialogsWorkerGoesThroughATemporaryFileStepByStep()
 		{
 			WithDesktopEngine(Path.Combine(Path.GetTempPath(), "s001copy-" + Guid.NewGuid().ToString("N")), (engine, userData) =>
 			{
 				var projects = engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.DefaultProjectFolder);
 				var file = engine.Projects.CreateProjectFolders(new DirectoryInfo(projects), "Thesis");
 				var project = Task.Run(() => engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Thesis" })).Result;
-				project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
-				Task.Run(() => project.SaveAsync()).Wait();
-				File.WriteAllText(Path.Combine(project.Addresses.AttachmentsFolderPath, "paper.pdf"), "%PDF");
 
-				// What the create-project dialog runs for a local project to copy (its folder and name as entered).
-				var copyPath = Task.Run(() => project.CreateDbServerToSqliteCopy(new ProjectCreationParameters { ConnectionString = Path.Combine(projects, "Thesis copy") })).Result;
-				Assert.Equal(Path.Combine(projects, "Thesis copy", "Thesis copy.ctv6"), copyPath);
-				Assert.True(File.Exists(Path.Combine(projects, "Thesis copy", "Garvetro Attachments", "paper.pdf")));
-
-				var copy = Task.Run(() => engine.Projects.OpenAsync(new DesktopProjectConfiguration(engine, copyPath))).Result;
-				Assert.Contains(copy, engine.Projects);
-				Assert.Equal("Der Zauberberg", Assert.Single(copy.References).Title);
-				Assert.NotEqual(project.References[0].Id, copy.References[0].Id);
-
-				// The dialog's background worker (used for a DB-server project) goes through a temporary file, step by step.
+				// The create-project dialog's background worker (used for a DB-server project).
 				var steps = new System.Collections.Generic.List<CopyProjectProgressStep>();
 				var worker = new System.ComponentModel.BackgroundWorker { WorkerReportsProgress = true };
 				worker.ProgressChanged += (s, e) => { if (e.UserState is CopyProjectProgressStep step) steps.Add(step); };

@@ -46,6 +46,23 @@ namespace Garvetro.Tests.Citations
             Directory.Delete(_folder, true);
         }
 
+        const string Office = "urn:oasis:names:tc:opendocument:xmlns:office:1.0", Text = "urn:oasis:names:tc:opendocument:xmlns:text:1.0";
+
+        static void WriteOdt(string path, string body)
+        {
+            var content = "<office:document-content xmlns:office=\"" + Office + "\" xmlns:text=\"" + Text + "\"><office:body><office:text>" + body + "</office:text></office:body></office:document-content>";
+            var styles = "<office:document-styles xmlns:office=\"" + Office + "\"><office:styles/></office:document-styles>";
+            using (var zip = new ZipOutputStream(File.Create(path)))
+            {
+                foreach (var part in new[] { Tuple.Create("mimetype", "application/vnd.oasis.opendocument.text"), Tuple.Create("content.xml", content), Tuple.Create("styles.xml", styles) })
+                {
+                    zip.PutNextEntry(new ZipEntry(part.Item1));
+                    var bytes = System.Text.Encoding.UTF8.GetBytes(part.Item2);
+                    zip.Write(bytes, 0, bytes.Length);
+                }
+            }
+        }
+
         RawFileFormatPublication Scan(string fileName, out RawFileFormatCitationDocument document)
         {
             var publication = new RawFileFormatPublication(null) { CitationStyle = new CitationStyle { Name = "Author Year", FileName = "AuthorYear.ccs" } };
@@ -58,7 +75,7 @@ namespace Garvetro.Tests.Citations
         [Fact]
         public void ScansAnRtfDocumentAndFormatsItWithCitationsAndBibliography()
         {
-            File.WriteAllText(Path.Combine(_folder, "paper.rtf"), @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0 Arial;}}\pard\f0 As shown \{""see ""Miller 2019: 12-14\} and\{#2\}.{\super\chftn}{\footnote\pard {\super\chftn} \{Smith 2020 /yearonly\}}\par}");
+            File.WriteAllText(Path.Combine(_folder, "paper.rtf"), @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0 Arial;}}{\*\generator Writer 1.0;}\pard\f0 Caf\'e9 \u8364? shown \{""see ""Miller 2019: 12-14\} and\{#2\}.{\super\chftn}{\footnote\pard {\super\chftn} \{Smith 2020 /yearonly\}}{\pict\pngblip 89504e47}\par}");
 
             RawFileFormatCitationDocument document;
             var publication = Scan("paper.rtf", out document);
@@ -80,9 +97,13 @@ namespace Garvetro.Tests.Citations
             Assert.Equal(2, publication.CitationManager.BibliographyCitations.Count);
             publication.Format();
 
+            // What the reader does not take apart is written back as it was.
+            var written = File.ReadAllText(Path.Combine(_folder, "paper-AuthorYear.rtf"));
+            Assert.Contains(@"{\*\generator Writer 1.0;}", written);
+            Assert.Contains(@"\pngblip 89504e47}", written);
             var output = new RtfDocument();
             output.ReadFile(Path.Combine(_folder, "paper-AuthorYear.rtf"));
-            Assert.StartsWith("As shown (see Miller 2019, 12\u201314) and(Smith 2020).", output.BodyText);
+            Assert.StartsWith("Caf\u00e9 \u20ac shown (see Miller 2019, 12\u201314) and(Smith 2020).", output.BodyText);
             Assert.Contains("Miller (2019): Apples and Pears.", output.BodyText);
             Assert.Contains("Smith (2020): Bananas.", output.BodyText);
             Assert.Equal("2020.", output.Footnotes[0].Text.Trim());
@@ -91,7 +112,7 @@ namespace Garvetro.Tests.Citations
         [Fact]
         public void ScansAnOdtDocumentAndFormatsItWithCitationsAndBibliography()
         {
-            OpenDocumentTests.WriteOdt(Path.Combine(_folder, "paper.odt"), "<text:p>As shown {Miller 2019} here.<text:note text:note-class=\"footnote\"><text:note-citation>1</text:note-citation><text:note-body><text:p>{#2: 7}</text:p></text:note-body></text:note></text:p>");
+            WriteOdt(Path.Combine(_folder, "paper.odt"), "<text:p>As <text:span>shown {Miller</text:span> 2019} here.<text:note text:note-class=\"footnote\"><text:note-citation>1</text:note-citation><text:note-body><text:p>{#2: 7}</text:p></text:note-body></text:note></text:p>");
 
             RawFileFormatCitationDocument document;
             var publication = Scan("paper.odt", out document);
@@ -107,6 +128,7 @@ namespace Garvetro.Tests.Citations
             {
                 result = reader.ReadToEnd();
             }
+            Assert.DoesNotContain("garvetro-range-id", result);
             var xml = new System.Xml.XmlDocument();
             xml.LoadXml(result);
             var body = xml.DocumentElement.InnerText;

@@ -7,46 +7,6 @@ namespace Garvetro.Tests.Citations
 {
     public class RtfDocumentTests
     {
-        const string Rtf = @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0\fswiss Arial;}}{\*\generator Writer 1.0;}" +
-            @"\pard\f0\fs20 Caf\'e9 \u8364? cited \{Miller 2019: 12-14\} and \{""see ""#2\}.{\super\chftn}{\footnote\pard {\super\chftn} Note \{Smith 2020\}.}" +
-            @"{\pict\pngblip 89504e47}\par}";
-
-        [Fact]
-        public void ReadsPlaceholdersInBodyAndFootnotesAndWritesTheRestBack()
-        {
-            var path = Path.GetTempFileName();
-            var target = path + ".out.rtf";
-            File.WriteAllText(path, Rtf);
-            try
-            {
-                var document = new RtfDocument();
-                document.ReadFile(path);
-
-                Assert.StartsWith("Caf\u00e9 \u20ac cited {Miller 2019: 12-14}", document.BodyText);
-                Assert.DoesNotContain("Note", document.BodyText);
-                var body = document.Range.FindPlaceholders().Select((DynamicRange range) => range.Text).ToList();
-                Assert.Equal(new[] { "{Miller 2019: 12-14}", "{\"see \"#2}" }, body);
-                Assert.Equal("{Smith 2020}", document.Footnotes[0].Range.FindPlaceholders()[0].Text);
-
-                var placeholder = document.Range.FindPlaceholders()[0];
-                placeholder.Text = "(Miller 2019)";
-                document.Save(target);
-
-                var written = File.ReadAllText(target);
-                Assert.Contains(@"{\*\generator Writer 1.0;}", written);
-                Assert.Contains(@"\pngblip 89504e47}", written);
-                var reread = new RtfDocument();
-                reread.ReadFile(target);
-                Assert.Contains("cited (Miller 2019) and", reread.BodyText);
-                Assert.Contains("{Smith 2020}", reread.Footnotes[0].Text);
-            }
-            finally
-            {
-                File.Delete(path);
-                File.Delete(target);
-            }
-        }
-    
         [Fact]
         public void SkipsTheAnsiStandInsOfUnicodeCharactersAndCopiesBinaryDataUnread()
         {

@@ -126,52 +126,6 @@ namespace Garvetro.Tests.DataExchange
 			Assert.StartsWith("GET /F/S1234?func=short-mail&records=RANGE&range=1&format=999", requests[1]);
 		}
 
-		class Repository : ITransformerRepository
-		{
-			public Task<Transformer> GetByIdAsync(System.Guid id, CancellationToken cancellationToken) =>
-				Task.FromResult(id == Transformer.CrossRefTransformerId ? CrossRefFetcher.CrossRefTransformer : null);
-		}
-
-		// D5: a reference is looked up by its DOI (the identifier taken out of an address) to complete its data.
-		[Fact]
-		public async Task DoiLookupFindsTheWork()
-		{
-			var server = "http://localhost:" + FreePort();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(server + "/");
-			listener.Start();
-			string request = null;
-			var serving = Task.Run(() =>
-			{
-				var context = listener.GetContext();
-				request = context.Request.Url.AbsolutePath;
-				var bytes = Encoding.UTF8.GetBytes("{\"status\":\"ok\",\"message\":{\"type\":\"book\",\"title\":[\"Dune\"],\"author\":[{\"given\":\"Frank\",\"family\":\"Herbert\"}],\"DOI\":\"10.1000/dune\"}}");
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				context.Response.Close();
-			});
-			var transformer = CrossRefFetcher.CrossRefTransformer;
-			var address = transformer.OnlineImportSettings.ServerAddress;
-			try
-			{
-				transformer.OnlineImportSettings.ServerAddress = server;
-				var support = new ReferenceIdentifierSupport(null);
-				var identifier = new ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifier("https://doi.org/10.1000/dune", ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifierType.Doi);
-
-				var found = await support.FindReferenceAsync(new Repository(), null, identifier, CancellationToken.None);
-				await serving;
-
-				Assert.Equal("/works/10.1000/dune", request);
-				Assert.Equal("Dune", found.Title);
-				Assert.Same(ZenlaNia.Garvetro.ReferenceType.Book, found.ReferenceType);
-				Assert.Null(await support.FindReferenceAsync(new Repository(), null, new ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifier("9780441013593", ZenlaNia.Garvetro.Shared.DataExchange.ReferenceIdentifierType.Isbn), CancellationToken.None));
-			}
-			finally
-			{
-				transformer.OnlineImportSettings.ServerAddress = address;
-				listener.Close();
-			}
-		}
-
 		static Transformer PicaCatalogue(string server) => FetcherTests.LoadTransformer(
 			"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^\\w+: </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>" +
 			"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping>" +

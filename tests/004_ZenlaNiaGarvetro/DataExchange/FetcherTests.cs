@@ -26,21 +26,6 @@ namespace Garvetro.Tests.DataExchange
 		}
 
 		[Fact]
-		public async Task TextFileIsSplitIntoTaggedRecords()
-		{
-			var transformer = LoadTransformer(
-				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^[A-Z][A-Z0-9]  - </RecordTagLayout>" +
-				"<RecordDelimiter>^ER  - .*$</RecordDelimiter><TagDelimiter>  - </TagDelimiter></RecordLayout><FileImportSettings/>");
-
-			var ris = "Exported by a catalogue\r\nTY  - BOOK\r\nTI  - Dune\r\nPY  - 1965\r\nER  - \r\n\r\nTY  - JOUR\r\nTI  - Solaris\r\nER  - \r\n";
-			var records = await FetchText(new TextFetcher(transformer), transformer, ris);
-
-			Assert.Equal(2, records.Count);
-			Assert.Contains("TI  - Dune", await records.GetRecordAsync(0, CancellationToken.None));
-			Assert.Contains("TI  - Solaris", await records.GetRecordAsync(1, CancellationToken.None));
-		}
-
-		[Fact]
 		public async Task AnselAndMab2DiacriticsPrecedingTheLetterBecomeUnicode()
 		{
 			var layout = "<RecordLayout><Format>Text</Format><Encoding>{0}</Encoding><RecordTagLayout>^[A-Z]{{2}} </RecordTagLayout><RecordDelimiter>^$</RecordDelimiter></RecordLayout>";

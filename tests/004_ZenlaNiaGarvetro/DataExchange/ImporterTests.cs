@@ -29,7 +29,8 @@ namespace Garvetro.Tests.DataExchange
 			var transformer = FetcherTests.LoadTransformer(RisTransformer);
 			Assert.True(transformer.IsValid);
 
-			var ris = "TY  - BOOK\r\nAU  - Herbert, Frank Patrick\r\nTI  - Dune\r\nPB  - Chilton\r\nKW  - desert; ecology\r\nAB  - A desert planet.\r\nUR  - http://example.org/dune\r\nER  - \r\n" +
+			// The text before the first record is no record.
+			var ris = "Exported by a catalogue\r\nTY  - BOOK\r\nAU  - Herbert, Frank Patrick\r\nTI  - Dune\r\nPB  - Chilton\r\nKW  - desert; ecology\r\nAB  - A desert planet.\r\nUR  - http://example.org/dune\r\nER  - \r\n" +
 			          "TY  - JOUR\r\nAU  - Stanisław Lem\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nSP  - 5-9\r\nDO  - https://doi.org/10.1000/xyz\r\nER  - \r\n";
 			var property = new FileImportDataExchangeProperty { Content = ris };
 

@@ -88,6 +88,7 @@ namespace Garvetro.Tests.DataExchange
 					Assert.Equal("Dune", reference.Title);
 					Assert.Equal("Herbert", reference.Authors.Single().LastName);
 					Assert.Equal("9780441013593", reference.Isbn.Isbn13);
+					Assert.Equal("GET /works/10.1000/dune", register.Requests.First());
 					Assert.Contains("GET /api/Cover/Get?isbn=9780441013593&garvetroVersion=" + ServiceManager.GarvetroVersion, backOffice.Requests);
 					Assert.True(File.Exists(Path.Combine(engineProject.Project.Addresses.GetFolderPath(GarvetroFolder.Covers), (string)reference.CoverPath)));
 

@@ -108,7 +108,7 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
-		public async Task ZipTaskPacksTheFolderAndKeepsAnExistingArchiveUnlessAllowed()
+		public async Task ZipTaskKeepsAnExistingArchiveUnlessAllowed()
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "zip-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Path.Combine(folder, "source", "Attachments"));
@@ -117,17 +117,12 @@ namespace Garvetro.Tests.Engine
 			var zipFile = Path.Combine(folder, "archive.zip");
 			try
 			{
-				var zip = new ZipDirectoryBackgroundTask(Path.Combine(folder, "source"), zipFile, true, false, null);
-				zip.Start();
-				await zip.AwaitBackgroundTask();
-				using (var archive = System.IO.Compression.ZipFile.OpenRead(zipFile))
-					Assert.Equal(new[] { "ArchiveInfo.json", "Attachments/a.txt" }, archive.Entries.Select(e => e.FullName).OrderBy(n => n));
-				Assert.Equal(100, zip.LastProgress.Percentage);
-
+				// An archive of that name is there already (packing into a new file is the project archive's test).
+				File.WriteAllText(zipFile, "an earlier archive");
 				var again = new ZipDirectoryBackgroundTask(Path.Combine(folder, "source"), zipFile, false, false, null);
 				again.Start();
 				await Assert.ThrowsAsync<IOException>(() => again.AwaitBackgroundTask());
-				Assert.True(File.Exists(zipFile));
+				Assert.Equal("an earlier archive", File.ReadAllText(zipFile));
 				Assert.Contains(again, new BackgroundTaskCollection());
 
 				var replace = new ZipDirectoryBackgroundTask(Path.Combine(folder, "source"), zipFile, false, true, null);

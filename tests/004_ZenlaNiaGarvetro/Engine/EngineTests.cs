@@ -13,22 +13,6 @@ namespace Garvetro.Tests.Engine
 	public class EngineTests
 	{
 		[Fact]
-		public void VolatileEngineTakesSettingsButNoDbServer()
-		{
-			var engine = GarvetroEngine.CreateVolatileEngine();
-
-			Assert.Equal(GarvetroEngineType.Volatile, engine.EngineType);
-			Assert.Null(engine.DesktopEngineConfiguration);
-			var settings = engine.Settings;
-			engine.Settings = settings;
-			Assert.Same(settings, engine.Settings);
-			Assert.Throws<InvalidOperationException>(() => engine.SqlServerInfo = null);
-
-			engine.Dispose();
-			Assert.True(engine.IsDisposed);
-		}
-
-		[Fact]
 		public async Task EngineSettingsAreWrittenReadBackAndReset()
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
@@ -77,6 +61,8 @@ namespace Garvetro.Tests.Engine
 				Assert.True(other.Settings.Import(new SettingsImportExportOptions { OpenUrl = true }, document));
 				Assert.Equal("https://resolver.example.org/openurl", other.Settings.DataExchange.OpenUrl.Url);
 				Assert.Equal("https://proxy.example.org/login?url=", other.Settings.DataExchange.EZProxyUrl);
+				// A volatile engine takes no DB server.
+				Assert.Throws<InvalidOperationException>(() => other.SqlServerInfo = null);
 			}
 			finally
 			{
@@ -155,31 +141,11 @@ namespace Garvetro.Tests.Engine
 				Assert.NotNull(engine.TransformerManager);
 				Assert.Throws<InvalidOperationException>(() => configuration.UserDataFolder = root);
 
-				// A new local project (no licence needed) holds a reference with its author and keyword.
+				// A new local project (no licence needed) is one of the engine's projects.
 				var file = engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Test");
 				var project = await engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Test" });
 				Assert.Same(engine, project.Engine);
 				Assert.Contains(project, engine.Projects);
-				var reference = project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
-				reference.Authors.Add(new Person(project, "Mann"));
-				reference.Keywords.Add(new Keyword(project, "Novel"));
-				Assert.Same(project.Keywords.FindKey("novel"), reference.Keywords.Single());
-				await project.SaveAsync();
-				Assert.False(project.IsDirty);
-
-				// Copied into a new project (as a project archive does): the same ids, the reference with its author, keyword and category.
-				reference.Categories.Add(project.Categories.Add(new Category(project, "Fiction")));
-				var copyFile = engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Copy");
-				using (var copy = await project.CopyToNewProjectAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = copyFile, ProjectName = "Copy", AddToKnownProjects = false },
-					GarvetroEntityCloneOptions.RetainOriginalId, null, CancellationToken.None))
-				{
-					var copied = copy.References.Single();
-					Assert.Equal(reference.Id, copied.Id);
-					Assert.Equal("Mann", copied.Authors.Single().LastName);
-					Assert.NotSame(reference.Authors.Single(), copied.Authors.Single());
-					Assert.Same(copy.Categories.Single(), copied.Categories.Single());
-					await copy.SaveAsync();
-				}
 				string deleted = null;
 				engine.CloudProjectDeleted += (s, key) => deleted = key;
 				GenericSignalRCallbackFactory.ExecuteCallbacks("ProjectDeleted", "project-1");

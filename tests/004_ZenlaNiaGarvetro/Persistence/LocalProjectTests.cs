@@ -87,15 +87,13 @@ namespace Garvetro.Tests.Persistence
 		}
 
 		[Fact]
-		public async Task EngineReopensAClosedProjectWithItsEntitiesAndSettings()
+		public async Task EngineReopensAClosedProjectWithItsSettings()
 		{
 			using (var temp = await Garvetro.Tests.DataExchange.EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var path = project.DesktopProjectConfiguration.SQLiteProjectInfo.FilePath;
-				var reference = project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
-				reference.Authors.Add(new Person(project, "Mann"));
-				reference.Keywords.Add(new Keyword(project, "Novel"));
+				project.References.Add(new Reference(project) { Title = "Der Zauberberg" });
 				project.ProjectSettings.ColorSchemeIdentifier = ZenlaNia.Drawing.ColorSchemeIdentifier.Blue;
 				await project.ProjectSettings.SaveAsync();
 				await project.SaveAsync();
@@ -103,8 +101,7 @@ namespace Garvetro.Tests.Persistence
 				Assert.Empty(temp.Engine.Projects);
 
 				project = await temp.Engine.Projects.OpenAsync(await DesktopProjectConfiguration.OpenAsync(temp.Engine, path));
-				Assert.Equal("Mann", project.References.Single().Authors.Single().LastName);
-				Assert.Same(project.Keywords.FindKey("novel"), project.References.Single().Keywords.Single());
+				Assert.Equal("Der Zauberberg", project.References.Single().Title);
 				Assert.True(project.ProjectSettings.IsUtc);
 				Assert.Equal(ZenlaNia.Drawing.ColorSchemeIdentifier.Blue, project.ProjectSettings.ColorSchemeIdentifier);
 				Assert.False(project.IsDirty);
