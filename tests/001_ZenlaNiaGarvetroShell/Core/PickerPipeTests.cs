@@ -45,8 +45,7 @@ namespace Garvetro.Tests.Shell
 			Directory.CreateDirectory(folder);
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			var engine = GarvetroEngine.CreateVolatileEngine();
-			var programEngine = Program.Engine;
-			typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, engine);
+			var programEngine = ShellTest.UseEngine(engine);
 			var transformer = Garvetro.Tests.DataExchange.FetcherTests.LoadTransformer(
 				"<RecordLayout><Format>Text</Format><Encoding>65001</Encoding><RecordTagLayout>^[A-Z][A-Z0-9]  - </RecordTagLayout><RecordDelimiter>^ER  - .*$</RecordDelimiter></RecordLayout>" +
 				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping referenceType=\"Book\">" +
@@ -100,7 +99,7 @@ namespace Garvetro.Tests.Shell
 			{
 				GarvetroCommunicationWindow.CloseWindow();
 				shell.Close();
-				typeof(Program).GetProperty(nameof(Program.Engine)).SetValue(null, programEngine);
+				programEngine.Dispose();
 				engine.Dispose();
 			}
 		}

@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using System.Data;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -21,26 +19,6 @@ namespace Garvetro.Tests.Shell
 			var folder = Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			return folder;
-		}
-
-		// The work's continuations run on the thread pool: a test thread pumps no message loop, and under Mono the Windows Forms
-		// context may post to a thread of an earlier test.
-		static T Pump<T>(Task<T> task)
-		{
-			Pump((Task)task);
-			return task.Result;
-		}
-
-		static void Pump(Task task)
-		{
-			var timeout = DateTime.Now.AddSeconds(60);
-			while (!task.IsCompleted && DateTime.Now < timeout)
-			{
-				Application.DoEvents();
-				Thread.Sleep(5);
-			}
-			if (!task.IsCompleted) throw new TimeoutException();
-			task.GetAwaiter().GetResult();
 		}
 
 		[Fact]
@@ -92,39 +70,35 @@ namespace Garvetro.Tests.Shell
 		{
 			var folder = NewFolder();
 			var path = Path.Combine(folder, "Local.ctv6");
-			Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None));
-			var project = Pump(Garvetro.Tests.Persistence.LocalProject.OpenAsync(path));
-
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
-			var autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
-			var context = SynchronizationContext.Current;
-			WindowsFormsSynchronizationContext.AutoInstall = false;
-			SynchronizationContext.SetSynchronizationContext(null);
-			var shell = Program.CreateShell(project);
-			try
+			ShellTest.OnUiThread(() =>
 			{
-				project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
-				Assert.True(project.IsDirty);
-				Assert.Equal(ProjectSaveFeedback.Saved, Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
-				Assert.False(project.IsDirty);
-				Assert.Equal(ProjectSaveFeedback.NothingToSave, Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
+				ShellTest.Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None));
+				var project = ShellTest.Pump(Garvetro.Tests.Persistence.LocalProject.OpenAsync(path));
+				var shell = Program.CreateShell(project);
+				try
+				{
+					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+					Assert.True(project.IsDirty);
+					Assert.Equal(ProjectSaveFeedback.Saved, ShellTest.Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
+					Assert.False(project.IsDirty);
+					Assert.Equal(ProjectSaveFeedback.NothingToSave, ShellTest.Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto)).Feedback);
 
-				// A save that fails (the project file is damaged) is reported as faulted; the changes stay unsaved.
-				project.References[0].Title = "The Magic Mountain";
-				System.Data.SQLite.SQLiteConnection.ClearAllPools();
-				File.WriteAllBytes(path, Enumerable.Repeat((byte)'x', 8192).ToArray());
-				var failed = Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto));
-				Assert.Equal(ProjectSaveFeedback.Faulted, failed.Feedback);
-				Assert.True(failed.Task.IsFaulted);
-				Assert.True(project.IsDirty);
-			}
-			finally
-			{
-				shell.Close();
-				System.Data.SQLite.SQLiteConnection.ClearAllPools();
-				WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
-				SynchronizationContext.SetSynchronizationContext(context);
-			}
+					// A save that fails (the project file is damaged) is reported as faulted; the changes stay unsaved.
+					project.References[0].Title = "The Magic Mountain";
+					System.Data.SQLite.SQLiteConnection.ClearAllPools();
+					File.WriteAllBytes(path, Enumerable.Repeat((byte)'x', 8192).ToArray());
+					var failed = ShellTest.Pump(shell.SaveAsync(shell.PrimaryMainForm, SaveType.Auto));
+					Assert.Equal(ProjectSaveFeedback.Faulted, failed.Feedback);
+					Assert.True(failed.Task.IsFaulted);
+					Assert.True(project.IsDirty);
+				}
+				finally
+				{
+					shell.Close();
+					System.Data.SQLite.SQLiteConnection.ClearAllPools();
+				}
+			});
 		}
 
 		[Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -15,13 +14,7 @@ namespace Garvetro.Tests.Dialogs
 		[Fact]
 		public void AcceptingAnImportAddsItsCheckedReferencesToTheProjectAndRejectingAddsNone()
 		{
-			Exception failure = null;
-			var thread = new Thread(() => { try { AcceptAndReject(); } catch (Exception e) { failure = e; } });
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(60000));
-			if (failure != null)
-				throw failure;
+			Garvetro.Tests.Shell.ShellTest.OnUiThread(AcceptAndReject);
 		}
 
 		static void AcceptAndReject()

@@ -20,25 +20,16 @@ namespace Garvetro.Tests.Dialogs
 			var body = "[{\"Id\":\"" + Hugendubel + "\",\"DisplayName\":\"Hugendubel\",\"Culture\":\"de-DE\"}," +
 				"{\"Id\":\"" + Thalia + "\",\"DisplayName\":\"Thalia\",\"Culture\":\"de-DE\"}," +
 				"{\"Id\":\"" + Powells + "\",\"DisplayName\":\"Powell's\",\"Culture\":\"en-US\"}]";
-			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
-			var savedEngine = Program.Engine;
 			var engine = GarvetroEngine.CreateVolatileEngine();
-			engineProperty.SetValue(null, engine);
 			engine.Settings.DataExchange.BookstoreFavorites.Add(Hugendubel, "Hugendubel");
-			try
+			using (Garvetro.Tests.Shell.ShellTest.UseEngine(engine))
+			using (new LocalServer(request => request.Url.AbsolutePath == "/api/Bookstore/get" ? (status, body, null) : (404, null, null), isBackOffice: true))
+			using (var dialog = new BookstoreFavoritesDialog(null))
 			{
-				using (new LocalServer(request => request.Url.AbsolutePath == "/api/Bookstore/get" ? (status, body, null) : (404, null, null), isBackOffice: true))
-				using (var dialog = new BookstoreFavoritesDialog(null))
-				{
-					dialog.Show();
-					Application.DoEvents();
-					test(dialog, engine);
-					dialog.Close();
-				}
-			}
-			finally
-			{
-				engineProperty.SetValue(null, savedEngine);
+				dialog.Show();
+				Application.DoEvents();
+				test(dialog, engine);
+				dialog.Close();
 			}
 		}
 

@@ -16,23 +16,14 @@ namespace Garvetro.Tests.Dialogs
 	{
 		static void WithBackOffice(int status, string body, Action<OpenUrlSelectionDialog> test)
 		{
-			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
-			var savedEngine = Program.Engine;
-			engineProperty.SetValue(null, GarvetroEngine.CreateVolatileEngine());
-			try
+			using (Garvetro.Tests.Shell.ShellTest.UseEngine(GarvetroEngine.CreateVolatileEngine()))
+			using (new LocalServer(request => request.Url.AbsolutePath == "/api/OpenUrl/get" ? (status, body, null) : (404, null, null), isBackOffice: true))
+			using (var dialog = new OpenUrlSelectionDialog(null))
 			{
-				using (var backOffice = new LocalServer(request => request.Url.AbsolutePath == "/api/OpenUrl/get" ? (status, body, null) : (404, null, null), isBackOffice: true))
-				using (var dialog = new OpenUrlSelectionDialog(null))
-				{
-					dialog.Show();
-					Application.DoEvents();
-					test(dialog);
-					dialog.Close();
-				}
-			}
-			finally
-			{
-				engineProperty.SetValue(null, savedEngine);
+				dialog.Show();
+				Application.DoEvents();
+				test(dialog);
+				dialog.Close();
 			}
 		}
 

@@ -8,25 +8,11 @@ namespace Garvetro.Tests.Dialogs
 {
     public class ProgressDialogTests
     {
-        class DialogContext : SynchronizationContext
-        {
-            readonly Control _control;
-            public DialogContext(Control control) { _control = control; }
-            public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
-            public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
-        }
-
         [Fact]
         public void ShowsTheWorkersProgressAndClosesWhenItCompletes()
         {
-            // The dialog runs on a thread of its own, so the worker's reports go to that thread's message loop only.
-            System.Exception failure = null;
-            var thread = new Thread(() => { try { ShowDialogWithWorker(); } catch (System.Exception e) { failure = e; } });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(30000));
-            if (failure != null)
-                throw failure;
+            // The dialog runs on a UI thread of its own, so the worker's reports go to that thread's message loop.
+            Garvetro.Tests.Shell.ShellTest.OnUiThread(ShowDialogWithWorker, 30);
         }
 
         static void ShowDialogWithWorker()
@@ -47,13 +33,7 @@ namespace Garvetro.Tests.Dialogs
                 string lastStatus = null;
                 var statusLabel = (Label)dialog.Controls.Find("statusLabel", true)[0];
                 statusLabel.TextChanged += (s, e) => lastStatus = statusLabel.Text;
-                dialog.Shown += (s, e) =>
-                {
-                    // As in the program, the worker reports to the dialog's thread (Mono's shared Windows Forms context
-                    // would send them to whichever test thread used Windows Forms first).
-                    SynchronizationContext.SetSynchronizationContext(new DialogContext(dialog));
-                    worker.RunWorkerAsync();
-                };
+                dialog.Shown += (s, e) => worker.RunWorkerAsync();
 
                 Assert.Equal(DialogResult.OK, dialog.ShowDialog());
                 Assert.Equal(3, ran);

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Garvetro.Tests.Shell;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Shell;
@@ -21,73 +22,27 @@ namespace Garvetro.Tests.Dialogs
 
 		static T Find<T>(Form form, string name) where T : Control => (T)form.Controls.Find(name, true)[0];
 
-		// Each dialog runs on an STA thread of its own, whose message loop gets the work's continuations and the worker's
-		// reports (a test thread's context may belong to a thread of an earlier test).
-		class DialogContext : SynchronizationContext
-		{
-			readonly Control _control;
-			public DialogContext(Control control) { _control = control; }
-			public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
-			public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
-		}
-
+		// Each dialog runs on a UI thread of its own, whose message loop gets the work's continuations and the worker's reports.
 		static void RunDialog<T>(Func<T> create, Action<T> test) where T : Form
 		{
-			Exception failure = null;
-			var thread = new Thread(() =>
+			ShellTest.OnUiThread(() =>
 			{
-				try
+				using (var dialog = create())
 				{
-					using (var dialog = create())
-					{
-						dialog.Show();
-						SynchronizationContext.SetSynchronizationContext(new DialogContext(dialog));
-						Application.DoEvents();
-						test(dialog);
-						dialog.Close();
-					}
+					dialog.Show();
+					Application.DoEvents();
+					test(dialog);
+					dialog.Close();
 				}
-				catch (Exception e) { failure = e; }
 			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(120000));
-			if (failure != null) throw new Exception(failure.Message, failure);
 		}
 
-		// The program's engine, a desktop engine whose settings and user data folder are under root.
-		static void WithDesktopEngine(string root, Action<GarvetroEngine, string> test)
+		// The program's engine, a desktop engine whose settings and user data folder are the test's.
+		static void WithDesktopEngine(Action<GarvetroEngine, string> test)
 		{
-			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
-			var savedEngine = Program.Engine;
-			var userData = Path.Combine(root, "Garvetro 6");
-			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, userData, null), CancellationToken.None)).Result;
-			engineProperty.SetValue(null, engine);
-			try
-			{
-				test(engine, userData);
-			}
-			finally
-			{
-				engineProperty.SetValue(null, savedEngine);
-				engine.Dispose();
-				SQLiteConnection.ClearAllPools();
-				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-				Directory.Delete(root, true);
-			}
-		}
-
-		static void PumpUntil(Func<bool> condition)
-		{
-			var timeout = DateTime.Now.AddSeconds(60);
-			while (!condition() && DateTime.Now < timeout)
-			{
-				Application.DoEvents();
-				Thread.Sleep(5);
-			}
-			Assert.True(condition());
+			using (var temp = EngineProject.Start())
+			using (ShellTest.UseEngine(temp.Engine))
+				test(temp.Engine, temp.UserDataFolder);
 		}
 
 		[Fact]
@@ -99,10 +54,7 @@ namespace Garvetro.Tests.Dialogs
 			var port = ((IPEndPoint)listener.LocalEndpoint).Port;
 			listener.Stop();
 
-			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
-			var savedEngine = Program.Engine;
-			engineProperty.SetValue(null, GarvetroEngine.CreateVolatileEngine());
-			try
+			using (ShellTest.UseEngine(GarvetroEngine.CreateVolatileEngine()))
 			{
 				RunDialog(() => new DbServerConnectionDialog(null), dialog =>
 				{
@@ -111,7 +63,7 @@ namespace Garvetro.Tests.Dialogs
 					// What the test button runs (the button shows the exception's message in a message box).
 					var test = (Func<CancellationToken, Task>)Delegate.CreateDelegate(typeof(Func<CancellationToken, Task>), dialog, "TestConnectionAsync");
 					var task = test(CancellationToken.None);
-					PumpUntil(() => task.IsCompleted);
+					ShellTest.PumpUntil(() => task.IsCompleted);
 					Assert.True(task.IsFaulted);
 					Assert.False(string.IsNullOrEmpty(task.Exception.GetBaseException().Message));
 
@@ -120,10 +72,6 @@ namespace Garvetro.Tests.Dialogs
 					Assert.False(Find<Control>(dialog, "okButton").Enabled);
 					Assert.False(Find<Control>(dialog, "testConnectionSucceededLabel").Visible);
 				});
-			}
-			finally
-			{
-				engineProperty.SetValue(null, savedEngine);
 			}
 		}
 
@@ -161,20 +109,16 @@ namespace Garvetro.Tests.Dialogs
 			}
 			SQLiteConnection.ClearAllPools();
 
-			WithDesktopEngine(root, (engine, userData) =>
+			WithDesktopEngine((engine, userData) =>
 			{
 				RunDialog(() => new ConvertProjectsDialog(), dialog =>
 				{
 					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
-					// The worker's completion runs on a pool thread (see the test below).
-					var context = SynchronizationContext.Current;
-					SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
 					// The dialog stays open with what could not be converted.
 					var infoLabel = Find<Label>(dialog, "infoLabel");
-					PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
-					SynchronizationContext.SetSynchronizationContext(context);
+					ShellTest.PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
 					Assert.False(dialog.IsDisposed);
 					Assert.DoesNotContain("Old.ctv3", infoLabel.Text);
 				});
@@ -198,7 +142,7 @@ namespace Garvetro.Tests.Dialogs
 		[Fact]
 		public void CopyOfAProjectByTheDialogsWorkerGoesThroughATemporaryFileStepByStep()
 		{
-			WithDesktopEngine(Path.Combine(Path.GetTempPath(), "s001copy-" + Guid.NewGuid().ToString("N")), (engine, userData) =>
+			WithDesktopEngine((engine, userData) =>
 			{
 				var projects = engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.DefaultProjectFolder);
 				var file = engine.Projects.CreateProjectFolders(new DirectoryInfo(projects), "Thesis");
@@ -225,15 +169,10 @@ namespace Garvetro.Tests.Dialogs
 				RunDialog(() => new ConvertProjectsDialog(), dialog =>
 				{
 					Find<Control>(dialog, "folderEditor").Text = folder;
-					// Mono posts a worker's completion to the thread that first made a Windows Forms context, which an
-					// earlier test's thread may have been: here the completion runs on a pool thread instead.
-					var context = SynchronizationContext.Current;
-					SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
 					var infoLabel = Find<Label>(dialog, "infoLabel");
-					PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
-					SynchronizationContext.SetSynchronizationContext(context);
+					ShellTest.PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
 					Assert.False(dialog.IsDisposed);
 					Assert.Equal($"No projects of earlier versions were found in {folder}.", infoLabel.Text);
 				});

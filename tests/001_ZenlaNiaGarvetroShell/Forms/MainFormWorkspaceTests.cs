@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinToolbars;
@@ -30,71 +29,62 @@ namespace Garvetro.Tests.Shell
 			reference.Tasks.Add(new TaskItem(reference, "Read") { State = TaskState.Done });
 			reference.Tasks.Add(new TaskItem(reference, "Cite"));
 
-			Exception failure = null;
-			var thread = new Thread(() =>
+			ShellTest.OnUiThread(() =>
 			{
+				var shell = Program.CreateShell(project);
 				try
 				{
-					var shell = Program.CreateShell(project);
-					try
-					{
-						var form = shell.PrimaryMainForm;
-						var mainTBM = Field<UltraToolbarsManager>(form, "MainTBM");
-						var statusBar = Field<UltraStatusBar>(form, "statusBar");
-						var heading = Field<Control>(form, "headingLabel");
-						Assert.Equal(MainFormWorkspace.ReferenceEditor, form.ActiveWorkspace);
+					var form = shell.PrimaryMainForm;
+					var mainTBM = Field<UltraToolbarsManager>(form, "MainTBM");
+					var statusBar = Field<UltraStatusBar>(form, "statusBar");
+					var heading = Field<Control>(form, "headingLabel");
+					Assert.Equal(MainFormWorkspace.ReferenceEditor, form.ActiveWorkspace);
 
-						// The workspace button in the navigation pane switches (its click reaches the form's command).
-						((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowKnowledgeOrganizer"]).Checked = true;
-						Assert.Equal(MainFormWorkspace.KnowledgeOrganizer, form.ActiveWorkspace);
-						Assert.True(mainTBM.Toolbars["KnowledgeOrganizer"].Visible);
-						Assert.False(mainTBM.Toolbars["ReferenceEditor"].Visible);
-						Assert.True(mainTBM.Tools["KnowledgeItemsMenu"].SharedProps.Visible);
-						Assert.False(mainTBM.Tools["ReferencesMenu"].SharedProps.Visible);
-						Assert.True(mainTBM.EventManager.AllEventsEnabled);
-						Assert.False(statusBar.Panels["NumberOfReferencesAll"].Visible);
-						Assert.True(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
-						Assert.Equal("1 knowledge items", statusBar.Panels["NumberOfKnowledgeItemsAll"].Text);
-						Assert.Equal("Knowledge items (1)", heading.Text);
+					// The workspace button in the navigation pane switches (its click reaches the form's command).
+					((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowKnowledgeOrganizer"]).Checked = true;
+					Assert.Equal(MainFormWorkspace.KnowledgeOrganizer, form.ActiveWorkspace);
+					Assert.True(mainTBM.Toolbars["KnowledgeOrganizer"].Visible);
+					Assert.False(mainTBM.Toolbars["ReferenceEditor"].Visible);
+					Assert.True(mainTBM.Tools["KnowledgeItemsMenu"].SharedProps.Visible);
+					Assert.False(mainTBM.Tools["ReferencesMenu"].SharedProps.Visible);
+					Assert.True(mainTBM.EventManager.AllEventsEnabled);
+					Assert.False(statusBar.Panels["NumberOfReferencesAll"].Visible);
+					Assert.True(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
+					Assert.Equal("1 knowledge items", statusBar.Panels["NumberOfKnowledgeItemsAll"].Text);
+					Assert.Equal("Knowledge items (1)", heading.Text);
 
-						// Quick help chosen in the right pane is kept for the knowledge organizer when the task planner opens (on quick help, in its layout).
-						((StateButtonTool)Field<UltraToolbarsManager>(form, "RightPaneTBM").Tools["ShowQuickHelp"]).Checked = true;
-						Assert.Equal(RightPaneTab.QuickHelp, form.ActiveRightPaneTab);
-						form.ActiveWorkspace = MainFormWorkspace.TaskPlanner;
-						Assert.Equal(RightPaneTab.QuickHelp, Program.Settings.MainForm.KnowledgeOrganizerActiveRightPaneTab);
-						Assert.True(mainTBM.Toolbars["TaskPlanner"].Visible);
-						Assert.False(mainTBM.Toolbars["KnowledgeOrganizer"].Visible);
-						Assert.False(mainTBM.Tools["SwitchCenterPaneVisibility"].SharedProps.Enabled);
-						Assert.False(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
-						Assert.Equal("1 done", statusBar.Panels["NumberOfTasksDone"].Text);
-						Assert.Equal("1 not done", statusBar.Panels["NumberOfTasksNotDone"].Text);
-						Assert.Equal(HelpContext.TaskPlanner_Intro, Field<ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox>(form, "helpBox").HelpContext);
-						Assert.False(Field<Control>(form, "leftPanel").Visible);
-						Assert.True(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowTaskPlanner"]).Checked);
-						Assert.False(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowKnowledgeOrganizer"]).Checked);
+					// Quick help chosen in the right pane is kept for the knowledge organizer when the task planner opens (on quick help, in its layout).
+					((StateButtonTool)Field<UltraToolbarsManager>(form, "RightPaneTBM").Tools["ShowQuickHelp"]).Checked = true;
+					Assert.Equal(RightPaneTab.QuickHelp, form.ActiveRightPaneTab);
+					form.ActiveWorkspace = MainFormWorkspace.TaskPlanner;
+					Assert.Equal(RightPaneTab.QuickHelp, Program.Settings.MainForm.KnowledgeOrganizerActiveRightPaneTab);
+					Assert.True(mainTBM.Toolbars["TaskPlanner"].Visible);
+					Assert.False(mainTBM.Toolbars["KnowledgeOrganizer"].Visible);
+					Assert.False(mainTBM.Tools["SwitchCenterPaneVisibility"].SharedProps.Enabled);
+					Assert.False(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
+					Assert.Equal("1 done", statusBar.Panels["NumberOfTasksDone"].Text);
+					Assert.Equal("1 not done", statusBar.Panels["NumberOfTasksNotDone"].Text);
+					Assert.Equal(HelpContext.TaskPlanner_Intro, Field<ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox>(form, "helpBox").HelpContext);
+					Assert.False(Field<Control>(form, "leftPanel").Visible);
+					Assert.True(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowTaskPlanner"]).Checked);
+					Assert.False(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowKnowledgeOrganizer"]).Checked);
 
-						// Back to the references: their toolbar, menus, counters, panes and preview.
-						form.ActiveWorkspace = MainFormWorkspace.ReferenceEditor;
-						Assert.True(mainTBM.Toolbars["ReferenceEditor"].Visible);
-						Assert.False(mainTBM.Toolbars["TaskPlanner"].Visible);
-						Assert.True(mainTBM.Tools["ReferencesMenu"].SharedProps.Visible);
-						Assert.True(statusBar.Panels["NumberOfReferencesAll"].Visible);
-						Assert.False(statusBar.Panels["NumberOfTasksAll"].Visible);
-						Assert.True(Field<Control>(form, "leftPanel").Visible);
-						Assert.Equal(RightPaneTab.Preview, form.ActiveRightPaneTab);
-						Assert.Equal("References", heading.Text);
-					}
-					finally
-					{
-						shell.Close();
-					}
+					// Back to the references: their toolbar, menus, counters, panes and preview.
+					form.ActiveWorkspace = MainFormWorkspace.ReferenceEditor;
+					Assert.True(mainTBM.Toolbars["ReferenceEditor"].Visible);
+					Assert.False(mainTBM.Toolbars["TaskPlanner"].Visible);
+					Assert.True(mainTBM.Tools["ReferencesMenu"].SharedProps.Visible);
+					Assert.True(statusBar.Panels["NumberOfReferencesAll"].Visible);
+					Assert.False(statusBar.Panels["NumberOfTasksAll"].Visible);
+					Assert.True(Field<Control>(form, "leftPanel").Visible);
+					Assert.Equal(RightPaneTab.Preview, form.ActiveRightPaneTab);
+					Assert.Equal("References", heading.Text);
 				}
-				catch (Exception e) { failure = e; }
+				finally
+				{
+					shell.Close();
+				}
 			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			Assert.True(thread.Join(120000));
-			if (failure != null) throw new Exception(failure.ToString(), failure);
 		}
 	}
 }

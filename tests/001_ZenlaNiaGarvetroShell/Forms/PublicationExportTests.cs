@@ -1,10 +1,7 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinStatusBar;
 using Xunit;
@@ -21,64 +18,29 @@ namespace Garvetro.Tests.Shell
 	{
 		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-		class FormContext : SynchronizationContext
-		{
-			readonly Control _control;
-			public FormContext(Control control) { _control = control; }
-			public override void Post(SendOrPostCallback d, object state) => _control.BeginInvoke(d, state);
-			public override void Send(SendOrPostCallback d, object state) => _control.Invoke(d, state);
-		}
-
 		// A desktop engine (its transformers) and a project of it with two references that have BibTeX keys; the test runs
-		// on an STA thread of its own with the project's shell.
+		// on a UI thread of its own with the project's shell.
 		static void WithProject(Action<string, ProjectShell, Reference[]> test)
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001bib-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			var config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(folder, "config"));
-			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
-			var engineProperty = typeof(Program).GetProperty(nameof(Program.Engine));
-			var savedEngine = Program.Engine;
-			var engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, Path.Combine(folder, "Garvetro 6"), null), CancellationToken.None)).Result;
-			engineProperty.SetValue(null, engine);
-			var path = Path.Combine(folder, "Thesis.ctv6");
-			ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, CancellationToken.None).GetAwaiter().GetResult();
-			var project = new Project(engine, new DesktopProjectConfiguration(engine, path));
-			var mann = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924", BibTeXKey = "mann1924" };
-			mann.Authors.Add(new Person(project, "Mann"));
-			mann.Publishers.Add(new Publisher(project) { Name = "S. Fischer" });
-			var fontane = new Reference(project, ReferenceType.JournalArticle) { Title = "Effi Briest", Date = "1895", BibTeXKey = "fontane1895" };
-			fontane.Authors.Add(new Person(project, "Fontane"));
-			project.References.Add(mann);
-			project.References.Add(fontane);
-
-			Exception failure = null;
-			var thread = new Thread(() =>
+			using (var temp = EngineProject.Start())
+			using (ShellTest.UseEngine(temp.Engine))
 			{
-				try
+				Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+				var project = temp.Project;
+				var mann = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924", BibTeXKey = "mann1924" };
+				mann.Authors.Add(new Person(project, "Mann"));
+				mann.Publishers.Add(new Publisher(project) { Name = "S. Fischer" });
+				var fontane = new Reference(project, ReferenceType.JournalArticle) { Title = "Effi Briest", Date = "1895", BibTeXKey = "fontane1895" };
+				fontane.Authors.Add(new Person(project, "Fontane"));
+				project.References.Add(mann);
+				project.References.Add(fontane);
+
+				ShellTest.OnUiThread(() =>
 				{
 					var shell = Program.CreateShell(project);
-					try { test(folder, shell, new[] { mann, fontane }); }
+					try { test(temp.Root, shell, new[] { mann, fontane }); }
 					finally { shell.Close(); }
-				}
-				catch (Exception e) { failure = e; }
-			});
-			thread.SetApartmentState(ApartmentState.STA);
-			thread.Start();
-			try
-			{
-				Assert.True(thread.Join(120000));
-				if (failure != null) throw new Exception(failure.ToString(), failure);
-			}
-			finally
-			{
-				engineProperty.SetValue(null, savedEngine);
-				project.Dispose();
-				engine.Dispose();
-				SQLiteConnection.ClearAllPools();
-				System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
-				Directory.Delete(folder, true);
+				});
 			}
 		}
 
@@ -92,7 +54,6 @@ namespace Garvetro.Tests.Shell
 				using (var form = new TeXPublicationForm(shell, null, false))
 				{
 					form.Show();
-					SynchronizationContext.SetSynchronizationContext(new FormContext(form));
 					Application.DoEvents();
 					typeof(TeXPublicationForm).GetMethod("LoadTeXFile", Private).Invoke(form, new object[] { manuscript });
 
@@ -124,7 +85,6 @@ namespace Garvetro.Tests.Shell
 				using (var wizard = new ExportWizardDialog(shell.PrimaryMainForm))
 				{
 					wizard.Show();
-					SynchronizationContext.SetSynchronizationContext(new FormContext(wizard));
 					Application.DoEvents();
 					var next = (Button)typeof(ExportWizardDialog).GetField("nextButton", Private).GetValue(wizard);
 					next.PerformClick(); // all references

@@ -1,9 +1,7 @@
 using System;
-using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -18,21 +16,13 @@ namespace Garvetro.Tests.Engine
 	}
 
 	[Collection(nameof(SQLiteAlone))]
-	public class SaveProjectTaskTests : IDisposable
+	public class SaveProjectTaskTests : Garvetro.Tests.Persistence.LocalProjectFile
 	{
-		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
-
-		public void Dispose()
-		{
-			SQLiteConnection.ClearAllPools();
-			if (File.Exists(_path)) File.Delete(_path);
-		}
-
 		[Fact]
 		public async Task SaveTaskWritesTheChangesAndReportsADamagedProjectFileAsCritical()
 		{
-			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
-			var project = await Garvetro.Tests.Persistence.LocalProject.OpenAsync(_path);
+			await CreateAsync();
+			var project = await OpenAsync();
 			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
 
 			var save = new SaveProjectBackgroundTask(project);

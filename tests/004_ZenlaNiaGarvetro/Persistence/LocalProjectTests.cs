@@ -1,7 +1,5 @@
 using System;
-using System.Data;
 using System.Data.SQLite;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,21 +10,11 @@ using ZenlaNia.Garvetro.Persistence;
 namespace Garvetro.Tests.Persistence
 {
 	/// <summary>A local (SQLite) project: create, fill, save, close, reopen; the rules the save rests on.</summary>
-	public class LocalProjectTests : IDisposable
+	public class LocalProjectTests : LocalProjectFile
 	{
-		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
-
-		public void Dispose()
-		{
-			SQLiteConnection.ClearAllPools();
-			if (File.Exists(_path)) File.Delete(_path);
-		}
-
-		Task<Project> OpenAsync(string connectionString = null) => LocalProject.OpenAsync(_path, connectionString);
-
 		async Task<Project> CreateWithBookAsync()
 		{
-			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			await CreateAsync();
 			var project = await OpenAsync();
 			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924", PageRange = PageRange.Empty.Update("12-15") };
 			project.References.Add(reference);
@@ -35,16 +23,6 @@ namespace Garvetro.Tests.Persistence
 			reference.Locations.Add(new Location(reference, LocationType.ElectronicAddress, @"C:\Books\Zauberberg.pdf", null));
 			await project.PersistenceManager.SaveAsync(CancellationToken.None);
 			return project;
-		}
-
-		int Count(string sql)
-		{
-			using (var connection = SasSQLiteConnection.CreateAndOpen(_path))
-			using (var command = connection.CreateCommand())
-			{
-				command.CommandText = sql;
-				return Convert.ToInt32(command.ExecuteScalar());
-			}
 		}
 
 		[Fact]
@@ -83,13 +61,13 @@ namespace Garvetro.Tests.Persistence
 				Assert.Empty(project.References.Single().Keywords);
 				Assert.Equal(2, project.PersistenceManager.Changeset);
 			}
-			Assert.Equal(0, Count("SELECT COUNT(*) FROM ReferenceKeyword"));
+			Assert.Equal("0", Sql("SELECT COUNT(*) FROM ReferenceKeyword"));
 		}
 
 		[Fact]
 		public async Task EngineReopensAClosedProjectWithItsSettings()
 		{
-			using (var temp = await Garvetro.Tests.DataExchange.EngineProject.StartAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var path = project.DesktopProjectConfiguration.SQLiteProjectInfo.FilePath;
@@ -152,7 +130,7 @@ namespace Garvetro.Tests.Persistence
 				await Assert.ThrowsAsync<ChangesetMismatchException>(() => second.PersistenceManager.SaveAsync(CancellationToken.None));
 				Assert.True(second.IsDirty);
 			}
-			Assert.Equal(1, Count("SELECT COUNT(*) FROM Reference"));
+			Assert.Equal("1", Sql("SELECT COUNT(*) FROM Reference"));
 		}
 
 		[Fact]
@@ -177,7 +155,7 @@ namespace Garvetro.Tests.Persistence
 				await project.PersistenceManager.SaveAsync(CancellationToken.None);
 				Assert.False(project.IsDirty);
 			}
-			Assert.Equal(2, Count("SELECT COUNT(*) FROM Reference"));
+			Assert.Equal("2", Sql("SELECT COUNT(*) FROM Reference"));
 		}
 
 		[Fact]

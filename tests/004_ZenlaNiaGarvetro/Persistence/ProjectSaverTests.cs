@@ -1,5 +1,4 @@
 using System;
-using System.Data;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
@@ -12,32 +11,12 @@ using ZenlaNia.Garvetro.Persistence;
 namespace Garvetro.Tests.Persistence
 {
 	/// <summary>What a save of a local project through ProjectSaver writes (link rows, formatted texts, tasks, entity links, import groups); copying a local project.</summary>
-	public class ProjectSaverTests : IDisposable
+	public class ProjectSaverTests : LocalProjectFile
 	{
-		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
-
-		public void Dispose()
-		{
-			SQLiteConnection.ClearAllPools();
-			if (File.Exists(_path)) File.Delete(_path);
-		}
-
-		Task<Project> OpenAsync() => LocalProject.OpenAsync(_path);
-
-		string Links(string sql)
-		{
-			using (var connection = SasSQLiteConnection.CreateAndOpen(_path))
-			using (var command = connection.CreateCommand())
-			{
-				command.CommandText = sql;
-				return Convert.ToString(command.ExecuteScalar());
-			}
-		}
-
 		[Fact]
 		public async Task KnowledgeItemLinksAreStoredFromTheCategoryAndKeywordSideInOrderAndGoWhenRemoved()
 		{
-			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			await CreateAsync();
 			using (var project = await OpenAsync())
 			{
 				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
@@ -53,7 +32,7 @@ namespace Garvetro.Tests.Persistence
 				second.Categories.Add(ideas);
 				await project.PersistenceManager.SaveAsync(CancellationToken.None);
 			}
-			Assert.Equal("First:0 Second:1", Links("SELECT group_concat(CoreStatement || ':' || KnowledgeItemIndex, ' ') FROM (SELECT CoreStatement, KnowledgeItemIndex FROM KnowledgeItemCategory JOIN KnowledgeItem ON ID = KnowledgeItemID ORDER BY KnowledgeItemIndex)"));
+			Assert.Equal("First:0 Second:1", Sql("SELECT group_concat(CoreStatement || ':' || KnowledgeItemIndex, ' ') FROM (SELECT CoreStatement, KnowledgeItemIndex FROM KnowledgeItemCategory JOIN KnowledgeItem ON ID = KnowledgeItemID ORDER BY KnowledgeItemIndex)"));
 
 			using (var project = await OpenAsync())
 			{
@@ -72,8 +51,8 @@ namespace Garvetro.Tests.Persistence
 				Assert.Empty(project.AllKnowledgeItems.Single(item => item.CoreStatement == "First").Keywords);
 				Assert.Equal("Ideas", project.AllKnowledgeItems.Single(item => item.CoreStatement == "Second").Categories.Single().Name);
 			}
-			Assert.Equal("Second:0", Links("SELECT group_concat(CoreStatement || ':' || KnowledgeItemIndex, ' ') FROM KnowledgeItemCategory JOIN KnowledgeItem ON ID = KnowledgeItemID"));
-			Assert.Equal("0", Links("SELECT COUNT(*) FROM KnowledgeItemKeyword"));
+			Assert.Equal("Second:0", Sql("SELECT group_concat(CoreStatement || ':' || KnowledgeItemIndex, ' ') FROM KnowledgeItemCategory JOIN KnowledgeItem ON ID = KnowledgeItemID"));
+			Assert.Equal("0", Sql("SELECT COUNT(*) FROM KnowledgeItemKeyword"));
 		}
 
 		[Fact]
@@ -82,7 +61,7 @@ namespace Garvetro.Tests.Persistence
 			var copyPath = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
 			try
 			{
-				await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+				await CreateAsync();
 				Guid referenceId;
 				using (var project = await OpenAsync())
 				{
@@ -119,7 +98,7 @@ namespace Garvetro.Tests.Persistence
 		[Fact]
 		public async Task AbstractTaskEntityLinkAndImportGroupOfReferenceAreSavedAndReopened()
 		{
-			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			await CreateAsync();
 			using (var project = await OpenAsync())
 			{
 				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };

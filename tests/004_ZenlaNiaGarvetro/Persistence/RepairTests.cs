@@ -1,7 +1,4 @@
 using System;
-using System.Data;
-using System.Data.SQLite;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -12,32 +9,14 @@ using ZenlaNia.Garvetro.Persistence;
 namespace Garvetro.Tests.Persistence
 {
 	/// <summary>DatabaseTool's data repair on a local project file that the program created and saved.</summary>
-	public class RepairTests : IDisposable
+	public class RepairTests : LocalProjectFile
 	{
-		readonly string _path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
-
-		public void Dispose()
-		{
-			SQLiteConnection.ClearAllPools();
-			if (File.Exists(_path)) File.Delete(_path);
-		}
-
-		void Execute(string sql)
-		{
-			using (var connection = SasSQLiteConnection.CreateAndOpen(_path))
-			using (var command = connection.CreateCommand())
-			{
-				command.CommandText = sql;
-				command.ExecuteNonQuery();
-			}
-		}
-
 		[Fact]
 		public async Task RepairMergesDuplicateKeywordAndDropsOrphanedAuthorLinkThenFindsNothing()
 		{
-			await SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = _path, ProjectName = "Test" }, CancellationToken.None);
+			await CreateAsync();
 			Guid referenceId;
-			using (var project = await LocalProject.OpenAsync(_path))
+			using (var project = await OpenAsync())
 			{
 				var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 				project.References.Add(reference);
@@ -50,15 +29,15 @@ namespace Garvetro.Tests.Persistence
 			// Planted: a second keyword of the same name, used by the reference too, and an author
 			// link to a person that does not exist.
 			var duplicateId = Guid.NewGuid();
-			Execute($"INSERT INTO Keyword (ID, Name, Notes) VALUES ('{duplicateId}', 'novel', 'second copy')");
-			Execute($"INSERT INTO ReferenceKeyword (ReferenceID, KeywordID, [Index]) VALUES ('{referenceId}', '{duplicateId}', 1)");
-			Execute($"INSERT INTO ReferenceAuthor (ReferenceID, PersonID, [Index]) VALUES ('{referenceId}', '{Guid.NewGuid()}', 1)");
+			Sql($"INSERT INTO Keyword (ID, Name, Notes) VALUES ('{duplicateId}', 'novel', 'second copy')");
+			Sql($"INSERT INTO ReferenceKeyword (ReferenceID, KeywordID, [Index]) VALUES ('{referenceId}', '{duplicateId}', 1)");
+			Sql($"INSERT INTO ReferenceAuthor (ReferenceID, PersonID, [Index]) VALUES ('{referenceId}', '{Guid.NewGuid()}', 1)");
 
 			var result = await DatabaseTool.RepairDataInconsistencyAsync(_path, CancellationToken.None);
 			Assert.True(result.InconsistenciesFound);
 			Assert.Contains("RepairIntegrity_ReferenceAuthor_PersonOrphaned", result.Log);
 
-			using (var project = await LocalProject.OpenAsync(_path))
+			using (var project = await OpenAsync())
 			{
 				var keyword = project.Keywords.Single();
 				Assert.Equal("Novel", keyword.Name);

@@ -13,50 +13,13 @@ using ZenlaNia.Garvetro.Shared.Kernel.Models;
 
 namespace Garvetro.Tests.Tasks
 {
-	/// <summary>A desktop engine started from a temp folder with a new local project in it, as the program opens one.</summary>
-	sealed class TempProject : IDisposable
-	{
-		readonly string _config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-		public string Root { get; } = Path.Combine(Path.GetTempPath(), "tasks-" + Guid.NewGuid().ToString("N"));
-		public GarvetroEngine Engine { get; private set; }
-		public Project Project { get; private set; }
-
-		public static async Task<TempProject> CreateAsync()
-		{
-			var temp = new TempProject();
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(temp.Root, "config"));
-			var configuration = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, Path.Combine(temp.Root, "data"), null);
-			temp.Engine = await GarvetroEngine.CreateDesktopEngineAsync(configuration, CancellationToken.None);
-			var file = temp.Engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Test");
-			temp.Project = await temp.Engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Test" });
-			return temp;
-		}
-
-		public string WriteFile(string name, string text)
-		{
-			var path = Path.Combine(Root, "outside", name);
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, text);
-			return path;
-		}
-
-		public void Dispose()
-		{
-			Engine?.Dispose();
-			System.Data.SQLite.SQLiteConnection.ClearAllPools();
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
-			try { Directory.Delete(Root, true); } catch (IOException) { }
-		}
-	}
-
 	[Collection(nameof(Engine.SQLiteAlone))]
 	public class AttachmentTaskTests
 	{
 		[Fact]
 		public async Task LinkedFileIsCopiedIntoTheAttachmentsFolderAndMovedWithIt()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var source = temp.WriteFile("paper.pdf", "%PDF paper");
@@ -88,7 +51,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task DeletedAttachmentGoesToTheProjectsRecycleBinUnderAUniqueName()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var recycleBin = temp.Project.Addresses.GetFolderPath(GarvetroFolder.RecycleBin);
 				foreach (var text in new[] { "first", "second" })
@@ -144,7 +107,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task RemoteAttachmentIsDownloadedUnderItsContentDispositionNameAndAMissingOneFaultsTheTask()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var listener = ServeBlob("/account/files/blob-1", Encoding.ASCII.GetBytes("%PDF remote"), "attachment; filename=\"remote paper.pdf\"", out var baseUri);
 				try
@@ -185,7 +148,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task RemoteAddressIsCachedInTheProjectCacheUnderTheEntityId()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var listener = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline", out var baseUri);
 				try
@@ -216,7 +179,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task CloseTaskClosesTheProjectOnceItsOtherTasksHaveEnded()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
@@ -238,7 +201,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task ArchiveZipsACopyOfTheProjectWithItsLinkedFiles()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
