@@ -112,7 +112,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					category.ModifiedBy = syncCategory.ModifiedBy;
 					category.ModifiedOn = syncCategory.ModifiedOn;
 					category._valueData.ReservedData = syncCategory.ReservedData;
-					category._valueData._staticIds = syncCategory.StaticIds;
+					category._valueData.StaticIds = syncCategory.StaticIds;
 				}
 				UpdateCategories(category.Categories);
 			}

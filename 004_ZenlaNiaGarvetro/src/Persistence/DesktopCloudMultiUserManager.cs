@@ -90,13 +90,14 @@ namespace ZenlaNia.Garvetro.Persistence
 		/// <param name="willUpdateMultiUserChanges">Used to figure out if the changes already exist in an entry, or if we should take them from the insert token.</param>
 		/// <param name="specialCasesHandler">Can be used to special case certain tokens inside entities before deserialization.</param>
 		/// <returns>The created entities.</returns>
-		private List<T> CleanupAndConvertInsertionTokens<T>(IEnumerable<(Guid ID, JToken Token)> inserts, Func<Guid, T> findId, Func<string, GarvetroPropertyDescriptor<T>> propertyDescriptorExtractor, Func<T, List<PropertyValuePair<T>>, IEnumerable<(PropertyValuePair<T> Property, Boolean IsChange)>> willUpdateMultiUserChanges, Action<JToken> specialCasesHandler = null) where T : GarvetroEntity
+		private List<T> CleanupAndConvertInsertionTokens<T>(IEnumerable<(Guid ID, JToken Token)> inserts, Func<Guid, T> findId, Func<string, GarvetroPropertyDescriptor<T>> propertyDescriptorExtractor = null, Func<T, List<PropertyValuePair<T>>, IEnumerable<(PropertyValuePair<T> Property, Boolean IsChange)>> willUpdateMultiUserChanges = null, Action<JToken> specialCasesHandler = null) where T : GarvetroEntity
 		{
 			IEnumerable<(Guid ID, JToken Token)> ourInserts;
 
 			lock (this.Project.PersistenceManager.LiveMapLockingObj)
 			{
-				this.CleanupInsertTokens(inserts, propertyDescriptorExtractor, willUpdateMultiUserChanges);
+				if (willUpdateMultiUserChanges != null)
+					this.CleanupInsertTokens(inserts, propertyDescriptorExtractor, willUpdateMultiUserChanges);
 
 				var dirtyEntities = this.Project.PersistenceManager.ChangeMap.Select(p => new { Entity = p.Key as T, Change = p.Value }).Where(r => r.Entity != null).Select(r => r.Entity.Id)
 					.Concat(this.Project.PersistenceManager.LiveMap.Select(p => new { Entity = p.Key as T, Change = p.Value }).Where(r => r.Entity != null).Select(r => r.Entity.Id));

@@ -150,11 +150,36 @@ namespace ZenlaNia.Garvetro.Metadata
 		public override void SetValue(TEntity entity, object value)
 		{
 			if (_setter == null) throw new NotSupportedException($"{typeof(TEntity).Name}.{PropertyName} is read-only.");
-			_setter(entity, value);
+			_setter(entity, ConvertValue(entity, value));
 		}
 
 		/// <summary>True if setting <paramref name="value"/> would change the entity.</summary>
-		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), value);
+		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), ConvertValue(entity, value));
+
+		/// <summary>
+		/// A value given as text (as another user's change comes in a multi-user diff) in the type of the entity's property:
+		/// an enum, number, date, Guid, or the project's entity of the id; empty text is null (a value type's default).
+		/// Other values, and text for properties that take text themselves (page ranges, addresses), stay as they are.
+		/// </summary>
+		object ConvertValue(TEntity entity, object value)
+		{
+			if (!(value is string text)) return value;
+			var type = typeof(TEntity).GetProperty(PropertyName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.PropertyType;
+			if (type == null || type == typeof(string) || type == typeof(object)) return value;
+			var underlying = Nullable.GetUnderlyingType(type) ?? type;
+			if (text.Length == 0) return type.IsValueType && underlying == type ? Activator.CreateInstance(type) : null;
+			if (underlying.IsEnum) return Enum.Parse(underlying, text, true);
+			if (typeof(IGarvetroEntity).IsAssignableFrom(underlying) || typeof(GarvetroEntity).IsAssignableFrom(underlying))
+			{
+				var project = (entity as GarvetroEntity)?.Project;
+				var id = text.Split(':').Select(part => Guid.TryParse(part, out var parsed) ? parsed : Guid.Empty).FirstOrDefault(parsed => parsed != Guid.Empty);
+				return project == null || id == Guid.Empty ? null : (object)project.FindId(id) ?? project.AllCategories.FindId(id);
+			}
+			if (underlying == typeof(Guid)) return Guid.Parse(text);
+			if (underlying == typeof(DateTime)) return DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
+			if (typeof(IConvertible).IsAssignableFrom(underlying)) return Convert.ChangeType(text, underlying, System.Globalization.CultureInfo.InvariantCulture);
+			return value;
+		}
 
 		/// <summary>Orders two entities by this property (text ignoring case in the current culture; empty values last).</summary>
 		public int Compare(TEntity x, TEntity y)

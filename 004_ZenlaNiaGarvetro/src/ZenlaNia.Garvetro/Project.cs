@@ -269,18 +269,18 @@ namespace ZenlaNia.Garvetro
 					foreach (var reference in References.ToList())
 						foreach (var role in (PersonRole[])Enum.GetValues(typeof(PersonRole)))
 							reference.GetPersonsInternal(role).Remove(person);
-					foreach (var seriesTitle in SeriesTitles) seriesTitle._editors.Remove(person);
+					foreach (var seriesTitle in SeriesTitles.ToList()) seriesTitle._editors.Remove(person);
 					break;
 				case Keyword keyword:
-					foreach (var reference in References) reference._keywords.Remove(keyword);
-					foreach (var item in AllKnowledgeItems) item._keywords.Remove(keyword);
+					foreach (var reference in References.ToList()) reference._keywords.Remove(keyword);
+					foreach (var item in AllKnowledgeItems.ToList()) item._keywords.Remove(keyword);
 					break;
 				case Group group:
-					foreach (var reference in References) reference._groups.Remove(group);
-					foreach (var item in AllKnowledgeItems) item._groups.Remove(group);
+					foreach (var reference in References.ToList()) reference._groups.Remove(group);
+					foreach (var item in AllKnowledgeItems.ToList()) item._groups.Remove(group);
 					break;
 				case Publisher publisher:
-					foreach (var reference in References) reference._publishers.Remove(publisher);
+					foreach (var reference in References.ToList()) reference._publishers.Remove(publisher);
 					break;
 				case Periodical periodical:
 					foreach (var reference in References.Where(reference => ReferenceEquals(reference.Periodical, periodical)).ToList()) reference.Periodical = null;

@@ -12,15 +12,19 @@ namespace Garvetro.Tests.DataExchange
 	/// <summary>
 	/// An HTTP server on this machine that answers each request with the handler's status, Content-Disposition
 	/// and body: on a free loopback port, or as the back office at the address of the BackOfficeUrl setting
-	/// (the tests' App.config).
+	/// (the tests' App.config), or at a given address of this machine (the web API's).
 	/// </summary>
 	sealed class LocalServer : IDisposable
 	{
 		readonly HttpListener _listener = new HttpListener();
 
-		public LocalServer(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler, bool isBackOffice = false)
+		public LocalServer(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler, bool isBackOffice = false, string address = null)
 		{
-			if (isBackOffice)
+			if (address != null)
+			{
+				Address = address.TrimEnd('/');
+			}
+			else if (isBackOffice)
 			{
 				Address = ConfigurationManager.AppSettings["BackOfficeUrl"] ?? ReadAgainAsAProgram("BackOfficeUrl");
 			}
