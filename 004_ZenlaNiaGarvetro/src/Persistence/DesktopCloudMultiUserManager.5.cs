@@ -50,7 +50,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
 
             var remoteKnowledgeItemIds = propertiesValuesMap
                 .Where(m => m.Property == Category.NPropertyKnowledgeItems)
-                .Select(m => (List<Guid>) m.Value)
+                .Select(m => GuidUtility.ToGuids(m.Value))
                 .First();
 
             //1.2 Eliminate addedLocal from knowledge item changes

@@ -58,7 +58,7 @@ namespace ZenlaNia.Garvetro.Persistence
 
 				// This list is edited in place below and written back as the keyword's sync value.
 				// First() throws if the map has no KnowledgeItems pair.
-				tuple.remoteKnowledgeItemIds = propertyValuesMap.Where(pair => pair.Property == KeywordPropertyDescriptor.KnowledgeItems).Select(pair => (List<Guid>)pair.Value).First();
+				tuple.remoteKnowledgeItemIds = propertyValuesMap.Where(pair => pair.Property == KeywordPropertyDescriptor.KnowledgeItems).Select(pair => GuidUtility.ToGuids(pair.Value)).First();
 
 				// For deleted KnowledgeItems or changes of the local `Keyword.KnowledgeItems`
 				{
