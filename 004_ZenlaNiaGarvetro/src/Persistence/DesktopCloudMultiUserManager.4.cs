@@ -164,7 +164,6 @@ namespace ZenlaNia.Garvetro.Persistence
 			for (var i = 0; i < root.Categories.Count; i++)
 				RenameExistingCategoriesWithTheSameName(root.Categories[i]);
 
-			_categorySynchronization = new CategorySynchronization(this, root);
 			ProcessSyncCategoriesStep3();
 			ProcessSyncCategoriesStep4();
 			ProcessSyncCategoriesStep5();

@@ -47,18 +47,64 @@ namespace ZenlaNia.Garvetro.Persistence
 		}
 
 		/// <summary>
-		/// Step 3: the local categories that the other user's hierarchy lacks join the sync tree under their local parent:
-		/// those added here and not saved yet (the other user cannot know them) and those the other user deleted.
+		/// Step 3: the local state joins the sync tree. The tree keeps only what hangs in it (the categories with reserved
+		/// data that step 2 took out leave the list too, as do the local categories with reserved data, which the sync
+		/// leaves as they are). A category the user deleted here leaves the tree (a subcategory the project still has moves
+		/// under its local parent, a place to save; one the other user added stays below it and goes to the top level when
+		/// added). The local categories that the other user's hierarchy lacks join it under their local parent: those added
+		/// here and not saved yet (the other user cannot know them) and those the other user deleted (only the top of such
+		/// a subtree, which goes with all below it but the categories added here).
 		/// </summary>
 		private void ProcessSyncCategoriesStep3()
 		{
-			foreach (var category in Project.AllCategoriesInHierarchy.ToList())
+			bool IsLeftOut(SyncCategory syncCategory)
 			{
-				if (_allSyncCategories.Any(syncCategory => ReferenceEquals(syncCategory.ExistingCategory, category))) continue;
+				for (var item = syncCategory; item.Parent != null; item = item.Parent)
+					if (!item.Parent.Categories.Contains(item)) return true;
+				return false;
+			}
+			SyncCategory Find(Category category) => _allSyncCategories.FirstOrDefault(syncCategory => ReferenceEquals(syncCategory.ExistingCategory, category));
+
+			_allSyncCategories.RemoveAll(IsLeftOut);
+
+			foreach (var deleted in _allSyncCategories.Where(IsDeletedHere).ToList())
+			{
+				_allSyncCategories.Remove(deleted);
+				deleted.Parent?.Categories.Remove(deleted);
+				foreach (var child in deleted.Categories.Where(child => child.ExistingCategory?.Parent != null).ToList())
+				{
+					deleted.Categories.Remove(child);
+					var localParent = (child.ExistingCategory.ParentCategory == null ? null : Find(child.ExistingCategory.ParentCategory)) ?? _syncCategoryRoot;
+					localParent.Categories.Insert(Math.Min(child.ExistingCategory.Index, localParent.Categories.Count), child);
+					child.Parent = localParent;
+					child.IsRepositioned = true;
+				}
+			}
+
+			var leftAsTheyAre = new HashSet<Category>();
+			foreach (var category in Project.AllCategoriesInHierarchy.Where(category => Find(category) == null).OrderBy(category => category.Level).ThenBy(category => category.Index).ToList())
+			{
+				if (!string.IsNullOrWhiteSpace(category._valueData.ReservedData) || (category.ParentCategory != null && leftAsTheyAre.Contains(category.ParentCategory)))
+				{
+					leftAsTheyAre.Add(category);
+					continue;
+				}
 
 				var isAddedLocally = Project.PersistenceManager.ChangeMap.GetEntityState(category).HasFlag(EntityState.Added)
 					|| Project.PersistenceManager.LiveMap.GetEntityState(category).HasFlag(EntityState.Added);
-				var parent = category.ParentCategory == null ? _syncCategoryRoot : _allSyncCategories.FirstOrDefault(syncCategory => ReferenceEquals(syncCategory.ExistingCategory, category.ParentCategory)) ?? _syncCategoryRoot;
+				var parent = _syncCategoryRoot;
+				for (var ancestor = category.ParentCategory; ancestor != null; ancestor = ancestor.ParentCategory)
+				{
+					var entry = Find(ancestor);
+					if (entry == null) continue;
+					parent = entry;
+					break;
+				}
+				var insideDeleted = false;
+				for (var entry = parent; entry != null && !entry.IsRoot; entry = entry.Parent)
+					insideDeleted |= entry.IsDeletedRemotely;
+				if (insideDeleted && !isAddedLocally) continue;
+
 				var local = new SyncCategory
 				{
 					Id = category.Id,
@@ -69,27 +115,32 @@ namespace ZenlaNia.Garvetro.Persistence
 					IsDeletedRemotely = !isAddedLocally,
 					Parent = parent
 				};
-				parent.Categories.Insert(Math.Min(Math.Max(category.Index, 0), parent.Categories.Count), local);
+				var underItsParent = parent.IsRoot ? category.ParentCategory == null : ReferenceEquals(parent.ExistingCategory, category.ParentCategory);
+				parent.Categories.Insert(underItsParent ? Math.Min(Math.Max(category.Index, 0), parent.Categories.Count) : parent.Categories.Count, local);
 				_allSyncCategories.Add(local);
 			}
 		}
 
-		/// <summary>Step 4: the categories the other user deleted go (what was added here under them moves to the top level).</summary>
-		private void ProcessSyncCategoriesStep4() => _categorySynchronization.SynchronizeCategoriesDelete();
+		/// <summary>A category of the other user's hierarchy that the user deleted here.</summary>
+		private bool IsDeletedHere(SyncCategory syncCategory)
+			=> syncCategory != null && !syncCategory.IsRoot && syncCategory.ExistingCategory == null && Project.PersistenceManager.GetEntityState(syncCategory.Id) == EntityState.Deleted;
 
-		/// <summary>Step 5: the categories the other user added are made here; one whose parent was deleted here goes to the top level, a place of its own to save.</summary>
-		private void ProcessSyncCategoriesStep5()
+		/// <summary>Step 4: the categories the other user added are made here; one whose parent was deleted here goes to the top level, a place of its own to save.</summary>
+		private void ProcessSyncCategoriesStep4()
 		{
 			_categorySynchronization.SynchronizeCategoriesAdd();
 			foreach (var syncCategory in _allSyncCategories.Where(syncCategory => syncCategory.IsParentDeletedLocally)) syncCategory.IsRepositioned = true;
 		}
 
-		/// <summary>Step 6: the categories take the parents and places the other user gave them.</summary>
-		private void ProcessSyncCategoriesStep6()
+		/// <summary>Step 5: the categories take the parents and places the other user gave them (before the deletions, so that what was added here under a deleted category is still found there).</summary>
+		private void ProcessSyncCategoriesStep5()
 		{
 			_categorySynchronization.SynchronizeCategoryParents();
 			_categorySynchronization.SynchronizeCategoryIndices();
 		}
+
+		/// <summary>Step 6: the categories the other user deleted go (what was added here under them moves to the top level).</summary>
+		private void ProcessSyncCategoriesStep6() => _categorySynchronization.SynchronizeCategoriesDelete();
 
 		/// <summary>Step 7: the other user's names, then unique names where two siblings now share one.</summary>
 		private void ProcessSyncCategoriesStep7()
@@ -112,7 +163,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					category.ModifiedBy = syncCategory.ModifiedBy;
 					category.ModifiedOn = syncCategory.ModifiedOn;
 					category._valueData.ReservedData = syncCategory.ReservedData;
-					category._valueData._staticIds = syncCategory.StaticIds;
+					category._valueData.StaticIds = syncCategory.StaticIds;
 				}
 				UpdateCategories(category.Categories);
 			}
@@ -124,6 +175,30 @@ namespace ZenlaNia.Garvetro.Persistence
 			_categorySynchronization = null;
 			_syncCategoryRoot = null;
 			_allSyncCategories = null;
+		}
+
+		/// <summary>The key <paramref name="keyword"/> will have when the incoming values are taken over (its name).</summary>
+		private string GetKeyPreview(Keyword keyword, IEnumerable<PropertyValuePair<Keyword>> propertyValues)
+		{
+			var name = propertyValues.LastOrDefault(pair => pair.Property == Metadata.KeywordPropertyDescriptor.Name);
+			return name == null ? keyword.Key : Metadata.KeywordPropertyDescriptor.Name.Clean(Convert.ToString(name.Value));
+		}
+
+		private sealed partial class CategorySynchronization
+		{
+			private readonly DesktopCloudMultiUserManager qup;
+			private readonly SyncCategory root;
+			private readonly List<SyncCategory> allSyncCategories;
+
+			/// <param name="manager">The manager whose project takes the hierarchy over.</param>
+			/// <param name="root">The sync tree's root, which stands for the project.</param>
+			/// <param name="allSyncCategories">The tree's categories (the root left out); the steps before the synchronization's own add to it and take from it.</param>
+			internal CategorySynchronization(DesktopCloudMultiUserManager manager, SyncCategory root, List<SyncCategory> allSyncCategories)
+			{
+				qup = manager;
+				this.root = root;
+				this.allSyncCategories = allSyncCategories;
+			}
 		}
 	}
 }
