@@ -62,14 +62,14 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		public void TrackAdded(GarvetroEntity entity)
 		{
-			if (IsMultiUserSync) return;
+			if (IsApplyingMultiUserChanges) return;
 			SetState(entity, EntityState.Added);
 		}
 
-		/// <summary>A deleted entity that was added since the last save is simply forgotten. (Neither is tracked while another user's changes are applied: <see cref="IsMultiUserSync"/>.)</summary>
+		/// <summary>A deleted entity that was added since the last save is simply forgotten. (Neither is tracked where another user's changes are applied: <see cref="IsMultiUserSync"/>.)</summary>
 		public void TrackDeleted(GarvetroEntity entity)
 		{
-			if (IsMultiUserSync) return;
+			if (IsApplyingMultiUserChanges) return;
 			lock (_entityStatesLock)
 			{
 				if (ChangeMap.TryGetValue(entity, out var change) && change.EntityState == EntityState.Added) ChangeMap.Remove(entity);
@@ -80,7 +80,7 @@ namespace ZenlaNia.Garvetro.Persistence
 		/// <summary>An added entity stays added; a deleted one stays deleted.</summary>
 		public void TrackModified(GarvetroEntity entity, IPropertyDescriptor property)
 		{
-			if (IsMultiUserSync) return;
+			if (IsApplyingMultiUserChanges) return;
 			lock (_entityStatesLock)
 			{
 				if (!ChangeMap.TryGetValue(entity, out var change)) ChangeMap[entity] = change = new EntityChange(EntityState.Modified);

@@ -147,10 +147,17 @@ namespace ZenlaNia.Garvetro
 		public Task SaveAsync() => SaveAsync(CancellationToken.None);
 
 		/// <summary>
-		/// As <see cref="SaveAsync(CancellationToken)"/>. The options ask for the cloud save's multi-user update
-		/// (<see cref="DesktopDatabaseSaveOptions.ForceMultiUserUpdate"/>), which a database save does not have.
+		/// As <see cref="SaveAsync(CancellationToken)"/>. For a cloud project the options can ask for the multi-user update
+		/// (<see cref="DesktopDatabaseSaveOptions.ForceMultiUserUpdate"/>): first the changes that others saved since the
+		/// project's changeset are fetched and taken over (<see cref="DesktopCloudMultiUserManager"/>, which reports and
+		/// swallows a failure to reach the cloud), then the save goes on.
 		/// </summary>
-		public Task SaveAsync(SaveOptions options, CancellationToken cancellationToken) => SaveAsync(cancellationToken);
+		public async Task SaveAsync(SaveOptions options, CancellationToken cancellationToken)
+		{
+			if (ProjectType == ProjectType.DesktopCloud && options is DesktopDatabaseSaveOptions databaseSaveOptions && databaseSaveOptions.ForceMultiUserUpdate)
+				await new DesktopCloudMultiUserManager(this).ExecuteAsync(cancellationToken);
+			await SaveAsync(cancellationToken);
+		}
 
 		/// <summary>Writes the unsaved changes into the project's database (nothing to do for a volatile project).</summary>
 		public async Task SaveAsync(CancellationToken cancellationToken)
