@@ -147,10 +147,17 @@ namespace ZenlaNia.Garvetro
 		public Task SaveAsync() => SaveAsync(CancellationToken.None);
 
 		/// <summary>
-		/// As <see cref="SaveAsync(CancellationToken)"/>. The options ask for the cloud save's multi-user update
-		/// (<see cref="DesktopDatabaseSaveOptions.ForceMultiUserUpdate"/>), which a database save does not have.
+		/// As <see cref="SaveAsync(CancellationToken)"/>. For a cloud project the options can ask for the multi-user update
+		/// (<see cref="DesktopDatabaseSaveOptions.ForceMultiUserUpdate"/>): first the changes that others saved since the
+		/// project's changeset are fetched and taken over (<see cref="DesktopCloudMultiUserManager"/>, which reports and
+		/// swallows a failure to reach the cloud), then the save goes on.
 		/// </summary>
-		public Task SaveAsync(SaveOptions options, CancellationToken cancellationToken) => SaveAsync(cancellationToken);
+		public async Task SaveAsync(SaveOptions options, CancellationToken cancellationToken)
+		{
+			if (ProjectType == ProjectType.DesktopCloud && options is DesktopDatabaseSaveOptions databaseSaveOptions && databaseSaveOptions.ForceMultiUserUpdate)
+				await new DesktopCloudMultiUserManager(this).ExecuteAsync(cancellationToken);
+			await SaveAsync(cancellationToken);
+		}
 
 		/// <summary>Writes the unsaved changes into the project's database (nothing to do for a volatile project).</summary>
 		public async Task SaveAsync(CancellationToken cancellationToken)
@@ -269,18 +276,18 @@ namespace ZenlaNia.Garvetro
 					foreach (var reference in References.ToList())
 						foreach (var role in (PersonRole[])Enum.GetValues(typeof(PersonRole)))
 							reference.GetPersonsInternal(role).Remove(person);
-					foreach (var seriesTitle in SeriesTitles) seriesTitle._editors.Remove(person);
+					foreach (var seriesTitle in SeriesTitles.ToList()) seriesTitle._editors.Remove(person);
 					break;
 				case Keyword keyword:
-					foreach (var reference in References) reference._keywords.Remove(keyword);
-					foreach (var item in AllKnowledgeItems) item._keywords.Remove(keyword);
+					foreach (var reference in References.ToList()) reference._keywords.Remove(keyword);
+					foreach (var item in AllKnowledgeItems.ToList()) item._keywords.Remove(keyword);
 					break;
 				case Group group:
-					foreach (var reference in References) reference._groups.Remove(group);
-					foreach (var item in AllKnowledgeItems) item._groups.Remove(group);
+					foreach (var reference in References.ToList()) reference._groups.Remove(group);
+					foreach (var item in AllKnowledgeItems.ToList()) item._groups.Remove(group);
 					break;
 				case Publisher publisher:
-					foreach (var reference in References) reference._publishers.Remove(publisher);
+					foreach (var reference in References.ToList()) reference._publishers.Remove(publisher);
 					break;
 				case Periodical periodical:
 					foreach (var reference in References.Where(reference => ReferenceEquals(reference.Periodical, periodical)).ToList()) reference.Periodical = null;
