@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Xml.Serialization;
 using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro.Composition
@@ -27,23 +28,36 @@ namespace ZenlaNia.Garvetro.Composition
 		public bool IsRowVisible(KnowledgeItemPropertyDescriptor property) => Rows[property]?.Visible == true;
 	}
 
+	/// <summary>A property of the composition's rows; it is stored by its id (the Shell keeps compositions in its XML settings).</summary>
 	public class KnowledgeItemCompositionRow
 	{
+		public KnowledgeItemCompositionRow() { }
+
 		public KnowledgeItemCompositionRow(KnowledgeItemPropertyDescriptor property, bool visible)
 		{
-			Property = property;
+			PropertyId = property.PropertyId;
 			Visible = visible;
 		}
 
-		public KnowledgeItemPropertyDescriptor Property { get; }
+		public KnowledgeItemPropertyId PropertyId { get; set; }
+
+		[XmlIgnore]
+		public KnowledgeItemPropertyDescriptor Property => KnowledgeItemPropertyDescriptor.GetPropertyDescriptor(PropertyId);
 
 		public bool Visible { get; set; }
 	}
 
-	/// <summary>The rows of a composition in their order, found by their property.</summary>
+	/// <summary>The rows of a composition in their order, found by their property; a row added for a property there is already replaces it.</summary>
 	public class KnowledgeItemCompositionRowCollection : List<KnowledgeItemCompositionRow>
 	{
 		public KnowledgeItemCompositionRow this[KnowledgeItemPropertyDescriptor property] => this.FirstOrDefault(row => row.Property == property);
+
+		public new void Add(KnowledgeItemCompositionRow row)
+		{
+			var index = FindIndex(item => item.PropertyId == row.PropertyId);
+			if (index < 0) base.Add(row);
+			else this[index] = row;
+		}
 	}
 
 	/// <summary>How a knowledge item's reference follows its text.</summary>
