@@ -117,6 +117,8 @@ namespace ZenlaNia.Garvetro.Shell
 				}
 				var editMenu = new PopupMenuTool("EditMenu" + workspace);
 				editMenu.SharedPropsInternal.Caption = "&Edit";
+				// The references' Edit menu opens the project's search.
+				if (workspace.Length == 0) editMenu.Tools.Add(new ButtonTool("Search"));
 				editMenu.SharedPropsInternal.Visible = workspace.Length == 0;
 				var viewMenu = new PopupMenuTool("ViewMenu" + workspace);
 				viewMenu.SharedPropsInternal.Caption = "&View";
@@ -134,7 +136,9 @@ namespace ZenlaNia.Garvetro.Shell
 			showTaskPlannerTool.SharedPropsInternal.Caption = "&Task planner";
 			var switchCenterPaneVisibilityTool = new ButtonTool("SwitchCenterPaneVisibility");
 			switchCenterPaneVisibilityTool.SharedPropsInternal.Caption = "Show or hide the reference list";
-			this.MainTBM.Tools.AddRange(new ToolBase[] { showReferenceEditorTool, showKnowledgeOrganizerTool, showTaskPlannerTool, switchCenterPaneVisibilityTool });
+			var searchTool = new ButtonTool("Search");
+			searchTool.SharedPropsInternal.Caption = "Search...";
+			this.MainTBM.Tools.AddRange(new ToolBase[] { showReferenceEditorTool, showKnowledgeOrganizerTool, showTaskPlannerTool, switchCenterPaneVisibilityTool, searchTool });
 			foreach (var itemMenuKey in new[] { "ReferencesMenu", "KnowledgeItemsMenu", "TasksMenu", "CitationMenu" })
 			{
 				var itemMenu = new PopupMenuTool(itemMenuKey);
@@ -147,6 +151,7 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				var workspaceToolbar = new UltraToolbar(workspace) { DockedRow = 1, Visible = workspace == "ReferenceEditor" };
 				workspaceToolbar.NonInheritedTools.AddRange(new ToolBase[] { new StateButtonTool("ShowReferenceEditor", "Workspace"), new StateButtonTool("ShowKnowledgeOrganizer", "Workspace"), new StateButtonTool("ShowTaskPlanner", "Workspace"), new ButtonTool("SwitchCenterPaneVisibility") });
+				if (workspace == "ReferenceEditor") workspaceToolbar.NonInheritedTools.Add(new ButtonTool("Search"));
 				this.MainTBM.Toolbars.Add(workspaceToolbar);
 			}
 			//

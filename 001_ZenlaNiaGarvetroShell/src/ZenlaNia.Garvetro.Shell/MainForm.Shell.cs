@@ -413,6 +413,11 @@ namespace ZenlaNia.Garvetro.Shell
 					ChangeSplitterLayout(centerPanel.Visible ? MainFormSplitterLayout.HideCenterPane : MainFormSplitterLayout.ShowAllPanes);
 					return;
 
+				case "Search":
+					// The project's search (S11); the form belongs to the project's window.
+					new SearchForm(ProjectShell).Show(this);
+					return;
+
 				case "FileExit":
 					Program.ShowStartFormAfterLastProjectShellQuit = false;
 					foreach (var shell in Program.ProjectShells.ToArray()) shell.Close();

@@ -34,9 +34,12 @@ namespace Garvetro.Tests.Shell
 			var shell = Program.CreateShell(project);
 			try
 			{
-				var form = new SearchForm(shell);
-				form.Show(shell.PrimaryMainForm);
+				// The references' toolbar of the project window opens the search.
+				var mainForm = shell.PrimaryMainForm;
 				Application.DoEvents();
+				Controls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+				Application.DoEvents();
+				var form = mainForm.OwnedForms.OfType<SearchForm>().Single();
 
 				var startButton = (Button)form.Controls.Find("quickSearchStartButton", true)[0];
 				Assert.False(startButton.Enabled);
@@ -60,5 +63,7 @@ namespace Garvetro.Tests.Shell
 				shell.Close();
 			}
 		}
+
+		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }
