@@ -35,6 +35,12 @@ namespace ZenlaNia.Garvetro.Shell
 			extendedSearchResultGroupsTree.AfterSelect += (sender, e) => ShowResultGroup(extendedSearchResultGroupsTree);
 			searchResultsGrid.SelectionChanged += (sender, e) => UpdateToolbars();
 			workspaceTabControl.SelectedTabChanged += (sender, e) => UpdateGui();
+			saveSavedSearchButton.Click += (sender, e) => SaveSearch();
+			executeSavedSeachButton.Click += (sender, e) => ShowSavedSearch(SearchFormWorkspace.Quick, quickSearchCriteriaEditor, true);
+			editSavedSearchesButton.Click += (sender, e) => ShowSavedSearch(SearchFormWorkspace.Extended, extendedSearchCriteriaEditor, false);
+			renameSavedSearchButton.Click += (sender, e) => RenameSavedSearch();
+			deleteSavedSearchButton.Click += (sender, e) => DeleteSavedSearch();
+			savedSearchesUltraGrid.SelectionChanged += (sender, e) => UpdateGui();
 
 			// The case boxes are shown inverted (checked: case is ignored).
 			foreach (var checkBox in new[] { quickSearchMatchCaseCheckBox, extendedSearchMatchCaseCheckBox })
@@ -70,6 +76,53 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			_displayItems.Load((resultGroupsTree.ActiveNode?.Tag as SearchResultGroup)?.References);
 			UpdateToolbars();
+		}
+
+		/// <summary>The saved search of the active row of the saved searches, or null.</summary>
+		SavedSearch SelectedSavedSearch => savedSearchesUltraGrid.ActiveRow?.ListObject as SavedSearch;
+
+		/// <summary>Keeps the text of the quick (or extended) search with the project's settings, named by the text.</summary>
+		void SaveSearch()
+		{
+			var criteria = ActiveWorkspace == SearchFormWorkspace.Extended ? extendedSearchCriteriaEditor.Text : quickSearchCriteriaEditor.Text;
+			if (string.IsNullOrEmpty(criteria) || Project == null) return;
+			Project.ProjectSettings.SavedSearches.Add(new SavedSearch { Name = criteria, Criteria = criteria });
+			RefreshSavedSearches();
+		}
+
+		/// <summary>Puts the selected saved search's text into a workspace and shows it; <paramref name="run"/> also runs the search.</summary>
+		void ShowSavedSearch(SearchFormWorkspace workspace, UltraTextEditor criteriaEditor, bool run)
+		{
+			var savedSearch = SelectedSavedSearch;
+			if (savedSearch == null) return;
+			criteriaEditor.Text = savedSearch.Criteria;
+			workspaceTabControl.SelectedTab = workspaceTabControl.Tabs[workspace.ToString()];
+			if (run) Search(savedSearch.Criteria, quickSearchResultGroupsTree);
+		}
+
+		/// <summary>Lets the user type a new name into the selected saved search's row.</summary>
+		void RenameSavedSearch()
+		{
+			var row = savedSearchesUltraGrid.CurrentRow;
+			if (SelectedSavedSearch == null || row == null) return;
+			savedSearchesUltraGrid.CurrentCell = row.Cells[nameof(SavedSearch.Name)];
+			savedSearchesUltraGrid.BeginEdit(true);
+		}
+
+		void DeleteSavedSearch()
+		{
+			var savedSearch = SelectedSavedSearch;
+			if (savedSearch == null) return;
+			Project.ProjectSettings.SavedSearches.Remove(savedSearch);
+			RefreshSavedSearches();
+		}
+
+		/// <summary>Shows the project's saved searches afresh (the list tells the grid of no change).</summary>
+		void RefreshSavedSearches()
+		{
+			savedSearchesUltraGrid.DataSource = null;
+			savedSearchesUltraGrid.DataSource = Project?.ProjectSettings.SavedSearches;
+			UpdateGui();
 		}
 
 		/// <summary>The row of the result grid that is active, or null.</summary>

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinTree;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -57,6 +58,20 @@ namespace Garvetro.Tests.Shell
 				// The grid shows the references of the selected group.
 				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
 				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
+
+				// The search is kept with the project; run from the saved searches, it searches again.
+				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+				Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
+				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Briest";
+				startButton.PerformClick();
+				var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+				tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+				Application.DoEvents();
+				var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+				savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+				((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
+				Assert.Equal("Zauberberg", form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text);
+				Assert.Equal(new[] { "Title", "Notes" }, tree.Nodes.Select(node => ((SearchResultGroup)node.Tag).Field.PropertyName));
 			}
 			finally
 			{
