@@ -1,7 +1,8 @@
 // Stand-in for the product's WPF PDF view over PDFTron's PDFNet (a renderer, not rebuilt). WPF does not load under
 // Mono, so this is a Windows Forms control: it opens the PDF with PDFsharp and shows its title and the current page of
 // its page count, asks for the password of a protected file, pages, zooms and keeps the view's settings and events.
-// It draws no page, so it has no text selection and no annotation adornments. Written from the preview pane's calls
+// It draws no page, so it has no text selection and no annotation adornments; the document counts as changed when the
+// open location's annotations change. Written from the preview pane's calls
 // (001 PreviewControl*.cs, ProjectShell.cs); only the members they use.
 using System;
 using System.Collections.Generic;
@@ -33,6 +34,8 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		bool _isSidebarVisible;
 		bool _isBitmapScalingActive;
 		Annotation _currentAnnotation;
+		Location _observedLocation;
+		bool _isDocumentChanged;
 
 		public PdfViewControl(Project project)
 		{
@@ -146,8 +149,8 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		/// <summary>The password field for a protected file is shown.</summary>
 		public bool IsPasswordControlActive => _passwordTextBox.Visible;
 
-		/// <summary>The view changed nothing in the document (it draws and edits no annotations).</summary>
-		public bool IsDocumentChanged => false;
+		/// <summary>The open location's annotations changed since the document was opened.</summary>
+		public bool IsDocumentChanged => _isDocumentChanged;
 
 		/// <summary>The view draws no annotation adornments.</summary>
 		public IEnumerable<AdornmentCanvas> AdornmentCanvases => Enumerable.Empty<AdornmentCanvas>();
@@ -166,6 +169,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		{
 			if (_path is null) return;
 			DocumentClosing?.Invoke(this, new DocumentClosingArgs(Location));
+			ObserveLocation(null);
 			_path = null;
 			Document = null;
 			_currentPage = 0;
@@ -258,6 +262,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 				return;
 			}
 			Document = document;
+			ObserveLocation(Location);
 			var validated = _passwordTextBox.Visible;
 			_passwordTextBox.Visible = false;
 			if (document.Password != null) _validatedPasswords[_path] = document.Password;
@@ -266,6 +271,19 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 			RefreshZoom();
 			DocumentChanged?.Invoke(this, EventArgs.Empty);
 			if (validated) PasswordValidatedSuccessfully?.Invoke(this, EventArgs.Empty);
+		}
+
+		void ObserveLocation(Location location)
+		{
+			if (_observedLocation != null) _observedLocation.PropertyChanged -= Location_PropertyChanged;
+			_observedLocation = location;
+			_isDocumentChanged = false;
+			if (_observedLocation != null) _observedLocation.PropertyChanged += Location_PropertyChanged;
+		}
+
+		void Location_PropertyChanged(Location sender, ZenlaNia.Collections.PropertyChangedEventArgs<Location> e)
+		{
+			if (e.Property == Metadata.LocationPropertyDescriptor.Annotations) _isDocumentChanged = true;
 		}
 
 		void PasswordTextBox_KeyDown(object sender, KeyEventArgs e)
@@ -300,6 +318,12 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 			base.OnSizeChanged(e);
 			RefreshZoom();
 			ViewerSizeChanged?.Invoke(this, EventArgs.Empty);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing) ObserveLocation(null);
+			base.Dispose(disposing);
 		}
 
 		// A click into the view asks its host to take the focus.
