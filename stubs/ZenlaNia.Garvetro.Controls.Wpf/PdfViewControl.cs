@@ -191,8 +191,8 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 		public void PreviousPage() => CurrentPage = _currentPage - 1;
 
-		/// <summary>The page label of the current page; this view reads no page labels.</summary>
-		public string GetLogicalPageNumberFromCurrentPage() => null;
+		/// <summary>The label the document gives the current page (such as "iv"), or null.</summary>
+		public string GetLogicalPageNumberFromCurrentPage() => Document?.GetPageLabel(_currentPage);
 
 		public ContentType GetSelectedContentType() => ContentType.None;
 

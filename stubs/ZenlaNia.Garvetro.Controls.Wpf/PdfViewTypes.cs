@@ -3,6 +3,8 @@
 // (001 PreviewControl*.cs); only the members it reads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using PdfSharp.Pdf.Advanced;
 using System.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -106,6 +108,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 				PageWidth = document.Pages[0].Width.Point;
 				PageHeight = document.Pages[0].Height.Point;
 			}
+			_pageLabels = ReadPageLabels(document);
 			var security = document.SecuritySettings;
 			IsAnyPermissionDenied = !(security.PermitPrint && security.PermitModifyDocument && security.PermitExtractContent
 				&& security.PermitAnnotations && security.PermitFormsFill && security.PermitAssembleDocument);
@@ -152,6 +155,83 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		internal double PageHeight { get; } = 842;
 
 		public bool IsAnyPermissionDenied { get; }
+
+		/// <summary>The label of the page <paramref name="pageNumber"/> (from 1) that the document gives it, such as "iv" or "A-3"; null if it gives none.</summary>
+		public string GetPageLabel(int pageNumber)
+		{
+			if (_pageLabels.Count == 0 || pageNumber < 1 || pageNumber > PageCount) return null;
+			var index = pageNumber - 1;
+			var range = _pageLabels.LastOrDefault(r => r.StartIndex <= index);
+			if (range.Style is null && range.Prefix is null) return null;
+			var number = range.Start + index - range.StartIndex;
+			return (range.Prefix ?? string.Empty) + FormatNumber(number, range.Style);
+		}
+
+		readonly List<(int StartIndex, string Style, string Prefix, int Start)> _pageLabels;
+
+		// The /PageLabels number tree of the catalog: page index ranges with a numbering style, a prefix and a first number.
+		static List<(int StartIndex, string Style, string Prefix, int Start)> ReadPageLabels(PdfDocument document)
+		{
+			var ranges = new List<(int, string, string, int)>();
+			var nums = new List<PdfItem>();
+			CollectNums(document.Internals.Catalog.Elements.GetDictionary("/PageLabels"), nums, 0);
+			for (var i = 0; i + 1 < nums.Count; i += 2)
+			{
+				if (!(nums[i] is PdfInteger startIndex)) continue;
+				var label = (nums[i + 1] as PdfReference)?.Value as PdfDictionary ?? nums[i + 1] as PdfDictionary;
+				if (label is null) continue;
+				var style = label.Elements.GetName("/S");
+				ranges.Add((startIndex.Value, string.IsNullOrEmpty(style) ? null : style.TrimStart('/'),
+					label.Elements.ContainsKey("/P") ? label.Elements.GetString("/P") : null,
+					label.Elements.ContainsKey("/St") ? label.Elements.GetInteger("/St") : 1));
+			}
+			return ranges.OrderBy(r => r.Item1).ToList();
+		}
+
+		static void CollectNums(PdfDictionary node, List<PdfItem> nums, int depth)
+		{
+			if (node is null || depth > 32) return;
+			var array = node.Elements.GetArray("/Nums");
+			if (array != null) nums.AddRange(array.Elements);
+			var kids = node.Elements.GetArray("/Kids");
+			if (kids != null)
+				foreach (var kid in kids.Elements)
+					CollectNums((kid as PdfReference)?.Value as PdfDictionary ?? kid as PdfDictionary, nums, depth + 1);
+		}
+
+		// D decimal, R and r Roman numerals, A and a letters (A to Z, then AA to ZZ ...); no style gives the prefix alone.
+		static string FormatNumber(int number, string style)
+		{
+			switch (style)
+			{
+				case "D":
+					return number.ToString(System.Globalization.CultureInfo.InvariantCulture);
+				case "R":
+					return ToRoman(number);
+				case "r":
+					return ToRoman(number).ToLowerInvariant();
+				case "A":
+					return number < 1 ? string.Empty : new string((char)('A' + (number - 1) % 26), (number - 1) / 26 + 1);
+				case "a":
+					return number < 1 ? string.Empty : new string((char)('a' + (number - 1) % 26), (number - 1) / 26 + 1);
+				default:
+					return string.Empty;
+			}
+		}
+
+		static string ToRoman(int number)
+		{
+			var values = new[] { 1000, 900, 500, 400, 100, 90, 50, 40, 10, 9, 5, 4, 1 };
+			var numerals = new[] { "M", "CM", "D", "CD", "C", "XC", "L", "XL", "X", "IX", "V", "IV", "I" };
+			var result = new System.Text.StringBuilder();
+			for (var i = 0; i < values.Length && number > 0; i++)
+				while (number >= values[i])
+				{
+					result.Append(numerals[i]);
+					number -= values[i];
+				}
+			return result.ToString();
+		}
 
 		/// <summary>The password that opened the file, or null when it asked for none.</summary>
 		internal string Password { get; private set; }
