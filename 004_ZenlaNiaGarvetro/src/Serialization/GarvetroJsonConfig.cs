@@ -52,12 +52,40 @@ namespace ZenlaNia.Garvetro.Serialization
 				var entity = entityTable.Create(_project, _cloneOption == GarvetroEntityCloneOption.RetainOriginalId ? id : Guid.NewGuid());
 				foreach (var property in json.Properties().Where(property => property.Name != "Id" && property.Name != "entityAspect" && !property.Name.StartsWith("$", StringComparison.Ordinal)))
 				{
+					if (TrySetDesktopCloudDataMember(entity, property)) continue;
 					var column = entityTable.GetWritableColumns(new[] { property.Name, property.Name + "ID", property.Name.EndsWith("Id", StringComparison.Ordinal) ? property.Name.Substring(0, property.Name.Length - 2) + "ID" : null }.Where(name => name != null)).FirstOrDefault();
 					if (column == null) continue;
 					var value = property.Value is JValue jValue ? jValue.Value : property.Value.ToString(Formatting.None);
 					entityTable.SetColumnValue(entity, column, value, _findEntity);
 				}
 				return entity;
+			}
+
+			/// <summary>
+			/// Sets the entity's member that the desktop cloud format names so (<see cref="DesktopCloudDataMemberAttribute"/>: its
+			/// Name, else the member's name without "DataContract"); false if the entity has none that can be set.
+			/// </summary>
+			static bool TrySetDesktopCloudDataMember(GarvetroEntity entity, JProperty property)
+			{
+				for (var type = entity.GetType(); type != null && type != typeof(object); type = type.BaseType)
+				{
+					foreach (var member in type.GetMembers(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+					{
+						var attribute = (DesktopCloudDataMemberAttribute)Attribute.GetCustomAttribute(member, typeof(DesktopCloudDataMemberAttribute));
+						if (attribute == null || (attribute.Name ?? (member.Name.StartsWith("DataContract", StringComparison.Ordinal) ? member.Name.Substring("DataContract".Length) : member.Name)) != property.Name) continue;
+
+						switch (member)
+						{
+							case System.Reflection.PropertyInfo propertyInfo when propertyInfo.CanWrite:
+								propertyInfo.SetValue(entity, property.Value.Type == JTokenType.Null ? null : property.Value.ToObject(propertyInfo.PropertyType));
+								return true;
+							case System.Reflection.FieldInfo fieldInfo:
+								fieldInfo.SetValue(entity, property.Value.Type == JTokenType.Null ? null : property.Value.ToObject(fieldInfo.FieldType));
+								return true;
+						}
+					}
+				}
+				return false;
 			}
 
 			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)

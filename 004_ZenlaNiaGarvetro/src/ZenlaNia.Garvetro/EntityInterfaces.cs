@@ -62,6 +62,7 @@ namespace ZenlaNia.Garvetro
 			{
 				var property = (KeywordPropertyDescriptor)propertyValue.Property;
 				if (property.CanSetValue) property.SetValue(this, propertyValue.Value);
+				else if (property == KeywordPropertyDescriptor.KnowledgeItems) Project.SetKnowledgeItemsOf(this, propertyValue.Value, item => item._keywords);
 			}
 		}
 
@@ -260,6 +261,7 @@ namespace ZenlaNia.Garvetro
 			{
 				var property = (CategoryPropertyDescriptor)propertyValue.Property;
 				if (property.CanSetValue) property.SetValue(this, propertyValue.Value);
+				else if (property == CategoryPropertyDescriptor.KnowledgeItems) Project.SetKnowledgeItemsOf(this, propertyValue.Value, item => item._categories);
 			}
 		}
 

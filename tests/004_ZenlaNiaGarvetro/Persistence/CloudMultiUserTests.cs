@@ -78,17 +78,20 @@ namespace Garvetro.Tests.Persistence
 			{
 				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Zauberberg" });
 				var old = reference.Keywords.Add(new Keyword(project, "Old"));
+				var quotation = new KnowledgeItem(reference) { CoreStatement = "Time" };
+				reference.Quotations.Add(quotation);
 				project.PersistenceManager.AcceptChanges();
 				Guid personId = Guid.NewGuid(), keywordId = Guid.NewGuid();
 
 				await new DesktopCloudMultiUserManager(project).ExecuteAsync(Diff(12,
-					new JArray(Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel" })),
+					new JArray(Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel", KnowledgeItems = quotation.Id.ToString() })),
 					new JArray(Entity("Reference", reference.Id, new { Title = "Der Zauberberg", HasLabel1 = true })),
 					new JArray(new JObject { ["EntityName"] = "Keyword", ["Id"] = old.Id.ToString() })), CancellationToken.None);
 
 				Assert.Equal(12, project.PersistenceManager.Changeset);
 				Assert.Equal("Mann", project.Persons.FindId(personId).LastName);
 				Assert.Equal("Novel", project.Keywords.FindId(keywordId).Name);
+				Assert.Equal(quotation, project.Keywords.FindId(keywordId).KnowledgeItems.Single());
 				Assert.Equal("Der Zauberberg", reference.Title);
 				Assert.True(reference.HasLabel1);
 				Assert.Null(project.Keywords.FindId(old.Id));
