@@ -120,5 +120,26 @@ namespace Garvetro.Tests.Persistence
 				Assert.False(change.OriginalValuesMap.ContainsKey("Edition"));
 			}
 		}
+
+		[Fact]
+		public async Task AnotherMembersKeywordOfTheSameNameTakesTheUnsavedLocalOnesPlace()
+		{
+			using (var project = new Project())
+			{
+				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Zauberberg" });
+				project.PersistenceManager.AcceptChanges();
+				var local = reference.Keywords.Add(new Keyword(project, "Novel"));
+				var keywordId = Guid.NewGuid();
+
+				await new DesktopCloudMultiUserManager(project).ExecuteAsync(Diff(4, new JArray(Entity("Keyword", keywordId, new { Name = "Novel" }))), CancellationToken.None);
+
+				var kept = project.Keywords.Single();
+				Assert.Equal(keywordId, kept.Id);
+				Assert.Same(kept, reference.Keywords.Single());
+				// The local keyword was never saved: it is forgotten; the reference's new keyword is saved.
+				Assert.Null(project.PersistenceManager.GetEntityChange(local));
+				Assert.True(project.PersistenceManager.GetEntityChange(reference).OriginalValuesMap.ContainsKey("Keywords"));
+			}
+		}
 	}
 }
