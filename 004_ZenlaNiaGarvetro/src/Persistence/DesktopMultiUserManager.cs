@@ -248,7 +248,7 @@ namespace ZenlaNia.Garvetro.Persistence
 		/// <summary>
 		/// Takes over other users' values (each list: the entity's Id pair and its changed values). An entity the user has
 		/// not changed takes them all. One the user changed keeps the values the user changed (they stay marked for the
-		/// next save) and takes the others; a local change that now equals the incoming value is no longer one. Entities
+		/// next save, the other user's values of them in the change's MultiUserChanges) and takes the others; a local change that now equals the incoming value is no longer one. Entities
 		/// that the user added or deleted, or that the project does not hold, are left as they are.
 		/// </summary>
 		void Update<T>(List<List<PropertyValuePair<T>>> propertyValuesMap, GarvetroPropertyDescriptor<T> idProperty, Func<Guid, T> findId,
@@ -270,6 +270,8 @@ namespace ZenlaNia.Garvetro.Persistence
 						break;
 
 					case EntityState.Modified:
+						// The other user's values that the user's own change keeps out stay with the change.
+						entityChange.MultiUserChanges.AddRange(values.Where(pair => entityChange.OriginalValuesMap.ContainsKey(pair.Property.PropertyName) && !equalToLocal.Contains(pair.Property)));
 						values.RemoveAll(pair => entityChange.OriginalValuesMap.ContainsKey(pair.Property.PropertyName));
 						foreach (var property in equalToLocal) entityChange.OriginalValuesMap.Remove(property.PropertyName);
 						break;

@@ -35,8 +35,8 @@ namespace ZenlaNia.Garvetro.Persistence
 		}
 
 		/// <summary>
-		/// The values that another user's change brought in for this entity and that are not taken over yet
-		/// (<see cref="PropertyValuePair{T}"/> of the entity's type).
+		/// The values that another user's change brought in for this entity and that were not taken over, because the
+		/// user's own unsaved change of the property wins (<see cref="PropertyValuePair{T}"/> of the entity's type).
 		/// </summary>
 		public List<object> MultiUserChanges { get; } = new List<object>();
 

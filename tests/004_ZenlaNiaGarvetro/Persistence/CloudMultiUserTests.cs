@@ -118,6 +118,7 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(EntityState.Modified, change.EntityState);
 				Assert.True(change.OriginalValuesMap.ContainsKey("Title"));
 				Assert.False(change.OriginalValuesMap.ContainsKey("Edition"));
+				Assert.Equal("Der Zauberberg", change.MultiUserChanges.Cast<PropertyValuePair<Reference>>().Single().Value);
 			}
 		}
 
