@@ -243,13 +243,17 @@ namespace ZenlaNia.Garvetro.Metadata
 			}
 		}
 
-		/// <summary>Tells for each value of another user whether taking it over would change the entity.</summary>
+		/// <summary>
+		/// Tells for each value of another user whether taking it over would change the entity. A value of a property that is
+		/// not set as a value (the Id that names the entity, lists) is no value equal to the entity's: it counts as one to
+		/// take over (the multi-user merge drops the others, and keeps an entity's Id pair with its changed values).
+		/// </summary>
 		internal static IEnumerable<(Garvetro.Persistence.PropertyValuePair<TEntity> Pair, bool Result)> WillUpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
 		{
 			return propertyValues.Select(propertyValue =>
 			{
 				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
-				return (propertyValue, property.CanSetValue && property.WillUpdate(entity, propertyValue.Value));
+				return (propertyValue, !property.CanSetValue || property.WillUpdate(entity, propertyValue.Value));
 			}).ToList();
 		}
 
