@@ -78,19 +78,24 @@ namespace Garvetro.Tests.Persistence
 			{
 				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Zauberberg" });
 				var old = reference.Keywords.Add(new Keyword(project, "Old"));
+				var epic = project.Keywords.Add(new Keyword(project, "Epic"));
+				var quotation = new KnowledgeItem(reference) { CoreStatement = "Time" };
+				reference.Quotations.Add(quotation);
 				project.PersistenceManager.AcceptChanges();
 				Guid personId = Guid.NewGuid(), keywordId = Guid.NewGuid();
 
 				await new DesktopCloudMultiUserManager(project).ExecuteAsync(Diff(12,
-					new JArray(Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel" })),
-					new JArray(Entity("Reference", reference.Id, new { Title = "Der Zauberberg", HasLabel1 = true })),
+					new JArray(Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel", KnowledgeItems = quotation.Id.ToString() })),
+					new JArray(Entity("Reference", reference.Id, new { Title = "Der Zauberberg", HasLabel1 = true }), Entity("Keyword", epic.Id, new { Name = "Epos" })),
 					new JArray(new JObject { ["EntityName"] = "Keyword", ["Id"] = old.Id.ToString() })), CancellationToken.None);
 
 				Assert.Equal(12, project.PersistenceManager.Changeset);
 				Assert.Equal("Mann", project.Persons.FindId(personId).LastName);
 				Assert.Equal("Novel", project.Keywords.FindId(keywordId).Name);
+				Assert.Equal(quotation, project.Keywords.FindId(keywordId).KnowledgeItems.Single());
 				Assert.Equal("Der Zauberberg", reference.Title);
 				Assert.True(reference.HasLabel1);
+				Assert.Equal("Epos", epic.Name);
 				Assert.Null(project.Keywords.FindId(old.Id));
 				Assert.Empty(reference.Keywords);
 				Assert.False(project.IsDirty);
@@ -115,6 +120,28 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(EntityState.Modified, change.EntityState);
 				Assert.True(change.OriginalValuesMap.ContainsKey("Title"));
 				Assert.False(change.OriginalValuesMap.ContainsKey("Edition"));
+				Assert.Equal("Der Zauberberg", change.MultiUserChanges.Cast<PropertyValuePair<Reference>>().Single().Value);
+			}
+		}
+
+		[Fact]
+		public async Task AnotherMembersKeywordOfTheSameNameTakesTheUnsavedLocalOnesPlace()
+		{
+			using (var project = new Project())
+			{
+				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Zauberberg" });
+				project.PersistenceManager.AcceptChanges();
+				var local = reference.Keywords.Add(new Keyword(project, "Novel"));
+				var keywordId = Guid.NewGuid();
+
+				await new DesktopCloudMultiUserManager(project).ExecuteAsync(Diff(4, new JArray(Entity("Keyword", keywordId, new { Name = "Novel" }))), CancellationToken.None);
+
+				var kept = project.Keywords.Single();
+				Assert.Equal(keywordId, kept.Id);
+				Assert.Same(kept, reference.Keywords.Single());
+				// The local keyword was never saved: it is forgotten; the reference's new keyword is saved.
+				Assert.Null(project.PersistenceManager.GetEntityChange(local));
+				Assert.True(project.PersistenceManager.GetEntityChange(reference).OriginalValuesMap.ContainsKey("Keywords"));
 			}
 		}
 	}
