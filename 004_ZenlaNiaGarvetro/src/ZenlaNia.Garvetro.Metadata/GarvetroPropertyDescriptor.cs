@@ -253,6 +253,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		/// <summary>The value of an entity's EntityLinks property.</summary>
 		protected static object EntityLinksOf(GarvetroEntity entity) => GarvetroEntity.GetEntityLinksValue(entity);
 
-		public override string ToString() => typeof(TEntity).Name + "." + PropertyName;
+		/// <summary>The property's name: the key of the property in a change's original values, as the multi-user merge reads it.</summary>
+		public override string ToString() => PropertyName;
 	}
 }
