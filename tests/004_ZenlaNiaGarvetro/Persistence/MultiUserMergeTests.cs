@@ -1,7 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Metadata;
+using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Persistence
 {
@@ -46,6 +49,30 @@ namespace Garvetro.Tests.Persistence
 				Assert.True(kept.MergePropertyValues(merged, KeywordPropertyDescriptor.Notes));
 				Assert.False(kept.MergePropertyValues(merged, KeywordPropertyDescriptor.Notes));
 				Assert.Equal("from the other user // more", kept.Notes);
+			}
+		}
+
+		[Fact]
+		public void AnotherUsersKnowledgeItemListBecomesTheKeywordsAndTheCategorys()
+		{
+			using (var project = new Project())
+			{
+				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Book" });
+				var first = new KnowledgeItem(reference) { CoreStatement = "First" };
+				var second = new KnowledgeItem(reference) { CoreStatement = "Second" };
+				reference.Quotations.Add(first);
+				reference.Quotations.Add(second);
+				var keyword = project.Keywords.Add(new Keyword(project, "Topic"));
+				var category = project.Categories.Add("Chapter");
+				first.Keywords.Add(keyword);
+				first.Categories.Add(category);
+
+				var ids = first.Id + ";" + second.Id;
+				keyword.UpdateMultiUserChanges(new[] { new PropertyValuePair<Keyword>(KeywordPropertyDescriptor.KnowledgeItems, new List<Guid> { second.Id }) });
+				category.UpdateMultiUserChanges(new[] { new PropertyValuePair<Category>(CategoryPropertyDescriptor.KnowledgeItems, ids) });
+
+				Assert.Equal(new[] { second }, keyword.KnowledgeItems);
+				Assert.Equal(new[] { first, second }, category.KnowledgeItems);
 			}
 		}
 
