@@ -237,6 +237,9 @@ namespace ZenlaNia.Garvetro.Metadata
 			{
 				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
 				if (property.CanSetValue) property.SetValue(entity, propertyValue.Value);
+				// A keyword's or category's knowledge items are held by the knowledge items (their keywords, their categories).
+				else if (entity is Keyword keyword && ReferenceEquals(property, KeywordPropertyDescriptor.KnowledgeItems)) keyword.Project.SetKnowledgeItemsOf(keyword, propertyValue.Value, item => item._keywords);
+				else if (entity is Category category && ReferenceEquals(property, CategoryPropertyDescriptor.KnowledgeItems)) category.Project.SetKnowledgeItemsOf(category, propertyValue.Value, item => item._categories);
 			}
 		}
 

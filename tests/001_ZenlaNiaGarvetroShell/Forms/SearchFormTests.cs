@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinTree;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -34,9 +35,12 @@ namespace Garvetro.Tests.Shell
 			var shell = Program.CreateShell(project);
 			try
 			{
-				var form = new SearchForm(shell);
-				form.Show(shell.PrimaryMainForm);
+				// The references' toolbar of the project window opens the search.
+				var mainForm = shell.PrimaryMainForm;
 				Application.DoEvents();
+				Controls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+				Application.DoEvents();
+				var form = mainForm.OwnedForms.OfType<SearchForm>().Single();
 
 				var startButton = (Button)form.Controls.Find("quickSearchStartButton", true)[0];
 				Assert.False(startButton.Enabled);
@@ -54,11 +58,27 @@ namespace Garvetro.Tests.Shell
 				// The grid shows the references of the selected group.
 				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
 				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
+
+				// The search is kept with the project; run from the saved searches, it searches again.
+				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+				Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
+				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Briest";
+				startButton.PerformClick();
+				var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+				tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+				Application.DoEvents();
+				var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+				savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+				((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
+				Assert.Equal("Zauberberg", form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text);
+				Assert.Equal(new[] { "Title", "Notes" }, tree.Nodes.Select(node => ((SearchResultGroup)node.Tag).Field.PropertyName));
 			}
 			finally
 			{
 				shell.Close();
 			}
 		}
+
+		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }
