@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Serialization;
 
@@ -19,28 +18,6 @@ namespace ZenlaNia.Garvetro
 		{
 			get => string.Join(";", KnowledgeItems.Select(knowledgeItem => knowledgeItem.Id.ToString()));
 			set => _dataContractKnowledgeItemsIds = value;
-		}
-
-		/// <summary>
-		/// Takes over the values that another user saved; its list of knowledge items (ids, as the merge reconciled it with
-		/// the user's own) becomes the knowledge items that carry this keyword.
-		/// </summary>
-		internal new void UpdateMultiUserChanges(IEnumerable<Persistence.PropertyValuePair<Keyword>> propertyValues)
-		{
-			var values = propertyValues.ToList();
-			base.UpdateMultiUserChanges(values);
-			foreach (var pair in values.Where(pair => pair.Property == KeywordPropertyDescriptor.KnowledgeItems))
-				SetKnowledgeItems(this, GuidUtility.ToGuids(pair.Value), knowledgeItem => knowledgeItem.Keywords);
-		}
-
-		/// <summary>Makes the knowledge items with the ids (those the project has) the ones whose list holds <paramref name="entity"/>.</summary>
-		internal static void SetKnowledgeItems<T>(T entity, IEnumerable<Guid> knowledgeItemIds, Func<KnowledgeItem, NotificationCollection<T>> list) where T : GarvetroEntity
-		{
-			var wanted = (knowledgeItemIds ?? Enumerable.Empty<Guid>()).Select(id => entity.Project.AllKnowledgeItems.FindId(id)).Where(knowledgeItem => knowledgeItem != null).ToList();
-			foreach (var knowledgeItem in entity.Project.AllKnowledgeItems.Where(knowledgeItem => list(knowledgeItem).Contains(entity) && !wanted.Contains(knowledgeItem)).ToList())
-				list(knowledgeItem).Remove(entity);
-			foreach (var knowledgeItem in wanted.Where(knowledgeItem => !list(knowledgeItem).Contains(entity)))
-				list(knowledgeItem).Add(entity);
 		}
 
 		/// <summary>Puts this keyword in place of <paramref name="other"/> in every reference that has the other one; returns those references.</summary>
