@@ -69,12 +69,17 @@ namespace Garvetro.Tests.Persistence
 		}
 
 		[Fact]
-		public void KeywordKeepsTheValueChangedHereAndTakesTheOthers()
+		public void AValueChangedHereStaysAndTheOtherUsersValuesAreTaken()
 		{
 			using (var project = new Project())
 			{
 				var keyword = project.Keywords.Add(new Keyword(project, "Before"));
+				var other = project.Keywords.Add(new Keyword(project, "Other"));
+				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Book" });
+				var quotation = new KnowledgeItem(reference) { CoreStatement = "Before" };
+				reference.Quotations.Add(quotation);
 				project.PersistenceManager.AcceptChanges();
+				// Changed here: the keyword's name. Unchanged here: the other keyword and the knowledge item, which take the other user's single value.
 				keyword.Name = "Mine";
 
 				var diff = new JObject
@@ -82,7 +87,10 @@ namespace Garvetro.Tests.Persistence
 					["changeset"] = 3,
 					["deleted"] = new JArray(),
 					["inserted"] = new JArray(),
-					["updated"] = new JArray(new JObject { ["$type"] = typeof(Keyword).AssemblyQualifiedName, ["Id"] = keyword.Id.ToString(), ["Name"] = "Theirs", ["Notes"] = "their notes" }),
+					["updated"] = new JArray(
+						new JObject { ["$type"] = typeof(Keyword).AssemblyQualifiedName, ["Id"] = keyword.Id.ToString(), ["Name"] = "Theirs", ["Notes"] = "their notes" },
+						new JObject { ["$type"] = typeof(Keyword).AssemblyQualifiedName, ["Id"] = other.Id.ToString(), ["Name"] = "Renamed" },
+						new JObject { ["$type"] = typeof(KnowledgeItem).AssemblyQualifiedName, ["Id"] = quotation.Id.ToString(), ["CoreStatement"] = "After" }),
 				};
 
 				new DesktopCloudMultiUserManager(project).ExecuteAsync(diff, CancellationToken.None).Wait();
@@ -92,6 +100,8 @@ namespace Garvetro.Tests.Persistence
 				var change = project.PersistenceManager.GetEntityChange(keyword);
 				Assert.True(change.OriginalValuesMap.ContainsKey("Name"));
 				Assert.False(change.OriginalValuesMap.ContainsKey("Notes"));
+				Assert.Equal("Renamed", other.Name);
+				Assert.Equal("After", quotation.CoreStatement);
 			}
 		}
 	}
