@@ -140,6 +140,19 @@ namespace ZenlaNia.Garvetro.Shell
 						Program.ActivateForm(ProjectShell.PrimaryMainForm);
 					}
 					return;
+
+				case "OpenAssignedReferenceInNewWindow":
+					{
+						var reference = GetSelectedDisplayItem()?.Reference;
+						if (reference == null) return;
+						// Another window of the project (as ProjectShell opens its first), showing the reference.
+						var mainForm = new MainForm();
+						ProjectShell.RegisterAsyncMainForm(mainForm);
+						mainForm.SetProjectShell(ProjectShell);
+						mainForm.Show();
+						mainForm.ActiveReference = reference;
+					}
+					return;
 			}
 			base.PerformCommand(key, tool, listToolItem, tag);
 		}

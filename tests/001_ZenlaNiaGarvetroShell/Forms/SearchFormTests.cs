@@ -58,6 +58,10 @@ namespace Garvetro.Tests.Shell
 				// The grid shows the references of the selected group.
 				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
 				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
+				// Its reference opens in another window of the project.
+				grid.CurrentCell = grid.Rows[0].Cells[0];
+				Controls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Open reference in new window").PerformClick();
+				Assert.Same(novel, Application.OpenForms.OfType<MainForm>().Single(window => window != mainForm).ActiveReference);
 
 				// The search is kept with the project; run from the saved searches, it searches again.
 				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
