@@ -16,7 +16,7 @@ namespace ZenlaNia.Garvetro
     /// <summary>
     /// Class that provides access information for the desktop applicatoin to different kind of project database types.
     /// </summary>
-    public class DesktopProjectConfiguration
+    public partial class DesktopProjectConfiguration
     {
         GarvetroEngine _engine;
         bool _isLoaded;

@@ -19,7 +19,7 @@ using Enums = ZenlaNia.Resources.Enums;
 namespace ZenlaNia.Garvetro
 {
 	[DataContract]
-	public sealed class TaskItem : GarvetroEntity, IProjectEntity<TaskItem>, IGarvetroEntity<TaskItem>, IGarvetroEntity, IComparable, IComparable<TaskItem>, INotifyPropertyChanged<TaskItem>, IResortAfterItemChange<TaskItem>, IReferenceSubEntity<TaskItem>, IReferenceSubEntity, IDetachable
+	public sealed partial class TaskItem : GarvetroEntity, IProjectEntity<TaskItem>, IGarvetroEntity<TaskItem>, IGarvetroEntity, IComparable, IComparable<TaskItem>, INotifyPropertyChanged<TaskItem>, IResortAfterItemChange<TaskItem>, IReferenceSubEntity<TaskItem>, IReferenceSubEntity, IDetachable
 	{
 		internal TaskItemData _valueData;
 		internal Reference _reference;

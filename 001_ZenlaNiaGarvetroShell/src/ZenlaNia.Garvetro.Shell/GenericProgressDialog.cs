@@ -47,6 +47,9 @@ namespace ZenlaNia.Garvetro.Shell
 
 		public static Task RunTask(Form owner, Task task) => Run(owner, null, (progress, cancellationToken) => ToObjectTask(task));
 
+		/// <summary>Waits for a background task of the engine (e.g. the caching of a file) with its name shown.</summary>
+		public static Task RunTask(Form owner, BackgroundTask task) => Run(owner, task.ShortName, (progress, cancellationToken) => ToObjectTask(task.AwaitBackgroundTask()));
+
 		public static Task RunTask(Form owner, Func<Task> func, string text = null) => Run(owner, text, (progress, cancellationToken) => ToObjectTask(func()));
 
 		public static Task RunTask(Form owner, Func<CancellationToken, Task> func, string text = null) => Run(owner, text, (progress, cancellationToken) => ToObjectTask(func(cancellationToken)));

@@ -36,7 +36,7 @@ namespace ZenlaNia.Garvetro.Shell
 		ListView taskPlannerGrid;
 		ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox helpBox;
 		Panel previewPanel;
-		System.Windows.Forms.Label previewLabel;
+		internal ZenlaNia.Garvetro.Shell.Controls.Preview.PreviewControl _previewControl;
 
 		protected override void Dispose(bool disposing)
 		{
@@ -81,7 +81,7 @@ namespace ZenlaNia.Garvetro.Shell
 			this.taskPlannerGrid = new ListView();
 			this.helpBox = new ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox();
 			this.previewPanel = new Panel();
-			this.previewLabel = new System.Windows.Forms.Label();
+			this._previewControl = new ZenlaNia.Garvetro.Shell.Controls.Preview.PreviewControl();
 			((ISupportInitialize)this.MainTBM).BeginInit();
 			this.SuspendLayout();
 			//
@@ -260,11 +260,11 @@ namespace ZenlaNia.Garvetro.Shell
 			//
 			// rightPanel: the preview or the quick help, switched by the right pane toolbar
 			//
-			this.previewLabel.Dock = DockStyle.Fill;
-			this.previewLabel.Name = "previewLabel";
+			this._previewControl.Dock = DockStyle.Fill;
+			this._previewControl.Name = "_previewControl";
 			this.previewPanel.Dock = DockStyle.Fill;
 			this.previewPanel.Name = "previewPanel";
-			this.previewPanel.Controls.Add(this.previewLabel);
+			this.previewPanel.Controls.Add(this._previewControl);
 			this.helpBox.Dock = DockStyle.Fill;
 			this.helpBox.Visible = false;
 			this.helpBox.Name = "helpBox";

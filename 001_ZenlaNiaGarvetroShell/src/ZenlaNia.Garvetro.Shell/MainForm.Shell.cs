@@ -137,7 +137,7 @@ namespace ZenlaNia.Garvetro.Shell
 			// The tab of the workspace is selected before its switch refreshes the preview.
 			var key = mainTabControl.SelectedTab?.Key;
 			var list = key == MainFormWorkspace.KnowledgeOrganizer.ToString() ? knowledgeOrganizerGrid : key == MainFormWorkspace.TaskPlanner.ToString() ? taskPlannerGrid : referenceListView;
-			previewLabel.Text = list.SelectedItems.Count == 0 ? string.Empty : list.SelectedItems[0].Tag?.ToString();
+			ShowPreview(list.SelectedItems.Count == 0 ? null : list.SelectedItems[0].Tag);
 		}
 
 		void ChangeLeftPaneMinExpandedWidth(int width)

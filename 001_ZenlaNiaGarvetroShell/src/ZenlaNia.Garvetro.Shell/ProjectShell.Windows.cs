@@ -16,7 +16,7 @@ namespace ZenlaNia.Garvetro.Shell
 		MainForm _primaryMainForm;
 		readonly List<MainForm> _mainForms = new List<MainForm>();
 		readonly List<Form> _openForms = new List<Form>();
-		readonly List<MainForm> _previewFullScreenForms = new List<MainForm>();
+		internal readonly List<MainForm> _previewFullScreenForms = new List<MainForm>();
 		readonly Timer _autoSaveTimer;
 		DateTime _lastSaveWarningMessage = DateTime.MinValue;
 		bool _isDisposed;

@@ -94,6 +94,11 @@ namespace ZenlaNia.Garvetro.Shell
 		public System.Collections.Generic.List<Guid> ReferenceEditorExpandedCategories { get; set; } = new System.Collections.Generic.List<Guid>();
 		public System.Collections.Generic.List<Guid> KnowledgeOrganizerExpandedCategories { get; set; } = new System.Collections.Generic.List<Guid>();
 		public bool ScriptErrorsSuppressed { get; set; } = true;
+		// How the preview pane's knowledge item lists compose an item (the reference editor's quotations, the knowledge organizer's items): the default composition, not kept in the settings file.
+		[System.Xml.Serialization.XmlIgnore]
+		public ZenlaNia.Garvetro.Composition.KnowledgeItemComposition ReferenceEditorQuotationPreviewComposition { get; set; } = new ZenlaNia.Garvetro.Composition.KnowledgeItemComposition();
+		[System.Xml.Serialization.XmlIgnore]
+		public ZenlaNia.Garvetro.Composition.KnowledgeItemComposition KnowledgeOrganizerPreviewComposition { get; set; } = new ZenlaNia.Garvetro.Composition.KnowledgeItemComposition();
 	}
 
 	public class BackupSettings

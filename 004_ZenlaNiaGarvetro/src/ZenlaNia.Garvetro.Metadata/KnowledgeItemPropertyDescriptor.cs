@@ -24,7 +24,9 @@ namespace ZenlaNia.Garvetro.Metadata
 		TextHtml,
 		TextRtf,
 		TextSourceTextFormat,
-		Id
+		Id,
+		// The column of the preview's knowledge item list that shows the item's reference (a click there goes to it).
+		ReferenceIndex
 	}
 
 	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId>

@@ -18,7 +18,11 @@ namespace ZenlaNia.Garvetro
 		// The names the project shell's closing uses (a local file, a cloud project, a DB-server project).
 		File = DesktopSQLite,
 		CloudProject = DesktopCloud,
-		ServerProject = DesktopSqlServer
+		ServerProject = DesktopSqlServer,
+		// The name the preview pane uses for a cloud project.
+		OnlineProject = DesktopCloud,
+		/// <summary>A project shown inside the browser host (the picker); its PDFs keep their passwords and are not auto-exported.</summary>
+		InternetExplorer = 7
 	}
 
 	public enum KnowledgeItemType

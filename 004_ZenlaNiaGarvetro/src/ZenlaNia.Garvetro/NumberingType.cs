@@ -16,6 +16,8 @@ namespace ZenlaNia.Garvetro
         Par = Paragraph,
         /// <summary>The names of the first two values in the old (Access) format.</summary>
         No = None,
-        Start = Page
+        Start = Page,
+        /// <summary>The name the preview pane's PDF page mapping uses for pages (counted in Arabic numerals).</summary>
+        Arabic = Page
     }
 }

@@ -33,6 +33,9 @@ namespace ZenlaNia.Garvetro
 
         public PageNumber EndPage { get; private set; }
 
+        /// <summary>The number of pages: 0 without a start number, 1 for a single page, else end - start + 1.</summary>
+        public int Count => !StartPage.Number.HasValue ? 0 : !EndPage.Number.HasValue ? 1 : Math.Max(1, EndPage.Number.Value - StartPage.Number.Value + 1);
+
         /// <summary>
         /// The range written with an en dash and in its numeral system, e.g. "12–14" or "xii–xv".
         /// </summary>

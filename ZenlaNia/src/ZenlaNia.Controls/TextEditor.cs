@@ -589,6 +589,16 @@ namespace ZenlaNia.Controls
 			base.OnKeyPress(e);
 		}
 
+		/// <summary>Validates the editor's text now (as leaving it would): raises Validating and, unless cancelled, Validated.</summary>
+		public bool Validate()
+		{
+			var e = new CancelEventArgs();
+			OnValidating(e);
+			if (e.Cancel) return false;
+			OnValidated(EventArgs.Empty);
+			return true;
+		}
+
 		protected override void OnValidating(CancelEventArgs e)
 		{
 			base.OnValidating(e);

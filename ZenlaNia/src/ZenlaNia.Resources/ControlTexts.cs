@@ -15,6 +15,7 @@ namespace ZenlaNia.Resources
 		public static string AcceptImportDialog_ImportSelectionAll_Smart => ResourceManager.GetString("AcceptImportDialog_ImportSelectionAll_Smart", Culture);
 		public static string AcceptImportDialog_ImportSelectionChecked_Smart => ResourceManager.GetString("AcceptImportDialog_ImportSelectionChecked_Smart", Culture);
 		public static string AcceptImportDialog_additionalDataTextEditor => ResourceManager.GetString("AcceptImportDialog_additionalDataTextEditor", Culture);
+		public static string okButton => ResourceManager.GetString("okButton", Culture);
 		public static string BackButton => ResourceManager.GetString("BackButton", Culture);
 		public static string CloseButton => ResourceManager.GetString("CloseButton", Culture);
 		public static string ConvertProjectsDialog_DefaultProjectFolder => ResourceManager.GetString("ConvertProjectsDialog_DefaultProjectFolder", Culture);

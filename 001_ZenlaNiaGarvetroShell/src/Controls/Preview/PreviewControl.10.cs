@@ -457,7 +457,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
             if (Environment.DesignTime)
                 return;
 
-            var isWritable = Project.DesktopProjectConfiguration.Permissions.PermissionResolved == ProjectPermissionResolved.Writable;
+            // A project in memory only (volatile) has no configuration; nothing restricts it.
+            var isWritable = (Project.DesktopProjectConfiguration?.Permissions.PermissionResolved ?? ProjectPermissionResolved.Writable) == ProjectPermissionResolved.Writable;
 
             // A read-only project hides every entry that would add a location or change the
             // skip-entry-page setting.

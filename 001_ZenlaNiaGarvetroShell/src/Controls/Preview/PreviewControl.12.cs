@@ -427,7 +427,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                 // failure is only tracked and nothing is shown.
                 if (windowInfo != null && Program.ActiveProjectShell?.PrimaryMainForm != null)
                 {
-                    Forms.MainForm mainForm = Program.ActiveProjectShell.PrimaryMainForm;
+                    MainForm mainForm = Program.ActiveProjectShell.PrimaryMainForm;
                     // The alert is shown for 3000, which is presumably milliseconds, meaning about
                     // three seconds.
                     mainForm.ShowDesktopAlert(windowInfo, 3000);
@@ -452,7 +452,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                 return;
 
             EntityLink pdfLink = null;
-            ReferencePropertyId mirrorsReferencePropertyId = knowledgeItem.MirrorsReferencePropertyId;
+            var mirrorsReferencePropertyId = knowledgeItem.MirrorsReferencePropertyId;
             if (mirrorsReferencePropertyId == ReferencePropertyId.Abstract)
                 pdfLink = Project.EntityLinks.Where(item => item.Source == knowledgeItem.Reference && item.Indication.Equals("PdfAbstract", StringComparison.Ordinal)).First();
             else if (mirrorsReferencePropertyId == ReferencePropertyId.TableOfContents)

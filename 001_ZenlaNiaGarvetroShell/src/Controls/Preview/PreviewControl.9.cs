@@ -139,7 +139,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
       // The target file name is proposed from the reference before conversion, and the converter
       // writes directly to it.
-      var localFilePath = AttachmentNameUtility.ProposeLocalFilePath(_activeReference, ".pdf", true);
+      var localFilePath = FileNameUtility.ProposeLocalFilePath(_activeReference, ".pdf", true);
 
       try
       {

@@ -8,6 +8,7 @@ using ZenlaNia.Garvetro.Controls.Wpf;
 //using ZenlaNia.Garvetro.Extensions; (a namespace no part has)
 //using ZenlaNia.Garvetro.Latex; (a namespace no part has)
 //using ZenlaNia.Garvetro.Metadata.Xml; (a namespace no part has)
+using ZenlaNia.Garvetro.Metadata;
 //using ZenlaNia.Garvetro.Models; (a namespace no part has)
 //using ZenlaNia.Garvetro.Models.Search; (a namespace no part has)
 //using ZenlaNia.Garvetro.Plugins; (a namespace no part has)
