@@ -9,12 +9,13 @@ namespace ZenlaNia.Garvetro.Shell
 	// The forms the preview pane opens for the items of a PDF's annotations and for its locations.
 	partial class ProjectShell
 	{
-		/// <summary>Opens the knowledge item's form.</summary>
+		/// <summary>Opens the knowledge item's form (the one open already, else a new one): the file form for a file, else the text form.</summary>
 		public Form ShowKnowledgeItemFormForExistingItem(Form owner, KnowledgeItem knowledgeItem)
 		{
 			if (knowledgeItem == null) return null;
 			var form = _openForms.OfType<KnowledgeItemTextForm>().FirstOrDefault(f => !f.IsDisposed && f.KnowledgeItem == knowledgeItem) as Form
-				?? new KnowledgeItemTextForm(this, knowledgeItem);
+				?? _openForms.OfType<KnowledgeItemFileForm>().FirstOrDefault(f => !f.IsDisposed && f.KnowledgeItem == knowledgeItem)
+				?? (knowledgeItem.KnowledgeItemType == KnowledgeItemType.File ? new KnowledgeItemFileForm(this, knowledgeItem) : (Form)new KnowledgeItemTextForm(this, knowledgeItem));
 			if (!_openForms.Contains(form))
 			{
 				_openForms.Add(form);

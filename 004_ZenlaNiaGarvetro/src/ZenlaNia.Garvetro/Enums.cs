@@ -19,8 +19,9 @@ namespace ZenlaNia.Garvetro
 		File = DesktopSQLite,
 		CloudProject = DesktopCloud,
 		ServerProject = DesktopSqlServer,
-		// The name the preview pane uses for a cloud project.
+		// The names the preview pane and the knowledge item file form use for a cloud project.
 		OnlineProject = DesktopCloud,
+		AzureProject = DesktopCloud,
 		/// <summary>A project shown inside the browser host (the picker); its PDFs keep their passwords and are not auto-exported.</summary>
 		InternetExplorer = 7
 	}
