@@ -18,8 +18,9 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 	// PreviewType it shows) and a status bar below; the partials switch pages, tools and panels.
 	partial class PreviewControl
 	{
-		private ZenlaNia.Controls.ToolbarsManager toolbarsManager;
-		private ZenlaNia.Controls.ToolbarsManager zoomToolbar;
+		// Plain managers: their tools are the pane's commands (PerformCommand), not the form's.
+		private UltraToolbarsManager toolbarsManager;
+		private UltraToolbarsManager zoomToolbar;
 		private UltraToolbarsDockArea toolbarsDockAreaTop;
 		private UltraToolbarsDockArea zoomToolbarDockArea;
 		private UltraStatusBar statusBar;
@@ -136,8 +137,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 		private void InitializeComponent()
 		{
 			this.components = new Container();
-			this.toolbarsManager = new ZenlaNia.Controls.ToolbarsManager(this.components);
-			this.zoomToolbar = new ZenlaNia.Controls.ToolbarsManager(this.components);
+			this.toolbarsManager = new UltraToolbarsManager(this.components);
+			this.zoomToolbar = new UltraToolbarsManager(this.components);
 			this.toolbarsDockAreaTop = new UltraToolbarsDockArea();
 			this.zoomToolbarDockArea = new UltraToolbarsDockArea();
 			this.statusBar = new UltraStatusBar();

@@ -463,7 +463,15 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					OpenExtern();
 					break;
 				case "ShowNewFullScreen":
-					if (_activeLocation != null && TopLevelControl is ProjectShellForm form) form.ProjectShell.ShowLocationForm(form, _activeLocation);
+					// The location in a maximized window of its own, with a pane of its own.
+					if (_activeLocation != null && TopLevelControl is ProjectShellForm owner)
+					{
+						var previewControl = new PreviewControl { Style = PreviewControlStyle.Default };
+						var form = new PdfViewerForm(previewControl) { WindowState = FormWindowState.Maximized };
+						owner.AddOwnedFormAndSetBounds(form);
+						form.Show(owner);
+						previewControl.ShowLocationPreview(_activeLocation);
+					}
 					break;
 				case "Pan":
 				case "TextSelectionPlus":
