@@ -1,6 +1,7 @@
 // Stand-in for the product's WPF PDF view over PDFTron's PDFNet (a renderer, not rebuilt). WPF does not load under
 // Mono, so this is a Windows Forms control: it opens the PDF with PDFsharp and shows its title and the current page of
-// its page count, asks for the password of a protected file, pages, zooms and keeps the view's settings and events.
+// its page count, asks for the password of a protected file, pages, zooms, searches the pages' text (the sidebar shows
+// the number of pages found) and keeps the view's settings and events.
 // It draws no page, so it has no text selection and no annotation adornments; the document counts as changed when the
 // open location's annotations change. Written from the preview pane's calls
 // (001 PreviewControl*.cs, ProjectShell.cs); only the members they use.
@@ -36,6 +37,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		Annotation _currentAnnotation;
 		Location _observedLocation;
 		bool _isDocumentChanged;
+		string _searchResult;
 
 		public PdfViewControl(Project project)
 		{
@@ -126,6 +128,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 			{
 				if (_isSidebarVisible == value) return;
 				_isSidebarVisible = value;
+				RefreshPageLabel();
 				IsSidebarVisibleChanged?.Invoke(this, EventArgs.Empty);
 			}
 		}
@@ -170,6 +173,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 			if (_path is null) return;
 			DocumentClosing?.Invoke(this, new DocumentClosingArgs(Location));
 			ObserveLocation(null);
+			_searchResult = null;
 			_path = null;
 			Document = null;
 			_currentPage = 0;
@@ -199,11 +203,27 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		/// <summary>The selection of the given type; this view has none.</summary>
 		public Content GetSelectedContentFromType(ContentType contentType, int maxWordCount, bool quadsOnly, bool includeSources) => null;
 
-		/// <summary>Runs a search; this view holds no page text, so it finds nothing and only reports the search.</summary>
-		public Task Search(PdfSearchInfo pdfSearchInfo)
+		/// <summary>Searches the document's text, shows the number of pages found and goes to the first of them from the current page on.</summary>
+		public async Task Search(PdfSearchInfo pdfSearchInfo)
 		{
-			if (pdfSearchInfo != null) SearchExecuted?.Invoke(this, new PdfSearchExecutedEventArgs(pdfSearchInfo));
-			return Task.CompletedTask;
+			if (pdfSearchInfo is null || Document is null || string.IsNullOrEmpty(pdfSearchInfo.Text)) return;
+			var document = Document;
+			List<int> pages;
+			try
+			{
+				pages = await Task.Run(() => document.FindPages(pdfSearchInfo));
+			}
+			catch (Exception exception)
+			{
+				ExceptionThrow?.Invoke(this, new ExceptionThrowArgs(exception, false, false));
+				return;
+			}
+			if (document != Document) return;
+			_searchResult = $"\"{pdfSearchInfo.Text}\": {pages.Count}";
+			var next = pages.FirstOrDefault(page => page >= _currentPage);
+			if (pages.Count != 0) CurrentPage = next != 0 ? next : pages[0];
+			RefreshPageLabel();
+			SearchExecuted?.Invoke(this, new PdfSearchExecutedEventArgs(pdfSearchInfo));
 		}
 
 		/// <summary>The password that opened the file at <paramref name="path"/>, or null.</summary>
@@ -310,7 +330,8 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 		void RefreshPageLabel()
 		{
-			_pageLabel.Text = Document is null ? string.Empty : $"{_currentPage} / {PageCount}  ({Math.Round(_currentZoom * 100)}%)";
+			_pageLabel.Text = Document is null ? string.Empty : $"{_currentPage} / {PageCount}  ({Math.Round(_currentZoom * 100)}%)"
+				+ (IsSidebarVisible && _searchResult != null ? "\n" + _searchResult : string.Empty);
 		}
 
 		protected override void OnSizeChanged(EventArgs e)

@@ -4,7 +4,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using PdfSharp.Pdf.Advanced;
+using PdfSharp.Pdf.Content;
+using PdfSharp.Pdf.Content.Objects;
 using System.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -231,6 +235,45 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 					number -= values[i];
 				}
 			return result.ToString();
+		}
+
+		/// <summary>
+		/// The numbers (from 1) of the pages whose text holds <paramref name="search"/>'s text. The text is the strings that
+		/// the pages' content streams show, read as single-byte text, so text in fonts with other encodings is not found.
+		/// </summary>
+		internal List<int> FindPages(PdfSearchInfo search)
+		{
+			var pattern = Regex.Escape(search.Text);
+			if (search.MatchWholeWord) pattern = @"(?<!\w)" + pattern + @"(?!\w)";
+			var regex = new Regex(pattern, search.MatchCase ? RegexOptions.CultureInvariant : RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+			var pages = new List<int>();
+			using (var document = Password is null ? PdfReader.Open(Path, PdfDocumentOpenMode.Import) : PdfReader.Open(Path, Password, PdfDocumentOpenMode.Import))
+			{
+				for (var i = 0; i < document.PageCount; i++)
+				{
+					var text = new StringBuilder();
+					AppendShownText(ContentReader.ReadContent(document.Pages[i]), text);
+					if (regex.IsMatch(text.ToString())) pages.Add(i + 1);
+				}
+			}
+			return pages;
+		}
+
+		static void AppendShownText(CObject content, StringBuilder text)
+		{
+			switch (content)
+			{
+				case COperator op when op.OpCode.Name == "Tj" || op.OpCode.Name == "TJ" || op.OpCode.Name == "'" || op.OpCode.Name == "\"":
+					foreach (var operand in op.Operands) AppendShownText(operand, text);
+					text.Append(' ');
+					break;
+				case CString shown:
+					text.Append(shown.Value);
+					break;
+				case CSequence sequence:
+					foreach (var item in sequence) AppendShownText(item, text);
+					break;
+			}
 		}
 
 		/// <summary>The password that opened the file, or null when it asked for none.</summary>
