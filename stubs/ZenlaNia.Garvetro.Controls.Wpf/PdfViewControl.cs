@@ -11,7 +11,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using ZenlaNia.Pdf;
 using PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode;
 
 namespace ZenlaNia.Garvetro.Controls.Wpf
@@ -24,7 +23,6 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		// The page each location was left at (SaveEntryPoint), for this run of the program.
 		static readonly Dictionary<Location, int> _entryPages = new Dictionary<Location, int>();
 
-		readonly Project _project;
 		readonly Label _titleLabel;
 		readonly Label _pageLabel;
 		readonly TextBox _passwordTextBox;
@@ -39,9 +37,9 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 		bool _isDocumentChanged;
 		string _searchResult;
 
+		/// <summary>A view for the files of <paramref name="project"/>'s locations.</summary>
 		public PdfViewControl(Project project)
 		{
-			_project = project;
 			_titleLabel = new Label { Dock = DockStyle.Top, AutoSize = false, Height = 40, TextAlign = ContentAlignment.MiddleCenter };
 			_pageLabel = new Label { Dock = DockStyle.Fill, AutoSize = false, TextAlign = ContentAlignment.MiddleCenter };
 			_passwordTextBox = new TextBox { Dock = DockStyle.Top, UseSystemPasswordChar = true, Visible = false };
@@ -76,7 +74,8 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 		#endregion
 
-		/// <summary>The view hosted in a WPF ElementHost (System.Windows.Forms.Integration), as the preview does on Windows.</summary>
+		/// <summary>The preview hosts the view in a WPF ElementHost, whose child is a WPF element: this Windows Forms view goes
+		/// there inside a WindowsFormsHost (System.Windows.Forms.Integration, which Mono does not have).</summary>
 		public static implicit operator System.Windows.UIElement(PdfViewControl view) => new System.Windows.Forms.Integration.WindowsFormsHost { Child = view };
 
 		/// <summary>The location whose file is shown.</summary>
