@@ -43,7 +43,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class Tool
 	{
-		public Tool(ToolType toolType)
+		internal Tool(ToolType toolType)
 		{
 			ToolType = toolType;
 		}
@@ -54,7 +54,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 	/// <summary>A selection of the PDF: the annotation that marks it, the page range it spans and the annotations it covers.</summary>
 	public class Content
 	{
-		public Content(Annotation annotation, string pageRange, IEnumerable<Annotation> sources)
+		internal Content(Annotation annotation, string pageRange, IEnumerable<Annotation> sources)
 		{
 			Annotation = annotation;
 			PageRange = pageRange;
@@ -71,7 +71,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 	/// <summary>The layer that draws an annotation over the page; a higher ZIndex lies on top.</summary>
 	public class AdornmentCanvas
 	{
-		public AdornmentCanvas(Annotation annotation, int zIndex)
+		internal AdornmentCanvas(Annotation annotation, int zIndex)
 		{
 			Annotation = annotation;
 			ZIndex = zIndex;
@@ -282,7 +282,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class AnnotationCreatingArgs : EventArgs
 	{
-		public AnnotationCreatingArgs(AnnotationCreatingType type, Content contentInfo, short relevance, bool isSourceToolMarker)
+		internal AnnotationCreatingArgs(AnnotationCreatingType type, Content contentInfo, short relevance, bool isSourceToolMarker)
 		{
 			Type = type;
 			ContentInfo = contentInfo;
@@ -302,7 +302,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class AnnotationDeletingArgs : EventArgs
 	{
-		public AnnotationDeletingArgs(IEnumerable<Annotation> annotations, IEnumerable<EntityLink> entityLinks)
+		internal AnnotationDeletingArgs(IEnumerable<Annotation> annotations, IEnumerable<EntityLink> entityLinks)
 		{
 			Annotations = annotations;
 			EntityLinks = entityLinks;
@@ -317,7 +317,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class DocumentClosingArgs : EventArgs
 	{
-		public DocumentClosingArgs(Location location)
+		internal DocumentClosingArgs(Location location)
 		{
 			Location = location;
 		}
@@ -327,7 +327,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class ExceptionThrowArgs : EventArgs
 	{
-		public ExceptionThrowArgs(Exception exception, bool showErrorMessage, bool rethrow)
+		internal ExceptionThrowArgs(Exception exception, bool showErrorMessage, bool rethrow)
 		{
 			Exception = exception;
 			ShowErrorMessage = showErrorMessage;
@@ -343,7 +343,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class PdfSearchExecutedEventArgs : EventArgs
 	{
-		public PdfSearchExecutedEventArgs(PdfSearchInfo pdfSearchInfo)
+		internal PdfSearchExecutedEventArgs(PdfSearchInfo pdfSearchInfo)
 		{
 			PdfSearchInfo = pdfSearchInfo;
 		}
