@@ -1,8 +1,7 @@
 using System;
 using System.Net;
-using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading.Tasks;
+using Garvetro.Tests.DataExchange;
 using Xunit;
 using ZenlaNia.Azure;
 
@@ -16,55 +15,30 @@ namespace Garvetro.Tests.Part006
         [Fact]
         public async Task ProjectClient_SendsHeaders_AndMapsErrors()
         {
-            var url = "http://localhost:" + FreePort() + "/api/";
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            try
+            string seen = null;
+            var server = new LocalServer(request =>
             {
-                var server = Task.Run(() =>
-                {
-                    var first = listener.GetContext();
-                    var headers = first.Request.Headers;
-                    var seen = string.Join("|", first.Request.Url.AbsolutePath, headers["Authorization"], headers["ProjectKey"], headers["DataCenter"], headers["ApiVersion"], string.IsNullOrEmpty(headers["OperationId"]));
-                    first.Response.StatusCode = 200;
-                    first.Response.Close();
-
-                    var second = listener.GetContext();
-                    second.Response.StatusCode = 410;
-                    second.Response.Close();
-                    return seen;
-                });
-
-                using (var client = GarvetroWebApiClient.CreateProjectClient("P1", "eu"))
-                {
-                    client.BaseAddress = new Uri(url);
-                    client.SetBearerAuthentication("token-1");
-                    var response = await client.GetFromGarvetroApiAsync("GetProjectMembers");
-                    Assert.True(response.IsSuccessStatusCode);
-
-                    var error = await Assert.ThrowsAsync<GarvetroWebApiException>(() => client.GetFromGarvetroApiAsync("GetProjectMembers"));
-                    Assert.Equal(HttpStatusCode.Gone, error.StatusCode);
-                }
-
-                Assert.Equal("/api/GetProjectMembers|Bearer token-1|P1|eu|1.0.0.0|False", await server);
-            }
-            finally
+                if (seen != null) return (410, null, null);
+                var headers = request.Headers;
+                seen = string.Join("|", request.Url.AbsolutePath, headers["Authorization"], headers["ProjectKey"], headers["DataCenter"], headers["ApiVersion"], string.IsNullOrEmpty(headers["OperationId"]));
+                return (200, null, null);
+            });
+            using (server)
+            using (var client = GarvetroWebApiClient.CreateProjectClient("P1", "eu"))
             {
-                listener.Close();
-            }
+                client.BaseAddress = new Uri(server.Address + "/api/");
+                client.SetBearerAuthentication("token-1");
+                var response = await client.GetFromGarvetroApiAsync("GetProjectMembers");
+                Assert.True(response.IsSuccessStatusCode);
 
-            using (var offline = GarvetroWebApiClient.Create("http://localhost:" + FreePort() + "/api/"))
+                var error = await Assert.ThrowsAsync<GarvetroWebApiException>(() => client.GetFromGarvetroApiAsync("GetProjectMembers"));
+                Assert.Equal(HttpStatusCode.Gone, error.StatusCode);
+            }
+            Assert.Equal("/api/GetProjectMembers|Bearer token-1|P1|eu|1.0.0.0|False", seen);
+
+            // The server is gone: nothing answers at its address.
+            using (var offline = GarvetroWebApiClient.Create(server.Address + "/api/"))
                 await Assert.ThrowsAsync<NotConnectedToCloudException>(() => offline.GetFromGarvetroApiAsync("ping"));
-        }
-
-        private static int FreePort()
-        {
-            var socket = new TcpListener(IPAddress.Loopback, 0);
-            socket.Start();
-            var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-            socket.Stop();
-            return port;
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Reflection;
-using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -70,32 +68,16 @@ namespace Garvetro.Tests.Picker
         }
 
         [Fact]
-        public async Task DoiLookup_ReadsTheBackofficeRecords()
+        public void DoiLookup_ReadsTheBackofficeRecords()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            listener.Start();
-            string query = null;
-            var server = Task.Run(() =>
-            {
-                var context = listener.GetContext();
-                query = context.Request.Url.PathAndQuery;
-                var xml = "<Reference><Id>r1</Id><Title>A sample article</Title><Year>2001</Year><Persons><Person><LastName>Smith</LastName></Person></Persons></Reference>";
-                var body = Encoding.UTF8.GetBytes("[{\"Xml\":\"" + xml.Replace("\"", "\\\"") + "\"}]");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
-            });
-            Environment.SetEnvironmentVariable("GARVETRO_BACKOFFICE_URL", "http://127.0.0.1:" + port);
+            var xml = "<Reference><Id>r1</Id><Title>A sample article</Title><Year>2001</Year><Persons><Person><LastName>Smith</LastName></Person></Persons></Reference>";
+            using var backOffice = new Garvetro.Tests.DataExchange.LocalServer(request => (200, "[{\"Xml\":\"" + xml.Replace("\"", "\\\"") + "\"}]", null));
+            Environment.SetEnvironmentVariable("GARVETRO_BACKOFFICE_URL", backOffice.Address);
             try
             {
                 var references = new Fetcher().FetchByDoi(new TransformerData { Id = "CC35FE7F-7D00-4816-9304-71121159FEF4", DisplayName = "CrossRef" }, "10.1000/x y");
 
-                await server;
-                Assert.Equal("/api/onlinesearch/FetchByDoi?doi=10.1000%2fx+y&transformerId=cc35fe7f-7d00-4816-9304-71121159fef4&format=Xml", query);
+                Assert.Equal("GET /api/onlinesearch/FetchByDoi?doi=10.1000%2fx+y&transformerId=cc35fe7f-7d00-4816-9304-71121159fef4&format=Xml", backOffice.Requests.Single());
                 var reference = Assert.Single(references);
                 Assert.Equal(" Smith (2001):A sample article", reference.ShortTitle);
                 Assert.Equal("r1", reference.Id);
@@ -103,7 +85,6 @@ namespace Garvetro.Tests.Picker
             finally
             {
                 Environment.SetEnvironmentVariable("GARVETRO_BACKOFFICE_URL", null);
-                listener.Stop();
             }
         }
 

@@ -1,8 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -10,18 +6,9 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D3: a PICA catalogue search, against a catalogue on this machine, imported into references.
+	// D3 and D5: catalogue searches and the CrossRef register, all on this machine (LocalServer), imported into references.
 	public class CatalogueTests
 	{
-		static int FreePort()
-		{
-			var socket = new TcpListener(IPAddress.Loopback, 0);
-			socket.Start();
-			var port = ((IPEndPoint)socket.LocalEndpoint).Port;
-			socket.Stop();
-			return port;
-		}
-
 		[Fact]
 		public async Task PicaSearchIsImportedRecordByRecord()
 		{
@@ -49,26 +36,14 @@ namespace Garvetro.Tests.DataExchange
 		[Fact]
 		public async Task CrossRefWorksBecomeReferences()
 		{
-			var server = "http://localhost:" + FreePort();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(server + "/");
-			listener.Start();
-			string request = null;
-			var serving = Task.Run(() =>
-			{
-				var context = listener.GetContext();
-				request = context.Request.Url.PathAndQuery;
-				var bytes = Encoding.UTF8.GetBytes("{\"status\":\"ok\",\"message\":{\"items\":[" +
-					"{\"type\":\"journal-article\",\"title\":[\"Solaris revisited\"],\"author\":[{\"given\":\"Anna\",\"family\":\"Berg\"}],\"container-title\":[\"Science Fiction Studies\"],\"DOI\":\"10.1000/sfs.1\"}," +
-					"{\"type\":\"book-chapter\",\"title\":[\"On Dune\"],\"author\":[{\"given\":\"Ola\",\"family\":\"Lind\"}],\"editor\":[{\"given\":\"Eva\",\"family\":\"Dahl\"}],\"container-title\":[\"Desert Worlds\"]}]}}");
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-				context.Response.Close();
-			});
+			using var register = new LocalServer(request => (200, "{\"status\":\"ok\",\"message\":{\"items\":[" +
+				"{\"type\":\"journal-article\",\"title\":[\"Solaris revisited\"],\"author\":[{\"given\":\"Anna\",\"family\":\"Berg\"}],\"container-title\":[\"Science Fiction Studies\"],\"DOI\":\"10.1000/sfs.1\"}," +
+				"{\"type\":\"book-chapter\",\"title\":[\"On Dune\"],\"author\":[{\"given\":\"Ola\",\"family\":\"Lind\"}],\"editor\":[{\"given\":\"Eva\",\"family\":\"Dahl\"}],\"container-title\":[\"Desert Worlds\"]}]}}", null));
 			var transformer = CrossRefFetcher.CrossRefTransformer;
 			var address = transformer.OnlineImportSettings.ServerAddress;
 			try
 			{
-				transformer.OnlineImportSettings.ServerAddress = server;
+				transformer.OnlineImportSettings.ServerAddress = register.Address;
 				var property = new OnlineImportDataExchangeProperty();
 				property.SearchTerms.Add(new SearchTerm { SearchAttributeType = SearchAttributeType.Title, Text = "science fiction" });
 
@@ -84,13 +59,11 @@ namespace Garvetro.Tests.DataExchange
 					Assert.Equal("Desert Worlds", chapter.ParentReference.Title);
 					Assert.Equal("Dahl", chapter.ParentReference.Editors.Single().LastName);
 				}
-				await serving;
-				Assert.Equal("/works?query.bibliographic=science%20fiction&rows=20", request);
+				Assert.Equal("GET /works?query.bibliographic=science%20fiction&rows=20", register.Requests.Single());
 			}
 			finally
 			{
 				transformer.OnlineImportSettings.ServerAddress = address;
-				listener.Close();
 			}
 		}
 

@@ -10,15 +10,20 @@ using System.Threading.Tasks;
 namespace Garvetro.Tests.DataExchange
 {
 	/// <summary>
-	/// An HTTP server on this machine that answers each request with the handler's status, Content-Disposition
-	/// and body: on a free loopback port, or as the back office at the address of the BackOfficeUrl setting
-	/// (the tests' App.config).
+	/// An HTTP server on this machine, for every web service that the tests reach: on a free loopback port, or as the
+	/// back office at the address of the BackOfficeUrl setting (the tests' App.config). It answers each request with the
+	/// handler's status, Content-Disposition and body, or lets the handler write the whole answer.
 	/// </summary>
 	sealed class LocalServer : IDisposable
 	{
 		readonly HttpListener _listener = new HttpListener();
 
 		public LocalServer(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler, bool isBackOffice = false)
+			: this((HttpListenerContext context) => Answer(context.Response, handler(context.Request)), isBackOffice)
+		{
+		}
+
+		public LocalServer(Action<HttpListenerContext> handler, bool isBackOffice = false)
 		{
 			if (isBackOffice)
 			{
@@ -54,7 +59,7 @@ namespace Garvetro.Tests.DataExchange
 
 		public List<string> Requests { get; } = new List<string>();
 
-		async Task Serve(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler)
+		async Task Serve(Action<HttpListenerContext> handler)
 		{
 			while (_listener.IsListening)
 			{
@@ -62,14 +67,19 @@ namespace Garvetro.Tests.DataExchange
 				try { context = await _listener.GetContextAsync(); }
 				catch (Exception) { return; }
 				lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.PathAndQuery);
-				var (status, body, contentDisposition) = handler(context.Request);
-				context.Response.StatusCode = status;
-				if (contentDisposition != null) context.Response.AddHeader("Content-Disposition", contentDisposition);
-				if (body != null && (body.StartsWith("{") || body.StartsWith("[") || body.StartsWith("\""))) context.Response.ContentType = "application/json";
-				var bytes = body == null ? new byte[0] : body.StartsWith("base64:") ? Convert.FromBase64String(body.Substring(7)) : Encoding.UTF8.GetBytes(body);
-				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				handler(context);
 				context.Response.Close();
 			}
+		}
+
+		static void Answer(HttpListenerResponse response, (int status, string body, string contentDisposition) answer)
+		{
+			var (status, body, contentDisposition) = answer;
+			response.StatusCode = status;
+			if (contentDisposition != null) response.AddHeader("Content-Disposition", contentDisposition);
+			if (body != null && (body.StartsWith("{") || body.StartsWith("[") || body.StartsWith("\""))) response.ContentType = "application/json";
+			var bytes = body == null ? new byte[0] : body.StartsWith("base64:") ? Convert.FromBase64String(body.Substring(7)) : Encoding.UTF8.GetBytes(body);
+			response.OutputStream.Write(bytes, 0, bytes.Length);
 		}
 
 		public void Dispose()

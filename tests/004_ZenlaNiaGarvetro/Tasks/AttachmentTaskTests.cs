@@ -3,10 +3,10 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Garvetro.Tests.DataExchange;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Shared.Kernel.Models;
@@ -68,50 +68,33 @@ namespace Garvetro.Tests.Tasks
 			}
 		}
 
-		/// <summary>A blob store on 127.0.0.1 that serves one blob, as Azure blob storage answers HEAD and GET.</summary>
-		static HttpListener ServeBlob(string blobPath, byte[] content, string contentDisposition, out string baseUri)
+		/// <summary>A blob store on this machine that serves one blob, as Azure blob storage answers HEAD and GET.</summary>
+		static LocalServer ServeBlob(string blobPath, byte[] content, string contentDisposition) => new LocalServer((HttpListenerContext context) =>
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			baseUri = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-			probe.Stop();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(baseUri);
-			listener.Start();
-			Task.Run(async () =>
+			var response = context.Response;
+			if (context.Request.Url.AbsolutePath != blobPath)
 			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = await listener.GetContextAsync(); } catch (Exception) { return; }
-					var response = context.Response;
-					if (context.Request.Url.AbsolutePath != blobPath)
-						response.StatusCode = 404;
-					else
-					{
-						response.Headers["x-ms-blob-type"] = "BlockBlob";
-						response.Headers["ETag"] = "\"0x1\"";
-						response.Headers["Last-Modified"] = DateTime.UtcNow.ToString("R");
-						response.Headers["Content-Disposition"] = contentDisposition;
-						response.ContentType = "application/pdf";
-						response.ContentLength64 = content.Length;
-						if (context.Request.HttpMethod == "GET")
-							response.OutputStream.Write(content, 0, content.Length);
-					}
-					response.Close();
-				}
-			});
-			return listener;
-		}
+				response.StatusCode = 404;
+				return;
+			}
+			response.Headers["x-ms-blob-type"] = "BlockBlob";
+			response.Headers["ETag"] = "\"0x1\"";
+			response.Headers["Last-Modified"] = DateTime.UtcNow.ToString("R");
+			response.Headers["Content-Disposition"] = contentDisposition;
+			response.ContentType = "application/pdf";
+			response.ContentLength64 = content.Length;
+			if (context.Request.HttpMethod == "GET")
+				response.OutputStream.Write(content, 0, content.Length);
+		});
 
 		[Fact]
 		public async Task RemoteAttachmentIsDownloadedUnderItsContentDispositionNameAndAMissingOneFaultsTheTask()
 		{
 			using (var temp = await EngineProject.StartAsync())
 			{
-				var listener = ServeBlob("/account/files/blob-1", Encoding.ASCII.GetBytes("%PDF remote"), "attachment; filename=\"remote paper.pdf\"", out var baseUri);
-				try
+				using (var blobs = ServeBlob("/account/files/blob-1", Encoding.ASCII.GetBytes("%PDF remote"), "attachment; filename=\"remote paper.pdf\""))
 				{
+					var baseUri = blobs.Address + "/";
 					var project = temp.Project;
 					// No author or title to name the file after (AttachmentNaming.Auto): it keeps the blob's name.
 					var reference = project.References.Add(new Reference(project));
@@ -138,10 +121,6 @@ namespace Garvetro.Tests.Tasks
 					Assert.Same(failing, GarvetroEngine.BackgroundTasks.GetByProject(project, out var running, out var faulted).Single());
 					Assert.True(faulted && !running);
 				}
-				finally
-				{
-					listener.Close();
-				}
 			}
 		}
 
@@ -150,9 +129,9 @@ namespace Garvetro.Tests.Tasks
 		{
 			using (var temp = await EngineProject.StartAsync())
 			{
-				var listener = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline", out var baseUri);
-				try
+				using (var blobs = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline"))
 				{
+					var baseUri = blobs.Address + "/";
 					var project = temp.Project;
 					var reference = project.References.Add(new Reference(project) { Title = "Web" });
 					var location = reference.Locations.Add(LocationType.ElectronicAddress, baseUri + "files/paper.pdf", null);
@@ -168,10 +147,6 @@ namespace Garvetro.Tests.Tasks
 					Assert.Equal("paper.pdf", location.Address.Properties.FileName);
 					Assert.Equal(LinkedResourceType.RemoteUri, location.Address.LinkedResourceType);
 					Assert.Throws<InvalidOperationException>(() => new CacheRemoteUriAttachmentTask(reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("local.pdf", "x"), null).Address));
-				}
-				finally
-				{
-					listener.Close();
 				}
 			}
 		}
