@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using Gibraltar.Agent;
 using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Garvetro.Persistence;
 using ZenlaNia.Garvetro.Settings;
 using ZenlaNia.Collections;

@@ -47,11 +47,21 @@ namespace ZenlaNia.Garvetro.Shell
 		/// Opens a local project (its file path) into a project window, or shows the window where it is open already.
 		/// <paramref name="desktopProjectConfiguration"/>, where given, is used instead of reading the file's configuration;
 		/// with <paramref name="activateOwner"/> the owner (e.g. the start form) comes back to the front afterwards.
+		/// A DB-server project (its configuration, or a known project's connection identifier or string) opens through
+		/// <see cref="OpenDbServerProjectHelper"/>.
 		/// </summary>
 		public static async void OpenProject(Form owner, string connectionString, DesktopProjectConfiguration desktopProjectConfiguration, bool activateOwner)
 		{
 			try
 			{
+				var knownDbServerProject = desktopProjectConfiguration != null ? null : Engine.Settings.General.KnownProjects.FirstOrDefault(knownProject => knownProject.ProjectType == ProjectType.DesktopSqlServer
+					&& (string.Equals(knownProject.ConnectionIdentifier, connectionString, StringComparison.OrdinalIgnoreCase) || knownProject.ConnectionString == connectionString));
+				if (knownDbServerProject != null || desktopProjectConfiguration?.ProjectType == ProjectType.DesktopSqlServer)
+				{
+					await new OpenDbServerProjectHelper(owner as ZenlaNia.Controls.FormBase) { ConnectionString = knownDbServerProject?.ConnectionString, DesktopProjectConfiguration = desktopProjectConfiguration }.Open();
+					return;
+				}
+
 				var configuration = desktopProjectConfiguration ?? await DesktopProjectConfiguration.OpenAsync(Engine, connectionString);
 				if (Engine.Projects.IsLoaded(configuration))
 				{

@@ -248,6 +248,21 @@ namespace ZenlaNia.Garvetro.Persistence
 			}
 
 		}
+
+		/// <summary>
+		/// Repairs a DB-server project (the Shell's call after its load found an inconsistency): the steps of
+		/// <see cref="RepairDataInconsistencyAsync(DbCommand, CancellationToken)"/> on a connection to the project's
+		/// database, run off the calling thread while it waits. The steps name their tables without a schema.
+		/// </summary>
+		public static ProjectRepairResult RepairDataInconsistency( DesktopProjectConfiguration configuration )
+		{
+			return Task.Run( async () =>
+			{
+				using ( var connection = await SasSqlConnection.CreateAndOpenAsync( configuration.ConnectionString ) )
+				using ( var command = connection.CreateCommand() )
+					return await RepairDataInconsistencyAsync( command, CancellationToken.None );
+			} ).GetAwaiter().GetResult();
+		}
 		#region RepairDataInconsistency
 		/// <summary>
 		/// Runs inside the caller's connection. Every exception is sent to telemetry and then

@@ -75,7 +75,7 @@ namespace ZenlaNia.Garvetro.Metadata
 	/// reads and writes the value, cleans text input and compares entities by the property.
 	/// Each entity type has one subclass holding a static instance per property.
 	/// </summary>
-	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : GarvetroPropertyDescriptor<TEntity>
+	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : GarvetroPropertyDescriptor<TEntity>, IComparer<TEntity>
 		where TEntity : class
 		where TId : struct, Enum
 	{

@@ -5,6 +5,8 @@ namespace ZenlaNia.Garvetro.Metadata
 	{
 		Text,
 		Rtf,
-		Html
+		Html,
+		/// <summary>A reference's text as it stands in the bibliography (<see cref="Reference.ToString(TextFormat)"/>).</summary>
+		Style
 	}
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.Serialization;
+using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Citations;
 
 namespace ZenlaNia.Garvetro.Settings
@@ -31,6 +33,9 @@ namespace ZenlaNia.Garvetro.Settings
 
 		[DataMember]
 		public Guid CitationStyleId { get { return GetValueOrGetDefault(Guid.Empty); } set { SetValue(value); } }
+
+		/// <summary>The order of the project's reference list: by short title, the references' own order (no screen of this program chooses another).</summary>
+		public IEnumerable<PropertySortDescriptor<Reference>> SortOrder => ReferenceComparer.ShortTitleAscending.GetSortDescriptors();
 
 		/// <summary>Chooses the user's citation style; null chooses the default style.</summary>
 		public void ChangeCitationStyle(KnownCitationStyle knownCitationStyle)

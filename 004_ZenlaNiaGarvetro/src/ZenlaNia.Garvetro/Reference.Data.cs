@@ -802,6 +802,9 @@ namespace ZenlaNia.Garvetro
 
 		public override string ToString() => ShortTitle;
 
+		/// <summary>With <see cref="TextFormat.Style"/> the reference as it stands in the bibliography, else its short title.</summary>
+		public string ToString(TextFormat format) => format == TextFormat.Style ? new Citations.PreviewCitation(this).GetTextUnits().ToString() : ToString();
+
 		bool IResortAfterItemChange<Reference>.SuppressResort(PropertyChangedEventArgs<Reference> e)
 		{
 			return e.Property is ReferencePropertyDescriptor property && property.PropertyId == ReferencePropertyId.EntityLinks;

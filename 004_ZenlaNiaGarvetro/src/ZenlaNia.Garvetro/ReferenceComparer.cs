@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using ZenlaNia.Collections;
@@ -6,8 +5,8 @@ using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro
 {
-	/// <summary>Orders references by a list of properties (the first that differs decides).</summary>
-	public sealed class ReferenceComparer : IComparer<Reference>
+	/// <summary>The reference orders that the program uses by name.</summary>
+	public sealed class ReferenceComparer : PropertyComparer<Reference>
 	{
 		/// <summary>Authors (else editors, else organizations), then year, then title.</summary>
 		public static readonly ReferenceComparer AuthorYearTitle = new ReferenceComparer(
@@ -16,23 +15,9 @@ namespace ZenlaNia.Garvetro
 		/// <summary>By short title.</summary>
 		public static readonly ReferenceComparer ShortTitleAscending = new ReferenceComparer(ReferencePropertyDescriptor.ShortTitle);
 
-		readonly List<PropertySortDescriptor<Reference>> _sortDescriptors;
-
 		ReferenceComparer(params ReferencePropertyDescriptor[] properties)
+			: base(properties.Select(property => new PropertySortDescriptor<Reference>(property, ListSortDirection.Ascending)))
 		{
-			_sortDescriptors = properties.Select(property => new PropertySortDescriptor<Reference>(property, ListSortDirection.Ascending)).ToList();
-		}
-
-		public IEnumerable<PropertySortDescriptor<Reference>> GetSortDescriptors() => _sortDescriptors;
-
-		public int Compare(Reference x, Reference y)
-		{
-			foreach (var sortDescriptor in _sortDescriptors)
-			{
-				var result = ((ReferencePropertyDescriptor)sortDescriptor.PropertyDescriptor).Compare(x, y);
-				if (result != 0) return sortDescriptor.SortDirection == ListSortDirection.Ascending ? result : -result;
-			}
-			return 0;
 		}
 	}
 }

@@ -16,7 +16,8 @@ namespace ZenlaNia.Collections
 	{
 		static readonly bool _itemsAreComparable = typeof(IComparable<T>).IsAssignableFrom(typeof(T)) || typeof(IComparable).IsAssignableFrom(typeof(T));
 		readonly List<T> _items = new List<T>();
-		readonly bool _sorted;
+		bool _sorted;
+		IComparer<T> _comparer;
 		readonly bool _allowDuplicates;
 		readonly bool _observeItems;
 		readonly bool _allowNull;
@@ -59,6 +60,25 @@ namespace ZenlaNia.Collections
 		protected IList<T> Items => _items;
 		public int Count => _items.Count;
 		public bool IsSorted => _sorted;
+
+		/// <summary>Keep the items sorted by <see cref="Comparer"/>; switching it on sorts them now.</summary>
+		public bool AutoSort
+		{
+			get => _sorted;
+			set
+			{
+				if (_sorted == value) return;
+				_sorted = value;
+				if (value && IsComparable) Sort(Comparer);
+			}
+		}
+
+		/// <summary>The order of a sorted collection: the items' natural order unless another comparer is set.</summary>
+		public IComparer<T> Comparer
+		{
+			get => _comparer ?? Comparer<T>.Default;
+			set => _comparer = value;
+		}
 		public bool AllowDuplicates => _allowDuplicates;
 		public bool IsNotificationSuspended => _suspendCount > 0;
 		public bool IsReadOnly => false;
@@ -199,7 +219,7 @@ namespace ZenlaNia.Collections
 					Observe(item, true);
 				}
 			}
-			if (_sorted && _itemsAreComparable) _items.Sort(Comparer<T>.Default);
+			if (_sorted && IsComparable) _items.Sort(Comparer);
 			OnAfterInitializeBulk();
 			RaiseCollectionChanged(CollectionChangeType.Refresh, null);
 		}
@@ -208,13 +228,15 @@ namespace ZenlaNia.Collections
 
 		public void ResumeNotification() => ResumeNotification(true, false);
 
+		public void ResumeNotification(bool raiseRefresh) => ResumeNotification(raiseRefresh, false);
+
 		/// <param name="raiseRefresh">Raise one refresh if anything changed while suspended.</param>
 		/// <param name="resort">Sort a sorted collection again.</param>
 		public void ResumeNotification(bool raiseRefresh, bool resort)
 		{
 			if (_suspendCount > 0) _suspendCount--;
 			if (_suspendCount > 0) return;
-			if (resort && _sorted && _itemsAreComparable) _items.Sort(Comparer<T>.Default);
+			if (resort && _sorted && IsComparable) _items.Sort(Comparer);
 			var changed = _changedWhileSuspended;
 			_changedWhileSuspended = false;
 			if (raiseRefresh && (changed || resort)) OnCollectionChanged(new CollectionChangedEventArgs<T>(CollectionChangeType.Refresh, null));
@@ -300,6 +322,8 @@ namespace ZenlaNia.Collections
 
 		#region Private methods
 
+		bool IsComparable => _comparer != null || _itemsAreComparable;
+
 		bool CanInsert(T item)
 		{
 			if (item == null && !_allowNull) throw new ArgumentNullException(nameof(item));
@@ -309,8 +333,8 @@ namespace ZenlaNia.Collections
 		int FindSortedIndex(T item)
 		{
 			// Items without an order are kept in the order they come.
-			if (!_itemsAreComparable) return _items.Count;
-			var comparer = Comparer<T>.Default;
+			if (!IsComparable) return _items.Count;
+			var comparer = Comparer;
 			int lo = 0, hi = _items.Count;
 			while (lo < hi)
 			{

@@ -52,5 +52,39 @@ namespace Garvetro.Tests.Shell
 			Assert.NotNull(reported);
 			Assert.Equal(0, listed);
 		}
+
+		[Fact]
+		public void AKnownDbServerProjectOpensThroughTheHelperWhichReportsTheFailedConnection()
+		{
+			var root = Path.Combine(Path.GetTempPath(), "s001dbserver-" + Guid.NewGuid().ToString("N"));
+			string reported = null;
+			ShellTest.OnUiThread(() =>
+			{
+				using (ShellTest.StartProgram(root))
+				using (var startForm = new StartForm())
+				{
+					// A DB-server project that the program knows; nothing listens at its server.
+					var knownProject = Program.Engine.Settings.General.KnownProjects.Add(ProjectType.DesktopSqlServer, "Data Source=127.0.0.1,9;Initial Catalog=Garvetro;User ID=sa;Password=secret;Connect Timeout=2;Schema=Dissertation");
+					// The message box comes while the open waits for it: its text is taken and it is closed.
+					var timer = new System.Windows.Forms.Timer { Interval = 100 };
+					timer.Tick += (s, e) =>
+					{
+						var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
+						if (messageBox == null) return;
+						reported = (string)messageBox.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(messageBox);
+						messageBox.Close();
+					};
+					timer.Start();
+					startForm.Show();
+					startForm.OpenProject(knownProject.ConnectionIdentifier);
+					ShellTest.PumpUntil(() => reported != null);
+					timer.Stop();
+					Assert.Empty(Program.ProjectShells);
+				}
+			});
+
+			// OpenDbServerProjectHelper's check before loading reported the server's failure (not a missing project file).
+			Assert.StartsWith(ZenlaNia.Resources.Strings.SqlServerInfo_ConnectionFailed.Split('{')[0], reported);
+		}
 	}
 }
