@@ -33,7 +33,7 @@ namespace ZenlaNia.Garvetro.Shell
 			Controls.AddRange(new Control[] { heading, _projectsListBox, _openButton, quitButton });
 			// The DB server's connection and the conversion of projects of earlier versions.
 			var dbServerButton = new ZenlaNia.Controls.Button { Text = "&DB server...", Location = new Point(424, 72), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
-			dbServerButton.Click += (sender, e) => { using (var dialog = new DbServerConnectionDialog(this)) dialog.ShowDialog(this); };
+			dbServerButton.Click += (sender, e) => OpenDbServerProject();
 			var convertButton = new ZenlaNia.Controls.Button { Text = "&Convert projects...", Location = new Point(424, 108), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			convertButton.Click += (sender, e) => { using (var dialog = new ConvertProjectsDialog()) dialog.ShowDialog(this); };
 			Controls.AddRange(new Control[] { dbServerButton, convertButton });
@@ -57,6 +57,26 @@ namespace ZenlaNia.Garvetro.Shell
 				var options = new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ProjectName = projectName, ConnectionString = Program.Engine.Projects.CreateProjectFolders(new DirectoryInfo(folderPath), projectName) };
 				await Program.Engine.Projects.AddAsync(options);
 				OpenProject(options.ConnectionString);
+			}
+			catch (Exception exception) when (!(exception is OutOfMemoryException))
+			{
+				MessageBox.Show(this, exception.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
+		}
+
+		/// <summary>
+		/// The DB server's connection dialog; once a server is set, its project list, from which a project opens into its
+		/// window (<see cref="OpenDbServerProjectHelper"/>).
+		/// </summary>
+		async void OpenDbServerProject()
+		{
+			using (var dialog = new DbServerConnectionDialog(this))
+			{
+				if (dialog.ShowDialog(this) != DialogResult.OK || Program.Engine?.SqlServerInfo == null) return;
+			}
+			try
+			{
+				await new OpenDbServerProjectHelper(this).Open();
 			}
 			catch (Exception exception) when (!(exception is OutOfMemoryException))
 			{
