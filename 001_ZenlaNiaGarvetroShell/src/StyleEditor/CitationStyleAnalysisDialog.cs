@@ -9,7 +9,7 @@ using ZenlaNia.Garvetro.Shell.Controls;
 using ZenlaNia.Garvetro.Shell.Properties;
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
-using ZenlaNia.X509Certificates;
+//using ZenlaNia.X509Certificates;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -21,7 +21,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Resources=ZenlaNia.Resources;
-using ZenlaNia.AddIn;
+//using ZenlaNia.AddIn;
 
 using Infragistics.Win.UltraWinMaskedEdit;
 using Infragistics.Win.UltraWinGrid.ExcelExport;

@@ -25,6 +25,19 @@ namespace ZenlaNia.Garvetro.Citations
         /// </summary>
         public string FileName { get; set; }
 
+        /// <summary>The id of the catalogue style this style was derived from (empty for a style of its own).</summary>
+        public string MasterId { get; set; }
+
+        /// <summary>The style's name among the makers' styles, beside the Name that users see.</summary>
+        public string InternalName { get; set; }
+
+        public string ModifiedBy { get; set; }
+
+        public DateTime? ModifiedOn { get; set; }
+
+        /// <summary>The version of the style's content, as its file gives it.</summary>
+        public string ContentVersion { get; set; }
+
         /// <summary>The user's notes on the style (edited in the style editor's property panel).</summary>
         public string Notes { get; set; }
 
@@ -41,7 +54,8 @@ namespace ZenlaNia.Garvetro.Citations
 
         /// <summary>
         /// Reads a style file: the root element CitationStyle with the attributes Id and Name, e.g.
-        /// &lt;CitationStyle Id="..." Name="Author Year"/&gt;.
+        /// &lt;CitationStyle Id="..." Name="Author Year"/&gt;, and, where given, MasterId, InternalName, ModifiedBy,
+        /// ModifiedOn (an XML date) and ContentVersion.
         /// </summary>
         public static CitationStyle Load(string fileName)
         {
@@ -54,6 +68,11 @@ namespace ZenlaNia.Garvetro.Citations
             {
                 Id = new Guid(root.GetAttribute("Id")),
                 Name = root.GetAttribute("Name"),
+                MasterId = root.GetAttribute("MasterId"),
+                InternalName = root.GetAttribute("InternalName"),
+                ModifiedBy = root.GetAttribute("ModifiedBy"),
+                ModifiedOn = root.HasAttribute("ModifiedOn") ? XmlConvert.ToDateTime(root.GetAttribute("ModifiedOn"), XmlDateTimeSerializationMode.RoundtripKind) : (DateTime?)null,
+                ContentVersion = root.GetAttribute("ContentVersion"),
                 FileName = fileName
             };
         }
