@@ -26,7 +26,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		TextSourceTextFormat,
 		Id,
 		// The column of the preview's knowledge item list that shows the item's reference (a click there goes to it).
-		ReferenceIndex
+		ReferenceIndex,
+		Relevance
 	}
 
 	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId>
@@ -52,6 +53,8 @@ namespace ZenlaNia.Garvetro.Metadata
 			if (e.Reference != null && int.TryParse(System.Convert.ToString(v), out var index) && e.Reference.Quotations.IndexOf(e) is var oldIndex && oldIndex >= 0)
 				e.Reference.Quotations.Move(oldIndex, System.Math.Max(0, System.Math.Min(index, e.Reference.Quotations.Count - 1)));
 		});
+		public static readonly KnowledgeItemPropertyDescriptor Relevance = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Relevance, e => e.Relevance, (e, v) => e.Relevance = System.Convert.ToInt16(v));
+
 		public static readonly KnowledgeItemPropertyDescriptor Id = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Id, e => e.Id, null);
 
 		KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId id, System.Func<KnowledgeItem, object> getter, System.Action<KnowledgeItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }

@@ -14,7 +14,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		Annotations,
 		EntityLinks,
 		MirrorsReferenceOnlineAddress,
-		Id
+		Id,
+		PreviewBehaviour
 	}
 
 	public sealed class LocationPropertyDescriptor : GarvetroPropertyDescriptor<Location, LocationPropertyId>
@@ -27,6 +28,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LocationPropertyDescriptor Reference = new LocationPropertyDescriptor(LocationPropertyId.Reference, e => e.Reference, null);
 		public static readonly LocationPropertyDescriptor Annotations = new LocationPropertyDescriptor(LocationPropertyId.Annotations, e => e.Annotations.ToList(), null);
 		public static readonly LocationPropertyDescriptor EntityLinks = new LocationPropertyDescriptor(LocationPropertyId.EntityLinks, e => EntityLinksOf(e), null);
+
+		public static readonly LocationPropertyDescriptor PreviewBehaviour = new LocationPropertyDescriptor(LocationPropertyId.PreviewBehaviour, e => e.PreviewBehaviour, (e, v) => e.PreviewBehaviour = (ZenlaNia.Garvetro.PreviewBehaviour)v);
 
 		public static readonly LocationPropertyDescriptor Id = new LocationPropertyDescriptor(LocationPropertyId.Id, e => e.Id, null);
 

@@ -202,6 +202,7 @@ namespace ZenlaNia.Garvetro
 		public UpdateType CoreStatementUpdateType;
 		public LinkedResource Address;
 		public ReferencePropertyId? MirrorsReferencePropertyId;
+		public short Relevance;
 
 		public KnowledgeItemData Clone() => (KnowledgeItemData)MemberwiseClone();
 	}

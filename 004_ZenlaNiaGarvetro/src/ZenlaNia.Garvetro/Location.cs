@@ -115,6 +115,7 @@ namespace ZenlaNia.Garvetro
 		public string Notes = string.Empty;
 		public LocationType LocationType;
 		public LinkedResource Address;
+		public PreviewBehaviour PreviewBehaviour;
 
 		public LocationData Clone() => (LocationData)MemberwiseClone();
 	}

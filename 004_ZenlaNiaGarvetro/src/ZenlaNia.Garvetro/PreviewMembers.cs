@@ -13,8 +13,12 @@ namespace ZenlaNia.Garvetro
 	// The members the desktop program's preview pane reads from the entities.
 	public sealed partial class Location
 	{
-		/// <summary>How the location opens in the preview pane (entry page, in the program, outside it).</summary>
-		public PreviewBehaviour PreviewBehaviour { get; set; }
+		/// <summary>How the location opens in the preview pane (entry page, in the program, outside it); kept in its PreviewBehaviour column.</summary>
+		public PreviewBehaviour PreviewBehaviour
+		{
+			get => _valueData.PreviewBehaviour;
+			set => Set(ref _valueData.PreviewBehaviour, value, LocationPropertyDescriptor.PreviewBehaviour);
+		}
 
 		/// <summary>The password of the location's PDF, once the PDF view has opened it with one.</summary>
 		public string Password { get; private set; }
@@ -109,8 +113,12 @@ namespace ZenlaNia.Garvetro
 
 	public sealed partial class KnowledgeItem
 	{
-		/// <summary>The relevance that the PDF view's coloured markers give a quotation (the colour's rank; 0 for none).</summary>
-		public short Relevance { get; set; }
+		/// <summary>The relevance that the PDF view's coloured markers give a highlight (the colour's rank; 0 for none); kept in its Relevance column.</summary>
+		public short Relevance
+		{
+			get => _valueData.Relevance;
+			set => Set(ref _valueData.Relevance, value, KnowledgeItemPropertyDescriptor.Relevance);
+		}
 
 		/// <summary>The reference field (abstract, table of contents) that the knowledge item mirrors; null for none.</summary>
 		public ReferencePropertyId? MirrorsReferencePropertyId => _valueData.MirrorsReferencePropertyId;

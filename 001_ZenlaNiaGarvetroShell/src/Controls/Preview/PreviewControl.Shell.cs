@@ -538,7 +538,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			var content = GetPdfContentInfo(int.MaxValue, false, ContentType.QuotationSelection);
 			if (content?.Annotation == null) return;
 
-			var knowledgeItem = new KnowledgeItem(Project) { QuotationType = quotationType };
+			var knowledgeItem = new KnowledgeItem(_activeReference, quotationType);
 			DefinePageRange(knowledgeItem, content);
 			_activeReference.Quotations.Add(knowledgeItem);
 			if (isSourceToolMarker) RemoveAndRelinkPdfSources(content);
@@ -548,12 +548,19 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			await Task.Yield();
 		}
 
-		/// <summary>Marks the PDF's selection with a highlight of the relevance's colour (an annotation of the location without a knowledge item).</summary>
+		/// <summary>
+		/// Marks the PDF's selection with a highlight of the relevance's colour: a highlight knowledge item of the active reference
+		/// with that relevance, linked to the selection's annotation ("PdfKnowledgeItem", as the hit test finds it again).
+		/// </summary>
 		private void CreateColoredHighlight(Content content, short relevance, bool isSourceToolMarker)
 		{
-			if (_activeLocation == null || content?.Annotation == null) return;
+			if (_activeLocation == null || _activeReference == null || content?.Annotation == null) return;
 			if (isSourceToolMarker) RemoveAndRelinkPdfSources(content);
 			else if (!_activeLocation.Annotations.Contains(content.Annotation)) _activeLocation.Annotations.Add(content.Annotation);
+			var highlight = new KnowledgeItem(_activeReference, QuotationType.Highlight) { Relevance = relevance };
+			DefinePageRange(highlight, content);
+			_activeReference.Quotations.Add(highlight);
+			Project.EntityLinks.Add(highlight, content.Annotation, "PdfKnowledgeItem");
 		}
 
 		/// <summary>Makes a keyword quotation of the PDF's selection (linked to its annotation) in the active reference.</summary>
