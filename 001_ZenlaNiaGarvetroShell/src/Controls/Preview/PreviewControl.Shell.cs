@@ -563,7 +563,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			Project.EntityLinks.Add(highlight, content.Annotation, "PdfKnowledgeItem");
 		}
 
-		/// <summary>Makes a keyword quotation of the PDF's selection (linked to its annotation) in the active reference.</summary>
+		/// <summary>Makes a highlight of the PDF's selection (linked to its annotation) and opens its form, where its keywords are entered.</summary>
 		private void CreateKeywordsFromCurrentSelection()
 		{
 			var task = CreateKnowledgeItemFromPdfSelectionAsync(QuotationType.Highlight);
