@@ -4,7 +4,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using PdfSharp.Pdf.Advanced;
+using PdfSharp.Pdf.Content;
+using PdfSharp.Pdf.Content.Objects;
 using System.IO;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
@@ -39,7 +43,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class Tool
 	{
-		public Tool(ToolType toolType)
+		internal Tool(ToolType toolType)
 		{
 			ToolType = toolType;
 		}
@@ -50,7 +54,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 	/// <summary>A selection of the PDF: the annotation that marks it, the page range it spans and the annotations it covers.</summary>
 	public class Content
 	{
-		public Content(Annotation annotation, string pageRange, IEnumerable<Annotation> sources)
+		internal Content(Annotation annotation, string pageRange, IEnumerable<Annotation> sources)
 		{
 			Annotation = annotation;
 			PageRange = pageRange;
@@ -67,7 +71,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 	/// <summary>The layer that draws an annotation over the page; a higher ZIndex lies on top.</summary>
 	public class AdornmentCanvas
 	{
-		public AdornmentCanvas(Annotation annotation, int zIndex)
+		internal AdornmentCanvas(Annotation annotation, int zIndex)
 		{
 			Annotation = annotation;
 			ZIndex = zIndex;
@@ -233,13 +237,52 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 			return result.ToString();
 		}
 
+		/// <summary>
+		/// The numbers (from 1) of the pages whose text holds <paramref name="search"/>'s text. The text is the strings that
+		/// the pages' content streams show, read as single-byte text, so text in fonts with other encodings is not found.
+		/// </summary>
+		internal List<int> FindPages(PdfSearchInfo search)
+		{
+			var pattern = Regex.Escape(search.Text);
+			if (search.MatchWholeWord) pattern = @"(?<!\w)" + pattern + @"(?!\w)";
+			var regex = new Regex(pattern, search.MatchCase ? RegexOptions.CultureInvariant : RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+			var pages = new List<int>();
+			using (var document = Password is null ? PdfReader.Open(Path, PdfDocumentOpenMode.Import) : PdfReader.Open(Path, Password, PdfDocumentOpenMode.Import))
+			{
+				for (var i = 0; i < document.PageCount; i++)
+				{
+					var text = new StringBuilder();
+					AppendShownText(ContentReader.ReadContent(document.Pages[i]), text);
+					if (regex.IsMatch(text.ToString())) pages.Add(i + 1);
+				}
+			}
+			return pages;
+		}
+
+		static void AppendShownText(CObject content, StringBuilder text)
+		{
+			switch (content)
+			{
+				case COperator op when op.OpCode.Name == "Tj" || op.OpCode.Name == "TJ" || op.OpCode.Name == "'" || op.OpCode.Name == "\"":
+					foreach (var operand in op.Operands) AppendShownText(operand, text);
+					text.Append(' ');
+					break;
+				case CString shown:
+					text.Append(shown.Value);
+					break;
+				case CSequence sequence:
+					foreach (var item in sequence) AppendShownText(item, text);
+					break;
+			}
+		}
+
 		/// <summary>The password that opened the file, or null when it asked for none.</summary>
 		internal string Password { get; private set; }
 	}
 
 	public class AnnotationCreatingArgs : EventArgs
 	{
-		public AnnotationCreatingArgs(AnnotationCreatingType type, Content contentInfo, short relevance, bool isSourceToolMarker)
+		internal AnnotationCreatingArgs(AnnotationCreatingType type, Content contentInfo, short relevance, bool isSourceToolMarker)
 		{
 			Type = type;
 			ContentInfo = contentInfo;
@@ -259,7 +302,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class AnnotationDeletingArgs : EventArgs
 	{
-		public AnnotationDeletingArgs(IEnumerable<Annotation> annotations, IEnumerable<EntityLink> entityLinks)
+		internal AnnotationDeletingArgs(IEnumerable<Annotation> annotations, IEnumerable<EntityLink> entityLinks)
 		{
 			Annotations = annotations;
 			EntityLinks = entityLinks;
@@ -274,7 +317,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class DocumentClosingArgs : EventArgs
 	{
-		public DocumentClosingArgs(Location location)
+		internal DocumentClosingArgs(Location location)
 		{
 			Location = location;
 		}
@@ -284,7 +327,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class ExceptionThrowArgs : EventArgs
 	{
-		public ExceptionThrowArgs(Exception exception, bool showErrorMessage, bool rethrow)
+		internal ExceptionThrowArgs(Exception exception, bool showErrorMessage, bool rethrow)
 		{
 			Exception = exception;
 			ShowErrorMessage = showErrorMessage;
@@ -300,7 +343,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 
 	public class PdfSearchExecutedEventArgs : EventArgs
 	{
-		public PdfSearchExecutedEventArgs(PdfSearchInfo pdfSearchInfo)
+		internal PdfSearchExecutedEventArgs(PdfSearchInfo pdfSearchInfo)
 		{
 			PdfSearchInfo = pdfSearchInfo;
 		}

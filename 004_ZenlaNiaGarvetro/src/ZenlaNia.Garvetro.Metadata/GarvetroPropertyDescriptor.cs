@@ -237,22 +237,30 @@ namespace ZenlaNia.Garvetro.Metadata
 			{
 				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
 				if (property.CanSetValue) property.SetValue(entity, propertyValue.Value);
+				// A keyword's or category's knowledge items are held by the knowledge items (their keywords, their categories).
+				else if (entity is Keyword keyword && ReferenceEquals(property, KeywordPropertyDescriptor.KnowledgeItems)) keyword.Project.SetKnowledgeItemsOf(keyword, propertyValue.Value, item => item._keywords);
+				else if (entity is Category category && ReferenceEquals(property, CategoryPropertyDescriptor.KnowledgeItems)) category.Project.SetKnowledgeItemsOf(category, propertyValue.Value, item => item._categories);
 			}
 		}
 
-		/// <summary>Tells for each value of another user whether taking it over would change the entity.</summary>
+		/// <summary>
+		/// Tells for each value of another user whether taking it over would change the entity. A value of a property that is
+		/// not set as a value (the Id that names the entity, lists) is no value equal to the entity's: it counts as one to
+		/// take over (the multi-user merge drops the others, and keeps an entity's Id pair with its changed values).
+		/// </summary>
 		internal static IEnumerable<(Garvetro.Persistence.PropertyValuePair<TEntity> Pair, bool Result)> WillUpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
 		{
 			return propertyValues.Select(propertyValue =>
 			{
 				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
-				return (propertyValue, property.CanSetValue && property.WillUpdate(entity, propertyValue.Value));
+				return (propertyValue, !property.CanSetValue || property.WillUpdate(entity, propertyValue.Value));
 			}).ToList();
 		}
 
 		/// <summary>The value of an entity's EntityLinks property.</summary>
 		protected static object EntityLinksOf(GarvetroEntity entity) => GarvetroEntity.GetEntityLinksValue(entity);
 
-		public override string ToString() => typeof(TEntity).Name + "." + PropertyName;
+		/// <summary>The property's name: the key of the property in a change's original values, as the multi-user merge reads it.</summary>
+		public override string ToString() => PropertyName;
 	}
 }
