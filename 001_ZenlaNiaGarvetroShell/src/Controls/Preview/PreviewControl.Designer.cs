@@ -128,7 +128,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 		{
 			if (disposing)
 			{
-				StopObservation();
+				// The pane lets go of its project's events while the project is still open.
+				if (Project != null && !Project.IsDisposed) StopObservation();
 				components?.Dispose();
 			}
 			base.Dispose(disposing);
