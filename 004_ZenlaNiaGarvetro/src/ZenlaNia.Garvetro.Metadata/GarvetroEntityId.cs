@@ -2,23 +2,26 @@ namespace ZenlaNia.Garvetro.Metadata
 {
 	/// <summary>
 	/// The entity types of a project; each name is also the entity's table and the type that an
-	/// entity link names for its ends.
+	/// entity link names for its ends. In the order in which they are loaded and inserted (as the
+	/// multi-user merge and the offline cache apply new entities): an entity comes after the
+	/// entities it points at, entity links last.
 	/// </summary>
 	public enum GarvetroEntityId
 	{
-		Annotation,
 		Category,
 		Group,
-		ImportGroup,
 		Keyword,
-		KnowledgeItem,
 		Library,
-		Location,
 		Periodical,
 		Person,
 		Publisher,
-		Reference,
 		SeriesTitle,
-		TaskItem
+		Reference,
+		KnowledgeItem,
+		Location,
+		Annotation,
+		TaskItem,
+		ImportGroup,
+		EntityLink
 	}
 }

@@ -82,15 +82,17 @@ namespace Garvetro.Tests.Persistence
 				var quotation = new KnowledgeItem(reference) { CoreStatement = "Time" };
 				reference.Quotations.Add(quotation);
 				project.PersistenceManager.AcceptChanges();
-				Guid personId = Guid.NewGuid(), keywordId = Guid.NewGuid();
+				Guid personId = Guid.NewGuid(), keywordId = Guid.NewGuid(), bookId = Guid.NewGuid(), quoteId = Guid.NewGuid();
 
 				await new DesktopCloudMultiUserManager(project).ExecuteAsync(Diff(12,
-					new JArray(Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel", KnowledgeItems = quotation.Id.ToString() })),
+					new JArray(Entity("KnowledgeItem", quoteId, new { CoreStatement = "Decline", Reference = bookId.ToString() }), Entity("Reference", bookId, new { Title = "Buddenbrooks" }),
+						Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel", KnowledgeItems = quotation.Id.ToString() })),
 					new JArray(Entity("Reference", reference.Id, new { Title = "Der Zauberberg", HasLabel1 = true }), Entity("Keyword", epic.Id, new { Name = "Epos" })),
 					new JArray(new JObject { ["EntityName"] = "Keyword", ["Id"] = old.Id.ToString() })), CancellationToken.None);
 
 				Assert.Equal(12, project.PersistenceManager.Changeset);
 				Assert.Equal("Mann", project.Persons.FindId(personId).LastName);
+				Assert.Equal(quoteId, project.References.FindId(bookId).Quotations.Single().Id);
 				Assert.Equal("Novel", project.Keywords.FindId(keywordId).Name);
 				Assert.Equal(quotation, project.Keywords.FindId(keywordId).KnowledgeItems.Single());
 				Assert.Equal("Der Zauberberg", reference.Title);
