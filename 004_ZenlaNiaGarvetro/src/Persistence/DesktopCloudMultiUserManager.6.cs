@@ -50,8 +50,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                 var syncEqualsLocalValue = (from item in existingKeyword.WillUpdateMultiUserChanges(updatedPropertyValues) where !item.Item2 select item.Item1.Property)
                                   .ToList();
                                 updatedPropertyValues.RemoveAll(pv => syncEqualsLocalValue.Contains(pv.Property));
-                                // The Id pair, equal to the local one, went with the others; any pair left is a value to take over.
-                                if (updatedPropertyValues.Count > 0)
+                                if (updatedPropertyValues.Count > 1)
                                 {
                                     existingKeyword.UpdateMultiUserChanges(updatedPropertyValues.Except(updatedPropertyValues.Where(pair => pair.Property == KeywordPropertyDescriptor.KnowledgeItems)));
                                 }

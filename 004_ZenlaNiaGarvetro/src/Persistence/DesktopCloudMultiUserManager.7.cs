@@ -217,8 +217,8 @@ namespace ZenlaNia.Garvetro.Persistence
 							var syncEqualsLocalValue = knowledgeItemExists.WillUpdateMultiUserChanges(kiPropertyValuesMap).Where(item => !item.Result).Select(item => item.Pair.Property).ToList();
 							kiPropertyValuesMap.RemoveAll(pv => syncEqualsLocalValue.Contains(pv.Property));
 
-							// The Id pair, equal to the local one, went with the others; any pair left is a value to take over.
-							if (kiPropertyValuesMap.Count > 0)
+							// When only one pair remains, there is nothing worth applying.
+							if (kiPropertyValuesMap.Count > 1)
 							{
 								knowledgeItemExists.UpdateMultiUserChanges(kiPropertyValuesMap);
 							}
