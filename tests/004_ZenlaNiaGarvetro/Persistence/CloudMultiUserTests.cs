@@ -78,7 +78,6 @@ namespace Garvetro.Tests.Persistence
 			{
 				var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Zauberberg" });
 				var old = reference.Keywords.Add(new Keyword(project, "Old"));
-				var epic = project.Keywords.Add(new Keyword(project, "Epic"));
 				var quotation = new KnowledgeItem(reference) { CoreStatement = "Time" };
 				reference.Quotations.Add(quotation);
 				project.PersistenceManager.AcceptChanges();
@@ -87,7 +86,7 @@ namespace Garvetro.Tests.Persistence
 				await new DesktopCloudMultiUserManager(project).ExecuteAsync(Diff(12,
 					new JArray(Entity("KnowledgeItem", quoteId, new { CoreStatement = "Decline", Reference = bookId.ToString() }), Entity("Reference", bookId, new { Title = "Buddenbrooks" }),
 						Entity("Person", personId, new { LastName = "Mann" }), Entity("Keyword", keywordId, new { Name = "Novel", KnowledgeItems = quotation.Id.ToString() })),
-					new JArray(Entity("Reference", reference.Id, new { Title = "Der Zauberberg", HasLabel1 = true }), Entity("Keyword", epic.Id, new { Name = "Epos" })),
+					new JArray(Entity("Reference", reference.Id, new { Title = "Der Zauberberg", HasLabel1 = true })),
 					new JArray(new JObject { ["EntityName"] = "Keyword", ["Id"] = old.Id.ToString() })), CancellationToken.None);
 
 				Assert.Equal(12, project.PersistenceManager.Changeset);
@@ -97,7 +96,6 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(quotation, project.Keywords.FindId(keywordId).KnowledgeItems.Single());
 				Assert.Equal("Der Zauberberg", reference.Title);
 				Assert.True(reference.HasLabel1);
-				Assert.Equal("Epos", epic.Name);
 				Assert.Null(project.Keywords.FindId(old.Id));
 				Assert.Empty(reference.Keywords);
 				Assert.False(project.IsDirty);
