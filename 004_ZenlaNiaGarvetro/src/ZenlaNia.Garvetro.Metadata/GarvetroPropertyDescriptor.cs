@@ -16,7 +16,7 @@ namespace ZenlaNia.Garvetro.Metadata
 	}
 
 	/// <summary>The descriptor of one property of <typeparamref name="TEntity"/>, whatever enum identifies it.</summary>
-	public abstract class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor
+	public abstract partial class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor
 	{
 		public abstract Enum PropertyEnum { get; }
 		public abstract string PropertyName { get; }
@@ -150,11 +150,36 @@ namespace ZenlaNia.Garvetro.Metadata
 		public override void SetValue(TEntity entity, object value)
 		{
 			if (_setter == null) throw new NotSupportedException($"{typeof(TEntity).Name}.{PropertyName} is read-only.");
-			_setter(entity, value);
+			_setter(entity, ConvertValue(entity, value));
 		}
 
 		/// <summary>True if setting <paramref name="value"/> would change the entity.</summary>
-		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), value);
+		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), ConvertValue(entity, value));
+
+		/// <summary>
+		/// A value given as text (as another user's change comes in a multi-user diff) in the type of the entity's property:
+		/// an enum, number, date, Guid, or the project's entity of the id; empty text is null (a value type's default).
+		/// Other values, and text for properties that take text themselves (page ranges, addresses), stay as they are.
+		/// </summary>
+		object ConvertValue(TEntity entity, object value)
+		{
+			if (!(value is string text)) return value;
+			var type = typeof(TEntity).GetProperty(PropertyName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.PropertyType;
+			if (type == null || type == typeof(string) || type == typeof(object)) return value;
+			var underlying = Nullable.GetUnderlyingType(type) ?? type;
+			if (text.Length == 0) return type.IsValueType && underlying == type ? Activator.CreateInstance(type) : null;
+			if (underlying.IsEnum) return Enum.Parse(underlying, text, true);
+			if (typeof(IGarvetroEntity).IsAssignableFrom(underlying) || typeof(GarvetroEntity).IsAssignableFrom(underlying))
+			{
+				var project = (entity as GarvetroEntity)?.Project;
+				var id = text.Split(':').Select(part => Guid.TryParse(part, out var parsed) ? parsed : Guid.Empty).FirstOrDefault(parsed => parsed != Guid.Empty);
+				return project == null || id == Guid.Empty ? null : (object)project.FindId(id) ?? project.AllCategories.FindId(id);
+			}
+			if (underlying == typeof(Guid)) return Guid.Parse(text);
+			if (underlying == typeof(DateTime)) return DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
+			if (typeof(IConvertible).IsAssignableFrom(underlying)) return Convert.ChangeType(text, underlying, System.Globalization.CultureInfo.InvariantCulture);
+			return value;
+		}
 
 		/// <summary>Orders two entities by this property (text ignoring case in the current culture; empty values last).</summary>
 		public int Compare(TEntity x, TEntity y)
@@ -188,6 +213,41 @@ namespace ZenlaNia.Garvetro.Metadata
 			if (a is System.Collections.IEnumerable ea && !(a is string) && b is System.Collections.IEnumerable eb && !(b is string))
 				return ea.Cast<object>().SequenceEqual(eb.Cast<object>());
 			return Equals(a, b);
+		}
+
+		internal static GarvetroPropertyDescriptor<TEntity, TId> Get(TId propertyId) => Find(propertyId);
+
+		internal static GarvetroPropertyDescriptor<TEntity, TId> Get(string propertyName) => Find(propertyName);
+
+		/// <summary>True for the entity's EntityLinks property (a change there does not move the entity in sorted lists).</summary>
+		internal static bool IsEntityLinks(IPropertyDescriptor property) => property is GarvetroPropertyDescriptor<TEntity, TId> descriptor && descriptor.PropertyName == "EntityLinks";
+
+		/// <summary>Takes over the writable values in which an edited copy differs; <paramref name="change"/> tells whether there were any.</summary>
+		internal static void ReplaceContent(TEntity entity, TEntity editItem, out bool change)
+		{
+			var changes = GetChangedDescriptors(entity, editItem).Where(d => !d.IsReadOnly).ToList();
+			change = changes.Any();
+			foreach (var property in changes) property.SetValue(entity, property.GetValue(editItem));
+		}
+
+		/// <summary>Takes over the values that another user saved (multi-user projects).</summary>
+		internal static void UpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
+		{
+			foreach (var propertyValue in propertyValues)
+			{
+				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
+				if (property.CanSetValue) property.SetValue(entity, propertyValue.Value);
+			}
+		}
+
+		/// <summary>Tells for each value of another user whether taking it over would change the entity.</summary>
+		internal static IEnumerable<(Garvetro.Persistence.PropertyValuePair<TEntity> Pair, bool Result)> WillUpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
+		{
+			return propertyValues.Select(propertyValue =>
+			{
+				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
+				return (propertyValue, property.CanSetValue && property.WillUpdate(entity, propertyValue.Value));
+			}).ToList();
 		}
 
 		/// <summary>The value of an entity's EntityLinks property.</summary>

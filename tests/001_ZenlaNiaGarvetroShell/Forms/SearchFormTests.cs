@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinTree;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -19,7 +20,11 @@ namespace Garvetro.Tests.Shell
 			var folder = Path.Combine(Path.GetTempPath(), "s001search-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
-			var project = new Project { Name = "Thesis" };
+			// A project as the program opens it (SearchForm.UpdateGui reads its permissions).
+			var engine = GarvetroEngine.CreateVolatileEngine();
+			var path = Path.Combine(folder, "Thesis.ctv6");
+			ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
+			var project = new Project(engine, new DesktopProjectConfiguration(engine, path));
 			var novel = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 			var essay = new Reference(project, ReferenceType.Book) { Title = "Mann und die Moderne", Notes = "Reads the zauberberg as a novel of time" };
 			var other = new Reference(project, ReferenceType.Book) { Title = "Effi Briest", Notes = "Zauber des Nordens" };
@@ -30,12 +35,18 @@ namespace Garvetro.Tests.Shell
 			var shell = Program.CreateShell(project);
 			try
 			{
-				var form = new SearchForm(shell);
-				form.Show(shell.PrimaryMainForm);
+				// The references' toolbar of the project window opens the search.
+				var mainForm = shell.PrimaryMainForm;
 				Application.DoEvents();
+				Controls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+				Application.DoEvents();
+				var form = mainForm.OwnedForms.OfType<SearchForm>().Single();
 
+				var startButton = (Button)form.Controls.Find("quickSearchStartButton", true)[0];
+				Assert.False(startButton.Enabled);
 				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
-				((Button)form.Controls.Find("quickSearchStartButton", true)[0]).PerformClick();
+				Assert.True(startButton.Enabled);
+				startButton.PerformClick();
 				Application.DoEvents();
 
 				var tree = (UltraTree)form.Controls.Find("quickSearchResultGroupsTree", true)[0];
@@ -47,11 +58,27 @@ namespace Garvetro.Tests.Shell
 				// The grid shows the references of the selected group.
 				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
 				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
+
+				// The search is kept with the project; run from the saved searches, it searches again.
+				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+				Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
+				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Briest";
+				startButton.PerformClick();
+				var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+				tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+				Application.DoEvents();
+				var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+				savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+				((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
+				Assert.Equal("Zauberberg", form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text);
+				Assert.Equal(new[] { "Title", "Notes" }, tree.Nodes.Select(node => ((SearchResultGroup)node.Tag).Field.PropertyName));
 			}
 			finally
 			{
 				shell.Close();
 			}
 		}
+
+		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }

@@ -10,22 +10,27 @@ using System.Threading.Tasks;
 namespace Garvetro.Tests.DataExchange
 {
 	/// <summary>
-	/// An HTTP server on this machine, for every web service that the tests reach: on a free loopback port, or as the
-	/// back office at the address of the BackOfficeUrl setting (the tests' App.config). It answers each request with the
-	/// handler's status, Content-Disposition and body, or lets the handler write the whole answer.
+	/// An HTTP server on this machine, for every web service that the tests reach: on a free loopback port, as the
+	/// back office at the address of the BackOfficeUrl setting (the tests' App.config), or at a given address of this
+	/// machine (the web API's). It answers each request with the handler's status, Content-Disposition and body, or lets
+	/// the handler write the whole answer.
 	/// </summary>
 	sealed class LocalServer : IDisposable
 	{
 		readonly HttpListener _listener = new HttpListener();
 
-		public LocalServer(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler, bool isBackOffice = false)
-			: this((HttpListenerContext context) => Answer(context.Response, handler(context.Request)), isBackOffice)
+		public LocalServer(Func<HttpListenerRequest, (int status, string body, string contentDisposition)> handler, bool isBackOffice = false, string address = null)
+			: this((HttpListenerContext context) => Answer(context.Response, handler(context.Request)), isBackOffice, address)
 		{
 		}
 
-		public LocalServer(Action<HttpListenerContext> handler, bool isBackOffice = false)
+		public LocalServer(Action<HttpListenerContext> handler, bool isBackOffice = false, string address = null)
 		{
-			if (isBackOffice)
+			if (address != null)
+			{
+				Address = address.TrimEnd('/');
+			}
+			else if (isBackOffice)
 			{
 				Address = ConfigurationManager.AppSettings["BackOfficeUrl"] ?? ReadAgainAsAProgram("BackOfficeUrl");
 			}
