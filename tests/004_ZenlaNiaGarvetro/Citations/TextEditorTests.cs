@@ -36,24 +36,15 @@ namespace Garvetro.Tests.Citations
 				var quotation = new KnowledgeItem(mann, QuotationType.DirectQuotation) { CoreStatement = "Time", Text = "50% of {time} & more" };
 
 				string placeholder = null, knowledgeItem = null;
-				Exception failure = null;
-				var thread = new Thread(() =>
+				Garvetro.Tests.Shell.ShellTest.OnUiThread(() =>
 				{
-					try
-					{
-						// References without a key are left out; only the clipboard path wraps the footnote.
-						AddressableTextEditor.WinShell.InsertPlaceholders(null, new[] { mann, untitled, roe }, null, true);
-						placeholder = Clipboard.GetText();
-						// The default composition: the text (TeX's characters escaped) with an in-text citation, no core statement.
-						AddressableTextEditor.WinShell.InsertKnowledgeItems(null, new[] { quotation });
-						knowledgeItem = Clipboard.GetText();
-					}
-					catch (Exception e) { failure = e; }
+					// References without a key are left out; only the clipboard path wraps the footnote.
+					AddressableTextEditor.WinShell.InsertPlaceholders(null, new[] { mann, untitled, roe }, null, true);
+					placeholder = Clipboard.GetText();
+					// The default composition: the text (TeX's characters escaped) with an in-text citation, no core statement.
+					AddressableTextEditor.WinShell.InsertKnowledgeItems(null, new[] { quotation });
+					knowledgeItem = Clipboard.GetText();
 				});
-				thread.SetApartmentState(ApartmentState.STA);
-				thread.Start();
-				thread.Join();
-				Assert.Null(failure);
 				Assert.Equal(@"\footnote{\citep{Mann1924,Roe1999}}", placeholder);
 				Assert.Equal(@"50\% of \{time\} \& more \citep{Mann1924}", knowledgeItem);
 			}
