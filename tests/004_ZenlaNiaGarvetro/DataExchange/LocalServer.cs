@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 namespace Garvetro.Tests.DataExchange
 {
 	/// <summary>
-	/// An HTTP server on this machine, for every web service that the tests reach: on a free loopback port, or as the
+	/// An HTTP server on this machine, for every web service that the tests reach: on a free loopback port, as the
 	/// back office at the address of the BackOfficeUrl setting (the tests' App.config), or at a given address of this
 	/// machine (the web API's). It answers each request with the handler's status, Content-Disposition and body, or lets
 	/// the handler write the whole answer.
