@@ -252,7 +252,9 @@ namespace ZenlaNia.Garvetro.Persistence
 		/// <summary>
 		/// Repairs a DB-server project (the Shell's call after its load found an inconsistency): the steps of
 		/// <see cref="RepairDataInconsistencyAsync(DbCommand, CancellationToken)"/> on a connection to the project's
-		/// database, run off the calling thread while it waits. The steps name their tables without a schema.
+		/// database, run off the calling thread while it waits. The steps name their tables without the project's schema
+		/// (the server resolves them in the login's default schema) and the two title steps take a SQLite command: where
+		/// these don't fit the server, the step's exception goes to the caller.
 		/// </summary>
 		public static ProjectRepairResult RepairDataInconsistency( DesktopProjectConfiguration configuration )
 		{
