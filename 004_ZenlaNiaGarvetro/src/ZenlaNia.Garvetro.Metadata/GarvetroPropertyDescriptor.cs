@@ -16,7 +16,7 @@ namespace ZenlaNia.Garvetro.Metadata
 	}
 
 	/// <summary>The descriptor of one property of <typeparamref name="TEntity"/>, whatever enum identifies it.</summary>
-	public abstract class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor
+	public abstract partial class GarvetroPropertyDescriptor<TEntity> : IGarvetroPropertyDescriptor
 	{
 		public abstract Enum PropertyEnum { get; }
 		public abstract string PropertyName { get; }
@@ -75,7 +75,7 @@ namespace ZenlaNia.Garvetro.Metadata
 	/// reads and writes the value, cleans text input and compares entities by the property.
 	/// Each entity type has one subclass holding a static instance per property.
 	/// </summary>
-	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : GarvetroPropertyDescriptor<TEntity>
+	public abstract partial class GarvetroPropertyDescriptor<TEntity, TId> : GarvetroPropertyDescriptor<TEntity>, IComparer<TEntity>
 		where TEntity : class
 		where TId : struct, Enum
 	{
@@ -150,11 +150,36 @@ namespace ZenlaNia.Garvetro.Metadata
 		public override void SetValue(TEntity entity, object value)
 		{
 			if (_setter == null) throw new NotSupportedException($"{typeof(TEntity).Name}.{PropertyName} is read-only.");
-			_setter(entity, value);
+			_setter(entity, ConvertValue(entity, value));
 		}
 
 		/// <summary>True if setting <paramref name="value"/> would change the entity.</summary>
-		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), value);
+		public bool WillUpdate(TEntity entity, object value) => !ValuesEqual(_getter(entity), ConvertValue(entity, value));
+
+		/// <summary>
+		/// A value given as text (as another user's change comes in a multi-user diff) in the type of the entity's property:
+		/// an enum, number, date, Guid, or the project's entity of the id; empty text is null (a value type's default).
+		/// Other values, and text for properties that take text themselves (page ranges, addresses), stay as they are.
+		/// </summary>
+		object ConvertValue(TEntity entity, object value)
+		{
+			if (!(value is string text)) return value;
+			var type = typeof(TEntity).GetProperty(PropertyName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.PropertyType;
+			if (type == null || type == typeof(string) || type == typeof(object)) return value;
+			var underlying = Nullable.GetUnderlyingType(type) ?? type;
+			if (text.Length == 0) return type.IsValueType && underlying == type ? Activator.CreateInstance(type) : null;
+			if (underlying.IsEnum) return Enum.Parse(underlying, text, true);
+			if (typeof(IGarvetroEntity).IsAssignableFrom(underlying) || typeof(GarvetroEntity).IsAssignableFrom(underlying))
+			{
+				var project = (entity as GarvetroEntity)?.Project;
+				var id = text.Split(':').Select(part => Guid.TryParse(part, out var parsed) ? parsed : Guid.Empty).FirstOrDefault(parsed => parsed != Guid.Empty);
+				return project == null || id == Guid.Empty ? null : (object)project.FindId(id) ?? project.AllCategories.FindId(id);
+			}
+			if (underlying == typeof(Guid)) return Guid.Parse(text);
+			if (underlying == typeof(DateTime)) return DateTime.Parse(text, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind);
+			if (typeof(IConvertible).IsAssignableFrom(underlying)) return Convert.ChangeType(text, underlying, System.Globalization.CultureInfo.InvariantCulture);
+			return value;
+		}
 
 		/// <summary>Orders two entities by this property (text ignoring case in the current culture; empty values last).</summary>
 		public int Compare(TEntity x, TEntity y)
@@ -212,22 +237,30 @@ namespace ZenlaNia.Garvetro.Metadata
 			{
 				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
 				if (property.CanSetValue) property.SetValue(entity, propertyValue.Value);
+				// A keyword's or category's knowledge items are held by the knowledge items (their keywords, their categories).
+				else if (entity is Keyword keyword && ReferenceEquals(property, KeywordPropertyDescriptor.KnowledgeItems)) keyword.Project.SetKnowledgeItemsOf(keyword, propertyValue.Value, item => item._keywords);
+				else if (entity is Category category && ReferenceEquals(property, CategoryPropertyDescriptor.KnowledgeItems)) category.Project.SetKnowledgeItemsOf(category, propertyValue.Value, item => item._categories);
 			}
 		}
 
-		/// <summary>Tells for each value of another user whether taking it over would change the entity.</summary>
+		/// <summary>
+		/// Tells for each value of another user whether taking it over would change the entity. A value of a property that is
+		/// not set as a value (the Id that names the entity, lists) is no value equal to the entity's: it counts as one to
+		/// take over (the multi-user merge drops the others, and keeps an entity's Id pair with its changed values).
+		/// </summary>
 		internal static IEnumerable<(Garvetro.Persistence.PropertyValuePair<TEntity> Pair, bool Result)> WillUpdateMultiUserChanges(TEntity entity, IEnumerable<Garvetro.Persistence.PropertyValuePair<TEntity>> propertyValues)
 		{
 			return propertyValues.Select(propertyValue =>
 			{
 				var property = (GarvetroPropertyDescriptor<TEntity, TId>)propertyValue.Property;
-				return (propertyValue, property.CanSetValue && property.WillUpdate(entity, propertyValue.Value));
+				return (propertyValue, !property.CanSetValue || property.WillUpdate(entity, propertyValue.Value));
 			}).ToList();
 		}
 
 		/// <summary>The value of an entity's EntityLinks property.</summary>
 		protected static object EntityLinksOf(GarvetroEntity entity) => GarvetroEntity.GetEntityLinksValue(entity);
 
-		public override string ToString() => typeof(TEntity).Name + "." + PropertyName;
+		/// <summary>The property's name: the key of the property in a change's original values, as the multi-user merge reads it.</summary>
+		public override string ToString() => PropertyName;
 	}
 }

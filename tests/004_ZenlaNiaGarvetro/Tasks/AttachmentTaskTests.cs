@@ -3,60 +3,23 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Garvetro.Tests.DataExchange;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Shared.Kernel.Models;
 
 namespace Garvetro.Tests.Tasks
 {
-	/// <summary>A desktop engine started from a temp folder with a new local project in it, as the program opens one.</summary>
-	sealed class TempProject : IDisposable
-	{
-		readonly string _config = System.Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-		public string Root { get; } = Path.Combine(Path.GetTempPath(), "tasks-" + Guid.NewGuid().ToString("N"));
-		public GarvetroEngine Engine { get; private set; }
-		public Project Project { get; private set; }
-
-		public static async Task<TempProject> CreateAsync()
-		{
-			var temp = new TempProject();
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(temp.Root, "config"));
-			var configuration = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop, Path.Combine(temp.Root, "data"), null);
-			temp.Engine = await GarvetroEngine.CreateDesktopEngineAsync(configuration, CancellationToken.None);
-			var file = temp.Engine.Projects.CreateProjectFolders(new DirectoryInfo(configuration.GetFolderPath(GarvetroFolder.DefaultProjectFolder)), "Test");
-			temp.Project = await temp.Engine.Projects.AddAsync(new ProjectCreationOptions { ProjectType = ProjectType.DesktopSQLite, ConnectionString = file, ProjectName = "Test" });
-			return temp;
-		}
-
-		public string WriteFile(string name, string text)
-		{
-			var path = Path.Combine(Root, "outside", name);
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, text);
-			return path;
-		}
-
-		public void Dispose()
-		{
-			Engine?.Dispose();
-			System.Data.SQLite.SQLiteConnection.ClearAllPools();
-			System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _config);
-			try { Directory.Delete(Root, true); } catch (IOException) { }
-		}
-	}
-
 	[Collection(nameof(Engine.SQLiteAlone))]
 	public class AttachmentTaskTests
 	{
 		[Fact]
 		public async Task LinkedFileIsCopiedIntoTheAttachmentsFolderAndMovedWithIt()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var source = temp.WriteFile("paper.pdf", "%PDF paper");
@@ -88,7 +51,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task DeletedAttachmentGoesToTheProjectsRecycleBinUnderAUniqueName()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var recycleBin = temp.Project.Addresses.GetFolderPath(GarvetroFolder.RecycleBin);
 				foreach (var text in new[] { "first", "second" })
@@ -105,50 +68,33 @@ namespace Garvetro.Tests.Tasks
 			}
 		}
 
-		/// <summary>A blob store on 127.0.0.1 that serves one blob, as Azure blob storage answers HEAD and GET.</summary>
-		static HttpListener ServeBlob(string blobPath, byte[] content, string contentDisposition, out string baseUri)
+		/// <summary>A blob store on this machine that serves one blob, as Azure blob storage answers HEAD and GET.</summary>
+		static LocalServer ServeBlob(string blobPath, byte[] content, string contentDisposition) => new LocalServer((HttpListenerContext context) =>
 		{
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			baseUri = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-			probe.Stop();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(baseUri);
-			listener.Start();
-			Task.Run(async () =>
+			var response = context.Response;
+			if (context.Request.Url.AbsolutePath != blobPath)
 			{
-				while (listener.IsListening)
-				{
-					HttpListenerContext context;
-					try { context = await listener.GetContextAsync(); } catch (Exception) { return; }
-					var response = context.Response;
-					if (context.Request.Url.AbsolutePath != blobPath)
-						response.StatusCode = 404;
-					else
-					{
-						response.Headers["x-ms-blob-type"] = "BlockBlob";
-						response.Headers["ETag"] = "\"0x1\"";
-						response.Headers["Last-Modified"] = DateTime.UtcNow.ToString("R");
-						response.Headers["Content-Disposition"] = contentDisposition;
-						response.ContentType = "application/pdf";
-						response.ContentLength64 = content.Length;
-						if (context.Request.HttpMethod == "GET")
-							response.OutputStream.Write(content, 0, content.Length);
-					}
-					response.Close();
-				}
-			});
-			return listener;
-		}
+				response.StatusCode = 404;
+				return;
+			}
+			response.Headers["x-ms-blob-type"] = "BlockBlob";
+			response.Headers["ETag"] = "\"0x1\"";
+			response.Headers["Last-Modified"] = DateTime.UtcNow.ToString("R");
+			response.Headers["Content-Disposition"] = contentDisposition;
+			response.ContentType = "application/pdf";
+			response.ContentLength64 = content.Length;
+			if (context.Request.HttpMethod == "GET")
+				response.OutputStream.Write(content, 0, content.Length);
+		});
 
 		[Fact]
 		public async Task RemoteAttachmentIsDownloadedUnderItsContentDispositionNameAndAMissingOneFaultsTheTask()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
-				var listener = ServeBlob("/account/files/blob-1", Encoding.ASCII.GetBytes("%PDF remote"), "attachment; filename=\"remote paper.pdf\"", out var baseUri);
-				try
+				using (var blobs = ServeBlob("/account/files/blob-1", Encoding.ASCII.GetBytes("%PDF remote"), "attachment; filename=\"remote paper.pdf\""))
 				{
+					var baseUri = blobs.Address + "/";
 					var project = temp.Project;
 					// No author or title to name the file after (AttachmentNaming.Auto): it keeps the blob's name.
 					var reference = project.References.Add(new Reference(project));
@@ -175,21 +121,17 @@ namespace Garvetro.Tests.Tasks
 					Assert.Same(failing, GarvetroEngine.BackgroundTasks.GetByProject(project, out var running, out var faulted).Single());
 					Assert.True(faulted && !running);
 				}
-				finally
-				{
-					listener.Close();
-				}
 			}
 		}
 
 		[Fact]
 		public async Task RemoteAddressIsCachedInTheProjectCacheUnderTheEntityId()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
-				var listener = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline", out var baseUri);
-				try
+				using (var blobs = ServeBlob("/files/paper.pdf", Encoding.ASCII.GetBytes("%PDF cached"), "inline"))
 				{
+					var baseUri = blobs.Address + "/";
 					var project = temp.Project;
 					var reference = project.References.Add(new Reference(project) { Title = "Web" });
 					var location = reference.Locations.Add(LocationType.ElectronicAddress, baseUri + "files/paper.pdf", null);
@@ -206,17 +148,13 @@ namespace Garvetro.Tests.Tasks
 					Assert.Equal(LinkedResourceType.RemoteUri, location.Address.LinkedResourceType);
 					Assert.Throws<InvalidOperationException>(() => new CacheRemoteUriAttachmentTask(reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("local.pdf", "x"), null).Address));
 				}
-				finally
-				{
-					listener.Close();
-				}
 			}
 		}
 
 		[Fact]
 		public async Task CloseTaskClosesTheProjectOnceItsOtherTasksHaveEnded()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
@@ -238,7 +176,7 @@ namespace Garvetro.Tests.Tasks
 		[Fact]
 		public async Task ArchiveZipsACopyOfTheProjectWithItsLinkedFiles()
 		{
-			using (var temp = await TempProject.CreateAsync())
+			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });

@@ -9,12 +9,12 @@ using Infragistics.Win.UltraWinSuperTip;
 using Infragistics.Win.UltraWinTabControl;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Garvetro.Controls;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Shell.Properties;
 using ZenlaNia.Controls;
 //using ZenlaNia.Controls.Interfaces; (a namespace no part has)
 using ZenlaNia.Drawing;
-//using ZenlaNia.Epub; (a namespace no part has)
+using ZenlaNia.Epub;
 using ZenlaNia.IO;
 using ZenlaNia.Resources;
 using ZenlaNia.WordProcessing;
@@ -457,7 +457,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
             if (Environment.DesignTime)
                 return;
 
-            var isWritable = Project.DesktopProjectConfiguration.Permissions.PermissionResolved == ProjectPermissionResolved.Writable;
+            // A project in memory only (volatile) has no configuration; nothing restricts it.
+            var isWritable = (Project.DesktopProjectConfiguration?.Permissions.PermissionResolved ?? ProjectPermissionResolved.Writable) == ProjectPermissionResolved.Writable;
 
             // A read-only project hides every entry that would add a location or change the
             // skip-entry-page setting.

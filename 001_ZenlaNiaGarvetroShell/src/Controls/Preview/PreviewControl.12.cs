@@ -2,7 +2,7 @@
 //using ZenlaNia.AI.Converters; (a namespace no part has)
 //using ZenlaNia.Annotations; (a namespace no part has)
 using ZenlaNia.Azure.Shared;
-//using ZenlaNia.Garvetro.Controls.Wpf; (a namespace no part has)
+using ZenlaNia.Garvetro.Controls.Wpf;
 using ZenlaNia.Garvetro.Controls;
 //using ZenlaNia.Garvetro.Shell.Configurations; (a namespace no part has)
 //using ZenlaNia.Garvetro.Shell.Controls.Preview.PdfViewer; (a namespace no part has)
@@ -28,7 +28,7 @@ using ZenlaNia.Collections;
 //using ZenlaNia.Controls.Interfaces; (a namespace no part has)
 //using ZenlaNia.Controls.Wpf.PdfViewer; (a namespace no part has)
 using ZenlaNia.Controls;
-//using ZenlaNia.Epub; (a namespace no part has)
+using ZenlaNia.Epub;
 //using ZenlaNia.Collaboration.I18N; (a namespace no part has)
 //using ZenlaNia.Net.Http; (a namespace no part has)
 //using ZenlaNia.Office.WordAddIn; (a namespace no part has)
@@ -427,7 +427,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                 // failure is only tracked and nothing is shown.
                 if (windowInfo != null && Program.ActiveProjectShell?.PrimaryMainForm != null)
                 {
-                    Forms.MainForm mainForm = Program.ActiveProjectShell.PrimaryMainForm;
+                    MainForm mainForm = Program.ActiveProjectShell.PrimaryMainForm;
                     // The alert is shown for 3000, which is presumably milliseconds, meaning about
                     // three seconds.
                     mainForm.ShowDesktopAlert(windowInfo, 3000);
@@ -452,7 +452,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                 return;
 
             EntityLink pdfLink = null;
-            ReferencePropertyId mirrorsReferencePropertyId = knowledgeItem.MirrorsReferencePropertyId;
+            var mirrorsReferencePropertyId = knowledgeItem.MirrorsReferencePropertyId;
             if (mirrorsReferencePropertyId == ReferencePropertyId.Abstract)
                 pdfLink = Project.EntityLinks.Where(item => item.Source == knowledgeItem.Reference && item.Indication.Equals("PdfAbstract", StringComparison.Ordinal)).First();
             else if (mirrorsReferencePropertyId == ReferencePropertyId.TableOfContents)
