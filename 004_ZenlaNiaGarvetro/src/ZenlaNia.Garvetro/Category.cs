@@ -11,26 +11,20 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Category : GarvetroEntity<Category, CategoryPropertyDescriptor, CategoryPropertyId>, ICategoryHierarchyParent
 	{
-		internal CategoryData _valueData;
+		internal CategoryData _valueData = new CategoryData();
 
 		#region Constructors
 
-		public Category(Project project) : base(project)
-		{
-			_valueData = new CategoryData();
-			_categories = new CategoryHierarchyCollection(this);
-		}
+		public Category(Project project) : this(project, Guid.Empty, true) { }
 
 		internal Category(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
 		{
-			_valueData = new CategoryData();
 			_categories = new CategoryHierarchyCollection(this);
 		}
 
-		internal Category(Project project, Category template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
+		internal Category(Project project, Category template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
-			_categories = new CategoryHierarchyCollection(this);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
 		#endregion

@@ -11,27 +11,21 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class KnowledgeItem : GarvetroEntity<KnowledgeItem, KnowledgeItemPropertyDescriptor, KnowledgeItemPropertyId>, IHasLinkedResource, IHasPageRange
 	{
-		internal KnowledgeItemData _valueData;
+		internal KnowledgeItemData _valueData = new KnowledgeItemData();
 
 		#region Constructors
 
-		public KnowledgeItem(Project project) : base(project)
-		{
-			_valueData = new KnowledgeItemData();
-			BeginInitialize();
-		}
+		public KnowledgeItem(Project project) : this(project, Guid.Empty, true) { }
 
 		internal KnowledgeItem(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
 		{
-			_valueData = new KnowledgeItemData();
 			BeginInitialize();
 		}
 
-		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
+		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
 			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
-			BeginInitialize();
 			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
@@ -142,14 +136,7 @@ namespace ZenlaNia.Garvetro
 		public PageRange PageRange
 		{
 			get => _valueData.PageRange;
-			set
-			{
-				value = value ?? PageRange.Empty;
-				if (value == _valueData.PageRange) return;
-				var oldValue = _valueData.PageRange;
-				_valueData.PageRange = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.PageRange, oldValue);
-			}
+			set => Set(ref _valueData.PageRange, value ?? PageRange.Empty, KnowledgeItemPropertyDescriptor.PageRange);
 		}
 
 		/// <summary>Pages of a knowledge item follow the numbering of its reference.</summary>
@@ -159,13 +146,7 @@ namespace ZenlaNia.Garvetro
 		public LinkedResource Address
 		{
 			get => LinkedResource.WithParent(_valueData.Address, this);
-			set
-			{
-				if (_valueData.Address == value) return;
-				var oldValue = _valueData.Address;
-				_valueData.Address = value;
-				OnPropertyChanged(KnowledgeItemPropertyDescriptor.Address, oldValue);
-			}
+			set => Set(ref _valueData.Address, value, KnowledgeItemPropertyDescriptor.Address);
 		}
 
 		public KnowledgeItemType KnowledgeItemType

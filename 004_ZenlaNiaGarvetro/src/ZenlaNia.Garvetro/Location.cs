@@ -11,27 +11,21 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Location : GarvetroEntity<Location, LocationPropertyDescriptor, LocationPropertyId>, IHasLinkedResource
 	{
-		internal LocationData _valueData;
+		internal LocationData _valueData = new LocationData();
 
 		#region Constructors
 
-		public Location(Project project) : base(project)
-		{
-			_valueData = new LocationData();
-			_annotations = new LocationAnnotationCollection(this);
-		}
+		public Location(Project project) : this(project, Guid.Empty, true) { }
 
 		internal Location(Project project, Guid id, bool createNewId) : base(project, id, createNewId)
 		{
-			_valueData = new LocationData();
 			_annotations = new LocationAnnotationCollection(this);
 		}
 
-		internal Location(Project project, Location template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
+		internal Location(Project project, Location template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
 			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
-			_annotations = new LocationAnnotationCollection(this);
 			_library = template._library == null ? null : (Library)ClonePool.Instance.Clone(template._library, project, options, true);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
@@ -83,13 +77,7 @@ namespace ZenlaNia.Garvetro
 		public LinkedResource Address
 		{
 			get => LinkedResource.WithParent(_valueData.Address, this);
-			set
-			{
-				if (_valueData.Address == value) return;
-				var oldValue = _valueData.Address;
-				_valueData.Address = value;
-				OnPropertyChanged(LocationPropertyDescriptor.Address, oldValue);
-			}
+			set => Set(ref _valueData.Address, value, LocationPropertyDescriptor.Address);
 		}
 
 		public Library Library

@@ -11,20 +11,15 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class SeriesTitle : GarvetroKeyedEntity<SeriesTitle, SeriesTitlePropertyDescriptor, SeriesTitlePropertyId>
 	{
-		internal SeriesTitleData _valueData;
+		internal SeriesTitleData _valueData = new SeriesTitleData();
 
 		#region Constructors
 
-		public SeriesTitle(Project project) : base(project)
-		{
-			_valueData = new SeriesTitleData();
-			_editors = new ParentedKeyedGarvetroEntityCollection<Person, SeriesTitle>(this, e => OnPropertyChanged(SeriesTitlePropertyDescriptor.Editors, null, e));
-		}
+		public SeriesTitle(Project project) : this(project, Guid.Empty, false) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
 		internal SeriesTitle(Project project, Guid id, bool loadData) : base(project, id, false)
 		{
-			_valueData = new SeriesTitleData();
 			_editors = new ParentedKeyedGarvetroEntityCollection<Person, SeriesTitle>(this, e => OnPropertyChanged(SeriesTitlePropertyDescriptor.Editors, null, e));
 		}
 
