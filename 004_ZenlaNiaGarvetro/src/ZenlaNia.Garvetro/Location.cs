@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.Serialization;
-using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro
