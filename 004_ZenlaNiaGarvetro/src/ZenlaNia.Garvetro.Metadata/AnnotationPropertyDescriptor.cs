@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public enum AnnotationPropertyId
@@ -30,7 +27,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (AnnotationPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<AnnotationPropertyDescriptor> GetChanges(Annotation current, Annotation edited) => GetChangedDescriptors(current, edited).Cast<AnnotationPropertyDescriptor>();
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro.Metadata
@@ -33,7 +32,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (CategoryPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<CategoryPropertyDescriptor> GetChanges(Category current, Category edited) => GetChangedDescriptors(current, edited).Cast<CategoryPropertyDescriptor>();
 	}
 }

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public enum GroupPropertyId
@@ -30,7 +27,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (GroupPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<GroupPropertyDescriptor> GetChanges(Group current, Group edited) => GetChangedDescriptors(current, edited).Cast<GroupPropertyDescriptor>();
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro.Metadata
@@ -31,7 +30,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (KeywordPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<KeywordPropertyDescriptor> GetChanges(Keyword current, Keyword edited) => GetChangedDescriptors(current, edited).Cast<KeywordPropertyDescriptor>();
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro.Metadata
@@ -66,7 +65,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (KnowledgeItemPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<KnowledgeItemPropertyDescriptor> GetChanges(KnowledgeItem current, KnowledgeItem edited) => GetChangedDescriptors(current, edited).Cast<KnowledgeItemPropertyDescriptor>();
 	}
 }

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public enum LibraryPropertyId
@@ -31,7 +28,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (LibraryPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<LibraryPropertyDescriptor> GetChanges(Library current, Library edited) => GetChangedDescriptors(current, edited).Cast<LibraryPropertyDescriptor>();
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro.Metadata
@@ -42,7 +41,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (LocationPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<LocationPropertyDescriptor> GetChanges(Location current, Location edited) => GetChangedDescriptors(current, edited).Cast<LocationPropertyDescriptor>();
 	}
 }

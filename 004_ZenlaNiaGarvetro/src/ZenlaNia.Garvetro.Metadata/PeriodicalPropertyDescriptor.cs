@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public enum PeriodicalPropertyId
@@ -37,7 +34,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (PeriodicalPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<PeriodicalPropertyDescriptor> GetChanges(Periodical current, Periodical edited) => GetChangedDescriptors(current, edited).Cast<PeriodicalPropertyDescriptor>();
 	}
 }

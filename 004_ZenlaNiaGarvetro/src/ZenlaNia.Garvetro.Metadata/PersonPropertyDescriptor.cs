@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public enum PersonPropertyId
@@ -40,7 +37,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (PersonPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<PersonPropertyDescriptor> GetChanges(Person current, Person edited) => GetChangedDescriptors(current, edited).Cast<PersonPropertyDescriptor>();
 	}
 }

@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Linq;
-
 namespace ZenlaNia.Garvetro.Metadata
 {
 	public enum PublisherPropertyId
@@ -29,7 +26,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (PublisherPropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<PublisherPropertyDescriptor> GetChanges(Publisher current, Publisher edited) => GetChangedDescriptors(current, edited).Cast<PublisherPropertyDescriptor>();
 	}
 }

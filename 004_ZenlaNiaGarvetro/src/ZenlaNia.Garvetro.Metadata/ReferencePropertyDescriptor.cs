@@ -254,7 +254,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (ReferencePropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<ReferencePropertyDescriptor> GetChanges(Reference current, Reference edited) => GetChangedDescriptors(current, edited).Cast<ReferencePropertyDescriptor>();
 	}
 }

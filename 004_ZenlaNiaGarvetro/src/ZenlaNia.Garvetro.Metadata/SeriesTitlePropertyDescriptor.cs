@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro.Metadata
@@ -30,7 +29,5 @@ namespace ZenlaNia.Garvetro.Metadata
 			descriptor = (SeriesTitlePropertyDescriptor)Find(propertyName);
 			return descriptor != null;
 		}
-
-		internal static IEnumerable<SeriesTitlePropertyDescriptor> GetChanges(SeriesTitle current, SeriesTitle edited) => GetChangedDescriptors(current, edited).Cast<SeriesTitlePropertyDescriptor>();
 	}
 }

@@ -787,12 +787,7 @@ namespace ZenlaNia.Garvetro
 		}
 
 		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
-		public void ReplaceContentByEditItem(Reference editItem, out bool change)
-		{
-			var changes = ReferencePropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
-			change = changes.Any();
-			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
-		}
+		public void ReplaceContentByEditItem(Reference editItem, out bool change) => ReferencePropertyDescriptor.ReplaceContent(this, editItem, out change);
 
 		internal override void ReleaseEvents()
 		{
