@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class AnnotationPropertyDescriptor : GarvetroPropertyDescriptor<Annotation, AnnotationPropertyId>
+	public sealed class AnnotationPropertyDescriptor : GarvetroPropertyDescriptor<Annotation, AnnotationPropertyId, AnnotationPropertyDescriptor>
 	{
 		public static readonly AnnotationPropertyDescriptor Notes = new AnnotationPropertyDescriptor(AnnotationPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
 		public static readonly AnnotationPropertyDescriptor Visible = new AnnotationPropertyDescriptor(AnnotationPropertyId.Visible, e => e.Visible, (e, v) => e.Visible = (bool)v);
@@ -19,13 +19,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly AnnotationPropertyDescriptor Id = new AnnotationPropertyDescriptor(AnnotationPropertyId.Id, e => e.Id, null);
 
 		AnnotationPropertyDescriptor(AnnotationPropertyId id, System.Func<Annotation, object> getter, System.Action<Annotation, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static AnnotationPropertyDescriptor GetPropertyDescriptor(AnnotationPropertyId propertyId) => (AnnotationPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out AnnotationPropertyDescriptor descriptor)
-		{
-			descriptor = (AnnotationPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

@@ -13,7 +13,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class CategoryPropertyDescriptor : GarvetroPropertyDescriptor<Category, CategoryPropertyId>
+	public sealed class CategoryPropertyDescriptor : GarvetroPropertyDescriptor<Category, CategoryPropertyId, CategoryPropertyDescriptor>
 	{
 		public static readonly CategoryPropertyDescriptor Name = new CategoryPropertyDescriptor(CategoryPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly CategoryPropertyDescriptor Notes = new CategoryPropertyDescriptor(CategoryPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -24,13 +24,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly CategoryPropertyDescriptor Id = new CategoryPropertyDescriptor(CategoryPropertyId.Id, e => e.Id, null);
 
 		CategoryPropertyDescriptor(CategoryPropertyId id, System.Func<Category, object> getter, System.Action<Category, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static CategoryPropertyDescriptor GetPropertyDescriptor(CategoryPropertyId propertyId) => (CategoryPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out CategoryPropertyDescriptor descriptor)
-		{
-			descriptor = (CategoryPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

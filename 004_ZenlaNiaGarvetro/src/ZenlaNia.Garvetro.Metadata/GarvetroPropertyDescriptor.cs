@@ -263,4 +263,26 @@ namespace ZenlaNia.Garvetro.Metadata
 		/// <summary>The property's name: the key of the property in a change's original values, as the multi-user merge reads it.</summary>
 		public override string ToString() => PropertyName;
 	}
+
+	/// <summary>
+	/// The base of the descriptor class <typeparamref name="TSelf"/> of one entity type: finds that class's descriptors by id or name.
+	/// </summary>
+	public abstract class GarvetroPropertyDescriptor<TEntity, TId, TSelf> : GarvetroPropertyDescriptor<TEntity, TId>
+		where TEntity : class
+		where TId : struct, Enum
+		where TSelf : GarvetroPropertyDescriptor<TEntity, TId, TSelf>
+	{
+		// The descriptors register when their class is first used.
+		static GarvetroPropertyDescriptor() => System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(TSelf).TypeHandle);
+
+		protected GarvetroPropertyDescriptor(TId propertyId, Func<TEntity, object> getter, Action<TEntity, object> setter, bool multiLine = false) : base(propertyId, getter, setter, multiLine) { }
+
+		public static TSelf GetPropertyDescriptor(TId propertyId) => (TSelf)Find(propertyId);
+
+		public static bool TryGetPropertyDescriptor(string propertyName, out TSelf descriptor)
+		{
+			descriptor = (TSelf)Find(propertyName);
+			return descriptor != null;
+		}
+	}
 }

@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class GroupPropertyDescriptor : GarvetroPropertyDescriptor<Group, GroupPropertyId>
+	public sealed class GroupPropertyDescriptor : GarvetroPropertyDescriptor<Group, GroupPropertyId, GroupPropertyDescriptor>
 	{
 		public static readonly GroupPropertyDescriptor Name = new GroupPropertyDescriptor(GroupPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly GroupPropertyDescriptor Notes = new GroupPropertyDescriptor(GroupPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -19,13 +19,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly GroupPropertyDescriptor Id = new GroupPropertyDescriptor(GroupPropertyId.Id, e => e.Id, null);
 
 		GroupPropertyDescriptor(GroupPropertyId id, System.Func<Group, object> getter, System.Action<Group, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static GroupPropertyDescriptor GetPropertyDescriptor(GroupPropertyId propertyId) => (GroupPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out GroupPropertyDescriptor descriptor)
-		{
-			descriptor = (GroupPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

@@ -11,7 +11,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class KeywordPropertyDescriptor : GarvetroPropertyDescriptor<Keyword, KeywordPropertyId>
+	public sealed class KeywordPropertyDescriptor : GarvetroPropertyDescriptor<Keyword, KeywordPropertyId, KeywordPropertyDescriptor>
 	{
 		public static readonly KeywordPropertyDescriptor Name = new KeywordPropertyDescriptor(KeywordPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v) { IsPartOfKey = true };
 		public static readonly KeywordPropertyDescriptor Notes = new KeywordPropertyDescriptor(KeywordPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -22,13 +22,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KeywordPropertyDescriptor Id = new KeywordPropertyDescriptor(KeywordPropertyId.Id, e => e.Id, null);
 
 		KeywordPropertyDescriptor(KeywordPropertyId id, System.Func<Keyword, object> getter, System.Action<Keyword, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static KeywordPropertyDescriptor GetPropertyDescriptor(KeywordPropertyId propertyId) => (KeywordPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out KeywordPropertyDescriptor descriptor)
-		{
-			descriptor = (KeywordPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

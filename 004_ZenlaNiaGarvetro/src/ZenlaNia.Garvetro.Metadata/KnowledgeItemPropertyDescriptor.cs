@@ -29,7 +29,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Relevance
 	}
 
-	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId>
+	public sealed class KnowledgeItemPropertyDescriptor : GarvetroPropertyDescriptor<KnowledgeItem, KnowledgeItemPropertyId, KnowledgeItemPropertyDescriptor>
 	{
 		public static readonly KnowledgeItemPropertyDescriptor CoreStatement = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.CoreStatement, e => e.CoreStatement, (e, v) => e.CoreStatement = (string)v);
 		public static readonly KnowledgeItemPropertyDescriptor Text = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Text, e => e.Text, (e, v) => e.Text = (string)v, true);
@@ -57,13 +57,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor Id = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Id, e => e.Id, null);
 
 		KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId id, System.Func<KnowledgeItem, object> getter, System.Action<KnowledgeItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static KnowledgeItemPropertyDescriptor GetPropertyDescriptor(KnowledgeItemPropertyId propertyId) => (KnowledgeItemPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out KnowledgeItemPropertyDescriptor descriptor)
-		{
-			descriptor = (KnowledgeItemPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class LibraryPropertyDescriptor : GarvetroPropertyDescriptor<Library, LibraryPropertyId>
+	public sealed class LibraryPropertyDescriptor : GarvetroPropertyDescriptor<Library, LibraryPropertyId, LibraryPropertyDescriptor>
 	{
 		public static readonly LibraryPropertyDescriptor Name = new LibraryPropertyDescriptor(LibraryPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly LibraryPropertyDescriptor Abbreviation = new LibraryPropertyDescriptor(LibraryPropertyId.Abbreviation, e => e.Abbreviation, (e, v) => e.Abbreviation = (string)v);
@@ -20,13 +20,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LibraryPropertyDescriptor Id = new LibraryPropertyDescriptor(LibraryPropertyId.Id, e => e.Id, null);
 
 		LibraryPropertyDescriptor(LibraryPropertyId id, System.Func<Library, object> getter, System.Action<Library, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static LibraryPropertyDescriptor GetPropertyDescriptor(LibraryPropertyId propertyId) => (LibraryPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out LibraryPropertyDescriptor descriptor)
-		{
-			descriptor = (LibraryPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

@@ -17,7 +17,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		PreviewBehaviour
 	}
 
-	public sealed class LocationPropertyDescriptor : GarvetroPropertyDescriptor<Location, LocationPropertyId>
+	public sealed class LocationPropertyDescriptor : GarvetroPropertyDescriptor<Location, LocationPropertyId, LocationPropertyDescriptor>
 	{
 		public static readonly LocationPropertyDescriptor CallNumber = new LocationPropertyDescriptor(LocationPropertyId.CallNumber, e => e.CallNumber, (e, v) => e.CallNumber = (string)v);
 		public static readonly LocationPropertyDescriptor Notes = new LocationPropertyDescriptor(LocationPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -33,13 +33,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly LocationPropertyDescriptor Id = new LocationPropertyDescriptor(LocationPropertyId.Id, e => e.Id, null);
 
 		LocationPropertyDescriptor(LocationPropertyId id, System.Func<Location, object> getter, System.Action<Location, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static LocationPropertyDescriptor GetPropertyDescriptor(LocationPropertyId propertyId) => (LocationPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out LocationPropertyDescriptor descriptor)
-		{
-			descriptor = (LocationPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

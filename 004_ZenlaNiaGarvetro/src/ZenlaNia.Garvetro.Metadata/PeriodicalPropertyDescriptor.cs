@@ -12,7 +12,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class PeriodicalPropertyDescriptor : GarvetroPropertyDescriptor<Periodical, PeriodicalPropertyId>
+	public sealed class PeriodicalPropertyDescriptor : GarvetroPropertyDescriptor<Periodical, PeriodicalPropertyId, PeriodicalPropertyDescriptor>
 	{
 		public static readonly PeriodicalPropertyDescriptor Name = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly PeriodicalPropertyDescriptor Issn = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Issn, e => e.Issn, (e, v) => e.Issn = (string)v);
@@ -26,13 +26,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PeriodicalPropertyDescriptor Id = new PeriodicalPropertyDescriptor(PeriodicalPropertyId.Id, e => e.Id, null);
 
 		PeriodicalPropertyDescriptor(PeriodicalPropertyId id, System.Func<Periodical, object> getter, System.Action<Periodical, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static PeriodicalPropertyDescriptor GetPropertyDescriptor(PeriodicalPropertyId propertyId) => (PeriodicalPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out PeriodicalPropertyDescriptor descriptor)
-		{
-			descriptor = (PeriodicalPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

@@ -14,7 +14,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class PersonPropertyDescriptor : GarvetroPropertyDescriptor<Person, PersonPropertyId>
+	public sealed class PersonPropertyDescriptor : GarvetroPropertyDescriptor<Person, PersonPropertyId, PersonPropertyDescriptor>
 	{
 		public static readonly PersonPropertyDescriptor LastName = new PersonPropertyDescriptor(PersonPropertyId.LastName, e => e.LastName, (e, v) => e.LastName = (string)v);
 		public static readonly PersonPropertyDescriptor FirstName = new PersonPropertyDescriptor(PersonPropertyId.FirstName, e => e.FirstName, (e, v) => e.FirstName = (string)v);
@@ -29,13 +29,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PersonPropertyDescriptor Id = new PersonPropertyDescriptor(PersonPropertyId.Id, e => e.Id, null);
 
 		PersonPropertyDescriptor(PersonPropertyId id, System.Func<Person, object> getter, System.Action<Person, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static PersonPropertyDescriptor GetPropertyDescriptor(PersonPropertyId propertyId) => (PersonPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out PersonPropertyDescriptor descriptor)
-		{
-			descriptor = (PersonPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

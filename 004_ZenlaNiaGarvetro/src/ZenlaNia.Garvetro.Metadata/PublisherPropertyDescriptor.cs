@@ -8,7 +8,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class PublisherPropertyDescriptor : GarvetroPropertyDescriptor<Publisher, PublisherPropertyId>
+	public sealed class PublisherPropertyDescriptor : GarvetroPropertyDescriptor<Publisher, PublisherPropertyId, PublisherPropertyDescriptor>
 	{
 		public static readonly PublisherPropertyDescriptor Name = new PublisherPropertyDescriptor(PublisherPropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly PublisherPropertyDescriptor Notes = new PublisherPropertyDescriptor(PublisherPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -18,13 +18,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly PublisherPropertyDescriptor Id = new PublisherPropertyDescriptor(PublisherPropertyId.Id, e => e.Id, null);
 
 		PublisherPropertyDescriptor(PublisherPropertyId id, System.Func<Publisher, object> getter, System.Action<Publisher, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static PublisherPropertyDescriptor GetPropertyDescriptor(PublisherPropertyId propertyId) => (PublisherPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out PublisherPropertyDescriptor descriptor)
-		{
-			descriptor = (PublisherPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

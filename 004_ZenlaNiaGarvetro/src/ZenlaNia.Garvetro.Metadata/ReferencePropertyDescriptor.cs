@@ -116,7 +116,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Periodical, PlaceOfPublication, Publishers, SeriesTitle, Title, Volume, Year
 	}
 
-	public sealed partial class ReferencePropertyDescriptor : GarvetroPropertyDescriptor<Reference, ReferencePropertyId>
+	public sealed partial class ReferencePropertyDescriptor : GarvetroPropertyDescriptor<Reference, ReferencePropertyId, ReferencePropertyDescriptor>
 	{
 		public static readonly ReferencePropertyDescriptor AccessDate = new ReferencePropertyDescriptor(ReferencePropertyId.AccessDate, e => e._valueData.AccessDate, (e, v) => e.AccessDate = (string)v, d => d.AccessDate, (d, v) => d.AccessDate = v);
 		public static readonly ReferencePropertyDescriptor Additions = new ReferencePropertyDescriptor(ReferencePropertyId.Additions, e => e._valueData.Additions, (e, v) => e.Additions = (string)v, d => d.Additions, (d, v) => d.Additions = v);
@@ -245,14 +245,6 @@ namespace ZenlaNia.Garvetro.Metadata
 			property.SetValue(reference, value);
 		}
 
-		public static ReferencePropertyDescriptor GetPropertyDescriptor(ReferencePropertyId propertyId) => (ReferencePropertyDescriptor)Find(propertyId);
-
 		public static ReferencePropertyDescriptor GetPropertyDescriptor(string propertyName) => (ReferencePropertyDescriptor)Find(propertyName);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out ReferencePropertyDescriptor descriptor)
-		{
-			descriptor = (ReferencePropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

@@ -11,7 +11,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Id
 	}
 
-	public sealed class SeriesTitlePropertyDescriptor : GarvetroPropertyDescriptor<SeriesTitle, SeriesTitlePropertyId>
+	public sealed class SeriesTitlePropertyDescriptor : GarvetroPropertyDescriptor<SeriesTitle, SeriesTitlePropertyId, SeriesTitlePropertyDescriptor>
 	{
 		public static readonly SeriesTitlePropertyDescriptor Name = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Name, e => e.Name, (e, v) => e.Name = (string)v);
 		public static readonly SeriesTitlePropertyDescriptor Notes = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -21,13 +21,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly SeriesTitlePropertyDescriptor Id = new SeriesTitlePropertyDescriptor(SeriesTitlePropertyId.Id, e => e.Id, null);
 
 		SeriesTitlePropertyDescriptor(SeriesTitlePropertyId id, System.Func<SeriesTitle, object> getter, System.Action<SeriesTitle, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static SeriesTitlePropertyDescriptor GetPropertyDescriptor(SeriesTitlePropertyId propertyId) => (SeriesTitlePropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out SeriesTitlePropertyDescriptor descriptor)
-		{
-			descriptor = (SeriesTitlePropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

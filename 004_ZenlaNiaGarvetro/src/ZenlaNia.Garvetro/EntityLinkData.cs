@@ -36,7 +36,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		TargetData
 	}
 
-	public sealed class EntityLinkPropertyDescriptor : GarvetroPropertyDescriptor<EntityLink, EntityLinkPropertyId>
+	public sealed class EntityLinkPropertyDescriptor : GarvetroPropertyDescriptor<EntityLink, EntityLinkPropertyId, EntityLinkPropertyDescriptor>
 	{
 		public static readonly EntityLinkPropertyDescriptor Id = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Id, e => e.Id, null);
 		public static readonly EntityLinkPropertyDescriptor Indication = new EntityLinkPropertyDescriptor(EntityLinkPropertyId.Indication, e => e.Indication, (e, v) => e.Indication = (string)v);
@@ -56,14 +56,6 @@ namespace ZenlaNia.Garvetro.Metadata
 		}
 
 		EntityLinkPropertyDescriptor(EntityLinkPropertyId id, Func<EntityLink, object> getter, Action<EntityLink, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static EntityLinkPropertyDescriptor GetPropertyDescriptor(EntityLinkPropertyId propertyId) => (EntityLinkPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out EntityLinkPropertyDescriptor descriptor)
-		{
-			descriptor = (EntityLinkPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 
 	/// <summary>The columns of the EntityLink table whose stored form differs from the property's value.</summary>

@@ -30,7 +30,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		Source
 	}
 
-	public sealed class ImportGroupPropertyDescriptor : GarvetroPropertyDescriptor<ImportGroup, ImportGroupPropertyId>
+	public sealed class ImportGroupPropertyDescriptor : GarvetroPropertyDescriptor<ImportGroup, ImportGroupPropertyId, ImportGroupPropertyDescriptor>
 	{
 		public static readonly ImportGroupPropertyDescriptor CreatedOn = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.CreatedOn, e => e.CreatedOn, null);
 		public static readonly ImportGroupPropertyDescriptor Notes = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.Notes, e => e.Notes, (e, v) => e.Notes = (string)v, true);
@@ -40,13 +40,5 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly ImportGroupPropertyDescriptor EntityLinks = new ImportGroupPropertyDescriptor(ImportGroupPropertyId.EntityLinks, e => e.EntityLinks.ToList(), null);
 
 		ImportGroupPropertyDescriptor(ImportGroupPropertyId id, Func<ImportGroup, object> getter, Action<ImportGroup, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static ImportGroupPropertyDescriptor GetPropertyDescriptor(ImportGroupPropertyId propertyId) => (ImportGroupPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out ImportGroupPropertyDescriptor descriptor)
-		{
-			descriptor = (ImportGroupPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 }

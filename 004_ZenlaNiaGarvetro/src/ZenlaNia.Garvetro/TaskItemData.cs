@@ -39,7 +39,7 @@ namespace ZenlaNia.Garvetro.Metadata
 		State
 	}
 
-	public sealed class TaskItemPropertyDescriptor : GarvetroPropertyDescriptor<TaskItem, TaskItemPropertyId>
+	public sealed class TaskItemPropertyDescriptor : GarvetroPropertyDescriptor<TaskItem, TaskItemPropertyId, TaskItemPropertyDescriptor>
 	{
 		public static readonly TaskItemPropertyDescriptor AssignedOn = new TaskItemPropertyDescriptor(TaskItemPropertyId.AssignedOn, e => e.AssignedOn, (e, v) => e.AssignedOn = (DateTime)v);
 		public static readonly TaskItemPropertyDescriptor AssignedTo = new TaskItemPropertyDescriptor(TaskItemPropertyId.AssignedTo, e => e.AssignedTo, (e, v) => e.AssignedTo = (string)v);
@@ -62,14 +62,6 @@ namespace ZenlaNia.Garvetro.Metadata
 		}
 
 		TaskItemPropertyDescriptor(TaskItemPropertyId id, Func<TaskItem, object> getter, Action<TaskItem, object> setter, bool multiLine = false) : base(id, getter, setter, multiLine) { }
-
-		public static TaskItemPropertyDescriptor GetPropertyDescriptor(TaskItemPropertyId propertyId) => (TaskItemPropertyDescriptor)Find(propertyId);
-
-		public static bool TryGetPropertyDescriptor(string propertyName, out TaskItemPropertyDescriptor descriptor)
-		{
-			descriptor = (TaskItemPropertyDescriptor)Find(propertyName);
-			return descriptor != null;
-		}
 	}
 
 	/// <summary>The columns of the TaskItem table whose stored form differs from the property's value.</summary>
