@@ -401,10 +401,12 @@ namespace ZenlaNia.Garvetro.DataExchange
                                         {
                                             return false;
                                         }
+
+                                        // The read ends while its wait handle is still open (Mono's EndRead needs it).
+                                        bytesRead = resStream.EndRead(awaiter);
                                     }
                                     token.ThrowIfCancellationRequested();
 
-                                    bytesRead = resStream.EndRead(awaiter);
                                     if (bytesRead == 0)
                                         break;
 
