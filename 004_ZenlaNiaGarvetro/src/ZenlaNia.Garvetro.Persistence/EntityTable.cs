@@ -202,6 +202,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					(entity, value, find) => ((Reference)entity)._periodical = GetGuid(value) is Guid id ? find(id) as Periodical : null)
 				.Special("SeriesTitleID", entity => ((Reference)entity)._seriesTitle?.Id,
 					(entity, value, find) => ((Reference)entity)._seriesTitle = GetGuid(value) is Guid id ? find(id) as SeriesTitle : null)
+				.Special("Affiliation", entity => NullIfEmpty(((Reference)entity)._affiliation), (entity, value, find) => ((Reference)entity)._affiliation = value as string)
 				.Text("Abstract", reference => reference._abstract)
 				.Text("Evaluation", reference => reference._evaluation)
 				.Text("TableOfContents", reference => reference._tableOfContents),

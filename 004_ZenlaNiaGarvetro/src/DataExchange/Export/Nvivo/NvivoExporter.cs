@@ -330,7 +330,7 @@ namespace ZenlaNia.Garvetro.DataExchange.Export.Nvivo
                         value = reference.Isbn.Value;
                         break;
                     case "Reference Type":
-                        value = reference.ReferenceType?.Name;
+                        value = reference.ReferenceType?.ToString();
                         break;
                     case "Author":
                         // ReferenceType is read without a null check here, even though "Reference
