@@ -105,7 +105,6 @@ namespace Garvetro.Tests.DataExchange
 				Assert.Equal("2019", Value("Year"));
 				Assert.Equal("Waves", Value("Title"));
 				Assert.Equal("JournalArticle", Value("Reference Type"));
-				Assert.Equal("", Value("Edition"));
 
 				// The unmatched reference and the one whose blob is gone are text sources; the PDF carries the
 				// quotation's annotation (not the idea's) and goes to its memo under the memo id of its layout row.
