@@ -16,16 +16,12 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void TheProjectWindowsPreviewShowsTheSelectedReferencesLinkedFileOrThePageToAddOne()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
-			var imagePath = Path.Combine(folder, "cover scan.png");
-			using (var bitmap = new Bitmap(40, 60)) bitmap.Save(imagePath, ImageFormat.Png);
 			// A project as the program opens it (the pane reads its permissions).
-			var engine = GarvetroEngine.CreateVolatileEngine();
-			var path = Path.Combine(folder, "Thesis.ctv6");
-			ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
-			var project = new Project(engine, new DesktopProjectConfiguration(engine, path));
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var imagePath = temp.WriteFile("cover scan.png", string.Empty);
+			using (var bitmap = new Bitmap(40, 60)) bitmap.Save(imagePath, ImageFormat.Png);
+			var project = temp.Project;
 			var withFile = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 			var withoutLocation = new Reference(project, ReferenceType.Book) { Title = "Buddenbrooks" };
 			project.References.Add(withFile);

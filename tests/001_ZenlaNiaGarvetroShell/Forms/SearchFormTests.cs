@@ -17,14 +17,10 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void QuickSearchFindsTheReferencesThatMatchInAnyFieldGroupedByField()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001search-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			// A project as the program opens it (SearchForm.UpdateGui reads its permissions).
-			var engine = GarvetroEngine.CreateVolatileEngine();
-			var path = Path.Combine(folder, "Thesis.ctv6");
-			ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
-			var project = new Project(engine, new DesktopProjectConfiguration(engine, path));
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var project = temp.Project;
 			var novel = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
 			var essay = new Reference(project, ReferenceType.Book) { Title = "Mann und die Moderne", Notes = "Reads the zauberberg as a novel of time" };
 			var other = new Reference(project, ReferenceType.Book) { Title = "Effi Briest", Notes = "Zauber des Nordens" };
