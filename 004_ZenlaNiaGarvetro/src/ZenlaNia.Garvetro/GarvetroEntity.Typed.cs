@@ -42,8 +42,9 @@ namespace ZenlaNia.Garvetro
 	/// <summary>
 	/// The members that every entity described by its own property descriptors shares (<typeparamref name="TDescriptor"/>,
 	/// one per member of <typeparamref name="TId"/>): typed change events, order, values by property id, taking over an
-	/// edited copy or another user's values. <see cref="GarvetroKeyedEntity{TEntity, TDescriptor, TId}"/> is its keyed twin;
-	/// both hand the work to <see cref="GarvetroPropertyDescriptor{TEntity, TId}"/>.
+	/// edited copy or another user's values. <see cref="GarvetroKeyedEntity{TEntity, TDescriptor, TId}"/> is its keyed twin (a class
+	/// of its own, since keyed entities must derive from <see cref="GarvetroKeyedEntity"/>, which CloneSet and DatabaseTool require
+	/// and Category must not); both hand the work to <see cref="GarvetroPropertyDescriptor{TEntity, TId}"/> and GarvetroEntity.
 	/// </summary>
 	[DataContract]
 	public abstract class GarvetroEntity<TEntity, TDescriptor, TId> : GarvetroEntity, IGarvetroEntity<TEntity>
