@@ -171,10 +171,7 @@ namespace ZenlaNia.Garvetro
 			get => LinkedResource.WithParent(_valueData.CoverPath, this);
 			set
 			{
-				if (_valueData.CoverPath == value) return;
-				var oldValue = _valueData.CoverPath;
-				_valueData.CoverPath = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.CoverPath, oldValue);
+				if (Change(ref _valueData.CoverPath, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.CoverPath, oldValue);
 			}
 		}
 
@@ -455,11 +452,7 @@ namespace ZenlaNia.Garvetro
 			get => new Isbn(_valueData.Isbn);
 			set
 			{
-				var text = ReferencePropertyDescriptor.Isbn.Clean(value?.Value);
-				if (string.CompareOrdinal(text, _valueData.Isbn) == 0) return;
-				var oldValue = _valueData.Isbn;
-				_valueData.Isbn = text;
-				OnPropertyChanged(ReferencePropertyDescriptor.Isbn, oldValue);
+				if (Change(ref _valueData.Isbn, ReferencePropertyDescriptor.Isbn.Clean(value?.Value), out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.Isbn, oldValue);
 			}
 		}
 
@@ -469,11 +462,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.PageRange;
 			set
 			{
-				value = value ?? PageRange.Empty;
-				if (value == _valueData.PageRange) return;
-				var oldValue = _valueData.PageRange;
-				_valueData.PageRange = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.PageRange, oldValue);
+				if (Change(ref _valueData.PageRange, value ?? PageRange.Empty, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.PageRange, oldValue);
 			}
 		}
 
@@ -565,10 +554,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.Rating;
 			set
 			{
-				if (_valueData.Rating == value) return;
-				var oldValue = _valueData.Rating;
-				_valueData.Rating = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.Rating, oldValue);
+				if (Change(ref _valueData.Rating, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.Rating, oldValue);
 			}
 		}
 
@@ -769,21 +755,13 @@ namespace ZenlaNia.Garvetro
 		/// <param name="updateModificationInfo">False when the key is generated rather than typed.</param>
 		internal void SetBibTeXKey(string value, bool updateModificationInfo)
 		{
-			value = ReferencePropertyDescriptor.BibTeXKey.Clean(value);
-			if (string.CompareOrdinal(value, _valueData.BibTeXKey) == 0) return;
-			var oldValue = _valueData.BibTeXKey;
-			_valueData.BibTeXKey = value;
-			OnPropertyChanged(ReferencePropertyDescriptor.BibTeXKey, oldValue, null, true, updateModificationInfo);
+			if (Change(ref _valueData.BibTeXKey, ReferencePropertyDescriptor.BibTeXKey.Clean(value), out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.BibTeXKey, oldValue, null, true, updateModificationInfo);
 		}
 
 		/// <param name="updateModificationInfo">False when the key is generated rather than typed.</param>
 		internal void SetCitationKey(string value, bool updateModificationInfo)
 		{
-			value = ReferencePropertyDescriptor.CitationKey.Clean(value);
-			if (string.CompareOrdinal(value, _valueData.CitationKey) == 0) return;
-			var oldValue = _valueData.CitationKey;
-			_valueData.CitationKey = value;
-			OnPropertyChanged(ReferencePropertyDescriptor.CitationKey, oldValue, null, true, updateModificationInfo);
+			if (Change(ref _valueData.CitationKey, ReferencePropertyDescriptor.CitationKey.Clean(value), out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.CitationKey, oldValue, null, true, updateModificationInfo);
 		}
 
 		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
