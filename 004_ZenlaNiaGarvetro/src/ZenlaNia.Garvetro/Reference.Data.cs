@@ -532,9 +532,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.HasLabel1;
 			set
 			{
-				if (_valueData.HasLabel1 == value) return;
-				_valueData.HasLabel1 = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.HasLabel1, !value);
+				if (Change(ref _valueData.HasLabel1, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.HasLabel1, oldValue);
 			}
 		}
 
@@ -543,9 +541,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.HasLabel2;
 			set
 			{
-				if (_valueData.HasLabel2 == value) return;
-				_valueData.HasLabel2 = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.HasLabel2, !value);
+				if (Change(ref _valueData.HasLabel2, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.HasLabel2, oldValue);
 			}
 		}
 
