@@ -8,7 +8,7 @@ namespace ZenlaNia.Garvetro.Citations
     /// </summary>
     public interface ITextUnit
     {
-        string Text { get; }
+        string Text { get; set; }
         string FontName { get; }
         double FontSize { get; }
         FontStyle FontStyle { get; }
