@@ -1,5 +1,5 @@
 // Stand-in for Aspose.Words (a paid document library): the node tree of a document, reduced to
-// what the placeholder preview and the tagged-text conversion use. Written from its callers.
+// what the placeholder preview, the tagged-text conversion and the composers use. Written from its callers.
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -13,6 +13,8 @@ namespace Aspose.Words
     public enum BreakType { ParagraphBreak }
 
     public enum ImportFormatMode { UseDestinationStyles, KeepSourceFormatting }
+
+    public enum SaveFormat { Text }
 
     public abstract class Node
     {
@@ -216,6 +218,20 @@ namespace Aspose.Words
 
             var bytes = Encoding.ASCII.GetBytes(rtf.ToString());
             stream.Write(bytes, 0, bytes.Length);
+        }
+
+        /// <summary>The document's text in the format: as plain text, its paragraphs' runs one line a paragraph.</summary>
+        public string ToString(SaveFormat saveFormat)
+        {
+            var lines = new List<string>();
+            foreach (var section in Sections)
+                foreach (var paragraph in section.Body.Paragraphs)
+                {
+                    var line = new StringBuilder();
+                    foreach (var run in paragraph.Runs) line.Append(run.Text);
+                    lines.Add(line.ToString());
+                }
+            return string.Join("\r\n", lines);
         }
 
         static string Escape(string text)

@@ -1,5 +1,6 @@
 // Stand-in for Microsoft.Office.Interop.Word (the Word COM interop assembly; Word is a host program
-// and not rebuilt). Only the members the program calls: the documents a running Word has open.
+// and not rebuilt). Only the members the program calls: the documents a running Word has open and the
+// font at its selection.
 using System.Collections;
 
 namespace Microsoft.Office.Interop.Word
@@ -7,6 +8,20 @@ namespace Microsoft.Office.Interop.Word
 	public interface Application
 	{
 		Documents Documents { get; }
+
+		Selection Selection { get; }
+	}
+
+	public interface Selection
+	{
+		Font Font { get; }
+	}
+
+	public interface Font
+	{
+		string Name { get; }
+
+		float Size { get; }
 	}
 
 	public interface Documents : IEnumerable

@@ -5,9 +5,10 @@ namespace ZenlaNia.Garvetro.Composition
 {
 	/// <summary>
 	/// Puts entities of a project (references, knowledge items) together into a text: the Shell's output dialog
-	/// (<see cref="ZenlaNia.Garvetro.Shell.ComposerProgressDialog"/>) and its clipboard payload (ComposerDataObject) use it.
-	/// No composer of the program implements it yet (004's KnowledgeItemCollectionComposer composes knowledge items for the
-	/// TeX editors only).
+	/// (<see cref="ZenlaNia.Garvetro.Shell.ComposerProgressDialog"/>) and its clipboard payload
+	/// (<see cref="ZenlaNia.Garvetro.Shell.ComposerDataObject"/>) use it. The references' composer is
+	/// <see cref="ReferenceCollectionComposer"/> (004's KnowledgeItemCollectionComposer composes knowledge items for the TeX
+	/// editors only).
 	/// </summary>
 	public interface IComposer
 	{

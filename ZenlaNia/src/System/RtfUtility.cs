@@ -255,7 +255,7 @@ namespace System
 		public static Document CreateDocument() => new Document();
 
 		/// <summary>The document written as RTF.</summary>
-		public static string DocumentToRtf(Document document)
+		public static string DocumentToRtf(this Document document)
 		{
 			using (var stream = new MemoryStream())
 			{
