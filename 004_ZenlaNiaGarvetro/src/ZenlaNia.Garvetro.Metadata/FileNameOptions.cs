@@ -17,20 +17,4 @@ namespace ZenlaNia.Garvetro.Metadata
 		FromStart,
 		FromEnd
 	}
-
-	public static class FileNameSeparatorExtension
-	{
-		/// <summary>The text that the separator stands for (" - ", "_", ".", ", " or nothing).</summary>
-		public static string ToStringSeparator(this FileNameSeparator separator)
-		{
-			switch (separator)
-			{
-				case FileNameSeparator.Dash: return " - ";
-				case FileNameSeparator.Underline: return "_";
-				case FileNameSeparator.Period: return ".";
-				case FileNameSeparator.Comma: return ", ";
-				default: return string.Empty;
-			}
-		}
-	}
 }
