@@ -102,6 +102,15 @@ namespace FenviRia.TurboDB
 			lock (sessions) { return statements.TryGetValue(stmtHdl, out Statement s) ? s : null; }
 		}
 
+		// Runs set on the session or statement of a handle and returns 0; InvalidHandle where the handle names none.
+		private static short On<T>(T item, Action<T> set) where T : class
+		{
+			if (item == null)
+				return InvalidHandle;
+			set(item);
+			return 0;
+		}
+
 		// Records the error on the session, so TdbSessGetLastError can report it, and returns it.
 		private static short Fail(short sessHdl, short error, string text)
 		{
@@ -164,11 +173,7 @@ namespace FenviRia.TurboDB
 
 		public static short TdbSessCloseDb(short sessHdl)
 		{
-			Session session = Find(sessHdl);
-			if (session == null)
-				return InvalidHandle;
-			session.DatabasePath = null;
-			return 0;
+			return On(Find(sessHdl), session => session.DatabasePath = null);
 		}
 
 		public static short TdbSessIsSingleFile(short sessHdl)
@@ -185,29 +190,18 @@ namespace FenviRia.TurboDB
 
 		public static short TdbSessSetNetParams(short sessHdl, ref NetParams netParams)
 		{
-			Session session = Find(sessHdl);
-			if (session == null)
-				return InvalidHandle;
-			session.NetParams = netParams;
-			return 0;
+			NetParams value = netParams;
+			return On(Find(sessHdl), session => session.NetParams = value);
 		}
 
 		public static short TdbSessSetPasswordCallback(short sessHdl, TdbPasswordCallback callback)
 		{
-			Session session = Find(sessHdl);
-			if (session == null)
-				return InvalidHandle;
-			session.PasswordCallback = callback;
-			return 0;
+			return On(Find(sessHdl), session => session.PasswordCallback = callback);
 		}
 
 		public static short TdbSessSetLogLevel(short sessHdl, short logLevel)
 		{
-			Session session = Find(sessHdl);
-			if (session == null)
-				return InvalidHandle;
-			session.LogLevel = logLevel;
-			return 0;
+			return On(Find(sessHdl), session => session.LogLevel = logLevel);
 		}
 
 		/// <summary>
@@ -272,20 +266,12 @@ namespace FenviRia.TurboDB
 
 		public static short TdbStmtSetSQLText(short stmtHdl, string sqlText)
 		{
-			Statement statement = FindStatement(stmtHdl);
-			if (statement == null)
-				return InvalidHandle;
-			statement.SqlText = sqlText;
-			return 0;
+			return On(FindStatement(stmtHdl), statement => statement.SqlText = sqlText);
 		}
 
 		public static short TdbStmtAddParam(short stmtHdl, string name, short fieldType)
 		{
-			Statement statement = FindStatement(stmtHdl);
-			if (statement == null)
-				return InvalidHandle;
-			statement.Params[name] = null;
-			return 0;
+			return On(FindStatement(stmtHdl), statement => statement.Params[name] = null);
 		}
 
 		public static short TdbStmtSetParam(short stmtHdl, string name, string value, int length)
