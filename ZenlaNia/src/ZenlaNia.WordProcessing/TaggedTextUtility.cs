@@ -99,6 +99,15 @@ namespace ZenlaNia.WordProcessing
 		/// <summary>The text of the document's runs; paragraphs are separated by line breaks.</summary>
 		public static string DocumentToPlainText(this Document document)
 		{
+			return JoinParagraphs(document, (paragraph, result) =>
+			{
+				foreach (var run in paragraph.Runs) result.Append(run.Text);
+			});
+		}
+
+		/// <summary>The document's paragraphs, each written by <paramref name="write"/>, separated by line breaks.</summary>
+		static string JoinParagraphs(Document document, Action<Paragraph, StringBuilder> write)
+		{
 			var result = new StringBuilder();
 			bool first = true;
 			foreach (var section in document.Sections)
@@ -107,7 +116,7 @@ namespace ZenlaNia.WordProcessing
 				{
 					if (!first) result.Append("\r\n");
 					first = false;
-					foreach (var run in paragraph.Runs) result.Append(run.Text);
+					write(paragraph, result);
 				}
 			}
 			return result.ToString();
@@ -121,33 +130,25 @@ namespace ZenlaNia.WordProcessing
 		public static string ToTaggedText(this Document document, TaggedTextConversionSettings settings)
 		{
 			settings = settings ?? new TaggedTextConversionSettings();
-			var result = new StringBuilder();
-			bool first = true;
-			foreach (var section in document.Sections)
+			return JoinParagraphs(document, (paragraph, result) =>
 			{
-				foreach (var paragraph in section.Body.Paragraphs)
+				string openTags = null, closeTags = null;
+				var text = new StringBuilder();
+				foreach (var run in paragraph.Runs)
 				{
-					if (!first) result.Append("\r\n");
-					first = false;
-					string openTags = null, closeTags = null;
-					var text = new StringBuilder();
-					foreach (var run in paragraph.Runs)
+					if (string.IsNullOrEmpty(run.Text)) continue;
+					GetTags(run.Font, settings, out var open, out var close);
+					if (open != openTags)
 					{
-						if (string.IsNullOrEmpty(run.Text)) continue;
-						GetTags(run.Font, settings, out var open, out var close);
-						if (open != openTags)
-						{
-							result.Append(openTags).Append(text).Append(closeTags);
-							text.Clear();
-							openTags = open;
-							closeTags = close;
-						}
-						text.Append(run.Text);
+						result.Append(openTags).Append(text).Append(closeTags);
+						text.Clear();
+						openTags = open;
+						closeTags = close;
 					}
-					result.Append(openTags).Append(text).Append(closeTags);
+					text.Append(run.Text);
 				}
-			}
-			return result.ToString();
+				result.Append(openTags).Append(text).Append(closeTags);
+			});
 		}
 
 		static void GetTags(Font font, TaggedTextConversionSettings settings, out string open, out string close)
