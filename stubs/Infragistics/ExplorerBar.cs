@@ -19,23 +19,19 @@ namespace Infragistics.Win.UltraWinExplorerBar
         public UltraExplorerBarContainerControl Container { get; set; }
     }
 
-    public class UltraExplorerBarGroupsCollection : IEnumerable<UltraExplorerBarGroup>
+    public class UltraExplorerBarGroupsCollection : KeyedList<UltraExplorerBarGroup>
     {
-        internal UltraExplorerBarGroupsCollection(UltraExplorerBar owner) { _owner = owner; }
+        internal UltraExplorerBarGroupsCollection(UltraExplorerBar owner) : base(g => g.Key) { _owner = owner; }
         private readonly UltraExplorerBar _owner;
-        private readonly List<UltraExplorerBarGroup> _groups = new List<UltraExplorerBarGroup>();
-        public UltraExplorerBarGroup this[string key] { get { return _groups.FirstOrDefault(g => g.Key == key) ?? throw new KeyNotFoundException(key); } }
         public void AddRange(UltraExplorerBarGroup[] groups)
         {
             foreach (var g in groups)
             {
-                _groups.Add(g);
+                List.Add(g);
                 if (g.Container != null) { g.Container.Dock = DockStyle.Fill; _owner.Controls.Add(g.Container); }
             }
-            _owner.SelectedGroup = _owner.SelectedGroup ?? _groups.FirstOrDefault();
+            _owner.SelectedGroup = _owner.SelectedGroup ?? List.FirstOrDefault();
         }
-        public IEnumerator<UltraExplorerBarGroup> GetEnumerator() { return _groups.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
     }
 
     public class UltraExplorerBar : Control

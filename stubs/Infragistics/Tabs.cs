@@ -51,18 +51,12 @@ namespace Infragistics.Win.UltraWinTabControl
         internal ToolStripButton Button;
     }
 
-    public class UltraTabsCollection : IEnumerable<UltraTab>
+    public class UltraTabsCollection : KeyedList<UltraTab>
     {
-        internal UltraTabsCollection(UltraTabControl owner) { _owner = owner; }
+        internal UltraTabsCollection(UltraTabControl owner) : base(t => t.Key) { _owner = owner; }
         private readonly UltraTabControl _owner;
-        private readonly List<UltraTab> _tabs = new List<UltraTab>();
-        public int Count { get { return _tabs.Count; } }
-        public UltraTab this[int index] { get { return _tabs[index]; } }
-        public UltraTab this[string key] { get { return _tabs.FirstOrDefault(t => t.Key == key) ?? throw new KeyNotFoundException(key); } }
-        internal void Add(UltraTab tab) { _tabs.Add(tab); tab.TabControl = _owner; _owner.OnTabAdded(tab); }
+        internal void Add(UltraTab tab) { List.Add(tab); tab.TabControl = _owner; _owner.OnTabAdded(tab); }
         public void AddRange(UltraTab[] tabs) { foreach (var t in tabs) Add(t); }
-        public IEnumerator<UltraTab> GetEnumerator() { return _tabs.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return _tabs.GetEnumerator(); }
     }
 
     public class UltraTabControl : Control, ISupportInitialize

@@ -199,24 +199,19 @@ namespace Infragistics.Win.UltraWinToolbars
         public bool IsFirstInGroup { get; set; }
     }
 
-    public class ListToolItemsCollection : IEnumerable<ListToolItem>
+    public class ListToolItemsCollection : KeyedList<ListToolItem>
     {
-        internal ListToolItemsCollection(ListTool owner) { _owner = owner; }
+        internal ListToolItemsCollection(ListTool owner) : base(i => i.Key) { _owner = owner; }
         private readonly ListTool _owner;
-        private readonly List<ListToolItem> _items = new List<ListToolItem>();
-        public int Count { get { return _items.Count; } }
-        public ListToolItem this[int index] { get { return _items[index]; } }
         public ListToolItem Add(string key, string text) { return Add(key, text, false); }
         public ListToolItem Add(string key, string text, bool isFirstInGroup)
         {
             var item = new ListToolItem(key, text) { IsFirstInGroup = isFirstInGroup };
-            _items.Add(item);
+            List.Add(item);
             _owner.SharedProps.Notify();
             return item;
         }
-        public void Clear() { _items.Clear(); _owner.SharedProps.Notify(); }
-        public IEnumerator<ListToolItem> GetEnumerator() { return _items.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return _items.GetEnumerator(); }
+        public void Clear() { List.Clear(); _owner.SharedProps.Notify(); }
     }
 
     /// <summary>A list of items shown in place in a menu; clicking one raises ToolClick with that item.</summary>

@@ -1,8 +1,11 @@
 // Stand-in for Infragistics.Win (the commercial suite's shared layer: appearances, enums,
 // conditions, UI elements and draw filters), written from the calls that part 001 makes.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace Infragistics.Shared
@@ -24,6 +27,19 @@ namespace Infragistics.Win
 
     [Flags]
     public enum DrawPhase { None = 0, BeforeDrawBackground = 1, BeforeDrawBorders = 2 }
+
+    /// <summary>The list behind the stand-ins' collections of keyed items: count, item by position or key, enumeration.</summary>
+    public abstract class KeyedList<T> : IEnumerable<T> where T : class
+    {
+        internal KeyedList(Func<T, string> key) { _key = key; }
+        private readonly Func<T, string> _key;
+        internal readonly List<T> List = new List<T>();
+        public int Count { get { return List.Count; } }
+        public T this[int index] { get { return List[index]; } }
+        public T this[string key] { get { return List.FirstOrDefault(i => _key(i) == key) ?? throw new KeyNotFoundException(key); } }
+        public IEnumerator<T> GetEnumerator() { return List.GetEnumerator(); }
+        IEnumerator IEnumerable.GetEnumerator() { return List.GetEnumerator(); }
+    }
 
     /// <summary>Visual settings of an element; the stand-in controls read them when they paint.</summary>
     public class Appearance
