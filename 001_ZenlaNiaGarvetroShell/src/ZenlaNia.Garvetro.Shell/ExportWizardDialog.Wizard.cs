@@ -32,6 +32,7 @@ namespace ZenlaNia.Garvetro.Shell
 			Controls.Clear();
 			T New<T>(string text = null) where T : Control, new() => new T { Text = text ?? string.Empty, AutoSize = !(typeof(TextEditor).IsAssignableFrom(typeof(T))) };
 			TextEditor Editor(bool readOnly = false) => new TextEditor { Multiline = false, Width = 360, Height = 22, ReadOnly = readOnly };
+			TextEditor Labeled(out Label label, string text, bool readOnly = false) { label = New<Label>(text); return Editor(readOnly); }
 
 			ultraTabSharedControlsPage1 = new UltraTabSharedControlsPage();
 			ultraTabSharedControlsPage2 = new UltraTabSharedControlsPage();
@@ -64,8 +65,7 @@ namespace ZenlaNia.Garvetro.Shell
 			exportSettingsBibTeXUseLaTeXURLCheckBox = New<CheckBox>("Web addresses as \\url");
 			exportSettingsModifyBibTeXTransformerLabel = New<Label>("Customise the format...");
 			scanTeXFileCheckBox = New<CheckBox>("Only the references a TeX file cites");
-			scanTeXFileLabel = New<Label>("TeX file:");
-			scanTeXFileTextEditor = Editor(true);
+			scanTeXFileTextEditor = Labeled(out scanTeXFileLabel, "TeX file:", true);
 			scanTeXFileTextEditor.Enabled = false;
 			scanTeXFileDialogButton = New<Button>("...");
 			scanTeXFileDialogButton.Enabled = false;
@@ -73,30 +73,22 @@ namespace ZenlaNia.Garvetro.Shell
 			saveDataExchangePropertyNoRadioButton.Checked = true;
 			saveDataExchangePropertyYesRadioButton = New<RadioButton>("Save the export settings as:");
 			saveDataExchangePropertyNameTextEditor = Editor();
-			referenceTypeLabel = New<Label>("Reference type:");
-			referenceTypeSelectionTextEditor = Editor(true);
+			referenceTypeSelectionTextEditor = Labeled(out referenceTypeLabel, "Reference type:", true);
 			fieldPanel = new System.Windows.Forms.Panel { Width = 420, Height = 200 };
-			bibTeXExportTransformerFieldDelimiterLabel = New<Label>("Field delimiter:");
-			bibTeXExportTransformerFieldDelimiterTextEditor = Editor(true);
+			bibTeXExportTransformerFieldDelimiterTextEditor = Labeled(out bibTeXExportTransformerFieldDelimiterLabel, "Field delimiter:", true);
 			bibTeXExportTransformerFieldDelimiterTextEditor.SetListItemsFromEnum(typeof(BibTeXFieldDelimiter));
-			bibTeXExportTransformerTextFormatLabel = New<Label>("Encoding:");
-			bibTeXExportTransformerTextFormatTextEditor = Editor(true);
+			bibTeXExportTransformerTextFormatTextEditor = Labeled(out bibTeXExportTransformerTextFormatLabel, "Encoding:", true);
 			bibTeXExportTransformerTextFormatTextEditor.ListItems = new[] { Encoding.UTF8, Encoding.GetEncoding(1252), Encoding.ASCII }.Select(encoding => new ComboBoxHelper(encoding, encoding.WebName)).ToList();
-			bibTeXExportTransformerPersonNameSequenceLabel = New<Label>("Name order:");
-			bibTeXExportTransformerPersonNameSequenceTextEditor = Editor(true);
+			bibTeXExportTransformerPersonNameSequenceTextEditor = Labeled(out bibTeXExportTransformerPersonNameSequenceLabel, "Name order:", true);
 			bibTeXExportTransformerPersonNameSequenceTextEditor.SetListItemsFromEnum(typeof(PersonNameSequence));
-			bibTeXExportTransformerPersonNameSplitterLabel = New<Label>("Between names:");
-			bibTeXExportTransformerPersonSplitterTextEditor = Editor();
-			bibTeXExportTransformerKeywordSplitterLabel = New<Label>("Between keywords:");
-			bibTeXExportTransformerKeywordSplitterTextEditor = Editor();
+			bibTeXExportTransformerPersonSplitterTextEditor = Labeled(out bibTeXExportTransformerPersonNameSplitterLabel, "Between names:");
+			bibTeXExportTransformerKeywordSplitterTextEditor = Labeled(out bibTeXExportTransformerKeywordSplitterLabel, "Between keywords:");
 			bibTeXExportTransformerMaxFieldLengthCheckBox = New<CheckBox>("Fields at most 1000 characters");
 			bibTeXExportTransformerMergeTitleFieldsCheckBox = New<CheckBox>("Merge title fields");
 			mergeTitleFieldsTitleSupplementCheckBox = New<CheckBox>("Title supplement");
-			bibTeXExportTransformerMergeTitleFieldsTitleSupplementLabel = New<Label>("Separator:");
-			bibTeXExportTransformerMergeTitleFieldsTitleSupplementTextEditor = Editor();
+			bibTeXExportTransformerMergeTitleFieldsTitleSupplementTextEditor = Labeled(out bibTeXExportTransformerMergeTitleFieldsTitleSupplementLabel, "Separator:");
 			mergeTitleFieldsShortTitleCheckBox = New<CheckBox>("Short title");
-			bibTeXExportTransformerMergeTitleFieldsShortTitleLabel = New<Label>("Separator:");
-			bibTeXExportTransformerMergeTitleFieldsShortTitleTextEditor = Editor();
+			bibTeXExportTransformerMergeTitleFieldsShortTitleTextEditor = Labeled(out bibTeXExportTransformerMergeTitleFieldsShortTitleLabel, "Separator:");
 			mergeTitleFieldsParentReferenceCheckBox = New<CheckBox>("Parent reference's title");
 			bibTeXExportTransformerUseBibLaTeXCheckBox = New<CheckBox>("biblatex");
 			bibTeXExportTransformerUseLaTeXCheckBox = New<CheckBox>("Special characters as LaTeX commands");
@@ -110,15 +102,11 @@ namespace ZenlaNia.Garvetro.Shell
 			bibTeXExportTransformerSaveNoRadioButton.Checked = true;
 			bibTeXExportTransformerSaveYesRadioButton = New<RadioButton>("Save the format as:");
 			bibTeXExportTransformerNameTextEditor = Editor();
-			customTransformerHelpContextLabel = New<Label>("Description:");
-			bibTeXExportTransformerHelpContextTextEditor = Editor();
-			onlineExportUsernameLabel = New<Label>("User name:");
-			onlineExportUsernameTextEditor = Editor();
-			onlineExportPasswordLabel = New<Label>("Password:");
-			onlineExportPasswordTextEditor = Editor();
+			bibTeXExportTransformerHelpContextTextEditor = Labeled(out customTransformerHelpContextLabel, "Description:");
+			onlineExportUsernameTextEditor = Labeled(out onlineExportUsernameLabel, "User name:");
+			onlineExportPasswordTextEditor = Labeled(out onlineExportPasswordLabel, "Password:");
 			onlineExportPasswordTextEditor.PasswordChar = '*';
-			onlineExportGroupLabel = New<Label>("Group:");
-			onlineExportGroupTextEditor = Editor();
+			onlineExportGroupTextEditor = Labeled(out onlineExportGroupLabel, "Group:");
 			saveExportCredentialsCheckBox = New<CheckBox>("Remember the account");
 
 			UltraTabPageControl Page(params Control[] controls)
@@ -162,8 +150,8 @@ namespace ZenlaNia.Garvetro.Shell
 			nextButton.Click += nextButton_Click;
 			backButton.Click += backButton_Click;
 			cancelledButton.Click += (sender, e) => { DialogResult = DialogResult.Cancel; Close(); };
-			fileSelectionDialogButton.Click += fileSelectionDialogButton_Click;
-			scanTeXFileDialogButton.Click += scanTeXFileDialogButton_Click;
+			fileSelectionDialogButton.Click += (sender, e) => PickFile(new SaveFileDialog { Filter = _activeTransformer?.BibTeXExportSettings != null ? "BibTeX (*.bib)|*.bib" : "*.*|*.*" }, exportFileNameTextEditor);
+			scanTeXFileDialogButton.Click += (sender, e) => PickFile(new OpenFileDialog { Filter = "TeX (*.tex)|*.tex" }, scanTeXFileTextEditor);
 			scanTeXFileCheckBox.CheckedChanged += (sender, e) => scanTeXFileTextEditor.Enabled = scanTeXFileDialogButton.Enabled = scanTeXFileCheckBox.Checked;
 			exportSettingsModifyBibTeXTransformerLabel.Click += (sender, e) => { _tabHistory.Add(_tabIndex); ShowTab(4); };
 
@@ -292,19 +280,12 @@ namespace ZenlaNia.Garvetro.Shell
 			ShowTab(index);
 		}
 
-		void fileSelectionDialogButton_Click(object sender, EventArgs e)
+		/// <summary>The file chosen in the dialog goes into the editor.</summary>
+		void PickFile(FileDialog dialog, TextEditor editor)
 		{
-			using (var dialog = new SaveFileDialog { Filter = _activeTransformer?.BibTeXExportSettings != null ? "BibTeX (*.bib)|*.bib" : "*.*|*.*" })
+			using (dialog)
 			{
-				if (dialog.ShowDialog(this) == DialogResult.OK) exportFileNameTextEditor.Text = dialog.FileName;
-			}
-		}
-
-		void scanTeXFileDialogButton_Click(object sender, EventArgs e)
-		{
-			using (var dialog = new OpenFileDialog { Filter = "TeX (*.tex)|*.tex" })
-			{
-				if (dialog.ShowDialog(this) == DialogResult.OK) scanTeXFileTextEditor.Text = dialog.FileName;
+				if (dialog.ShowDialog(this) == DialogResult.OK) editor.Text = dialog.FileName;
 			}
 		}
 
