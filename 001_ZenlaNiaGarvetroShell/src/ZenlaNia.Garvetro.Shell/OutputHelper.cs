@@ -9,7 +9,7 @@ using ZenlaNia.WordProcessing;
 namespace ZenlaNia.Garvetro.Shell
 {
 	/// <summary>
-	/// Puts a composer's text out where the user chose (<see cref="OutputOption"/>): on the clipboard (as RTF and as plain
+	/// Puts a composer's text out where the user chose (<see cref="OutputOption"/>): on the clipboard (a <see cref="ComposerDataObject"/>: RTF and plain
 	/// text), on the default printer (as plain text), or into an RTF file that the user names. The form that shows the
 	/// progress (<see cref="ComposerProgressDialog"/>) closes when the helper is disposed.
 	/// </summary>
@@ -29,10 +29,7 @@ namespace ZenlaNia.Garvetro.Shell
 			switch (outputOption)
 			{
 				case OutputOption.Clipboard:
-					var data = new DataObject();
-					data.SetData(DataFormats.Rtf, _composer.Compose(TextFormat.Rtf));
-					data.SetData(DataFormats.UnicodeText, _composer.Compose(TextFormat.PlainText));
-					Clipboard.SetDataObject(data, true);
+					Clipboard.SetDataObject(new ComposerDataObject(_composer), true);
 					break;
 
 				case OutputOption.Printer:

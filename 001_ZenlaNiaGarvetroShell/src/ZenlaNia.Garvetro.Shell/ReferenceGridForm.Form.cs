@@ -8,6 +8,7 @@ using Infragistics.Win.UltraWinGrid.ExcelExport;
 using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Controls;
+using ZenlaNia.Garvetro.Composition;
 
 namespace ZenlaNia.Garvetro.Shell
 {
@@ -114,8 +115,13 @@ namespace ZenlaNia.Garvetro.Shell
 					return;
 
 				case "Copy":
+				case "Print":
+				case "PrintToFile":
+					// The selected references composed as their bibliography entries, to the clipboard, the printer or an RTF file.
 					var references = SelectedReferences;
-					if (references.Count > 0) Clipboard.SetText(string.Join(System.Environment.NewLine, references.Select(reference => reference.ToString())));
+					if (references.Count == 0) return;
+					using (var dialog = new ComposerProgressDialog(new ReferenceCollectionComposer(references), key == "Copy" ? OutputOption.Clipboard : key == "Print" ? OutputOption.Printer : OutputOption.File))
+						dialog.ShowDialog(this);
 					return;
 
 				case "ViewGroupByBox":

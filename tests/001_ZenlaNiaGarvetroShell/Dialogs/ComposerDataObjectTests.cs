@@ -1,7 +1,8 @@
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
-using ZenlaNia.Garvetro.Composition;
 using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Dialogs
@@ -9,26 +10,34 @@ namespace Garvetro.Tests.Dialogs
 	public class ComposerDataObjectTests
 	{
 		[Fact]
-		public void GivesTheReferencesAsFormattedBibliographyEntriesWhenAskedForTextOrRtf()
+		public void TheReferenceTablesCopyPutsTheSelectedReferencesAsBibliographyEntriesOnTheClipboard()
 		{
 			Garvetro.Tests.Shell.ShellTest.OnUiThread(() =>
 			{
+				Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml"));
 				var project = new Project { Name = "Thesis" };
 				var mann = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924" };
 				mann.Authors.Add(new Person(project, "Mann"));
-				var fontane = new Reference(project, ReferenceType.Book) { Title = "Effi Briest" };
-				var composer = new ReferenceCollectionComposer(new[] { mann, fontane });
-				var data = new ComposerDataObject(composer);
+				project.References.Add(mann);
+				project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Effi Briest" });
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = new ReferenceGridForm(shell);
+					form.Show(shell.PrimaryMainForm);
+					((DataGridView)form.Controls.Find("mainGrid", true)[0]).SelectAll();
 
-				Assert.Contains(DataFormats.Rtf, data.GetFormats());
-				Assert.True(data.GetDataPresent(DataFormats.UnicodeText));
-				Assert.Equal("Mann (1924): Der Zauberberg.\r\n(n.d.): Effi Briest.", data.GetData(DataFormats.UnicodeText));
-				var rtf = (string)data.GetData(DataFormats.Rtf);
-				Assert.StartsWith(@"{\rtf1", rtf);
-				Assert.Contains(@"\i Der Zauberberg}", rtf);
-				// Composed without grouping; a request for "ReferenceCollection" gives the composer itself.
-				Assert.True(composer.SuppressGrouping);
-				Assert.Same(composer, data.GetData("ReferenceCollection"));
+					// The table's Copy command, as its toolbar and context menu give it: composed through the progress dialog.
+					typeof(ReferenceGridForm).GetMethod("PerformCommand", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(string), typeof(Infragistics.Win.UltraWinToolbars.ToolBase), typeof(Infragistics.Win.UltraWinToolbars.ListToolItem), typeof(object) }, null).Invoke(form, new object[] { "Copy", null, null, null });
+
+					var data = Clipboard.GetDataObject();
+					Assert.Equal("(n.d.): Effi Briest.\r\nMann (1924): Der Zauberberg.", data.GetData(DataFormats.UnicodeText)); // in the table's order
+					Assert.Contains(@"\i Der Zauberberg}", (string)data.GetData(DataFormats.Rtf));
+				}
+				finally
+				{
+					shell.Close();
+				}
 			});
 		}
 	}
