@@ -35,6 +35,7 @@ namespace ZenlaNia.Garvetro.Citations
 	using ZenlaNia.ApplicationInsights;
 	using ZenlaNia.Helpers;
 	using ZenlaNia.Garvetro.Serialization;
+	using Environment = ZenlaNia.Environment;
 
 	#endregion Garvetro
 

@@ -20,11 +20,12 @@ namespace ZenlaNia.Garvetro.Serialization
 	/// </summary>
 	public static class GarvetroJsonConfig
 	{
+		/// <param name="project">The project that read entities belong to; null: entities written or read without one (a Word document's placeholders).</param>
 		/// <param name="findEntity">Finds the entities that read entities point at; null: the project's entities.</param>
-		public static void Configure(JsonSerializerSettings settings, GarvetroSerializationContextType contextType, StreamingContextStates states, GarvetroEntityCloneOption cloneOption, Project project, Func<Guid, GarvetroEntity> findEntity = null)
+		public static void Configure(JsonSerializerSettings settings, GarvetroSerializationContextType contextType, StreamingContextStates states, GarvetroEntityCloneOption cloneOption, Project project = null, Func<Guid, GarvetroEntity> findEntity = null)
 		{
 			settings.Context = new StreamingContext(states, contextType);
-			settings.Converters.Add(new EntityConverter(project, cloneOption, findEntity ?? (id => project.FindId(id) as GarvetroEntity ?? project.AllCategories.FindId(id))));
+			settings.Converters.Add(new EntityConverter(project, cloneOption, findEntity ?? (id => project?.FindId(id) as GarvetroEntity ?? project?.AllCategories.FindId(id))));
 			settings.Converters.Add(new JsonGarvetroPropertyDescriptorConverter());
 		}
 
@@ -91,9 +92,9 @@ namespace ZenlaNia.Garvetro.Serialization
 			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
 			{
 				var entity = (GarvetroEntity)value;
-				var changeMap = _project.PersistenceManager.SaveMapExtractor?.Invoke();
+				var changeMap = _project?.PersistenceManager.SaveMapExtractor?.Invoke();
 				var change = changeMap != null && changeMap.TryGetValue(entity, out var mapped) ? mapped : null;
-				var state = change?.EntityState ?? _project.PersistenceManager.GetEntityState(entity) ?? EntityState.Unchanged;
+				var state = change?.EntityState ?? _project?.PersistenceManager.GetEntityState(entity) ?? EntityState.Unchanged;
 
 				var json = new JObject { ["Id"] = entity.Id };
 				var entityTable = EntityTable.ForEntity(entity);

@@ -16,5 +16,10 @@ namespace ZenlaNia.Garvetro.Citations
         public string Prefix { get; set; }
         public string Suffix { get; set; }
         public QuotationType QuotationType { get; set; }
+        public bool Option1 { get; set; }
+        public bool Option2 { get; set; }
+        public bool Option3 { get; set; }
+        public bool UseStandardPrefix { get; set; }
+        public bool UseStandardSuffix { get; set; }
     }
 }

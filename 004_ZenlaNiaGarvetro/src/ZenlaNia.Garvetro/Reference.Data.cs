@@ -91,7 +91,7 @@ namespace ZenlaNia.Garvetro
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}
 
-		void BeginInitialize()
+		internal void BeginInitialize()
 		{
 			_authors = new ParentedKeyedGarvetroEntityCollection<Person, Reference>(this, e => OnCollectionPropertyChanged(ReferencePropertyDescriptor.Authors, e));
 			_collaborators = new ParentedKeyedGarvetroEntityCollection<Person, Reference>(this, e => OnCollectionPropertyChanged(ReferencePropertyDescriptor.Collaborators, e));
@@ -110,6 +110,17 @@ namespace ZenlaNia.Garvetro
 			_abstract = new ReferenceAbstract(this);
 			_evaluation = new ReferenceEvaluation(this);
 			_tableOfContents = new ReferenceTableOfContents(this);
+		}
+
+		/// <summary>
+		/// Ends the initialization of a reference read without its project (a copy in a Word placeholder) once it is
+		/// given one: its periodical and series title become the project's own with the same id, where it has them.
+		/// </summary>
+		internal void EndInitialize()
+		{
+			if (Project == null) return;
+			if (_periodical != null) _periodical = Project.Periodicals.FindId(_periodical.Id) ?? _periodical;
+			if (_seriesTitle != null) _seriesTitle = Project.SeriesTitles.FindId(_seriesTitle.Id) ?? _seriesTitle;
 		}
 
 		#endregion
@@ -324,6 +335,9 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.Price;
 			set => SetText(ReferencePropertyDescriptor.Price, value);
 		}
+
+		/// <summary>Ids under which the reference is known in every copy of the project.</summary>
+		public List<Guid> StaticIds => _valueData.StaticIds;
 
 		public string PubMedId
 		{
@@ -944,6 +958,13 @@ namespace ZenlaNia.Garvetro
 		public bool HasLabel2;
 		public short Rating;
 
-		public ReferenceData Clone() => (ReferenceData)MemberwiseClone();
+		public List<Guid> StaticIds = new List<Guid>();
+
+		public ReferenceData Clone()
+		{
+			var clone = (ReferenceData)MemberwiseClone();
+			clone.StaticIds = new List<Guid>(StaticIds);
+			return clone;
+		}
 	}
 }
