@@ -1,6 +1,7 @@
 // Stand-in for Microsoft.Office.Interop.Word (the Word COM interop assembly; Word is a host program
-// and not rebuilt). Only the members the program calls: the documents a running Word has open, and
-// the ranges, fields, content controls and footnotes that the Word add-in's placeholders live in.
+// and not rebuilt). Only the members the program calls: the documents a running Word has open, the
+// font at its selection, and the ranges, fields, content controls and footnotes that the Word add-in's
+// placeholders live in.
 using System.Collections;
 
 namespace Microsoft.Office.Interop.Word
@@ -9,7 +10,21 @@ namespace Microsoft.Office.Interop.Word
 	{
 		Documents Documents { get; }
 
+		Selection Selection { get; }
+
 		object Run(string MacroName, params object[] Arguments);
+	}
+
+	public interface Selection
+	{
+		Font Font { get; }
+	}
+
+	public interface Font
+	{
+		string Name { get; }
+
+		float Size { get; }
 	}
 
 	public interface Documents : IEnumerable
