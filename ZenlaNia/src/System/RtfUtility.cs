@@ -159,14 +159,12 @@ namespace System
 					case "line":
 					case "sect":
 					case "page":
+					case "row":
 						if (!skip) result.Append("\r\n");
 						break;
 					case "tab":
 					case "cell":
 						if (!skip) result.Append('\t');
-						break;
-					case "row":
-						if (!skip) result.Append("\r\n");
 						break;
 					case "emdash": if (!skip) result.Append('\u2014'); break;
 					case "endash": if (!skip) result.Append('\u2013'); break;
