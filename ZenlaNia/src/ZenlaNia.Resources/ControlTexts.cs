@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of ControlTexts.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class ControlTexts
+	public class ControlTexts : ResourceTexts<ControlTexts>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.ControlTexts", typeof(ControlTexts).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string AcceptImportDialog_ImportSelectionAll_Smart => ResourceManager.GetString("AcceptImportDialog_ImportSelectionAll_Smart", Culture);
 		public static string AcceptImportDialog_ImportSelectionChecked_Smart => ResourceManager.GetString("AcceptImportDialog_ImportSelectionChecked_Smart", Culture);
 		public static string AcceptImportDialog_additionalDataTextEditor => ResourceManager.GetString("AcceptImportDialog_additionalDataTextEditor", Culture);

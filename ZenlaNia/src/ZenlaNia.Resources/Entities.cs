@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of Entities.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class Entities
+	public class Entities : ResourceTexts<Entities>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.Entities", typeof(Entities).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string Annotations => ResourceManager.GetString("Annotations", Culture);
 		public static string Categories => ResourceManager.GetString("Categories", Culture);
 		public static string EntityLinks => ResourceManager.GetString("EntityLinks", Culture);

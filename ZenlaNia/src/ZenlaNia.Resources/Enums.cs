@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of Enums.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class Enums
+	public class Enums : ResourceTexts<Enums>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.Enums", typeof(Enums).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string KnownTaskName_EnterLocations => ResourceManager.GetString("KnownTaskName_EnterLocations", Culture);
 		public static string KnownTaskName_Other => ResourceManager.GetString("KnownTaskName_Other", Culture);
 		public static string KnownTaskName_Recall => ResourceManager.GetString("KnownTaskName_Recall", Culture);

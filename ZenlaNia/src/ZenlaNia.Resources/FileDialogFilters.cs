@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of FileDialogFilters.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class FileDialogFilters
+	public class FileDialogFilters : ResourceTexts<FileDialogFilters>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.FileDialogFilters", typeof(FileDialogFilters).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string BibTeX => ResourceManager.GetString("BibTeX", Culture);
 		public static string Bibliographix => ResourceManager.GetString("Bibliographix", Culture);
 		public static string Cover => ResourceManager.GetString("Cover", Culture);

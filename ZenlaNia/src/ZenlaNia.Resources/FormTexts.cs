@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of FormTexts.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class FormTexts
+	public class FormTexts : ResourceTexts<FormTexts>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.FormTexts", typeof(FormTexts).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string ConvertProjectsDialog => ResourceManager.GetString("ConvertProjectsDialog", Culture);
 		public static string CreateProjectDialog => ResourceManager.GetString("CreateProjectDialog", Culture);
 		public static string MorePersonNameOptionsDialog => ResourceManager.GetString("MorePersonNameOptionsDialog", Culture);

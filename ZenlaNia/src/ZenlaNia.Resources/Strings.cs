@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of Strings.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class Strings
+	public class Strings : ResourceTexts<Strings>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.Strings", typeof(Strings).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string AccountNotification_Changed_Body => ResourceManager.GetString("AccountNotification_Changed_Body", Culture);
 		public static string AccountNotification_Changed_Subject => ResourceManager.GetString("AccountNotification_Changed_Subject", Culture);
 		public static string AccountNotification_New_Body => ResourceManager.GetString("AccountNotification_New_Body", Culture);

@@ -1,17 +1,8 @@
-using System.Globalization;
-using System.Resources;
-
 namespace ZenlaNia.Resources
 {
 	/// <summary>The texts of TeX.resx, read by key in the current UI culture (or <see cref="Culture"/>).</summary>
-	public class TeX
+	public class TeX : ResourceTexts<TeX>
 	{
-		static ResourceManager _resourceManager;
-
-		public static ResourceManager ResourceManager => _resourceManager ??= new ResourceManager("ZenlaNia.Resources.TeX", typeof(TeX).Assembly);
-
-		public static CultureInfo Culture { get; set; }
-
 		public static string FormulaSize1 => ResourceManager.GetString("FormulaSize1", Culture);
 		public static string FormulaSize2 => ResourceManager.GetString("FormulaSize2", Culture);
 		public static string FormulaSize3 => ResourceManager.GetString("FormulaSize3", Culture);
