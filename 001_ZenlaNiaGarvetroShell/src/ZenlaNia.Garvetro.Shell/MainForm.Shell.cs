@@ -140,6 +140,24 @@ namespace ZenlaNia.Garvetro.Shell
 			ShowPreview(list.SelectedItems.Count == 0 ? null : list.SelectedItems[0].Tag);
 		}
 
+		/// <summary>
+		/// Starts or stops following a full-screen preview window of the project: while one shows an item, this window's preview
+		/// gives way to it; when it hides or closes, this window's preview shows its active item again.
+		/// </summary>
+		public void ObservePreviewFullScreenMainForms(MainForm previewMainForm, bool start)
+		{
+			previewMainForm.VisibleChanged -= PreviewFullScreenMainForm_VisibleChangedOrClosed;
+			previewMainForm.FormClosed -= PreviewFullScreenMainForm_VisibleChangedOrClosed;
+			if (!start) return;
+			previewMainForm.VisibleChanged += PreviewFullScreenMainForm_VisibleChangedOrClosed;
+			previewMainForm.FormClosed += PreviewFullScreenMainForm_VisibleChangedOrClosed;
+		}
+
+		void PreviewFullScreenMainForm_VisibleChangedOrClosed(object sender, EventArgs e)
+		{
+			if (!IsDisposed && !((Form)sender).Visible) RefreshPreview(prepare: false, bypassDelay: true);
+		}
+
 		void ChangeLeftPaneMinExpandedWidth(int width)
 		{
 			leftPanel.MinimumSize = new Size(width, 0);

@@ -150,12 +150,11 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 		}
 
-		/// <summary>Brings a form to the front (restored if minimized) and gives it the focus.</summary>
+		/// <summary>Brings a shown form to the front (restored if minimized) and gives it the focus; a form not shown (e.g. a closed dialog) is left as it is.</summary>
 		public static void ActivateForm(Form form)
 		{
-			if (form == null || form.IsDisposed) return;
+			if (form == null || form.IsDisposed || !form.Visible) return;
 			if (form.WindowState == FormWindowState.Minimized) form.WindowState = FormWindowState.Normal;
-			if (!form.Visible) form.Show();
 			form.BringToFront();
 			form.Activate();
 		}

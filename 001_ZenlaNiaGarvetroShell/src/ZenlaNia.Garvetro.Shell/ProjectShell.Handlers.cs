@@ -5,8 +5,8 @@ using ZenlaNia.ApplicationInsights;
 
 namespace ZenlaNia.Garvetro.Shell
 {
-	// Joins ProjectShell.cs's handlers (auto-save tick, closing of a main window) to the shell's timer and windows: left out of
-	// the build with ProjectShell.cs (see the Remove lines in Garvetro.csproj).
+	// Joins ProjectShell.cs's handlers (auto-save tick, closing of a main window) to the shell's timer and windows, and holds
+	// what they call that the shell lacks.
 	partial class ProjectShell
 	{
 		/// <summary>The in-place editor of a knowledge item that is open over one of the project's windows, or null; it closes with the project.</summary>

@@ -13,7 +13,8 @@ namespace ZenlaNia.Garvetro.Shell
 	{
 		/// <summary>
 		/// Lets the user pick the citation style to format the project's publications with; gives the chosen style, or
-		/// null when cancelled. The styles are edited in their files; <paramref name="edit"/> names the dialog.
+		/// null when cancelled. With <paramref name="edit"/> the chosen style opens in the citation style editor instead (one
+		/// editor at a time: an open one is closed first, asking to save its changes).
 		/// </summary>
 		public CitationStyle ShowCitationStyleListDialog(Form owner, bool edit)
 		{
@@ -22,6 +23,14 @@ namespace ZenlaNia.Garvetro.Shell
 			listBox.Items.AddRange(manager.KnownCitationStyles.OrderBy(style => style.Name, StringComparer.CurrentCultureIgnoreCase).ToArray<object>());
 			listBox.SelectedItem = listBox.Items.Cast<KnownCitationStyle>().FirstOrDefault(style => style.Id == Project.ProjectUserSettings.CitationStyle?.Id);
 			if (!ShowListDialog(owner, edit ? "EditCitationStyles" : "ChangeCitationStyle", listBox) || listBox.SelectedItem == null) return null;
+			if (edit)
+			{
+				Program.CitationStyleEditor?.Close();
+				if (Program.CitationStyleEditor != null) return null;
+				var citationStyle = manager.Get(((KnownCitationStyle)listBox.SelectedItem).Id);
+				new StyleEditor.CitationStyleEditor(citationStyle).Show(owner);
+				return citationStyle;
+			}
 			Project.ProjectUserSettings.ChangeCitationStyle((KnownCitationStyle)listBox.SelectedItem);
 			return Project.ProjectUserSettings.CitationStyle;
 		}

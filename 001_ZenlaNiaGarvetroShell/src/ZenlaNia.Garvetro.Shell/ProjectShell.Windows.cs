@@ -20,7 +20,6 @@ namespace ZenlaNia.Garvetro.Shell
 		readonly Timer _autoSaveTimer;
 		DateTime _lastSaveWarningMessage = DateTime.MinValue;
 		bool _isDisposed;
-		bool _closingWindows;
 
 		internal ProjectShell(Project project)
 		{
@@ -100,7 +99,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 		internal void UnregisterForm(Form form)
 		{
-			if (_openForms.Remove(form) && !_closingWindows) RefreshWindowLists();
+			if (_openForms.Remove(form) && !Closing) RefreshWindowLists();
 		}
 
 		void MainForm_FormClosed(object sender, FormClosedEventArgs e)
@@ -113,10 +112,7 @@ namespace ZenlaNia.Garvetro.Shell
 				return;
 			}
 
-			// The project's other windows go with the primary one.
-			_closingWindows = true;
-			foreach (var form in _openForms.ToArray())
-				if (!form.IsDisposed) form.Close();
+			// The project's other main windows go with the primary one (its closing, MainForm_Closing, closed the other forms).
 			foreach (var other in _mainForms.ToArray())
 				if (!other.IsDisposed) other.Close();
 
@@ -125,6 +121,25 @@ namespace ZenlaNia.Garvetro.Shell
 		}
 
 		#endregion
+
+		/// <summary>
+		/// Moves a file of the project (e.g. an attachment that nothing uses any more) into the project's recycle bin folder, in
+		/// the background. With <paramref name="showErrorMessage"/> a failed move is shown to the user; the failed task stays in
+		/// the list of background tasks either way (closing the project asks about it).
+		/// </summary>
+		public async void MoveFileToRecycleBin(string path, bool showErrorMessage)
+		{
+			var task = new MoveFileToRecycleBinTask(_project, path);
+			task.Start();
+			try
+			{
+				await task.AwaitBackgroundTask();
+			}
+			catch (Exception) when (task.IsFaulted)
+			{
+				if (showErrorMessage) Program.ShowBackgroundTaskErrorDialog(task);
+			}
+		}
 
 		public void Dispose()
 		{

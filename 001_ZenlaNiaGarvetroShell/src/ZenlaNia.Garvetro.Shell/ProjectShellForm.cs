@@ -61,7 +61,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 		protected override void OnLoad(EventArgs e)
 		{
-			// Forms of a project are closed with it (ProjectShell.Close closes the forms it knows).
+			// Forms of a project are closed with it (closing its project window closes the forms the shell knows).
 			_projectShell?.RegisterForm(this);
 			base.OnLoad(e);
 		}

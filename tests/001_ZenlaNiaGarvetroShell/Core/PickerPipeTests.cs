@@ -54,54 +54,57 @@ namespace Garvetro.Tests.Shell
 			engine.TransformerManager = new ZenlaNia.Garvetro.DataExchange.DesktopTransformerManager(engine);
 			engine.TransformerManager.Add(transformer);
 			var project = new Project { Name = "Picked" };
-			var shell = Program.CreateShell(project);
-			GarvetroCommunicationWindow.Open();
-			try
+			ShellTest.OnUiThread(() =>
 			{
-				// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
-				var importFile = Path.Combine(folder, "PickerImport.tmp");
-				File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - BOOK\r\nAU  - Herbert, Frank\r\nTI  - Dune\r\nDO  - 10.1000/dune\r\nER  - \r\n");
-				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
+				var shell = Program.CreateShell(project);
+				GarvetroCommunicationWindow.Open();
+				try
+				{
+					// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
+					var importFile = Path.Combine(folder, "PickerImport.tmp");
+					File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - BOOK\r\nAU  - Herbert, Frank\r\nTI  - Dune\r\nDO  - 10.1000/dune\r\nER  - \r\n");
+					Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
 
-				// A selection sent as the abstract goes into the reference the picker made last.
-				File.WriteAllText(importFile, "A desert planet.");
-				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "AddReferenceTitleData", ReferenceProperty = "Abstract", Content = importFile })));
-				var reference = Assert.Single(project.References);
-				Assert.Equal(new[] { "Dune", "Herbert", "A desert planet." }, new[] { reference.Title, reference.Authors.Single().LastName, reference.Abstract.Text });
-				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "10.1000/DUNE" })));
-				Assert.Equal("0", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "978-0-441-17271-9" })));
+					// A selection sent as the abstract goes into the reference the picker made last.
+					File.WriteAllText(importFile, "A desert planet.");
+					Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "AddReferenceTitleData", ReferenceProperty = "Abstract", Content = importFile })));
+					var reference = Assert.Single(project.References);
+					Assert.Equal(new[] { "Dune", "Herbert", "A desert planet." }, new[] { reference.Title, reference.Authors.Single().LastName, reference.Abstract.Text });
+					Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "10.1000/DUNE" })));
+					Assert.Equal("0", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "978-0-441-17271-9" })));
 
-				// The picker's ISBN import: the catalogue's records.
-				File.WriteAllText(importFile, "ImportFormat: xml\r\n<References><Reference><Id>r1</Id><ReferenceTypeId>Book</ReferenceTypeId><Title>Solaris</Title>" +
-					"<Isbn>978-0-441-17271-9</Isbn><Persons><Person><LastName>Lem</LastName><FirstName>Stanisław</FirstName></Person></Persons></Reference></References>");
-				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
-				Assert.Equal("Lem", project.References.Single(item => item.Title == "Solaris").Authors.Single().LastName);
-				Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "9780441172719" })));
+					// The picker's ISBN import: the catalogue's records.
+					File.WriteAllText(importFile, "ImportFormat: xml\r\n<References><Reference><Id>r1</Id><ReferenceTypeId>Book</ReferenceTypeId><Title>Solaris</Title>" +
+						"<Isbn>978-0-441-17271-9</Isbn><Persons><Person><LastName>Lem</LastName><FirstName>Stanisław</FirstName></Person></Persons></Reference></References>");
+					Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
+					Assert.Equal("Lem", project.References.Single(item => item.Title == "Solaris").Authors.Single().LastName);
+					Assert.Equal("1", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "DuplicateCheck", Content = "9780441172719" })));
 
-				// The picker's ISBN catalogues: the favourites, then WorldCat (always offered); each with its stored credentials.
-				engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Add(new ZenlaNia.Garvetro.Settings.DataExchangeFavorite(transformer.Id));
-				var credential = new ZenlaNia.Garvetro.Settings.OnlineRequestCredential { Id = transformer.Id, DisplayName = "Catalogue" };
-				credential.SetCredentials("ann", "secret", "staff");
-				engine.Settings.DataExchange.OnlineRequestCredentials.Add(credential);
-				Assert.Equal("2", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformerCount" })));
-				var transformerData = typeof(PickerBridge).GetNestedType("TransformerData", BindingFlags.NonPublic);
-				var catalogue = Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformer", Content = "0" }, transformerData);
-				Assert.Equal(new[] { transformer.Id.ToString(), "Catalogue", "ann", "secret", "staff" }, new[] { "Id", "DisplayName", "Username", "Password", "Group" }.Select(field => (string)transformerData.GetField(field).GetValue(catalogue)));
+					// The picker's ISBN catalogues: the favourites, then WorldCat (always offered); each with its stored credentials.
+					engine.Settings.DataExchange.OnlineTransformerIsbnFavorites.Add(new ZenlaNia.Garvetro.Settings.DataExchangeFavorite(transformer.Id));
+					var credential = new ZenlaNia.Garvetro.Settings.OnlineRequestCredential { Id = transformer.Id, DisplayName = "Catalogue" };
+					credential.SetCredentials("ann", "secret", "staff");
+					engine.Settings.DataExchange.OnlineRequestCredentials.Add(credential);
+					Assert.Equal("2", Content(Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformerCount" })));
+					var transformerData = typeof(PickerBridge).GetNestedType("TransformerData", BindingFlags.NonPublic);
+					var catalogue = Answer(folder, new PipeData { ClientId = "220120925", Message = "GetISBNTransformer", Content = "0" }, transformerData);
+					Assert.Equal(new[] { transformer.Id.ToString(), "Catalogue", "ann", "secret", "staff" }, new[] { "Id", "DisplayName", "Username", "Password", "Group" }.Select(field => (string)transformerData.GetField(field).GetValue(catalogue)));
 
-				// Refused, with no answer and nothing imported: a request the bridge does not know, an import naming another file.
-				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "FormatDisk", Content = importFile }));
-				var otherFile = Path.Combine(folder, "Other.ris");
-				File.Copy(importFile, otherFile);
-				Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = otherFile }));
-				Assert.Equal(2, project.References.Count);
-			}
-			finally
-			{
-				GarvetroCommunicationWindow.CloseWindow();
-				shell.Close();
-				programEngine.Dispose();
-				engine.Dispose();
-			}
+					// Refused, with no answer and nothing imported: a request the bridge does not know, an import naming another file.
+					Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "FormatDisk", Content = importFile }));
+					var otherFile = Path.Combine(folder, "Other.ris");
+					File.Copy(importFile, otherFile);
+					Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = otherFile }));
+					Assert.Equal(2, project.References.Count);
+				}
+				finally
+				{
+					GarvetroCommunicationWindow.CloseWindow();
+					ShellClose.CloseAnyway(shell);
+					programEngine.Dispose();
+					engine.Dispose();
+				}
+			});
 		}
 	}
 }

@@ -32,7 +32,8 @@ namespace Garvetro.Tests.Shell
 					Assert.Contains(shell.Project, engine.Projects);
 					Assert.StartsWith("Thesis", shell.PrimaryMainForm.Text);
 
-					// Closing its window closes the project in the engine.
+					// Closing its window closes the project in the engine (and backs it up, as a local project).
+					Program.Settings.Backup.FolderPath = Path.Combine(root, "Backup");
 					Program.ShowStartFormAfterLastProjectShellQuit = true;
 					shell.Close();
 					Assert.Empty(engine.Projects);

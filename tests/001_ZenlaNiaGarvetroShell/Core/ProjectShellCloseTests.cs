@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Persistence;
@@ -12,43 +14,95 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class ProjectShellCloseTests
 	{
-		[Fact]
-		public void ClosingTheProjectWindowSavesTheChangesClosesTheProjectsFormsAndBacksTheProjectUp()
+		// A new local project in a folder of its own, opened (on the test's UI thread) into its window.
+		static ProjectShell OpenShell(string folder, out Project project)
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001close-" + Guid.NewGuid().ToString("N"));
 			var path = Path.Combine(folder, "Local.ctv6");
-			Directory.CreateDirectory(Path.Combine(folder, "Backup"));
+			ShellTest.Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None));
+			project = ShellTest.Pump(Garvetro.Tests.Persistence.LocalProject.OpenAsync(path));
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			Program.Settings.Backup.FolderPath = Path.Combine(folder, "Backup");
+			return Program.CreateShell(project);
+		}
+
+		static void CloseAll()
+		{
+			foreach (var open in Program.ProjectShells.ToArray()) open.Close();
+			Program.ShowStartFormAfterLastProjectShellQuit = false;
+			Program.StartForm?.Close();
+			System.Data.SQLite.SQLiteConnection.ClearAllPools();
+		}
+
+		[Fact]
+		public void ProjectWindowAutoSavesAndClosingItSavesClosesTheProjectsFormsAndBacksTheProjectUp()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s001close-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
 			ShellTest.OnUiThread(() =>
 			{
-				ShellTest.Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Local" }, CancellationToken.None));
-				var project = ShellTest.Pump(Garvetro.Tests.Persistence.LocalProject.OpenAsync(path));
-				var shell = Program.CreateShell(project);
+				var shell = OpenShell(folder, out var project);
 				try
 				{
+					// The auto-save timer (a minute in the program) saves the project's changes.
+					var autoSaveTimer = (System.Windows.Forms.Timer)typeof(ProjectShell).GetField("_autoSaveTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shell);
+					autoSaveTimer.Interval = 100;
+					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+					ShellTest.PumpUntil(() => !project.IsDirty);
+
 					var dialog = new QuitGarvetroDialog(shell.PrimaryMainForm);
 					dialog.Show(shell.PrimaryMainForm);
-					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+					project.References[0].Title = "The Magic Mountain";
 
 					Program.ShowStartFormAfterLastProjectShellQuit = true;
-					shell.Close();
-					ShellTest.PumpUntil(() => project.IsDisposed);
+					Assert.Empty(ShellClose.CloseAnyway(shell));
 
 					Assert.True(dialog.IsDisposed);
 					Assert.Empty(Program.ProjectShells);
 					Assert.Single(Directory.GetFiles(Path.Combine(folder, "Backup", "Local"), "*.zip"));
-					using (var reopened = ShellTest.Pump(Garvetro.Tests.Persistence.LocalProject.OpenAsync(path)))
-						Assert.Equal("Der Zauberberg", reopened.References.Single().Title);
 				}
 				finally
 				{
-					foreach (var open in Program.ProjectShells.ToArray()) open.Close();
-					Program.ShowStartFormAfterLastProjectShellQuit = false;
-					Program.StartForm?.Close();
-					System.Data.SQLite.SQLiteConnection.ClearAllPools();
+					CloseAll();
 				}
 			});
+			var reopened = Task.Run(() => Garvetro.Tests.Persistence.LocalProject.OpenAsync(Path.Combine(folder, "Local.ctv6"))).Result;
+			Assert.Equal("The Magic Mountain", reopened.References.Single().Title);
+			reopened.Dispose();
+			System.Data.SQLite.SQLiteConnection.ClearAllPools();
+		}
+
+		[Fact]
+		public void AttachmentThatNothingUsesGoesIntoTheProjectsRecycleBinThroughItsShell()
+		{
+			using (var temp = EngineProject.Start())
+			{
+				var project = temp.Project;
+				Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+				Program.Settings.Backup.FolderPath = Path.Combine(temp.Root, "Backup");
+				ShellTest.OnUiThread(() =>
+				{
+					Program.CreateShell(project);
+					try
+					{
+						var attachments = Directory.CreateDirectory(project.Addresses.GetFolderPath(GarvetroFolder.Attachments)).FullName;
+						File.WriteAllText(Path.Combine(attachments, "old.pdf"), "%PDF old");
+						var address = new ElectronicAddressUri(project, "old.pdf");
+
+						Assert.True(address.DeleteAttachmentSafe(project));
+						ShellTest.PumpUntil(() => !File.Exists(Path.Combine(attachments, "old.pdf")));
+						var recycled = Directory.GetFiles(project.Addresses.GetFolderPath(GarvetroFolder.RecycleBin)).Single();
+						Assert.Equal("%PDF old", File.ReadAllText(recycled));
+
+						// A file that is gone already, or an address that is no attachment, is left alone.
+						Assert.False(address.DeleteAttachmentSafe(project));
+						Assert.False(new ElectronicAddressUri(project, "https://example.org/old.pdf").DeleteAttachmentSafe(project));
+					}
+					finally
+					{
+						CloseAll();
+					}
+				});
+			}
 		}
 	}
 }

@@ -92,6 +92,11 @@ namespace Garvetro.Tests.Shell
 					Assert.Equal(ProjectSaveFeedback.Faulted, failed.Feedback);
 					Assert.True(failed.Task.IsFaulted);
 					Assert.True(project.IsDirty);
+
+					// Closing the window then asks whether to keep it open and see the failure, or to close anyway (preselected,
+					// the second choice): the project closes unsaved (and is backed up as it is).
+					Program.Settings.Backup.FolderPath = Path.Combine(folder, "Backup");
+					Assert.Equal(new[] { 1 }, ShellClose.CloseAnyway(shell));
 				}
 				finally
 				{

@@ -82,7 +82,7 @@ namespace Garvetro.Tests.Shell
 				}
 				finally
 				{
-					shell.Close();
+					ShellClose.CloseAnyway(shell);
 				}
 			});
 		}

@@ -21,27 +21,30 @@ namespace Garvetro.Tests.Shell
 			project.References.Add(mann);
 			project.References.Add(fontane);
 
-			var shell = Program.CreateShell(project);
-			try
+			ShellTest.OnUiThread(() =>
 			{
-				var mainForm = shell.PrimaryMainForm;
-				var list = (ListView)mainForm.Controls.Find("referenceListView", true)[0];
-				Assert.Equal(2, list.Items.Count);
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var mainForm = shell.PrimaryMainForm;
+					var list = (ListView)mainForm.Controls.Find("referenceListView", true)[0];
+					Assert.Equal(2, list.Items.Count);
 
-				// The publication forms' "filter with cited references" command.
-				mainForm.ReferenceEditorFilterSet.Filters.ReplaceBy(new[] { new ReferenceFilter(new[] { fontane, fontane }, ReferenceFilterTypeInternal.CitedReferences) });
-				Assert.Equal(new object[] { fontane }, list.Items.Cast<ListViewItem>().Select(item => item.Tag).ToArray());
+					// The publication forms' "filter with cited references" command.
+					mainForm.ReferenceEditorFilterSet.Filters.ReplaceBy(new[] { new ReferenceFilter(new[] { fontane, fontane }, ReferenceFilterTypeInternal.CitedReferences) });
+					Assert.Equal(new object[] { fontane }, list.Items.Cast<ListViewItem>().Select(item => item.Tag).ToArray());
 
-				mainForm.ReferenceEditorFilterSet.Filters.ReplaceBy(new[] { new ReferenceFilter(new[] { fontane }, ReferenceFilterTypeInternal.CitedReferences) { Invert = true } });
-				Assert.Equal(new object[] { mann }, list.Items.Cast<ListViewItem>().Select(item => item.Tag).ToArray());
+					mainForm.ReferenceEditorFilterSet.Filters.ReplaceBy(new[] { new ReferenceFilter(new[] { fontane }, ReferenceFilterTypeInternal.CitedReferences) { Invert = true } });
+					Assert.Equal(new object[] { mann }, list.Items.Cast<ListViewItem>().Select(item => item.Tag).ToArray());
 
-				mainForm.ReferenceEditorFilterSet.Filters.Clear();
-				Assert.Equal(2, list.Items.Count);
-			}
-			finally
-			{
-				shell.Close();
-			}
+					mainForm.ReferenceEditorFilterSet.Filters.Clear();
+					Assert.Equal(2, list.Items.Count);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
 		}
 
 		class CellContext : Infragistics.Win.IConditionContextProvider

@@ -20,31 +20,34 @@ namespace Garvetro.Tests.Shell
 			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Doi = "10.1000/zauberberg" });
 			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Effi Briest & Co" });
 
-			var shell = Program.CreateShell(project);
-			try
+			ShellTest.OnUiThread(() =>
 			{
-				var form = new ReferenceGridForm(shell);
-				form.Show(shell.PrimaryMainForm);
-				Application.DoEvents();
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = new ReferenceGridForm(shell);
+					form.Show(shell.PrimaryMainForm);
+					Application.DoEvents();
 
-				var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
-				Assert.Equal(2, grid.Rows.Count);
-				grid.ClearSelection();
-				grid.Rows[1].Selected = true;
-				Assert.Equal("Effi Briest & Co", Assert.Single(form.SelectedReferences).Title);
+					var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
+					Assert.Equal(2, grid.Rows.Count);
+					grid.ClearSelection();
+					grid.Rows[1].Selected = true;
+					Assert.Equal("Effi Briest & Co", Assert.Single(form.SelectedReferences).Title);
 
-				var file = Path.Combine(folder, "Thesis.xls");
-				form.ExportToExcel(file);
+					var file = Path.Combine(folder, "Thesis.xls");
+					form.ExportToExcel(file);
 
-				var workbook = File.ReadAllText(file);
-				Assert.Contains("Der Zauberberg", workbook);
-				Assert.Contains("10.1000/zauberberg", workbook);
-				Assert.Contains("Effi Briest &amp; Co", workbook);
-			}
-			finally
-			{
-				shell.Close();
-			}
+					var workbook = File.ReadAllText(file);
+					Assert.Contains("Der Zauberberg", workbook);
+					Assert.Contains("10.1000/zauberberg", workbook);
+					Assert.Contains("Effi Briest &amp; Co", workbook);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
 		}
 	}
 }
