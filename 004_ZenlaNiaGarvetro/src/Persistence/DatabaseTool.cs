@@ -248,6 +248,23 @@ namespace ZenlaNia.Garvetro.Persistence
 			}
 
 		}
+
+		/// <summary>
+		/// Repairs a DB-server project (the Shell's call after its load found an inconsistency): the steps of
+		/// <see cref="RepairDataInconsistencyAsync(DbCommand, CancellationToken)"/> on a connection to the project's
+		/// database, run off the calling thread while it waits. The steps name their tables without the project's schema
+		/// (the server resolves them in the login's default schema) and the two title steps take a SQLite command: where
+		/// these don't fit the server, the step's exception goes to the caller.
+		/// </summary>
+		public static ProjectRepairResult RepairDataInconsistency( DesktopProjectConfiguration configuration )
+		{
+			return Task.Run( async () =>
+			{
+				using ( var connection = await SasSqlConnection.CreateAndOpenAsync( configuration.ConnectionString ) )
+				using ( var command = connection.CreateCommand() )
+					return await RepairDataInconsistencyAsync( command, CancellationToken.None );
+			} ).GetAwaiter().GetResult();
+		}
 		#region RepairDataInconsistency
 		/// <summary>
 		/// Runs inside the caller's connection. Every exception is sent to telemetry and then

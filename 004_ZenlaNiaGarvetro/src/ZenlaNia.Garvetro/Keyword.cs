@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.Serialization;
-using ZenlaNia.Collections;
 using ZenlaNia.Garvetro.Metadata;
 
 namespace ZenlaNia.Garvetro
@@ -11,26 +10,17 @@ namespace ZenlaNia.Garvetro
 	[DataContract]
 	public sealed partial class Keyword : GarvetroKeyedEntity<Keyword, KeywordPropertyDescriptor, KeywordPropertyId>
 	{
-		internal KeywordData _valueData;
+		internal KeywordData _valueData = new KeywordData();
 
 		#region Constructors
 
-		public Keyword(Project project) : base(project)
-		{
-			_valueData = new KeywordData();
-		}
+		public Keyword(Project project) : base(project) { }
 
 		/// <summary>An entity with a known id whose values are filled in afterwards (loading; <paramref name="loadData"/> is false there).</summary>
-		internal Keyword(Project project, Guid id, bool loadData) : base(project, id, false)
-		{
-			_valueData = new KeywordData();
-		}
+		internal Keyword(Project project, Guid id, bool loadData) : base(project, id, false) { }
 
-		internal Keyword(Project project, Keyword template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
-		{
-			_valueData = template._valueData.Clone();
-			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
-		}
+		internal Keyword(Project project, Keyword template, GarvetroEntityCloneOptions options) : base(project, template, options) => _valueData = template._valueData.Clone();
+
 		#endregion
 
 		#region Properties

@@ -171,10 +171,7 @@ namespace ZenlaNia.Garvetro
 			get => LinkedResource.WithParent(_valueData.CoverPath, this);
 			set
 			{
-				if (_valueData.CoverPath == value) return;
-				var oldValue = _valueData.CoverPath;
-				_valueData.CoverPath = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.CoverPath, oldValue);
+				if (Change(ref _valueData.CoverPath, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.CoverPath, oldValue);
 			}
 		}
 
@@ -455,11 +452,7 @@ namespace ZenlaNia.Garvetro
 			get => new Isbn(_valueData.Isbn);
 			set
 			{
-				var text = ReferencePropertyDescriptor.Isbn.Clean(value?.Value);
-				if (string.CompareOrdinal(text, _valueData.Isbn) == 0) return;
-				var oldValue = _valueData.Isbn;
-				_valueData.Isbn = text;
-				OnPropertyChanged(ReferencePropertyDescriptor.Isbn, oldValue);
+				if (Change(ref _valueData.Isbn, ReferencePropertyDescriptor.Isbn.Clean(value?.Value), out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.Isbn, oldValue);
 			}
 		}
 
@@ -469,11 +462,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.PageRange;
 			set
 			{
-				value = value ?? PageRange.Empty;
-				if (value == _valueData.PageRange) return;
-				var oldValue = _valueData.PageRange;
-				_valueData.PageRange = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.PageRange, oldValue);
+				if (Change(ref _valueData.PageRange, value ?? PageRange.Empty, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.PageRange, oldValue);
 			}
 		}
 
@@ -543,9 +532,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.HasLabel1;
 			set
 			{
-				if (_valueData.HasLabel1 == value) return;
-				_valueData.HasLabel1 = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.HasLabel1, !value);
+				if (Change(ref _valueData.HasLabel1, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.HasLabel1, oldValue);
 			}
 		}
 
@@ -554,9 +541,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.HasLabel2;
 			set
 			{
-				if (_valueData.HasLabel2 == value) return;
-				_valueData.HasLabel2 = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.HasLabel2, !value);
+				if (Change(ref _valueData.HasLabel2, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.HasLabel2, oldValue);
 			}
 		}
 
@@ -565,10 +550,7 @@ namespace ZenlaNia.Garvetro
 			get => _valueData.Rating;
 			set
 			{
-				if (_valueData.Rating == value) return;
-				var oldValue = _valueData.Rating;
-				_valueData.Rating = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.Rating, oldValue);
+				if (Change(ref _valueData.Rating, value, out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.Rating, oldValue);
 			}
 		}
 
@@ -769,30 +751,17 @@ namespace ZenlaNia.Garvetro
 		/// <param name="updateModificationInfo">False when the key is generated rather than typed.</param>
 		internal void SetBibTeXKey(string value, bool updateModificationInfo)
 		{
-			value = ReferencePropertyDescriptor.BibTeXKey.Clean(value);
-			if (string.CompareOrdinal(value, _valueData.BibTeXKey) == 0) return;
-			var oldValue = _valueData.BibTeXKey;
-			_valueData.BibTeXKey = value;
-			OnPropertyChanged(ReferencePropertyDescriptor.BibTeXKey, oldValue, null, true, updateModificationInfo);
+			if (Change(ref _valueData.BibTeXKey, ReferencePropertyDescriptor.BibTeXKey.Clean(value), out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.BibTeXKey, oldValue, null, true, updateModificationInfo);
 		}
 
 		/// <param name="updateModificationInfo">False when the key is generated rather than typed.</param>
 		internal void SetCitationKey(string value, bool updateModificationInfo)
 		{
-			value = ReferencePropertyDescriptor.CitationKey.Clean(value);
-			if (string.CompareOrdinal(value, _valueData.CitationKey) == 0) return;
-			var oldValue = _valueData.CitationKey;
-			_valueData.CitationKey = value;
-			OnPropertyChanged(ReferencePropertyDescriptor.CitationKey, oldValue, null, true, updateModificationInfo);
+			if (Change(ref _valueData.CitationKey, ReferencePropertyDescriptor.CitationKey.Clean(value), out var oldValue)) OnPropertyChanged(ReferencePropertyDescriptor.CitationKey, oldValue, null, true, updateModificationInfo);
 		}
 
 		/// <summary>Takes over the values of an edited copy; each changed property is reported.</summary>
-		public void ReplaceContentByEditItem(Reference editItem, out bool change)
-		{
-			var changes = ReferencePropertyDescriptor.GetChanges(this, editItem).Where(d => !d.IsReadOnly).ToList();
-			change = changes.Any();
-			foreach (var property in changes) property.SetValue(this, property.GetValue(editItem));
-		}
+		public void ReplaceContentByEditItem(Reference editItem, out bool change) => ReferencePropertyDescriptor.ReplaceContent(this, editItem, out change);
 
 		internal override void ReleaseEvents()
 		{
@@ -801,6 +770,9 @@ namespace ZenlaNia.Garvetro
 		}
 
 		public override string ToString() => ShortTitle;
+
+		/// <summary>With <see cref="TextFormat.Style"/> the reference as it stands in the bibliography, else its short title.</summary>
+		public string ToString(TextFormat format) => format == TextFormat.Style ? new Citations.PreviewCitation(this).GetTextUnits().ToString() : ToString();
 
 		bool IResortAfterItemChange<Reference>.SuppressResort(PropertyChangedEventArgs<Reference> e)
 		{
