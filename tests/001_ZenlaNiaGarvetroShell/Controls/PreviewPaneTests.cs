@@ -56,7 +56,7 @@ namespace Garvetro.Tests.Shell
 				}
 				finally
 				{
-					shell.Close();
+					ShellClose.CloseAnyway(shell);
 				}
 			});
 		}

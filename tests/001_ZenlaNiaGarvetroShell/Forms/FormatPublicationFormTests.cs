@@ -73,7 +73,7 @@ namespace Garvetro.Tests.Shell
 					}
 					finally
 					{
-						shell.Close();
+						ShellClose.CloseAnyway(shell);
 					}
 				});
 			}

@@ -54,7 +54,7 @@ namespace Garvetro.Tests.Shell
 					}
 					finally
 					{
-						shell.Close();
+						ShellClose.CloseAnyway(shell);
 					}
 				});
 			}

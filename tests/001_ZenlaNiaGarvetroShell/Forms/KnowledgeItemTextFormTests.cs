@@ -48,7 +48,7 @@ namespace Garvetro.Tests.Shell
 					}
 					finally
 					{
-						shell.Close();
+						ShellClose.CloseAnyway(shell);
 					}
 				});
 			}

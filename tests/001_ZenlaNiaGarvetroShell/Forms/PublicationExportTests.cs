@@ -39,7 +39,7 @@ namespace Garvetro.Tests.Shell
 				{
 					var shell = Program.CreateShell(project);
 					try { test(temp.Root, shell, new[] { mann, fontane }); }
-					finally { shell.Close(); }
+					finally { ShellClose.CloseAnyway(shell); }
 				});
 			}
 		}
