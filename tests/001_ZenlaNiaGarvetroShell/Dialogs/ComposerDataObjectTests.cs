@@ -36,7 +36,7 @@ namespace Garvetro.Tests.Dialogs
 				}
 				finally
 				{
-					shell.Close();
+					Garvetro.Tests.Shell.ShellClose.CloseAnyway(shell);
 				}
 			});
 		}
