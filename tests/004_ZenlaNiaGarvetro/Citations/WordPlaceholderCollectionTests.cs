@@ -15,7 +15,8 @@ namespace Garvetro.Tests.Citations
 	{
 		/// <summary>
 		/// Placeholder fields read from a Word document: a code "ADDIN GarvetroPlaceholder{base64 JSON}" gives a placeholder whose
-		/// entry cites the project's reference by id; a code without that form gives an empty placeholder, not none; and the
+		/// entry cites the project's reference by id, or, for a copy of a reference of another project, by its PubMed id; a
+		/// code without that form gives an empty placeholder, not none; and the
 		/// placeholders end in document order, whatever order Word handed the fields in.
 		/// </summary>
 		[Fact]
@@ -26,15 +27,19 @@ namespace Garvetro.Tests.Citations
 				var project = engineProject.Project;
 				var miller = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Apples" });
 				var smith = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Bananas" });
+				var jones = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Cherries", PubMedId = "4711" });
 				var publication = new WordPublication(engineProject.Engine, project, project, null);
 
 				WordField Field(int start, string code, string tag) => new WordField(new FakeField(start, code)) { Tag = tag };
 				string Code(Reference reference) => "ADDIN GarvetroPlaceholder{" + ("{\"Entries\":[{\"ReferenceId\":\"" + reference.Id + "\",\"NoPar\":true}]}").EncodeToBase64() + "}";
 
-				var loaded = publication.Placeholders.Load(new[] { Field(50, Code(miller), "a"), Field(10, Code(smith), "b"), Field(30, "ADDIN something else", "c") }).ToList();
+				// A copy of a reference from another project (unknown id) is matched by its PubMed id.
+				var copied = "{\"Entries\":[{\"ReferenceId\":\"" + Guid.NewGuid() + "\",\"Reference\":{\"Id\":\"" + Guid.NewGuid() + "\",\"Title\":\"Cherries\",\"PubMedId\":\"4711\"}}]}";
+				var loaded = publication.Placeholders.Load(new[] { Field(50, Code(miller), "a"), Field(10, Code(smith), "b"), Field(30, "ADDIN something else", "c"), Field(40, "ADDIN GarvetroPlaceholder{" + copied.EncodeToBase64() + "}", "d") }).ToList();
 
-				Assert.Equal(3, loaded.Count);
-				Assert.Equal(new[] { "b", "c", "a" }, publication.Placeholders.Select(placeholder => placeholder.Tag));
+				Assert.Equal(4, loaded.Count);
+				Assert.Equal(new[] { "b", "c", "d", "a" }, publication.Placeholders.Select(placeholder => placeholder.Tag));
+				Assert.Same(jones, publication.Placeholders.FindTag("d").Entries.Single().Reference);
 				var first = publication.Placeholders[0].Entries.Single();
 				Assert.Same(smith, first.Reference);
 				Assert.True(first.NoPar);
