@@ -236,15 +236,13 @@ namespace Infragistics.Win.UltraWinToolbars
     }
 
     /// <summary>A keyed collection (tools, toolbars, option sets).</summary>
-    public class KeyedItemsCollection<T> : IEnumerable<T>
+    public class KeyedItemsCollection<T> : KeyedList<T> where T : class
     {
-        internal KeyedItemsCollection(Func<T, string> key) { _key = key; }
+        internal KeyedItemsCollection(Func<T, string> key) : base(key) { _key = key; }
         private readonly Func<T, string> _key;
-        protected readonly List<T> List = new List<T>();
         private readonly Dictionary<string, T> _index = new Dictionary<string, T>(StringComparer.Ordinal);
         internal Action<T> Added;
-        public int Count { get { return List.Count; } }
-        public T this[string key]
+        public new T this[string key]
         {
             get
             {
@@ -268,8 +266,6 @@ namespace Infragistics.Win.UltraWinToolbars
             return List.Count - 1;
         }
         public void AddRange(IEnumerable items) { foreach (T item in items) Add(item); }
-        public IEnumerator<T> GetEnumerator() { return List.GetEnumerator(); }
-        IEnumerator IEnumerable.GetEnumerator() { return List.GetEnumerator(); }
     }
 
     public class ToolsCollection : KeyedItemsCollection<ToolBase>
