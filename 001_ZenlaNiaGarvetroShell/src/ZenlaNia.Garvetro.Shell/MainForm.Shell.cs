@@ -155,7 +155,8 @@ namespace ZenlaNia.Garvetro.Shell
 
 		void PreviewFullScreenMainForm_VisibleChangedOrClosed(object sender, EventArgs e)
 		{
-			if (!IsDisposed && !((Form)sender).Visible) RefreshPreview(prepare: false, bypassDelay: true);
+			// A closing window is still visible while its FormClosed is raised.
+			if (!IsDisposed && (e is FormClosedEventArgs || !((Form)sender).Visible)) RefreshPreview(prepare: false, bypassDelay: true);
 		}
 
 		void ChangeLeftPaneMinExpandedWidth(int width)
@@ -163,9 +164,10 @@ namespace ZenlaNia.Garvetro.Shell
 			leftPanel.MinimumSize = new Size(width, 0);
 		}
 
-		/// <summary>Shows the panes the layout names.</summary>
-		void ChangeSplitterLayout(MainFormSplitterLayout layout)
+		/// <summary>Shows the panes the layout names (the right pane alone fills the window).</summary>
+		internal void ChangeSplitterLayout(MainFormSplitterLayout layout)
 		{
+			rightPanel.Dock = layout == MainFormSplitterLayout.ShowRightPaneOnly ? DockStyle.Fill : DockStyle.Right;
 			leftPanel.Visible = layout == MainFormSplitterLayout.ShowAllPanes || layout == MainFormSplitterLayout.HideCenterPane || layout == MainFormSplitterLayout.HideRightPane || layout == MainFormSplitterLayout.ShowLeftPaneOnly;
 			centerPanel.Visible = layout == MainFormSplitterLayout.ShowAllPanes || layout == MainFormSplitterLayout.HideLeftPane || layout == MainFormSplitterLayout.HideRightPane || layout == MainFormSplitterLayout.ShowCenterPaneOnly;
 			rightPanel.Visible = layout == MainFormSplitterLayout.ShowAllPanes || layout == MainFormSplitterLayout.HideLeftPane || layout == MainFormSplitterLayout.HideCenterPane || layout == MainFormSplitterLayout.ShowRightPaneOnly;

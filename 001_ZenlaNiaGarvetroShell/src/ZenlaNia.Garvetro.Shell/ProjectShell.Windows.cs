@@ -106,6 +106,7 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			var mainForm = (MainForm)sender;
 			_mainForms.Remove(mainForm);
+			_previewFullScreenForms.Remove(mainForm);
 			if (mainForm != _primaryMainForm)
 			{
 				RefreshWindowLists();

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -60,6 +62,66 @@ namespace Garvetro.Tests.Shell
 				}
 			});
 		}
+
+		[Fact]
+		public void TheFullScreenToolOpensAWindowOfTheProjectThatShowsTheLocationUntilItIsClosed()
+		{
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var imagePath = temp.WriteFile("cover scan.png", string.Empty);
+			using (var bitmap = new Bitmap(40, 60)) bitmap.Save(imagePath, ImageFormat.Png);
+			var project = temp.Project;
+			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
+			var other = new Reference(project, ReferenceType.Book) { Title = "Buddenbrooks" };
+			project.References.Add(reference);
+			project.References.Add(other);
+			var location = reference.Locations.Add(LocationType.ElectronicAddress, imagePath, string.Empty);
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					var preview = form._previewControl;
+					form.ActiveReference = reference;
+					Application.DoEvents();
+					ToolStripButton fullScreenButton() => Controls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Full screen");
+					fullScreenButton().PerformClick();
+					Application.DoEvents();
+
+					// Another main window of the project, showing only its preview of the location (Xvfb has no window manager to maximize it).
+					var fullScreen = Assert.Single(shell.MainForms, window => window != form);
+					Assert.True(fullScreen.IsPreviewFullScreenForm && fullScreen.Visible && fullScreen.IsCenterPaneCollapsed);
+					Assert.Same(location, fullScreen.PreviewControl.ActiveLocation);
+
+					// The main window's pane, showing another reference and asked for the location, gives way to it instead of loading it.
+					preview.ShowLocationPreview(null, other);
+					preview.ShowLocationPreview(location);
+					Assert.Equal(PreviewType.NoPreview, preview.ActivePreviewType);
+					Assert.Null(preview.ActiveLocation);
+
+					// Closed, it leaves the project's full-screen windows and the main window shows the location again.
+					fullScreen.Close();
+					Application.DoEvents();
+					Assert.False(fullScreen.IsPreviewFullScreenForm);
+					Assert.Same(location, preview.ActiveLocation);
+					Assert.Equal(PreviewType.ImageViewer, preview.ActivePreviewType);
+
+					// Closing the project closes a full-screen window that is still open.
+					fullScreenButton().PerformClick();
+					var again = Assert.Single(shell.MainForms, window => window != form);
+					ShellClose.CloseAnyway(shell);
+					Assert.True(again.IsDisposed);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
+		static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 
 		[Fact]
 		public void AnAddressGetsItsPreviewTypeByItsFileTypeAndScheme()

@@ -463,14 +463,19 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					OpenExtern();
 					break;
 				case "ShowNewFullScreen":
-					// The location in a maximized window of its own, with a pane of its own.
-					if (_activeLocation != null && TopLevelControl is ProjectShellForm owner)
+					// The location in a maximized main window of the project that shows only its preview; this window follows it.
+					if (_activeLocation != null && TopLevelControl is MainForm owner)
 					{
-						var previewControl = new PreviewControl { Style = PreviewControlStyle.Default };
-						var form = new PdfViewerForm(previewControl) { WindowState = FormWindowState.Maximized };
-						owner.AddOwnedFormAndSetBounds(form);
-						form.Show(owner);
-						previewControl.ShowLocationPreview(_activeLocation);
+						var location = _activeLocation;
+						var form = new MainForm();
+						owner.ProjectShell.RegisterAsyncMainForm(form);
+						form.SetProjectShell(owner.ProjectShell);
+						owner.ProjectShell._previewFullScreenForms.Add(form);
+						form.ChangeSplitterLayout(MainFormSplitterLayout.ShowRightPaneOnly);
+						form.WindowState = FormWindowState.Maximized;
+						owner.ObservePreviewFullScreenMainForms(form, true);
+						form.Show();
+						form.PreviewControl.ShowLocationPreview(location);
 					}
 					break;
 				case "Pan":
