@@ -391,7 +391,8 @@ namespace ZenlaNia.Garvetro.DataExchange
                                 while (true)
                                 {
                                     awaiter = resStream.BeginRead(buffer, 0, buffer.Length, null, null);
-                                    using (awaiter.AsyncWaitHandle)
+                                    // The read's wait handle is left undisposed: a read that ends at once can hand back a
+                                    // shared completed result (Mono), whose handle the next download waits on again.
                                     {
                                         // WaitAny returns 0 only when the read finished; index 1
                                         // (cancellation) or WaitTimeout after 10 seconds without
@@ -401,12 +402,10 @@ namespace ZenlaNia.Garvetro.DataExchange
                                         {
                                             return false;
                                         }
-
-                                        // The read ends while its wait handle is still open (Mono's EndRead needs it).
-                                        bytesRead = resStream.EndRead(awaiter);
                                     }
                                     token.ThrowIfCancellationRequested();
 
+                                    bytesRead = resStream.EndRead(awaiter);
                                     if (bytesRead == 0)
                                         break;
 
