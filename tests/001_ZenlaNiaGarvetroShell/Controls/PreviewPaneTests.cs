@@ -18,17 +18,8 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void TheProjectWindowsPreviewShowsTheSelectedReferencesLinkedFileOrThePageToAddOne()
 		{
-			// A project as the program opens it (the pane reads its permissions).
-			using var temp = EngineProject.Start();
-			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
-			var imagePath = temp.WriteFile("cover scan.png", string.Empty);
-			using (var bitmap = new Bitmap(40, 60)) bitmap.Save(imagePath, ImageFormat.Png);
+			using var temp = ProjectWithAnImage(out var imagePath, out var withFile, out var withoutLocation, out var location);
 			var project = temp.Project;
-			var withFile = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
-			var withoutLocation = new Reference(project, ReferenceType.Book) { Title = "Buddenbrooks" };
-			project.References.Add(withFile);
-			project.References.Add(withoutLocation);
-			var location = withFile.Locations.Add(LocationType.ElectronicAddress, imagePath, string.Empty);
 
 			ShellTest.OnUiThread(() =>
 			{
@@ -66,16 +57,8 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void TheFullScreenToolOpensAWindowOfTheProjectThatShowsTheLocationUntilItIsClosed()
 		{
-			using var temp = EngineProject.Start();
-			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
-			var imagePath = temp.WriteFile("cover scan.png", string.Empty);
-			using (var bitmap = new Bitmap(40, 60)) bitmap.Save(imagePath, ImageFormat.Png);
+			using var temp = ProjectWithAnImage(out _, out var reference, out var other, out var location);
 			var project = temp.Project;
-			var reference = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" };
-			var other = new Reference(project, ReferenceType.Book) { Title = "Buddenbrooks" };
-			project.References.Add(reference);
-			project.References.Add(other);
-			var location = reference.Locations.Add(LocationType.ElectronicAddress, imagePath, string.Empty);
 
 			ShellTest.OnUiThread(() =>
 			{
@@ -119,6 +102,21 @@ namespace Garvetro.Tests.Shell
 					ShellClose.CloseAnyway(shell);
 				}
 			});
+		}
+
+		/// <summary>A project as the program opens it (the pane reads its permissions), with a reference that links an image file and one without a location.</summary>
+		static EngineProject ProjectWithAnImage(out string imagePath, out Reference withFile, out Reference withoutLocation, out Location location)
+		{
+			var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			imagePath = temp.WriteFile("cover scan.png", string.Empty);
+			using (var bitmap = new Bitmap(40, 60)) bitmap.Save(imagePath, ImageFormat.Png);
+			withFile = new Reference(temp.Project, ReferenceType.Book) { Title = "Der Zauberberg" };
+			withoutLocation = new Reference(temp.Project, ReferenceType.Book) { Title = "Buddenbrooks" };
+			temp.Project.References.Add(withFile);
+			temp.Project.References.Add(withoutLocation);
+			location = withFile.Locations.Add(LocationType.ElectronicAddress, imagePath, string.Empty);
+			return temp;
 		}
 
 		static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
