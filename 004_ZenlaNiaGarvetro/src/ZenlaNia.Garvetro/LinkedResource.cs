@@ -94,7 +94,7 @@ namespace ZenlaNia.Garvetro
 
 		public Uri Resolve() => Resolve(false);
 
-		/// <summary>The address as URI; relative paths and attachment names stay relative.</summary>
+		/// <summary>The address as URI; an entity's attached file is in its project's folder, other relative paths and attachment names stay relative.</summary>
 		/// <param name="ignoreErrors">Return null instead of throwing when the text is no address.</param>
 		public Uri Resolve(bool ignoreErrors)
 		{
@@ -106,6 +106,9 @@ namespace ZenlaNia.Garvetro
 					return new Uri(OriginalString, UriKind.Absolute);
 				case LinkedResourceType.AbsoluteFileUri:
 					return Uri.TryCreate(OriginalString, UriKind.Absolute, out var uri) && uri.IsFile ? uri : new Uri(Path.GetFullPath(OriginalString));
+				case LinkedResourceType.AttachmentFile when ParentInternal?.GarvetroEntity?.Project != null:
+					// An entity's attached file: in its project's folder for such files (attachments, covers).
+					return new Uri(Path.Combine(ParentInternal.GarvetroEntity.Project.GetFolderPath(ParentInternal.GarvetroFolder), OriginalString));
 				case LinkedResourceType.RelativeFileUri:
 				case LinkedResourceType.AttachmentFile:
 					return new Uri(OriginalString.Replace('\\', '/'), UriKind.Relative);

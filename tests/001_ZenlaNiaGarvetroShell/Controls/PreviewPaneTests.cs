@@ -104,6 +104,53 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
+		[Fact]
+		public void AddALocalFileCopiesTheChosenFileIntoTheProjectAndThePaneShowsItAsTheReferencesLocation()
+		{
+			using var temp = ProjectWithAnImage(out var imagePath, out _, out var reference, out _);
+			var project = temp.Project;
+			Program.Settings.ElectronicLocations.AttachmentAction = AttachmentAction.Copy;
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					var preview = form._previewControl;
+					form.ActiveReference = reference;
+					Application.DoEvents();
+					Assert.Equal(PreviewType.ReferenceHasNoLocations, preview.ActivePreviewType);
+
+					// The link opens the file dialog; the user picks the image there and opens it.
+					var timer = new Timer { Interval = 50 };
+					timer.Tick += (s, e) =>
+					{
+						var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(window => window.Controls.Find("copyRadioButton", true).Any());
+						if (dialog == null) return;
+						timer.Stop();
+						var window = dialog.Controls[0];
+						window.Controls.OfType<TextBox>().Single(box => box.Anchor.HasFlag(AnchorStyles.Bottom)).Text = imagePath;
+						window.Controls.OfType<Button>().Single(button => button.Text == "Open").PerformClick();
+					};
+					timer.Start();
+					var link = (LinkLabel)Controls(preview).Single(control => control.Name == "newLocationFileUriLabel");
+					typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
+
+					// The file is the reference's location, copied into the project's attachments folder, and the pane shows the copy.
+					var location = Assert.Single(reference.Locations);
+					ShellTest.PumpUntil(() => location.Address.LinkedResourceType == LinkedResourceType.AttachmentFile && preview.ActivePreviewType == PreviewType.ImageViewer);
+					Assert.Same(location, preview.ActiveLocation);
+					Assert.Equal(project.GetFolderPath(GarvetroFolder.AttachmentsFolder), Path.GetDirectoryName(preview.ActiveUri.LocalPath));
+					Assert.True(File.Exists(imagePath));
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
 		/// <summary>A project as the program opens it (the pane reads its permissions), with a reference that links an image file and one without a location.</summary>
 		static EngineProject ProjectWithAnImage(out string imagePath, out Reference withFile, out Reference withoutLocation, out Location location)
 		{

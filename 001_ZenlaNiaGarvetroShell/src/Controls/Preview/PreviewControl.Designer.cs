@@ -231,25 +231,25 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			this.zoomToolbarDockArea.ToolbarsManager = this.zoomToolbar;
 
 			//
-			// statusBar: the status text, progress, search, zoom and the PDF's pages
+			// statusBar: the status text, progress, search, zoom and the PDF's pages (the tools and infos as wide as their texts)
 			//
 			this.statusBar.Name = "statusBar";
 			this.statusBar.Panels.AddRange(new UltraStatusPanel[]
 			{
 				new UltraStatusPanel { Key = "StatusText", SizingMode = PanelSizingMode.Spring },
 				new UltraStatusPanel { Key = "Progress", Style = PanelStyle.Progress, Width = 100, Visible = false },
-				new UltraStatusPanel { Key = "Search", Style = PanelStyle.Button, Text = "Search", Visible = false },
-				new UltraStatusPanel { Key = "PdfPermissionInfo", Visible = false },
-				new UltraStatusPanel { Key = "PdfPageUp", Style = PanelStyle.Button, Text = "<", Visible = false },
+				new UltraStatusPanel { Key = "Search", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "Search", Visible = false },
+				new UltraStatusPanel { Key = "PdfPermissionInfo", SizingMode = PanelSizingMode.Automatic, Visible = false },
+				new UltraStatusPanel { Key = "PdfPageUp", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "<", Visible = false },
 				new UltraStatusPanel { Key = "PdfPageNumber", Width = 40, Visible = false },
-				new UltraStatusPanel { Key = "PdfLogicalPageNumber", Visible = false },
-				new UltraStatusPanel { Key = "PdfPageInfo", Visible = false },
-				new UltraStatusPanel { Key = "PdfPageDown", Style = PanelStyle.Button, Text = ">", Visible = false },
-				new UltraStatusPanel { Key = "ZoomOut", Style = PanelStyle.Button, Text = "-", Visible = false },
+				new UltraStatusPanel { Key = "PdfLogicalPageNumber", SizingMode = PanelSizingMode.Automatic, Visible = false },
+				new UltraStatusPanel { Key = "PdfPageInfo", SizingMode = PanelSizingMode.Automatic, Visible = false },
+				new UltraStatusPanel { Key = "PdfPageDown", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = ">", Visible = false },
+				new UltraStatusPanel { Key = "ZoomOut", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "-", Visible = false },
 				new UltraStatusPanel { Key = "ZoomValue", Width = 50, Visible = false },
-				new UltraStatusPanel { Key = "ZoomIn", Style = PanelStyle.Button, Text = "+", Visible = false },
-				new UltraStatusPanel { Key = "FitWidth", Style = PanelStyle.Button, Text = "Fit width", Visible = false },
-				new UltraStatusPanel { Key = "FitHeight", Style = PanelStyle.Button, Text = "Fit height", Visible = false },
+				new UltraStatusPanel { Key = "ZoomIn", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "+", Visible = false },
+				new UltraStatusPanel { Key = "FitWidth", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "Fit width", Visible = false },
+				new UltraStatusPanel { Key = "FitHeight", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "Fit height", Visible = false },
 			});
 			// The button panels click the pane's buttons (which the partials colour and enable).
 			this.statusBar.ButtonClick += (sender, e) =>
@@ -327,6 +327,11 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			this.windowsPreviewShowLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.windowsPreviewShowLabel_LinkClicked);
 			this.windowsPreviewSkipEntryPageLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.windowsPreviewSkipEntryPageLabel_LinkClicked);
 			this.windowsPreviewSaveLocalCopyLabel.Click += new EventHandler(this.windowsPreviewSaveLocalCopyLabel_Click);
+			this.newLocationFileUriLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.newLocationFileUriLabel_LinkClicked);
+			this.referenceHasNoLocationsLocalFileAddPictureBox.Click += new EventHandler(this.newLocationFileUriLabel_LinkClicked);
+			this.newLocationRemoteUriLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.newLocationRemoteUriLabel_LinkClicked);
+			this.referenceHasNoLocationsRemoteUriAddPictureBox.Click += new EventHandler(this.newLocationRemoteUriLabel_LinkClicked);
+			this.fileEntryPageSkipEntryPageLabel.LinkClicked += new LinkLabelLinkClickedEventHandler(this.fileEntryPageSkipEntryPageLabel_LinkClicked);
 			this.browserSaveLocalCopyAsPdfProgressBar.Name = "browserSaveLocalCopyAsPdfProgressBar";
 			this.browserSaveLocalCopyAsPdfProgressBar.Size = new Size(100, 16);
 			this.browserSaveLocalCopyAsPdfWaitBackgroundWorker.WorkerReportsProgress = true;

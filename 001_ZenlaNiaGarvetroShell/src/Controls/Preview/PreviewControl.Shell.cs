@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.ApplicationInsights;
 using ZenlaNia.Garvetro.Controls.Wpf;
+using ZenlaNia.Garvetro.Shell.Controls.FileDialogs;
 using ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters;
 using ZenlaNia.Collections;
 using ZenlaNia.Controls;
@@ -246,6 +247,52 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			ActivePreviewType = PreviewType.ReferenceHasNoLocations;
 		}
 
+		/// <summary>"Add a local file": the file chosen in the project's file dialog becomes a location of the reference (linked, or copied or
+		/// moved into the attachments folder, with the notes of its More options), which the pane shows (again once it is attached).</summary>
+		private async void newLocationFileUriLabel_LinkClicked(object sender, EventArgs e)
+		{
+			if (_activeReference == null || !(TopLevelControl is ProjectShellForm form)) return;
+			Location location;
+			Task attaching = null;
+			using (var dialog = new LocalFileDialog(form))
+			{
+				if (dialog.ShowDialog(form) != DialogResult.OK || !File.Exists(dialog.FileName)) return;
+				location = _activeReference.Locations.Add(LocationType.ElectronicAddress, dialog.FileName, string.Empty);
+				location.Notes = dialog.Notes ?? string.Empty;
+				if (dialog.AttachmentAction != AttachmentAction.Link)
+					attaching = location.Address.AttachLinkedFileAsync(dialog.AttachmentAction == AttachmentAction.Move, dialog.Rename ? AttachmentNaming.Rename : AttachmentNaming.OriginalFileName);
+			}
+			ShowLocationPreview(location);
+			if (attaching == null) return;
+			await attaching;
+			if (!IsDisposed && _activeLocation == location) ShowLocationPreview(location);
+		}
+
+		/// <summary>"Add an internet address": the web address entered becomes a location of the reference, which the pane shows.</summary>
+		private void newLocationRemoteUriLabel_LinkClicked(object sender, EventArgs e)
+		{
+			if (_activeReference == null) return;
+			using (var form = new Form { Text = newLocationRemoteUriLabel.Text, FormBorderStyle = FormBorderStyle.FixedDialog, StartPosition = FormStartPosition.CenterParent, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, ClientSize = new Size(420, 72) })
+			{
+				var addressTextBox = new TextBox { Name = "addressTextBox", Left = 8, Top = 8, Width = 404, Text = "https://" };
+				var okButton = new System.Windows.Forms.Button { Text = "OK", DialogResult = DialogResult.OK, Left = 256, Top = 40 };
+				var cancelButton = new System.Windows.Forms.Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Left = 337, Top = 40 };
+				form.Controls.AddRange(new Control[] { addressTextBox, okButton, cancelButton });
+				(form.AcceptButton, form.CancelButton) = (okButton, cancelButton);
+				if (form.ShowDialog(TopLevelControl) != DialogResult.OK) return;
+				if (!Uri.TryCreate(addressTextBox.Text.Trim(), UriKind.Absolute, out var uri) || uri.IsFile) return;
+				ShowLocationPreview(_activeReference.Locations.Add(LocationType.ElectronicAddress, uri.AbsoluteUri, string.Empty));
+			}
+		}
+
+		/// <summary>"Always show this kind of file at once": the location keeps opening in the pane (the file or web page itself, no entry page), as now.</summary>
+		private void fileEntryPageSkipEntryPageLabel_LinkClicked(object sender, EventArgs e)
+		{
+			if (_activeLocation == null) return;
+			_activeLocation.PreviewBehaviour = PreviewBehaviour.InApp;
+			ShowLocationPreview(_activeLocation);
+		}
+
 		private void ShowAttachmentAttaching(LinkedResource address)
 		{
 			FormatStringBold(cloudAttachmentInfoEditor, "The file is being attached: {0}", address?.ToString());
@@ -426,6 +473,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					}
 					break;
 			}
+			// The Full screen tool: wherever a location is shown (the default branch above hides it with the others).
+			toolbarsManager.Tools["ShowNewFullScreen"].SharedProps.Visible = _activeLocation != null;
 		}
 
 		/// <summary>The Open tool: shown and enabled while there is an address to open outside the program.</summary>
