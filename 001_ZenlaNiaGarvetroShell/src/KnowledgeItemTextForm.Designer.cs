@@ -3,7 +3,7 @@ namespace ZenlaNia.Garvetro.Shell
 	partial class KnowledgeItemTextForm
 	{
 		// The form's controls: the reference it belongs to, quotation type, page range, core statement, the text
-		// (word processor), categories, groups and keywords; the toolbars Menu, Standard and SpecialChars.
+		// (word processor), categories, groups and keywords; the toolbars Menu, Standard and SpecialChars with their tools.
 		private System.ComponentModel.IContainer components = null;
 		private ZenlaNia.Controls.ToolbarsManager toolbarsManager;
 		private System.Windows.Forms.Panel fieldsPanel;
@@ -37,7 +37,23 @@ namespace ZenlaNia.Garvetro.Shell
 
 			SuspendLayout();
 			toolbarsManager.DockWithinContainer = this;
-			toolbarsManager.Toolbars.AddRange(new[] { new Infragistics.Win.UltraWinToolbars.UltraToolbar("Menu"), new Infragistics.Win.UltraWinToolbars.UltraToolbar("Standard"), new Infragistics.Win.UltraWinToolbars.UltraToolbar("SpecialChars") });
+			toolbarsManager.Toolbars.AddRange(new[] { new Infragistics.Win.UltraWinToolbars.UltraToolbar("Menu") { IsMainMenuBar = true }, new Infragistics.Win.UltraWinToolbars.UltraToolbar("Standard") { DockedRow = 1 }, new Infragistics.Win.UltraWinToolbars.UltraToolbar("SpecialChars") { DockedRow = 2 } });
+			// The tools (the form's commands, PerformCommand): saving and closing, editing, character formats, special characters;
+			// the menus File, Edit, Format and SpecialChars, and the word processor's context menus.
+			foreach (var (key, caption) in new[] { ("Save", "&Save"), ("Close", "&Close"), ("Undo", "&Undo"), ("Cut", "Cu&t"), ("Copy", "&Copy"), ("Paste", "&Paste"), ("SelectAll", "Select &all"), ("Bold", "&Bold"), ("Italic", "&Italic"), ("Underline", "&Underline") })
+				toolbarsManager.Tools.Add(new Infragistics.Win.UltraWinToolbars.ButtonTool(key) { SharedPropsInternal = { Caption = caption } });
+			foreach (var specialChar in SpecialChars)
+				toolbarsManager.Tools.Add(new Infragistics.Win.UltraWinToolbars.ButtonTool(specialChar.Key) { SharedPropsInternal = { Caption = specialChar.Key == "SpecialCharsNonBreakingSpace" ? "Non-breaking space" : specialChar.Value } });
+			Infragistics.Win.UltraWinToolbars.ToolBase[] Tools(params string[] keys) => System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(keys, key => (Infragistics.Win.UltraWinToolbars.ToolBase)(toolbarsManager.Tools[key] is Infragistics.Win.UltraWinToolbars.PopupMenuTool ? new Infragistics.Win.UltraWinToolbars.PopupMenuTool(key) : new Infragistics.Win.UltraWinToolbars.ButtonTool(key))));
+			foreach (var (key, caption, tools) in new[] { ("File", "&File", new[] { "Save", "Close" }), ("Edit", "&Edit", new[] { "Undo", "Cut", "Copy", "Paste", "SelectAll" }), ("Format", "F&ormat", new[] { "Bold", "Italic", "Underline" }), ("SpecialChars", "Special c&haracters", System.Linq.Enumerable.ToArray(SpecialChars.Keys)), ("WordProcessorContextMenu", "", new[] { "Cut", "Copy", "Paste", "SelectAll" }), ("WordProcessorContextMenuReadOnly", "", new[] { "Copy", "SelectAll" }) })
+			{
+				var menu = new Infragistics.Win.UltraWinToolbars.PopupMenuTool(key) { SharedPropsInternal = { Caption = caption } };
+				menu.Tools.AddRange(Tools(tools));
+				toolbarsManager.Tools.Add(menu);
+			}
+			toolbarsManager.Toolbars["Menu"].NonInheritedTools.AddRange(Tools("File", "Edit", "Format", "SpecialChars"));
+			toolbarsManager.Toolbars["Standard"].NonInheritedTools.AddRange(Tools("Save", "Cut", "Copy", "Paste", "Undo", "Bold", "Italic", "Underline"));
+			toolbarsManager.Toolbars["SpecialChars"].NonInheritedTools.AddRange(Tools(System.Linq.Enumerable.ToArray(SpecialChars.Keys)));
 			Controls.Add(wordProcessor);
 			Controls.Add(categoriesEditor);
 			Controls.Add(groupsEditor);

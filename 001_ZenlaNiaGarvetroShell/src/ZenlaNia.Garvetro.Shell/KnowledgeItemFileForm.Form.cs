@@ -37,6 +37,8 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			if (!ValidateChildren()) return false;
 			_originalKnowledgeItem.ReplaceContentByEditItem(_workingKnowledgeItem, out var change);
+			// The groups and keywords, whose descriptors set no value, are taken as lists.
+			change |= KnowledgeItemTextForm.TakeList(_originalKnowledgeItem.Groups, _workingKnowledgeItem.Groups) | KnowledgeItemTextForm.TakeList(_originalKnowledgeItem.Keywords, _workingKnowledgeItem.Keywords);
 			if (_isNew && _originalKnowledgeItem.Address != _workingKnowledgeItem.Address)
 			{
 				_originalKnowledgeItem.Address = _workingKnowledgeItem.Address;

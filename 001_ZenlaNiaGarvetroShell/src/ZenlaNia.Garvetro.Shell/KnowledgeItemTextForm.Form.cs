@@ -1,7 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Collections;
+using ZenlaNia.Controls;
 
 namespace ZenlaNia.Garvetro.Shell
 {
@@ -43,6 +48,8 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				if (_workingKnowledgeItem.Reference != null) _workingKnowledgeItem.PageRange = _workingKnowledgeItem.PageRange.Update(pageRangeEditor.Text);
 			};
+			groupsEditor.Validating += (sender, e) => TakeList(groupsEditor, _workingKnowledgeItem.Groups, text => GroupTextParser.Parse(text, _workingKnowledgeItem.Project));
+			keywordsEditor.Validating += (sender, e) => TakeList(keywordsEditor, _workingKnowledgeItem.Keywords, text => KeywordTextParser.Parse(text, _workingKnowledgeItem.Project));
 			_workingKnowledgeItem.PropertyChanged += workingKnowledgeItem_PropertyChanged;
 
 			// Fill every editor from the working copy; the form starts unchanged.
@@ -62,6 +69,8 @@ namespace ZenlaNia.Garvetro.Shell
 			if (!ValidateChildren()) return false;
 			TakeText();
 			_originalKnowledgeItem.ReplaceContentByEditItem(_workingKnowledgeItem, out var change);
+			// The groups and keywords, whose descriptors set no value, are taken as lists.
+			change |= TakeList(_originalKnowledgeItem.Groups, _workingKnowledgeItem.Groups) | TakeList(_originalKnowledgeItem.Keywords, _workingKnowledgeItem.Keywords);
 			// The text's descriptor carries the plain text only; the RTF goes with it.
 			if (string.CompareOrdinal(_originalKnowledgeItem.TextRtf, _workingKnowledgeItem.TextRtf) != 0)
 			{
@@ -70,6 +79,85 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 			_dirty = false;
 			return change;
+		}
+
+		/// <summary>The groups or keywords typed into the editor ("A; B") into the working copy's list; the editor shows the list as it is then.</summary>
+		static void TakeList<T>(TextEditor editor, NotificationCollection<T> list, Func<string, List<T>> parse)
+		{
+			var text = editor.Text.TrimEnd(' ', ';');
+			if (!text.Equals(list.ToString(), StringComparison.Ordinal)) list.ReplaceBy(parse(text));
+			editor.Text = list.ToString();
+		}
+
+		/// <summary>Gives the list the working copy's entries, if they differ; returns whether they did.</summary>
+		internal static bool TakeList<T>(NotificationCollection<T> list, NotificationCollection<T> working)
+		{
+			if (list.SequenceEqual(working)) return false;
+			list.ReplaceBy(working.ToList());
+			return true;
+		}
+
+		/// <summary>The special characters of the SpecialChars toolbar and menu, by their tools' keys.</summary>
+		static readonly Dictionary<string, string> SpecialChars = new Dictionary<string, string>
+		{
+			["SpecialCharsNonBreakingSpace"] = "\u00A0",
+			["SpecialCharsEnDash"] = "\u2013",
+			["SpecialCharsEmDash"] = "\u2014",
+			["SpecialCharsEllipsis"] = "\u2026",
+			["SpecialCharsSection"] = "\u00A7",
+		};
+
+		/// <summary>
+		/// The commands of the toolbars, menus and the word processor's context menus: saving, editing, the character formats
+		/// and special characters (those that change the text only where it may be edited); others go to the base (Close).
+		/// </summary>
+		protected override void PerformCommand(string key, ToolBase tool, ListToolItem listToolItem, object tag)
+		{
+			var editor = wordProcessor.Editor;
+			switch (key)
+			{
+				case "Save":
+					SaveChanges();
+					return;
+				case "Copy":
+					editor.Copy();
+					return;
+				case "SelectAll":
+					editor.SelectAll();
+					return;
+			}
+			if (!editor.ReadOnly)
+			{
+				switch (key)
+				{
+					case "Undo":
+						editor.Undo();
+						break;
+					case "Cut":
+						editor.Cut();
+						break;
+					case "Paste":
+						editor.Paste();
+						break;
+					case "Bold":
+					case "Italic":
+					case "Underline":
+						var font = editor.SelectionFont ?? editor.Font;
+						editor.SelectionFont = new Font(font, font.Style ^ (FontStyle)Enum.Parse(typeof(FontStyle), key));
+						break;
+					default:
+						if (!SpecialChars.TryGetValue(key, out var specialChar))
+						{
+							base.PerformCommand(key, tool, listToolItem, tag);
+							return;
+						}
+						editor.SelectedText = specialChar;
+						break;
+				}
+				wordProcessor_Modified(wordProcessor);
+				return;
+			}
+			base.PerformCommand(key, tool, listToolItem, tag);
 		}
 
 		/// <summary>The word processor's text, when it was edited, into the working copy (an empty text as no text).</summary>

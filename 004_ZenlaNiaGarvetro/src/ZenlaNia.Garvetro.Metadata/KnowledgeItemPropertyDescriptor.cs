@@ -46,8 +46,8 @@ namespace ZenlaNia.Garvetro.Metadata
 		public static readonly KnowledgeItemPropertyDescriptor Groups = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.Groups, e => e.Groups.ToList(), null);
 		public static readonly KnowledgeItemPropertyDescriptor EntityLinks = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.EntityLinks, e => EntityLinksOf(e), null);
 
-		/// <summary>The knowledge item's position among its reference's quotations (null without a reference); setting it moves the item there.</summary>
-		public static readonly KnowledgeItemPropertyDescriptor QuotationIndex = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationIndex, e => e.Reference == null ? (int?)null : e.Reference.Quotations.IndexOf(e), (e, v) =>
+		/// <summary>The knowledge item's position among its reference's quotations (null without one, or for a copy that is not among them); setting it moves the item there.</summary>
+		public static readonly KnowledgeItemPropertyDescriptor QuotationIndex = new KnowledgeItemPropertyDescriptor(KnowledgeItemPropertyId.QuotationIndex, e => e.Reference?.Quotations.IndexOf(e) is int index && index >= 0 ? index : (int?)null, (e, v) =>
 		{
 			if (e.Reference != null && int.TryParse(System.Convert.ToString(v), out var index) && e.Reference.Quotations.IndexOf(e) is var oldIndex && oldIndex >= 0)
 				e.Reference.Quotations.Move(oldIndex, System.Math.Max(0, System.Math.Min(index, e.Reference.Quotations.Count - 1)));

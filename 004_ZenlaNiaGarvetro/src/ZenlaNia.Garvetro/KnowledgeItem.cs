@@ -26,6 +26,8 @@ namespace ZenlaNia.Garvetro
 			_valueData = template._valueData.Clone();
 			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
 			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
+			// A copy in the same project (a form's working copy) belongs to the same reference; a reference's copied quotations get theirs when added to it.
+			if (ReferenceEquals(project, template.Project)) _reference = template._reference;
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Controls.WordProcessor;
@@ -45,6 +47,97 @@ namespace Garvetro.Tests.Shell
 						Assert.Equal("Pears grow on trees", idea.Text);
 						Assert.Contains("Pears grow on trees", idea.TextRtf);
 						Assert.Equal("Pears", idea.CoreStatement);
+					}
+					finally
+					{
+						ShellClose.CloseAnyway(shell);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void TheFormShowsTheQuotationsReferenceAndKeepsTheEnteredPageRangeGroupsAndKeywords()
+		{
+			using (var temp = EngineProject.Start())
+			using (ShellTest.UseEngine(temp.Engine))
+			{
+				Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+				var project = temp.Project;
+				var reference = new Reference(project, ReferenceType.Book) { Title = "Apples and Pears" };
+				project.References.Add(reference);
+				reference.Quotations.Add(new KnowledgeItem(reference, QuotationType.Summary) { CoreStatement = "Apples" });
+				var quotation = new KnowledgeItem(reference, QuotationType.DirectQuotation) { CoreStatement = "Pears", PageRange = PageRange.Empty.Update("12-14") };
+				reference.Quotations.Add(quotation);
+
+				ShellTest.OnUiThread(() =>
+				{
+					var shell = Program.CreateShell(project);
+					try
+					{
+						var form = new KnowledgeItemTextForm(shell, quotation);
+						form.Show();
+						Application.DoEvents();
+						Control Editor(string name) => form.Controls.Find(name, true).Single();
+						Assert.Equal(reference.ToString(), Editor("referenceLabel").Text);
+						Assert.Equal("12-14", Editor("pageRangeEditor").Text);
+
+						Editor("pageRangeEditor").Text = "20-22";
+						Editor("groupsEditor").Text = "Chapter 1; ";
+						Editor("keywordsEditor").Text = "Fruit; Trees";
+						form.Close();
+						Application.DoEvents();
+
+						Assert.Equal("20-22", quotation.PageRange.ToString());
+						Assert.Equal(new[] { "Chapter 1" }, quotation.Groups.Select(group => group.Name));
+						Assert.Equal(new[] { "Fruit", "Trees" }, quotation.Keywords.Select(keyword => keyword.Name));
+						// The quotation keeps its reference and its place among the reference's quotations.
+						Assert.Equal(1, reference.Quotations.IndexOf(quotation));
+					}
+					finally
+					{
+						ShellClose.CloseAnyway(shell);
+					}
+				});
+			}
+		}
+
+		[Fact]
+		public void TheToolbarsToolsFormatTheTextAndInsertSpecialCharacters()
+		{
+			using (var temp = EngineProject.Start())
+			using (ShellTest.UseEngine(temp.Engine))
+			{
+				Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+				var project = temp.Project;
+				var reference = new Reference(project, ReferenceType.Book) { Title = "Apples and Pears" };
+				project.References.Add(reference);
+				var idea = new KnowledgeItem(reference, QuotationType.Idea) { CoreStatement = "Pears" };
+				reference.Quotations.Add(idea);
+
+				ShellTest.OnUiThread(() =>
+				{
+					var shell = Program.CreateShell(project);
+					try
+					{
+						var form = new KnowledgeItemTextForm(shell, idea);
+						form.Show();
+						Application.DoEvents();
+						IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
+						ToolStripItem Tool(string text) => All(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == text);
+						var editor = ((WordProcessorControl)form.GetControl(KnowledgeItemTextFormControlId.TextEditor)).Editor;
+						editor.Text = "Pears grow on trees";
+
+						// Bold (the standard toolbar) on the selected word, a section sign (the special characters' toolbar) after it.
+						editor.Select(0, 5);
+						Tool("&Bold").PerformClick();
+						editor.Select(5, 0);
+						Tool("\u00A7").PerformClick();
+						form.Close();
+						Application.DoEvents();
+
+						Assert.Equal("Pears\u00A7 grow on trees", idea.Text);
+						Assert.Contains(@"\b", idea.TextRtf);
 					}
 					finally
 					{
