@@ -106,7 +106,8 @@ namespace System.Windows.Forms.CustomFileDialog
 				};
 
 				Dock = DockStyle.Right;
-				var host = new Panel { Dock = DockStyle.Fill };
+				// The host has the size that the positions above are for before it fills the window (its anchors measure from it).
+				var host = new Panel { Size = new Size(640, form.ClientSize.Height), Dock = DockStyle.Fill };
 				host.Controls.AddRange(new Control[] { pathTextBox, upButton, listView, fileNameTextBox, filterComboBox, _okButton, cancelButton });
 				form.Controls.Add(host);
 				form.Controls.Add(this);

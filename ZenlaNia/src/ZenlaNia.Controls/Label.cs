@@ -86,6 +86,22 @@ namespace ZenlaNia.Controls
 
 		bool IsLink => _hasLinkClickedHandler || _style == LabelStyle.Link || _style == LabelStyle.LinkLabel || _style == LabelStyle.Button;
 
+		/// <summary>
+		/// A label that is not sized to its text is at least one line high: under Mono a link label draws no line that its height
+		/// does not hold in full, and the designers' heights (13 pixels) are less than a line of Mono's fonts.
+		/// </summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			if (!AutoSize && height > 0 && height < PreferredHeight) height = PreferredHeight;
+			base.SetBoundsCore(x, y, width, height, specified);
+		}
+
+		protected override void OnFontChanged(System.EventArgs e)
+		{
+			base.OnFontChanged(e);
+			if (!AutoSize && Height > 0 && Height < PreferredHeight) Height = PreferredHeight;
+		}
+
 		protected override void OnTextChanged(System.EventArgs e)
 		{
 			base.OnTextChanged(e);

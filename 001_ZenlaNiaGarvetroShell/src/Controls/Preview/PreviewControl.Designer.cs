@@ -234,6 +234,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			// statusBar: the status text, progress, search, zoom and the PDF's pages (the tools and infos as wide as their texts)
 			//
 			this.statusBar.Name = "statusBar";
+			// The panels wrap into further rows where the pane is narrower than they are (the main window's right pane).
+			this.statusBar.LayoutStyle = ToolStripLayoutStyle.Flow;
 			this.statusBar.Panels.AddRange(new UltraStatusPanel[]
 			{
 				new UltraStatusPanel { Key = "StatusText", SizingMode = PanelSizingMode.Spring },

@@ -474,7 +474,15 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					break;
 			}
 			// The Full screen tool: wherever a location is shown (the default branch above hides it with the others).
-			toolbarsManager.Tools["ShowNewFullScreen"].SharedProps.Visible = _activeLocation != null;
+			try
+			{
+				toolbarsManager.BeginUpdate();
+				toolbarsManager.Tools["ShowNewFullScreen"].SharedProps.Visible = _activeLocation != null;
+			}
+			finally
+			{
+				toolbarsManager.EndUpdate();
+			}
 		}
 
 		/// <summary>The Open tool: shown and enabled while there is an address to open outside the program.</summary>
