@@ -16,6 +16,7 @@ namespace ZenlaNia.Controls.WordProcessor
 	public class WordProcessorControl : UserControl
 	{
 		int _loading;
+		Action _reload;
 
 		public WordProcessorControl()
 		{
@@ -23,6 +24,14 @@ namespace ZenlaNia.Controls.WordProcessor
 			Editor.TextChanged += (sender, e) => { if (_loading == 0) Modified?.Invoke(this); };
 			Editor.SelectionChanged += (sender, e) => UpdateToolbar?.Invoke(this);
 			Editor.MouseUp += (sender, e) => OnMouseUp(e);
+			Editor.VisibleChanged += (sender, e) =>
+			{
+				if (!Editor.Visible || _reload == null) return;
+				var reload = _reload;
+				_reload = null;
+				reload();
+				WordProcessorUtility.ResetDefaultFont(Editor);
+			};
 			Controls.Add(Editor);
 		}
 
@@ -53,6 +62,9 @@ namespace ZenlaNia.Controls.WordProcessor
 
 		void Load(Action load, ProjectPermissionResolved permission)
 		{
+			// Mono's rich text box loses a formatted text that it holds when it is first shown: the text is loaded once it is shown.
+			_reload = Editor.Visible ? null : (Action)(() => Load(load, permission));
+			if (_reload != null) return;
 			_loading++;
 			try
 			{

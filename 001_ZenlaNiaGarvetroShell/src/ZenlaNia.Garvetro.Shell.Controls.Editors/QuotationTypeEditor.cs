@@ -12,6 +12,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Editors
 		public QuotationTypeEditor()
 		{
 			Controls.Add(_iconBox);
+			// The types are its list, so a selected type shows its name.
+			SetListItemsFromEnum(typeof(QuotationType));
 		}
 
 		/// <summary>The icon shown left of the text.</summary>

@@ -81,6 +81,7 @@ namespace Garvetro.Tests.Shell
 						Control Editor(string name) => form.Controls.Find(name, true).Single();
 						Assert.Equal(reference.ToString(), Editor("referenceLabel").Text);
 						Assert.Equal("12-14", Editor("pageRangeEditor").Text);
+						Assert.Equal(ZenlaNia.Resources.ResourceHelper.GetEnumName(QuotationType.DirectQuotation), Editor("quotationTypeEditor").Text);
 
 						Editor("pageRangeEditor").Text = "20-22";
 						Editor("groupsEditor").Text = "Chapter 1; ";
@@ -137,7 +138,14 @@ namespace Garvetro.Tests.Shell
 						Application.DoEvents();
 
 						Assert.Equal("Pears\u00A7 grow on trees", idea.Text);
-						Assert.Contains(@"\b", idea.TextRtf);
+						// Opened again, the form shows the word in bold.
+						var again = new KnowledgeItemTextForm(shell, idea);
+						again.Show();
+						Application.DoEvents();
+						var reopened = ((WordProcessorControl)again.GetControl(KnowledgeItemTextFormControlId.TextEditor)).Editor;
+						reopened.Select(0, 5);
+						Assert.True(reopened.SelectionFont.Bold);
+						again.Close();
 					}
 					finally
 					{
