@@ -241,6 +241,14 @@ namespace ZenlaNia.Garvetro.DataExchange
 				// constructor returns; the accessors only wait if the list is still null.
 				_initalizeTask = Task.Run(() =>
 				{
+					// The transformers that ship with the program (its Mappings folder) are installed here, once each.
+					var shippedFolder = Path.Combine(this.Engine.DesktopEngineConfiguration.ExecutingAssemblyFolder, "Mappings");
+					foreach (var shipped in Directory.Exists(shippedFolder) ? Directory.GetFiles(shippedFolder, "*.GarvetroTX") : new string[0])
+					{
+						var installed = Path.Combine(this.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Mappings), Path.GetFileName(shipped));
+						if (!File.Exists(installed)) File.Copy(shipped, installed);
+					}
+
 					var filePaths = Directory.GetFiles(this.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Mappings), "*.GarvetroTX");
 
 					foreach (var filePath in filePaths)

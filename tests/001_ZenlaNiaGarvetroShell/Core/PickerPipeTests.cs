@@ -106,5 +106,43 @@ namespace Garvetro.Tests.Shell
 				}
 			});
 		}
+
+		// S18/D1: in a fresh installation, a hunter's RIS record is read by the RIS transformer that ships with the program
+		// and lands in the open project.
+		[Fact]
+		public void HuntersRisRecordIsReadByTheTransformerThatShipsWithTheProgram()
+		{
+			var root = Path.Combine(Path.GetTempPath(), "s18ris-" + Guid.NewGuid().ToString("N"));
+			ShellTest.OnUiThread(() =>
+			{
+				using (ShellTest.StartProgram(root))
+				{
+					// The catalogue reads its folder on a worker thread from the engine's start on; the built-in ones come last.
+					var manager = Program.Engine.TransformerManager;
+					Assert.True(System.Threading.SpinWait.SpinUntil(() => manager.AllTransformers.ToArray().Contains(ZenlaNia.Garvetro.DataExchange.TransformerManager.CopyOrMoveToProjectTransformer), 10000));
+					var path = Path.Combine(root, "Picked.ctv6");
+					ShellTest.Pump(ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Picked" }, System.Threading.CancellationToken.None));
+					Program.OpenProject(null, path);
+					ShellTest.PumpUntil(() => Program.ProjectShells.Count > 0);
+					GarvetroCommunicationWindow.Open();
+					try
+					{
+						var importFile = Path.Combine(root, "PickerImport.tmp");
+						File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - JOUR\r\nAU  - Lem, Stanisław\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nPY  - 1961\r\n" +
+							"VL  - 3\r\nDO  - https://doi.org/10.1000/solaris\r\nER  - \r\n");
+						Assert.Equal("1", Content(Answer(root, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
+
+						var reference = Assert.Single(Program.ActiveProjectShell.Project.References);
+						Assert.Same(ReferenceType.JournalArticle, reference.ReferenceType);
+						Assert.Equal(new[] { "Solaris", "Lem", "Science Fiction Studies", "1961", "3", "10.1000/solaris" },
+							new[] { reference.Title, reference.Authors.Single().LastName, reference.Periodical.Name, reference.Year, reference.Volume, reference.Doi });
+					}
+					finally
+					{
+						GarvetroCommunicationWindow.CloseWindow();
+					}
+				}
+			});
+		}
 	}
 }
