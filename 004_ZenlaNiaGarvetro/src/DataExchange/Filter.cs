@@ -111,8 +111,16 @@ public class Filter : MarshalByRefObject, IFetcher, IDisposable
                 document.Load(reader);
             }
         }
+        else if (!string.IsNullOrEmpty(fileImportDataExchangeProperty.Content))
+        {
+            // The text handed over itself, as the picker's import passes it.
+            using (XmlReader reader = XmlReader.Create(new StringReader(fileImportDataExchangeProperty.Content), GetSecureXmlReaderSettings()))
+            {
+                document.Load(reader);
+            }
+        }
 
-        // When neither a file nor a stream is available, the result wraps an empty document rather
+        // When neither a file, a stream nor a text is available, the result wraps an empty document rather
         // than failing.
         return new ResultSet(document);
 

@@ -181,10 +181,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 						{
 						case "Format":
 							string format = reader.ReadString();
-							// An older "Access" format value has no enum member and is read as
-							// None. Any other unknown name makes Enum.Parse throw.
-							if(format == "Access")
-								format = "None";
+							// An unknown name makes Enum.Parse throw.
 							_format = (ImportRecordFormat)Enum.Parse(typeof(ImportRecordFormat), format);
 							break;
 						case "Encoding":

@@ -56,14 +56,16 @@ namespace Garvetro.Tests.DataExchange
 		public async Task PatentXmlDocumentsBecomeTaggedRecords()
 		{
 			var xml = "<PATENTS><DOCUMENT><PN-LIST><PN><XPN>EP1234567</XPN><KIND>A1</KIND></PN><PN><XPN>US7654321</XPN><KIND>B2</KIND></PN></PN-LIST></DOCUMENT></PATENTS>";
-			using(var filter = new Filter())
+			// Handed over as text, as the picker's import does; the record layout's format picks the fetcher.
+			var transformer = LoadTransformer("<RecordLayout><Format>Xml</Format></RecordLayout>");
+			using(var filter = (Filter)new FetcherFactory().Create(transformer, new FileImportDataExchangeProperty { Content = xml }))
 			{
-				filter.DataExchangeProperty = new FileImportDataExchangeProperty { FileName = "none.xml", Stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)) };
 				var records = await filter.FetchAsync(CancellationToken.None);
 
 				Assert.Equal(1, records.Count);
 				Assert.Contains("XPN_£££: EP1234567 A1; US7654321 B2", await records.GetRecordAsync(0, CancellationToken.None));
 			}
+			Assert.IsType<AccessFetcher>(new FetcherFactory().Create(LoadTransformer("<RecordLayout><Format>Access</Format></RecordLayout>"), new FileImportDataExchangeProperty()));
 		}
 	}
 }
