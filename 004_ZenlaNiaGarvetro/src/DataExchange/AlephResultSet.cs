@@ -90,10 +90,10 @@ namespace ZenlaNia.Garvetro.DataExchange
 
             fileName = Regex.Replace(fileName, @"""", string.Empty); // Remove quote characters
             
-            // A root-relative link is made absolute with the scheme and host of the export
-            // request, without its port.
+            // A root-relative link is made absolute with the scheme, host and port of the export
+            // request.
             if (fileName.StartsWith("/"))
-                fileName = request.RequestUri.Scheme + "://" + request.RequestUri.Host + fileName;
+                fileName = request.RequestUri.GetLeftPart(UriPartial.Authority) + fileName;
 
             // No link found yields an empty string instead of an error.
             if (!string.IsNullOrEmpty(fileName))

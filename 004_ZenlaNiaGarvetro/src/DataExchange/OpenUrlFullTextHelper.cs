@@ -986,7 +986,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
                     if (link.StartsWith("/"))
                     {
-                        link = uri.Scheme + "://" + uri.Host + link;
+                        link = uri.GetLeftPart(UriPartial.Authority) + link;
                     }
 
                     if (IsFullTextLink(ref link, result, token))

@@ -75,7 +75,7 @@ namespace Garvetro.Tests.DataExchange
 				var origin = request.Url.GetLeftPart(System.UriPartial.Authority);
 				return (200, request.Url.PathAndQuery.StartsWith("/F/?")
 					? "<html>Records 1 - 1 of 1 <a href=\"" + origin + "/F/S1234?func=short-0\">next</a></html>"
-					: request.Url.PathAndQuery.StartsWith("/F/S1234") ? "<html><a href=\"" + origin + "/export/r1.txt\">save</a></html>" : "Titel: Dune\nVerfasser: Herbert, Frank\n", null);
+					: request.Url.PathAndQuery.StartsWith("/F/S1234") ? "<html><a href=\"/export/r1.txt\">save</a></html>" : "Titel: Dune\nVerfasser: Herbert, Frank\n", null);
 			});
 			var server = catalogue.Address;
 			var requests = catalogue.Requests;
@@ -97,6 +97,8 @@ namespace Garvetro.Tests.DataExchange
 			Assert.Equal(3, requests.Count);
 			Assert.Equal("GET /F/?func=find-c&local_base=BIB01&ccl_term=WTI=dune", requests[0]);
 			Assert.StartsWith("GET /F/S1234?func=short-mail&records=RANGE&range=1&format=999", requests[1]);
+			// The export file's link is relative to the server, which listens on a port of its own (Aleph's usual 8991).
+			Assert.Equal("GET /export/r1.txt", requests[2]);
 		}
 
 		static Transformer PicaCatalogue(string server) => FetcherTests.LoadTransformer(
