@@ -7,7 +7,8 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D7: with no scanner attached, the automatic search tries every port, reports each, and finds none.
+	// D7: with no scanner attached, the automatic search tries every port, reports each, and finds none; reading and
+	// clearing get nothing.
 	public class BarcodeScannerTests
 	{
 		class Recorder : IProgress<PercentageAndTextProgressInfo>
@@ -16,10 +17,12 @@ namespace Garvetro.Tests.DataExchange
 			public void Report(PercentageAndTextProgressInfo value) => Reports.Add(value);
 		}
 
-		[Fact]
-		public void AutoConnectTriesAllPortsAndFindsNoScanner()
+		[Theory]
+		[InlineData(BarcodeScannerType.Opticon2001)]
+		[InlineData(BarcodeScannerType.Scanndy)]
+		public void AutoConnectTriesAllPortsAndFindsNoScanner(BarcodeScannerType type)
 		{
-			var scanner = BarcodeScannerFactory.Create(BarcodeScannerType.Opticon2001);
+			var scanner = BarcodeScannerFactory.Create(type);
 			var progress = new Recorder();
 
 			Assert.False(scanner.AutoConnect(progress, CancellationToken.None));
@@ -27,6 +30,8 @@ namespace Garvetro.Tests.DataExchange
 			Assert.Equal(200, progress.Reports.Count);
 			Assert.Equal(99, progress.Reports[199].Percentage);
 			Assert.Equal(string.Empty, scanner.ReadData());
+			scanner.Clear();
+			scanner.Disconnect();
 		}
 	}
 }
