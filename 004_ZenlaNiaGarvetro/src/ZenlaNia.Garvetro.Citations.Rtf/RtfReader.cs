@@ -258,6 +258,11 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
                     return;
             }
 
+            // A line break that ends the word is kept (the writer writes it back), so the word stays apart from the text after it.
+            while (_position < _data.Length && (_data[_position] == '\r' || _data[_position] == '\n'))
+            {
+                group.Sequences.Add(new Segmentation(group, (char)_data[_position++]));
+            }
             if (_position < _data.Length && _data[_position] == ' ')
             {
                 group.Sequences.Add(new Segmentation(group, ' '));

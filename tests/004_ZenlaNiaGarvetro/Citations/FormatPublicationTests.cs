@@ -75,7 +75,7 @@ namespace Garvetro.Tests.Citations
         [Fact]
         public void ScansAnRtfDocumentAndFormatsItWithCitationsAndBibliography()
         {
-            File.WriteAllText(Path.Combine(_folder, "paper.rtf"), @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0 Arial;}}{\*\generator Writer 1.0;}\pard\f0 Caf\'e9 \u8364? shown \{""see ""Miller 2019: 12-14\} and\{#2\}.{\super\chftn}{\footnote\pard {\super\chftn} \{Smith 2020 /yearonly\}}{\pict\pngblip 89504e47}\par}");
+            File.WriteAllText(Path.Combine(_folder, "paper.rtf"), @"{\rtf1\ansi\ansicpg1252\deff0{\fonttbl{\f0 Arial;}}{\*\generator Writer 1.0;}\f0\pard" + "\r\n" + @"Caf\'e9 \u8364? shown \{""see ""Miller 2019: 12-14\} and\{#2\}.{\super\chftn}{\footnote\pard {\super\chftn} \{Smith 2020 /yearonly\}}{\pict\pngblip 89504e47}\par}");
 
             RawFileFormatCitationDocument document;
             var publication = Scan("paper.rtf", out document);
@@ -101,6 +101,7 @@ namespace Garvetro.Tests.Citations
             var written = File.ReadAllText(Path.Combine(_folder, "paper-AuthorYear.rtf"));
             Assert.Contains(@"{\*\generator Writer 1.0;}", written);
             Assert.Contains(@"\pngblip 89504e47}", written);
+            Assert.Contains("\\pard\r\nCaf", written);
             var output = new RtfDocument();
             output.ReadFile(Path.Combine(_folder, "paper-AuthorYear.rtf"));
             Assert.StartsWith("Caf\u00e9 \u20ac shown (see Miller 2019, 12\u201314) and(Smith 2020).", output.BodyText);
