@@ -50,5 +50,22 @@ namespace Garvetro.Tests.DataExchange
 				File.Delete(path);
 			}
 		}
+
+		// D5: a landing page's relative citation_pdf_url is asked of the page's own server, port included.
+		[Fact]
+		public async System.Threading.Tasks.Task RelativePdfLinkOfALandingPageIsAskedOfItsServer()
+		{
+			using var library = new LocalServer((System.Net.HttpListenerContext context) =>
+			{
+				var pdf = context.Request.Url.AbsolutePath == "/article/1.pdf";
+				context.Response.ContentType = pdf ? "application/pdf" : "text/html";
+				var bytes = System.Text.Encoding.UTF8.GetBytes(pdf ? "%PDF-1.4" : "<html><head><meta name=\"citation_pdf_url\" content=\"/article/1.pdf\"></head></html>");
+				context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			});
+
+			var link = await new OpenUrlFullTextHelper().FindPdfLinkAsync(new OpenUrlResolveResultInfo { URL = library.Address + "/article/1" }, CancellationToken.None);
+
+			Assert.Equal(library.Address + "/article/1.pdf", link);
+		}
 	}
 }
