@@ -246,7 +246,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 					foreach (var shipped in Directory.Exists(shippedFolder) ? Directory.GetFiles(shippedFolder, "*.GarvetroTX") : new string[0])
 					{
 						var installed = Path.Combine(this.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Mappings), Path.GetFileName(shipped));
-						if (!File.Exists(installed)) File.Copy(shipped, installed);
+						// As with the files read below, one that fails is logged and the others still come.
+						try { if (!File.Exists(installed)) File.Copy(shipped, installed); }
+						catch (Exception ex) { Log.Error(ex, null, ex.Message, null); }
 					}
 
 					var filePaths = Directory.GetFiles(this.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Mappings), "*.GarvetroTX");
