@@ -18,8 +18,7 @@ namespace ZenlaNia.Garvetro.Shell
 				?? throw new NotSupportedException("No transformer reads the picker's records (" + format + ").");
 			using (var importer = new Importer(new FetcherFactory().Create(transformer, new FileImportDataExchangeProperty { Content = text }), project))
 			{
-				// The picker waits while the project's window holds on in a progress window: the import runs on the program's
-				// thread, where the project's windows take its new references.
+				// The picker waits while the project's window holds on in a progress window: the import runs on the program's thread.
 				GenericProgressDialog.RunTask(Program.ActiveProjectShellForm, () => importer.StartAsync(CancellationToken.None)).GetAwaiter().GetResult();
 				imported = importer.References.LastOrDefault();
 			}

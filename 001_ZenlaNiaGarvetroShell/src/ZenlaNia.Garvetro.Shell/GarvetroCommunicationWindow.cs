@@ -70,16 +70,23 @@ namespace ZenlaNia.Garvetro.Shell
 			switch (action)
 			{
 				case PickerActionType.Import:
+					// The picker's references go into a project of the import's own; the user reviews them in the import form and
+					// accepts them into the open project (AcceptImportDialog). Title data then goes to the last one accepted.
+					var import = new Project { Name = project.Name };
 					var format = first.StartsWith(FormatPrefix, StringComparison.OrdinalIgnoreCase) ? first.Substring(FormatPrefix.Length).Trim() : string.Empty;
 					if (format.Length == 0) rest = content;
-					if (format.Equals("html", StringComparison.OrdinalIgnoreCase)) _lastReference = ImportWebPage(project, rest);
-					else if (format.Equals("xml", StringComparison.OrdinalIgnoreCase)) _lastReference = ImportXml(project, rest);
+					if (format.Equals("html", StringComparison.OrdinalIgnoreCase)) ImportWebPage(import, rest);
+					else if (format.Equals("xml", StringComparison.OrdinalIgnoreCase)) ImportXml(import, rest);
 					else
 					{
 						Reference imported = null;
-						ImportText(project, format, rest, ref imported);
-						_lastReference = imported ?? throw new NotSupportedException("The picker's import (" + format + ") gave no reference.");
+						ImportText(import, format, rest, ref imported);
+						if (imported == null) throw new NotSupportedException("The picker's import (" + format + ") gave no reference.");
 					}
+					var accepted = new System.Collections.Generic.HashSet<Reference>(project.References);
+					using (var form = new ImportForm(Program.ActiveProjectShell, import.References))
+						form.ShowDialog(Program.ActiveProjectShell.PrimaryMainForm);
+					_lastReference = project.References.LastOrDefault(reference => !accepted.Contains(reference));
 					break;
 
 				case PickerActionType.AddReferenceTitleData:

@@ -62,6 +62,12 @@ namespace ZenlaNia.Garvetro.Shell
 			Close();
 		}
 
+		public override void Localize()
+		{
+			ZenlaNia.Controls.LocalizationSupport.LocalizeControls(this, acceptButton, rejectButton);
+			base.Localize();
+		}
+
 		void rejectButton_Click(object sender, EventArgs e)
 		{
 			DialogResult = DialogResult.Cancel;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -58,6 +59,24 @@ namespace Garvetro.Tests.Shell
 			{
 				var shell = Program.CreateShell(project);
 				GarvetroCommunicationWindow.Open();
+				// Each import opens the import form over the project's window: the user accepts it, and all its references.
+				var reviewed = 0;
+				var timer = new System.Windows.Forms.Timer { Interval = 100 };
+				timer.Tick += (s, e) =>
+				{
+					var accept = (Control)System.Windows.Forms.Application.OpenForms.OfType<AcceptImportDialog>().FirstOrDefault()?.Controls.Find("okButton", true)[0];
+					var form = System.Windows.Forms.Application.OpenForms.OfType<ImportForm>().FirstOrDefault(item => item.Visible && item.Tag == null);
+					if (accept == null && form == null) return;
+					if (accept != null) ((Button)accept).PerformClick();
+					else
+					{
+						form.Tag = ++reviewed;
+						Assert.Same(shell.PrimaryMainForm, form.Owner);
+						// Clicked after the tick: the timer does not tick again while its handler is in the accept dialog.
+						form.BeginInvoke((MethodInvoker)((Button)form.Controls.Find("acceptButton", true)[0]).PerformClick);
+					}
+				};
+				timer.Start();
 				try
 				{
 					// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
@@ -96,9 +115,11 @@ namespace Garvetro.Tests.Shell
 					File.Copy(importFile, otherFile);
 					Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = otherFile }));
 					Assert.Equal(2, project.References.Count);
+					Assert.Equal(2, reviewed);
 				}
 				finally
 				{
+					timer.Dispose();
 					GarvetroCommunicationWindow.CloseWindow();
 					ShellClose.CloseAnyway(shell);
 					programEngine.Dispose();
