@@ -64,7 +64,7 @@ namespace System.Windows.Forms.CustomFileDialog
 					filterComboBox.Items.Add(new KeyValuePair("*.*", "*.*"));
 				filterComboBox.SelectedIndex = 0;
 
-				var folder = Directory.Exists(InitialDirectory) ? InitialDirectory : Directory.Exists(Path.GetDirectoryName(FileName ?? string.Empty) ?? string.Empty) ? Path.GetDirectoryName(FileName) : System.Environment.CurrentDirectory;
+				var folder = Directory.Exists(InitialDirectory) ? InitialDirectory : !string.IsNullOrEmpty(FileName) && Directory.Exists(Path.GetDirectoryName(FileName) ?? string.Empty) ? Path.GetDirectoryName(FileName) : System.Environment.CurrentDirectory;
 				void ShowFolder(string path, bool raise)
 				{
 					folder = Path.GetFullPath(path);

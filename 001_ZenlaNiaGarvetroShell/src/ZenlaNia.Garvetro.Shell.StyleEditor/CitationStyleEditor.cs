@@ -7,7 +7,7 @@ using ZenlaNia.Resources;
 namespace ZenlaNia.Garvetro.Shell.StyleEditor
 {
 	/// <summary>
-	/// The citation style editor window: at most one is open in the program (<see cref="Program.CitationStyleEditor"/>), for one
+	/// The citation style editor window (the main window's Citation menu opens it for the project's style): at most one is open in the program (<see cref="Program.CitationStyleEditor"/>), for one
 	/// citation style. Closing it with changes asks whether to save them, unless <see cref="AskForQuit"/> is cleared.
 	/// </summary>
 	public class CitationStyleEditor : FormBase
@@ -16,6 +16,9 @@ namespace ZenlaNia.Garvetro.Shell.StyleEditor
 		{
 			CitationStyle = citationStyle;
 			Text = citationStyle?.Name;
+			// The style's property panel (StylePropertyEditorControl) above its preview.
+			Controls.Add(new StyleEditorControl(citationStyle) { Name = "styleEditorControl", Dock = DockStyle.Fill });
+			ClientSize = new System.Drawing.Size(560, 400);
 		}
 
 		public CitationStyle CitationStyle { get; }

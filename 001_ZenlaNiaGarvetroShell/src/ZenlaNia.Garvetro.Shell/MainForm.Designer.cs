@@ -147,6 +147,10 @@ namespace ZenlaNia.Garvetro.Shell
 				this.MainTBM.Tools.Add(itemMenu);
 				mainMenuBar.NonInheritedTools.Add(new PopupMenuTool(itemMenuKey));
 			}
+			var editCurrentCitationStyleTool = new ButtonTool("EditCurrentCitationStyle");
+			editCurrentCitationStyleTool.SharedPropsInternal.Caption = "Edit the citation style...";
+			this.MainTBM.Tools.Add(editCurrentCitationStyleTool);
+			((PopupMenuTool)this.MainTBM.Tools["CitationMenu"]).Tools.Add(new ButtonTool("EditCurrentCitationStyle"));
 			foreach (var workspace in new[] { "ReferenceEditor", "KnowledgeOrganizer", "TaskPlanner" })
 			{
 				var workspaceToolbar = new UltraToolbar(workspace) { DockedRow = 1, Visible = workspace == "ReferenceEditor" };

@@ -438,6 +438,12 @@ namespace ZenlaNia.Garvetro.Shell
 					new SearchForm(ProjectShell).Show(this);
 					return;
 
+				case "EditCurrentCitationStyle":
+					// The project's citation style in the style editor; one editor at a time (an open one closes first, asking to save).
+					Program.CitationStyleEditor?.Close();
+					if (Program.CitationStyleEditor == null && Project != null) new StyleEditor.CitationStyleEditor(Project.ProjectUserSettings.CitationStyle).Show(this);
+					return;
+
 				case "FileExit":
 					Program.ShowStartFormAfterLastProjectShellQuit = false;
 					foreach (var shell in Program.ProjectShells.ToArray()) shell.Close();

@@ -40,6 +40,10 @@ namespace ZenlaNia.Garvetro.Shell
 			var newButton = new ZenlaNia.Controls.Button { Text = "&New project...", Location = new Point(424, 144), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			newButton.Click += (sender, e) => CreateProject();
 			Controls.Add(newButton);
+			// The info link: the introductions and support pages (StartFormInfoDialog); the tree has no sample project to open.
+			var infoLinkLabel = new LinkLabel { Name = "infoLinkLabel", Text = ZenlaNia.Resources.FormTexts.StartFormInfoDialog, Location = new Point(424, 312), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+			infoLinkLabel.LinkClicked += (sender, e) => { using (var dialog = new StartFormInfoDialog()) dialog.ShowDialog(this); };
+			Controls.Add(infoLinkLabel);
 		}
 
 		/// <summary>The new-project dialog gives a folder and a name: a local project is created there and opened into its window.</summary>

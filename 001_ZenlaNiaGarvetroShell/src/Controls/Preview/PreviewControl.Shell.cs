@@ -402,6 +402,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					break;
 				case PreviewType.ReferenceCover:
 					UpdateToolbarForReferenceCover();
+					// The cover tool: the tools menu's Import picks another cover for the reference (CoverFileDialog).
+					toolbarsManager.Tools["ImportFile"].SharedProps.Visible = toolbarsManager.Tools["ImportFile"].SharedProps.Enabled = _style == PreviewControlStyle.MainFormPreview;
 					break;
 				case PreviewType.WindowsPreview:
 					UpdateToolbarForWindowsPreview();
@@ -506,6 +508,9 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				case "TextMarkerRed":
 					CreateColoredHighlight(GetPdfContentInfo(int.MaxValue, true), (short)(key == "TextMarkerRed" ? 2 : 1), false);
 					break;
+				case "ImportFile":
+					if (_activePreviewType == PreviewType.ReferenceCover) ChangeCover();
+					break;
 				case "ExportFile":
 					ShowPdfExportDialog();
 					break;
@@ -529,6 +534,29 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				case "SetFocusToSearchInputBox":
 					searchButton_Click(this, EventArgs.Empty);
 					break;
+			}
+		}
+
+		/// <summary>
+		/// The reference's cover from an image that the user picks (<see cref="CoverFileDialog"/>): copied or moved into the
+		/// project's covers folder under the reference's id, or taken as it is from there (the pane shows covers by their full path).
+		/// </summary>
+		private void ChangeCover()
+		{
+			if (_activeReference == null || !(TopLevelControl is ProjectShellForm owner)) return;
+			using (var dialog = new Controls.FileDialogs.CoverFileDialog(owner))
+			{
+				if (dialog.ShowDialog(owner) != DialogResult.OK || !dialog.IsValidImage) return;
+				var folder = Path.GetFullPath(Project.GetFolderPath(GarvetroFolder.Covers)).TrimEnd(Path.DirectorySeparatorChar);
+				var path = Path.GetFullPath(dialog.FileName);
+				if (!string.Equals(Path.GetDirectoryName(path), folder, StringComparison.OrdinalIgnoreCase))
+				{
+					path = Path.Combine(folder, _activeReference.Id + Path.GetExtension(path));
+					Directory.CreateDirectory(folder);
+					File.Copy(dialog.FileName, path, true);
+					if (dialog.AttachmentAction == AttachmentAction.Move) File.Delete(dialog.FileName);
+				}
+				_activeReference.CoverPath = path;
 			}
 		}
 
