@@ -43,6 +43,8 @@ namespace ZenlaNia.Garvetro.Shell
 			sortAlphabeticallyButton.Image = Properties.Resources.SortAscending;
 			RefreshInternal();
 			base.OnLoad(e);
+			// Without the back office there are no bookstores to offer: the list's caption says so.
+			if (availableTree.Nodes.Count == 0) { availableLabel.AutoSize = true; availableLabel.Text = ZenlaNia.Resources.Strings.BackOfficeNotReachable; }
         }
         #endregion
 

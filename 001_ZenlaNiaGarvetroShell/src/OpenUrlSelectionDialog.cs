@@ -60,6 +60,8 @@ namespace ZenlaNia.Garvetro.Shell
       this.RefereshInternal();
       this.helpBox.ShowHelp(HelpContext.SelectOpenUrl);
       base.OnLoad(e);
+      // Without the back office there are no link resolvers to choose from: the title says so.
+      if (this.mainTree.Nodes.Count == 0) { this.titleLabel.AutoSize = true; this.titleLabel.Text = Strings.BackOfficeNotReachable; }
     }
     protected override void ChangeColorScheme(ColorScheme colorScheme)
     {

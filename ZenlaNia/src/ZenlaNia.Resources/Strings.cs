@@ -9,6 +9,7 @@ namespace ZenlaNia.Resources
 		public static string AccountNotification_New_Subject => ResourceManager.GetString("AccountNotification_New_Subject", Culture);
 		public static string AccountNotification_Removed_Body => ResourceManager.GetString("AccountNotification_Removed_Body", Culture);
 		public static string AccountNotification_Removed_Subject => ResourceManager.GetString("AccountNotification_Removed_Subject", Culture);
+		public static string BackOfficeNotReachable => ResourceManager.GetString("BackOfficeNotReachable", Culture);
 		public static string AnalysingRTFDocument => ResourceManager.GetString("AnalysingRTFDocument", Culture);
 		public static string AutoExport => ResourceManager.GetString("AutoExport", Culture);
 		public static string AutomatikPdfExportErrorCaption => ResourceManager.GetString("AutomatikPdfExportErrorCaption", Culture);

@@ -76,6 +76,7 @@ namespace Garvetro.Tests.Dialogs
 			WithDialog(404, (dialog, engine) =>
 			{
 				Assert.Empty(Find<UltraTree>(dialog, "availableTree").Nodes);
+				Assert.Equal("The back office cannot be reached: no list to choose from.", Find<Control>(dialog, "availableLabel").Text);
 				Assert.Equal(new[] { "Hugendubel" }, Find<UltraTree>(dialog, "selectedTree").Nodes.Select(n => n.Text));
 			});
 		}

@@ -55,12 +55,13 @@ namespace Garvetro.Tests.Dialogs
 		}
 
 		[Fact]
-		public void ABackOfficeWithoutTheListLeavesItEmpty()
+		public void ABackOfficeWithoutTheListLeavesItEmptyAndSaysSo()
 		{
 			WithBackOffice(404, null, dialog =>
 			{
 				Assert.Empty(Find<UltraTree>(dialog, "mainTree").Nodes);
 				Assert.Equal(string.Empty, dialog.Url);
+				Assert.Equal("The back office cannot be reached: no list to choose from.", Find<Control>(dialog, "titleLabel").Text);
 			});
 		}
 	}
