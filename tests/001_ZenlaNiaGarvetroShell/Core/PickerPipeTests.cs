@@ -39,6 +39,28 @@ namespace Garvetro.Tests.Shell
 
 		static string Content(object answer) => answer == null ? null : ((PipeData)answer).Content;
 
+		// Each import opens the import form over the project's window: the user accepts it, and all its references.
+		static System.Windows.Forms.Timer AcceptEachImport(Action<ImportForm> reviewed)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 100 };
+			timer.Tick += (s, e) =>
+			{
+				var accept = (Control)System.Windows.Forms.Application.OpenForms.OfType<AcceptImportDialog>().FirstOrDefault()?.Controls.Find("okButton", true)[0];
+				var form = System.Windows.Forms.Application.OpenForms.OfType<ImportForm>().FirstOrDefault(item => item.Visible && item.Tag == null);
+				if (accept == null && form == null) return;
+				if (accept != null) ((Button)accept).PerformClick();
+				else
+				{
+					form.Tag = true;
+					reviewed(form);
+					// Clicked after the tick: the timer does not tick again while its handler is in the accept dialog.
+					form.BeginInvoke((MethodInvoker)((Button)form.Controls.Find("acceptButton", true)[0]).PerformClick);
+				}
+			};
+			timer.Start();
+			return timer;
+		}
+
 		[Fact]
 		public void PickersImportsAndTitleDataLandInTheOpenProjectTheDuplicateCheckFindsThemAndTheCataloguesComeWithCredentials()
 		{
@@ -59,24 +81,12 @@ namespace Garvetro.Tests.Shell
 			{
 				var shell = Program.CreateShell(project);
 				GarvetroCommunicationWindow.Open();
-				// Each import opens the import form over the project's window: the user accepts it, and all its references.
 				var reviewed = 0;
-				var timer = new System.Windows.Forms.Timer { Interval = 100 };
-				timer.Tick += (s, e) =>
+				var timer = AcceptEachImport(form =>
 				{
-					var accept = (Control)System.Windows.Forms.Application.OpenForms.OfType<AcceptImportDialog>().FirstOrDefault()?.Controls.Find("okButton", true)[0];
-					var form = System.Windows.Forms.Application.OpenForms.OfType<ImportForm>().FirstOrDefault(item => item.Visible && item.Tag == null);
-					if (accept == null && form == null) return;
-					if (accept != null) ((Button)accept).PerformClick();
-					else
-					{
-						form.Tag = ++reviewed;
-						Assert.Same(shell.PrimaryMainForm, form.Owner);
-						// Clicked after the tick: the timer does not tick again while its handler is in the accept dialog.
-						form.BeginInvoke((MethodInvoker)((Button)form.Controls.Find("acceptButton", true)[0]).PerformClick);
-					}
-				};
-				timer.Start();
+					reviewed++;
+					Assert.Same(shell.PrimaryMainForm, form.Owner);
+				});
 				try
 				{
 					// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
@@ -146,6 +156,7 @@ namespace Garvetro.Tests.Shell
 					Program.OpenProject(null, path);
 					ShellTest.PumpUntil(() => Program.ProjectShells.Count > 0);
 					GarvetroCommunicationWindow.Open();
+					var timer = AcceptEachImport(form => { });
 					try
 					{
 						var importFile = Path.Combine(root, "PickerImport.tmp");
@@ -160,6 +171,7 @@ namespace Garvetro.Tests.Shell
 					}
 					finally
 					{
+						timer.Dispose();
 						GarvetroCommunicationWindow.CloseWindow();
 					}
 				}
