@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.SQLite;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ZenlaNia.ApplicationInsights;
+using ZenlaNia.Garvetro.Persistence;
 
 namespace ZenlaNia.Garvetro
 {
@@ -155,7 +158,8 @@ namespace ZenlaNia.Garvetro
 		/// <summary>
 		/// Converts this project of an earlier version into a new project file at <paramref name="filePath"/> (in the folder that
 		/// ProjectCollection.CreateProjectFolders made for it), reporting progress to <paramref name="worker"/>. A Garvetro 3
-		/// project goes through C3ToC5Converter (attachments and covers copied, their paths rewritten in a copy of the database).
+		/// project goes through C3ToC5Converter (attachments and covers copied, their paths rewritten in a copy of the database),
+		/// then <see cref="ConvertToCurrentSchema"/> (the current schema and DBVersion).
 		/// A Garvetro 2 project (Access) needs Windows' Jet and AccessToSQLiteConverter, which is not in this build; no other
 		/// version has a converter here: those are refused.
 		/// </summary>
@@ -167,10 +171,117 @@ namespace ZenlaNia.Garvetro
 				// made an empty Covers folder in it, which the converter's version did not know.
 				var covers = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(filePath), "Garvetro Attachments", "Covers"));
 				if (covers.Exists && covers.GetFileSystemInfos().Length == 0) covers.Delete();
+				var legacyFilesUri = new Uri(Path.Combine(Path.GetDirectoryName(FilePath), "GarvetroFiles") + Path.DirectorySeparatorChar);
 				Persistence.C3ToC5Converter.ConvertToC5(DesktopProjectConfiguration, filePath, worker);
+				// A cancelled conversion removed the target folder.
+				if (!File.Exists(filePath)) return;
+				ConvertToCurrentSchema(filePath, legacyFilesUri);
+				Reset(filePath);
 				return;
 			}
 			throw new NotSupportedException($"{FilePath}: a project of version {Version?.ToString() ?? "unknown"} cannot be converted here.");
+		}
+
+		/// <summary>
+		/// Brings a project file of the earlier SQLite schema (AccessToSQLiteConverter's) to the current one (CreateSQLiteProject):
+		/// a new file of the current schema takes the rows of each table that both hold, in the columns of the same name (ids as
+		/// GUIDs, an empty value of a NOT NULL column as its default), and replaces the file. A relative file address, relative to
+		/// the project file before, becomes relative to the attachments folder; one into the old project's files
+		/// (<paramref name="legacyFilesUri"/>) points at their copy there (a bare name for an attached file). A location with an
+		/// address is an electronic one.
+		/// </summary>
+		static void ConvertToCurrentSchema(string filePath, Uri legacyFilesUri)
+		{
+			var temp = filePath + ".tmp";
+			SQLiteConnection.CreateFile(temp);
+			try
+			{
+				using (var source = SasSQLiteConnection.CreateAndOpen(filePath))
+				using (var target = SasSQLiteConnection.CreateAndOpen(temp))
+				using (var transaction = target.BeginTransaction())
+				using (var command = target.CreateCommand())
+				{
+					command.CommandText = new Persistence.SqlScripts.SQLite.CreateSQLiteProject().TransformText();
+					command.ExecuteNonQuery();
+					foreach (var table in Read(target, "SELECT name FROM sqlite_master WHERE type = 'table' AND name <> 'DBVersion'").Select(row => (string)row[0]))
+					{
+						// PRAGMA table_info: name, type, notnull and default value of each column.
+						var sourceColumns = new HashSet<string>(Read(source, $"PRAGMA table_info([{table}])").Select(row => (string)row[1]), StringComparer.OrdinalIgnoreCase);
+						var columns = Read(target, $"PRAGMA table_info([{table}])").Where(row => sourceColumns.Contains((string)row[1])).ToList();
+						if (columns.Count == 0) continue;
+
+						command.Parameters.Clear();
+						var parameters = columns.Select((column, i) => command.AddParameterWithValue("@p" + i)).ToArray();
+						command.CommandText = $"INSERT INTO [{table}] ([{string.Join("], [", columns.Select(column => column[1]))}]) VALUES ("
+							+ string.Join(", ", columns.Select((column, i) => Convert.ToInt32(column[3]) != 0 && column[4] is string value ? $"COALESCE(@p{i}, {value})" : "@p" + i)) + ")";
+						using (var select = source.CreateCommand())
+						{
+							select.CommandText = $"SELECT [{string.Join("], [", columns.Select(column => column[1]))}] FROM [{table}]";
+							using (var reader = select.ExecuteReader())
+								while (reader.Read())
+								{
+									for (var i = 0; i < columns.Count; i++)
+									{
+										var value = reader.GetValue(i);
+										parameters[i].Value = "GUID".Equals(columns[i][2]) && value is string text && Guid.TryParse(text, out var id) ? id : value;
+									}
+									command.ExecuteNonQuery();
+								}
+						}
+					}
+
+					var projectUri = new Uri(filePath);
+					var attachmentsUri = new Uri(Path.Combine(Path.GetDirectoryName(filePath), "Garvetro Attachments", "dummy.tmp"));
+					// The addresses that C3ToC5Converter made relative to the project file.
+					foreach (var table in new[] { "Location WHERE LocationType = 2", "KnowledgeItem WHERE KnowledgeItemType = 1" })
+					{
+						var rows = Read(target, $"SELECT ID, Address FROM {table} AND AddressInfo = 4 AND Address IS NOT NULL");
+						command.Parameters.Clear();
+						command.CommandText = $"UPDATE {table.Split(' ')[0]} SET Address = @Address WHERE ID = @ID";
+						var idParameter = command.AddParameterWithValue("@ID");
+						var addressParameter = command.AddParameterWithValue("@Address");
+						foreach (var row in rows)
+						{
+							idParameter.Value = row[0];
+							var address = new Uri(projectUri, (string)row[1]);
+							addressParameter.Value = UriUtility.UnescapeDataString((legacyFilesUri.IsBaseOf(address) ? legacyFilesUri : attachmentsUri).MakeRelativeUri(address).ToString());
+							command.ExecuteNonQuery();
+						}
+					}
+					command.Parameters.Clear();
+					command.CommandText = "UPDATE Location SET LocationType = CASE WHEN IFNULL(Address, '') = '' THEN @Library ELSE @ElectronicAddress END";
+					command.AddParameterWithValue("@Library", (int)LocationType.Library);
+					command.AddParameterWithValue("@ElectronicAddress", (int)LocationType.ElectronicAddress);
+					command.ExecuteNonQuery();
+					transaction.Commit();
+				}
+			}
+			catch
+			{
+				SQLiteConnection.ClearAllPools();
+				File.Delete(temp);
+				throw;
+			}
+			SQLiteConnection.ClearAllPools();
+			File.Delete(filePath);
+			File.Move(temp, filePath);
+		}
+
+		static List<object[]> Read(SasSQLiteConnection connection, string sql)
+		{
+			var rows = new List<object[]>();
+			using (var command = connection.CreateCommand())
+			{
+				command.CommandText = sql;
+				using (var reader = command.ExecuteReader())
+					while (reader.Read())
+					{
+						var row = new object[reader.FieldCount];
+						reader.GetValues(row);
+						rows.Add(row);
+					}
+			}
+			return rows;
 		}
 
 		/// <summary>A file that is read-only, or in a folder that cannot be written, is opened for reading.</summary>

@@ -90,7 +90,7 @@ namespace Garvetro.Tests.Dialogs
 				{
 					command.CommandText = @"CREATE TABLE DBVersion (Version TEXT, ServiceRelease INTEGER); INSERT INTO DBVersion VALUES ('3.0.0.0', 0);
 						CREATE TABLE ProjectSettings (Settings TEXT, BaseCtaSR INTEGER); INSERT INTO ProjectSettings VALUES ('<Settings><CacheId>old-cache</CacheId></Settings>', 3);
-						CREATE TABLE Location (ID TEXT, Address TEXT, LocationType INTEGER, AddressInfo INTEGER); INSERT INTO Location VALUES ('l1', 'GarvetroFiles/paper.pdf', 2, 4);
+						CREATE TABLE Location (ID TEXT, Address TEXT, LocationType INTEGER, AddressInfo INTEGER); INSERT INTO Location VALUES ('0d6f3a52-6c1e-4f0e-8b1a-3f1d2c4b5a61', 'GarvetroFiles/paper.pdf', 2, 4);
 						CREATE TABLE KnowledgeItem (ID TEXT, Address TEXT, KnowledgeItemType INTEGER, AddressInfo INTEGER);
 						CREATE TABLE Reference (ID TEXT, CoverPath TEXT);";
 					command.ExecuteNonQuery();
@@ -132,8 +132,8 @@ namespace Garvetro.Tests.Dialogs
 					connection.Open();
 					using (var command = connection.CreateCommand())
 					{
-						command.CommandText = "SELECT Settings FROM ProjectSettings";
-						Assert.DoesNotContain("old-cache", (string)command.ExecuteScalar());
+						command.CommandText = "SELECT Version FROM DBVersion";
+						Assert.Equal(GarvetroEngine.DBVersion.ToString(), (string)command.ExecuteScalar());
 					}
 				}
 			});

@@ -1,0 +1,58 @@
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Xunit;
+using ZenlaNia.Garvetro;
+
+namespace Garvetro.Tests.Persistence
+{
+	[Collection(nameof(Engine.SQLiteAlone))]
+	public class LegacyProjectTests
+	{
+		[Fact]
+		public async Task ConvertedGarvetro3ProjectOpensWithItsReferencePersonKeywordAndAttachment()
+		{
+			using (var temp = await EngineProject.StartAsync())
+			{
+				// A Garvetro 3 project in the schema that AccessToSQLiteConverter writes, its attachment in its GarvetroFiles folder.
+				var legacyFolder = Path.Combine(temp.Root, "legacy");
+				Directory.CreateDirectory(Path.Combine(legacyFolder, "GarvetroFiles"));
+				File.WriteAllText(Path.Combine(legacyFolder, "GarvetroFiles", "paper.pdf"), "%PDF paper");
+				var legacy = Path.Combine(legacyFolder, "Old.ctv3");
+				typeof(Project).Assembly.GetType("ZenlaNia.Garvetro.Persistence.AccessToSQLiteConverter")
+					.GetMethod("CreateGarvetro4Db", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { legacy });
+				using (var connection = SasSQLiteConnection.CreateAndOpen(legacy))
+				using (var command = connection.CreateCommand())
+				{
+					command.CommandText = @"
+						INSERT INTO Reference (ID, ReferenceType, Title) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', 'Book', 'Der Zauberberg');
+						INSERT INTO Person (ID, FirstName, LastName) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000002', 'Thomas', 'Mann');
+						INSERT INTO ReferenceAuthor VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', '6f1c1b52-1d7e-4b8a-9f11-000000000002', 0);
+						INSERT INTO Keyword (ID, Name) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000003', 'Novel');
+						INSERT INTO ReferenceKeyword VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', '6f1c1b52-1d7e-4b8a-9f11-000000000003', 0);
+						INSERT INTO Location (ID, ReferenceID, Address, AddressInfo, LocationType) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000004', '6f1c1b52-1d7e-4b8a-9f11-000000000001', 'GarvetroFiles/paper.pdf', 4, 2);";
+					command.ExecuteNonQuery();
+				}
+
+				// As the Convert projects dialog converts it, into a folder of the engine's Projects folder.
+				var projects = new DirectoryInfo(temp.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Projects));
+				var file = temp.Engine.Projects.CreateProjectFolders(projects, "Old", false);
+				new DesktopProjectConfiguration(temp.Engine, legacy).SQLiteProjectInfo.ConvertToCurrentVersion(temp.Engine, file, null);
+				SQLiteConnection.ClearAllPools();
+
+				var project = await temp.Engine.Projects.OpenAsync(await DesktopProjectConfiguration.OpenAsync(temp.Engine, file));
+				var reference = project.References.Single();
+				Assert.Equal("Der Zauberberg", reference.Title);
+				Assert.Equal(ReferenceType.Book, reference.ReferenceType);
+				Assert.Equal("Mann", reference.Authors.Single().LastName);
+				Assert.Equal("Novel", reference.Keywords.Single().Name);
+				var location = reference.Locations.Single();
+				Assert.Equal(LocationType.ElectronicAddress, location.LocationType);
+				Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
+				Assert.Equal("%PDF paper", File.ReadAllText(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), location.Address.OriginalString)));
+			}
+		}
+	}
+}
