@@ -24,7 +24,7 @@ namespace ZenlaNia.Garvetro
 		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
-			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
+			_valueData.Address = template.Address?.CloneFor(options.LinkedResourceCloneOption, project);
 			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			_keywords.AddRange(template._keywords.Select(keyword => project.Keywords.FindKey(keyword.Key) ?? project.Keywords.Add(new Keyword(project, keyword, options))).ToList());
 			_groups.AddRange(template._groups.Select(group => project.Groups.FindKey(group.Key) ?? project.Groups.Add(new Group(project, group, options))).ToList());

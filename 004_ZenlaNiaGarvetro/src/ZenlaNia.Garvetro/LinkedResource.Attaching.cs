@@ -31,9 +31,21 @@ namespace ZenlaNia.Garvetro
 			return linkedResource;
 		}
 
-		/// <summary>The address for a copy of its entity (<see cref="GarvetroEntityCloneOptions.LinkedResourceCloneOption"/>): its own resource
-		/// with the same address (Clone, Zeroout: the file is not copied with it), or none (Skip).</summary>
-		internal LinkedResource CloneFor(LinkedResourceCloneOption option) => option == LinkedResourceCloneOption.Skip ? null : new LinkedResource(OriginalString);
+		/// <summary>The address for a copy of its entity in <paramref name="project"/> (<see cref="GarvetroEntityCloneOptions.LinkedResourceCloneOption"/>):
+		/// its own resource with the same address (Clone, Zeroout: the file is not copied with it), or none (Skip). A file in the folders
+		/// of this entity's project (an attachment or cover by its name, a path relative to the attachments folder) is given to a copy in
+		/// another project (Clone) as the file's full path, so that project can attach it.</summary>
+		internal LinkedResource CloneFor(LinkedResourceCloneOption option, Project project)
+		{
+			if (option == LinkedResourceCloneOption.Skip) return null;
+			var source = ParentInternal?.GarvetroEntity.Project;
+			if (option == LinkedResourceCloneOption.Clone && source != null && source != project)
+			{
+				if (LinkedResourceType == LinkedResourceType.AttachmentFile) return new LinkedResource(Path.Combine(source.Addresses.GetFolderPath(ParentInternal.GarvetroFolder), OriginalString));
+				if (LinkedResourceType == LinkedResourceType.RelativeFileUri) return new LinkedResource(source.Addresses.GetAbsoluteUri(Resolve(), out _)?.LocalPath ?? OriginalString);
+			}
+			return new LinkedResource(OriginalString);
+		}
 
 		/// <summary>Copies (or moves) the linked file into the project's attachments folder, named as <paramref name="naming"/> says; completes when it is there.</summary>
 		public async System.Threading.Tasks.Task AttachLinkedFileAsync(bool move, AttachmentNaming naming)

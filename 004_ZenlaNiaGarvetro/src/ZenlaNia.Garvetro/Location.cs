@@ -22,7 +22,7 @@ namespace ZenlaNia.Garvetro
 		internal Location(Project project, Location template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
-			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
+			_valueData.Address = template.Address?.CloneFor(options.LinkedResourceCloneOption, project);
 			_library = template._library == null ? null : (Library)ClonePool.Instance.Clone(template._library, project, options, true);
 			if (!options.UpdateCreationAndModificationInfo) CloneCreationAndModificationInfo(template);
 		}

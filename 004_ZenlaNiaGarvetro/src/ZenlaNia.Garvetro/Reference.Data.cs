@@ -73,7 +73,7 @@ namespace ZenlaNia.Garvetro
 		internal Reference(Project project, Reference template, GarvetroEntityCloneOptions options) : base(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
-			_valueData.CoverPath = template._valueData.CoverPath?.CloneFor(options.LinkedResourceCloneOption);
+			_valueData.CoverPath = template.CoverPath?.CloneFor(options.LinkedResourceCloneOption, project);
 			_referenceType = template._referenceType;
 			BeginInitialize();
 			SuspendAndMergeFrom(template, true);

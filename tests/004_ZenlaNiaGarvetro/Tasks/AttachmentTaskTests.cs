@@ -174,13 +174,16 @@ namespace Garvetro.Tests.Tasks
 		}
 
 		[Fact]
-		public async Task ArchiveZipsACopyOfTheProjectWithItsLinkedFiles()
+		public async Task ArchiveZipsACopyOfTheProjectWithItsLinkedAndAttachedFiles()
 		{
 			using (var temp = await EngineProject.StartAsync())
 			{
 				var project = temp.Project;
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
 				reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("linked.pdf", "%PDF linked"), null);
+				var attachment = reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("attached.pdf", "%PDF attached"), null);
+				await attachment.Address.GetAttachingTask().AwaitBackgroundTask();
+				Assert.Equal(LinkedResourceType.AttachmentFile, attachment.Address.LinkedResourceType);
 				await project.SaveAsync();
 
 				Assert.Equal(temp.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Archive), new ProjectArchiveTaskSettings(temp.Engine).ArchiveDirectory);
@@ -196,7 +199,7 @@ namespace Garvetro.Tests.Tasks
 					Assert.Contains("ArchiveInfo.json", names);
 					Assert.Contains(names, n => n.EndsWith("Archived.ctv6", StringComparison.Ordinal));
 					var texts = zip.Entries.Where(e => e.FullName.EndsWith(".pdf", StringComparison.Ordinal)).Select(e => new StreamReader(e.Open()).ReadToEnd()).OrderBy(t => t);
-					Assert.Equal(new[] { "%PDF linked" }, texts);
+					Assert.Equal(new[] { "%PDF attached", "%PDF linked" }, texts);
 				}
 			}
 		}
