@@ -40,8 +40,10 @@ namespace System.Transactions
 			}
 			catch (NotImplementedException)
 			{
-				// Mono has no async flow; its scopes stay on the thread that opened them.
-				return new TransactionScope(scopeOption, options);
+				// Mono has no async flow; its scopes stay on the thread that opened them. SQLite's provider completes its
+				// async calls on that thread. SqlClient's go on on another one, where disposing the scope throws "Transaction.Current
+				// has changed" in place of the error that ended the work: SQL Server work runs without an ambient transaction there.
+				return databaseType == DatabaseType.SqlServer ? new TransactionScope(TransactionScopeOption.Suppress) : new TransactionScope(scopeOption, options);
 			}
 		}
 	}

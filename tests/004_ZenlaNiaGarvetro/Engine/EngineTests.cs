@@ -71,6 +71,25 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
+		public async Task CreatingADbServerProjectWithNoServerReportsTheConnectionError()
+		{
+			// No SQL Server runs here: the address is a port of this machine that nothing listens on.
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+
+			using (var temp = await EngineProject.StartAsync())
+			{
+				var options = new ProjectCreationOptions { ProjectType = ProjectType.DesktopSqlServer, ProjectName = "Thesis", ConnectionString = $"Data Source=127.0.0.1,{port};Initial Catalog=Garvetro;User ID=sa;Password=secret;Connect Timeout=2;Schema=Thesis" };
+				var error = await Assert.ThrowsAnyAsync<Exception>(() => temp.Engine.Projects.AddAsync(options));
+				// SqlClient's network error 40: no connection could be opened to the server.
+				Assert.IsType<System.Data.SqlClient.SqlException>(error);
+				Assert.Contains("error: 40", error.Message);
+			}
+		}
+
+		[Fact]
 		public async Task ShellExaminesALocalProjectFileBeforeOpeningIt()
 		{
 			var path = Path.Combine(Path.GetTempPath(), "Garvetro " + Guid.NewGuid().ToString("N") + ".ctv6");
