@@ -1,7 +1,10 @@
 // Part of the stand-in for the Gibraltar Agent logging library (see Log.cs): the writer behind
-// Log, which hands each entry to log4net.
+// Log, which hands each entry to log4net: to the program's local log (the "ITelemetry" repository that
+// DesktopTelemetryClient.Initialize configures) once it is there, else to this assembly's repository.
 using System;
+using System.Linq;
 using log4net;
+using log4net.Repository;
 
 namespace Gibraltar.Monitor
 {
@@ -15,9 +18,12 @@ namespace Gibraltar.Monitor
 
     internal static class LocalLog
     {
+        internal static ILoggerRepository Repository => LogManager.GetAllRepositories().FirstOrDefault(repository => repository.Name == "ITelemetry")
+            ?? LogManager.GetRepository(typeof(LocalLog).Assembly);
+
         internal static void Write(LocalLogLevel level, Exception exception, string category, string caption, string description, object[] args)
         {
-            var logger = LogManager.GetLogger(typeof(LocalLog).Assembly, string.IsNullOrEmpty(category) ? "Gibraltar" : category);
+            var logger = LogManager.GetLogger(Repository.Name, string.IsNullOrEmpty(category) ? "Gibraltar" : category);
             var text = caption ?? string.Empty;
 
             if (!string.IsNullOrEmpty(description))

@@ -14,7 +14,7 @@ namespace Gibraltar.Monitor
         /// </summary>
         public static Task<bool> UploadSessionAsync()
         {
-            return Task.Run(() => LogManager.GetRepository(typeof(LocalLog).Assembly) is IFlushable flushable ? flushable.Flush(30000) : true);
+            return Task.Run(() => LocalLog.Repository is IFlushable flushable ? flushable.Flush(30000) : true);
         }
 
         /// <summary>Records that the named scenario (e.g. "USB Installation") failed, as an error entry.</summary>

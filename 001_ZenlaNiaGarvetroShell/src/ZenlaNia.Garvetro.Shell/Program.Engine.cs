@@ -22,6 +22,7 @@ namespace ZenlaNia.Garvetro.Shell
 				var configuration = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop);
 				// The engine starts off the UI thread, before the message loop runs.
 				Engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(configuration, CancellationToken.None)).GetAwaiter().GetResult();
+				DesktopTelemetryClient.Instance?.SetGlobalScope(Engine.Settings.UI.TelemetryScope);
 			}
 			catch (Exception exception)
 			{

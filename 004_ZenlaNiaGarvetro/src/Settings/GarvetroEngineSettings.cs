@@ -60,6 +60,8 @@ namespace ZenlaNia.Garvetro.Settings
 
 		private SyndicationFeedSettings _syndicationFeed;
 
+		private GarvetroSettingsUI _ui;
+
 		#endregion Fields
 
 
@@ -201,6 +203,9 @@ namespace ZenlaNia.Garvetro.Settings
 				return _syndicationFeed;
 			}
 		}
+
+        /// <summary>The user interface's settings: the telemetry scope, which the program hands to its telemetry client.</summary>
+        public GarvetroSettingsUI UI => _ui ?? (_ui = new GarvetroSettingsUI(Provider));
 
         #endregion Properties
 
@@ -536,6 +541,11 @@ namespace ZenlaNia.Garvetro.Settings
         {
 			try
 			{
+                // The UI group is read with or without a store, so that a stored engine's default telemetry scope (the
+                // local log) holds from its first start.
+                _ui = new GarvetroSettingsUI(Provider);
+                await Provider.ReadSettingsAsync(cancellationToken, _ui);
+
                 if (Provider.HasReadableStore)
                 {
                     _bibTeXCitationKey = new BibTeXCitationKeySettings(Provider);
@@ -1223,7 +1233,7 @@ namespace ZenlaNia.Garvetro.Settings
 			// not the lazy properties.
 			_general.OrganizationSettings.Clear();
 
-			await Provider.ReadSettingsAsync(cancellationToken, _bibTeXCitationKey, _dataExchange, _general, _location, _queryEngine, _rename, _syndicationFeed);
+			await Provider.ReadSettingsAsync(cancellationToken, _bibTeXCitationKey, _dataExchange, _general, _location, _queryEngine, _rename, _syndicationFeed, _ui);
 
             Thread.CurrentThread.CurrentUICulture = General.UICulture;
             CultureInfo.DefaultThreadCurrentUICulture = General.UICulture;
@@ -1279,10 +1289,10 @@ namespace ZenlaNia.Garvetro.Settings
 
             if (ignoreDirtyState)
             {
-                return Provider.WriteSettingsAsync(store, ignoreDirtyState, cancellationToken, BibTeXCitationKey, DataExchange, General, Location, QueryEngine, Rename, SyndicationFeed);
+                return Provider.WriteSettingsAsync(store, ignoreDirtyState, cancellationToken, BibTeXCitationKey, DataExchange, General, Location, QueryEngine, Rename, SyndicationFeed, UI);
             }
 
-            return Provider.WriteSettingsAsync(store, ignoreDirtyState, cancellationToken, _bibTeXCitationKey, _dataExchange, _general, _location, _queryEngine, _rename, _syndicationFeed);
+            return Provider.WriteSettingsAsync(store, ignoreDirtyState, cancellationToken, _bibTeXCitationKey, _dataExchange, _general, _location, _queryEngine, _rename, _syndicationFeed, _ui);
         }
 
         /// <summary>
