@@ -39,11 +39,10 @@ namespace ZenlaNia.Garvetro
 		{
 			if (option == LinkedResourceCloneOption.Skip) return null;
 			var source = ParentInternal?.GarvetroEntity.Project;
-			if (option == LinkedResourceCloneOption.Clone && source != null && source != project)
-			{
-				if (LinkedResourceType == LinkedResourceType.AttachmentFile) return new LinkedResource(Path.Combine(source.Addresses.GetFolderPath(ParentInternal.GarvetroFolder), OriginalString));
-				if (LinkedResourceType == LinkedResourceType.RelativeFileUri) return new LinkedResource(source.Addresses.GetAbsoluteUri(Resolve(), out _)?.LocalPath ?? OriginalString);
-			}
+			if (option == LinkedResourceCloneOption.Clone && source != null && source != project
+				&& (LinkedResourceType == LinkedResourceType.AttachmentFile || LinkedResourceType == LinkedResourceType.RelativeFileUri)
+				&& Resolve(true) is Uri uri && uri.IsAbsoluteUri)
+				return new LinkedResource(uri.LocalPath);
 			return new LinkedResource(OriginalString);
 		}
 

@@ -94,7 +94,8 @@ namespace ZenlaNia.Garvetro
 
 		public Uri Resolve() => Resolve(false);
 
-		/// <summary>The address as URI; relative paths and attachment names stay relative.</summary>
+		/// <summary>The address as URI; an attachment (or cover) name and a relative path are taken from the folders of the entity's
+		/// project that holds the address (<see cref="ParentInternal"/>), else they stay relative.</summary>
 		/// <param name="ignoreErrors">Return null instead of throwing when the text is no address.</param>
 		public Uri Resolve(bool ignoreErrors)
 		{
@@ -108,7 +109,12 @@ namespace ZenlaNia.Garvetro
 					return Uri.TryCreate(OriginalString, UriKind.Absolute, out var uri) && uri.IsFile ? uri : new Uri(Path.GetFullPath(OriginalString));
 				case LinkedResourceType.RelativeFileUri:
 				case LinkedResourceType.AttachmentFile:
-					return new Uri(OriginalString.Replace('\\', '/'), UriKind.Relative);
+					var relative = new Uri(OriginalString.Replace('\\', '/'), UriKind.Relative);
+					var project = ParentInternal?.GarvetroEntity?.Project;
+					if (project == null) return relative;
+					return LinkedResourceType == LinkedResourceType.AttachmentFile
+						? new Uri(Path.Combine(project.Addresses.GetFolderPath(ParentInternal.GarvetroFolder), OriginalString))
+						: project.Addresses.GetAbsoluteUri(relative, out _) ?? relative;
 				default:
 					if (ignoreErrors) return null;
 					throw new UriFormatException("Not an address: " + OriginalString);

@@ -51,7 +51,8 @@ namespace Garvetro.Tests.Persistence
 				var location = reference.Locations.Single();
 				Assert.Equal(LocationType.ElectronicAddress, location.LocationType);
 				Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
-				Assert.Equal("%PDF paper", File.ReadAllText(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), location.Address.OriginalString)));
+				Assert.Equal(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), "paper.pdf"), location.Address.Resolve().LocalPath);
+				Assert.Equal("%PDF paper", File.ReadAllText(location.Address.Resolve().LocalPath));
 			}
 		}
 	}
