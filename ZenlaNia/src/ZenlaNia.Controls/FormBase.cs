@@ -129,6 +129,24 @@ namespace ZenlaNia.Controls
 
 		partial void ColorToolbars(ColorScheme colorScheme);
 
+		// The form's state follows what the user types and selects: UpdateGui runs whenever the thread's messages are done.
+		protected override void OnHandleCreated(EventArgs e)
+		{
+			base.OnHandleCreated(e);
+			if (!Environment.DesignTime) Application.Idle += Application_Idle;
+		}
+
+		protected override void OnHandleDestroyed(EventArgs e)
+		{
+			Application.Idle -= Application_Idle;
+			base.OnHandleDestroyed(e);
+		}
+
+		void Application_Idle(object sender, EventArgs e)
+		{
+			if (Visible && !IsDisposed && !InvokeRequired) UpdateGui();
+		}
+
 		/// <summary>Brings enabled states and texts up to date with the form's data.</summary>
 		protected virtual void UpdateGui()
 		{
