@@ -66,6 +66,7 @@ namespace ZenlaNia.Garvetro.Shell
         #region Private
         private void ConvertProjects()
         {
+            Exception error = null;
             try
             {
                 string text = folderEditor.Text;
@@ -104,8 +105,14 @@ namespace ZenlaNia.Garvetro.Shell
             catch (Exception ex)
             {
                 Log.Error(ex, null, ex.Message, null);
+                error = ex;
             }
+            // No worker started (the default folder does not exist): the dialog says so too.
+            if (_localBackgroundWorker == null)
+                localBackgroundWorker_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(NothingFound(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects")), error, false));
         }
+
+        static string NothingFound(string folderPath) => string.Format("No projects of earlier versions were found in {0}.", folderPath);
 
         public override void Localize()
         {
@@ -164,7 +171,7 @@ namespace ZenlaNia.Garvetro.Shell
             legacyProjectsFiles.AddRange(System.IO.Path2.GetFilesSafe(directoryInfo, "*.ctt4", SearchOption.AllDirectories));
             // The dialog stays open with what happened when nothing was converted (see RunWorkerCompleted).
             if (legacyProjectsFiles.Count == 0)
-                e.Result = string.Format("No projects of earlier versions were found in {0}.", directoryInfo.FullName);
+                e.Result = NothingFound(directoryInfo.FullName);
             foreach (FileInfo fileInfo in legacyProjectsFiles.Distinct().ToList())
             {
                 DesktopProjectConfiguration projectConfiguration = new DesktopProjectConfiguration(Program.Engine, fileInfo.FullName);
@@ -196,6 +203,7 @@ namespace ZenlaNia.Garvetro.Shell
                         try
                         {
                             projectConfiguration.SQLiteProjectInfo.ConvertToCurrentVersion(Program.Engine, fileName, backgroundWorker);
+                            e.Result = string.Format("{0}{1}: converted into {2}\r\n", e.Result, fileInfo.Name, fileName);
                             if (ZenlaNia.Environment.VerboseLogging)
                             {
                                 Log.Verbose(string.Empty, "Convert project (End)", fileInfo.FullName);
@@ -219,6 +227,8 @@ namespace ZenlaNia.Garvetro.Shell
                             }
                         }
                     }
+                    else
+                        e.Result = string.Format("{0}{1}: {2}\r\n", e.Result, fileInfo.Name, projectConfiguration.ErrorMessage);
                 }
             }
         }
@@ -227,7 +237,12 @@ namespace ZenlaNia.Garvetro.Shell
             var report = e.Error?.Message ?? e.Result as string;
             if (report != null)
             {
+                // The report stays, with the button that closes the dialog (and Escape) on the progress page.
                 infoLabel.Text = report;
+                cancelledButton.Text = ZenlaNia.Resources.ControlTexts.CloseButton;
+                cancelledButton.Parent = contentPanel;
+                cancelledButton.BringToFront();
+                CancelButton = cancelledButton;
                 return;
             }
             this.Close();

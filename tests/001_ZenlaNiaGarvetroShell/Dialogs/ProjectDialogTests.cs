@@ -116,11 +116,11 @@ namespace Garvetro.Tests.Dialogs
 					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
-					// The dialog stays open with what could not be converted.
+					// The dialog stays open with what was converted and what could not be.
 					var infoLabel = Find<Label>(dialog, "infoLabel");
 					ShellTest.PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
 					Assert.False(dialog.IsDisposed);
-					Assert.DoesNotContain("Old.ctv3", infoLabel.Text);
+					Assert.Contains("Old.ctv3: converted into " + Path.Combine(userData, "Projects", "Old", "Old.ctv6"), infoLabel.Text);
 				});
 				Assert.False(Directory.Exists(Path.Combine(userData, "Projects", "Newer")));
 
@@ -159,28 +159,23 @@ namespace Garvetro.Tests.Dialogs
 		}
 
 		[Fact]
-		public void ConvertingAFolderWithNoLegacyProjectsSaysSoAndStaysOpen()
+		public void ConvertingTheDefaultFolderWithNoLegacyProjectsSaysSoAndTheDialogCanBeClosed()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001convert-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a project");
-			try
+			RunDialog(() => new ConvertProjectsDialog(), dialog =>
 			{
-				RunDialog(() => new ConvertProjectsDialog(), dialog =>
-				{
-					Find<Control>(dialog, "folderEditor").Text = folder;
-					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
+				// The default folder (Garvetro\Projects in the documents folder) does not exist here.
+				Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
-					var infoLabel = Find<Label>(dialog, "infoLabel");
-					ShellTest.PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
-					Assert.False(dialog.IsDisposed);
-					Assert.Equal($"No projects of earlier versions were found in {folder}.", infoLabel.Text);
-				});
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
+				var infoLabel = Find<Label>(dialog, "infoLabel");
+				ShellTest.PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
+				Assert.Equal($"No projects of earlier versions were found in {Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects")}.", infoLabel.Text);
+
+				// Escape (the dialog's cancel button, now on the report's page) closes it.
+				var close = (Button)dialog.CancelButton;
+				Assert.True(close.Visible);
+				close.PerformClick();
+				ShellTest.PumpUntil(() => dialog.IsDisposed);
+			});
 		}
 	}
 }
