@@ -1,65 +1,72 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 
 namespace ZenlaNia.Garvetro.Shell.Backup
 {
 	/// <summary>
-	/// The backup of a local project that is made when its window closes: the project file zipped into
-	/// <c>&lt;folder&gt;\&lt;project&gt;\&lt;project&gt; &lt;yyyy-MM-dd HH-mm-ss&gt;.zip</c>, keeping the newest N of them.
+	/// The backup of a local project that is made when its window closes, by the backup worker that ships beside the program
+	/// (ZenlaNia.Garvetro.BackupWorker.exe): the project file zipped into
+	/// <c>&lt;folder&gt;\&lt;project file's name&gt;\&lt;project file's name&gt; &lt;yyyy-MM-dd HH-mm-ss&gt;.zip</c>, keeping the newest N of them.
 	/// </summary>
 	public partial class GarvetroBackup
 	{
-		const string TimeFormat = "yyyy-MM-dd HH-mm-ss";
+		internal const string BackupWorkerFileName = "ZenlaNia.Garvetro.BackupWorker.exe";
 
-		readonly string _projectName;
 		readonly string _projectFilePath;
 
 		/// <summary>The backup of a local project: its database file.</summary>
 		public GarvetroBackup(Project project)
-			: this(project.Name, project.PersistenceManager.DatabaseType == System.Data.DatabaseType.Sqlite ? project.PersistenceManager.ConnectionString : null)
+			: this(project.PersistenceManager.DatabaseType == System.Data.DatabaseType.Sqlite ? project.PersistenceManager.ConnectionString : null)
 		{
 		}
 
-		internal GarvetroBackup(string projectName, string projectFilePath)
+		internal GarvetroBackup(string projectFilePath)
 		{
-			_projectName = projectName;
 			_projectFilePath = projectFilePath;
 		}
 
 		/// <summary>The outcome of <see cref="Create"/>.</summary>
 		public BackupWorkerErrorCodes Result { get; set; }
 
-		/// <summary>The backup file written by the last <see cref="Create"/>.</summary>
-		public string BackupFilePath { get; private set; }
-
-		/// <summary>Writes the backup into <paramref name="folderPath"/> and deletes the project's oldest backups beyond <paramref name="numberOfGenerations"/>.</summary>
+		/// <summary>
+		/// Has the backup worker write the backup into <paramref name="folderPath"/> and delete the project's oldest backups beyond
+		/// <paramref name="numberOfGenerations"/>; waits for it and maps its exit code (the worker's error code) onto the Shell's.
+		/// </summary>
 		public BackupWorkerErrorCodes Create(string folderPath, int numberOfGenerations)
 		{
 			Result = ValidateFolder(folderPath);
 			if (Result != BackupWorkerErrorCodes.None) return Result;
-			if (string.IsNullOrEmpty(_projectFilePath) || !File.Exists(_projectFilePath)) return Result = BackupWorkerErrorCodes.ProjectFileNotFound;
 
-			var name = string.Concat(_projectName.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c));
-			var projectFolder = Directory.CreateDirectory(Path.Combine(folderPath, name));
-			BackupFilePath = Path.Combine(projectFolder.FullName, name + " " + DateTime.Now.ToString(TimeFormat, CultureInfo.InvariantCulture) + ".zip");
-
-			using (var file = new FileStream(BackupFilePath, FileMode.Create, FileAccess.Write))
-			using (var zip = new ZipArchive(file, ZipArchiveMode.Create))
-			using (var source = new FileStream(_projectFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
-			using (var target = zip.CreateEntry(Path.GetFileName(_projectFilePath)).Open())
+			var worker = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, BackupWorkerFileName);
+			var arguments = string.Join(" ", new[] { _projectFilePath ?? string.Empty, folderPath, Math.Max(1, numberOfGenerations).ToString(CultureInfo.InvariantCulture) }.Select(argument => "\"" + (argument.EndsWith("\\") ? argument + "\\" : argument) + "\""));
+			// Under Mono an .exe is started through the runtime that runs this program.
+			var startInfo = Type.GetType("Mono.Runtime") != null
+				? new ProcessStartInfo(Process.GetCurrentProcess().MainModule.FileName, "\"" + worker + "\" " + arguments)
+				: new ProcessStartInfo(worker, arguments);
+			startInfo.UseShellExecute = false;
+			startInfo.CreateNoWindow = true;
+			using (var process = Process.Start(startInfo))
 			{
-				source.CopyTo(target);
+				process.WaitForExit();
+				switch (process.ExitCode)
+				{
+					case 0: // NoError
+						return Result = BackupWorkerErrorCodes.None;
+					case 1: // InvalidBackupFolderPath
+						return Result = BackupWorkerErrorCodes.InvalidPath;
+					case 2: // ProjectFileNotFound
+						return Result = BackupWorkerErrorCodes.ProjectFileNotFound;
+					case 3: // CannotCreateBackupFolder
+						return Result = BackupWorkerErrorCodes.FolderNotExists;
+					case 5: // CannotCreateBackupFile
+						return Result = BackupWorkerErrorCodes.NoWritePermission;
+					default: // CannotCreateBackup (the project file could not be read), WorkerAborted, UnknownError, wrong arguments
+						return Result = BackupWorkerErrorCodes.Unknown;
+				}
 			}
-
-			// The time in the names sorts them; the newest generations stay.
-			var backups = projectFolder.GetFiles(name + " *.zip").OrderByDescending(file => file.Name, StringComparer.Ordinal).ToList();
-			foreach (var old in backups.Skip(Math.Max(1, numberOfGenerations)))
-				old.Delete();
-
-			return Result = BackupWorkerErrorCodes.None;
 		}
 
 		/// <summary>

@@ -107,7 +107,7 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
-		public void BackupZipsTheProjectFileAndKeepsTheNewestGenerations()
+		public void BackupByTheWorkerZipsTheProjectFileKeepsTheNewestGenerationsAndItsErrorsAreTheShells()
 		{
 			var folder = NewFolder();
 			var projectFile = Path.Combine(folder, "Thesis.ctv6");
@@ -117,16 +117,18 @@ namespace Garvetro.Tests.Shell
 			File.WriteAllText(Path.Combine(projectBackups, "Thesis 2020-01-01 10-00-00.zip"), "");
 			File.WriteAllText(Path.Combine(projectBackups, "Thesis 2021-01-01 10-00-00.zip"), "");
 
-			var backup = new GarvetroBackup("Thesis", projectFile);
+			// The worker beside the program writes the zip and keeps the newest two.
+			var backup = new GarvetroBackup(projectFile);
 			Assert.Equal(BackupWorkerErrorCodes.None, backup.Create(backupFolder, 2));
-
-			var left = Directory.GetFiles(projectBackups).Select(Path.GetFileName).OrderBy(name => name).ToArray();
-			Assert.Equal(new[] { "Thesis 2021-01-01 10-00-00.zip", Path.GetFileName(backup.BackupFilePath) }, left);
-			using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(backup.BackupFilePath))
+			var left = Directory.GetFiles(projectBackups).OrderBy(name => name).ToArray();
+			Assert.Equal(2, left.Length);
+			Assert.EndsWith("Thesis 2021-01-01 10-00-00.zip", left[0]);
+			using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipFile(left[1]))
 			using (var reader = new StreamReader(zip.GetInputStream(zip.GetEntry("Thesis.ctv6"))))
 				Assert.Equal("project data", reader.ReadToEnd());
 
-			Assert.Equal(BackupWorkerErrorCodes.ProjectFileNotFound, new GarvetroBackup("Gone", Path.Combine(folder, "gone.ctv6")).Create(backupFolder, 2));
+			// The worker's exit code for a missing project file, and the Shell's own check of the folder.
+			Assert.Equal(BackupWorkerErrorCodes.ProjectFileNotFound, new GarvetroBackup(Path.Combine(folder, "gone.ctv6")).Create(backupFolder, 2));
 			Assert.Equal(BackupWorkerErrorCodes.InvalidPath, backup.Create("relative" + Path.DirectorySeparatorChar + "folder", 2));
 		}
 
