@@ -8,7 +8,7 @@ using ZenlaNia.Controls;
 namespace ZenlaNia.Garvetro.Shell
 {
 	/// <summary>
-	/// The window that shows while no project is open: the projects opened before (double-click opens one), opening a project
+	/// The window that shows while no project is open: the projects opened before (a click opens one), opening a project
 	/// file, and quitting. It hides while a project window is open and comes back when the last one closes from its
 	/// "Close project" command.
 	/// </summary>
@@ -25,7 +25,7 @@ namespace ZenlaNia.Garvetro.Shell
 			StartPosition = FormStartPosition.CenterScreen;
 			var heading = new ZenlaNia.Controls.Label { Text = "Recent projects", Location = new Point(12, 12), AutoSize = true };
 			_projectsListBox = new ListBox { Location = new Point(12, 36), Size = new Size(400, 332), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, IntegralHeight = false };
-			_projectsListBox.DoubleClick += (sender, e) => OpenSelectedProject();
+			_projectsListBox.Click += (sender, e) => OpenSelectedProject();
 			_openButton = new ZenlaNia.Controls.Button { Text = "&Open project...", Location = new Point(424, 36), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			_openButton.Click += (sender, e) => OpenProjectFile();
 			var quitButton = new ZenlaNia.Controls.Button { Text = "&Quit", Location = new Point(424, 340), Size = new Size(124, 28), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
@@ -118,6 +118,10 @@ namespace ZenlaNia.Garvetro.Shell
 			if (Visible) ShowingProjects();
 		}
 
-		partial void ShowingProjects();
+		/// <summary>The engine's known projects, the one opened last first.</summary>
+		void ShowingProjects()
+		{
+			RefreshProjects(Program.Engine?.Settings.General.KnownProjects.Select(project => project.ConnectionIdentifier) ?? Enumerable.Empty<string>());
+		}
 	}
 }
