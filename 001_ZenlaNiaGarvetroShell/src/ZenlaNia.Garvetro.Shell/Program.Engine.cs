@@ -71,6 +71,13 @@ namespace ZenlaNia.Garvetro.Shell
 					return;
 				}
 
+				// A file that can't be opened (not found, not a project, locked) is reported with the reason that its configuration knows.
+				if (!await configuration.IsReadyToOpenAsync())
+				{
+					MessageBox.Show(owner, configuration.ErrorMessage, owner?.ProductName ?? Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					return;
+				}
+
 				var opened = await GenericProgressDialog.RunTask(owner, (progress, cancellationToken) => Engine.Projects.OpenAsync(configuration, progress, cancellationToken));
 				CreateShell(opened);
 				if (activateOwner) owner?.BringToFront();

@@ -88,10 +88,10 @@ namespace ZenlaNia.Garvetro
 			HasInvalidMacFilePath = !Path.IsPathRooted(FilePath) && FilePath.IndexOf(':') > 0;
 			if (HasInvalidMacFilePath) return;
 
+			// No SQLite call is made: the code stays Ok, so DesktopProjectConfiguration.ErrorMessage gives this message.
 			if (!FileExists)
 			{
-				SQLiteErrorCode = SQLiteErrorCode.CantOpen;
-				ErrorMessage = ZenlaNia.Resources.Strings.FileNotFound;
+				ErrorMessage = string.Format(ZenlaNia.Resources.Strings.FileNotFound, FilePath);
 				return;
 			}
 
