@@ -66,5 +66,66 @@ namespace Garvetro.Tests.Shell
 				Assert.True(File.Exists(Program.ProjectShells[0].Project.DesktopProjectConfiguration.ConnectionIdentifier));
 			});
 		}
+
+		[Fact]
+		public void RecentProjectsListTheProjectThatWasClosedAndAClickOpensIt()
+		{
+			WithStartForm((root, _, answerWith) =>
+			{
+				var path = Path.Combine(root, "Thesis.ctv6");
+				ShellTest.Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Thesis" }, CancellationToken.None));
+				Program.StartForm.OpenProject(path);
+				ShellTest.PumpUntil(() => Program.ProjectShells.Count == 1);
+				ShellClose.CloseAnyway(Program.ProjectShells[0]);
+				ShellTest.PumpUntil(() => Program.StartForm?.Visible == true);
+
+				var list = Program.StartForm.Controls.OfType<ListBox>().Single();
+				Assert.Equal(path, list.Items[0]);
+				list.SelectedIndex = 0;
+				typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { EventArgs.Empty });
+				ShellTest.PumpUntil(() => Program.ProjectShells.Count == 1);
+				Assert.Equal(path, Program.ProjectShells[0].Project.DesktopProjectConfiguration.ConnectionIdentifier);
+			});
+		}
+
+		[Fact]
+		public void AFileThatIsNoProjectAMissingFileAndALockedFileAreReportedWithTheirReason()
+		{
+			WithStartForm((root, _, answerWith) =>
+			{
+				var messages = new List<string>();
+				// Mono's message box keeps its text in a field of its own.
+				answerWith(form =>
+				{
+					if (!form.GetType().Name.Contains("MessageBox")) return false;
+					messages.Add(string.Join("|", form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(field => field.FieldType == typeof(string)).Select(field => field.GetValue(form))));
+					form.Close();
+					return false;
+				});
+				var text = Path.Combine(root, "Notes.ctv6");
+				File.WriteAllText(text, "not a project");
+				var locked = Path.Combine(root, "Locked.ctv6");
+				ShellTest.Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = locked, ProjectName = "Locked" }, CancellationToken.None));
+				using (var connection = new SQLiteConnection(new SQLiteConnectionStringBuilder { DataSource = locked }.ToString()))
+				{
+					connection.Open();
+					using (var command = connection.CreateCommand())
+					{
+						command.CommandText = "BEGIN EXCLUSIVE";
+						command.ExecuteNonQuery();
+					}
+					foreach (var path in new[] { text, Path.Combine(root, "Missing.ctv6"), locked })
+					{
+						var count = messages.Count;
+						Program.StartForm.OpenProject(path);
+						ShellTest.PumpUntil(() => messages.Count > count);
+					}
+				}
+				Assert.Empty(Program.ProjectShells);
+				Assert.StartsWith("The project file cannot be opened.", messages[0]);
+				Assert.StartsWith($"The file \"{Path.Combine(root, "Missing.ctv6")}\" could not be found.", messages[1]);
+				Assert.StartsWith("database is locked", messages[2]);
+			});
+		}
 	}
 }
