@@ -54,15 +54,18 @@ namespace ZenlaNia.Controls
 			}
 		}
 
-		internal void PerformToolCommand(ToolBase tool, ListToolItem listToolItem)
+		internal void PerformToolCommand(ToolBase tool, ListToolItem listToolItem) => PerformToolCommand(tool.Key, tool, listToolItem);
+
+		/// <summary>Performs a command by its key: a tool's, or a link's in a text of the form (<c>&lt;a fref="key"&gt;</c>, see <see cref="TextEditor"/>).</summary>
+		internal void PerformToolCommand(string key, ToolBase tool, ListToolItem listToolItem)
 		{
 			try
 			{
-				PerformCommand(tool.Key, tool, listToolItem, null);
+				PerformCommand(key, tool, listToolItem, null);
 			}
 			catch (Exception exception)
 			{
-				HandlePerformCommandException(exception, tool.Key, tool, listToolItem);
+				HandlePerformCommandException(exception, key, tool, listToolItem);
 			}
 			finally
 			{

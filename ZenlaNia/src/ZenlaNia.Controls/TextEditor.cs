@@ -6,6 +6,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ZenlaNia.Resources;
 
@@ -348,6 +349,53 @@ namespace ZenlaNia.Controls
 			return Uri.IsWellFormedUriString(word, UriKind.Absolute) ? word : null;
 		}
 
+		static readonly ZenlaNia.RegularExpressions.TaggedLinksRegex TaggedLinks = new ZenlaNia.RegularExpressions.TaggedLinksRegex();
+		List<Tuple<int, Match>> _taggedLinks;
+
+		/// <summary>
+		/// With <see cref="DetectHiddenLinks"/>, the links that a text names as <c>&lt;a href|fref="..."&gt;text&lt;/a&gt;</c> show
+		/// their text only, as links: a click on one opens its address (href) or performs its command on the form (fref).
+		/// </summary>
+		string TakeTaggedLinks(string text)
+		{
+			_taggedLinks = null;
+			if (!DetectHiddenLinks || string.IsNullOrEmpty(text)) return text;
+			var shown = new System.Text.StringBuilder();
+			var last = 0;
+			foreach (Match match in TaggedLinks.Matches(text))
+			{
+				shown.Append(text, last, match.Index - last);
+				(_taggedLinks ??= new List<Tuple<int, Match>>()).Add(Tuple.Create(shown.Length, match));
+				shown.Append(match.Groups["Text"].Value);
+				last = match.Index + match.Length;
+			}
+			return shown.Append(text, last, text.Length - last).ToString();
+		}
+
+		void ShowTaggedLinks()
+		{
+			if (_taggedLinks == null) return;
+			foreach (var link in _taggedLinks)
+			{
+				Select(link.Item1, link.Item2.Groups["Text"].Length);
+				SelectionColor = SystemColors.HotTrack;
+				SelectionFont = new Font(Font, FontStyle.Underline);
+			}
+			Select(0, 0);
+		}
+
+		protected override void OnMouseClick(MouseEventArgs e)
+		{
+			base.OnMouseClick(e);
+			var index = _taggedLinks == null ? -1 : GetCharIndexFromPosition(e.Location);
+			var link = _taggedLinks?.FirstOrDefault(item => index >= item.Item1 && index < item.Item1 + item.Item2.Groups["Text"].Length)?.Item2;
+			if (link == null) return;
+			if (link.Groups["LinkType"].Value.Equals("fref", StringComparison.OrdinalIgnoreCase))
+				(FindForm() as FormBase)?.PerformToolCommand(link.Groups["Link"].Value, null, null);
+			else
+				OpenAddress(link.Groups["Link"].Value);
+		}
+
 		protected override void OnLinkClicked(LinkClickedEventArgs e)
 		{
 			base.OnLinkClicked(e);
@@ -356,6 +404,11 @@ namespace ZenlaNia.Controls
 			var target = e.LinkText;
 			var hash = target?.LastIndexOf('#') ?? -1;
 			if (hash > 0 && Uri.IsWellFormedUriString(target.Substring(hash + 1), UriKind.Absolute)) target = target.Substring(hash + 1);
+			OpenAddress(target);
+		}
+
+		static void OpenAddress(string target)
+		{
 			if (!string.IsNullOrEmpty(target) && Uri.IsWellFormedUriString(target, UriKind.Absolute))
 			{
 				try { Process.Start(target); }
@@ -378,7 +431,11 @@ namespace ZenlaNia.Controls
 			set
 			{
 				_programmaticChange++;
-				try { base.Text = value; }
+				try
+				{
+					base.Text = TakeTaggedLinks(value);
+					ShowTaggedLinks();
+				}
 				finally { _programmaticChange--; }
 			}
 		}

@@ -127,5 +127,52 @@ namespace Garvetro.Tests.Shell
 				Assert.StartsWith("database is locked", messages[2]);
 			});
 		}
+
+		[Fact]
+		public void DbServerDialogEnablesTheConnectionTestAsAStringIsTypedAndItsLinkOpensTheConnectionDialog()
+		{
+			WithStartForm((root, _, answerWith) =>
+			{
+				bool typed = false, tested = false, connectionDialogOpened = false;
+				answerWith(form =>
+				{
+					if (!(form is DbServerConnectionDialog dialog)) return false;
+					var test = Find<Button>(dialog, "testConnectionButton");
+					var ok = Find<Button>(dialog, "okButton");
+					if (!typed)
+					{
+						Assert.False(test.Enabled);
+						Find<Control>(dialog, "connectionStringEditor").Text = "Data Source=127.0.0.1,1;Initial Catalog=GarvetroDB;Integrated Security=True";
+						typed = true;
+					}
+					// Once the dialog's state has followed the typing: Test connection enabled, OK not (the string is untested).
+					if (!test.Enabled || ok.Enabled) return false;
+
+					// A click on the info text's link performs the dialog's own OpenDataConnectionDialog command.
+					var info = Find<RichTextBox>(dialog, "connectionStringInfoEditor");
+					var position = info.GetPositionFromCharIndex(info.Text.IndexOf("connection dialog") + 2);
+					using (var closer = new System.Windows.Forms.Timer { Interval = 50 })
+					{
+						// (A timer's tick does not come again while it runs: the connection dialog is closed by a timer of its own.)
+						closer.Tick += (sender, e) =>
+						{
+							foreach (var connectionDialog in Application.OpenForms.OfType<Microsoft.Data.ConnectionUI.DataConnectionDialog>().ToArray())
+							{
+								connectionDialogOpened = true;
+								connectionDialog.DialogResult = DialogResult.Cancel;
+							}
+						};
+						closer.Start();
+						typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(info, new object[] { new MouseEventArgs(MouseButtons.Left, 1, position.X + 1, position.Y + 2, 0) });
+					}
+					tested = true;
+					dialog.DialogResult = DialogResult.Cancel;
+					return true;
+				});
+				StartFormButton("&DB server...").PerformClick();
+				ShellTest.PumpUntil(() => tested);
+				Assert.True(connectionDialogOpened);
+			});
+		}
 	}
 }
