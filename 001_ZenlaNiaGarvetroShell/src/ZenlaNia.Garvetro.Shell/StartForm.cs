@@ -25,7 +25,7 @@ namespace ZenlaNia.Garvetro.Shell
 			StartPosition = FormStartPosition.CenterScreen;
 			var heading = new ZenlaNia.Controls.Label { Text = "Recent projects", Location = new Point(12, 12), AutoSize = true };
 			_projectsListBox = new ListBox { Location = new Point(12, 36), Size = new Size(400, 332), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, IntegralHeight = false };
-			_projectsListBox.Click += (sender, e) => OpenSelectedProject();
+			_projectsListBox.MouseClick += (sender, e) => { if (_projectsListBox.IndexFromPoint(e.Location) >= 0) OpenSelectedProject(); };
 			_openButton = new ZenlaNia.Controls.Button { Text = "&Open project...", Location = new Point(424, 36), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			_openButton.Click += (sender, e) => OpenProjectFile();
 			var quitButton = new ZenlaNia.Controls.Button { Text = "&Quit", Location = new Point(424, 340), Size = new Size(124, 28), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };

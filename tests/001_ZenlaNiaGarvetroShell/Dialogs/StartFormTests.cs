@@ -82,7 +82,8 @@ namespace Garvetro.Tests.Shell
 				var list = Program.StartForm.Controls.OfType<ListBox>().Single();
 				Assert.Equal(path, list.Items[0]);
 				list.SelectedIndex = 0;
-				typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { EventArgs.Empty });
+				var item = list.GetItemRectangle(0);
+				typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { new MouseEventArgs(MouseButtons.Left, 1, item.X + 5, item.Y + 5, 0) });
 				ShellTest.PumpUntil(() => Program.ProjectShells.Count == 1);
 				Assert.Equal(path, Program.ProjectShells[0].Project.DesktopProjectConfiguration.ConnectionIdentifier);
 			});
