@@ -147,6 +147,27 @@ namespace ZenlaNia.Garvetro.Shell
 				this.MainTBM.Tools.Add(itemMenu);
 				mainMenuBar.NonInheritedTools.Add(new PopupMenuTool(itemMenuKey));
 			}
+			// The item menus' screens: publications (F7 as in the format publication form), the reference table, the export
+			// wizard, the macro editor, a new text knowledge item and the selected one's form.
+			var showPublicationAssistantTool = new ButtonTool("ShowPublicationAssistant");
+			showPublicationAssistantTool.SharedPropsInternal.Caption = "Publication assistant";
+			showPublicationAssistantTool.SharedPropsInternal.Shortcut = Shortcut.F7;
+			var showTeXPublicationTool = new ButtonTool("ShowTeXPublicationForm");
+			showTeXPublicationTool.SharedPropsInternal.Caption = "TeX publication";
+			var showReferenceTableTool = new ButtonTool("ShowReferenceTable");
+			showReferenceTableTool.SharedPropsInternal.Caption = "Reference table";
+			var exportReferencesTool = new ButtonTool("ExportReferences");
+			exportReferencesTool.SharedPropsInternal.Caption = "Export references...";
+			var showMacroEditorTool = new ButtonTool("ShowMacroEditorForm");
+			showMacroEditorTool.SharedPropsInternal.Caption = "Macro editor";
+			var newThoughtTextTool = new ButtonTool("NewThoughtText");
+			newThoughtTextTool.SharedPropsInternal.Caption = "New text knowledge item";
+			var editItemTool = new ButtonTool("EditItem");
+			editItemTool.SharedPropsInternal.Caption = "Edit...";
+			this.MainTBM.Tools.AddRange(new ToolBase[] { showPublicationAssistantTool, showTeXPublicationTool, showReferenceTableTool, exportReferencesTool, showMacroEditorTool, newThoughtTextTool, editItemTool });
+			((PopupMenuTool)this.MainTBM.Tools["CitationMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("ShowPublicationAssistant"), new ButtonTool("ShowTeXPublicationForm") });
+			((PopupMenuTool)this.MainTBM.Tools["ReferencesMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("ShowReferenceTable"), new ButtonTool("ExportReferences"), new ButtonTool("ShowMacroEditorForm") });
+			((PopupMenuTool)this.MainTBM.Tools["KnowledgeItemsMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("NewThoughtText"), new ButtonTool("EditItem") });
 			foreach (var workspace in new[] { "ReferenceEditor", "KnowledgeOrganizer", "TaskPlanner" })
 			{
 				var workspaceToolbar = new UltraToolbar(workspace) { DockedRow = 1, Visible = workspace == "ReferenceEditor" };

@@ -18,6 +18,7 @@ namespace ZenlaNia.Garvetro.Shell
 			referenceListView.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
 			knowledgeOrganizerGrid.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
 			taskPlannerGrid.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
+			knowledgeOrganizerGrid.DoubleClick += (sender, e) => PerformCommand("EditItem");
 		}
 
 		/// <summary>The filters of the window's reference list (e.g. the references cited in a publication).</summary>
@@ -436,6 +437,37 @@ namespace ZenlaNia.Garvetro.Shell
 				case "Search":
 					// The project's search (S11); the form belongs to the project's window.
 					new SearchForm(ProjectShell).Show(this);
+					return;
+
+				case "ShowPublicationAssistant":
+					ProjectShell?.ShowPublicationAssistant();
+					return;
+
+				case "ShowTeXPublicationForm":
+					new TeXPublicationForm(ProjectShell).Show(this);
+					return;
+
+				case "ShowReferenceTable":
+					new ReferenceGridForm(ProjectShell).Show(this);
+					return;
+
+				case "ExportReferences":
+					using (var dialog = new ExportWizardDialog(this)) dialog.ShowDialog(this);
+					return;
+
+				case "ShowMacroEditorForm":
+					new MacroEditorForm(ProjectShell).Show(this);
+					return;
+
+				case "NewThoughtText":
+					// A thought: a text knowledge item of the project that belongs to no reference.
+					var thought = new KnowledgeItem(Project);
+					Project.AllKnowledgeItems.Add(thought);
+					ProjectShell.ShowKnowledgeItemFormForExistingItem(this, thought);
+					return;
+
+				case "EditItem":
+					if (knowledgeOrganizerGrid.SelectedItems.Count != 0) ProjectShell.ShowKnowledgeItemFormForExistingItem(this, knowledgeOrganizerGrid.SelectedItems[0].Tag as KnowledgeItem);
 					return;
 
 				case "FileExit":

@@ -174,6 +174,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Editors
 				}
 
 				_compilerParameters.ReferencedAssemblies.Add("System.dll");
+				_compilerParameters.ReferencedAssemblies.Add("System.Core.dll");
 				_compilerParameters.ReferencedAssemblies.Add("System.Xml.dll");
 				_compilerParameters.ReferencedAssemblies.Add("System.Windows.Forms.dll");
 				_compilerParameters.ReferencedAssemblies.Add("System.Data.dll");
