@@ -1,14 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.UltraWinGrid.ExcelExport;
 using Infragistics.Win.UltraWinStatusBar;
 using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Controls;
+using ZenlaNia.Garvetro.BackOffice;
 using ZenlaNia.Garvetro.Composition;
+using ZenlaNia.Garvetro.DataExchange;
 
 namespace ZenlaNia.Garvetro.Shell
 {
@@ -135,6 +140,28 @@ namespace ZenlaNia.Garvetro.Shell
 				case "WindowList":
 					ProjectShell?.ActivateWindowListForm(this, listToolItem);
 					return;
+
+				case "ExportReferences":
+				case "ExportReferencesMenu":
+					using (var dialog = new ExportWizardDialog(this)) dialog.ShowDialog(this);
+					return;
+
+				case "LookupFullText":
+					_ = LookupFullTextAsync();
+					return;
+
+				case "EditItem":
+					// As a double-click: the first selected reference opens in the project window.
+					if (SelectedReferences.Count != 0 && ProjectShell?.PrimaryMainForm is MainForm mainForm)
+					{
+						mainForm.ActiveReference = SelectedReferences[0];
+						Program.ActivateForm(mainForm);
+					}
+					return;
+
+				case "Search":
+					new SearchForm(ProjectShell).Show(this);
+					return;
 			}
 
 			// The column tools (ColumnTitle, ColumnShortTitle...) show or hide their column.
@@ -148,6 +175,52 @@ namespace ZenlaNia.Garvetro.Shell
 				}
 			}
 			base.PerformCommand(key, tool, listToolItem, tag);
+		}
+
+		/// <summary>
+		/// Looks up the selected references' full text at the user's OpenURL resolver (chosen from the back office's list once):
+		/// a PDF found is downloaded to the project's attachments folder and becomes a location of its reference.
+		/// </summary>
+		internal async Task LookupFullTextAsync()
+		{
+			var references = SelectedReferences;
+			var settings = Program.Engine.Settings.DataExchange;
+			if (references.Count == 0) return;
+			if (string.IsNullOrEmpty(settings.OpenUrl?.Url))
+				using (var dialog = new OpenUrlSelectionDialog(this))
+				{
+					if (dialog.ShowDialog(this) != DialogResult.OK || string.IsNullOrEmpty(dialog.Url)) return;
+					settings.OpenUrl = new OpenUrl { Url = dialog.Url };
+				}
+			var resolver = settings.OpenUrl.Url;
+			var folder = Project.Addresses.AttachmentsFolderPath ?? Path.GetTempPath();
+			var helper = new OpenUrlFullTextHelper();
+			var missing = new List<Reference>();
+			Cursor = Cursors.WaitCursor;
+			try
+			{
+				foreach (var reference in references)
+				{
+					// The reference as an OpenURL (Z39.88-2004) at the resolver: its DOI and its title.
+					var query = "url_ver=Z39.88-2004" + (string.IsNullOrEmpty(reference.Doi) ? "" : "&rft_id=info:doi/" + Uri.EscapeDataString(reference.Doi)) + "&rft.title=" + Uri.EscapeDataString(reference.Title ?? "");
+					var result = new OpenUrlResolveResultInfo { URL = resolver + (resolver.Contains("?") ? "&" : "?") + query, Source = FullTextProvider.LocalOpenUrlResolver };
+					var name = string.Concat((reference.ShortTitle ?? reference.Id.ToString()).Split(Path.GetInvalidFileNameChars()));
+					var path = Path.Combine(folder, name + ".pdf");
+					var found = await Task.Run(async () =>
+					{
+						var link = await helper.FindPdfLinkAsync(result, CancellationToken.None);
+						return link != null && helper.DownloadPdf(link, path, CancellationToken.None, result);
+					});
+					if (found) reference.Locations.Add(LocationType.ElectronicAddress, path, null);
+					else missing.Add(reference);
+				}
+			}
+			finally
+			{
+				Cursor = Cursors.Default;
+			}
+			if (missing.Count != 0 && !IsDisposed)
+				MessageBox.Show(this, "No full text found at " + resolver + " for:\r\n" + string.Join("\r\n", missing.Select(reference => reference.ShortTitle)), ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
 		}
 
 		void mainGrid_InitializeLayout(object sender, InitializeLayoutEventArgs e)

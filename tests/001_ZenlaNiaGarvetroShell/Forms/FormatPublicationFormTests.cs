@@ -39,10 +39,9 @@ namespace Garvetro.Tests.Shell
 					var shell = Program.CreateShell(project);
 					try
 					{
-						using (var form = new FormatPublicationForm(shell, null, false))
+						// The project window's Citation menu opens the form; the file dialog that it opens once shown is cancelled.
+						using (var form = MainFormMenuTests.OpenCancellingItsFileDialog<FormatPublicationForm>(shell.PrimaryMainForm, "Citation", "Publication assistant"))
 						{
-							form.Show();
-							Application.DoEvents();
 							typeof(FormatPublicationForm).GetMethod("AddFiles", Private, null, new[] { typeof(string[]) }, null).Invoke(form, new object[] { new[] { manuscript } });
 
 							var publication = (RawFileFormatPublication)typeof(FormatPublicationForm).GetField("_publication", Private).GetValue(form);

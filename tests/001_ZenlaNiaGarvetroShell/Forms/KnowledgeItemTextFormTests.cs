@@ -28,8 +28,11 @@ namespace Garvetro.Tests.Shell
 					var shell = Program.CreateShell(project);
 					try
 					{
-						var form = new KnowledgeItemTextForm(shell, idea);
-						form.Show();
+						// The knowledge organizer's Edit opens the selected knowledge item's form.
+						shell.PrimaryMainForm.ActiveWorkspace = MainFormWorkspace.KnowledgeOrganizer;
+						((ListView)shell.PrimaryMainForm.Controls.Find("knowledgeOrganizerGrid", true)[0]).Items[0].Selected = true;
+						MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "Knowledge items", "Edit...");
+						var form = (KnowledgeItemTextForm)shell.PrimaryMainForm.OwnedForms[shell.PrimaryMainForm.OwnedForms.Length - 1];
 						Application.DoEvents();
 						var wordProcessor = (WordProcessorControl)form.GetControl(KnowledgeItemTextFormControlId.TextEditor);
 						Assert.Equal("Old text", wordProcessor.Editor.Text.TrimEnd());

@@ -51,10 +51,9 @@ namespace Garvetro.Tests.Shell
 			{
 				var manuscript = Path.Combine(folder, "thesis.tex");
 				File.WriteAllText(manuscript, "See \\cite{mann1924} and \\citep{fontane1895,nobody2000}.\n\\bibliography{literature}\n");
-				using (var form = new TeXPublicationForm(shell, null, false))
+				// The project window's Citation menu opens the form; the file dialog that it opens once shown is cancelled.
+				using (var form = MainFormMenuTests.OpenCancellingItsFileDialog<TeXPublicationForm>(shell.PrimaryMainForm, "Citation", "TeX publication"))
 				{
-					form.Show();
-					Application.DoEvents();
 					typeof(TeXPublicationForm).GetMethod("LoadTeXFile", Private).Invoke(form, new object[] { manuscript });
 
 					// 3 keys: nobody2000 matches no reference (a problem), the article lacks its journal (a warning).
@@ -82,27 +81,46 @@ namespace Garvetro.Tests.Shell
 			WithProject((folder, shell, references) =>
 			{
 				var file = Path.Combine(folder, "export.bib");
-				using (var wizard = new ExportWizardDialog(shell.PrimaryMainForm))
+				var pages = new System.Collections.Generic.List<int>();
+				var result = DialogResult.None;
+				using (var timer = new Timer { Interval = 50 })
 				{
-					wizard.Show();
-					Application.DoEvents();
-					var next = (Button)typeof(ExportWizardDialog).GetField("nextButton", Private).GetValue(wizard);
-					next.PerformClick(); // all references
+					// The wizard is modal: once it shows, the timer steps through it (what it saw is asserted after it closed).
+					timer.Tick += (sender, e) =>
+					{
+						var wizard = Application.OpenForms.OfType<ExportWizardDialog>().SingleOrDefault(form => form.Visible);
+						if (wizard == null) return;
+						timer.Stop();
+						try
+						{
+							var next = (Button)typeof(ExportWizardDialog).GetField("nextButton", Private).GetValue(wizard);
+							next.PerformClick(); // all references
 
-					// No format chosen: the wizard stays on the format page.
-					var list = (ListBox)((Control)typeof(ExportWizardDialog).GetField("transformerListControl1", Private).GetValue(wizard)).Controls[0];
-					list.SelectedIndex = -1;
-					next.PerformClick();
-					Assert.Equal(1, (int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
+							// No format chosen: the wizard stays on the format page.
+							var list = (ListBox)((Control)typeof(ExportWizardDialog).GetField("transformerListControl1", Private).GetValue(wizard)).Controls[0];
+							list.SelectedIndex = -1;
+							next.PerformClick();
+							pages.Add((int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
 
-					list.SelectedItem = list.Items.Cast<Transformer>().Single(transformer => transformer.Id == BibTeXExport.Id);
-					next.PerformClick();
-					Assert.Equal(2, (int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
-					wizard.Controls.Find("exportFileNameTextEditor", true)[0].Text = file;
-					next.PerformClick(); // the file
-					next.PerformClick(); // not saved as a profile: the export runs
-					Assert.Equal(DialogResult.OK, wizard.DialogResult);
+							list.SelectedItem = list.Items.Cast<Transformer>().Single(transformer => transformer.Id == BibTeXExport.Id);
+							next.PerformClick();
+							pages.Add((int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
+							wizard.Controls.Find("exportFileNameTextEditor", true)[0].Text = file;
+							next.PerformClick(); // the file
+							next.PerformClick(); // not saved as a profile: the export runs
+						}
+						finally
+						{
+							result = wizard.DialogResult;
+							if (wizard.Visible) wizard.Close();
+						}
+					};
+					timer.Start();
+					// The project window's References menu opens the wizard.
+					MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Export references...");
 				}
+				Assert.Equal(new[] { 1, 2 }, pages);
+				Assert.Equal(DialogResult.OK, result);
 				var bib = File.ReadAllText(file);
 				Assert.Contains("@book{mann1924,", bib);
 				Assert.Contains("@article{fontane1895,", bib);

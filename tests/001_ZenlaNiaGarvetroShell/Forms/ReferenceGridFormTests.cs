@@ -25,8 +25,8 @@ namespace Garvetro.Tests.Shell
 				var shell = Program.CreateShell(project);
 				try
 				{
-					var form = new ReferenceGridForm(shell);
-					form.Show(shell.PrimaryMainForm);
+					MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+					var form = System.Linq.Enumerable.Single(System.Linq.Enumerable.OfType<ReferenceGridForm>(shell.PrimaryMainForm.OwnedForms));
 					Application.DoEvents();
 
 					var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
