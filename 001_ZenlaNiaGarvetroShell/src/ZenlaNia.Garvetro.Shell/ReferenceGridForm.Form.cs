@@ -150,6 +150,12 @@ namespace ZenlaNia.Garvetro.Shell
 					_ = LookupFullTextAsync();
 					return;
 
+				case "OpenUrlLink":
+					// The first selected reference's OpenURL opens in the browser.
+					var openUrlResolver = SelectedReferences.Count == 0 ? null : ChooseOpenUrlResolver();
+					if (openUrlResolver != null) System.Diagnostics.Process.Start(OpenUrlFor(openUrlResolver, SelectedReferences[0]));
+					return;
+
 				case "EditItem":
 					// As a double-click: the first selected reference opens in the project window.
 					if (SelectedReferences.Count != 0 && ProjectShell?.PrimaryMainForm is MainForm mainForm)
@@ -177,6 +183,26 @@ namespace ZenlaNia.Garvetro.Shell
 			base.PerformCommand(key, tool, listToolItem, tag);
 		}
 
+		/// <summary>The user's OpenURL resolver, chosen from the back office's list the first time; null when none is chosen.</summary>
+		string ChooseOpenUrlResolver()
+		{
+			var settings = Program.Engine.Settings.DataExchange;
+			if (string.IsNullOrEmpty(settings.OpenUrl?.Url))
+				using (var dialog = new OpenUrlSelectionDialog(this))
+				{
+					if (dialog.ShowDialog(this) != DialogResult.OK || string.IsNullOrEmpty(dialog.Url)) return null;
+					settings.OpenUrl = new OpenUrl { Url = dialog.Url };
+				}
+			return settings.OpenUrl.Url;
+		}
+
+		/// <summary>The reference as an OpenURL (Z39.88-2004) at the resolver: its DOI and its title.</summary>
+		static string OpenUrlFor(string resolver, Reference reference)
+		{
+			var query = "url_ver=Z39.88-2004" + (string.IsNullOrEmpty(reference.Doi) ? "" : "&rft_id=info:doi/" + Uri.EscapeDataString(reference.Doi)) + "&rft.title=" + Uri.EscapeDataString(reference.Title ?? "");
+			return resolver + (resolver.Contains("?") ? "&" : "?") + query;
+		}
+
 		/// <summary>
 		/// Looks up the selected references' full text at the user's OpenURL resolver (chosen from the back office's list once):
 		/// a PDF found is downloaded to the project's attachments folder and becomes a location of its reference.
@@ -184,15 +210,8 @@ namespace ZenlaNia.Garvetro.Shell
 		internal async Task LookupFullTextAsync()
 		{
 			var references = SelectedReferences;
-			var settings = Program.Engine.Settings.DataExchange;
-			if (references.Count == 0) return;
-			if (string.IsNullOrEmpty(settings.OpenUrl?.Url))
-				using (var dialog = new OpenUrlSelectionDialog(this))
-				{
-					if (dialog.ShowDialog(this) != DialogResult.OK || string.IsNullOrEmpty(dialog.Url)) return;
-					settings.OpenUrl = new OpenUrl { Url = dialog.Url };
-				}
-			var resolver = settings.OpenUrl.Url;
+			var resolver = references.Count == 0 ? null : ChooseOpenUrlResolver();
+			if (resolver == null) return;
 			var folder = Project.Addresses.AttachmentsFolderPath ?? Path.GetTempPath();
 			var helper = new OpenUrlFullTextHelper();
 			var missing = new List<Reference>();
@@ -201,9 +220,7 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				foreach (var reference in references)
 				{
-					// The reference as an OpenURL (Z39.88-2004) at the resolver: its DOI and its title.
-					var query = "url_ver=Z39.88-2004" + (string.IsNullOrEmpty(reference.Doi) ? "" : "&rft_id=info:doi/" + Uri.EscapeDataString(reference.Doi)) + "&rft.title=" + Uri.EscapeDataString(reference.Title ?? "");
-					var result = new OpenUrlResolveResultInfo { URL = resolver + (resolver.Contains("?") ? "&" : "?") + query, Source = FullTextProvider.LocalOpenUrlResolver };
+					var result = new OpenUrlResolveResultInfo { URL = OpenUrlFor(resolver, reference), Source = FullTextProvider.LocalOpenUrlResolver };
 					var name = string.Concat((reference.ShortTitle ?? reference.Id.ToString()).Split(Path.GetInvalidFileNameChars()));
 					var path = Path.Combine(folder, name + ".pdf");
 					var found = await Task.Run(async () =>
