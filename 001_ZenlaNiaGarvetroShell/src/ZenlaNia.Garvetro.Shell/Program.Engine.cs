@@ -22,6 +22,7 @@ namespace ZenlaNia.Garvetro.Shell
 				var configuration = new GarvetroDesktopEngineConfiguration(GarvetroEngineType.Desktop);
 				// The engine starts off the UI thread, before the message loop runs.
 				Engine = Task.Run(() => GarvetroEngine.CreateDesktopEngineAsync(configuration, CancellationToken.None)).GetAwaiter().GetResult();
+				DesktopTelemetryClient.Instance?.SetGlobalScope(Engine.Settings.UI.TelemetryScope);
 			}
 			catch (Exception exception)
 			{
@@ -68,6 +69,13 @@ namespace ZenlaNia.Garvetro.Shell
 					var project = Engine.Projects[configuration];
 					var shell = ProjectShells.FirstOrDefault(item => item.Project == project) ?? CreateShell(project);
 					ActivateForm(shell.PrimaryMainForm);
+					return;
+				}
+
+				// A file that can't be opened (not found, not a project, locked) is reported with the reason that its configuration knows.
+				if (!await configuration.IsReadyToOpenAsync())
+				{
+					MessageBox.Show(owner, configuration.ErrorMessage, owner?.ProductName ?? Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					return;
 				}
 

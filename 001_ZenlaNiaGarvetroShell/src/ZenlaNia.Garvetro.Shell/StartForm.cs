@@ -8,7 +8,7 @@ using ZenlaNia.Controls;
 namespace ZenlaNia.Garvetro.Shell
 {
 	/// <summary>
-	/// The window that shows while no project is open: the projects opened before (double-click opens one), opening a project
+	/// The window that shows while no project is open: the projects opened before (a click opens one), opening a project
 	/// file, and quitting. It hides while a project window is open and comes back when the last one closes from its
 	/// "Close project" command.
 	/// </summary>
@@ -25,7 +25,7 @@ namespace ZenlaNia.Garvetro.Shell
 			StartPosition = FormStartPosition.CenterScreen;
 			var heading = new ZenlaNia.Controls.Label { Text = "Recent projects", Location = new Point(12, 12), AutoSize = true };
 			_projectsListBox = new ListBox { Location = new Point(12, 36), Size = new Size(400, 332), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, IntegralHeight = false };
-			_projectsListBox.DoubleClick += (sender, e) => OpenSelectedProject();
+			_projectsListBox.MouseClick += (sender, e) => { if (_projectsListBox.IndexFromPoint(e.Location) >= 0) OpenSelectedProject(); };
 			_openButton = new ZenlaNia.Controls.Button { Text = "&Open project...", Location = new Point(424, 36), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			_openButton.Click += (sender, e) => OpenProjectFile();
 			var quitButton = new ZenlaNia.Controls.Button { Text = "&Quit", Location = new Point(424, 340), Size = new Size(124, 28), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
@@ -40,6 +40,10 @@ namespace ZenlaNia.Garvetro.Shell
 			var newButton = new ZenlaNia.Controls.Button { Text = "&New project...", Location = new Point(424, 144), Size = new Size(124, 28), Anchor = AnchorStyles.Top | AnchorStyles.Right };
 			newButton.Click += (sender, e) => CreateProject();
 			Controls.Add(newButton);
+			// The info link: the introductions and support pages (StartFormInfoDialog); the tree has no sample project to open.
+			var infoLinkLabel = new LinkLabel { Name = "infoLinkLabel", Text = ZenlaNia.Resources.FormTexts.StartFormInfoDialog, Location = new Point(424, 312), AutoSize = true, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+			infoLinkLabel.LinkClicked += (sender, e) => { using (var dialog = new StartFormInfoDialog()) dialog.ShowDialog(this); };
+			Controls.Add(infoLinkLabel);
 		}
 
 		/// <summary>The new-project dialog gives a folder and a name: a local project is created there and opened into its window.</summary>
@@ -118,6 +122,10 @@ namespace ZenlaNia.Garvetro.Shell
 			if (Visible) ShowingProjects();
 		}
 
-		partial void ShowingProjects();
+		/// <summary>The engine's known projects, the one opened last first.</summary>
+		void ShowingProjects()
+		{
+			RefreshProjects(Program.Engine?.Settings.General.KnownProjects.Select(project => project.ConnectionIdentifier) ?? Enumerable.Empty<string>());
+		}
 	}
 }

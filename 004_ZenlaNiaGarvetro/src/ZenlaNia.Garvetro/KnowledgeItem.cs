@@ -24,7 +24,7 @@ namespace ZenlaNia.Garvetro
 		internal KnowledgeItem(Project project, KnowledgeItem template, GarvetroEntityCloneOptions options) : this(project, template.Id, options.CreateNewId)
 		{
 			_valueData = template._valueData.Clone();
-			_valueData.Address = template._valueData.Address?.CloneFor(options.LinkedResourceCloneOption);
+			_valueData.Address = template.Address?.CloneFor(options.LinkedResourceCloneOption, project);
 			if (ReferenceEquals(project, template.Project)) _categories.AddRange(template._categories);
 			// A copy in the same project (a form's working copy) belongs to the same reference; a reference's copied quotations get theirs when added to it.
 			if (ReferenceEquals(project, template.Project)) _reference = template._reference;

@@ -94,7 +94,8 @@ namespace ZenlaNia.Garvetro
 
 		public Uri Resolve() => Resolve(false);
 
-		/// <summary>The address as URI; an entity's attached file is in its project's folder, other relative paths and attachment names stay relative.</summary>
+		/// <summary>The address as URI; an attachment (or cover) name and a relative path are taken from the folders of the entity's
+		/// project that holds the address (<see cref="ParentInternal"/>), else they stay relative.</summary>
 		/// <param name="ignoreErrors">Return null instead of throwing when the text is no address.</param>
 		public Uri Resolve(bool ignoreErrors)
 		{
@@ -106,12 +107,14 @@ namespace ZenlaNia.Garvetro
 					return new Uri(OriginalString, UriKind.Absolute);
 				case LinkedResourceType.AbsoluteFileUri:
 					return Uri.TryCreate(OriginalString, UriKind.Absolute, out var uri) && uri.IsFile ? uri : new Uri(Path.GetFullPath(OriginalString));
-				case LinkedResourceType.AttachmentFile when ParentInternal?.GarvetroEntity?.Project != null:
-					// An entity's attached file: in its project's folder for such files (attachments, covers).
-					return new Uri(Path.Combine(ParentInternal.GarvetroEntity.Project.GetFolderPath(ParentInternal.GarvetroFolder), OriginalString));
 				case LinkedResourceType.RelativeFileUri:
 				case LinkedResourceType.AttachmentFile:
-					return new Uri(OriginalString.Replace('\\', '/'), UriKind.Relative);
+					var relative = new Uri(OriginalString.Replace('\\', '/'), UriKind.Relative);
+					var project = ParentInternal?.GarvetroEntity?.Project;
+					if (project == null) return relative;
+					return LinkedResourceType == LinkedResourceType.AttachmentFile
+						? new Uri(Path.Combine(project.Addresses.GetFolderPath(ParentInternal.GarvetroFolder), OriginalString))
+						: project.Addresses.GetAbsoluteUri(relative, out _) ?? relative;
 				default:
 					if (ignoreErrors) return null;
 					throw new UriFormatException("Not an address: " + OriginalString);

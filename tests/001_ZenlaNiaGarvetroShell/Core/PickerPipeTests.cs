@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -38,6 +39,28 @@ namespace Garvetro.Tests.Shell
 
 		static string Content(object answer) => answer == null ? null : ((PipeData)answer).Content;
 
+		// Each import opens the import form over the project's window: the user accepts it, and all its references.
+		static System.Windows.Forms.Timer AcceptEachImport(Action<ImportForm> reviewed)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 100 };
+			timer.Tick += (s, e) =>
+			{
+				var accept = (Control)System.Windows.Forms.Application.OpenForms.OfType<AcceptImportDialog>().FirstOrDefault()?.Controls.Find("okButton", true)[0];
+				var form = System.Windows.Forms.Application.OpenForms.OfType<ImportForm>().FirstOrDefault(item => item.Visible && item.Tag == null);
+				if (accept == null && form == null) return;
+				if (accept != null) ((Button)accept).PerformClick();
+				else
+				{
+					form.Tag = true;
+					reviewed(form);
+					// Clicked after the tick: the timer does not tick again while its handler is in the accept dialog.
+					form.BeginInvoke((MethodInvoker)((Button)form.Controls.Find("acceptButton", true)[0]).PerformClick);
+				}
+			};
+			timer.Start();
+			return timer;
+		}
+
 		[Fact]
 		public void PickersImportsAndTitleDataLandInTheOpenProjectTheDuplicateCheckFindsThemAndTheCataloguesComeWithCredentials()
 		{
@@ -58,6 +81,12 @@ namespace Garvetro.Tests.Shell
 			{
 				var shell = Program.CreateShell(project);
 				GarvetroCommunicationWindow.Open();
+				var reviewed = 0;
+				var timer = AcceptEachImport(form =>
+				{
+					reviewed++;
+					Assert.Same(shell.PrimaryMainForm, form.Owner);
+				});
 				try
 				{
 					// The picker's hunter import: its text in PickerImport.tmp, the path in the message.
@@ -96,13 +125,55 @@ namespace Garvetro.Tests.Shell
 					File.Copy(importFile, otherFile);
 					Assert.Null(Answer(folder, new PipeData { ClientId = "220120925", Message = "Import", Content = otherFile }));
 					Assert.Equal(2, project.References.Count);
+					Assert.Equal(2, reviewed);
 				}
 				finally
 				{
+					timer.Dispose();
 					GarvetroCommunicationWindow.CloseWindow();
 					ShellClose.CloseAnyway(shell);
 					programEngine.Dispose();
 					engine.Dispose();
+				}
+			});
+		}
+
+		// S18/D1: in a fresh installation, a hunter's RIS record is read by the RIS transformer that ships with the program
+		// and lands in the open project.
+		[Fact]
+		public void HuntersRisRecordIsReadByTheTransformerThatShipsWithTheProgram()
+		{
+			var root = Path.Combine(Path.GetTempPath(), "s18ris-" + Guid.NewGuid().ToString("N"));
+			ShellTest.OnUiThread(() =>
+			{
+				using (ShellTest.StartProgram(root))
+				{
+					// The catalogue reads its folder on a worker thread from the engine's start on; the built-in ones come last.
+					var manager = Program.Engine.TransformerManager;
+					Assert.True(System.Threading.SpinWait.SpinUntil(() => manager.AllTransformers.ToArray().Contains(ZenlaNia.Garvetro.DataExchange.TransformerManager.CopyOrMoveToProjectTransformer), 10000));
+					var path = Path.Combine(root, "Picked.ctv6");
+					ShellTest.Pump(ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Picked" }, System.Threading.CancellationToken.None));
+					Program.OpenProject(null, path);
+					ShellTest.PumpUntil(() => Program.ProjectShells.Count > 0);
+					GarvetroCommunicationWindow.Open();
+					var timer = AcceptEachImport(form => { });
+					try
+					{
+						var importFile = Path.Combine(root, "PickerImport.tmp");
+						File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - JOUR\r\nAU  - Lem, Stanisław\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nPY  - 1961\r\n" +
+							"VL  - 3\r\nDO  - https://doi.org/10.1000/solaris\r\nER  - \r\n");
+						Assert.Equal("1", Content(Answer(root, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
+
+						var reference = Assert.Single(Program.ActiveProjectShell.Project.References);
+						Assert.Same(ReferenceType.JournalArticle, reference.ReferenceType);
+						Assert.Equal(new[] { "Solaris", "Lem", "Science Fiction Studies", "1961", "3", "10.1000/solaris" },
+							new[] { reference.Title, reference.Authors.Single().LastName, reference.Periodical.Name, reference.Year, reference.Volume, reference.Doi });
+					}
+					finally
+					{
+						timer.Dispose();
+						GarvetroCommunicationWindow.CloseWindow();
+					}
 				}
 			});
 		}

@@ -90,7 +90,7 @@ namespace Garvetro.Tests.Dialogs
 				{
 					command.CommandText = @"CREATE TABLE DBVersion (Version TEXT, ServiceRelease INTEGER); INSERT INTO DBVersion VALUES ('3.0.0.0', 0);
 						CREATE TABLE ProjectSettings (Settings TEXT, BaseCtaSR INTEGER); INSERT INTO ProjectSettings VALUES ('<Settings><CacheId>old-cache</CacheId></Settings>', 3);
-						CREATE TABLE Location (ID TEXT, Address TEXT, LocationType INTEGER, AddressInfo INTEGER); INSERT INTO Location VALUES ('l1', 'GarvetroFiles/paper.pdf', 2, 4);
+						CREATE TABLE Location (ID TEXT, Address TEXT, LocationType INTEGER, AddressInfo INTEGER); INSERT INTO Location VALUES ('0d6f3a52-6c1e-4f0e-8b1a-3f1d2c4b5a61', 'GarvetroFiles/paper.pdf', 2, 4);
 						CREATE TABLE KnowledgeItem (ID TEXT, Address TEXT, KnowledgeItemType INTEGER, AddressInfo INTEGER);
 						CREATE TABLE Reference (ID TEXT, CoverPath TEXT);";
 					command.ExecuteNonQuery();
@@ -116,11 +116,11 @@ namespace Garvetro.Tests.Dialogs
 					Find<Control>(dialog, "folderEditor").Text = Path.Combine(root, "legacy");
 					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
-					// The dialog stays open with what could not be converted.
+					// The dialog stays open with what was converted and what could not be.
 					var infoLabel = Find<Label>(dialog, "infoLabel");
 					ShellTest.PumpUntil(() => dialog.IsDisposed || infoLabel.Text.Contains("Newer.ctv4:"));
 					Assert.False(dialog.IsDisposed);
-					Assert.DoesNotContain("Old.ctv3", infoLabel.Text);
+					Assert.Contains("Old.ctv3: converted into " + Path.Combine(userData, "Projects", "Old", "Old.ctv6"), infoLabel.Text);
 				});
 				Assert.False(Directory.Exists(Path.Combine(userData, "Projects", "Newer")));
 
@@ -132,8 +132,8 @@ namespace Garvetro.Tests.Dialogs
 					connection.Open();
 					using (var command = connection.CreateCommand())
 					{
-						command.CommandText = "SELECT Settings FROM ProjectSettings";
-						Assert.DoesNotContain("old-cache", (string)command.ExecuteScalar());
+						command.CommandText = "SELECT Version FROM DBVersion";
+						Assert.Equal(GarvetroEngine.DBVersion.ToString(), (string)command.ExecuteScalar());
 					}
 				}
 			});
@@ -159,28 +159,23 @@ namespace Garvetro.Tests.Dialogs
 		}
 
 		[Fact]
-		public void ConvertingAFolderWithNoLegacyProjectsSaysSoAndStaysOpen()
+		public void ConvertingTheDefaultFolderWithNoLegacyProjectsSaysSoAndTheDialogCanBeClosed()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001convert-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			File.WriteAllText(Path.Combine(folder, "notes.txt"), "not a project");
-			try
+			RunDialog(() => new ConvertProjectsDialog(), dialog =>
 			{
-				RunDialog(() => new ConvertProjectsDialog(), dialog =>
-				{
-					Find<Control>(dialog, "folderEditor").Text = folder;
-					Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
+				// The default folder (Garvetro\Projects in the documents folder) does not exist here.
+				Find<ZenlaNia.Controls.Button>(dialog, "okButton").PerformClick();
 
-					var infoLabel = Find<Label>(dialog, "infoLabel");
-					ShellTest.PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
-					Assert.False(dialog.IsDisposed);
-					Assert.Equal($"No projects of earlier versions were found in {folder}.", infoLabel.Text);
-				});
-			}
-			finally
-			{
-				Directory.Delete(folder, true);
-			}
+				var infoLabel = Find<Label>(dialog, "infoLabel");
+				ShellTest.PumpUntil(() => infoLabel.Text.Length > 0 || dialog.IsDisposed);
+				Assert.Equal($"No projects of earlier versions were found in {Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects")}.", infoLabel.Text);
+
+				// Escape (the dialog's cancel button, now on the report's page) closes it.
+				var close = (Button)dialog.CancelButton;
+				Assert.True(close.Visible);
+				close.PerformClick();
+				ShellTest.PumpUntil(() => dialog.IsDisposed);
+			});
 		}
 	}
 }
