@@ -24,6 +24,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Editors
 			{
 				_iconBox.Image = value;
 				SelectionIndent = value == null ? 0 : _iconBox.Width;
+				// Where the text can't be indented (Mono's rich text box), the icon would hide its start: it is not shown there.
+				_iconBox.Visible = value != null && SelectionIndent == _iconBox.Width;
 			}
 		}
 	}
