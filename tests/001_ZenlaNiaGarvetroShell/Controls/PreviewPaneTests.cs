@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Shell;
+using ZenlaNia.Garvetro.Shell.Controls.FileDialogs;
 using ZenlaNia.Garvetro.Shell.Controls.Preview;
 
 namespace Garvetro.Tests.Shell
@@ -136,6 +137,57 @@ namespace Garvetro.Tests.Shell
 			// Another scheme, or no address, has no preview.
 			Assert.Equal(PreviewType.Unknown, PreviewControl.EvaluatePreviewType(new Uri("mailto:author@example.org")));
 			Assert.Equal(PreviewType.Unknown, PreviewControl.EvaluatePreviewType(null));
+		}
+
+		[Fact]
+		public void TheCoverToolStoresTheImagePickedInTheCoverDialogInTheCoversFolderAndShowsIt()
+		{
+			using var temp = ProjectWithAnImage(out var imagePath, out _, out var reference, out _);
+			var project = temp.Project;
+			var covers = Directory.CreateDirectory(project.GetFolderPath(GarvetroFolder.Covers)).FullName;
+			using (var bitmap = new Bitmap(30, 40)) bitmap.Save(Path.Combine(covers, "old.png"), ImageFormat.Png);
+			reference.CoverPath = "old.png";
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					var preview = form._previewControl;
+					// A cover named by its file name alone is taken from the project's covers folder.
+					form.ActiveReference = reference;
+					Application.DoEvents();
+					Assert.Equal(PreviewType.ReferenceCover, preview.ActivePreviewType);
+					Assert.Equal(Path.Combine(covers, "old.png"), preview.ActiveUri.LocalPath);
+
+					// The tools menu's Import opens the cover dialog; the image picked there is copied into the covers folder.
+					using (var timer = new Timer { Interval = 50 })
+					{
+						timer.Tick += (sender, e) =>
+						{
+							var window = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.Visible && Controls(open).OfType<CoverFileDialog>().Any());
+							if (window == null) return;
+							timer.Stop();
+							window.Controls[0].Controls.OfType<TextBox>().Last().Text = imagePath;
+							window.Controls[0].Controls.OfType<Button>().Single(button => button.Text == "Open").PerformClick();
+						};
+						timer.Start();
+						var tools = Controls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(item => item.Text == "Tools");
+						tools.ShowDropDown();
+						tools.DropDownItems.OfType<ToolStripMenuItem>().First(item => item.Text == "Import").PerformClick();
+					}
+					var stored = Path.Combine(covers, reference.Id + ".png");
+					Assert.Equal(stored, reference.CoverPath.ToString());
+					Assert.True(File.Exists(stored) && File.Exists(imagePath));
+					Application.DoEvents();
+					Assert.Equal(stored, preview.ActiveUri.LocalPath);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
 		}
 	}
 }
