@@ -52,6 +52,14 @@ namespace ZenlaNia.Garvetro
 		static string Join<T>(IEnumerable<T> items) => items == null ? string.Empty : string.Join("; ", items.Select(item => item?.ToString()).Where(text => !string.IsNullOrEmpty(text)));
 
 		public string ReferenceType => Reference.ReferenceType?.ToString();
+		public string ShortTitle => Reference.ShortTitle;
+		public string AuthorsOrEditorsOrOrganizations => Join(Reference.AuthorsOrEditorsOrOrganizations);
+		public string YearResolved => Reference.YearResolved;
+		public string Volume => Reference.Volume;
+		public string Affiliation => Reference.Affiliation;
+		public string ISSN => Reference.Periodical?.Issn;
+		public string Locations => Join(Reference.Locations);
+		public short Rating => Reference.Rating;
 		public string Title => Reference.Title;
 		public string Subtitle => Reference.Subtitle;
 		public string TitleSupplement => Reference.TitleSupplement;

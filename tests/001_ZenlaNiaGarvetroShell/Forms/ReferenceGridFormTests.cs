@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -13,11 +14,14 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void ReferenceTableListsTheProjectsReferencesAndExportsThemToAnExcelFile()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001grid-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
+			// A project as the program opens it (the year that the table shows follows the engine's settings).
+			using var temp = EngineProject.Start();
+			var folder = temp.Root;
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
-			var project = new Project { Name = "Thesis" };
-			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Doi = "10.1000/zauberberg" });
+			var project = temp.Project;
+			var novel = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Doi = "10.1000/zauberberg", Year = "1924" };
+			novel.Authors.Add(new Person(project, "Mann"));
+			project.References.Add(novel);
 			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Effi Briest & Co" });
 
 			ShellTest.OnUiThread(() =>
@@ -31,8 +35,13 @@ namespace Garvetro.Tests.Shell
 
 					var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
 					Assert.Equal(2, grid.Rows.Count);
+					// The designer's columns show the short title, the authors and the year (its rows sorted by the authors).
+					var row = grid.Rows.Cast<DataGridViewRow>().Single(item => ((ReferenceTableDisplayItem)item.DataBoundItem).Reference == novel);
+					Assert.Equal(novel.ShortTitle, row.Cells["ShortTitle"].FormattedValue);
+					Assert.Equal("Mann", row.Cells["AuthorsOrEditorsOrOrganizations"].FormattedValue);
+					Assert.Equal("1924", row.Cells["YearResolved"].FormattedValue);
 					grid.ClearSelection();
-					grid.Rows[1].Selected = true;
+					grid.Rows[row.Index == 0 ? 1 : 0].Selected = true;
 					Assert.Equal("Effi Briest & Co", Assert.Single(form.SelectedReferences).Title);
 
 					var file = Path.Combine(folder, "Thesis.xls");
@@ -41,6 +50,8 @@ namespace Garvetro.Tests.Shell
 					var workbook = File.ReadAllText(file);
 					Assert.Contains("Der Zauberberg", workbook);
 					Assert.Contains("10.1000/zauberberg", workbook);
+					Assert.Contains(">Mann<", workbook);
+					Assert.Contains(">1924<", workbook);
 					Assert.Contains("Effi Briest &amp; Co", workbook);
 				}
 				finally
