@@ -96,7 +96,7 @@ namespace ZenlaNia.Garvetro.Shell
 			mainMenuBar.DockedRow = 0;
 			windowMenu.SharedPropsInternal.Caption = "&Window";
 			windowMenu.Tools.AddRange(new ToolBase[] { windowMenuWindowList });
-			mainMenuBar.NonInheritedTools.AddRange(new ToolBase[] { fileMenu, windowMenu });
+			mainMenuBar.NonInheritedTools.AddRange(new ToolBase[] { fileMenu });
 			mainMenuBar.Text = "MainMenu";
 			this.MainTBM.Toolbars.AddRange(new UltraToolbar[] { mainMenuBar });
 			fileCloseProjectTool.SharedPropsInternal.Caption = "&Close project";
@@ -147,6 +147,8 @@ namespace ZenlaNia.Garvetro.Shell
 				this.MainTBM.Tools.Add(itemMenu);
 				mainMenuBar.NonInheritedTools.Add(new PopupMenuTool(itemMenuKey));
 			}
+			// Each workspace shows its own File, Edit and View menus first (the others' are hidden), its item menus, then Window.
+			mainMenuBar.NonInheritedTools.Add(windowMenu);
 			foreach (var workspace in new[] { "ReferenceEditor", "KnowledgeOrganizer", "TaskPlanner" })
 			{
 				var workspaceToolbar = new UltraToolbar(workspace) { DockedRow = 1, Visible = workspace == "ReferenceEditor" };

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinToolbars;
+using ZenlaNia.Collections;
 using ZenlaNia.Controls;
 
 namespace ZenlaNia.Garvetro.Shell
@@ -29,6 +30,11 @@ namespace ZenlaNia.Garvetro.Shell
 			ProjectShell = projectShell;
 			Text = $"{projectShell.Project.Name} - {Application.ProductName}";
 			RefreshReferences();
+			// References added to the project (an import, the picker) or removed from it show in the list.
+			var references = projectShell.Project.References;
+			CollectionChangedEventHandler<Reference> referencesChanged = (sender, e) => { if (IsDisposed) return; if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshReferences); else RefreshReferences(); };
+			references.CollectionChanged += referencesChanged;
+			FormClosed += (sender, e) => references.CollectionChanged -= referencesChanged;
 			referenceEditorCategoriesEditor.ShowCategories(projectShell.Project.Categories);
 			_referenceEditorFilterTabsInitialized = true;
 		}
@@ -224,7 +230,7 @@ namespace ZenlaNia.Garvetro.Shell
 			try
 			{
 				list.Items.Clear();
-				foreach (var item in items) list.Items.Add(new ListViewItem(item.ToString()) { Tag = item });
+				foreach (var item in items) list.Items.Add(new ListViewItem(((GarvetroEntity)item).FullName) { Tag = item });
 			}
 			finally
 			{
@@ -249,6 +255,7 @@ namespace ZenlaNia.Garvetro.Shell
 			if (!button.Checked) button.Checked = true;
 			headingLabel.Text = "References";
 			if (ActiveRightPaneTab != Program.Settings.MainForm.ReferencesActiveRightPaneTab) ChangeActiveRightPaneTab(Program.Settings.MainForm.ReferencesActiveRightPaneTab);
+			helpBox.ShowHelp(HelpContext.Overview);
 			ChangeSplitterLayout(MainFormSplitterLayout.ShowAllPanes);
 			ReferenceEditorNavigationTBM.DockWithinContainer = outsourcedReferenceNavigationPanel;
 

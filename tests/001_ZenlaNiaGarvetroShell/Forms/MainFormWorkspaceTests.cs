@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinStatusBar;
@@ -14,6 +15,30 @@ namespace Garvetro.Tests.Shell
 	public class MainFormWorkspaceTests
 	{
 		static T Field<T>(MainForm form, string name) => (T)typeof(MainForm).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
+
+		static string[] MenuBar(MainForm form) => Field<Control>(form, "_MainForm_Toolbars_Dock_Area_Top").Controls.OfType<MenuStrip>().Single().Items.Cast<ToolStripItem>().Where(item => item.Available).Select(item => item.Text.Replace("&", "")).ToArray();
+
+		[Fact]
+		public void AReferenceAddedToTheProjectShowsInTheReferenceList()
+		{
+			Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"), "Shell.xml"));
+			var project = new Project { Name = "Thesis" };
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					// As the picker's and the import form's imports add it.
+					var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+					Application.DoEvents();
+					Assert.Equal(new[] { reference }, shell.PrimaryMainForm.GetFilteredReferences());
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
 
 		[Fact]
 		public void SwitchingToTheKnowledgeOrganizerAndTheTaskPlannerAndBackShowsEachWorkspacesToolbarsCountersAndRightPane()
@@ -52,6 +77,9 @@ namespace Garvetro.Tests.Shell
 					Assert.True(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
 					Assert.Equal("1 knowledge items", statusBar.Panels["NumberOfKnowledgeItemsAll"].Text);
 					Assert.Equal("Knowledge items (1)", heading.Text);
+					Assert.Equal("Time", Assert.Single(Field<ListView>(form, "knowledgeOrganizerGrid").Items.Cast<ListViewItem>()).Text);
+					// The workspace's own File menu stands first in the menu bar.
+					Assert.Equal(new[] { "File", "Edit", "View", "Knowledge items", "Citation", "Window" }, MenuBar(form));
 
 					// Quick help chosen in the right pane is kept for the knowledge organizer when the task planner opens (on quick help, in its layout).
 					((StateButtonTool)Field<UltraToolbarsManager>(form, "RightPaneTBM").Tools["ShowQuickHelp"]).Checked = true;
@@ -64,6 +92,7 @@ namespace Garvetro.Tests.Shell
 					Assert.False(statusBar.Panels["NumberOfKnowledgeItemsAll"].Visible);
 					Assert.Equal("1 done", statusBar.Panels["NumberOfTasksDone"].Text);
 					Assert.Equal("1 not done", statusBar.Panels["NumberOfTasksNotDone"].Text);
+					Assert.Equal(new[] { "Cite", "Read" }, Field<ListView>(form, "taskPlannerGrid").Items.Cast<ListViewItem>().Select(item => item.Text.Split(' ')[0]).OrderBy(name => name));
 					Assert.Equal(HelpContext.TaskPlanner_Intro, Field<ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox>(form, "helpBox").HelpContext);
 					Assert.False(Field<Control>(form, "leftPanel").Visible);
 					Assert.True(((StateButtonTool)Field<UltraToolbarsManager>(form, "workspaceTBM").Tools["ShowTaskPlanner"]).Checked);
@@ -79,6 +108,9 @@ namespace Garvetro.Tests.Shell
 					Assert.True(Field<Control>(form, "leftPanel").Visible);
 					Assert.Equal(RightPaneTab.Preview, form.ActiveRightPaneTab);
 					Assert.Equal("References", heading.Text);
+					// Its quick help, as the other workspaces show theirs.
+					Assert.Equal("References", Field<ZenlaNia.Garvetro.Shell.Controls.Help.GarvetroHelpBox>(form, "helpBox").HelpTitle);
+					Assert.Equal("File", MenuBar(form)[0]);
 				}
 				finally
 				{
