@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinEditors;
@@ -41,6 +42,7 @@ namespace ZenlaNia.Garvetro.Shell
 			renameSavedSearchButton.Click += (sender, e) => RenameSavedSearch();
 			deleteSavedSearchButton.Click += (sender, e) => DeleteSavedSearch();
 			savedSearchesUltraGrid.SelectionChanged += (sender, e) => UpdateGui();
+			savedSearchesUltraGrid.CellEndEdit += (sender, e) => SaveSavedSearches();
 
 			// The case boxes are shown inverted (checked: case is ignored).
 			foreach (var checkBox in new[] { quickSearchMatchCaseCheckBox, extendedSearchMatchCaseCheckBox })
@@ -66,7 +68,18 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			resultGroupsTree.Nodes.Clear();
 			_displayItems.Load(null);
-			foreach (var group in QueryEngine.Search(Project?.References, criteria))
+			IList<SearchResultGroup> groups;
+			try
+			{
+				// The extended search reads its field syntax (Authors:Mann AND Year:>=1920); the quick one looks for the text.
+				groups = resultGroupsTree == extendedSearchResultGroupsTree ? QueryEngine.ExtendedSearch(Project?.References, criteria) : QueryEngine.Search(Project?.References, criteria);
+			}
+			catch (FormatException exception)
+			{
+				MessageBox.Show(this, exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+				return;
+			}
+			foreach (var group in groups)
 				resultGroupsTree.Nodes.Add(new UltraTreeNode(group.Field.PropertyName, group.ToString()) { Tag = group });
 			if (resultGroupsTree.Nodes.Count != 0) resultGroupsTree.ActiveNode = resultGroupsTree.Nodes[0];
 			UpdateGui();
@@ -117,12 +130,26 @@ namespace ZenlaNia.Garvetro.Shell
 			RefreshSavedSearches();
 		}
 
-		/// <summary>Shows the project's saved searches afresh (the list tells the grid of no change).</summary>
+		/// <summary>Keeps the changed saved searches with the project and shows them afresh (the list tells the grid of no change).</summary>
 		void RefreshSavedSearches()
 		{
+			SaveSavedSearches();
 			savedSearchesUltraGrid.DataSource = null;
 			savedSearchesUltraGrid.DataSource = Project?.ProjectSettings.SavedSearches;
 			UpdateGui();
+		}
+
+		/// <summary>Writes the project's settings, which hold the saved searches, to the project.</summary>
+		async void SaveSavedSearches()
+		{
+			try
+			{
+				if (Project != null) await Project.ProjectSettings.SaveAsync();
+			}
+			catch (Exception exception)
+			{
+				MessageBox.Show(this, exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			}
 		}
 
 		/// <summary>The row of the result grid that is active, or null.</summary>

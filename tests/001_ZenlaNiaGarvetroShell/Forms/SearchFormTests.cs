@@ -79,6 +79,79 @@ namespace Garvetro.Tests.Shell
 			}
 		}
 
+		static SearchForm OpenSearch(ProjectShell shell)
+		{
+			Application.DoEvents();
+			Controls(shell.PrimaryMainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+			Application.DoEvents();
+			return shell.PrimaryMainForm.OwnedForms.OfType<SearchForm>().Single();
+		}
+
+		[Fact]
+		public void ASavedSearchIsFoundAgainAfterTheProjectIsReopened()
+		{
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var path = temp.Project.DesktopProjectConfiguration.SQLiteProjectInfo.FilePath;
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(temp.Project);
+				try
+				{
+					var form = OpenSearch(shell);
+					form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
+					((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+
+			var project = System.Threading.Tasks.Task.Run(async () => await temp.Engine.Projects.OpenAsync(await DesktopProjectConfiguration.OpenAsync(temp.Engine, path))).GetAwaiter().GetResult();
+			Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
+		}
+
+		[Fact]
+		public void ExtendedSearchFindsTheReferencesThatMeetItsFieldTerms()
+		{
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var project = temp.Project;
+			Reference Add(string author, string title, string year, string notes = "")
+			{
+				var reference = new Reference(project, ReferenceType.Book) { Title = title, Year = year, Notes = notes };
+				reference.Authors.Add(new Person(project, author));
+				return project.References.Add(reference);
+			}
+			var novel = Add("Mann", "Der Zauberberg", "1924");
+			Add("Mann", "Buddenbrooks", "1901");
+			var essay = Add("Fontane", "Effi Briest", "1895", "Read by Thomas Mann");
+
+			var shell = Program.CreateShell(project);
+			try
+			{
+				var form = OpenSearch(shell);
+				var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+				tabs.SelectedTab = tabs.Tabs["Extended"];
+				Application.DoEvents();
+				var tree = (UltraTree)form.Controls.Find("extendedSearchResultGroupsTree", true)[0];
+				form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Authors:Mann AND Year:>=1920 OR (Title:\"Effi Briest\" Notes:Mann)";
+				((Button)form.Controls.Find("extendedSearchStartButton", true)[0]).PerformClick();
+
+				// One group a field in which the references that meet the query were found.
+				var groups = tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToDictionary(group => group.Field.PropertyName, group => group.References);
+				Assert.Equal(new[] { "Authors", "Notes", "Title", "Year" }, groups.Keys.OrderBy(name => name));
+				Assert.Equal(new[] { novel }, groups["Authors"]);
+				Assert.Equal(new[] { novel }, groups["Year"]);
+				Assert.Equal(new[] { essay }, groups["Title"]);
+			}
+			finally
+			{
+				shell.Close();
+			}
+		}
+
 		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }
