@@ -147,8 +147,6 @@ namespace ZenlaNia.Garvetro.Shell
 				this.MainTBM.Tools.Add(itemMenu);
 				mainMenuBar.NonInheritedTools.Add(new PopupMenuTool(itemMenuKey));
 			}
-			// Each workspace shows its own File, Edit and View menus first (the others' are hidden), its item menus, then Window.
-			mainMenuBar.NonInheritedTools.Add(windowMenu);
 			foreach (var workspace in new[] { "ReferenceEditor", "KnowledgeOrganizer", "TaskPlanner" })
 			{
 				var workspaceToolbar = new UltraToolbar(workspace) { DockedRow = 1, Visible = workspace == "ReferenceEditor" };
@@ -156,6 +154,8 @@ namespace ZenlaNia.Garvetro.Shell
 				if (workspace == "ReferenceEditor") workspaceToolbar.NonInheritedTools.Add(new ButtonTool("Search"));
 				this.MainTBM.Toolbars.Add(workspaceToolbar);
 			}
+			// Each workspace shows its own File, Edit and View menus first (the others' are hidden), its item menus, then Window.
+			mainMenuBar.NonInheritedTools.Add(windowMenu);
 			//
 			// _MainForm_Toolbars_Dock_Area_Top
 			//
