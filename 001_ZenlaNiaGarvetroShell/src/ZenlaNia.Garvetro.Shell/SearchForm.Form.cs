@@ -66,8 +66,6 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>Searches the project's references for the text and lists the result groups in the tree; the first is selected.</summary>
 		void Search(string criteria, UltraTree resultGroupsTree)
 		{
-			resultGroupsTree.Nodes.Clear();
-			_displayItems.Load(null);
 			IList<SearchResultGroup> groups;
 			try
 			{
@@ -79,6 +77,8 @@ namespace ZenlaNia.Garvetro.Shell
 				MessageBox.Show(this, exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
 				return;
 			}
+			resultGroupsTree.Nodes.Clear();
+			_displayItems.Load(null);
 			foreach (var group in groups)
 				resultGroupsTree.Nodes.Add(new UltraTreeNode(group.Field.PropertyName, group.ToString()) { Tag = group });
 			if (resultGroupsTree.Nodes.Count != 0) resultGroupsTree.ActiveNode = resultGroupsTree.Nodes[0];
