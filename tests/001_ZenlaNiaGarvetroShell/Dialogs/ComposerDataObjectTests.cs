@@ -15,7 +15,9 @@ namespace Garvetro.Tests.Dialogs
 			Garvetro.Tests.Shell.ShellTest.OnUiThread(() =>
 			{
 				Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".xml"));
-				var project = new Project { Name = "Thesis" };
+				// A project as the program opens it (the table's year column reads the engine's settings).
+				using var temp = EngineProject.Start();
+				var project = temp.Project;
 				var mann = new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg", Date = "1924" };
 				mann.Authors.Add(new Person(project, "Mann"));
 				project.References.Add(mann);
