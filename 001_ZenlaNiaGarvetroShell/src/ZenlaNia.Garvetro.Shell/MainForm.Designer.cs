@@ -96,7 +96,7 @@ namespace ZenlaNia.Garvetro.Shell
 			mainMenuBar.DockedRow = 0;
 			windowMenu.SharedPropsInternal.Caption = "&Window";
 			windowMenu.Tools.AddRange(new ToolBase[] { windowMenuWindowList });
-			mainMenuBar.NonInheritedTools.AddRange(new ToolBase[] { fileMenu, windowMenu });
+			mainMenuBar.NonInheritedTools.AddRange(new ToolBase[] { fileMenu });
 			mainMenuBar.Text = "MainMenu";
 			this.MainTBM.Toolbars.AddRange(new UltraToolbar[] { mainMenuBar });
 			fileCloseProjectTool.SharedPropsInternal.Caption = "&Close project";
@@ -179,6 +179,8 @@ namespace ZenlaNia.Garvetro.Shell
 				if (workspace == "ReferenceEditor") workspaceToolbar.NonInheritedTools.Add(new ButtonTool("Search"));
 				this.MainTBM.Toolbars.Add(workspaceToolbar);
 			}
+			// Each workspace shows its own File, Edit and View menus first (the others' are hidden), its item menus, then Window.
+			mainMenuBar.NonInheritedTools.Add(windowMenu);
 			//
 			// _MainForm_Toolbars_Dock_Area_Top
 			//
