@@ -105,6 +105,13 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 		}
 
+		// The labels and buttons take their texts from ControlTexts, as the TeX publication form's do.
+		public override void Localize()
+		{
+			ZenlaNia.Controls.LocalizationSupport.LocalizeControls(this, placeholdersLabel, previewLabel, referencesLabel, noReferencesFoundLabel, assignReferenceButton, citationStyleLabel, formatButton, cancelledButton);
+			base.Localize();
+		}
+
 		/// <summary>
 		/// Changes to the project's references since the last refresh are taken into the matches when the form is
 		/// activated again.

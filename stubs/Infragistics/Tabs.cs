@@ -72,6 +72,7 @@ namespace Infragistics.Win.UltraWinTabControl
         private UltraTabControlStyle _style;
         private TabOrientation _orientation;
         private bool _initializing;
+        private bool _quiet; // the first tab was selected while initializing, without events
 
         public UltraTabsCollection Tabs { get; }
         public UltraTabSharedControlsPage SharedControlsPage { get; set; }
@@ -84,7 +85,7 @@ namespace Infragistics.Win.UltraWinTabControl
         void ISupportInitialize.EndInit()
         {
             _initializing = false;
-            if (_selected == null && Tabs.Count > 0) _selected = Tabs[0]; // the first tab, without events while initializing
+            if (_selected == null && Tabs.Count > 0) { _selected = Tabs[0]; _quiet = true; } // the first tab, without events while initializing
             Arrange();
         }
 
@@ -95,6 +96,7 @@ namespace Infragistics.Win.UltraWinTabControl
             set
             {
                 if (value == _selected) return;
+                _quiet = false;
                 if (!_initializing && value != null && SelectedTabChanging != null)
                 {
                     var args = new SelectedTabChangingEventArgs(value);
@@ -106,6 +108,16 @@ namespace Infragistics.Win.UltraWinTabControl
                 Arrange();
                 if (!_initializing) SelectedTabChanged?.Invoke(this, new SelectedTabChangedEventArgs(previous, value));
             }
+        }
+
+        // The first tab's events come once the control is created, when the form's handlers (title, help) can act on them.
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            if (!_quiet) return;
+            _quiet = false;
+            SelectedTabChanging?.Invoke(this, new SelectedTabChangingEventArgs(_selected));
+            SelectedTabChanged?.Invoke(this, new SelectedTabChangedEventArgs(null, _selected));
         }
 
         internal void OnTabAdded(UltraTab tab)

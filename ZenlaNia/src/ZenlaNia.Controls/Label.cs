@@ -42,6 +42,8 @@ namespace ZenlaNia.Controls
 
 		public Label()
 		{
+			// Sized to its text unless a form sets AutoSize = false, as the forms' designers do where they fix a size.
+			AutoSize = true;
 			base.LinkBehavior = System.Windows.Forms.LinkBehavior.HoverUnderline;
 			LinkColor = KnownColors.TitleBlue;
 			ActiveLinkColor = KnownColors.DarkDarkBlue;

@@ -70,6 +70,12 @@ namespace Garvetro.Tests.Shell
 					Assert.Contains("@article{fontane1895,", bib);
 					Assert.Contains(" journal = {},", bib);
 					Assert.DoesNotContain("nobody2000", bib);
+
+					// Both keys found: the article's missing journal is told as incomplete, not as a reference not found.
+					File.WriteAllText(manuscript, "See \\cite{mann1924} and \\citep{fontane1895}.\n");
+					typeof(TeXPublicationForm).GetMethod("LoadTeXFile", Private).Invoke(form, new object[] { manuscript });
+					Assert.Equal(0, (int)typeof(TeXPublicationForm).GetField("_problemsCount", Private).GetValue(form));
+					Assert.Equal("thesis: 2 citation keys, 1 reference not found or incomplete", ((UltraStatusBar)form.Controls.Find("mainStatusBar", true)[0]).Panels["Info"].Text);
 					form.Close();
 				}
 			});
