@@ -85,6 +85,7 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			statusBar.Panels["NumberOfReferencesAll"].Text = $"{_displayItems.Count} references";
 			statusBar.Panels["NumberOfReferencesSelected"].Text = $"{mainGrid.SelectedRows.Count} selected";
+			statusBar.Panels["ClearFilter"].Text = "Clear selection"; // the designer's caption is German
 			statusBar.Panels["ClearFilter"].Visible = mainGrid.SelectedRows.Count > 0;
 		}
 
