@@ -107,9 +107,12 @@ namespace ZenlaNia.Garvetro.Shell
                 Log.Error(ex, null, ex.Message, null);
                 error = ex;
             }
-            // No worker started (the default folder does not exist): the dialog says so too.
-            if (_localBackgroundWorker == null)
-                localBackgroundWorker_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(NothingFound(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects")), error, false));
+            finally
+            {
+                // No worker started (the default folder does not exist, also where the return above leaves): the dialog says so too.
+                if (_localBackgroundWorker == null)
+                    localBackgroundWorker_RunWorkerCompleted(this, new RunWorkerCompletedEventArgs(NothingFound(Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects")), error, false));
+            }
         }
 
         static string NothingFound(string folderPath) => string.Format("No projects of earlier versions were found in {0}.", folderPath);
@@ -243,6 +246,8 @@ namespace ZenlaNia.Garvetro.Shell
                 cancelledButton.Parent = contentPanel;
                 cancelledButton.BringToFront();
                 CancelButton = cancelledButton;
+                // The OK button that had the focus is gone with the start page; without this the keys (Escape) reach no control.
+                cancelledButton.Focus();
                 return;
             }
             this.Close();
