@@ -42,6 +42,8 @@ namespace ZenlaNia.Controls
 
 		public Label()
 		{
+			// Sized to its text unless a designer says otherwise (the designers write AutoSize = false, never true, for this label).
+			AutoSize = true;
 			base.LinkBehavior = System.Windows.Forms.LinkBehavior.HoverUnderline;
 			LinkColor = KnownColors.TitleBlue;
 			ActiveLinkColor = KnownColors.DarkDarkBlue;
