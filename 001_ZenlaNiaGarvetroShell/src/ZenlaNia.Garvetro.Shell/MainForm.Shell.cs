@@ -214,6 +214,14 @@ namespace ZenlaNia.Garvetro.Shell
 			_knowledgeOrganizerInitialized = true;
 		}
 
+		/// <summary>Fills the knowledge organizer again once it is in use: a knowledge item added or changed in its form shows.</summary>
+		internal void RefreshKnowledgeItems()
+		{
+			if (!_knowledgeOrganizerInitialized || IsDisposed) return;
+			InitializeKnowledgeOrganizer();
+			if (ActiveWorkspace == MainFormWorkspace.KnowledgeOrganizer) RefreshKnowledgeOrganizerHeadingLabelText();
+		}
+
 		/// <summary>Fills the task planner on its first use: the project's tasks, counted by whether they are done.</summary>
 		void InitializeTaskPlanner()
 		{

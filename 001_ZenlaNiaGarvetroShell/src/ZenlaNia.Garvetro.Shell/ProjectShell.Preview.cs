@@ -20,6 +20,8 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				_openForms.Add(form);
 				form.FormClosed += (sender, e) => _openForms.Remove(form);
+				// The knowledge organizer shows the item as its form left it (a new thought, its text).
+				form.FormClosed += (sender, e) => PrimaryMainForm?.RefreshKnowledgeItems();
 			}
 			if (form.Visible) Program.ActivateForm(form);
 			else form.Show(owner);

@@ -103,6 +103,8 @@ namespace Garvetro.Tests.Shell
 				form.Close();
 				Application.DoEvents();
 				Assert.Equal("Time is memory", thought.Text);
+				// The knowledge organizer lists the new thought by its text.
+				Assert.Equal("Time is memory", ((ListView)shell.PrimaryMainForm.Controls.Find("knowledgeOrganizerGrid", true)[0]).Items.Cast<ListViewItem>().Single().Text);
 			});
 		}
 
