@@ -126,5 +126,26 @@ namespace Garvetro.Tests.Shell
 				Assert.Contains("@article{fontane1895,", bib);
 			});
 		}
+
+		[Fact]
+		public void TheReferenceTablesExportWritesTheReferencesSelectedInTheTable()
+		{
+			WithProject((folder, shell, references) =>
+			{
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+				Application.DoEvents();
+				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+				grid.ClearSelection();
+				grid.Rows.Cast<DataGridViewRow>().Single(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference == references[1]).Selected = true;
+				var file = Path.Combine(folder, "selected.bib");
+				using (var wizard = new ExportWizardDialog(table))
+					wizard.Export(new FileExportDataExchangeProperty { ReferenceSelection = ReferenceSelection.Selected, FileName = file, Transformer = Program.Engine.TransformerManager.AllTransformers.Single(transformer => transformer.Id == BibTeXExport.Id) });
+				var bib = File.ReadAllText(file);
+				Assert.Contains("@article{fontane1895,", bib);
+				Assert.DoesNotContain("mann1924", bib);
+				table.Close();
+			});
+		}
 	}
 }
