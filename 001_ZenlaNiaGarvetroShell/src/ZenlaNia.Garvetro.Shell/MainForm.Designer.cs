@@ -210,7 +210,7 @@ namespace ZenlaNia.Garvetro.Shell
 			this.statusBar.Panels.AddRange(new UltraStatusPanel[] { numberOfReferencesAllPanel });
 			// The counters of the other workspaces are hidden until their workspace is shown.
 			foreach (var key in new[] { "ClearFilter", "NumberOfReferencesFiltered", "NumberOfReferencesSelected", "DueTasksPanel", "OverdueTasksPanel", "CitationStylePanel", "NumberOfKnowledgeItemsAll", "NumberOfKnowledgeItemsFiltered", "NumberOfKnowledgeItemsSelected", "NumberOfTasksAll", "NumberOfTasksDone", "NumberOfTasksNotDone", "NumberOfTasksFiltered", "NumberOfTasksSelected" })
-				this.statusBar.Panels.Add(new UltraStatusPanel { Key = key, Visible = !key.StartsWith("NumberOfKnowledgeItems") && !key.StartsWith("NumberOfTasks") && key != "ClearFilter" });
+				this.statusBar.Panels.Add(new UltraStatusPanel { Key = key, SizingMode = PanelSizingMode.Automatic, Visible = !key.StartsWith("NumberOfKnowledgeItems") && !key.StartsWith("NumberOfTasks") && key != "ClearFilter" });
 			this.statusBar.Name = "statusBar";
 			//
 			// MainForm
