@@ -33,6 +33,15 @@ namespace ZenlaNia.Garvetro.Shell
 
 		static partial void DisposeEngine()
 		{
+			// The engine's settings (the known projects, the chosen resolver...) are written when the program ends.
+			try
+			{
+				if (Engine != null) Task.Run(() => Engine.Settings.SaveAsync()).GetAwaiter().GetResult();
+			}
+			catch (Exception exception)
+			{
+				Telemetry.TrackException(exception, SeverityLevel.Error);
+			}
 			Engine?.Dispose();
 			Engine = null;
 		}

@@ -78,6 +78,11 @@ namespace Garvetro.Tests.Shell
 				ShellTest.PumpUntil(() => Program.ProjectShells.Count == 1);
 				ShellClose.CloseAnyway(Program.ProjectShells[0]);
 				ShellTest.PumpUntil(() => Program.StartForm?.Visible == true);
+				// The program ends and starts again: the list comes from the engine's settings as the end left them.
+				Program.StartForm.Hide();
+				Program.StopEngine();
+				Assert.Null(Program.StartEngine());
+				Program.StartForm.Show();
 
 				var list = Program.StartForm.Controls.OfType<ListBox>().Single();
 				Assert.Equal(path, list.Items[0]);
