@@ -602,8 +602,8 @@ namespace Infragistics.Win.UltraWinToolbars
         private UltraToolbarsDockArea AreaFor(DockedPosition position)
         {
             if (_container == null) return null;
-            // The dock areas of the container (or not yet placed in one); a container without one gets it made.
-            var area = _areas.FirstOrDefault(a => a.DockedPosition == position && (a.Parent == _container || a.Parent == null));
+            // The dock areas in the container (or not yet placed in one); a container without one gets it made.
+            var area = _areas.FirstOrDefault(a => a.DockedPosition == position && (a.Parent == null || a.Parent == _container || _container.Contains(a)));
             if (area == null && _container.IsHandleCreated)
             {
                 area = new UltraToolbarsDockArea { DockedPosition = position, Name = "_Toolbars_Dock_Area_" + position };

@@ -221,13 +221,15 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				new ButtonTool("Thousand") { SharedPropsInternal = { Caption = "1000%" } },
 			});
 			((PopupMenuTool)this.zoomToolbar.Tools["ZoomValue"]).Tools.AddRange(new ToolBase[] { new ButtonTool("FitHeight"), new ButtonTool("FitWidth"), new ButtonTool("FiveHundred"), new ButtonTool("Thousand") });
-			var zoomValueToolbar = new UltraToolbar("Zoom") { DockedRow = 0 };
+			var zoomValueToolbar = new UltraToolbar("Zoom") { DockedRow = 0, DockedPosition = DockedPosition.Bottom };
 			zoomValueToolbar.NonInheritedTools.AddRange(new ToolBase[] { new PopupMenuTool("ZoomValue") });
 			this.zoomToolbar.Toolbars.Add(zoomValueToolbar);
 			this.zoomToolbar.DockWithinContainer = this;
 			this.zoomToolbar.ToolClick += new ToolClickEventHandler(this.zoomToolbar_ToolClick);
 			this.zoomToolbarDockArea.DockedPosition = DockedPosition.Bottom;
 			this.zoomToolbarDockArea.Name = "zoomToolbarDockArea";
+			this.zoomToolbarDockArea.AutoSize = false;
+			this.zoomToolbarDockArea.Height = 25;
 			this.zoomToolbarDockArea.ToolbarsManager = this.zoomToolbar;
 
 			//
@@ -243,12 +245,12 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				new UltraStatusPanel { Key = "Search", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "Search", Visible = false },
 				new UltraStatusPanel { Key = "PdfPermissionInfo", SizingMode = PanelSizingMode.Automatic, Visible = false },
 				new UltraStatusPanel { Key = "PdfPageUp", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "<", Visible = false },
-				new UltraStatusPanel { Key = "PdfPageNumber", Width = 40, Visible = false },
+				new UltraStatusPanel { Key = "PdfPageNumber", Style = PanelStyle.ControlContainer, Width = 40, Visible = false },
 				new UltraStatusPanel { Key = "PdfLogicalPageNumber", SizingMode = PanelSizingMode.Automatic, Visible = false },
 				new UltraStatusPanel { Key = "PdfPageInfo", SizingMode = PanelSizingMode.Automatic, Visible = false },
 				new UltraStatusPanel { Key = "PdfPageDown", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = ">", Visible = false },
 				new UltraStatusPanel { Key = "ZoomOut", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "-", Visible = false },
-				new UltraStatusPanel { Key = "ZoomValue", Width = 50, Visible = false },
+				new UltraStatusPanel { Key = "ZoomValue", Style = PanelStyle.ControlContainer, Width = 70, Visible = false },
 				new UltraStatusPanel { Key = "ZoomIn", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "+", Visible = false },
 				new UltraStatusPanel { Key = "FitWidth", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "Fit width", Visible = false },
 				new UltraStatusPanel { Key = "FitHeight", SizingMode = PanelSizingMode.Automatic, Style = PanelStyle.Button, Text = "Fit height", Visible = false },
@@ -276,11 +278,15 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			this.pdfPageDownButton = NewButton("pdfPageDownButton", ">", this.pdfPageDownButton_Click);
 			this.pdfPageNumberEditor = NewInfoEditor("pdfPageNumberEditor", string.Empty);
 			this.pdfPageNumberEditor.Multiline = false;
+			this.pdfPageNumberEditor.Height = 20;
 			this.pdfPageNumberEditor.ReadOnly = false;
 			this.pdfPageNumberEditor.KeyDown += new KeyEventHandler(this.pdfPageNumberEditor_KeyDown);
 			this.pdfPageNumberEditor.KeyPress += new KeyPressEventHandler(this.pdfPageNumberEditor_KeyPress);
 			this.pdfPageNumberEditor.KeyUp += new KeyEventHandler(this.pdfPageNumberEditor_KeyUp);
 			this.pdfPageNumberEditor.Leave += new EventHandler(this.pdfPageNumberEditor_Leave);
+			// The page number and the zoom value show in their status panels (and hide with them).
+			this.statusBar.Panels["PdfPageNumber"].Control = this.pdfPageNumberEditor;
+			this.statusBar.Panels["ZoomValue"].Control = this.zoomToolbarDockArea;
 
 			//
 			// the pages' controls
@@ -409,7 +415,6 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			// PreviewControl
 			//
 			this.Controls.Add(this.mainTabControl);
-			this.Controls.Add(this.zoomToolbarDockArea);
 			this.Controls.Add(this.statusBar);
 			this.Controls.Add(this.toolbarsDockAreaTop);
 			this.Name = "PreviewControl";
