@@ -36,6 +36,12 @@ namespace ZenlaNia.Garvetro.Shell
 			CollectionChangedEventHandler<Reference> referencesChanged = (sender, e) => { if (IsDisposed) return; if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshReferences); else RefreshReferences(); };
 			references.CollectionChanged += referencesChanged;
 			FormClosed += (sender, e) => references.CollectionChanged -= referencesChanged;
+			// Knowledge items added to the project (a macro, a quotation from the preview) or removed from it show in the organizer once it was filled.
+			var knowledgeItems = projectShell.Project.AllKnowledgeItems;
+			MethodInvoker refillKnowledgeItems = () => { if (IsDisposed || !_knowledgeOrganizerInitialized) return; InitializeKnowledgeOrganizer(); if (ActiveWorkspace == MainFormWorkspace.KnowledgeOrganizer) RefreshKnowledgeOrganizerHeadingLabelText(); };
+			CollectionChangedEventHandler<KnowledgeItem> knowledgeItemsChanged = (sender, e) => { if (InvokeRequired) BeginInvoke(refillKnowledgeItems); else refillKnowledgeItems(); };
+			knowledgeItems.CollectionChanged += knowledgeItemsChanged;
+			FormClosed += (sender, e) => knowledgeItems.CollectionChanged -= knowledgeItemsChanged;
 			referenceEditorCategoriesEditor.ShowCategories(projectShell.Project.Categories);
 			_referenceEditorFilterTabsInitialized = true;
 		}
