@@ -186,6 +186,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.FileDialogs
 			linkRadioButton.Text = ZenlaNia.Resources.ControlTexts.FileDialog_linkRadioButton;
 			recommendationLabel.Text = ZenlaNia.Resources.ControlTexts.FileDialog_linkRecommendationLabel;
 			moreOptionsLabel.Text = ZenlaNia.Resources.ControlTexts.FileDialog_moreOptionsLabel;
+			moreOptionsLabel.AutoSize = true;
 		}
 
 		#endregion
