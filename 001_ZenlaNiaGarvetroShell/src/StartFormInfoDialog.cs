@@ -214,6 +214,7 @@ namespace ZenlaNia.Garvetro.Shell
 		public override void Localize()
 		{
 			ZenlaNia.Controls.LocalizationSupport.LocalizeControls(this, sampleProjectInfoLabel, sampleProjectLabel, filmInfoLabel, filmLabel, quickstartInfoLabel, quickstartLabel, tippsLabel, tippsInfoLabel, faqInfoLabel, faqLabel);
+			foreach (var label in new[] { sampleProjectInfoLabel, sampleProjectLabel, filmInfoLabel, filmLabel, quickstartInfoLabel, quickstartLabel, tippsLabel, tippsInfoLabel, faqInfoLabel, faqLabel }) label.AutoSize = true;
 			// After localization the title labels change width, so each info label is moved to
 			// start right where its title ends.
 			sampleProjectInfoLabel.Location = new Point(sampleProjectLabel.Location.X + sampleProjectLabel.Width, sampleProjectInfoLabel.Location.Y);
