@@ -73,7 +73,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters
 		}
 
 		/// <summary>Makes one row per item, lets each row refresh itself and stacks the rows' panels.</summary>
-		void RefreshRows(SmartRepeaterRefresh action)
+		internal void RefreshRows(SmartRepeaterRefresh action)
 		{
 			var count = _dataSource?.Count ?? 0;
 			SuspendLayout();
@@ -83,6 +83,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters
 				{
 					var row = _rows[_rows.Count - 1];
 					_rows.RemoveAt(_rows.Count - 1);
+					row.ListItem = null;
 					Controls.Remove(row.ContentPanel);
 					row.ContentPanel.Dispose();
 				}
@@ -132,7 +133,23 @@ namespace ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters
 		/// <summary>The panel that holds the row's controls; the row sets its height, the repeater its place and width.</summary>
 		public Panel ContentPanel { get; }
 
-		public T ListItem { get; internal set; }
+		/// <summary>The item the row shows; a change of an entity's properties (e.g. saved by its form) shows at once.</summary>
+		public T ListItem
+		{
+			get => _listItem;
+			internal set
+			{
+				if (_listItem is IGarvetroEntity old) old.PropertyChanged -= ListItem_PropertyChanged;
+				_listItem = value;
+				if (value is IGarvetroEntity entity) entity.PropertyChanged += ListItem_PropertyChanged;
+			}
+		}
+		T _listItem;
+
+		void ListItem_PropertyChanged(object sender, EventArgs e)
+		{
+			if (!SmartRepeater.IsDisposed && !SmartRepeater.InvokeRequired) SmartRepeater.RefreshRows(SmartRepeaterRefresh.ReloadData);
+		}
 
 		/// <summary>True for a row that only stands in for an item (e.g. to measure), whose icons are not loaded.</summary>
 		public bool IsDummy { get; internal set; }
