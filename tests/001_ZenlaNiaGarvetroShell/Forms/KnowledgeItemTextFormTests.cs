@@ -86,6 +86,8 @@ namespace Garvetro.Tests.Shell
 						Assert.Equal("12-14", Editor("pageRangeEditor").Text);
 						Assert.Equal(ZenlaNia.Resources.ResourceHelper.GetEnumName(QuotationType.DirectQuotation), Editor("quotationTypeEditor").Text);
 
+						// The preview's list of knowledge items, as the pane fills it for the selected quotation.
+						var preview = new ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters.KnowledgeItemPreviewSmartRepeater { DataSource = new ZenlaNia.Collections.NotificationCollection<KnowledgeItem>(false, false, true, false, new[] { quotation }) };
 						Editor("pageRangeEditor").Text = "20-22";
 						Editor("groupsEditor").Text = "Chapter 1; ";
 						Editor("keywordsEditor").Text = "Fruit; Trees";
@@ -93,6 +95,7 @@ namespace Garvetro.Tests.Shell
 						Application.DoEvents();
 
 						Assert.Equal("20-22", quotation.PageRange.ToString());
+						Assert.Contains(preview.Rows[0].ContentPanel.Controls.Cast<Control>(), label => label.Text == "20-22");
 						Assert.Equal(new[] { "Chapter 1" }, quotation.Groups.Select(group => group.Name));
 						Assert.Equal(new[] { "Fruit", "Trees" }, quotation.Keywords.Select(keyword => keyword.Name));
 						// The quotation keeps its reference and its place among the reference's quotations.
