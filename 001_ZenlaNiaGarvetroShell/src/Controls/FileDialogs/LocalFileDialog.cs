@@ -187,6 +187,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.FileDialogs
 			recommendationLabel.Text = ZenlaNia.Resources.ControlTexts.FileDialog_linkRecommendationLabel;
 			moreOptionsLabel.Text = ZenlaNia.Resources.ControlTexts.FileDialog_moreOptionsLabel;
 			moreOptionsLabel.AutoSize = true;
+			recommendationLabel.Height = recommendationLabel.GetPreferredSize(new System.Drawing.Size(recommendationLabel.Width, 0)).Height;
 		}
 
 		#endregion
