@@ -533,7 +533,8 @@ namespace Infragistics.Win.UltraWinToolbars
             form.KeyPreview = true;
             form.KeyDown += (s, e) =>
             {
-                if (!_enabled || e.KeyData == Keys.None) return;
+                // A manager on a user control (e.g. the preview pane's single-letter tools) takes the keys only while the focus is in it.
+                if (!_enabled || e.KeyData == Keys.None || (_container != null && !(_container is Form) && !_container.ContainsFocus)) return;
                 var tool = Tools.FirstOrDefault(t => t.SharedProps.Shortcut != Shortcut.None && (Keys)t.SharedProps.Shortcut == e.KeyData && t.SharedProps.Enabled && t.SharedProps.Visible);
                 if (tool == null) return;
                 e.Handled = e.SuppressKeyPress = true;

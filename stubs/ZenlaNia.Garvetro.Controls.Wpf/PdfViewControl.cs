@@ -44,6 +44,7 @@ namespace ZenlaNia.Garvetro.Controls.Wpf
 			_pageLabel = new Label { Dock = DockStyle.Fill, AutoSize = false, TextAlign = ContentAlignment.MiddleCenter };
 			_passwordTextBox = new TextBox { Dock = DockStyle.Top, UseSystemPasswordChar = true, Visible = false };
 			_passwordTextBox.KeyDown += PasswordTextBox_KeyDown;
+			_pageLabel.MouseDown += (sender, e) => OnMouseDown(e);
 			Controls.Add(_pageLabel);
 			Controls.Add(_passwordTextBox);
 			Controls.Add(_titleLabel);
