@@ -533,7 +533,8 @@ namespace Infragistics.Win.UltraWinToolbars
             form.KeyPreview = true;
             form.KeyDown += (s, e) =>
             {
-                if (!_enabled || e.KeyData == Keys.None) return;
+                // A manager on a user control (e.g. the preview pane's single-letter tools) takes the keys only while the focus is in it.
+                if (!_enabled || e.KeyData == Keys.None || (_container != null && !(_container is Form) && !_container.ContainsFocus)) return;
                 var tool = Tools.FirstOrDefault(t => t.SharedProps.Shortcut != Shortcut.None && (Keys)t.SharedProps.Shortcut == e.KeyData && t.SharedProps.Enabled && t.SharedProps.Visible);
                 if (tool == null) return;
                 e.Handled = e.SuppressKeyPress = true;
@@ -602,8 +603,8 @@ namespace Infragistics.Win.UltraWinToolbars
         private UltraToolbarsDockArea AreaFor(DockedPosition position)
         {
             if (_container == null) return null;
-            // The dock areas of the container (or not yet placed in one); a container without one gets it made.
-            var area = _areas.FirstOrDefault(a => a.DockedPosition == position && (a.Parent == _container || a.Parent == null));
+            // The dock areas in the container (or not yet placed in one); a container without one gets it made.
+            var area = _areas.FirstOrDefault(a => a.DockedPosition == position && (a.Parent == null || a.Parent == _container || _container.Contains(a)));
             if (area == null && _container.IsHandleCreated)
             {
                 area = new UltraToolbarsDockArea { DockedPosition = position, Name = "_Toolbars_Dock_Area_" + position };
