@@ -38,8 +38,7 @@ namespace ZenlaNia.Garvetro.Shell
 			FormClosed += (sender, e) => references.CollectionChanged -= referencesChanged;
 			// Knowledge items added to the project (a macro, a quotation from the preview) or removed from it show in the organizer once it was filled.
 			var knowledgeItems = projectShell.Project.AllKnowledgeItems;
-			MethodInvoker refillKnowledgeItems = () => { if (IsDisposed || !_knowledgeOrganizerInitialized) return; InitializeKnowledgeOrganizer(); if (ActiveWorkspace == MainFormWorkspace.KnowledgeOrganizer) RefreshKnowledgeOrganizerHeadingLabelText(); };
-			CollectionChangedEventHandler<KnowledgeItem> knowledgeItemsChanged = (sender, e) => { if (InvokeRequired) BeginInvoke(refillKnowledgeItems); else refillKnowledgeItems(); };
+			CollectionChangedEventHandler<KnowledgeItem> knowledgeItemsChanged = (sender, e) => { if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshKnowledgeItems); else RefreshKnowledgeItems(); };
 			knowledgeItems.CollectionChanged += knowledgeItemsChanged;
 			FormClosed += (sender, e) => knowledgeItems.CollectionChanged -= knowledgeItemsChanged;
 			referenceEditorCategoriesEditor.ShowCategories(projectShell.Project.Categories);
