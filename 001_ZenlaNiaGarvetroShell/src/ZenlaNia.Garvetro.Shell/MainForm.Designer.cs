@@ -148,7 +148,7 @@ namespace ZenlaNia.Garvetro.Shell
 				mainMenuBar.NonInheritedTools.Add(new PopupMenuTool(itemMenuKey));
 			}
 			// The item menus' screens: publications (F7 as in the format publication form), the reference table, the export
-			// wizard, the macro editor, a new text knowledge item and the selected one's form.
+			// wizard, the macro editor, a new text knowledge item and the selected one's form, the citation style editor.
 			var showPublicationAssistantTool = new ButtonTool("ShowPublicationAssistant");
 			showPublicationAssistantTool.SharedPropsInternal.Caption = "Publication assistant";
 			showPublicationAssistantTool.SharedPropsInternal.Shortcut = Shortcut.F7;
@@ -164,14 +164,12 @@ namespace ZenlaNia.Garvetro.Shell
 			newThoughtTextTool.SharedPropsInternal.Caption = "New text knowledge item";
 			var editItemTool = new ButtonTool("EditItem");
 			editItemTool.SharedPropsInternal.Caption = "Edit...";
-			this.MainTBM.Tools.AddRange(new ToolBase[] { showPublicationAssistantTool, showTeXPublicationTool, showReferenceTableTool, exportReferencesTool, showMacroEditorTool, newThoughtTextTool, editItemTool });
-			((PopupMenuTool)this.MainTBM.Tools["CitationMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("ShowPublicationAssistant"), new ButtonTool("ShowTeXPublicationForm") });
-			((PopupMenuTool)this.MainTBM.Tools["ReferencesMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("ShowReferenceTable"), new ButtonTool("ExportReferences"), new ButtonTool("ShowMacroEditorForm") });
-			((PopupMenuTool)this.MainTBM.Tools["KnowledgeItemsMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("NewThoughtText"), new ButtonTool("EditItem") });
 			var editCurrentCitationStyleTool = new ButtonTool("EditCurrentCitationStyle");
 			editCurrentCitationStyleTool.SharedPropsInternal.Caption = "Edit the citation style...";
-			this.MainTBM.Tools.Add(editCurrentCitationStyleTool);
-			((PopupMenuTool)this.MainTBM.Tools["CitationMenu"]).Tools.Add(new ButtonTool("EditCurrentCitationStyle"));
+			this.MainTBM.Tools.AddRange(new ToolBase[] { showPublicationAssistantTool, showTeXPublicationTool, showReferenceTableTool, exportReferencesTool, showMacroEditorTool, newThoughtTextTool, editItemTool, editCurrentCitationStyleTool });
+			((PopupMenuTool)this.MainTBM.Tools["CitationMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("ShowPublicationAssistant"), new ButtonTool("ShowTeXPublicationForm"), new ButtonTool("EditCurrentCitationStyle") });
+			((PopupMenuTool)this.MainTBM.Tools["ReferencesMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("ShowReferenceTable"), new ButtonTool("ExportReferences"), new ButtonTool("ShowMacroEditorForm") });
+			((PopupMenuTool)this.MainTBM.Tools["KnowledgeItemsMenu"]).Tools.AddRange(new ToolBase[] { new ButtonTool("NewThoughtText"), new ButtonTool("EditItem") });
 			foreach (var workspace in new[] { "ReferenceEditor", "KnowledgeOrganizer", "TaskPlanner" })
 			{
 				var workspaceToolbar = new UltraToolbar(workspace) { DockedRow = 1, Visible = workspace == "ReferenceEditor" };
