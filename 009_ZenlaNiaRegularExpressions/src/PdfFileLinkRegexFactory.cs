@@ -10,9 +10,9 @@ namespace ZenlaNia.RegularExpressions
    /// </summary>
    public class PdfFileLinkRegex : System.Text.RegularExpressions.Regex {
       // Lazy quantifiers stop at the first .pdf or PDFSTART, so each match takes the shortest
-      // link, not the rest of the page.
+      // link, not the rest of the page; the cgi-bin/fulltext link runs up to its closing quote.
       public PdfFileLinkRegex()
-         : base(@"(href|content)=(\""|'){0,1}(?<PDFFILELINK>[^\""^\']+?\.pdf)|href=(\""|')(?<PDFFILELINK>[^\""^\']+)[^\>]+?\>(FullText[a-z0-9\s]+?|Full text[a-z0-9\s]+?|Pdf[a-z0-9\s]+?|Pdf File[a-z0-9\s]+?|Pdf Download[a-z0-9\s]+?|Fulltext download[a-z0-9\s]+?)\<|href=(\""|'){0,1}(?<PDFFILELINK>.+?PDFSTART)|(?<PDFFILELINK>http://[^\""'=]+?cgi-bin/fulltext[^\""^\']+?)",
+         : base(@"(href|content)=(\""|'){0,1}(?<PDFFILELINK>[^\""^\']+?\.pdf)|href=(\""|')(?<PDFFILELINK>[^\""^\']+)[^\>]+?\>(FullText[a-z0-9\s]+?|Full text[a-z0-9\s]+?|Pdf[a-z0-9\s]+?|Pdf File[a-z0-9\s]+?|Pdf Download[a-z0-9\s]+?|Fulltext download[a-z0-9\s]+?)\<|href=(\""|'){0,1}(?<PDFFILELINK>.+?PDFSTART)|(?<PDFFILELINK>http://[^\""'=]+?cgi-bin/fulltext[^\""^\']+)",
                 RegexOptions.IgnoreCase) {
       }
    }

@@ -20,6 +20,7 @@ namespace Garvetro.Tests.RegularExpressions
 		[InlineData(typeof(UrlRegex), "http://a.org/x;doi:10.1/b", "2", "http://a.org/x")]
 		[InlineData(typeof(PdfFileLinkRegex), "<a href=\"/files/paper.pdf\">", "PDFFILELINK", "/files/paper.pdf")]
 		[InlineData(typeof(PdfFileLinkRegex), "<a class=\"btn\" href=\"/content/42/fulltext\" title=\"PDF\">Full text PDF</a>", "PDFFILELINK", "/content/42/fulltext")]
+		[InlineData(typeof(PdfFileLinkRegex), "<a href=\"http://www.pnas.org/cgi-bin/fulltext?pmid=12345&view=full\">Article</a>", "PDFFILELINK", "http://www.pnas.org/cgi-bin/fulltext?pmid=12345&view=full")]
 		[InlineData(typeof(IsbnRegex), "ISBN 978-3-16-148410-0", "ISBN", "978-3-16-148410-0")]
 		[InlineData(typeof(PubMedIDRegex), "PMID: 123456", "PMID", "123456")]
 		// placeholders and tagged text
