@@ -188,7 +188,7 @@ namespace ZenlaNia.Garvetro
 		/// GUIDs, an empty value of a NOT NULL column as its default), and replaces the file. A relative file address, relative to
 		/// the project file before, becomes relative to the attachments folder; one into the old project's files
 		/// (<paramref name="legacyFilesUri"/>) points at their copy there (a bare name for an attached file). A location with an
-		/// address is an electronic one.
+		/// address is an electronic one. A reference's cover moves into the attachments folder's Covers folder.
 		/// </summary>
 		static void ConvertToCurrentSchema(string filePath, Uri legacyFilesUri)
 		{
@@ -254,6 +254,12 @@ namespace ZenlaNia.Garvetro
 					command.AddParameterWithValue("@ElectronicAddress", (int)LocationType.ElectronicAddress);
 					command.ExecuteNonQuery();
 					transaction.Commit();
+
+					// C3ToC5Converter copied the covers into the attachments folder; a reference's cover is found in its Covers folder.
+					var attachments = Path.Combine(Path.GetDirectoryName(filePath), "Garvetro Attachments");
+					Directory.CreateDirectory(Path.Combine(attachments, "Covers"));
+					foreach (var cover in Read(target, "SELECT DISTINCT CoverPath FROM Reference WHERE IFNULL(CoverPath, '') <> ''").Select(row => (string)row[0]))
+						if (File.Exists(Path.Combine(attachments, cover))) File.Move(Path.Combine(attachments, cover), Path.Combine(attachments, "Covers", cover));
 				}
 			}
 			catch

@@ -12,14 +12,17 @@ namespace Garvetro.Tests.Persistence
 	public class LegacyProjectTests
 	{
 		[Fact]
-		public async Task ConvertedGarvetro3ProjectOpensWithItsReferencePersonKeywordAndAttachment()
+		public async Task ConvertedGarvetro3ProjectOpensWithItsReferencePersonKeywordAttachmentAndCover()
 		{
 			using (var temp = await EngineProject.StartAsync())
 			{
-				// A Garvetro 3 project in the schema that AccessToSQLiteConverter writes, its attachment in its GarvetroFiles folder.
+				// A Garvetro 3 project in the schema that AccessToSQLiteConverter writes, its attachment in its GarvetroFiles folder,
+				// its reference's cover in its GarvetroCovers folder.
 				var legacyFolder = Path.Combine(temp.Root, "legacy");
 				Directory.CreateDirectory(Path.Combine(legacyFolder, "GarvetroFiles"));
 				File.WriteAllText(Path.Combine(legacyFolder, "GarvetroFiles", "paper.pdf"), "%PDF paper");
+				Directory.CreateDirectory(Path.Combine(legacyFolder, "GarvetroCovers"));
+				File.WriteAllText(Path.Combine(legacyFolder, "GarvetroCovers", "zauberberg.jpg"), "cover");
 				var legacy = Path.Combine(legacyFolder, "Old.ctv3");
 				typeof(Project).Assembly.GetType("ZenlaNia.Garvetro.Persistence.AccessToSQLiteConverter")
 					.GetMethod("CreateGarvetro4Db", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { legacy });
@@ -27,7 +30,7 @@ namespace Garvetro.Tests.Persistence
 				using (var command = connection.CreateCommand())
 				{
 					command.CommandText = @"
-						INSERT INTO Reference (ID, ReferenceType, Title) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', 'Book', 'Der Zauberberg');
+						INSERT INTO Reference (ID, ReferenceType, Title, CoverPath) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', 'Book', 'Der Zauberberg', 'zauberberg.jpg');
 						INSERT INTO Person (ID, FirstName, LastName) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000002', 'Thomas', 'Mann');
 						INSERT INTO ReferenceAuthor VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', '6f1c1b52-1d7e-4b8a-9f11-000000000002', 0);
 						INSERT INTO Keyword (ID, Name) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000003', 'Novel');
@@ -53,6 +56,8 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(LinkedResourceType.AttachmentFile, location.Address.LinkedResourceType);
 				Assert.Equal(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), "paper.pdf"), location.Address.Resolve().LocalPath);
 				Assert.Equal("%PDF paper", File.ReadAllText(location.Address.Resolve().LocalPath));
+				Assert.Equal(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Covers), "zauberberg.jpg"), reference.CoverPath.Resolve().LocalPath);
+				Assert.Equal("cover", File.ReadAllText(reference.CoverPath.Resolve().LocalPath));
 			}
 		}
 	}
