@@ -735,7 +735,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 					{
 						// When Unknown has no mapping, this lookup throws; the exception is
 						// tracked and any types not yet handled stay without a mapping.
-						fieldMapping = personFieldCounts[ImportReferenceType.Unknown];
+						fieldMapping = personFieldCounts[ImportReferenceType.Unknown].Clone();
 					}
 					if (fieldMapping != null)
 					{

@@ -139,7 +139,9 @@ namespace Garvetro.Tests.Shell
 		}
 
 		// S18/D1: in a fresh installation, a hunter's RIS record is read by the RIS transformer that ships with the program
-		// and lands in the open project.
+		// and lands in the open project, its start and end page as its page range. The transformer's validation goes through: it
+		// gives each listed type without a field mapping that of Unknown (it ended at its first such type, logging a
+		// KeyNotFoundException 'Unknown', while Unknown was not listed).
 		[Fact]
 		public void HuntersRisRecordIsReadByTheTransformerThatShipsWithTheProgram()
 		{
@@ -151,6 +153,7 @@ namespace Garvetro.Tests.Shell
 					// The catalogue reads its folder on a worker thread from the engine's start on; the built-in ones come last.
 					var manager = Program.Engine.TransformerManager;
 					Assert.True(System.Threading.SpinWait.SpinUntil(() => manager.AllTransformers.ToArray().Contains(ZenlaNia.Garvetro.DataExchange.TransformerManager.CopyOrMoveToProjectTransformer), 10000));
+					Assert.True(manager.AllTransformers.Single(transformer => transformer.Name == "RIS").Mapping.FieldMappingCollection.HasMappingForReferenceType(ZenlaNia.Garvetro.DataExchange.ImportReferenceType.JournalArticle));
 					var path = Path.Combine(root, "Picked.ctv6");
 					ShellTest.Pump(ZenlaNia.Garvetro.Persistence.SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = "Picked" }, System.Threading.CancellationToken.None));
 					Program.OpenProject(null, path);
@@ -161,13 +164,13 @@ namespace Garvetro.Tests.Shell
 					{
 						var importFile = Path.Combine(root, "PickerImport.tmp");
 						File.WriteAllText(importFile, "ImportFormat: RIS\r\nTY  - JOUR\r\nAU  - Lem, Stanisław\r\nTI  - Solaris\r\nJO  - Science Fiction Studies\r\nPY  - 1961\r\n" +
-							"VL  - 3\r\nDO  - https://doi.org/10.1000/solaris\r\nER  - \r\n");
+							"VL  - 3\r\nSP  - 113\r\nEP  - 129\r\nDO  - https://doi.org/10.1000/solaris\r\nER  - \r\n");
 						Assert.Equal("1", Content(Answer(root, new PipeData { ClientId = "220120925", Message = "Import", Content = importFile })));
 
 						var reference = Assert.Single(Program.ActiveProjectShell.Project.References);
 						Assert.Same(ReferenceType.JournalArticle, reference.ReferenceType);
-						Assert.Equal(new[] { "Solaris", "Lem", "Science Fiction Studies", "1961", "3", "10.1000/solaris" },
-							new[] { reference.Title, reference.Authors.Single().LastName, reference.Periodical.Name, reference.Year, reference.Volume, reference.Doi });
+						Assert.Equal(new[] { "Solaris", "Lem", "Science Fiction Studies", "1961", "3", "113-129", "10.1000/solaris" },
+							new[] { reference.Title, reference.Authors.Single().LastName, reference.Periodical.Name, reference.Year, reference.Volume, reference.PageRange.ToString(), reference.Doi });
 					}
 					finally
 					{
