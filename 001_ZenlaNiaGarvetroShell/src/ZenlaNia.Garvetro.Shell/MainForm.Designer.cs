@@ -117,8 +117,9 @@ namespace ZenlaNia.Garvetro.Shell
 				}
 				var editMenu = new PopupMenuTool("EditMenu" + workspace);
 				editMenu.SharedPropsInternal.Caption = "&Edit";
-				// The references' Edit menu opens the project's search.
-				if (workspace.Length == 0) editMenu.Tools.Add(new ButtonTool("Search"));
+				// Each workspace's Edit menu opens the project's search; the knowledge organizer's also the selected knowledge item's form.
+				editMenu.Tools.Add(new ButtonTool("Search"));
+				if (workspace == "KnowledgeOrganizer") editMenu.Tools.Add(new ButtonTool("EditItem"));
 				editMenu.SharedPropsInternal.Visible = workspace.Length == 0;
 				var viewMenu = new PopupMenuTool("ViewMenu" + workspace);
 				viewMenu.SharedPropsInternal.Caption = "&View";
