@@ -46,10 +46,10 @@ namespace ZenlaNia.Controls.WordProcessor
 
 		/// <summary>Loads an RTF text; only with write permission can it be edited.</summary>
 		/// <param name="complexity">A complex text (pictures, tables) is shown as it is; the rich text box keeps what it can show.</param>
-		/// <param name="sourceTextFormat">The format the text came in; plain text is loaded as such.</param>
+		/// <param name="sourceTextFormat">The format the text came in (a plain text comes as RTF made from it); a text that is no RTF is loaded as plain text.</param>
 		public void SetRtf(string rtf, TextComplexity complexity, TextFormat sourceTextFormat, ProjectPermissionResolved permission)
 		{
-			if (sourceTextFormat != TextFormat.Rtf || rtf == null || !rtf.TrimStart().StartsWith(@"{\rtf", StringComparison.Ordinal))
+			if (!RtfUtility.IsRtf(rtf))
 			{
 				SetText(rtf, permission);
 				return;

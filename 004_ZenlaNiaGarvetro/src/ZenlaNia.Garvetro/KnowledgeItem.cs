@@ -118,14 +118,14 @@ namespace ZenlaNia.Garvetro
 		/// <summary>Whether the text's RTF holds more than formatted text (pictures, tables, objects).</summary>
 		public TextComplexity TextComplexity => _valueData.TextRtf.ContainsRtfPict() || _valueData.TextRtf.Contains("\\trowd") || _valueData.TextRtf.Contains("\\object") ? TextComplexity.Complex : TextComplexity.Simple;
 
-		/// <summary>The text as RTF; setting it also sets <see cref="Text"/> to the RTF's plain text.</summary>
+		/// <summary>The text as RTF (a text given as plain text only, as RTF made from it); setting it also sets <see cref="Text"/> to the RTF's plain text.</summary>
 		public string TextRtf
 		{
-			get => _valueData.TextRtf;
+			get => string.IsNullOrEmpty(_valueData.TextRtf) && !string.IsNullOrEmpty(_valueData.Text) ? RtfUtility.PlainTextToRtf(_valueData.Text) : _valueData.TextRtf;
 			set
 			{
 				value = value ?? string.Empty;
-				if (string.CompareOrdinal(value, _valueData.TextRtf) == 0) return;
+				if (string.CompareOrdinal(value, TextRtf) == 0) return;
 				var oldValue = _valueData.Text;
 				_valueData.TextRtf = value;
 				_valueData.Text = KnowledgeItemPropertyDescriptor.Text.Clean(value.RtfToPlainText());

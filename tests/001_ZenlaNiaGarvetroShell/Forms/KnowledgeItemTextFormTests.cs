@@ -71,6 +71,36 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void AQuotationWithPlainTextOnlyOpensWithItsTextAndKeepsItWhenSaved()
+		{
+			KnowledgeItem quotation = null;
+			InProjectWindow(reference =>
+			{
+				// As the picker sends a quotation (QuotationText): the text, no RTF.
+				quotation = new KnowledgeItem(reference, QuotationType.DirectQuotation) { Text = "Pears grow on trees." };
+				reference.Quotations.Add(quotation);
+			}, (shell, reference) =>
+			{
+				// The knowledge organizer's Edit menu opens the selected knowledge item's form.
+				shell.PrimaryMainForm.ActiveWorkspace = MainFormWorkspace.KnowledgeOrganizer;
+				((ListView)shell.PrimaryMainForm.Controls.Find("knowledgeOrganizerGrid", true)[0]).Items[0].Selected = true;
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "Edit", "Edit...");
+				var form = shell.PrimaryMainForm.OwnedForms.OfType<KnowledgeItemTextForm>().Single();
+				Application.DoEvents();
+				var editor = ((WordProcessorControl)form.GetControl(KnowledgeItemTextFormControlId.TextEditor)).Editor;
+				Assert.Equal("Pears grow on trees.", editor.Text.TrimEnd());
+
+				editor.Focus();
+				editor.Select(editor.TextLength, 0);
+				editor.SelectedText = " Apples too.";
+				IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
+				All(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == "&Save").PerformClick();
+				Assert.Equal("Pears grow on trees. Apples too.", quotation.Text.TrimEnd());
+				form.Close();
+			});
+		}
+
+		[Fact]
 		public void TheFormShowsTheQuotationsReferenceAndKeepsTheEnteredPageRangeGroupsAndKeywords()
 		{
 			KnowledgeItem quotation = null;
