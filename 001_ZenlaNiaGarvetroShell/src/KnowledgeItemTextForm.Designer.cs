@@ -26,7 +26,7 @@ namespace ZenlaNia.Garvetro.Shell
 			referenceLabel = new System.Windows.Forms.LinkLabel { Name = "referenceLabel", Location = new System.Drawing.Point(8, 6), Size = new System.Drawing.Size(560, 18) };
 			quotationTypeButton = new System.Windows.Forms.Button { Name = "quotationTypeButton", Location = new System.Drawing.Point(8, 28), Size = new System.Drawing.Size(24, 22) };
 			quotationTypeEditor = new ZenlaNia.Garvetro.Shell.Controls.Editors.QuotationTypeEditor { Name = "quotationTypeEditor", Location = new System.Drawing.Point(36, 28), Size = new System.Drawing.Size(200, 22), ReadOnly = true };
-			pageRangeLabel = new System.Windows.Forms.Label { Name = "pageRangeLabel", Location = new System.Drawing.Point(248, 30), Size = new System.Drawing.Size(80, 18) };
+			pageRangeLabel = new System.Windows.Forms.Label { Name = "pageRangeLabel", Text = ZenlaNia.Resources.Strings.NumberingTypeSmartRepeaterRowCaption_Page, Location = new System.Drawing.Point(248, 30), Size = new System.Drawing.Size(80, 18) };
 			pageRangeEditor = new ZenlaNia.Controls.TextEditor { Name = "pageRangeEditor", Location = new System.Drawing.Point(332, 28), Size = new System.Drawing.Size(236, 22), Multiline = false };
 			coreStatementEditor = new ZenlaNia.Controls.TextEditor { Name = "coreStatementEditor", Location = new System.Drawing.Point(8, 56), Size = new System.Drawing.Size(560, 48), Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right };
 			wordProcessor = new ZenlaNia.Controls.WordProcessor.WordProcessorControl { Name = "wordProcessor", Dock = System.Windows.Forms.DockStyle.Fill };
@@ -55,9 +55,13 @@ namespace ZenlaNia.Garvetro.Shell
 			toolbarsManager.Toolbars["Standard"].NonInheritedTools.AddRange(Tools("Save", "Cut", "Copy", "Paste", "Undo", "Bold", "Italic", "Underline"));
 			toolbarsManager.Toolbars["SpecialChars"].NonInheritedTools.AddRange(Tools(System.Linq.Enumerable.ToArray(SpecialChars.Keys)));
 			Controls.Add(wordProcessor);
-			Controls.Add(categoriesEditor);
-			Controls.Add(groupsEditor);
-			Controls.Add(keywordsEditor);
+			// The boxes at the bottom, each with its caption above it.
+			foreach (var (editor, caption) in new[] { (categoriesEditor, ZenlaNia.Resources.Entities.Categories), (groupsEditor, ZenlaNia.Resources.Tools.ResourceManager.GetString("ShowGroupList", ZenlaNia.Resources.Tools.Culture)), (keywordsEditor, ZenlaNia.Resources.Entities.Keywords) })
+			{
+				editor.Label = new System.Windows.Forms.Label { Text = caption, Dock = System.Windows.Forms.DockStyle.Bottom, Height = 16 };
+				Controls.Add(editor.Label);
+				Controls.Add(editor);
+			}
 			Controls.Add(fieldsPanel);
 			ClientSize = new System.Drawing.Size(576, 480);
 			Name = "KnowledgeItemTextForm";

@@ -56,7 +56,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 		void LocalizeFormText()
 		{
-			Text = string.IsNullOrEmpty(_workingKnowledgeItem.CoreStatement) ? _workingKnowledgeItem.QuotationType.ToString() : _workingKnowledgeItem.CoreStatement;
+			Text = string.IsNullOrEmpty(_workingKnowledgeItem.CoreStatement) ? ZenlaNia.Resources.ResourceHelper.GetEnumName(_workingKnowledgeItem.QuotationType) : _workingKnowledgeItem.CoreStatement;
 		}
 
 		void RefreshPageRangeLabel()

@@ -97,6 +97,8 @@ namespace Garvetro.Tests.Shell
 				var thought = Assert.Single(shell.Project.AllKnowledgeItems);
 				Assert.Same(thought, form.KnowledgeItem);
 				Assert.Null(thought.Reference);
+				// Titled as the project's texts name it (not by the quotation type's member name "None").
+				Assert.Equal("Knowledge item", form.Text);
 				var wordProcessor = (WordProcessorControl)form.GetControl(KnowledgeItemTextFormControlId.TextEditor);
 				wordProcessor.Editor.Focus();
 				wordProcessor.Editor.Text = "Time is memory";
