@@ -44,7 +44,14 @@ namespace ZenlaNia.Garvetro.Shell
 			pageRangeEditor.Validating += pageRangeEditor_Validating;
 			addressEditor.Validated += addressEditor_Validated;
 			toolbarsManager.DockWithinContainer = this;
-			toolbarsManager.Toolbars.AddRange(new[] { new Infragistics.Win.UltraWinToolbars.UltraToolbar("Menu"), new Infragistics.Win.UltraWinToolbars.UltraToolbar("Standard") });
+			toolbarsManager.Toolbars.AddRange(new[] { new Infragistics.Win.UltraWinToolbars.UltraToolbar("Menu") { IsMainMenuBar = true }, new Infragistics.Win.UltraWinToolbars.UltraToolbar("Standard") { DockedRow = 1 } });
+			// The tools (the form's commands, PerformCommand): saving and closing, in the File menu and on the standard toolbar.
+			toolbarsManager.Tools.AddRange(new Infragistics.Win.UltraWinToolbars.ToolBase[] { new Infragistics.Win.UltraWinToolbars.ButtonTool("Save") { SharedPropsInternal = { Caption = "&Save" } }, new Infragistics.Win.UltraWinToolbars.ButtonTool("Close") { SharedPropsInternal = { Caption = "&Close" } } });
+			var fileMenu = new Infragistics.Win.UltraWinToolbars.PopupMenuTool("File") { SharedPropsInternal = { Caption = "&File" } };
+			fileMenu.Tools.AddRange(new Infragistics.Win.UltraWinToolbars.ToolBase[] { new Infragistics.Win.UltraWinToolbars.ButtonTool("Save"), new Infragistics.Win.UltraWinToolbars.ButtonTool("Close") });
+			toolbarsManager.Tools.Add(fileMenu);
+			toolbarsManager.Toolbars["Menu"].NonInheritedTools.Add(new Infragistics.Win.UltraWinToolbars.PopupMenuTool("File"));
+			toolbarsManager.Toolbars["Standard"].NonInheritedTools.AddRange(new Infragistics.Win.UltraWinToolbars.ToolBase[] { new Infragistics.Win.UltraWinToolbars.ButtonTool("Save"), new Infragistics.Win.UltraWinToolbars.ButtonTool("Close") });
 			Controls.Add(previewControl);
 			Controls.Add(categoriesEditor);
 			Controls.Add(groupsEditor);

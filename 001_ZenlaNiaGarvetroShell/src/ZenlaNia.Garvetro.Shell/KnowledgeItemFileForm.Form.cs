@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Forms;
+using Infragistics.Win.UltraWinToolbars;
 using ZenlaNia.Collections;
 
 namespace ZenlaNia.Garvetro.Shell
@@ -46,6 +47,13 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 			_dirty = false;
 			return change;
+		}
+
+		/// <summary>Save (the File menu's and the standard toolbar's) takes the entries into the knowledge item; others go to the base (Close).</summary>
+		protected override void PerformCommand(string key, ToolBase tool, ListToolItem listToolItem, object tag)
+		{
+			if (key == "Save") SaveChanges();
+			else base.PerformCommand(key, tool, listToolItem, tag);
 		}
 
 		/// <summary>"AttachFile" (the preview's link on a knowledge item without a file) puts the focus into the address editor of a new knowledge item.</summary>

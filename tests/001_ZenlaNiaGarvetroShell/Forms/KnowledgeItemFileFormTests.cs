@@ -14,6 +14,8 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class KnowledgeItemFileFormTests
 	{
+		static System.Collections.Generic.IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
+
 		[Fact]
 		public void TheFileFormPreviewsTheKnowledgeItemsFileAndSavesItsEntriesWhenItCloses()
 		{
@@ -44,13 +46,18 @@ namespace Garvetro.Tests.Shell
 						var coreStatementEditor = (TextEditor)form.Controls.Find("coreStatementEditor", true).Single();
 						Assert.Equal("Figure", coreStatementEditor.Text);
 						coreStatementEditor.Text = "Figure 3: yield";
-						// Nothing reaches the knowledge item before the form takes its entries.
+						// Nothing reaches the knowledge item before the form takes its entries: its Save tool, or closing.
 						Assert.Equal("Figure", figure.CoreStatement);
-						form.Close();
-						Application.DoEvents();
-
+						ToolStripItem Tool(string caption) => All(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text.Replace("&", "") == caption);
+						Tool("Save").PerformClick();
 						Assert.Equal("Figure 3: yield", figure.CoreStatement);
 						Assert.Equal(UpdateType.Manual, figure.CoreStatementUpdateType);
+
+						coreStatementEditor.Text = "Figure 3: yield per tree";
+						Tool("Close").PerformClick();
+						Application.DoEvents();
+						Assert.True(form.IsDisposed);
+						Assert.Equal("Figure 3: yield per tree", figure.CoreStatement);
 					}
 					finally
 					{
