@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -41,11 +42,14 @@ namespace ZenlaNia.Garvetro.Shell
 			timer.Start();
 		}
 
-		/// <summary>Shows the item in the preview: a reference's first electronic location (else its cover, else the page to add one), a knowledge item's file or text.</summary>
+		/// <summary>Shows the item in the preview: a reference's first electronic location (else its cover, else the page to add one), a knowledge item's file or text, the list of several knowledge items.</summary>
 		void ShowPreview(object item)
 		{
 			switch (item)
 			{
+				case List<KnowledgeItem> knowledgeItems:
+					_previewControl.ShowKnowledgeOrganizerPreview(knowledgeItems);
+					break;
 				case Reference reference:
 					var location = reference.Locations.FirstOrDefault(l => !LinkedResource.IsNullOrEmpty(l.Address));
 					if (location != null) _previewControl.ShowLocationPreview(location, reference);

@@ -143,13 +143,13 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 		}
 
-		/// <summary>Shows the active item of the workspace in the preview (at once: the plain preview has no delay to bypass).</summary>
+		/// <summary>Shows the active item of the workspace in the preview, or the list of several selected knowledge items (at once: the plain preview has no delay to bypass).</summary>
 		void RefreshPreview(bool prepare, bool bypassDelay)
 		{
 			// The tab of the workspace is selected before its switch refreshes the preview.
 			var key = mainTabControl.SelectedTab?.Key;
 			var list = key == MainFormWorkspace.KnowledgeOrganizer.ToString() ? knowledgeOrganizerGrid : key == MainFormWorkspace.TaskPlanner.ToString() ? taskPlannerGrid : referenceListView;
-			ShowPreview(list.SelectedItems.Count == 0 ? null : list.SelectedItems[0].Tag);
+			ShowPreview(list == knowledgeOrganizerGrid && list.SelectedItems.Count > 1 ? list.SelectedItems.Cast<ListViewItem>().Select(item => (KnowledgeItem)item.Tag).ToList() : list.SelectedItems.Count == 0 ? null : list.SelectedItems[0].Tag);
 		}
 
 		/// <summary>

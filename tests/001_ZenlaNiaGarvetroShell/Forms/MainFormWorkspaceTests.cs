@@ -41,6 +41,37 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void SeveralKnowledgeItemsSelectedInTheKnowledgeOrganizerAllShowInThePreview()
+		{
+			Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"), "Shell.xml"));
+			var project = new Project { Name = "Thesis" };
+			var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Apples and Pears" });
+			var apples = new KnowledgeItem(reference, QuotationType.Summary) { CoreStatement = "Apples" };
+			var pears = new KnowledgeItem(reference, QuotationType.Comment) { CoreStatement = "Pears" };
+			reference.Quotations.Add(apples);
+			reference.Quotations.Add(pears);
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					form.ActiveWorkspace = MainFormWorkspace.KnowledgeOrganizer;
+					foreach (ListViewItem item in Field<ListView>(form, "knowledgeOrganizerGrid").Items) item.Selected = true;
+					Application.DoEvents();
+					// The preview lists both (not only the first selected).
+					System.Collections.Generic.IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
+					var list = All(form.PreviewControl).OfType<ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters.KnowledgeItemPreviewSmartRepeater>().Single();
+					Assert.Equal(new[] { apples, pears }, list.DataSource.OrderBy(knowledgeItem => knowledgeItem.CoreStatement));
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
+		[Fact]
 		public void SwitchingToTheKnowledgeOrganizerAndTheTaskPlannerAndBackShowsEachWorkspacesToolbarsCountersAndRightPane()
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"));
