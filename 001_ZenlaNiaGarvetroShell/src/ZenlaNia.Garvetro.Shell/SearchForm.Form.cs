@@ -37,7 +37,12 @@ namespace ZenlaNia.Garvetro.Shell
 			searchResultsGrid.SelectionChanged += (sender, e) => UpdateToolbars();
 			workspaceTabControl.SelectedTabChanged += (sender, e) => UpdateGui();
 			saveSavedSearchButton.Click += (sender, e) => SaveSearch();
-			executeSavedSeachButton.Click += (sender, e) => ShowSavedSearch(SearchFormWorkspace.Quick, quickSearchCriteriaEditor, true);
+			executeSavedSeachButton.Click += (sender, e) =>
+			{
+				// Run does the kind of search that was saved.
+				var extended = SelectedSavedSearch?.IsExtended == true;
+				ShowSavedSearch(extended ? SearchFormWorkspace.Extended : SearchFormWorkspace.Quick, extended ? extendedSearchCriteriaEditor : quickSearchCriteriaEditor, true);
+			};
 			editSavedSearchesButton.Click += (sender, e) => ShowSavedSearch(SearchFormWorkspace.Extended, extendedSearchCriteriaEditor, false);
 			renameSavedSearchButton.Click += (sender, e) => RenameSavedSearch();
 			deleteSavedSearchButton.Click += (sender, e) => DeleteSavedSearch();
@@ -94,12 +99,13 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>The saved search of the active row of the saved searches, or null.</summary>
 		SavedSearch SelectedSavedSearch => savedSearchesUltraGrid.ActiveRow?.ListObject as SavedSearch;
 
-		/// <summary>Keeps the text of the quick (or extended) search with the project's settings, named by the text.</summary>
+		/// <summary>Keeps the text of the quick (or extended) search and its kind with the project's settings, named by the text.</summary>
 		void SaveSearch()
 		{
-			var criteria = ActiveWorkspace == SearchFormWorkspace.Extended ? extendedSearchCriteriaEditor.Text : quickSearchCriteriaEditor.Text;
+			var extended = ActiveWorkspace == SearchFormWorkspace.Extended;
+			var criteria = extended ? extendedSearchCriteriaEditor.Text : quickSearchCriteriaEditor.Text;
 			if (string.IsNullOrEmpty(criteria) || Project == null) return;
-			Project.ProjectSettings.SavedSearches.Add(new SavedSearch { Name = criteria, Criteria = criteria });
+			Project.ProjectSettings.SavedSearches.Add(new SavedSearch { Name = criteria, Criteria = criteria, IsExtended = extended });
 			RefreshSavedSearches();
 		}
 
@@ -110,7 +116,7 @@ namespace ZenlaNia.Garvetro.Shell
 			if (savedSearch == null) return;
 			criteriaEditor.Text = savedSearch.Criteria;
 			workspaceTabControl.SelectedTab = workspaceTabControl.Tabs[workspace.ToString()];
-			if (run) Search(savedSearch.Criteria, quickSearchResultGroupsTree);
+			if (run) Search(savedSearch.Criteria, workspace == SearchFormWorkspace.Extended ? extendedSearchResultGroupsTree : quickSearchResultGroupsTree);
 		}
 
 		/// <summary>Lets the user type a new name into the selected saved search's row.</summary>

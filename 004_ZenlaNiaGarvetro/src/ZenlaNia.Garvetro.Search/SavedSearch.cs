@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.Runtime.Serialization;
 
 namespace ZenlaNia.Garvetro.Search
@@ -12,5 +13,9 @@ namespace ZenlaNia.Garvetro.Search
 		/// <summary>The text searched for.</summary>
 		[DataMember]
 		public string Criteria { get; set; }
+
+		/// <summary>Whether the text is an extended search's (field terms) rather than a quick search's; searches kept without it are quick.</summary>
+		[DataMember, Browsable(false)]
+		public bool IsExtended { get; set; }
 	}
 }

@@ -101,6 +101,10 @@ namespace Garvetro.Tests.Shell
 					var form = OpenSearch(shell);
 					form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
 					((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+					var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+					tabs.SelectedTab = tabs.Tabs["Extended"];
+					form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Year:>=1920";
+					((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
 				}
 				finally
 				{
@@ -109,7 +113,8 @@ namespace Garvetro.Tests.Shell
 			});
 
 			var project = System.Threading.Tasks.Task.Run(async () => await temp.Engine.Projects.OpenAsync(await DesktopProjectConfiguration.OpenAsync(temp.Engine, path))).GetAwaiter().GetResult();
-			Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
+			// Each kept with its kind (quick, extended).
+			Assert.Equal(new[] { ("Zauberberg", false), ("Year:>=1920", true) }, project.ProjectSettings.SavedSearches.Select(search => (search.Criteria, search.IsExtended)));
 		}
 
 		[Fact]
@@ -145,6 +150,17 @@ namespace Garvetro.Tests.Shell
 				Assert.Equal(new[] { novel }, groups["Authors"]);
 				Assert.Equal(new[] { novel }, groups["Year"]);
 				Assert.Equal(new[] { essay }, groups["Title"]);
+
+				// Saved and run from the saved searches after another search, it is the extended search again and finds the same.
+				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+				form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Title:Buddenbrooks";
+				((Button)form.Controls.Find("extendedSearchStartButton", true)[0]).PerformClick();
+				tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+				Application.DoEvents();
+				var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+				savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+				((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
+				Assert.Equal(groups, tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToDictionary(group => group.Field.PropertyName, group => group.References));
 			}
 			finally
 			{
