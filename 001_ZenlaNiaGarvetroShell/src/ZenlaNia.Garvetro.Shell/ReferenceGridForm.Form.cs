@@ -243,10 +243,13 @@ namespace ZenlaNia.Garvetro.Shell
 
 		void mainGrid_InitializeLayout(object sender, InitializeLayoutEventArgs e)
 		{
-			// The column tools show which columns are visible.
+			// The columns are headed by their captions (the Excel export's too); the column tools show which columns are visible.
 			foreach (var column in e.Layout.Bands[0].Columns)
+			{
+				column.Header.Caption = ReferenceTableDisplayItem.GetCaption(column.Key);
 				if (toolbarsManager.Tools.FirstOrDefault(tool => tool.Key == "Column" + column.Key) is StateButtonTool stateButton)
 					stateButton.Checked = !column.Hidden;
+			}
 		}
 
 		void mainGrid_DoubleClickRow(object sender, DoubleClickRowEventArgs e)

@@ -25,6 +25,10 @@ namespace ZenlaNia.Garvetro.Shell
 		public SearchForm(ProjectShell projectShell) : base(projectShell)
 		{
 			InitializeComponent();
+			searchResultsGrid.InitializeLayout += (sender, e) =>
+			{
+				foreach (var column in e.Layout.Bands[0].Columns) column.Header.Caption = ReferenceTableDisplayItem.GetCaption(column.Key);
+			};
 			searchResultsGrid.DataSource = _displayItems;
 			savedSearchesUltraGrid.DataSource = Project?.ProjectSettings.SavedSearches;
 

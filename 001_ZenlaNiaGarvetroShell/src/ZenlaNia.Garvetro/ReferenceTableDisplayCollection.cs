@@ -49,6 +49,9 @@ namespace ZenlaNia.Garvetro
 		[Browsable(false)]
 		public Reference Reference { get; }
 
+		/// <summary>The caption of the column that shows a property: the Tools text "Column&lt;property&gt;", else the property's name.</summary>
+		public static string GetCaption(string propertyName) => ZenlaNia.Resources.Tools.ResourceManager.GetString("Column" + propertyName, ZenlaNia.Resources.Tools.Culture) ?? propertyName;
+
 		static string Join<T>(IEnumerable<T> items) => items == null ? string.Empty : string.Join("; ", items.Select(item => item?.ToString()).Where(text => !string.IsNullOrEmpty(text)));
 
 		public string ReferenceType => Reference.ReferenceType?.ToString();

@@ -40,6 +40,8 @@ namespace Garvetro.Tests.Shell
 					Assert.Equal(novel.ShortTitle, row.Cells["ShortTitle"].FormattedValue);
 					Assert.Equal("Mann", row.Cells["AuthorsOrEditorsOrOrganizations"].FormattedValue);
 					Assert.Equal("1924", row.Cells["YearResolved"].FormattedValue);
+					// They are headed by their captions (Tools' Column<key> texts), as is the Excel export.
+					Assert.Equal(new[] { "Short title", "Authors, editors or organizations", "Year" }, new[] { "ShortTitle", "AuthorsOrEditorsOrOrganizations", "YearResolved" }.Select(key => grid.Columns[key].HeaderText));
 					grid.ClearSelection();
 					grid.Rows[row.Index == 0 ? 1 : 0].Selected = true;
 					Assert.Equal("Effi Briest & Co", Assert.Single(form.SelectedReferences).Title);
@@ -53,6 +55,8 @@ namespace Garvetro.Tests.Shell
 					Assert.Contains(">Mann<", workbook);
 					Assert.Contains(">1924<", workbook);
 					Assert.Contains("Effi Briest &amp; Co", workbook);
+					Assert.Contains(">Short title<", workbook);
+					Assert.DoesNotContain(">ShortTitle<", workbook);
 				}
 				finally
 				{

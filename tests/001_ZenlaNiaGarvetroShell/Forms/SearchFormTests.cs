@@ -51,8 +51,9 @@ namespace Garvetro.Tests.Shell
 				Assert.Same(novel, Assert.Single(groups[0].References));
 				Assert.Same(essay, Assert.Single(groups[1].References));
 
-				// The grid shows the references of the selected group.
+				// The grid shows the references of the selected group, its columns headed by their captions.
 				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
+				Assert.Equal("Short title", grid.Columns["ShortTitle"].HeaderText);
 				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
 				// Its reference opens in another window of the project.
 				grid.CurrentCell = grid.Rows[0].Cells[0];
