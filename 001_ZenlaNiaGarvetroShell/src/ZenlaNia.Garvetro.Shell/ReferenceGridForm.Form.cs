@@ -19,7 +19,7 @@ namespace ZenlaNia.Garvetro.Shell
 {
 	/// <summary>
 	/// The reference table: the project's references in a grid, one column a field (the designer's layout), sortable and
-	/// groupable, the selection counted in the status bar, exported to an Excel file. This half holds the form's fields, its
+	/// filtered by its rows, the selection counted in the status bar, exported to an Excel file. This half holds the form's fields, its
 	/// constructor, the grid's and status bar's handlers and its commands; the designer half is ReferenceGridForm.Designer.cs.
 	/// </summary>
 	public sealed partial class ReferenceGridForm : ProjectShellForm
@@ -45,9 +45,16 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>The column under the mouse when the context menu opened (for HideColumn).</summary>
 		UltraGridColumn _contextColumn;
 
+		/// <summary>The references that the table's filter lets through; null: all the project's.</summary>
+		HashSet<Reference> _filter;
+
 		public ReferenceGridForm(ProjectShell projectShell) : base(projectShell)
 		{
 			InitializeComponent();
+			// Tools whose work the program does not hold (no screen for it, no grouping or editing in the table, nothing to paste a cut into).
+			foreach (var key in new[] { "Cut", "AllowUpdate", "ViewColumns", "ViewGroups", "ViewGroupByBox", "ViewGroupsExpandAll", "ViewGroupsCollapseAll", "ShowReferenceTypeSelectionDialog", "FilterDuplicates", "BatchModifyMenu",
+				"CopyOrMoveReferencesToProject", "ListsMenu", "SavedExportDataExchangePropertyList", "CustomizeSavedExportDataExchangeProperties", "PrintSpecial", "PrintTable", "PrintToFileSpecial", "CitationPlaceholderMenu" })
+				toolbarsManager.Tools[key].SharedProps.Enabled = false;
 			gridBindingSource.DataSource = _displayItems;
 			mainGrid.DataSource = gridBindingSource;
 			mainGrid.SelectionChanged += (sender, e) => RefreshStatusBar();
@@ -61,7 +68,7 @@ namespace ZenlaNia.Garvetro.Shell
 		void LoadReferences()
 		{
 			KeepColumnLayout();
-			_displayItems.Load(Project?.References);
+			_displayItems.Load(_filter == null ? Project?.References : Project?.References.Where(_filter.Contains));
 			foreach (var descriptor in _columnLayout)
 			{
 				var column = mainGrid.DisplayLayout.Bands[0].Columns.FirstOrDefault(item => item.Key == descriptor.Key);
@@ -83,7 +90,8 @@ namespace ZenlaNia.Garvetro.Shell
 
 		void RefreshStatusBar()
 		{
-			statusBar.Panels["NumberOfReferencesAll"].Text = $"{_displayItems.Count} references";
+			statusBar.Panels["NumberOfReferencesAll"].Text = $"{Project?.References.Count ?? _displayItems.Count} references";
+			statusBar.Panels["NumberOfReferencesFiltered"].Text = _filter == null ? string.Empty : $"{_displayItems.Count} shown by the filter";
 			statusBar.Panels["NumberOfReferencesSelected"].Text = $"{mainGrid.SelectedRows.Count} selected";
 			statusBar.Panels["ClearFilter"].Text = "Clear selection"; // the designer's caption is German
 			statusBar.Panels["ClearFilter"].Visible = mainGrid.SelectedRows.Count > 0;
@@ -118,6 +126,43 @@ namespace ZenlaNia.Garvetro.Shell
 
 				case "SelectAll":
 					mainGrid.SelectAll();
+					return;
+
+				case "Duplicate":
+					// The selected references are duplicated in the project (and let through the table's filter).
+					foreach (var reference in SelectedReferences)
+					{
+						var duplicate = Project.References.Add(reference.Duplicate());
+						_filter?.Add(duplicate);
+					}
+					LoadReferences();
+					return;
+
+				case "Delete":
+					foreach (var reference in SelectedReferences) Project.References.Remove(reference);
+					LoadReferences();
+					return;
+
+				case "SetLabel1":
+				case "RemoveLabel1":
+				case "RemoveAllLabels1":
+				case "SetLabel2":
+				case "RemoveLabel2":
+				case "RemoveAllLabels2":
+					// The selected references (for RemoveAll all the project's) get or lose the label.
+					foreach (var reference in key.StartsWith("RemoveAll", StringComparison.Ordinal) ? Project.References.ToList() : SelectedReferences)
+						if (key.EndsWith("1", StringComparison.Ordinal)) reference.HasLabel1 = key.StartsWith("Set", StringComparison.Ordinal);
+						else reference.HasLabel2 = key.StartsWith("Set", StringComparison.Ordinal);
+					return;
+
+				case "FilterBySelectedReferences":
+				case "RemoveSelectedReferencesFromFilter":
+				case "InvertFilter":
+				case "ClearFilter":
+					// The table's filter, made from its rows: the selected ones, the shown ones but the selected, the project's others; or none.
+					var shown = _displayItems.Select(item => item.Reference).ToList();
+					_filter = key == "ClearFilter" ? null : new HashSet<Reference>(key == "FilterBySelectedReferences" ? SelectedReferences : key == "InvertFilter" ? Project.References.Except(shown) : shown.Except(SelectedReferences));
+					LoadReferences();
 					return;
 
 				case "Copy":

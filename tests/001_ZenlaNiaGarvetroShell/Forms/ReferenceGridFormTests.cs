@@ -64,5 +64,87 @@ namespace Garvetro.Tests.Shell
 				}
 			});
 		}
+
+		[Fact]
+		public void TableToolsDuplicateDeleteLabelAndFilterTheProjectsReferences()
+		{
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var project = temp.Project;
+			var novel = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+			var essay = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Effi Briest" });
+			var other = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Buddenbrooks" });
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+					var form = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+					var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
+					Reference[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference).ToArray();
+					void Select(params Reference[] references)
+					{
+						grid.ClearSelection();
+						foreach (DataGridViewRow row in grid.Rows) row.Selected = references.Contains(((ReferenceTableDisplayItem)row.DataBoundItem).Reference);
+					}
+					Application.DoEvents();
+
+					Select(essay);
+					Click(form, "References", "Duplicate");
+					var duplicate = project.References.Single(reference => reference.Title == "Duplicate: Effi Briest");
+					Assert.Equal(4, Rows().Length);
+
+					Select(essay);
+					Click(form, "Edit", "Label 1", "Set label 1");
+					Assert.True(essay.HasLabel1);
+
+					// The filters made from the table's rows.
+					Select(novel, duplicate);
+					Click(form, "References", "Filter", "Show selected references only");
+					Assert.Equal(new[] { novel, duplicate }, Rows().OrderBy(reference => reference.Title));
+					Click(form, "References", "Filter", "Invert filter");
+					Assert.Equal(new[] { other, essay }, Rows().OrderBy(reference => reference.Title));
+					Click(form, "References", "Filter", "Clear filter");
+					Assert.Equal(4, Rows().Length);
+
+					Select(duplicate);
+					Click(form, "Edit", "Delete");
+					Assert.DoesNotContain(duplicate, project.References);
+					Assert.DoesNotContain(duplicate, Rows());
+
+					// A tool whose work the program does not hold is not offered.
+					Assert.False(MenuItem(form, "References", "Show duplicates").Enabled);
+					Assert.False(MenuItem(form, "Lists").Enabled);
+
+					Click(form, "File", "Close");
+					Assert.True(form.IsDisposed);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
+		/// <summary>The table's menu item on the path of captions (its menus opened, as they fill when they open).</summary>
+		static ToolStripMenuItem MenuItem(Form form, params string[] path)
+		{
+			Application.DoEvents();
+			var items = Controls(form).OfType<MenuStrip>().SelectMany(strip => strip.Items.OfType<ToolStripMenuItem>());
+			ToolStripMenuItem item = null;
+			foreach (var caption in path)
+			{
+				item?.ShowDropDown();
+				item = (item?.DropDownItems.OfType<ToolStripMenuItem>() ?? items).First(menuItem => menuItem.Available && menuItem.Text.Replace("&", "") == caption);
+			}
+			for (var open = item.OwnerItem as ToolStripMenuItem; open != null; open = open.OwnerItem as ToolStripMenuItem) open.HideDropDown();
+			return item;
+		}
+
+		static void Click(Form form, params string[] path) => MenuItem(form, path).PerformClick();
+
+		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }
