@@ -1,7 +1,7 @@
 // Stand-in for System.Windows.Forms.CustomFileDialog (the Win32 file-dialog extender): FileDialogControlBase is a
 // user control shown beside an open-file window; the window (a folder path, the folder's files filtered by
 // Filter, a file name, OK/Cancel) here is plain Windows Forms. Changing folder calls OnFolderNameChanged, OK calls
-// MSFileDialog_FileOk, which may cancel; EnableOkButton enables OK.
+// MSFileDialog_FileOk, which may cancel; EnableOkButton enables OK until the file name changes.
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
@@ -89,6 +89,8 @@ namespace System.Windows.Forms.CustomFileDialog
 				upButton.Click += (s, e) => { var parent = Directory.GetParent(folder); if (parent != null) ShowFolder(parent.FullName, true); };
 				filterComboBox.SelectedIndexChanged += (s, e) => ShowFolder(folder, false);
 				listView.SelectedIndexChanged += (s, e) => { if (listView.SelectedItems.Count == 1 && File.Exists((string)listView.SelectedItems[0].Tag)) fileNameTextBox.Text = listView.SelectedItems[0].Text; };
+				// Another file name, typed or picked, enables Open again after the panel disabled it (as the system dialog does).
+				fileNameTextBox.TextChanged += (s, e) => _okButton.Enabled = true;
 				listView.ItemActivate += (s, e) =>
 				{
 					var target = (string)listView.SelectedItems[0].Tag;

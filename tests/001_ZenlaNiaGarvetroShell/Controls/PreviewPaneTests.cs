@@ -208,15 +208,19 @@ namespace Garvetro.Tests.Shell
 					Assert.Equal(PreviewType.ReferenceCover, preview.ActivePreviewType);
 					Assert.Equal(Path.Combine(covers, "old.png"), preview.ActiveUri.LocalPath);
 
-					// The tools menu's Import opens the cover dialog; the image picked there is copied into the covers folder.
+					// The tools menu's Import opens the cover dialog; a broken PDF is refused there, and the image picked after it is
+					// copied into the covers folder (a dialog still open after both is cancelled, so that the test ends).
+					var broken = temp.WriteFile("scan.pdf", "no PDF");
+					var names = new Queue<string>(new[] { broken, imagePath, null });
 					using (var timer = new Timer { Interval = 50 })
 					{
 						timer.Tick += (sender, e) =>
 						{
 							var window = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.Visible && Controls(open).OfType<CoverFileDialog>().Any());
 							if (window == null) return;
-							timer.Stop();
-							window.Controls[0].Controls.OfType<TextBox>().Last().Text = imagePath;
+							var name = names.Dequeue();
+							if (name == null) { timer.Stop(); window.Close(); return; }
+							window.Controls[0].Controls.OfType<TextBox>().Last().Text = name;
 							window.Controls[0].Controls.OfType<Button>().Single(button => button.Text == "Open").PerformClick();
 						};
 						timer.Start();
