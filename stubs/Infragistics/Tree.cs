@@ -382,8 +382,9 @@ namespace Infragistics.Win.UltraWinTree
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
-            // A right click selects the node under the mouse, as the context menus expect.
-            if (e.Button == MouseButtons.Right)
+            // Pressing the left or right button on a node's text makes it the active node, as the Infragistics tree does: the
+            // context menus and the click handlers (MouseClick comes before the TreeView's own selection on releasing) find it active.
+            if (e.Button == MouseButtons.Right || e.Button == MouseButtons.Left)
             {
                 var node = GetNodeAt(e.X, e.Y);
                 if (node != null && !SelectedNodes.Contains((UltraTreeNode)node.Tag)) SelectedNode = node;

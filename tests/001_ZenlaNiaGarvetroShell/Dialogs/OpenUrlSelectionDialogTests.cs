@@ -41,13 +41,13 @@ namespace Garvetro.Tests.Dialogs
 				Assert.Equal(new[] { "Bibliothek Beispiel", "UB Musterstadt" }, tree.Nodes[0].Nodes.Select(n => n.Text));
 				Assert.False(Find<Control>(dialog, "okButton").Enabled);
 
+				// A single click on the resolver's text (the button pressed, then the click, as the mouse sends them).
 				tree.Nodes[0].Expanded = true;
-				var resolver = tree.Nodes[0].Nodes[1];
-				tree.ActiveNode = resolver;
 				Application.DoEvents();
 				var bounds = ((TreeView)tree).Nodes[0].Nodes[1].Bounds;
-				typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic)
-					.Invoke(tree, new object[] { new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 2, bounds.Y + bounds.Height / 2, 0) });
+				var click = new MouseEventArgs(MouseButtons.Left, 1, bounds.X + 2, bounds.Y + bounds.Height / 2, 0);
+				foreach (var step in new[] { "OnMouseDown", "OnMouseClick" })
+					tree.GetType().GetMethod(step, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tree, new object[] { click });
 
 				Assert.Equal("http://127.0.0.1/ub", dialog.Url);
 				Assert.True(Find<Control>(dialog, "okButton").Enabled);
