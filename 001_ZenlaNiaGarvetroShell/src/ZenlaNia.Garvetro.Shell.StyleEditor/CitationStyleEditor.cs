@@ -26,15 +26,18 @@ namespace ZenlaNia.Garvetro.Shell.StyleEditor
 		/// <summary>Whether closing the window asks to save a changed style (<see cref="CitationStyle.Dirty"/>).</summary>
 		public bool AskForQuit { get; set; } = true;
 
-		/// <summary>Writes the style's name and id into its file (the other content of the file stays) and clears its changes.</summary>
+		/// <summary>Writes the style's id, name and notes into its file (the other content of the file stays) and clears its changes.</summary>
 		public void Save()
 		{
 			var document = new XmlDocument();
 			if (System.IO.File.Exists(CitationStyle.FileName))
 				document.Load(CitationStyle.FileName);
+			else
+				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(CitationStyle.FileName));
 			var root = document.DocumentElement ?? document.AppendChild(document.CreateElement("CitationStyle"));
 			((XmlElement)root).SetAttribute("Id", CitationStyle.Id.ToString());
 			((XmlElement)root).SetAttribute("Name", CitationStyle.Name);
+			((XmlElement)root).SetAttribute("Notes", CitationStyle.Notes ?? string.Empty);
 			document.Save(CitationStyle.FileName);
 			CitationStyle.Dirty = false;
 		}
@@ -66,6 +69,13 @@ namespace ZenlaNia.Garvetro.Shell.StyleEditor
 		{
 			if (Program.CitationStyleEditor == this) Program.CitationStyleEditor = null;
 			base.OnFormClosed(e);
+		}
+
+		/// <summary>Closing its project window disposes the editor (its owner) without closing it: it is no longer the program's editor either.</summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (Program.CitationStyleEditor == this) Program.CitationStyleEditor = null;
+			base.Dispose(disposing);
 		}
 	}
 }

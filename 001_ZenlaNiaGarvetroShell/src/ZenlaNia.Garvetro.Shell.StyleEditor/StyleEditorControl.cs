@@ -28,9 +28,11 @@ namespace ZenlaNia.Garvetro.Shell.StyleEditor
 
 		internal StylePropertyEditorControl PropertyEditorControl { get; }
 
+		/// <summary>Shows the style's name and notes; the editor window is titled with the style's name.</summary>
 		public void RefreshPreview()
 		{
 			_previewTextBox.Text = CitationStyle == null ? string.Empty : CitationStyle.Name + System.Environment.NewLine + CitationStyle.Notes;
+			if (FindForm() is CitationStyleEditor editor) editor.Text = CitationStyle?.Name;
 		}
 	}
 }

@@ -38,8 +38,14 @@ namespace ZenlaNia.Garvetro.Citations
         /// <summary>The version of the style's content, as its file gives it.</summary>
         public string ContentVersion { get; set; }
 
-        /// <summary>The user's notes on the style (edited in the style editor's property panel).</summary>
-        public string Notes { get; set; }
+        string _notes;
+
+        /// <summary>The user's notes on the style (edited in the style editor's property panel); a change makes the style <see cref="Dirty"/>.</summary>
+        public string Notes
+        {
+            get { return _notes; }
+            set { if (value == _notes) return; _notes = value; Dirty = true; }
+        }
 
         public BibliographyRuleSet BibliographyRuleSet { get; private set; }
 
@@ -48,14 +54,15 @@ namespace ZenlaNia.Garvetro.Citations
         public FootnoteRuleSet FootnoteRuleSet { get; private set; }
 
         /// <summary>
-        /// Set while the style has changes that are not in its file (the citation style editor sets it and clears it on saving).
+        /// Set while the style has changes that are not in its file (its notes, or its name changed in the citation style editor);
+        /// the editor clears it on saving.
         /// </summary>
         public bool Dirty { get; set; }
 
         /// <summary>
         /// Reads a style file: the root element CitationStyle with the attributes Id and Name, e.g.
         /// &lt;CitationStyle Id="..." Name="Author Year"/&gt;, and, where given, MasterId, InternalName, ModifiedBy,
-        /// ModifiedOn (an XML date) and ContentVersion.
+        /// ModifiedOn (an XML date), ContentVersion and Notes.
         /// </summary>
         public static CitationStyle Load(string fileName)
         {
@@ -73,6 +80,7 @@ namespace ZenlaNia.Garvetro.Citations
                 ModifiedBy = root.GetAttribute("ModifiedBy"),
                 ModifiedOn = root.HasAttribute("ModifiedOn") ? XmlConvert.ToDateTime(root.GetAttribute("ModifiedOn"), XmlDateTimeSerializationMode.RoundtripKind) : (DateTime?)null,
                 ContentVersion = root.GetAttribute("ContentVersion"),
+                _notes = root.GetAttribute("Notes"),
                 FileName = fileName
             };
         }

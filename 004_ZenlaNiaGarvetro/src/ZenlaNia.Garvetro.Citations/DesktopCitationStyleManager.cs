@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 namespace ZenlaNia.Garvetro.Citations
 {
     /// <summary>
-    /// The citation styles of the desktop engine: the built-in default style and the style files
-    /// added to it.
+    /// The citation styles of the desktop engine: the built-in default style (with the changes saved to its file) and the
+    /// style files added to it.
     /// </summary>
     public class DesktopCitationStyleManager : IDisposable
     {
@@ -16,7 +16,9 @@ namespace ZenlaNia.Garvetro.Citations
         public DesktopCitationStyleManager(GarvetroEngine engine)
         {
             Engine = engine;
-            GarvetroDefaultCitationStyle = new CitationStyle { Id = new Guid("6a5b0e27-2c1b-4d55-9b7f-0d3c8f1e4a21"), Name = "Author Year" };
+            // The default style's file, where the style editor saves its changes, is in the user's custom citation styles folder.
+            var fileName = engine?.DesktopEngineConfiguration == null ? null : System.IO.Path.Combine(engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.CustomCitationStyles), "Author Year.ccs");
+            GarvetroDefaultCitationStyle = System.IO.File.Exists(fileName) ? CitationStyle.Load(fileName) : new CitationStyle { Id = new Guid("6a5b0e27-2c1b-4d55-9b7f-0d3c8f1e4a21"), Name = "Author Year", FileName = fileName };
             _loaded[GarvetroDefaultCitationStyle.Id] = GarvetroDefaultCitationStyle;
             _knownCitationStyles.Add(new KnownCitationStyle(GarvetroDefaultCitationStyle));
         }

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.Citations;
 using ZenlaNia.Garvetro.Shell;
 using ZenlaNia.Garvetro.Shell.StyleEditor;
 
@@ -43,12 +44,14 @@ namespace Garvetro.Tests.Dialogs
 		}
 
 		[Fact]
-		public void TheCitationMenuOpensTheProjectsStyleInTheStyleEditor()
+		public void TheCitationMenuOpensTheProjectsStyleInTheStyleEditorWhoseChangedNotesAreSavedWhenTheProjectCloses()
 		{
 			using var temp = EngineProject.Start();
 			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var file = temp.WriteFile("Thesis.ccs", "<CitationStyle Id=\"0f8fad5b-d9cb-469f-a165-70867728950e\" Name=\"Thesis\" Notes=\"For the thesis\"/>");
+			temp.Project.ProjectUserSettings.ChangeCitationStyle(temp.Engine.CitationStyleManager.Add(file));
 			var style = temp.Project.ProjectUserSettings.CitationStyle;
-			style.Notes = "For the thesis";
+			var asked = 0;
 			Garvetro.Tests.Shell.ShellTest.OnUiThread(() =>
 			{
 				var shell = Program.CreateShell(temp.Project);
@@ -59,15 +62,26 @@ namespace Garvetro.Tests.Dialogs
 					Application.DoEvents();
 					var editor = Program.CitationStyleEditor;
 					Assert.Same(style, editor.CitationStyle);
-					Assert.Equal("For the thesis", Controls(editor).OfType<StylePropertyEditorControl>().Single().Controls.Find("notesEditor", true)[0].Text);
-					editor.Close();
-					Assert.Null(Program.CitationStyleEditor);
+					var notesEditor = (TextBoxBase)Controls(editor).OfType<StylePropertyEditorControl>().Single().Controls.Find("notesEditor", true)[0];
+					Assert.Equal("For the thesis", notesEditor.Text);
+					// The user's notes (typed over the old ones) change the style: closing the project asks to save it (answered Yes below).
+					notesEditor.Focus();
+					notesEditor.SelectAll();
+					notesEditor.SelectedText = "For the thesis\nwith page numbers";
 				}
 				finally
 				{
-					Garvetro.Tests.Shell.ShellClose.CloseAnyway(shell);
+					using (Answer(() => Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.Visible && form.GetType().Name == "MessageBoxForm"), box =>
+					{
+						asked++;
+						box.DialogResult = DialogResult.Yes;
+					}))
+						Garvetro.Tests.Shell.ShellClose.CloseAnyway(shell);
 				}
+				Assert.Null(Program.CitationStyleEditor);
 			});
+			Assert.Equal(1, asked);
+			Assert.Equal("For the thesis\nwith page numbers", CitationStyle.Load(file).Notes);
 		}
 
 		[Fact]
