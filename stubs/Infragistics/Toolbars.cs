@@ -476,7 +476,7 @@ namespace Infragistics.Win.UltraWinToolbars
         internal void OnToolChanged(ToolBase root)
         {
             if (_initializing || _updating > 0) { _dirty = true; return; }
-            if (root is ListTool) { Invalidate(); return; }
+            // A list tool's items are made each time its menu opens (often refilled in BeforeToolDropdown), so no bar is rebuilt for them.
             List<ToolStripItem> items;
             if (_byRoot.TryGetValue(root, out items))
                 foreach (var item in items.ToList()) Update(item, _items[item]);

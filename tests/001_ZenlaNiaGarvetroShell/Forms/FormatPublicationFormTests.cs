@@ -77,5 +77,48 @@ namespace Garvetro.Tests.Shell
 				});
 			}
 		}
+
+		static MenuStrip MenuBar(Control parent) => parent.Controls.OfType<MenuStrip>().FirstOrDefault() ?? parent.Controls.Cast<Control>().Select(MenuBar).FirstOrDefault(bar => bar != null);
+
+		[Fact]
+		public void TheCitationStylesSubmenuOpensAgainAndItsStyleIsPicked()
+		{
+			using (var temp = EngineProject.Start())
+			using (ShellTest.UseEngine(temp.Engine))
+			{
+				Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+				var style = temp.Engine.CitationStyleManager.KnownCitationStyles.First();
+				ShellTest.OnUiThread(() =>
+				{
+					var shell = Program.CreateShell(temp.Project);
+					try
+					{
+						using (var form = MainFormMenuTests.OpenCancellingItsFileDialog<FormatPublicationForm>(shell.PrimaryMainForm, "Citation", "Publication assistant"))
+						{
+							// Citation > Citation styles is filled as it opens; the user opens it twice and picks the style each time.
+							for (var time = 0; time < 2; time++)
+							{
+								var citation = MenuBar(form).Items.OfType<ToolStripMenuItem>().First(item => item.Text == "Citation");
+								citation.ShowDropDown();
+								var styles = citation.DropDownItems.OfType<ToolStripMenuItem>().First(item => item.Text == "Citation styles");
+								styles.ShowDropDown();
+								Application.DoEvents();
+								Assert.False(styles.IsDisposed);
+								var picked = styles.DropDownItems.OfType<ToolStripMenuItem>().First(item => item.Text == style.Name);
+								citation.HideDropDown();
+								picked.PerformClick();
+								Application.DoEvents();
+								Assert.Equal(style.Id, temp.Project.ProjectUserSettings.CitationStyleId);
+							}
+							form.Close();
+						}
+					}
+					finally
+					{
+						ShellClose.CloseAnyway(shell);
+					}
+				});
+			}
+		}
 	}
 }
