@@ -649,8 +649,9 @@ namespace Infragistics.Win.UltraWinToolbars
                 ToolStripItem item;
                 if (tool is PopupMenuTool popup)
                 {
+                    bool segmented = instance is PopupMenuTool p && p.DropDownArrowStyle == DropDownArrowStyle.Segmented || popup.DropDownArrowStyle == DropDownArrowStyle.Segmented;
                     ToolStripDropDownItem dd = inMenu || menuBar ? new ToolStripMenuItem()
-                        : instance is PopupMenuTool p && p.DropDownArrowStyle == DropDownArrowStyle.Segmented || popup.DropDownArrowStyle == DropDownArrowStyle.Segmented ? (ToolStripDropDownItem)new ToolStripSplitButton()
+                        : segmented ? (ToolStripDropDownItem)new ToolStripSplitButton()
                         : new ToolStripDropDownButton();
                     dd.DropDownItems.Add(new ToolStripMenuItem()); // so the arrow shows before the first opening
                     dd.DropDownOpening += (s, e) =>
@@ -662,8 +663,16 @@ namespace Infragistics.Win.UltraWinToolbars
                         var children = popup.Tools.Count > 0 || !(instance is PopupMenuTool own) ? popup.Tools : own.Tools;
                         if (!args.Cancel) AddItems(dd.DropDownItems, children, true, false);
                     };
-                    // The button part of a segmented popup is a tool of its own.
+                    // The button part of a segmented popup is a tool of its own; in a menu, a click on its item closes the menus and runs it.
                     if (dd is ToolStripSplitButton split) split.ButtonClick += (s, e) => Click(popup, null);
+                    else if (segmented) dd.Click += (s, e) =>
+                    {
+                        var open = (ToolStripItem)dd;
+                        for (; open.OwnerItem != null; open = open.OwnerItem) (open as ToolStripDropDownItem)?.HideDropDown();
+                        (open as ToolStripDropDownItem)?.HideDropDown();
+                        (open.Owner as ToolStripDropDown)?.Close(); // a context menu
+                        Click(popup, null);
+                    };
                     item = dd;
                 }
                 else if (tool is LabelTool) item = new ToolStripLabel();
