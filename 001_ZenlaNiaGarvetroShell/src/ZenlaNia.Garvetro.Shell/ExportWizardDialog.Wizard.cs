@@ -260,6 +260,12 @@ namespace ZenlaNia.Garvetro.Shell
 		void nextButton_Click(object sender, EventArgs e)
 		{
 			var index = _tabIndex;
+			// "Export to a file" needs the file: without one the wizard says so and stays on the page (an empty name is the clipboard's).
+			if (index == 2 && exportToFileRadioButton.Checked && exportFileNameTextEditor.TextLength == 0)
+			{
+				MessageBox.Show(this, "A file name is needed: choose the file to export to with the \"...\" button, or choose \"Copy to the clipboard\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return;
+			}
 			if (!Apply()) return;
 			if (IsDisposed || !Visible) return;
 			var next = NextTabIndex(_tabIndex);

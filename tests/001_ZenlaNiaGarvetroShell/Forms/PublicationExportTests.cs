@@ -82,13 +82,14 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
-		public void ExportWizardWritesTheProjectsReferencesWithTheChosenTransformerToAFile()
+		public void ExportWizardWritesTheProjectsReferencesWithTheChosenTransformerToAFileOnceItsNameIsGiven()
 		{
 			WithProject((folder, shell, references) =>
 			{
 				var file = Path.Combine(folder, "export.bib");
 				var pages = new System.Collections.Generic.List<int>();
 				var result = DialogResult.None;
+				string said = null;
 				using (var timer = new Timer { Interval = 50 })
 				{
 					// The wizard is modal: once it shows, the timer steps through it (what it saw is asserted after it closed).
@@ -111,6 +112,21 @@ namespace Garvetro.Tests.Shell
 							list.SelectedItem = list.Items.Cast<Transformer>().Single(transformer => transformer.Id == BibTeXExport.Id);
 							next.PerformClick();
 							pages.Add((int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
+
+							// "Export to a file" without a file name: the wizard says that one is needed and stays on the page.
+							using (var answer = new Timer { Interval = 50 })
+							{
+								answer.Tick += (s, a) =>
+								{
+									var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
+									if (messageBox == null) return;
+									said = (string)messageBox.GetType().GetField("msgbox_text", Private).GetValue(messageBox);
+									messageBox.Close();
+								};
+								answer.Start();
+								next.PerformClick();
+							}
+							pages.Add((int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
 							wizard.Controls.Find("exportFileNameTextEditor", true)[0].Text = file;
 							next.PerformClick(); // the file
 							next.PerformClick(); // not saved as a profile: the export runs
@@ -125,7 +141,8 @@ namespace Garvetro.Tests.Shell
 					// The project window's References menu opens the wizard.
 					MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Export references...");
 				}
-				Assert.Equal(new[] { 1, 2 }, pages);
+				Assert.Equal(new[] { 1, 2, 2 }, pages);
+				Assert.StartsWith("A file name is needed", said);
 				Assert.Equal(DialogResult.OK, result);
 				var bib = File.ReadAllText(file);
 				Assert.Contains("@book{mann1924,", bib);
