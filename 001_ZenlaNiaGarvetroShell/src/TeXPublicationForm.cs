@@ -1568,7 +1568,7 @@ namespace ZenlaNia.Garvetro.Shell
 							deProperty.BibTeXExportSettings = this.Project.Engine.Settings.DataExchange.BibTeXExportSettings;
 							Program.Engine.DataExchangeProperties.Add(deProperty);
 						}
-						MessageBox.Show(this, string.Format(Strings.BibTeXAutoExportSuccess, _doc.BibliographyFileName), this.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
+						MessageBox.Show(this, string.Format(this.autoExportCheckBox.Checked ? Strings.BibTeXAutoExportSuccess : Strings.BibTeXExportSuccess, _doc.BibliographyFileName), this.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
 						this.Refresh();
 						this.Close();
 					}

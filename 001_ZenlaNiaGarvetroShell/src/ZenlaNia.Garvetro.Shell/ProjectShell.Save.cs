@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using ZenlaNia.Garvetro.Citations;
+using ZenlaNia.Garvetro.DataExchange;
 
 namespace ZenlaNia.Garvetro.Shell
 {
@@ -45,7 +47,8 @@ namespace ZenlaNia.Garvetro.Shell
 	{
 		/// <summary>
 		/// Saves the project: first the project's windows take their pending entries (a window whose entries don't validate
-		/// stops the save), then the changes are written by a save task. Nothing is written when nothing changed.
+		/// stops the save), then the changes are written by a save task. Nothing is written when nothing changed. Once saved,
+		/// the project's automatic exports (a TeX publication's .bib file) are written again as the TeX publication form writes them.
 		/// </summary>
 		public async Task<ProjectShellSaveResult> SaveAsync(Form owner, SaveType saveType, ProjectShellSaveOptions options = null)
 		{
@@ -70,6 +73,8 @@ namespace ZenlaNia.Garvetro.Shell
 				if (options.ShowErrorMessages || saveType == SaveType.User) Program.ShowBackgroundTaskErrorDialog(task);
 				return new ProjectShellSaveResult(ProjectSaveFeedback.Faulted, task);
 			}
+			foreach (var export in _project.Engine.DataExchangeProperties.OfType<FileExportDataExchangeProperty>().Where(export => export.AutoExport && export.ProjectName == _project.Name))
+				BibTeXDocument.Create(new LaTeXDocument(_project.Engine, export.TeXSourceFileName) { BibliographyFileName = export.FileName }, export.Transformer, _project.References);
 			return new ProjectShellSaveResult(ProjectSaveFeedback.Saved, task);
 		}
 	}

@@ -9,8 +9,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 	}
 
 	/// <summary>
-	/// An export of references to a file with a transformer; an automatic one (a TeX publication's .bib file) is run again
-	/// with the engine's saved exchanges. The BibTeX settings and the TeX manuscript apply to a BibTeX export.
+	/// An export of references to a file with a transformer; an automatic one (a TeX publication's .bib file, in the engine's
+	/// DataExchangeProperties) is written again each time its project is saved. The BibTeX settings and the TeX manuscript
+	/// apply to a BibTeX export.
 	/// </summary>
 	public class FileExportDataExchangeProperty : DataExchangeProperty, IExportDataExchangeProperty
 	{

@@ -33,6 +33,7 @@ namespace ZenlaNia.Resources
 		public static string Backup_UnknownError => ResourceManager.GetString("Backup_UnknownError", Culture);
 		public static string BibTeXAutoExportNotSuccess => ResourceManager.GetString("BibTeXAutoExportNotSuccess", Culture);
 		public static string BibTeXAutoExportSuccess => ResourceManager.GetString("BibTeXAutoExportSuccess", Culture);
+		public static string BibTeXExportSuccess => ResourceManager.GetString("BibTeXExportSuccess", Culture);
 		public static string BibliographyImport_NotFound_Progress => ResourceManager.GetString("BibliographyImport_NotFound_Progress", Culture);
 		public static string CacheRemoteUriAttachmentTask_ShortName => ResourceManager.GetString("CacheRemoteUriAttachmentTask_ShortName", Culture);
 		public static string CannotOpenGarvetroProjectFile => ResourceManager.GetString("CannotOpenGarvetroProjectFile", Culture);

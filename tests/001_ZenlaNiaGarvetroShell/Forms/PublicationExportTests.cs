@@ -76,7 +76,38 @@ namespace Garvetro.Tests.Shell
 					typeof(TeXPublicationForm).GetMethod("LoadTeXFile", Private).Invoke(form, new object[] { manuscript });
 					Assert.Equal(0, (int)typeof(TeXPublicationForm).GetField("_problemsCount", Private).GetValue(form));
 					Assert.Equal("thesis: 2 citation keys, 1 reference not found or incomplete", ((UltraStatusBar)form.Controls.Find("mainStatusBar", true)[0]).Panels["Info"].Text);
-					form.Close();
+
+					// Automatic export: Create now writes thesis.bib, and each save of the project writes it again.
+					var thesisBib = Path.Combine(folder, "thesis.bib");
+					string said = null;
+					((CheckBox)form.Controls.Find("autoExportCheckBox", true)[0]).Checked = true;
+					using (var timer = new Timer { Interval = 50 })
+					{
+						// The save dialog gets the file's name; the message box is read and closed.
+						timer.Tick += (sender, e) =>
+						{
+							foreach (var dialog in Application.OpenForms.Cast<Form>().Where(open => open.Visible && open.Modal).ToList())
+							{
+								if (dialog.GetType().FullName.Contains("MessageBox"))
+								{
+									said = (string)dialog.GetType().GetField("msgbox_text", Private).GetValue(dialog);
+									dialog.Close();
+								}
+								else if (dialog.GetType().Assembly == typeof(Form).Assembly)
+								{
+									var controls = dialog.Controls.Cast<Control>();
+									controls.OfType<ComboBox>().First(box => box.DropDownStyle != ComboBoxStyle.DropDownList).Text = thesisBib;
+									controls.OfType<Button>().First(button => button.Text.Contains("Save")).PerformClick();
+								}
+							}
+						};
+						timer.Start();
+						typeof(TeXPublicationForm).GetMethod("formatButton_Click", Private).Invoke(form, new object[] { form, EventArgs.Empty });
+					}
+					Assert.Equal("The references were exported to the BibTeX file \"" + thesisBib + "\". It is updated automatically when the project changes.", said);
+					references[0].Title = "Buddenbrooks";
+					Assert.True(shell.Save(shell.PrimaryMainForm, SaveType.Auto, false, false, false).Success);
+					Assert.Contains("title = {{B}uddenbrooks}", File.ReadAllText(thesisBib));
 				}
 			});
 		}
