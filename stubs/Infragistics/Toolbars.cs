@@ -197,6 +197,7 @@ namespace Infragistics.Win.UltraWinToolbars
         public string Text { get; set; }
         public object Tag { get; set; }
         public bool IsFirstInGroup { get; set; }
+        public bool Checked { get; set; }
     }
 
     public class ListToolItemsCollection : KeyedList<ListToolItem>
@@ -204,14 +205,14 @@ namespace Infragistics.Win.UltraWinToolbars
         internal ListToolItemsCollection(ListTool owner) : base(i => i.Key) { _owner = owner; }
         private readonly ListTool _owner;
         public ListToolItem Add(string key, string text) { return Add(key, text, false); }
-        public ListToolItem Add(string key, string text, bool isFirstInGroup)
+        public ListToolItem Add(string key, string text, bool isChecked)
         {
-            var item = new ListToolItem(key, text) { IsFirstInGroup = isFirstInGroup };
+            var item = new ListToolItem(key, text) { Checked = isChecked };
             List.Add(item);
             _owner.SharedProps.Notify();
             return item;
         }
-        public void Clear() { List.Clear(); _owner.SharedProps.Notify(); }
+        public void Clear() { List.Clear(); _owner.SelectedItemIndex = -1; _owner.SharedProps.Notify(); }
     }
 
     /// <summary>A list of items shown in place in a menu; clicking one raises ToolClick with that item.</summary>
@@ -640,7 +641,7 @@ namespace Infragistics.Win.UltraWinToolbars
                         var li = list.ListToolItems[index];
                         if (li.IsFirstInGroup && items.Count > 0) items.Add(new ToolStripSeparator());
                         int at = index;
-                        var mi = new ToolStripMenuItem(li.Text) { Checked = at == list.SelectedItemIndex, Enabled = list.SharedProps.Enabled, Available = list.SharedProps.Visible };
+                        var mi = new ToolStripMenuItem(li.Text) { Checked = li.Checked || at == list.SelectedItemIndex, Enabled = list.SharedProps.Enabled, Available = list.SharedProps.Visible };
                         mi.Click += (s, e) => { list.SelectedItemIndex = at; Click(list, li); };
                         items.Add(mi);
                     }
