@@ -65,13 +65,10 @@ namespace ZenlaNia.Garvetro.Shell.StyleEditor
 			base.OnFormClosing(e);
 		}
 
-		protected override void OnFormClosed(FormClosedEventArgs e)
-		{
-			if (Program.CitationStyleEditor == this) Program.CitationStyleEditor = null;
-			base.OnFormClosed(e);
-		}
-
-		/// <summary>Closing its project window disposes the editor (its owner) without closing it: it is no longer the program's editor either.</summary>
+		/// <summary>
+		/// Once closed (a closed modeless window is disposed), or disposed with its project window (its owner) without closing, the
+		/// editor is no longer the program's editor.
+		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
 			if (Program.CitationStyleEditor == this) Program.CitationStyleEditor = null;
