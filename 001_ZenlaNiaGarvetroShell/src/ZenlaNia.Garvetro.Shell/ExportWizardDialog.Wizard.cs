@@ -367,8 +367,8 @@ namespace ZenlaNia.Garvetro.Shell
 
 			IEnumerable<Reference> references = Project.References;
 			var mainForm = ProjectShell?.PrimaryMainForm;
-			// The selected references are those of the window that opened the wizard: the reference table's rows, else the project window's reference.
-			if (property.ReferenceSelection == ReferenceSelection.Selected) references = (DialogOwner as ReferenceGridForm)?.SelectedReferences ?? (mainForm?.ActiveReference == null ? Enumerable.Empty<Reference>() : new[] { mainForm.ActiveReference });
+			// The selected references are those of the window that opened the wizard: the reference table's rows, else the project window's list.
+			if (property.ReferenceSelection == ReferenceSelection.Selected) references = (DialogOwner as ReferenceGridForm)?.SelectedReferences ?? mainForm?.GetSelectedReferences() ?? Enumerable.Empty<Reference>();
 			else if (property.ReferenceSelection == ReferenceSelection.Filtered && mainForm != null) references = mainForm.ReferenceEditorFilterSet.Apply(references);
 			if (!string.IsNullOrEmpty(property.TeXSourceFileName)) references = BibTeXDocument.AnalyzeBibliography(null, new LaTeXDocument(property.TeXSourceFileName), references).Values.Where(reference => reference != null).Distinct();
 
