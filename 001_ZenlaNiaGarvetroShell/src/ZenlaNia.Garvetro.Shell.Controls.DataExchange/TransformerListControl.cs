@@ -8,7 +8,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.DataExchange
 {
 	/// <summary>
 	/// The Shell's list of export transformers (the export wizard's format page): the engine's transformers that export to
-	/// a file, by name, the last used BibTeX transformer selected first.
+	/// a file, by name (but the copy-or-move transformer, as nothing here copies or moves to another project), the last
+	/// used BibTeX transformer selected first.
 	/// </summary>
 	public class TransformerListControl : GarvetroUserControl
 	{
@@ -31,7 +32,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.DataExchange
 		{
 			base.OnLoad(e);
 			if (Program.Engine == null) return;
-			var transformers = Program.Engine.TransformerManager.AllTransformers.Where(transformer => transformer.FileExportSettings != null).OrderBy(transformer => transformer.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
+			var transformers = Program.Engine.TransformerManager.AllTransformers.Where(transformer => transformer.FileExportSettings != null && transformer.Id != TransformerManager.CopyOrMoveToProjectTransformer.Id).OrderBy(transformer => transformer.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
 			_listBox.Items.AddRange(transformers);
 			var preferred = transformers.FirstOrDefault(transformer => transformer.Id == Program.Settings?.PublicationAssistant.DefaultBibTeXTransformerId);
 			if (preferred != null) _listBox.SelectedItem = preferred;
