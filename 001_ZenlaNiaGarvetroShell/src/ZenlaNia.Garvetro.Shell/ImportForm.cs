@@ -45,11 +45,13 @@ namespace ZenlaNia.Garvetro.Shell
 				ClonePool.Reset();
 				try
 				{
-					foreach (var reference in dialog.References)
+					// A contribution comes with its book (copied once in this run, before it), which stays its parent reference.
+					foreach (var reference in dialog.References.SelectMany(item => new[] { item.ParentReference, item }).Where(item => item != null).Distinct())
 					{
 						var copy = reference.Clone(Project, new GarvetroEntityCloneOptions());
 						if (dialog.RemoveKeywords) copy.Keywords.Clear();
 						if (dialog.RemoveLocations) copy.Locations.Clear();
+						if (reference.ParentReference != null) copy.ParentReference = reference.ParentReference.Clone(Project, new GarvetroEntityCloneOptions());
 						Project.References.Add(copy);
 					}
 				}

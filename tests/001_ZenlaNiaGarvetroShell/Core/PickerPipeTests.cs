@@ -16,7 +16,7 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class PickerPipeTests
 	{
-		static object Answer(string folder, PipeData request, Type answerType = null)
+		internal static object Answer(string folder, PipeData request, Type answerType = null)
 		{
 			var size = Marshal.SizeOf(typeof(PipeData));
 			var buffer = Marshal.AllocHGlobal(size);
@@ -37,10 +37,10 @@ namespace Garvetro.Tests.Shell
 			return answer;
 		}
 
-		static string Content(object answer) => answer == null ? null : ((PipeData)answer).Content;
+		internal static string Content(object answer) => answer == null ? null : ((PipeData)answer).Content;
 
 		// Each import opens the import form over the project's window: the user accepts it, and all its references.
-		static System.Windows.Forms.Timer AcceptEachImport(Action<ImportForm> reviewed)
+		internal static System.Windows.Forms.Timer AcceptEachImport(Action<ImportForm> reviewed)
 		{
 			var timer = new System.Windows.Forms.Timer { Interval = 100 };
 			timer.Tick += (s, e) =>
