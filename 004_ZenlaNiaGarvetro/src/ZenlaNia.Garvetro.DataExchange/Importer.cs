@@ -79,6 +79,12 @@ namespace ZenlaNia.Garvetro.DataExchange
 		{
 			if(items.Count == 0) return null;
 
+			// An end page ("-129": RIS's EP line) joins the record's start page wherever it stands; without one it is left out.
+			var endPage = items.FindIndex(item => item.FieldType == ImportFieldType.PageRange && item.Value.StartsWith("-", StringComparison.Ordinal));
+			var startPage = items.FindIndex(item => item.FieldType == ImportFieldType.PageRange && !item.Value.StartsWith("-", StringComparison.Ordinal));
+			if(endPage >= 0 && startPage >= 0) items[startPage] = new ImportItem { FieldType = ImportFieldType.PageRange, Value = items[startPage].Value + items[endPage].Value };
+			if(endPage >= 0) items.RemoveAt(endPage);
+
 			var parentItems = items.Where(item => item.FieldType.ToString().StartsWith("ParentReference", StringComparison.Ordinal)).ToList();
 			var referenceType = ToReferenceType(importReferenceType);
 			if(importReferenceType == ImportReferenceType.ContributionInBookEdited) referenceType = ReferenceType.Contribution;

@@ -54,5 +54,16 @@ namespace Garvetro.Tests.Shell
 				Assert.Equal(new[] { "Searle 1980 – Minds, brains, and programs", "Heil", "Oxford University Press" }, new[] { chapter.ShortTitle, chapter.ParentReference.Editors.Single().LastName, chapter.ParentReference.Publishers.Single().Name });
 			});
 		}
+
+		[Fact]
+		public void EndPageJoinsTheStartPageWhereverItStands()
+		{
+			Import("TY  - JOUR\r\nTI  - A\r\nVL  - 7\r\nEP  - 44\r\nSP  - 31\r\nER  - \r\nTY  - JOUR\r\nTI  - B\r\nSP  - 1\r\nIS  - 5\r\nEP  - 12\r\nER  - \r\n" +
+				"TY  - JOUR\r\nTI  - C\r\nPY  - 1843\r\nEP  - 777\r\nER  - \r\n", project =>
+			{
+				Assert.Equal(new[] { "A||7||31-44", "B|||5|1-12", "C|1843|||" }, project.References.OrderBy(reference => reference.Title).Select(reference =>
+					string.Join("|", reference.Title, reference.Year, reference.Volume, reference.Number, reference.PageRange.ToString())));
+			});
+		}
 	}
 }
