@@ -7,6 +7,7 @@ using ZenlaNia.Resources;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using ZenlaNia.Controls;
+using ZenlaNia.ApplicationInsights;
 
 namespace ZenlaNia.Garvetro.Shell
 {
@@ -55,7 +56,16 @@ namespace ZenlaNia.Garvetro.Shell
 			this.timer1.Stop();
 			using (OutputHelper h = new OutputHelper(this, this._composer))
 			{
-				h.Output(this._outputOption);
+				// A failed output (a print with no printer) is logged and shown; the dialog then closes as after a done one.
+				try
+				{
+					h.Output(this._outputOption);
+				}
+				catch (system.Exception exception)
+				{
+					Telemetry.TrackException(exception, SeverityLevel.Error, ("Form", GetType().Name), ("OutputOption", this._outputOption));
+					MessageBox.Show(this, exception.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+				}
 			}
 		}
 
