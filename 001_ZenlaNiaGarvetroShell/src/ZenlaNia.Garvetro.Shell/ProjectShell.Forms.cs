@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -33,7 +34,7 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			var forms = _mainForms.Cast<Form>().Concat(_openForms).Where(form => !form.IsDisposed).ToList();
 			foreach (var form in forms)
-				foreach (var manager in form.Controls.OfType<UltraToolbarsDockArea>().Select(area => area.ToolbarsManager).Where(manager => manager != null).Distinct())
+				foreach (var manager in DockAreas(form).Select(area => area.ToolbarsManager).Where(manager => manager != null).Distinct())
 					foreach (var windowList in manager.Tools.OfType<ListTool>().Where(tool => tool.Key == "WindowList"))
 					{
 						windowList.ListToolItems.Clear();
@@ -42,5 +43,8 @@ namespace ZenlaNia.Garvetro.Shell
 						windowList.SelectedItemIndex = forms.IndexOf(form);
 					}
 		}
+
+		/// <summary>The toolbar dock areas in a control, at any depth (the reference table's sit in its redrawPanel).</summary>
+		static IEnumerable<UltraToolbarsDockArea> DockAreas(Control control) => control.Controls.OfType<UltraToolbarsDockArea>().Concat(control.Controls.Cast<Control>().SelectMany(DockAreas));
 	}
 }

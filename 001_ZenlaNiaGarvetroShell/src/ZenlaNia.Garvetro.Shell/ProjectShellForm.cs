@@ -61,9 +61,10 @@ namespace ZenlaNia.Garvetro.Shell
 
 		protected override void OnLoad(EventArgs e)
 		{
-			// Forms of a project are closed with it (closing its project window closes the forms the shell knows).
-			_projectShell?.RegisterForm(this);
+			// Forms of a project are closed with it (closing its project window closes the forms the shell knows); registered once
+			// localized, so that the Window lists show their titles.
 			base.OnLoad(e);
+			_projectShell?.RegisterForm(this);
 		}
 
 		protected override void OnFormClosed(FormClosedEventArgs e)
