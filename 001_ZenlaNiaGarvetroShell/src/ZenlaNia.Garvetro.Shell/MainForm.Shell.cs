@@ -41,8 +41,29 @@ namespace ZenlaNia.Garvetro.Shell
 			CollectionChangedEventHandler<KnowledgeItem> knowledgeItemsChanged = (sender, e) => { if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshKnowledgeItems); else RefreshKnowledgeItems(); };
 			knowledgeItems.CollectionChanged += knowledgeItemsChanged;
 			FormClosed += (sender, e) => knowledgeItems.CollectionChanged -= knowledgeItemsChanged;
+			// A reference or knowledge item changed (its editor, a macro) shows its new name in its row.
+			PropertyChangedEventHandler<Reference> referenceChanged = (sender, e) => RefreshRow(referenceListView, sender);
+			references.ItemPropertyChanged += referenceChanged;
+			FormClosed += (sender, e) => references.ItemPropertyChanged -= referenceChanged;
+			PropertyChangedEventHandler<KnowledgeItem> knowledgeItemChanged = (sender, e) => RefreshRow(knowledgeOrganizerGrid, sender);
+			knowledgeItems.ItemPropertyChanged += knowledgeItemChanged;
+			FormClosed += (sender, e) => knowledgeItems.ItemPropertyChanged -= knowledgeItemChanged;
 			referenceEditorCategoriesEditor.ShowCategories(projectShell.Project.Categories);
 			_referenceEditorFilterTabsInitialized = true;
+		}
+
+		/// <summary>Shows the entity's name as it is now in its row of the list (on the window's thread).</summary>
+		void RefreshRow(ListView list, GarvetroEntity entity)
+		{
+			if (IsDisposed) return;
+			if (InvokeRequired) BeginInvoke((MethodInvoker)(() => RefreshRow(list, entity)));
+			else
+			{
+				// The update lays the list out again (Mono's list view keeps the old text's width otherwise).
+				list.BeginUpdate();
+				foreach (ListViewItem item in list.Items) if (item.Tag == entity) item.Text = entity.FullName;
+				list.EndUpdate();
+			}
 		}
 
 		/// <summary>The reference selected in the window's reference list; setting it selects and shows the reference.</summary>

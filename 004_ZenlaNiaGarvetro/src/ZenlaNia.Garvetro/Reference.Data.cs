@@ -506,8 +506,8 @@ namespace ZenlaNia.Garvetro
 				if (ReferenceEquals(value, _referenceType)) return;
 				var oldValue = _referenceType;
 				_referenceType = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.ReferenceType, oldValue);
 				ResetAutomaticShortTitle();
+				OnPropertyChanged(ReferencePropertyDescriptor.ReferenceType, oldValue);
 			}
 		}
 
@@ -533,8 +533,8 @@ namespace ZenlaNia.Garvetro
 				if (value != null && (ReferenceEquals(value, this) || !ReferenceEquals(value.Project, Project))) throw new ArgumentException("Invalid parent reference.", nameof(value));
 				var oldValue = _parentReference;
 				_parentReference = value;
-				OnPropertyChanged(ReferencePropertyDescriptor.ParentReference, oldValue);
 				ResetAutomaticShortTitle();
+				OnPropertyChanged(ReferencePropertyDescriptor.ParentReference, oldValue);
 			}
 		}
 
@@ -799,8 +799,8 @@ namespace ZenlaNia.Garvetro
 			var oldValue = (string)property.GetValue(this);
 			if (string.CompareOrdinal(value, oldValue) == 0) return;
 			property.SetData(_valueData, value);
-			OnPropertyChanged(property, oldValue);
 			if (property.PropertyId == ReferencePropertyId.Date) UpdateShortTitleForChange(ShortTitleDataChange.Year);
+			OnPropertyChanged(property, oldValue);
 		}
 
 		void SetPlainAndTagged(ReferencePropertyDescriptor plain, ReferencePropertyDescriptor tagged, string value, ShortTitleDataChange? change)
@@ -810,8 +810,8 @@ namespace ZenlaNia.Garvetro
 			if (string.CompareOrdinal(value, oldValue) == 0 && string.IsNullOrEmpty((string)tagged.GetData(_valueData))) return;
 			plain.SetData(_valueData, value);
 			tagged.SetData(_valueData, string.Empty);
-			OnPropertyChanged(plain, oldValue);
 			if (change.HasValue) UpdateShortTitleForChange(change.Value);
+			OnPropertyChanged(plain, oldValue);
 		}
 
 		void SetTagged(ReferencePropertyDescriptor plain, ReferencePropertyDescriptor tagged, string value, ShortTitleDataChange? change)
@@ -827,8 +827,8 @@ namespace ZenlaNia.Garvetro
 			if (string.CompareOrdinal(value, oldValue) == 0) return;
 			plain.SetData(_valueData, plainText);
 			tagged.SetData(_valueData, value);
-			OnPropertyChanged(tagged, oldValue);
 			if (change.HasValue) UpdateShortTitleForChange(change.Value);
+			OnPropertyChanged(tagged, oldValue);
 		}
 
 		void SetEntity<T>(ref T field, T value, ReferencePropertyDescriptor property) where T : GarvetroKeyedEntity
@@ -849,7 +849,7 @@ namespace ZenlaNia.Garvetro
 			Project.PersistenceManager?.TrackModified(this, ReferencePropertyDescriptor.DateForSorting);
 		}
 
-		/// <summary>An automatic short title is built again when next read.</summary>
+		/// <summary>An automatic short title is built again when next read (reset before the change is raised, so its listeners read the new one).</summary>
 		void ResetAutomaticShortTitle()
 		{
 			if (_valueData.ShortTitleUpdateType == UpdateType.Automatic) _valueData.ShortTitle = null;
@@ -859,7 +859,6 @@ namespace ZenlaNia.Garvetro
 
 		void OnCollectionPropertyChanged(ReferencePropertyDescriptor property, ICollectionChangedEventArgs e)
 		{
-			OnPropertyChanged(property, null, e, true, true);
 			switch (property.PropertyId)
 			{
 				case ReferencePropertyId.Authors:
@@ -868,6 +867,7 @@ namespace ZenlaNia.Garvetro
 					ResetAutomaticShortTitle();
 					break;
 			}
+			OnPropertyChanged(property, null, e, true, true);
 		}
 
 		internal void OnPropertyChanged(ReferencePropertyDescriptor property, object oldValue)
