@@ -42,7 +42,7 @@ namespace ZenlaNia.Garvetro.Shell
 			timer.Start();
 		}
 
-		/// <summary>Shows the item in the preview: a reference's first electronic location (else its cover, else the page to add one), a knowledge item's file or text, the list of several knowledge items.</summary>
+		/// <summary>Shows the item in the preview: a reference's first electronic location (else its cover, else the page to add one), a knowledge item's file or text, the list of several knowledge items; else (no item) the empty preview.</summary>
 		void ShowPreview(object item)
 		{
 			switch (item)
@@ -62,6 +62,9 @@ namespace ZenlaNia.Garvetro.Shell
 					break;
 				case TaskItem taskItem when taskItem.Reference != null:
 					ShowPreview(taskItem.Reference);
+					break;
+				default:
+					_previewControl.ShowNoPreview();
 					break;
 			}
 		}

@@ -212,7 +212,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
 		#region Pages
 
-		private void ShowNoPreview()
+		internal void ShowNoPreview()
 		{
 			StopObservation();
 			ActivePreviewType = PreviewType.NoPreview;
