@@ -61,7 +61,7 @@ namespace ZenlaNia.Garvetro
 		public string Volume => Reference.Volume;
 		public string Affiliation => Reference.Affiliation;
 		public string ISSN => Reference.Periodical?.Issn;
-		public string Locations => Join(Reference.Locations);
+		public string Locations => Join(Reference.Locations.Select(location => location.FullName));
 		public short Rating => Reference.Rating;
 		public string Title => Reference.Title;
 		public string Subtitle => Reference.Subtitle;
