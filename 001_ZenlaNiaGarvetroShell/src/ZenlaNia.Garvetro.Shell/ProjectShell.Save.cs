@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using Gibraltar.Agent;
+using ZenlaNia.Resources;
 using ZenlaNia.Garvetro.Citations;
 using ZenlaNia.Garvetro.DataExchange;
 
@@ -48,7 +50,8 @@ namespace ZenlaNia.Garvetro.Shell
 		/// <summary>
 		/// Saves the project: first the project's windows take their pending entries (a window whose entries don't validate
 		/// stops the save), then the changes are written by a save task. Nothing is written when nothing changed. Once saved,
-		/// the project's automatic exports (a TeX publication's .bib file) are written again as the TeX publication form writes them.
+		/// the project's automatic exports (a TeX publication's .bib file) are written again as the TeX publication form writes them;
+		/// one that fails is logged and reported, and the save stands.
 		/// </summary>
 		public async Task<ProjectShellSaveResult> SaveAsync(Form owner, SaveType saveType, ProjectShellSaveOptions options = null)
 		{
@@ -74,7 +77,17 @@ namespace ZenlaNia.Garvetro.Shell
 				return new ProjectShellSaveResult(ProjectSaveFeedback.Faulted, task);
 			}
 			foreach (var export in _project.Engine.DataExchangeProperties.OfType<FileExportDataExchangeProperty>().Where(export => export.AutoExport && export.ProjectName == _project.Name))
-				BibTeXDocument.Create(new LaTeXDocument(_project.Engine, export.TeXSourceFileName) { BibliographyFileName = export.FileName }, export.Transformer, _project.References);
+			{
+				try
+				{
+					if (BibTeXDocument.Create(new LaTeXDocument(_project.Engine, export.TeXSourceFileName) { BibliographyFileName = export.FileName }, export.Transformer, _project.References)) continue;
+				}
+				catch (Exception exception)
+				{
+					Log.Warning(exception, string.Empty, exception.Message, null);
+				}
+				MessageBox.Show(owner, string.Format(Strings.BibTeXAutoExportNotSuccess, export.FileName), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+			}
 			return new ProjectShellSaveResult(ProjectSaveFeedback.Saved, task);
 		}
 	}

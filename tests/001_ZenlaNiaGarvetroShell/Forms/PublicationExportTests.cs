@@ -20,7 +20,7 @@ namespace Garvetro.Tests.Shell
 
 		// A desktop engine (its transformers) and a project of it with two references that have BibTeX keys; the test runs
 		// on a UI thread of its own with the project's shell.
-		static void WithProject(Action<string, ProjectShell, Reference[]> test)
+		internal static void WithProject(Action<string, ProjectShell, Reference[]> test)
 		{
 			using (var temp = EngineProject.Start())
 			using (ShellTest.UseEngine(temp.Engine))
