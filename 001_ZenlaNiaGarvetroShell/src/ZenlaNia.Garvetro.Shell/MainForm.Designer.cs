@@ -206,6 +206,7 @@ namespace ZenlaNia.Garvetro.Shell
 			// statusBar
 			//
 			numberOfReferencesAllPanel.Key = "NumberOfReferencesAll";
+			numberOfReferencesAllPanel.SizingMode = PanelSizingMode.Automatic;
 			this.statusBar.Panels.AddRange(new UltraStatusPanel[] { numberOfReferencesAllPanel });
 			// The counters of the other workspaces are hidden until their workspace is shown.
 			foreach (var key in new[] { "ClearFilter", "NumberOfReferencesFiltered", "NumberOfReferencesSelected", "DueTasksPanel", "OverdueTasksPanel", "CitationStylePanel", "NumberOfKnowledgeItemsAll", "NumberOfKnowledgeItemsFiltered", "NumberOfKnowledgeItemsSelected", "NumberOfTasksAll", "NumberOfTasksDone", "NumberOfTasksNotDone", "NumberOfTasksFiltered", "NumberOfTasksSelected" })
