@@ -81,7 +81,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 
             // The document has to be in the collection before RefreshDocumentNode runs, and it is
-            // removed again if the scan is cancelled.
+            // removed again if its scan fails or is cancelled.
             var document = new RawFileFormatCitationDocument(_publication, fileName);
 
             if (nodeIndex == -1)

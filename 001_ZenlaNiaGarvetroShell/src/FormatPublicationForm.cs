@@ -455,12 +455,10 @@ namespace ZenlaNia.Garvetro.Shell
 
 					if (_lastResult.Error != null)
 					{
-						// A parse failure leaves the document unusable, so it is disposed before
-						// the error is rethrown.
-						if (_lastResult.Error is XmlException)
-						{
-							document.Dispose();
-						}
+						// A document whose scan fails leaves the publication and is disposed before
+						// the error is rethrown, so the other documents are formatted as before.
+						_publication.RawFileFormatCitationDocuments.Remove(document);
+						document.Dispose();
 
 						Log.Error(_lastResult.Error, string.Empty, _lastResult.Error.Message, null);
 						throw _lastResult.Error;
