@@ -22,7 +22,7 @@ namespace ZenlaNia.Garvetro.Shell
 			var listBox = new ListBox { Dock = DockStyle.Fill, IntegralHeight = false };
 			listBox.Items.AddRange(manager.KnownCitationStyles.OrderBy(style => style.Name, StringComparer.CurrentCultureIgnoreCase).ToArray<object>());
 			listBox.SelectedItem = listBox.Items.Cast<KnownCitationStyle>().FirstOrDefault(style => style.Id == Project.ProjectUserSettings.CitationStyle?.Id);
-			if (!ShowListDialog(owner, edit ? "EditCitationStyles" : "ChangeCitationStyle", listBox) || listBox.SelectedItem == null) return null;
+			if (!ShowListDialog(owner, ZenlaNia.Resources.Tools.ResourceManager.GetString(edit ? "EditCitationStyles" : "ChangeCitationStyle", ZenlaNia.Resources.Tools.Culture), listBox) || listBox.SelectedItem == null) return null;
 			if (edit)
 			{
 				Program.CitationStyleEditor?.Close();
