@@ -54,6 +54,21 @@ namespace Garvetro.Tests.Shell
 			failure?.Throw();
 		}
 
+		/// <summary>Until the returned timer is disposed, each message box that opens hands its text to <paramref name="said"/> and is closed.</summary>
+		public static System.Windows.Forms.Timer AnswerMessageBoxes(Action<string> said)
+		{
+			var timer = new System.Windows.Forms.Timer { Interval = 50 };
+			timer.Tick += (sender, e) =>
+			{
+				var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
+				if (messageBox == null) return;
+				said((string)messageBox.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(messageBox));
+				messageBox.Close();
+			};
+			timer.Start();
+			return timer;
+		}
+
 		/// <summary>Pumps this thread's messages until <paramref name="done"/> (60 s at the most), and asserts it.</summary>
 		public static void PumpUntil(Func<bool> done)
 		{

@@ -66,15 +66,7 @@ namespace Garvetro.Tests.Shell
 					// A DB-server project that the program knows; nothing listens at its server.
 					var knownProject = Program.Engine.Settings.General.KnownProjects.Add(ProjectType.DesktopSqlServer, "Data Source=127.0.0.1,9;Initial Catalog=Garvetro;User ID=sa;Password=secret;Connect Timeout=2;Schema=Dissertation");
 					// The message box comes while the open waits for it: its text is taken and it is closed.
-					var timer = new System.Windows.Forms.Timer { Interval = 100 };
-					timer.Tick += (s, e) =>
-					{
-						var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
-						if (messageBox == null) return;
-						reported = (string)messageBox.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(messageBox);
-						messageBox.Close();
-					};
-					timer.Start();
+					var timer = ShellTest.AnswerMessageBoxes(text => reported = text);
 					startForm.Show();
 					startForm.OpenProject(knownProject.ConnectionIdentifier);
 					ShellTest.PumpUntil(() => reported != null);

@@ -32,16 +32,8 @@ namespace Garvetro.Tests.Shell
 				references[0].Title = "Buddenbrooks";
 				string said = null;
 				ProjectShellSaveResult result;
-				using (var timer = new Timer { Interval = 50 })
+				using (ShellTest.AnswerMessageBoxes(text => said = text))
 				{
-					timer.Tick += (sender, e) =>
-					{
-						var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
-						if (messageBox == null) return;
-						said = (string)messageBox.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(messageBox);
-						messageBox.Close();
-					};
-					timer.Start();
 					result = shell.Save(shell.PrimaryMainForm, SaveType.Auto, false, false, false);
 				}
 				Assert.True(result.Success);

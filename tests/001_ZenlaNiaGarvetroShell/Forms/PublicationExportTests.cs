@@ -145,16 +145,8 @@ namespace Garvetro.Tests.Shell
 							pages.Add((int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));
 
 							// "Export to a file" without a file name: the wizard says that one is needed and stays on the page.
-							using (var answer = new Timer { Interval = 50 })
+							using (ShellTest.AnswerMessageBoxes(text => said = text))
 							{
-								answer.Tick += (s, a) =>
-								{
-									var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().FullName.Contains("MessageBox"));
-									if (messageBox == null) return;
-									said = (string)messageBox.GetType().GetField("msgbox_text", Private).GetValue(messageBox);
-									messageBox.Close();
-								};
-								answer.Start();
 								next.PerformClick();
 							}
 							pages.Add((int)typeof(ExportWizardDialog).GetField("_tabIndex", Private).GetValue(wizard));

@@ -27,15 +27,7 @@ namespace Garvetro.Tests.Shell
 					form.Show(shell.PrimaryMainForm);
 					((DataGridView)form.Controls.Find("mainGrid", true)[0]).SelectAll();
 					string said = null;
-					var answer = new Timer { Interval = 100 };
-					answer.Tick += (sender, e) =>
-					{
-						var messageBox = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.GetType().FullName.Contains("MessageBox"));
-						if (messageBox == null) return;
-						said = (string)messageBox.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(messageBox);
-						messageBox.Close();
-					};
-					answer.Start();
+					var answer = ShellTest.AnswerMessageBoxes(text => said = text);
 
 					// The table's Print... (this machine has no printer): the failure comes back from the progress dialog, which closes.
 					typeof(ReferenceGridForm).GetMethod("PerformCommand", BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { typeof(string), typeof(Infragistics.Win.UltraWinToolbars.ToolBase), typeof(Infragistics.Win.UltraWinToolbars.ListToolItem), typeof(object) }, null).Invoke(form, new object[] { "Print", null, null, null });
