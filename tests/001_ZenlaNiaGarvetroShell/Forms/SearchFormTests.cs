@@ -28,56 +28,60 @@ namespace Garvetro.Tests.Shell
 			project.References.Add(essay);
 			project.References.Add(other);
 
-			var shell = Program.CreateShell(project);
-			try
+			// On a UI thread of its own, as the program's: closing saves the project behind a progress window.
+			ShellTest.OnUiThread(() =>
 			{
-				// The references' toolbar of the project window opens the search.
-				var mainForm = shell.PrimaryMainForm;
-				Application.DoEvents();
-				Controls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
-				Application.DoEvents();
-				var form = mainForm.OwnedForms.OfType<SearchForm>().Single();
+				var shell = Program.CreateShell(project);
+				try
+				{
+					// The references' toolbar of the project window opens the search.
+					var mainForm = shell.PrimaryMainForm;
+					Application.DoEvents();
+					Controls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+					Application.DoEvents();
+					var form = mainForm.OwnedForms.OfType<SearchForm>().Single();
 
-				var startButton = (Button)form.Controls.Find("quickSearchStartButton", true)[0];
-				Assert.False(startButton.Enabled);
-				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
-				Assert.True(startButton.Enabled);
-				startButton.PerformClick();
-				Application.DoEvents();
+					var startButton = (Button)form.Controls.Find("quickSearchStartButton", true)[0];
+					Assert.False(startButton.Enabled);
+					form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauberberg";
+					Assert.True(startButton.Enabled);
+					startButton.PerformClick();
+					Application.DoEvents();
 
-				var tree = (UltraTree)form.Controls.Find("quickSearchResultGroupsTree", true)[0];
-				var groups = tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToList();
-				Assert.Equal(new[] { "Title", "Notes" }, groups.Select(group => group.Field.PropertyName));
-				Assert.Same(novel, Assert.Single(groups[0].References));
-				Assert.Same(essay, Assert.Single(groups[1].References));
+					var tree = (UltraTree)form.Controls.Find("quickSearchResultGroupsTree", true)[0];
+					var groups = tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToList();
+					Assert.Equal(new[] { "Title", "Notes" }, groups.Select(group => group.Field.PropertyName));
+					Assert.Same(novel, Assert.Single(groups[0].References));
+					Assert.Same(essay, Assert.Single(groups[1].References));
 
-				// The grid shows the references of the selected group, its columns headed by their captions.
-				var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
-				Assert.Equal("Short title", grid.Columns["ShortTitle"].HeaderText);
-				Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
-				// Its reference opens in another window of the project.
-				grid.CurrentCell = grid.Rows[0].Cells[0];
-				Controls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Open reference in new window").PerformClick();
-				Assert.Same(novel, Application.OpenForms.OfType<MainForm>().Single(window => window != mainForm).ActiveReference);
+					// The grid shows the references of the selected group, its columns headed by their captions.
+					var grid = (DataGridView)form.Controls.Find("searchResultsGrid", true)[0];
+					Assert.Equal("Short title", grid.Columns["ShortTitle"].HeaderText);
+					Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
+					// Its reference opens in another window of the project.
+					grid.CurrentCell = grid.Rows[0].Cells[0];
+					Controls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Open reference in new window").PerformClick();
+					Assert.Same(novel, Application.OpenForms.OfType<MainForm>().Single(window => window != mainForm).ActiveReference);
 
-				// The search is kept with the project; run from the saved searches, it searches again.
-				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
-				Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
-				form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Briest";
-				startButton.PerformClick();
-				var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
-				tabs.SelectedTab = tabs.Tabs["SavedSearches"];
-				Application.DoEvents();
-				var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
-				savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
-				((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
-				Assert.Equal("Zauberberg", form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text);
-				Assert.Equal(new[] { "Title", "Notes" }, tree.Nodes.Select(node => ((SearchResultGroup)node.Tag).Field.PropertyName));
-			}
-			finally
-			{
-				shell.Close();
-			}
+					// The search is kept with the project; run from the saved searches, it searches again.
+					((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+					Assert.Equal("Zauberberg", Assert.Single(project.ProjectSettings.SavedSearches).Criteria);
+					form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Briest";
+					startButton.PerformClick();
+					var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+					tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+					Application.DoEvents();
+					var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+					savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+					((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
+					Assert.Equal("Zauberberg", form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text);
+					Assert.Equal(new[] { "Title", "Notes" }, tree.Nodes.Select(node => ((SearchResultGroup)node.Tag).Field.PropertyName));
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
 		}
 
 		static SearchForm OpenSearch(ProjectShell shell)
@@ -134,39 +138,42 @@ namespace Garvetro.Tests.Shell
 			Add("Mann", "Buddenbrooks", "1901");
 			var essay = Add("Fontane", "Effi Briest", "1895", "Read by Thomas Mann");
 
-			var shell = Program.CreateShell(project);
-			try
+			ShellTest.OnUiThread(() =>
 			{
-				var form = OpenSearch(shell);
-				var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
-				tabs.SelectedTab = tabs.Tabs["Extended"];
-				Application.DoEvents();
-				var tree = (UltraTree)form.Controls.Find("extendedSearchResultGroupsTree", true)[0];
-				form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Authors:Mann AND Year:>=1920 OR (Title:\"Effi Briest\" Notes:Mann)";
-				((Button)form.Controls.Find("extendedSearchStartButton", true)[0]).PerformClick();
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = OpenSearch(shell);
+					var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+					tabs.SelectedTab = tabs.Tabs["Extended"];
+					Application.DoEvents();
+					var tree = (UltraTree)form.Controls.Find("extendedSearchResultGroupsTree", true)[0];
+					form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Authors:Mann AND Year:>=1920 OR (Title:\"Effi Briest\" Notes:Mann)";
+					((Button)form.Controls.Find("extendedSearchStartButton", true)[0]).PerformClick();
 
-				// One group a field in which the references that meet the query were found.
-				var groups = tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToDictionary(group => group.Field.PropertyName, group => group.References);
-				Assert.Equal(new[] { "Authors", "Notes", "Title", "Year" }, groups.Keys.OrderBy(name => name));
-				Assert.Equal(new[] { novel }, groups["Authors"]);
-				Assert.Equal(new[] { novel }, groups["Year"]);
-				Assert.Equal(new[] { essay }, groups["Title"]);
+					// One group a field in which the references that meet the query were found.
+					var groups = tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToDictionary(group => group.Field.PropertyName, group => group.References);
+					Assert.Equal(new[] { "Authors", "Notes", "Title", "Year" }, groups.Keys.OrderBy(name => name));
+					Assert.Equal(new[] { novel }, groups["Authors"]);
+					Assert.Equal(new[] { novel }, groups["Year"]);
+					Assert.Equal(new[] { essay }, groups["Title"]);
 
-				// Saved and run from the saved searches after another search, it is the extended search again and finds the same.
-				((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
-				form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Title:Buddenbrooks";
-				((Button)form.Controls.Find("extendedSearchStartButton", true)[0]).PerformClick();
-				tabs.SelectedTab = tabs.Tabs["SavedSearches"];
-				Application.DoEvents();
-				var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
-				savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
-				((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
-				Assert.Equal(groups, tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToDictionary(group => group.Field.PropertyName, group => group.References));
-			}
-			finally
-			{
-				shell.Close();
-			}
+					// Saved and run from the saved searches after another search, it is the extended search again and finds the same.
+					((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+					form.Controls.Find("extendedSearchCriteriaEditor", true)[0].Text = "Title:Buddenbrooks";
+					((Button)form.Controls.Find("extendedSearchStartButton", true)[0]).PerformClick();
+					tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+					Application.DoEvents();
+					var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+					savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+					((Button)form.Controls.Find("executeSavedSeachButton", true)[0]).PerformClick();
+					Assert.Equal(groups, tree.Nodes.Select(node => (SearchResultGroup)node.Tag).ToDictionary(group => group.Field.PropertyName, group => group.References));
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
 		}
 
 		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
