@@ -211,6 +211,8 @@ namespace ZenlaNia.Garvetro.Shell
 			// The counters of the other workspaces are hidden until their workspace is shown.
 			foreach (var key in new[] { "ClearFilter", "NumberOfReferencesFiltered", "NumberOfReferencesSelected", "DueTasksPanel", "OverdueTasksPanel", "CitationStylePanel", "NumberOfKnowledgeItemsAll", "NumberOfKnowledgeItemsFiltered", "NumberOfKnowledgeItemsSelected", "NumberOfTasksAll", "NumberOfTasksDone", "NumberOfTasksNotDone", "NumberOfTasksFiltered", "NumberOfTasksSelected" })
 				this.statusBar.Panels.Add(new UltraStatusPanel { Key = key, SizingMode = PanelSizingMode.Automatic, Visible = !key.StartsWith("NumberOfKnowledgeItems") && !key.StartsWith("NumberOfTasks") && key != "ClearFilter" });
+			this.statusBar.Panels["ClearFilter"].Style = PanelStyle.Button;
+			this.statusBar.Panels["ClearFilter"].Text = ZenlaNia.Resources.Tools.ResourceManager.GetString("ClearFilter", ZenlaNia.Resources.Tools.Culture);
 			this.statusBar.Name = "statusBar";
 			//
 			// MainForm

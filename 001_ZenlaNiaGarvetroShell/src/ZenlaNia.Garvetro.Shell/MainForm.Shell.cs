@@ -20,6 +20,7 @@ namespace ZenlaNia.Garvetro.Shell
 			knowledgeOrganizerGrid.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
 			taskPlannerGrid.SelectedIndexChanged += (sender, e) => RefreshPreview(prepare: false, bypassDelay: false);
 			knowledgeOrganizerGrid.DoubleClick += (sender, e) => PerformCommand("EditItem");
+			statusBar.ButtonClick += (sender, e) => { if (e.Panel.Key == "ClearFilter") ReferenceEditorFilterSet.Filters.Clear(); };
 		}
 
 		/// <summary>The filters of the window's reference list (e.g. the references cited in a publication).</summary>
@@ -31,6 +32,8 @@ namespace ZenlaNia.Garvetro.Shell
 			ProjectShell = projectShell;
 			Text = $"{projectShell.Project.Name} - {Application.ProductName}";
 			RefreshReferences();
+			// The window opens on the references (no switch to them shows their help).
+			helpBox.ShowHelp(HelpContext.Overview);
 			// References added to the project (an import, the picker) or removed from it show in the list.
 			var references = projectShell.Project.References;
 			CollectionChangedEventHandler<Reference> referencesChanged = (sender, e) => { if (IsDisposed) return; if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshReferences); else RefreshReferences(); };
@@ -435,6 +438,7 @@ namespace ZenlaNia.Garvetro.Shell
 			statusBar.Panels["NumberOfReferencesAll"].Text = ReferenceEditorFilterSet.HasFilter
 				? $"{referenceListView.Items.Count} of {Project?.References.Count ?? 0} references"
 				: $"{referenceListView.Items.Count} references";
+			statusBar.Panels["ClearFilter"].Visible = ReferenceEditorFilterSet.HasFilter && ActiveWorkspace == MainFormWorkspace.ReferenceEditor;
 		}
 
 		protected override void PerformCommand(string key, ToolBase tool, ListToolItem listToolItem, object tag)
@@ -461,6 +465,14 @@ namespace ZenlaNia.Garvetro.Shell
 
 				case "ShowTaskPlanner":
 					ActiveWorkspace = MainFormWorkspace.TaskPlanner;
+					return;
+
+				case "PreviousReference":
+				case "NextReference":
+					// The reference before or after the selected one; the ends of the list stay.
+					var references = GetFilteredReferences();
+					var index = references.IndexOf(ActiveReference) + (key == "NextReference" ? 1 : -1);
+					if (index >= 0 && index < references.Count) ActiveReference = references[index];
 					return;
 
 				case "ShowPreview":
