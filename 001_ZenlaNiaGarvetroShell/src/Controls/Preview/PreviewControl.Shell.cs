@@ -449,6 +449,13 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					break;
 				case PreviewType.ReferenceCover:
 					UpdateToolbarForReferenceCover();
+					// The main form's cover page offers only the tools menu (Open, Import), not the tools of the page shown before (a PDF's).
+					if (_style == PreviewControlStyle.MainFormPreview)
+					{
+						foreach (var tool in toolbarsManager.Tools.Where(tool => tool.Key != "ToolsMenu" && tool.Key != "SpringLabel" && tool.Key != "Open"))
+							tool.SharedProps.Visible = false;
+						toolbarsManager.Visible = true;
+					}
 					// The cover tool: the tools menu's Import picks another cover for the reference (CoverFileDialog).
 					toolbarsManager.Tools["ImportFile"].SharedProps.Visible = toolbarsManager.Tools["ImportFile"].SharedProps.Enabled = _style == PreviewControlStyle.MainFormPreview;
 					break;
