@@ -280,7 +280,13 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				form.Controls.AddRange(new Control[] { addressTextBox, okButton, cancelButton });
 				(form.AcceptButton, form.CancelButton) = (okButton, cancelButton);
 				if (form.ShowDialog(TopLevelControl) != DialogResult.OK) return;
-				if (!Uri.TryCreate(addressTextBox.Text.Trim(), UriKind.Absolute, out var uri) || uri.IsFile) return;
+				// An address without its scheme ("www.example.org/article") is completed as elsewhere in the program; what is no web address is reported.
+				var uri = UriUtility.CreateUri(addressTextBox.Text);
+				if (uri == null || uri.IsFile)
+				{
+					MessageBox.Show(TopLevelControl, string.Format("{0}\r\n\r\n{1}", addressTextBox.Text.Trim(), ZenlaNia.Resources.Strings.ElectronicAddressInfo_NotAnUri_LocationLabel), ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
 				ShowLocationPreview(_activeReference.Locations.Add(LocationType.ElectronicAddress, uri.AbsoluteUri, string.Empty));
 			}
 		}
