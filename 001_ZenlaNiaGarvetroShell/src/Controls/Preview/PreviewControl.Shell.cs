@@ -192,6 +192,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			catch (Exception exception)
 			{
 				Telemetry.TrackException(exception, SeverityLevel.Warning, ExceptionFlow.PreviewControl);
+				MessageBox.Show(TopLevelControl, string.Format("{0}\r\n\r\n{1}", UriUtility.ToString(_activeUri, UriFormatStyle.OriginalStringIfRelative), exception.Message), ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 		}
 
