@@ -192,6 +192,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			catch (Exception exception)
 			{
 				Telemetry.TrackException(exception, SeverityLevel.Warning, ExceptionFlow.PreviewControl);
+				MessageBox.Show(TopLevelControl, string.Format("{0}\r\n\r\n{1}", UriUtility.ToString(_activeUri, UriFormatStyle.OriginalStringIfRelative), exception.Message), ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
 		}
 
@@ -280,7 +281,13 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				form.Controls.AddRange(new Control[] { addressTextBox, okButton, cancelButton });
 				(form.AcceptButton, form.CancelButton) = (okButton, cancelButton);
 				if (form.ShowDialog(TopLevelControl) != DialogResult.OK) return;
-				if (!Uri.TryCreate(addressTextBox.Text.Trim(), UriKind.Absolute, out var uri) || uri.IsFile) return;
+				// An address without its scheme ("www.example.org/article") is completed as elsewhere in the program; what is no web address is reported.
+				var uri = UriUtility.CreateUri(addressTextBox.Text);
+				if (uri == null || uri.IsFile)
+				{
+					MessageBox.Show(TopLevelControl, string.Format("{0}\r\n\r\n{1}", addressTextBox.Text.Trim(), ZenlaNia.Resources.Strings.ElectronicAddressInfo_NotAnUri_LocationLabel), ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+					return;
+				}
 				ShowLocationPreview(_activeReference.Locations.Add(LocationType.ElectronicAddress, uri.AbsoluteUri, string.Empty));
 			}
 		}
@@ -449,6 +456,13 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					break;
 				case PreviewType.ReferenceCover:
 					UpdateToolbarForReferenceCover();
+					// The main form's cover page offers only the tools menu (Open, Import), not the tools of the page shown before (a PDF's).
+					if (_style == PreviewControlStyle.MainFormPreview)
+					{
+						foreach (var tool in toolbarsManager.Tools.Where(tool => tool.Key != "ToolsMenu" && tool.Key != "SpringLabel" && tool.Key != "Open"))
+							tool.SharedProps.Visible = false;
+						toolbarsManager.Visible = true;
+					}
 					// The cover tool: the tools menu's Import picks another cover for the reference (CoverFileDialog).
 					toolbarsManager.Tools["ImportFile"].SharedProps.Visible = toolbarsManager.Tools["ImportFile"].SharedProps.Enabled = _style == PreviewControlStyle.MainFormPreview;
 					break;
