@@ -48,6 +48,15 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				if (_workingKnowledgeItem.Reference != null) _workingKnowledgeItem.PageRange = _workingKnowledgeItem.PageRange.Update(pageRangeEditor.Text);
 			};
+			// A page range and a quotation type belong to a reference's knowledge item (the form shows them, and takes the page
+			// range, only with a reference): without one the page box and the quotation type button take no input.
+			pageRangeEditor.Enabled = quotationTypeButton.Enabled = _workingKnowledgeItem.Reference != null;
+			referenceLabel.LinkClicked += (sender, e) => ProjectShell.ShowInReferenceEditor(_originalKnowledgeItem.Reference);
+			// The quotation type button offers the quotation types; the chosen one goes into the working copy.
+			var quotationTypeMenu = new ContextMenuStrip(components);
+			foreach (var quotationType in Enum.GetValues(typeof(QuotationType)).Cast<QuotationType>().Distinct())
+				quotationTypeMenu.Items.Add(ZenlaNia.Resources.ResourceHelper.GetEnumName(quotationType), null, (sender, e) => _workingKnowledgeItem.QuotationType = quotationType);
+			quotationTypeButton.Click += (sender, e) => quotationTypeMenu.Show(quotationTypeButton, 0, quotationTypeButton.Height);
 			groupsEditor.Validating += (sender, e) => TakeList(groupsEditor, _workingKnowledgeItem.Groups, text => GroupTextParser.Parse(text, _workingKnowledgeItem.Project));
 			keywordsEditor.Validating += (sender, e) => TakeList(keywordsEditor, _workingKnowledgeItem.Keywords, text => KeywordTextParser.Parse(text, _workingKnowledgeItem.Project));
 			_workingKnowledgeItem.PropertyChanged += workingKnowledgeItem_PropertyChanged;

@@ -65,7 +65,7 @@ namespace ZenlaNia.Garvetro.Shell
 			}
 		}
 
-		void ShowInReferenceEditor(Reference reference)
+		internal void ShowInReferenceEditor(Reference reference)
 		{
 			if (PrimaryMainForm == null || reference == null) return;
 			PrimaryMainForm.ActiveWorkspace = MainFormWorkspace.ReferenceEditor;

@@ -13,7 +13,7 @@ namespace Garvetro.Tests.Shell
 	public class KnowledgeItemTextFormTests
 	{
 		// A project of the engine with the book "Apples and Pears", given its knowledge items, in its window; the test runs on the window's thread.
-		static void InProjectWindow(System.Action<Reference> arrange, System.Action<ProjectShell, Reference> test)
+		internal static void InProjectWindow(System.Action<Reference> arrange, System.Action<ProjectShell, Reference> test)
 		{
 			using (var temp = EngineProject.Start())
 			using (ShellTest.UseEngine(temp.Engine))
