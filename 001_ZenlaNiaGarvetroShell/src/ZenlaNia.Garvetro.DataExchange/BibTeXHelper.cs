@@ -127,7 +127,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 			// BibTeX styles take an editor in place of a book's author.
 			var hasAuthor = fields.Any(field => field.Key == "author" && field.Value.Length > 0) || (entryType == "book" && fields.Any(field => field.Key == "editor" && field.Value.Length > 0));
 
-			var entry = new BibTeXEntry(entryType, reference.BibTeXKey, transformer?.BibTeXExportSettings);
+			var entry = new BibTeXEntry(entryType, string.IsNullOrEmpty(reference.BibTeXKey) ? reference.Project.BibTeXKeyAssistant.GenerateKey(reference, false) : reference.BibTeXKey, transformer?.BibTeXExportSettings);
 			foreach (var field in fields)
 			{
 				var isRequired = required.Contains(field.Key) && !(field.Key == "author" && hasAuthor);
