@@ -197,7 +197,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		#endregion
 
-		/// <summary>A copy to customise (written and read back, so that it shares no settings with this one); not built in.</summary>
+		/// <summary>A copy to customise (written and read back, so that it shares no settings with this one); not built in, with an Id of its own.</summary>
 		public Transformer Clone()
 		{
 			var clone = new Transformer();
@@ -208,6 +208,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				clone.Load(stream, FileName);
 			}
 			clone.BuiltIn = false;
+			clone.Id = Guid.NewGuid();
 			clone.FieldEditing = FieldEditing.Clone();
 			return clone;
 		}
