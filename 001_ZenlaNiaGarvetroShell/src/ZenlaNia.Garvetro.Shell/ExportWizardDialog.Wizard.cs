@@ -367,9 +367,9 @@ namespace ZenlaNia.Garvetro.Shell
 
 			IEnumerable<Reference> references = Project.References;
 			var mainForm = ProjectShell?.PrimaryMainForm;
-			// The selected references are those of the window that opened the wizard: the reference table's rows, else the project window's list.
+			// The selected and the filter's references are those of the window that opened the wizard: the reference table's rows, else the project window's list and filter.
 			if (property.ReferenceSelection == ReferenceSelection.Selected) references = (DialogOwner as ReferenceGridForm)?.SelectedReferences ?? mainForm?.GetSelectedReferences() ?? Enumerable.Empty<Reference>();
-			else if (property.ReferenceSelection == ReferenceSelection.Filtered && mainForm != null) references = mainForm.ReferenceEditorFilterSet.Apply(references);
+			else if (property.ReferenceSelection == ReferenceSelection.Filtered) references = (DialogOwner as ReferenceGridForm)?.FilteredReferences ?? mainForm?.ReferenceEditorFilterSet.Apply(references) ?? references;
 			if (!string.IsNullOrEmpty(property.TeXSourceFileName)) references = BibTeXDocument.AnalyzeBibliography(null, new LaTeXDocument(property.TeXSourceFileName), references).Values.Where(reference => reference != null).Distinct();
 
 			var settings = transformer.BibTeXExportSettings;

@@ -65,6 +65,9 @@ namespace ZenlaNia.Garvetro.Shell
 		public IList<Reference> SelectedReferences => mainGrid.SelectedRows.Cast<DataGridViewRow>().OrderBy(row => row.Index)
 			.Select(row => (row.DataBoundItem as ReferenceTableDisplayItem)?.Reference).Where(reference => reference != null).ToList();
 
+		/// <summary>The references that the table shows (those of its filter), in the table's order.</summary>
+		public IList<Reference> FilteredReferences => _displayItems.Select(item => item.Reference).ToList();
+
 		void LoadReferences()
 		{
 			KeepColumnLayout();

@@ -143,7 +143,7 @@ namespace Garvetro.Tests.Shell
 			return item;
 		}
 
-		static void Click(Form form, params string[] path) => MenuItem(form, path).PerformClick();
+		internal static void Click(Form form, params string[] path) => MenuItem(form, path).PerformClick();
 
 		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}

@@ -1,0 +1,52 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+using ZenlaNia.Garvetro;
+using ZenlaNia.Garvetro.DataExchange;
+using ZenlaNia.Garvetro.Shell;
+
+namespace Garvetro.Tests.Shell
+{
+	// S9: the export wizard's BibTeX keys and the reference table's filter.
+	[Collection("WinForms")]
+	public class ExportKeyAndFilterTests
+	{
+		static string Export(string folder, ProjectShellForm owner, ReferenceSelection selection)
+		{
+			var file = Path.Combine(folder, "export.bib");
+			using (var wizard = new ExportWizardDialog(owner))
+				wizard.Export(new FileExportDataExchangeProperty { ReferenceSelection = selection, FileName = file, Transformer = Program.Engine.TransformerManager.AllTransformers.Single(transformer => transformer.Id == BibTeXExport.Id) });
+			return File.ReadAllText(file);
+		}
+
+		[Fact]
+		public void AReferenceWithoutABibTeXKeyIsExportedWithAKeyOfItsAuthorAndYear()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				references[0].BibTeXKey = string.Empty;
+				Assert.Contains("@book{Mann1924,", Export(folder, shell.PrimaryMainForm, ReferenceSelection.All));
+			});
+		}
+
+		[Fact]
+		public void TheReferenceTablesExportOfTheFilterWritesTheReferencesThatItsFilterShows()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+				Application.DoEvents();
+				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+				grid.ClearSelection();
+				grid.Rows.Cast<DataGridViewRow>().Single(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference == references[1]).Selected = true;
+				ReferenceGridFormTests.Click(table, "References", "Filter", "Show selected references only");
+				var bib = Export(folder, table, ReferenceSelection.Filtered);
+				Assert.Contains("@article{fontane1895,", bib);
+				Assert.DoesNotContain("mann1924", bib);
+				table.Close();
+			});
+		}
+	}
+}
