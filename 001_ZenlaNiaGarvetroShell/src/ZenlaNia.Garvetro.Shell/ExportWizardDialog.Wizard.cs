@@ -266,6 +266,11 @@ namespace ZenlaNia.Garvetro.Shell
 				MessageBox.Show(this, "A file name is needed: choose the file to export to with the \"...\" button, or choose \"Copy to the clipboard\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return;
 			}
+			if (index == 3 && saveDataExchangePropertyYesRadioButton.Checked && saveDataExchangePropertyNameTextEditor.TextLength == 0)
+			{
+				MessageBox.Show(this, "A name is needed: type the name to save the export settings as, or choose \"Don't save the export settings\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return;
+			}
 			if (!Apply()) return;
 			if (IsDisposed || !Visible) return;
 			var next = NextTabIndex(_tabIndex);
