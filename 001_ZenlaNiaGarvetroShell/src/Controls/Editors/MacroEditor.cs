@@ -107,7 +107,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Editors
 						outputTextBox.Text = ex.ToString();
 						infoTabControl.SelectedTab = infoTabControl.Tabs["Output"];
 
-						MessageBox.Show(this, ex.Message, this.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+						MessageBox.Show(this, (ex.InnerException ?? ex).Message, this.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 				}
 			}
