@@ -266,6 +266,11 @@ namespace ZenlaNia.Garvetro.Shell
 				MessageBox.Show(this, "A file name is needed: choose the file to export to with the \"...\" button, or choose \"Copy to the clipboard\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return;
 			}
+			if (index == 3 && saveDataExchangePropertyYesRadioButton.Checked && saveDataExchangePropertyNameTextEditor.TextLength == 0)
+			{
+				MessageBox.Show(this, "A name is needed: type the name to save the export settings as, or choose \"Don't save the export settings\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return;
+			}
 			if (!Apply()) return;
 			if (IsDisposed || !Visible) return;
 			var next = NextTabIndex(_tabIndex);
@@ -367,9 +372,9 @@ namespace ZenlaNia.Garvetro.Shell
 
 			IEnumerable<Reference> references = Project.References;
 			var mainForm = ProjectShell?.PrimaryMainForm;
-			// The selected references are those of the window that opened the wizard: the reference table's rows, else the project window's list.
+			// The selected and the filter's references are those of the window that opened the wizard: the reference table's rows, else the project window's list and filter.
 			if (property.ReferenceSelection == ReferenceSelection.Selected) references = (DialogOwner as ReferenceGridForm)?.SelectedReferences ?? mainForm?.GetSelectedReferences() ?? Enumerable.Empty<Reference>();
-			else if (property.ReferenceSelection == ReferenceSelection.Filtered && mainForm != null) references = mainForm.ReferenceEditorFilterSet.Apply(references);
+			else if (property.ReferenceSelection == ReferenceSelection.Filtered) references = (DialogOwner as ReferenceGridForm)?.FilteredReferences ?? mainForm?.ReferenceEditorFilterSet.Apply(references) ?? references;
 			if (!string.IsNullOrEmpty(property.TeXSourceFileName)) references = BibTeXDocument.AnalyzeBibliography(null, new LaTeXDocument(property.TeXSourceFileName), references).Values.Where(reference => reference != null).Distinct();
 
 			var settings = transformer.BibTeXExportSettings;
