@@ -86,6 +86,7 @@ namespace ZenlaNia.Garvetro.Shell
 							this._publication.RawFileFormatCitationDocuments.Move(selectedDocument.Index + 1, selectedDocument);
 							selectedNode.Reposition(mainTree.Nodes, selectedNode.Index + 1);
 							selectedNode.Selected = true;
+							UpdatePreview();
 						}
 						break;
 
@@ -100,6 +101,7 @@ namespace ZenlaNia.Garvetro.Shell
 							this._publication.RawFileFormatCitationDocuments.Move(selectedDocument.Index - 1, selectedDocument);
 							selectedNode.Reposition(mainTree.Nodes, selectedNode.Index - 1);
 							selectedNode.Selected = true;
+							UpdatePreview();
 						}
 						break;
 

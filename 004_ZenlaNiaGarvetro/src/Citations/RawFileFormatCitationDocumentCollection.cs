@@ -48,8 +48,8 @@ namespace ZenlaNia.Garvetro.Citations
 
     /// <summary>
     /// Throws if the document is not in the collection. The index is a position after removal:
-    /// moving to Count - 1 puts the document last, and a larger index throws from Insert. The
-    /// current index does nothing.
+    /// moving to Count - 1 puts the document last. The current index, or one out of range,
+    /// does nothing.
     /// </summary>
     public void Move(int index, RawFileFormatCitationDocument document)
     {
@@ -58,7 +58,7 @@ namespace ZenlaNia.Garvetro.Citations
         throw new ArgumentOutOfRangeException("document", document, "This collection does not contain this document.");
       }
       var oldIndex = IndexOf(document);
-      if (index == oldIndex) return;
+      if (index == oldIndex || index < 0 || index >= Count) return;
 
       RemoveAt(oldIndex);
       Insert(index, document);
