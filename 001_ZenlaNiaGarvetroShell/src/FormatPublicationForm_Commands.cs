@@ -249,6 +249,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 							docNode.Selected = false;
 							mainTree.Nodes.Remove(docNode);
+							UpdatePreview();
 						}
 						catch (System.Exception ex)
 						{
@@ -318,6 +319,7 @@ namespace ZenlaNia.Garvetro.Shell
 								mainTree.EventManager.AllEventsEnabled = true;
 								mainTree.EndUpdate();
 								UpdateFormatButton();
+								UpdatePreview();
 								Cursor = Cursors.Default;
 							}
 						}
