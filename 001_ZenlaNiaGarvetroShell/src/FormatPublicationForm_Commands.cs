@@ -464,6 +464,14 @@ namespace ZenlaNia.Garvetro.Shell
 						installation.RunUSBInstallation(this);
 						break;
 
+					case "HelpSetupChange":
+						Program.Engine.GarvetroSetup.ChangeInstallation();
+						break;
+
+					case "HelpSetupRepair":
+						Program.Engine.GarvetroSetup.RepairInstallation();
+						break;
+
 					case "HelpBuyGarvetro":
 						OnlineLinks.BuyGarvetro(this, true);
 						break;
