@@ -86,6 +86,7 @@ namespace ZenlaNia.Garvetro.Shell
 							this._publication.RawFileFormatCitationDocuments.Move(selectedDocument.Index + 1, selectedDocument);
 							selectedNode.Reposition(mainTree.Nodes, selectedNode.Index + 1);
 							selectedNode.Selected = true;
+							UpdatePreview();
 						}
 						break;
 
@@ -100,6 +101,7 @@ namespace ZenlaNia.Garvetro.Shell
 							this._publication.RawFileFormatCitationDocuments.Move(selectedDocument.Index - 1, selectedDocument);
 							selectedNode.Reposition(mainTree.Nodes, selectedNode.Index - 1);
 							selectedNode.Selected = true;
+							UpdatePreview();
 						}
 						break;
 
@@ -247,6 +249,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 							docNode.Selected = false;
 							mainTree.Nodes.Remove(docNode);
+							UpdatePreview();
 						}
 						catch (System.Exception ex)
 						{
@@ -316,6 +319,7 @@ namespace ZenlaNia.Garvetro.Shell
 								mainTree.EventManager.AllEventsEnabled = true;
 								mainTree.EndUpdate();
 								UpdateFormatButton();
+								UpdatePreview();
 								Cursor = Cursors.Default;
 							}
 						}
@@ -458,6 +462,14 @@ namespace ZenlaNia.Garvetro.Shell
 					case "HelpSetupUSBInstallation":
 						var installation = new Installation();
 						installation.RunUSBInstallation(this);
+						break;
+
+					case "HelpSetupChange":
+						Program.Engine.GarvetroSetup.ChangeInstallation();
+						break;
+
+					case "HelpSetupRepair":
+						Program.Engine.GarvetroSetup.RepairInstallation();
 						break;
 
 					case "HelpBuyGarvetro":
