@@ -19,10 +19,11 @@ namespace ZenlaNia.Garvetro.Citations
 			if (cited.Count == 0) return false;
 
 			var text = new StringBuilder();
+			var keysWritten = new HashSet<string>();
 			foreach (var reference in cited)
 			{
 				if (text.Length > 0) text.Append(transformer?.BibTeXExportSettings?.UseUnixFormat == true ? "\n" : "\r\n");
-				text.Append(BibTeXHelper.CreateBibTeXEntry(reference, transformer));
+				text.Append(BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten));
 			}
 			var encoding = transformer?.RecordLayout?.EncodingResolved ?? new UTF8Encoding(false);
 			File.WriteAllText(document.BibliographyFileName, text.ToString(), encoding is UTF8Encoding ? new UTF8Encoding(false) : encoding);

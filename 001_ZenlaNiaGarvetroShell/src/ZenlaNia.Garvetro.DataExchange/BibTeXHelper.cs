@@ -91,7 +91,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 	public static class BibTeXHelper
 	{
 		/// <summary>The reference's entry, with the fields its entry type requires (missing where empty) and those it has.</summary>
-		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer)
+		/// <param name="keysWritten">The keys of an export's entries so far; the entry's key is added, and a key made for a reference without one avoids them.</param>
+		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer, ICollection<string> keysWritten = null)
 		{
 			var type = reference.ReferenceType;
 			string entryType;
@@ -127,7 +128,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 			// BibTeX styles take an editor in place of a book's author.
 			var hasAuthor = fields.Any(field => field.Key == "author" && field.Value.Length > 0) || (entryType == "book" && fields.Any(field => field.Key == "editor" && field.Value.Length > 0));
 
-			var entry = new BibTeXEntry(entryType, string.IsNullOrEmpty(reference.BibTeXKey) ? reference.Project.BibTeXKeyAssistant.GenerateKey(reference, false) : reference.BibTeXKey, transformer?.BibTeXExportSettings);
+			var key = string.IsNullOrEmpty(reference.BibTeXKey) ? reference.Project.BibTeXKeyAssistant.GenerateKey(reference, false, keysWritten) : reference.BibTeXKey;
+			keysWritten?.Add(key);
+			var entry = new BibTeXEntry(entryType, key, transformer?.BibTeXExportSettings);
 			foreach (var field in fields)
 			{
 				var isRequired = required.Contains(field.Key) && !(field.Key == "author" && hasAuthor);

@@ -382,7 +382,8 @@ namespace ZenlaNia.Garvetro.Shell
 			try
 			{
 				var newLine = settings.UseUnixFormat ? "\n" : "\r\n";
-				var text = string.Join(newLine, references.Select(reference => BibTeXHelper.CreateBibTeXEntry(reference, transformer).ToString()));
+				var keysWritten = new HashSet<string>();
+				var text = string.Join(newLine, references.Select(reference => BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten).ToString()));
 				if (string.IsNullOrEmpty(property.FileName)) Clipboard.SetText(text.Length == 0 ? newLine : text);
 				else
 				{

@@ -26,7 +26,8 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>A key for the reference that no other reference of the project has.</summary>
 		/// <param name="validateCoreFields">Build no key (empty) when <see cref="CanGenerateKey"/> fails.</param>
-		public string GenerateKey(Reference reference, bool validateCoreFields)
+		/// <param name="keysTaken">Keys to avoid as well (those that an export has already written).</param>
+		public string GenerateKey(Reference reference, bool validateCoreFields, System.Collections.Generic.IEnumerable<string> keysTaken = null)
 		{
 			if (reference == null) throw new ArgumentNullException(nameof(reference));
 			if (validateCoreFields && !CanGenerateKey(reference)) return string.Empty;
@@ -35,7 +36,7 @@ namespace ZenlaNia.Garvetro
 			if (string.IsNullOrEmpty(baseKey)) baseKey = Normalize(reference.Title).Split(' ').FirstOrDefault() ?? string.Empty;
 
 			var taken = new System.Collections.Generic.HashSet<string>(
-				Project.References.Where(other => !ReferenceEquals(other, reference)).Select(GetExistingKey).Where(key => !string.IsNullOrEmpty(key)),
+				Project.References.Where(other => !ReferenceEquals(other, reference)).Select(GetExistingKey).Concat(keysTaken ?? Enumerable.Empty<string>()).Where(key => !string.IsNullOrEmpty(key)),
 				StringComparer.OrdinalIgnoreCase);
 			if (!taken.Contains(baseKey)) return baseKey;
 			for (var index = 0; ; index++)

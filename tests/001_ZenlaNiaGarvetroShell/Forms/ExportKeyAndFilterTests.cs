@@ -25,8 +25,13 @@ namespace Garvetro.Tests.Shell
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				references[0].BibTeXKey = string.Empty;
-				Assert.Contains("@book{Mann1924,", Export(folder, shell.PrimaryMainForm, ReferenceSelection.All));
+				// A second key-less reference of the same author and year gets a key of its own in the same export.
+				references[0].BibTeXKey = references[1].BibTeXKey = string.Empty;
+				references[1].Authors.Insert(0, references[0].Authors[0]);
+				references[1].Date = "1924";
+				var bib = Export(folder, shell.PrimaryMainForm, ReferenceSelection.All);
+				Assert.Contains("@book{Mann1924,", bib);
+				Assert.Contains("@article{Mann1924a,", bib);
 			});
 		}
 
