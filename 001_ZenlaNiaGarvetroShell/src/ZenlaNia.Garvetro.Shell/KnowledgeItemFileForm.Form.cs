@@ -27,6 +27,8 @@ namespace ZenlaNia.Garvetro.Shell
 			_workingKnowledgeItem = (KnowledgeItem)ClonePool.Instance.Clone(knowledgeItem, knowledgeItem.Project, GarvetroEntityCloneOptions.RetainOriginalId, false);
 			ClonePool.Reset();
 			addressEditor.ReadOnly = !_isNew;
+			// A page range belongs to a reference's knowledge item (the form takes it only with a reference): without one the page box takes no input.
+			pageRangeEditor.Enabled = _workingKnowledgeItem.Reference != null;
 			_workingKnowledgeItem.PropertyChanged += workingKnowledgeItem_PropertyChanged;
 		}
 
