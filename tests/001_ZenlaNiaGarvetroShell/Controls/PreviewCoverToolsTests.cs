@@ -29,14 +29,16 @@ namespace Garvetro.Tests.Shell
 				try
 				{
 					var form = shell.PrimaryMainForm;
+					form._previewControl.ShowNoPreview(); // a page without an address first: it hides Open
 					form.ActiveReference = cover;
 					Application.DoEvents();
 					Assert.Equal(PreviewType.ReferenceCover, form._previewControl.ActivePreviewType);
 					var tools = Controls(form._previewControl).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(item => item.Text == "Tools");
 					tools.ShowDropDown();
 					var shown = tools.Owner.Items.Cast<ToolStripItem>().Concat(tools.DropDownItems.Cast<ToolStripItem>()).Where(item => item.Available).Select(item => item.Text).ToList();
-					// The cover page's tool is the tools menu's Import; the PDF tools (Pan, Select text, Export...) are not offered.
+					// The cover page's tools are the tools menu's Import and Open (the cover's file); the PDF tools (Pan, Select text, Export...) are not offered.
 					Assert.Contains("Import", shown);
+					Assert.Contains("Open", shown);
 					Assert.DoesNotContain("Export", shown);
 					Assert.DoesNotContain("Pan", shown);
 				}

@@ -204,6 +204,9 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					break;
 				case PreviewType.ReferenceCover:
 					UpdateStatusBarForReferenceCover();
+					// The project window's cover has no pages to search or turn: as on the image page, only the zoom stays (the PDF's panels did nothing).
+					if (_style == PreviewControlStyle.MainFormPreview)
+						foreach (var key in new[] { "Search", "PdfPageUp", "PdfPageNumber", "PdfPageInfo", "PdfPageDown", "PdfPermissionInfo" }) statusBar.Panels[key].Visible = false;
 					break;
 			}
 		}

@@ -242,6 +242,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
             // ResetCover reads _parentReference before this method refreshes it, so the fallback
             // cover comes from whatever parent was stored when this call began.
             ResetCover();
+            // The toolbar was updated before ResetCover set the cover's address: Open follows that address.
+            UpdateTool_StandardToolbarOpen();
 
             if (_parentReference != null)
             {

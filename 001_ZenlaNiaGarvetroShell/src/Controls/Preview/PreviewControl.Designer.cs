@@ -204,6 +204,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			});
 			this.toolbarsManager.Toolbars.Add(standardToolbar);
 			this.toolbarsManager.DockWithinContainer = this;
+			// Hidden until a preview type shows its tools: the first page, No preview, has none (as ShowNoPreview hides them).
+			this.toolbarsManager.Visible = false;
 			this.toolbarsManager.ToolClick += async (sender, e) => await PerformCommand(e.Tool.Key);
 			this.toolbarsDockAreaTop.DockedPosition = DockedPosition.Top;
 			this.toolbarsDockAreaTop.Name = "toolbarsDockAreaTop";
