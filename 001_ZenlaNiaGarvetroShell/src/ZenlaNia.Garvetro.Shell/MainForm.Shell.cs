@@ -262,18 +262,21 @@ namespace ZenlaNia.Garvetro.Shell
 			_taskPlannerInitialized = true;
 		}
 
-		static void FillList(ListView list, IEnumerable<object> items)
+		void FillList(ListView list, IEnumerable<object> items)
 		{
+			// As RefreshReferences: the selected items stay selected, or the preview shows that none is.
+			var selected = list.SelectedItems.Cast<ListViewItem>().Select(item => item.Tag).ToList();
 			list.BeginUpdate();
 			try
 			{
 				list.Items.Clear();
-				foreach (var item in items) list.Items.Add(new ListViewItem(((GarvetroEntity)item).FullName) { Tag = item });
+				foreach (var item in items) list.Items.Add(new ListViewItem(((GarvetroEntity)item).FullName) { Tag = item }).Selected = selected.Contains(item);
 			}
 			finally
 			{
 				list.EndUpdate();
 			}
+			if (list.SelectedItems.Count == 0 && selected.Count != 0) RefreshPreview(prepare: false, bypassDelay: false);
 		}
 
 		/// <summary>Back to the references: the counterpart of <see cref="ChangeToKnowledgeOrganizer"/> and <see cref="ChangeToTaskPlanner"/>.</summary>
@@ -424,17 +427,20 @@ namespace ZenlaNia.Garvetro.Shell
 
 		void RefreshReferences()
 		{
+			// The selected references stay selected; where none stays, the preview shows that (Clear raises no selection change).
+			var selected = GetSelectedReferences();
 			referenceListView.BeginUpdate();
 			try
 			{
 				referenceListView.Items.Clear();
 				foreach (var reference in ReferenceEditorFilterSet.Apply(Project?.References ?? Enumerable.Empty<Reference>()))
-					referenceListView.Items.Add(new ListViewItem(reference.ToString()) { Tag = reference });
+					referenceListView.Items.Add(new ListViewItem(reference.ToString()) { Tag = reference }).Selected = selected.Contains(reference);
 			}
 			finally
 			{
 				referenceListView.EndUpdate();
 			}
+			if (referenceListView.SelectedItems.Count == 0 && selected.Count != 0) RefreshPreview(prepare: false, bypassDelay: false);
 			statusBar.Panels["NumberOfReferencesAll"].Text = ReferenceEditorFilterSet.HasFilter
 				? $"{referenceListView.Items.Count} of {Project?.References.Count ?? 0} references"
 				: $"{referenceListView.Items.Count} references";

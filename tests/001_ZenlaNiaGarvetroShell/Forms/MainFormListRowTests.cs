@@ -13,7 +13,7 @@ namespace Garvetro.Tests.Shell
 	public class MainFormListRowTests
 	{
 		[Fact]
-		public void AReferencesChangedTitleShowsInItsRow()
+		public void AReferencesChangedTitleShowsInItsRowAndARefilledListKeepsItsSelection()
 		{
 			Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"), "Shell.xml"));
 			var project = new Project { Name = "Thesis" };
@@ -28,6 +28,13 @@ namespace Garvetro.Tests.Shell
 					reference.Title = "Buddenbrooks";
 					Application.DoEvents();
 					Assert.Contains("Buddenbrooks", Assert.Single(list.Items.Cast<ListViewItem>()).Text);
+
+					// A reference added refills the list: the selected reference stays selected.
+					shell.PrimaryMainForm.ActiveReference = reference;
+					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Effi Briest" });
+					Application.DoEvents();
+					Assert.Equal(2, list.Items.Count);
+					Assert.Same(reference, shell.PrimaryMainForm.ActiveReference);
 				}
 				finally
 				{
