@@ -54,6 +54,9 @@ namespace Garvetro.Tests.Shell
 			failure?.Throw();
 		}
 
+		/// <summary>The controls in <paramref name="parent"/>, at any depth.</summary>
+		public static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(AllControls(child)));
+
 		/// <summary>Until the returned timer is disposed, each message box that opens hands its text to <paramref name="said"/> and is closed.</summary>
 		public static System.Windows.Forms.Timer AnswerMessageBoxes(Action<string> said)
 		{

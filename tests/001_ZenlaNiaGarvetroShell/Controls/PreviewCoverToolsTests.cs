@@ -33,7 +33,7 @@ namespace Garvetro.Tests.Shell
 					form.ActiveReference = cover;
 					Application.DoEvents();
 					Assert.Equal(PreviewType.ReferenceCover, form._previewControl.ActivePreviewType);
-					var tools = Controls(form._previewControl).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(item => item.Text == "Tools");
+					var tools = ShellTest.AllControls(form._previewControl).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(item => item.Text == "Tools");
 					tools.ShowDropDown();
 					var shown = tools.Owner.Items.Cast<ToolStripItem>().Concat(tools.DropDownItems.Cast<ToolStripItem>()).Where(item => item.Available).Select(item => item.Text).ToList();
 					// The cover page's tools are the tools menu's Import and Open (the cover's file); the PDF tools (Pan, Select text, Export...) are not offered.
@@ -49,6 +49,5 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
-		static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }

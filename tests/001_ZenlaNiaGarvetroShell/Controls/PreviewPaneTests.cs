@@ -70,7 +70,7 @@ namespace Garvetro.Tests.Shell
 					var preview = form._previewControl;
 					form.ActiveReference = reference;
 					Application.DoEvents();
-					ToolStripButton fullScreenButton() => Controls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Full screen");
+					ToolStripButton fullScreenButton() => ShellTest.AllControls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Full screen");
 					fullScreenButton().PerformClick();
 					Application.DoEvents();
 
@@ -135,7 +135,7 @@ namespace Garvetro.Tests.Shell
 						window.Controls.OfType<Button>().Single(button => button.Text == "Open").PerformClick();
 					};
 					timer.Start();
-					var link = (LinkLabel)Controls(preview).Single(control => control.Name == "newLocationFileUriLabel");
+					var link = (LinkLabel)ShellTest.AllControls(preview).Single(control => control.Name == "newLocationFileUriLabel");
 					typeof(LinkLabel).GetMethod("OnLinkClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(link, new object[] { new LinkLabelLinkClickedEventArgs(link.Links[0]) });
 
 					// The file is the reference's location, copied into the project's attachments folder, and the pane shows the copy.
@@ -167,7 +167,6 @@ namespace Garvetro.Tests.Shell
 			return temp;
 		}
 
-		static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 
 		[Fact]
 		public void AnAddressGetsItsPreviewTypeByItsFileTypeAndScheme()
@@ -216,7 +215,7 @@ namespace Garvetro.Tests.Shell
 					{
 						timer.Tick += (sender, e) =>
 						{
-							var window = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.Visible && Controls(open).OfType<CoverFileDialog>().Any());
+							var window = Application.OpenForms.Cast<Form>().FirstOrDefault(open => open.Visible && ShellTest.AllControls(open).OfType<CoverFileDialog>().Any());
 							if (window == null) return;
 							var name = names.Dequeue();
 							if (name == null) { timer.Stop(); window.Close(); return; }
@@ -224,7 +223,7 @@ namespace Garvetro.Tests.Shell
 							window.Controls[0].Controls.OfType<Button>().Single(button => button.Text == "Open").PerformClick();
 						};
 						timer.Start();
-						var tools = Controls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(item => item.Text == "Tools");
+						var tools = ShellTest.AllControls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(item => item.Text == "Tools");
 						tools.ShowDropDown();
 						tools.DropDownItems.OfType<ToolStripMenuItem>().First(item => item.Text == "Import").PerformClick();
 					}

@@ -16,12 +16,11 @@ namespace Garvetro.Tests.Dialogs
 	[Collection("WinForms")]
 	public class DialogPlacesTests
 	{
-		static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 
 		/// <summary>Clicks the item of the menu (a toolbar's drop-down) as a user would.</summary>
 		static void ClickMenuItem(Control window, string menu, string item)
 		{
-			var dropDown = Controls(window).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(candidate => candidate.Text == menu);
+			var dropDown = Garvetro.Tests.Shell.ShellTest.AllControls(window).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).First(candidate => candidate.Text == menu);
 			dropDown.ShowDropDown();
 			var menuItem = dropDown.DropDownItems.Cast<ToolStripItem>().First(candidate => candidate.Text == item);
 			dropDown.HideDropDown();
@@ -62,7 +61,7 @@ namespace Garvetro.Tests.Dialogs
 					Application.DoEvents();
 					var editor = Program.CitationStyleEditor;
 					Assert.Same(style, editor.CitationStyle);
-					var notesEditor = (TextBoxBase)Controls(editor).OfType<StylePropertyEditorControl>().Single().Controls.Find("notesEditor", true)[0];
+					var notesEditor = (TextBoxBase)Garvetro.Tests.Shell.ShellTest.AllControls(editor).OfType<StylePropertyEditorControl>().Single().Controls.Find("notesEditor", true)[0];
 					Assert.Equal("For the thesis", notesEditor.Text);
 					// The user's notes (typed over the old ones) change the style: closing the project asks to save it (answered Yes below).
 					notesEditor.Focus();

@@ -14,7 +14,6 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class KnowledgeItemFileFormTests
 	{
-		static System.Collections.Generic.IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
 
 		[Fact]
 		public void TheFileFormPreviewsTheKnowledgeItemsFileAndSavesItsEntriesWhenItCloses()
@@ -48,7 +47,7 @@ namespace Garvetro.Tests.Shell
 						coreStatementEditor.Text = "Figure 3: yield";
 						// Nothing reaches the knowledge item before the form takes its entries: its Save tool, or closing.
 						Assert.Equal("Figure", figure.CoreStatement);
-						ToolStripItem Tool(string caption) => All(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text.Replace("&", "") == caption);
+						ToolStripItem Tool(string caption) => ShellTest.AllControls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text.Replace("&", "") == caption);
 						Tool("Save").PerformClick();
 						Assert.Equal("Figure 3: yield", figure.CoreStatement);
 						Assert.Equal(UpdateType.Manual, figure.CoreStatementUpdateType);

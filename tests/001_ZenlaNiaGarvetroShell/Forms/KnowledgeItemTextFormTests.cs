@@ -93,8 +93,7 @@ namespace Garvetro.Tests.Shell
 				editor.Focus();
 				editor.Select(editor.TextLength, 0);
 				editor.SelectedText = " Apples too.";
-				IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
-				All(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == "&Save").PerformClick();
+				ShellTest.AllControls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == "&Save").PerformClick();
 				Assert.Equal("Pears grow on trees. Apples too.", quotation.Text.TrimEnd());
 				form.Close();
 			});
@@ -149,8 +148,7 @@ namespace Garvetro.Tests.Shell
 				var form = new KnowledgeItemTextForm(shell, idea);
 				form.Show();
 				Application.DoEvents();
-				IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
-				ToolStripItem Tool(string text) => All(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == text);
+				ToolStripItem Tool(string text) => ShellTest.AllControls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).First(item => item.Text == text);
 				var editor = ((WordProcessorControl)form.GetControl(KnowledgeItemTextFormControlId.TextEditor)).Editor;
 				editor.Text = "Pears grow on trees";
 

@@ -17,13 +17,12 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class MainFormMenuTests
 	{
-		static IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 
 		/// <summary>Clicks the item of a menu of the form's menu bar, as the user does (the menu is filled as it opens).</summary>
 		internal static void ClickMenu(Form form, string menu, string item)
 		{
 			Application.DoEvents();
-			var top = Controls(form).OfType<MenuStrip>().SelectMany(strip => strip.Items.OfType<ToolStripMenuItem>()).First(menuItem => menuItem.Available && menuItem.Text.Replace("&", "") == menu);
+			var top = ShellTest.AllControls(form).OfType<MenuStrip>().SelectMany(strip => strip.Items.OfType<ToolStripMenuItem>()).First(menuItem => menuItem.Available && menuItem.Text.Replace("&", "") == menu);
 			top.ShowDropDown();
 			var found = top.DropDownItems.OfType<ToolStripMenuItem>().First(menuItem => menuItem.Text.Replace("&", "") == item);
 			top.HideDropDown();
@@ -51,7 +50,7 @@ namespace Garvetro.Tests.Shell
 			return form.OwnedForms.OfType<T>().Single();
 		}
 
-		static void ClickTool(Form form, string caption) => Controls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(button => button.Text == caption).PerformClick();
+		static void ClickTool(Form form, string caption) => ShellTest.AllControls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(button => button.Text == caption).PerformClick();
 
 		static void WithShell(Action<string, ProjectShell> test)
 		{

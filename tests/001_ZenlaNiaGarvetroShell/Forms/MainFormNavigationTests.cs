@@ -42,8 +42,7 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
-		static void Click(Control parent, string text) => Controls(parent).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == text && item.Available).PerformClick();
+		static void Click(Control parent, string text) => ShellTest.AllControls(parent).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == text && item.Available).PerformClick();
 
-		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }

@@ -60,8 +60,7 @@ namespace Garvetro.Tests.Shell
 					foreach (ListViewItem item in Field<ListView>(form, "knowledgeOrganizerGrid").Items) item.Selected = true;
 					Application.DoEvents();
 					// The preview lists both (not only the first selected).
-					System.Collections.Generic.IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(All(child)));
-					var list = All(form.PreviewControl).OfType<ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters.KnowledgeItemPreviewSmartRepeater>().Single();
+					var list = ShellTest.AllControls(form.PreviewControl).OfType<ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters.KnowledgeItemPreviewSmartRepeater>().Single();
 					Assert.Equal(new[] { apples, pears }, list.DataSource.OrderBy(knowledgeItem => knowledgeItem.CoreStatement));
 				}
 				finally

@@ -132,7 +132,7 @@ namespace Garvetro.Tests.Shell
 		static ToolStripMenuItem MenuItem(Form form, params string[] path)
 		{
 			Application.DoEvents();
-			var items = Controls(form).OfType<MenuStrip>().SelectMany(strip => strip.Items.OfType<ToolStripMenuItem>());
+			var items = ShellTest.AllControls(form).OfType<MenuStrip>().SelectMany(strip => strip.Items.OfType<ToolStripMenuItem>());
 			ToolStripMenuItem item = null;
 			foreach (var caption in path)
 			{
@@ -145,6 +145,5 @@ namespace Garvetro.Tests.Shell
 
 		internal static void Click(Form form, params string[] path) => MenuItem(form, path).PerformClick();
 
-		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }

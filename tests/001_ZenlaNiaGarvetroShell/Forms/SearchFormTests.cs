@@ -37,7 +37,7 @@ namespace Garvetro.Tests.Shell
 					// The references' toolbar of the project window opens the search.
 					var mainForm = shell.PrimaryMainForm;
 					Application.DoEvents();
-					Controls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+					ShellTest.AllControls(mainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
 					Application.DoEvents();
 					var form = mainForm.OwnedForms.OfType<SearchForm>().Single();
 
@@ -60,7 +60,7 @@ namespace Garvetro.Tests.Shell
 					Assert.Equal("Der Zauberberg", grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference.Title).Single());
 					// Its reference opens in another window of the project.
 					grid.CurrentCell = grid.Rows[0].Cells[0];
-					Controls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Open reference in new window").PerformClick();
+					ShellTest.AllControls(form).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Open reference in new window").PerformClick();
 					Assert.Same(novel, Application.OpenForms.OfType<MainForm>().Single(window => window != mainForm).ActiveReference);
 
 					// The search is kept with the project; run from the saved searches, it searches again.
@@ -87,7 +87,7 @@ namespace Garvetro.Tests.Shell
 		static SearchForm OpenSearch(ProjectShell shell)
 		{
 			Application.DoEvents();
-			Controls(shell.PrimaryMainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
+			ShellTest.AllControls(shell.PrimaryMainForm).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripButton>()).First(item => item.Text == "Search...").PerformClick();
 			Application.DoEvents();
 			return shell.PrimaryMainForm.OwnedForms.OfType<SearchForm>().Single();
 		}
@@ -176,6 +176,5 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
-		static System.Collections.Generic.IEnumerable<Control> Controls(Control parent) => parent.Controls.Cast<Control>().SelectMany(child => new[] { child }.Concat(Controls(child)));
 	}
 }
