@@ -104,10 +104,11 @@ namespace Infragistics.Win.UltraWinTree
         public void Reposition(TreeNodesCollection nodes, int index)
         {
             var tree = Control;
-            bool selected = Selected;
+            var selection = tree?.SelectedNodes.ToList();
             Native.Remove();
             nodes.Insert(Math.Max(0, Math.Min(index, nodes.Count)), this);
-            if (selected) tree?.SetSelected(this, true);
+            // Removing the selected node makes the TreeView select a neighbour: the selection before the move comes back.
+            if (selection?.Contains(this) == true) { tree.SelectedNodes.Clear(); foreach (var n in selection) tree.SetSelected(n, true); }
         }
 
         /// <summary>A copy of the node with its text, tag, images and child nodes.</summary>

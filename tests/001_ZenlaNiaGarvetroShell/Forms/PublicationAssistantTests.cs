@@ -97,5 +97,23 @@ namespace Garvetro.Tests.Shell
 				Assert.Equal(files.Reverse(), Publication(form).RawFileFormatCitationDocuments.Select(document => document.FileName));
 			}, project => { });
 		}
+
+		[Fact]
+		public void TheTopDocumentMovedDownStaysSelectedSoTheStatusBarAndTheNextMoveDownAreAboutIt()
+		{
+			var files = new[] { "essay.rtf", "chapter.rtf", "nomatch.rtf" }.Select(name => Document(name, @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard\f0 Text.\par}")).ToArray();
+			InAssistant((form, addFiles) =>
+			{
+				addFiles(files);
+				var tree = (UltraTree)form.Controls.Find("mainTree", true)[0];
+				tree.ActiveNode = tree.Nodes[0]; // as a click selects it
+				MainFormMenuTests.ClickMenu(form, "Edit", "Move down");
+				var status = ((Infragistics.Win.UltraWinStatusBar.UltraStatusBar)typeof(FormatPublicationForm).GetField("mainStatusBar", Private).GetValue(form)).Panels["Info"].Text;
+				Assert.StartsWith("essay", status);
+
+				MainFormMenuTests.ClickMenu(form, "Edit", "Move down");
+				Assert.Equal(new[] { files[1], files[2], files[0] }, Publication(form).RawFileFormatCitationDocuments.Select(document => document.FileName));
+			}, project => { });
+		}
 	}
 }
