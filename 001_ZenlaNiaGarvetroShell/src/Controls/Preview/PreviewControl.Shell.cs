@@ -627,6 +627,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					File.Copy(dialog.FileName, path, true);
 					if (dialog.AttachmentAction == AttachmentAction.Move) File.Delete(dialog.FileName);
 				}
+				if (_activeReference.CoverPath == (LinkedResource)path) ResetCover(); // the same file with a new picture changes no property
 				_activeReference.CoverPath = path;
 			}
 		}
