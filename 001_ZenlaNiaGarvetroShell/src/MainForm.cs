@@ -254,6 +254,7 @@ namespace ZenlaNia.Garvetro.Shell
             {
                 statusBar.EndUpdate();
             }
+            RefreshPreview(prepare: false, bypassDelay: true);
 
             // As with the knowledge workspace, focus is only moved to the task grid when it is not
             // already within this workspace or the help box.

@@ -8,6 +8,7 @@ using Infragistics.Win.UltraWinToolbars;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.Shell;
+using ZenlaNia.Garvetro.Shell.Controls.Preview;
 
 namespace Garvetro.Tests.Shell
 {
@@ -62,6 +63,31 @@ namespace Garvetro.Tests.Shell
 					// The preview lists both (not only the first selected).
 					var list = ShellTest.AllControls(form.PreviewControl).OfType<ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters.KnowledgeItemPreviewSmartRepeater>().Single();
 					Assert.Equal(new[] { apples, pears }, list.DataSource.OrderBy(knowledgeItem => knowledgeItem.CoreStatement));
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
+		[Fact]
+		public void TheTaskPlannerWithNoTaskSelectedShowsTheEmptyPreviewNotTheSelectedReference()
+		{
+			Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"), "Shell.xml"));
+			var project = new Project { Name = "Thesis" };
+			var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					form.ActiveReference = reference;
+					Application.DoEvents();
+					Assert.Equal(PreviewType.ReferenceHasNoLocations, form.PreviewControl.ActivePreviewType);
+					form.ActiveWorkspace = MainFormWorkspace.TaskPlanner;
+					Assert.Equal(PreviewType.NoPreview, form.PreviewControl.ActivePreviewType);
 				}
 				finally
 				{
