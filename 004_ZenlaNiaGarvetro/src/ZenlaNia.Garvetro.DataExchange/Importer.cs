@@ -19,6 +19,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 	{
 		readonly bool _ownsProject;
 		IFetchResultSet _resultSet;
+		// The books that this import made, by their data: chapters of one book share it.
+		readonly Dictionary<string, Reference> _parentReferences = new Dictionary<string, Reference>();
 
 		public Importer(IFetcher fetcher, Project project)
 		{
@@ -79,10 +81,11 @@ namespace ZenlaNia.Garvetro.DataExchange
 		{
 			if(items.Count == 0) return null;
 
-			// An end page ("-129": RIS's EP line) joins the record's start page wherever it stands; without one it is left out.
+			// An end page ("-129": RIS's EP line) joins the record's start page wherever it stands, unless it is empty ("-") or the
+			// start page is a range already; it is left out.
 			var endPage = items.FindIndex(item => item.FieldType == ImportFieldType.PageRange && item.Value.StartsWith("-", StringComparison.Ordinal));
 			var startPage = items.FindIndex(item => item.FieldType == ImportFieldType.PageRange && !item.Value.StartsWith("-", StringComparison.Ordinal));
-			if(endPage >= 0 && startPage >= 0) items[startPage] = new ImportItem { FieldType = ImportFieldType.PageRange, Value = items[startPage].Value + items[endPage].Value };
+			if(endPage >= 0 && startPage >= 0 && items[endPage].Value.Trim().Length > 1 && !items[startPage].Value.Contains("-")) items[startPage] = new ImportItem { FieldType = ImportFieldType.PageRange, Value = items[startPage].Value + items[endPage].Value };
 			if(endPage >= 0) items.RemoveAt(endPage);
 
 			var parentItems = items.Where(item => item.FieldType.ToString().StartsWith("ParentReference", StringComparison.Ordinal)).ToList();
@@ -96,11 +99,15 @@ namespace ZenlaNia.Garvetro.DataExchange
 			if(parentItems.Count > 0)
 			{
 				var parentType = referenceType.GetAllowedParents().FirstOrDefault() ?? ReferenceType.BookEdited;
-				var parent = Project.References.Add(new Reference(Project, parentType));
-				foreach(var item in parentItems)
+				var key = parentType + string.Concat(parentItems.Select(item => "\n" + item.FieldType + "\t" + item.Value.Trim()));
+				if(!_parentReferences.TryGetValue(key, out var parent))
 				{
-					var fieldType = (ImportFieldType)Enum.Parse(typeof(ImportFieldType), item.FieldType.ToString().Substring("ParentReference".Length));
-					SetItem(parent, fieldType, item.Value);
+					parent = _parentReferences[key] = Project.References.Add(new Reference(Project, parentType));
+					foreach(var item in parentItems)
+					{
+						var fieldType = (ImportFieldType)Enum.Parse(typeof(ImportFieldType), item.FieldType.ToString().Substring("ParentReference".Length));
+						SetItem(parent, fieldType, item.Value);
+					}
 				}
 				reference.ParentReference = parent;
 			}

@@ -65,5 +65,18 @@ namespace Garvetro.Tests.Shell
 					string.Join("|", reference.Title, reference.Year, reference.Volume, reference.Number, reference.PageRange.ToString())));
 			});
 		}
+
+		[Fact]
+		public void ChaptersOfOneBookShareItAndKeepTheirPages()
+		{
+			const string book = "T2  - The Mind's I\r\nED  - Hofstadter, Douglas\r\nPY  - 1981\r\nPB  - Basic Books\r\n";
+			Import("TY  - CHAP\r\nTI  - A\r\n" + book + "SP  - 55\r\nEP  - \r\nER  - \r\nTY  - CHAP\r\nTI  - B\r\n" + book + "SP  - 113-129\r\nEP  - 129\r\nER  - \r\n" +
+				"TY  - CHAP\r\nTI  - C\r\nT2  - Brainstorms\r\nED  - Dennett, Daniel\r\nPY  - 1981\r\nPB  - Basic Books\r\nER  - \r\n", project =>
+			{
+				Assert.Equal(new[] { "A|55|Hofstadter 1981 – The Mind's I", "B|113-129|Hofstadter 1981 – The Mind's I", "C||Dennett 1981 – Brainstorms" }, project.References.Where(reference => reference.ParentReference != null)
+					.OrderBy(reference => reference.Title).Select(reference => string.Join("|", reference.Title, reference.PageRange.ToString(), reference.ParentReference.ShortTitle)));
+				Assert.Equal(2, project.References.Count(reference => reference.ParentReference == null));
+			});
+		}
 	}
 }
