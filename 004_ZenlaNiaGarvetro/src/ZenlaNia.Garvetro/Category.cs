@@ -44,6 +44,8 @@ namespace ZenlaNia.Garvetro
 
 		public override string FullName => string.IsNullOrEmpty(Classification) ? Name : Classification + " " + Name;
 
+		public override string ToString() => FullName;
+
 		/// <summary>True while the category is in the project's hierarchy.</summary>
 		public override bool IsBound
 		{

@@ -108,6 +108,7 @@ namespace Garvetro.Tests.Shell
 				reference.Quotations.Add(new KnowledgeItem(reference, QuotationType.Summary) { CoreStatement = "Apples" });
 				quotation = new KnowledgeItem(reference, QuotationType.DirectQuotation) { CoreStatement = "Pears", PageRange = PageRange.Empty.Update("12-14") };
 				reference.Quotations.Add(quotation);
+				quotation.Categories.Add(reference.Project.Categories.Add("Methods"));
 			}, (shell, reference) =>
 			{
 				var form = new KnowledgeItemTextForm(shell, quotation);
@@ -116,6 +117,7 @@ namespace Garvetro.Tests.Shell
 				Control Editor(string name) => form.Controls.Find(name, true).Single();
 				Assert.Equal(reference.ToString(), Editor("referenceLabel").Text);
 				Assert.Equal("12-14", Editor("pageRangeEditor").Text);
+				Assert.Equal("1 Methods", Editor("categoriesEditor").Text);
 				Assert.Equal(ZenlaNia.Resources.ResourceHelper.GetEnumName(QuotationType.DirectQuotation), Editor("quotationTypeEditor").Text);
 
 				// The preview's list of knowledge items, as the pane fills it for the selected quotation.
