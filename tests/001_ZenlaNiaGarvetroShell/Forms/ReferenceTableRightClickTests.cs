@@ -1,0 +1,30 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using ZenlaNia.Garvetro.Shell;
+
+namespace Garvetro.Tests.Shell
+{
+	// S11: the reference table's context menu acts on the rows selected.
+	[Collection("WinForms")]
+	public class ReferenceTableRightClickTests
+	{
+		[Fact]
+		public void ARightClickOnASelectedRowKeepsTheRowsSelected()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+				Application.DoEvents();
+				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+				grid.SelectAll();
+				var cell = grid.GetCellDisplayRectangle(0, 0, false);
+				typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 5, cell.Y + 5, 0) });
+				Assert.Equal(2, table.SelectedReferences.Count);
+				table.Close();
+			});
+		}
+	}
+}
