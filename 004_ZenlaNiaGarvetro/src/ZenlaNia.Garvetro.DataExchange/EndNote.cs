@@ -48,7 +48,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		static readonly Lazy<Transformer> _transformer = new Lazy<Transformer>(() =>
 		{
-			var transformer = new Transformer { Id = Id, Name = "BibTeX", BuiltIn = true, RecordLayout = new RecordLayout { Format = ImportRecordFormat.TeX, Encoding = "65001" } };
+			var transformer = new Transformer { Id = Id, Name = "BibTeX", FileName = "BibTeX.GarvetroTX", BuiltIn = true, RecordLayout = new RecordLayout { Format = ImportRecordFormat.TeX, Encoding = "65001" } };
 			transformer.FileExportSettings = new TransformerFileExportSettings();
 			transformer.FileExportSettings.HelpContext = new TransformerHelpContext { HelpContextEx = HelpContext.ExportWizardBibTeX };
 			transformer.BibTeXExportSettings = new BibTeXExportSettings { PlaceCapitalLettersInBraces = true };
