@@ -329,6 +329,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 				// Closing stays true while the project's forms close, so their handlers can cancel
 				// through ClosingCancelled.
+				ClosingCancelled = false;
 				Closing = true;
 
 				if (KnowledgeItemInplaceEditor != null)
