@@ -452,9 +452,11 @@ namespace ZenlaNia.Garvetro.Shell
 			switch (key)
 			{
 				case "FileCloseProject":
-					// Closing a project (rather than quitting) goes back to the start form.
+					// Closing a project (rather than quitting) goes back to the start form: for this close only (it may be
+					// cancelled, or other project windows stay open).
 					Program.ShowStartFormAfterLastProjectShellQuit = true;
 					ProjectShell?.Close();
+					Program.ShowStartFormAfterLastProjectShellQuit = false;
 					return;
 
 				case "WindowList":

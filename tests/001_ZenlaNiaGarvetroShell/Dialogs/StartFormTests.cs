@@ -95,6 +95,27 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void CloseProjectInOneOfTwoWindowsLeavesTheOthersCloseBoxEndingTheProgram()
+		{
+			WithStartForm((root, _, answerWith) =>
+			{
+				Program.ShowStartFormAfterLastProjectShellQuit = false;
+				Program.Settings.Backup.FolderPath = Path.Combine(root, "Backup");
+				foreach (var name in new[] { "Thesis", "Notes" })
+				{
+					var path = Path.Combine(root, name + ".ctv6");
+					ShellTest.Pump(SQLiteProjectCreator.CreateAsync(new ProjectCreationOptions { ConnectionString = path, ProjectName = name }, CancellationToken.None));
+					Program.StartForm.OpenProject(path);
+					ShellTest.PumpUntil(() => Program.ProjectShells.Any(shell => shell.Project.Name == name));
+				}
+				MainFormMenuTests.ClickMenu(Program.ProjectShells[0].PrimaryMainForm, "File", "Close project");
+				ShellTest.PumpUntil(() => Program.ProjectShells.Count == 1);
+				Program.ProjectShells[0].Close();
+				Assert.Null(Program.StartForm);
+			});
+		}
+
+		[Fact]
 		public void AFileThatIsNoProjectAMissingFileAndALockedFileAreReportedWithTheirReason()
 		{
 			WithStartForm((root, _, answerWith) =>
