@@ -208,8 +208,15 @@ namespace PickerHost
 
         public Element getElementById(string id) => All(body).FirstOrDefault(element => element.id == id);
 
-        public IEnumerable<Element> All(Node node) =>
-            node.childNodes.OfType<Element>().SelectMany(element => new[] { element }.Concat(All(element)));
+        /// <summary>The elements under node as they are when enumerated, copied while no script runs (the picker runs its scripts on its own thread).</summary>
+        public IEnumerable<Element> All(Node node)
+        {
+            List<Element> all;
+            lock (this)
+                all = node.childNodes.OfType<Element>().SelectMany(element => new[] { element }.Concat(All(element))).ToList();
+            foreach (var element in all)
+                yield return element;
+        }
 
         // No text is selected in the model.
         string mshtml.IHTMLSelectionObject.type => "None";
@@ -255,7 +262,7 @@ namespace PickerHost
 
         public object execScript(string code, string language)
         {
-            lock (_engine)
+            lock (_document)
             {
                 Executed.Add(code);
                 _engine.Execute(code);
@@ -265,7 +272,7 @@ namespace PickerHost
 
         internal JsValue Call(string function, params object[] arguments)
         {
-            lock (_engine)
+            lock (_document)
                 return _engine.Invoke(function, arguments);
         }
     }
