@@ -152,6 +152,35 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
+		[Fact]
+		public void TheImagePagesZoomValueIsTheImagesZoomAndPlusEnlargesIt()
+		{
+			using var temp = ProjectWithAnImage(out var imagePath, out var reference, out _, out _);
+			using (var bitmap = new Bitmap(200, 300)) bitmap.Save(imagePath, ImageFormat.Png);
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(temp.Project);
+				try
+				{
+					var preview = shell.PrimaryMainForm._previewControl;
+					shell.PrimaryMainForm.ActiveReference = reference;
+					Application.DoEvents();
+					var viewer = ShellTest.AllControls(preview).OfType<ZenlaNia.Controls.ImageViewer>().Single();
+					var items = ShellTest.AllControls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).ToList();
+					// The zoom value is the zoom the image is shown at (fitted to the pane), and "+" enlarges it by 10 points.
+					var zoom = viewer.Zoom;
+					Assert.Equal(Convert.ToInt32(zoom * 100) + "%", items.Single(item => item.Text.EndsWith("%")).Text);
+					items.Single(item => item.Text == "+").PerformClick();
+					Assert.Equal(zoom + 0.1, viewer.Zoom, 2);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
 		/// <summary>A project as the program opens it (the pane reads its permissions), with a reference that links an image file and one without a location.</summary>
 		static EngineProject ProjectWithAnImage(out string imagePath, out Reference withFile, out Reference withoutLocation, out Location location)
 		{

@@ -139,6 +139,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 						if (_imageViewer == null)
 						{
 							_imageViewer = new ImageViewer { Dock = DockStyle.Fill };
+							_imageViewer.AfterZoomChange += imageViewer_AfterZoomChange; // as the cover's viewer: the zoom value shows the image's zoom
 							imageViewerTabControlPage.Controls.Add(_imageViewer);
 							_imageViewer.BringToFront();
 						}
@@ -172,6 +173,12 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				Telemetry.TrackException(exception, SeverityLevel.Error, ExceptionFlow.PreviewControl);
 				ShowError(exception);
 			}
+		}
+
+		void imageViewer_AfterZoomChange()
+		{
+			zoomToolbar.Tools["ZoomValue"].SharedProps.Caption = Convert.ToInt32(_imageViewer.Zoom * 100) + "%";
+			_currentZoom = Convert.ToInt32(_imageViewer.Zoom * 100);
 		}
 
 		/// <summary>Shows the file with the Windows preview: here the program that the file's type opens with.</summary>
