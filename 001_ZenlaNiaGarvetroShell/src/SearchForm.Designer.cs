@@ -179,6 +179,8 @@ namespace ZenlaNia.Garvetro.Shell
 			this.deleteSavedSearchButton.Text = "Delete";
 			this.savedSearchesButtonPanel.Dock = DockStyle.Bottom;
 			this.savedSearchesButtonPanel.Height = 34;
+			// Grows to a second row when the five buttons do not fit in the tab's width.
+			this.savedSearchesButtonPanel.AutoSize = true;
 			this.savedSearchesButtonPanel.Controls.AddRange(new Control[] { this.executeSavedSeachButton, this.selectionSavedSearchButton, this.editSavedSearchesButton, this.renameSavedSearchButton, this.deleteSavedSearchButton });
 			this.noSavedSearchesLabel.Name = "noSavedSearchesLabel";
 			this.noSavedSearchesLabel.Text = "The project has no saved searches.";
