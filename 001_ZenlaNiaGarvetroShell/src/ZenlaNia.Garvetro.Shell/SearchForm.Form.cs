@@ -41,11 +41,12 @@ namespace ZenlaNia.Garvetro.Shell
 			searchResultsGrid.SelectionChanged += (sender, e) => UpdateToolbars();
 			workspaceTabControl.SelectedTabChanged += (sender, e) => UpdateGui();
 			saveSavedSearchButton.Click += (sender, e) => SaveSearch();
-			executeSavedSeachButton.Click += (sender, e) =>
+			executeSavedSeachButton.Click += (sender, e) => RunSavedSearch();
+			// Select runs the saved search as Run does and lists only its references in the project window (the status bar's Clear filter lifts it).
+			selectionSavedSearchButton.Click += (sender, e) =>
 			{
-				// Run does the kind of search that was saved.
-				var extended = SelectedSavedSearch?.IsExtended == true;
-				ShowSavedSearch(extended ? SearchFormWorkspace.Extended : SearchFormWorkspace.Quick, extended ? extendedSearchCriteriaEditor : quickSearchCriteriaEditor, true);
+				var groups = RunSavedSearch();
+				if (groups != null) ProjectShell.PrimaryMainForm.ReferenceEditorFilterSet.Filters.ReplaceBy(new[] { new ReferenceFilter(groups.SelectMany(group => group.References), ReferenceFilterTypeInternal.SavedSearch) });
 			};
 			editSavedSearchesButton.Click += (sender, e) => ShowSavedSearch(SearchFormWorkspace.Extended, extendedSearchCriteriaEditor, false);
 			renameSavedSearchButton.Click += (sender, e) => RenameSavedSearch();
@@ -72,8 +73,8 @@ namespace ZenlaNia.Garvetro.Shell
 			UpdateGui();
 		}
 
-		/// <summary>Searches the project's references for the text and lists the result groups in the tree; the first is selected.</summary>
-		void Search(string criteria, UltraTree resultGroupsTree)
+		/// <summary>Searches the project's references for the text and lists the result groups in the tree; the first is selected. Returns the groups, or null when the text is not understood.</summary>
+		IList<SearchResultGroup> Search(string criteria, UltraTree resultGroupsTree)
 		{
 			IList<SearchResultGroup> groups;
 			try
@@ -84,7 +85,7 @@ namespace ZenlaNia.Garvetro.Shell
 			catch (FormatException exception)
 			{
 				MessageBox.Show(this, exception.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Information);
-				return;
+				return null;
 			}
 			resultGroupsTree.Nodes.Clear();
 			_displayItems.Load(null);
@@ -92,6 +93,7 @@ namespace ZenlaNia.Garvetro.Shell
 				resultGroupsTree.Nodes.Add(new UltraTreeNode(group.Field.PropertyName, group.ToString()) { Tag = group });
 			if (resultGroupsTree.Nodes.Count != 0) resultGroupsTree.ActiveNode = resultGroupsTree.Nodes[0];
 			UpdateGui();
+			return groups;
 		}
 
 		void ShowResultGroup(UltraTree resultGroupsTree)
@@ -113,14 +115,21 @@ namespace ZenlaNia.Garvetro.Shell
 			RefreshSavedSearches();
 		}
 
-		/// <summary>Puts the selected saved search's text into a workspace and shows it; <paramref name="run"/> also runs the search.</summary>
-		void ShowSavedSearch(SearchFormWorkspace workspace, UltraTextEditor criteriaEditor, bool run)
+		/// <summary>Runs the selected saved search as the kind of search that was saved; returns its result groups, or null.</summary>
+		IList<SearchResultGroup> RunSavedSearch()
+		{
+			var extended = SelectedSavedSearch?.IsExtended == true;
+			return ShowSavedSearch(extended ? SearchFormWorkspace.Extended : SearchFormWorkspace.Quick, extended ? extendedSearchCriteriaEditor : quickSearchCriteriaEditor, true);
+		}
+
+		/// <summary>Puts the selected saved search's text into a workspace and shows it; <paramref name="run"/> also runs the search and returns its result groups.</summary>
+		IList<SearchResultGroup> ShowSavedSearch(SearchFormWorkspace workspace, UltraTextEditor criteriaEditor, bool run)
 		{
 			var savedSearch = SelectedSavedSearch;
-			if (savedSearch == null) return;
+			if (savedSearch == null) return null;
 			criteriaEditor.Text = savedSearch.Criteria;
 			workspaceTabControl.SelectedTab = workspaceTabControl.Tabs[workspace.ToString()];
-			if (run) Search(savedSearch.Criteria, workspace == SearchFormWorkspace.Extended ? extendedSearchResultGroupsTree : quickSearchResultGroupsTree);
+			return run ? Search(savedSearch.Criteria, workspace == SearchFormWorkspace.Extended ? extendedSearchResultGroupsTree : quickSearchResultGroupsTree) : null;
 		}
 
 		/// <summary>Lets the user type a new name into the selected saved search's row.</summary>

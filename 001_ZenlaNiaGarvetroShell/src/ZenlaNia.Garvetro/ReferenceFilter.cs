@@ -7,7 +7,9 @@ namespace ZenlaNia.Garvetro
 	public enum ReferenceFilterTypeInternal
 	{
 		/// <summary>The references cited in a publication (format publication, TeX publication).</summary>
-		CitedReferences
+		CitedReferences,
+		/// <summary>The references a saved search finds (search form, Select).</summary>
+		SavedSearch
 	}
 
 	/// <summary>

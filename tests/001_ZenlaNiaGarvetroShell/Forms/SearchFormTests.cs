@@ -176,5 +176,42 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
+		[Fact]
+		public void SelectOfASavedSearchListsOnlyItsReferencesInTheProjectWindow()
+		{
+			using var temp = EngineProject.Start();
+			Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+			var project = temp.Project;
+			var novel = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+			project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Effi Briest" });
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = OpenSearch(shell);
+					form.Controls.Find("quickSearchCriteriaEditor", true)[0].Text = "Zauber";
+					((Button)form.Controls.Find("saveSavedSearchButton", true)[0]).PerformClick();
+					var tabs = (UltraTabControl)form.Controls.Find("workspaceTabControl", true)[0];
+					tabs.SelectedTab = tabs.Tabs["SavedSearches"];
+					Application.DoEvents();
+					var savedSearches = (DataGridView)form.Controls.Find("savedSearchesUltraGrid", true)[0];
+					savedSearches.CurrentCell = savedSearches.Rows[0].Cells[0];
+					// All five buttons of the saved searches fit in their row.
+					var delete = form.Controls.Find("deleteSavedSearchButton", true)[0];
+					Assert.True(delete.Parent.ClientRectangle.Contains(delete.Bounds));
+
+					((Button)form.Controls.Find("selectionSavedSearchButton", true)[0]).PerformClick();
+					var list = (ListView)shell.PrimaryMainForm.Controls.Find("referenceListView", true)[0];
+					Assert.Equal(new object[] { novel }, list.Items.Cast<ListViewItem>().Select(item => item.Tag).ToArray());
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
 	}
 }
