@@ -468,9 +468,9 @@ namespace ZenlaNia.Garvetro.Shell
 
                         bool overwriteMode = false;
 
-                        // Saving under a built-in transformer's file name is refused outright
-                        // (exact, case-sensitive match) before any overwrite prompt is shown.
-                        var builtIn = Program.Engine.TransformerManager.AllTransformers.Where((Transformer t) => { return string.CompareOrdinal(t.FileName, _activeTransformer.FileName) == 0 && t.BuiltIn; });
+                        // Saving under a built-in transformer's file name (in any case, as the
+                        // overwrite lookup below) is refused outright before any overwrite prompt is shown.
+                        var builtIn = Program.Engine.TransformerManager.AllTransformers.Where((Transformer t) => { return string.Compare(t.FileName, _activeTransformer.FileName, StringComparison.InvariantCultureIgnoreCase) == 0 && t.BuiltIn; });
 
                         if (builtIn.Any())
                         {

@@ -41,6 +41,8 @@ namespace Garvetro.Tests.Shell
 							next.PerformClick();
 							next.PerformClick();
 							Field<RadioButton>("bibTeXExportTransformerSaveYesRadioButton").Checked = true;
+							// The built-in name in another case: the same file name where names ignore case.
+							Field<Control>("bibTeXExportTransformerNameTextEditor").Text = "bibtex";
 							using (ShellTest.AnswerMessageBoxes(text => said = text)) next.PerformClick();
 							page = Field<int>("_tabIndex");
 						}
@@ -49,7 +51,7 @@ namespace Garvetro.Tests.Shell
 					timer.Start();
 					MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Export references...");
 				}
-				Assert.Equal("The built-in filter \"BibTeX.GarvetroTX\" cannot be overwritten. Please save it under another name.", said);
+				Assert.Equal("The built-in filter \"bibtex.GarvetroTX\" cannot be overwritten. Please save it under another name.", said);
 				Assert.Equal(7, page);
 				Assert.Single(Program.Engine.TransformerManager.AllTransformers, transformer => transformer.Name == "BibTeX");
 			});
