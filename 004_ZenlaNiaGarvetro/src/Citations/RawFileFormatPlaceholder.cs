@@ -92,6 +92,11 @@ namespace ZenlaNia.Garvetro.Citations
       get { return DynamicRange.IsInsideSlashes; }
     }
 
+    internal override bool IsFollowedByFullStop
+    {
+      get { return DynamicRange.End < DynamicRange.StoryRange.Range.End && DynamicRange.StoryRange.GetRange(DynamicRange.End, DynamicRange.End + 1).Text == "."; }
+    }
+
     public override bool IsReady
     {
       get

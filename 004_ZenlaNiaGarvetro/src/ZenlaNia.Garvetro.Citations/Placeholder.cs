@@ -14,6 +14,10 @@ namespace ZenlaNia.Garvetro.Citations
         public abstract bool IsInsideParentheses { get; }
         public abstract bool IsInsideSlashes { get; }
         /// <summary>
+        /// True when the text right after the placeholder starts with a full stop.
+        /// </summary>
+        internal virtual bool IsFollowedByFullStop { get { return false; } }
+        /// <summary>
         /// True when every entry has a reference, so the placeholder can be formatted.
         /// </summary>
         public abstract bool IsReady { get; }

@@ -138,6 +138,20 @@ namespace Garvetro.Tests.Citations
             Assert.Contains("Miller (2019): Apples and Pears.Smith (2020): Bananas.", body);
         }
     
+        [Fact]
+        public void AFootnoteCitationBeforeAFullStopEndsWithOneFullStop()
+        {
+            File.WriteAllText(Path.Combine(_folder, "note.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard Text.{\super\chftn}{\footnote\pard {\super\chftn} Compare \{Smith 2020: 33\}.}\par}");
+            RawFileFormatCitationDocument document;
+            var publication = Scan("note.rtf", out document);
+            publication.RefreshCitationManager();
+            publication.Format();
+
+            var output = new RtfDocument();
+            output.ReadFile(Path.Combine(_folder, "note-AuthorYear.rtf"));
+            Assert.Equal("Compare Smith 2020: Bananas, 33.", output.Footnotes[0].Text.Trim());
+        }
+
         RawFileFormatPublication ScanRtf(string body, out RawFileFormatCitationDocument document)
         {
             File.WriteAllText(Path.Combine(_folder, "rules.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard " + string.Concat(body.Replace("{", @"\{").Replace("}", @"\}").Select(c => c > 127 ? string.Format(@"\'{0:x2}", (int)c) : c.ToString())) + @"\par}");
