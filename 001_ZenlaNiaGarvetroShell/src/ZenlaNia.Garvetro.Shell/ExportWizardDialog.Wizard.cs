@@ -362,12 +362,12 @@ namespace ZenlaNia.Garvetro.Shell
 
 		/// <summary>
 		/// Writes the chosen references (those that the TeX manuscript cites, where one is named) with the transformer to
-		/// the file, or to the clipboard where no file is named. Only BibTeX export transformers have a writer here.
+		/// the file, or to the clipboard where no file is named. BibTeX export transformers and the EndNote export have a writer here.
 		/// </summary>
 		internal void Export(FileExportDataExchangeProperty property)
 		{
 			var transformer = property.Transformer;
-			if (transformer.BibTeXExportSettings == null) throw new NotSupportedException(string.Format("{0}: this format has no file export here.", transformer.DisplayName));
+			if (transformer.BibTeXExportSettings == null && transformer.Id != EndNoteExport.Id) throw new NotSupportedException(string.Format("{0}: this format has no file export here.", transformer.DisplayName));
 			if (!string.IsNullOrEmpty(property.FileName) && !Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(property.FileName)))) throw new DirectoryNotFoundException(Path.GetDirectoryName(property.FileName));
 
 			IEnumerable<Reference> references = Project.References;
@@ -377,13 +377,13 @@ namespace ZenlaNia.Garvetro.Shell
 			else if (property.ReferenceSelection == ReferenceSelection.Filtered) references = (DialogOwner as ReferenceGridForm)?.FilteredReferences ?? mainForm?.ReferenceEditorFilterSet.Apply(references) ?? references;
 			if (!string.IsNullOrEmpty(property.TeXSourceFileName)) references = BibTeXDocument.AnalyzeBibliography(null, new LaTeXDocument(property.TeXSourceFileName), references).Values.Where(reference => reference != null).Distinct();
 
-			var settings = transformer.BibTeXExportSettings;
+			var settings = transformer.BibTeXExportSettings ?? new BibTeXExportSettings();
 			settings.ApplyTemorarySettings(property.BibTeXExportSettings);
 			try
 			{
 				var newLine = settings.UseUnixFormat ? "\n" : "\r\n";
 				var keysWritten = new HashSet<string>();
-				var text = string.Join(newLine, references.Select(reference => BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten).ToString()));
+				var text = string.Join(newLine, references.Select(reference => transformer.Id == EndNoteExport.Id ? EndNoteExport.CreateRecord(reference, newLine) : BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten).ToString()));
 				if (string.IsNullOrEmpty(property.FileName)) Clipboard.SetText(text.Length == 0 ? newLine : text);
 				else
 				{

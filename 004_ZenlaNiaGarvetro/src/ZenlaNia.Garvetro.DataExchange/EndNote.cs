@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace ZenlaNia.Garvetro.DataExchange
 {
@@ -22,7 +24,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 	}
 
 	/// <summary>
-	/// The built-in transformer of the export to EndNote.
+	/// The built-in transformer of the export to EndNote: EndNote's tagged text (.enw), a record a reference.
 	/// </summary>
 	public class EndNoteExport
 	{
@@ -30,13 +32,38 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		static readonly Lazy<Transformer> _transformer = new Lazy<Transformer>(() =>
 		{
-			var transformer = new Transformer { Id = Id, Name = "EndNote", RecordLayout = new RecordLayout { Format = ImportRecordFormat.Application } };
+			var transformer = new Transformer { Id = Id, Name = "EndNote", RecordLayout = new RecordLayout { Format = ImportRecordFormat.Application, Encoding = "65001" } };
 			transformer.FileExportSettings = new TransformerFileExportSettings();
 			transformer.FileExportSettings.HelpContext = new TransformerHelpContext { HelpContextEx = HelpContext.ExportWizardEndNote };
 			return transformer;
 		});
 
 		public static Transformer Transformer => _transformer.Value;
+
+		static readonly Dictionary<ReferenceType, string> Types = new Dictionary<ReferenceType, string> { { ReferenceType.Book, "Book" }, { ReferenceType.BookEdited, "Edited Book" }, { ReferenceType.CollectedWorks, "Edited Book" },
+			{ ReferenceType.Contribution, "Book Section" }, { ReferenceType.JournalArticle, "Journal Article" }, { ReferenceType.NewspaperArticle, "Newspaper Article" }, { ReferenceType.ConferenceProceedings, "Conference Proceedings" },
+			{ ReferenceType.Thesis, "Thesis" }, { ReferenceType.Patent, "Patent" }, { ReferenceType.InternetDocument, "Web Page" }, { ReferenceType.UnpublishedWork, "Unpublished Work" } };
+
+		/// <summary>The reference's record ("%0 Book", then a tagged line a field it has, a contribution's book fields from its parent), each line ended by newLine.</summary>
+		public static string CreateRecord(Reference reference, string newLine)
+		{
+			var parent = reference.ParentReference;
+			string type;
+			var lines = new List<string> { "%0 " + (Types.TryGetValue(reference.ReferenceType, out type) ? type : "Generic") };
+			lines.AddRange(reference.Authors.Select(person => "%A " + person.FullName));
+			lines.AddRange((reference.Editors.Any() || parent == null ? reference.Editors : parent.Editors).Select(person => "%E " + person.FullName));
+			foreach (var field in new[]
+			{
+				"%T " + reference.Title, "%B " + parent?.Title, "%J " + reference.Periodical?.Name,
+				"%D " + (string.IsNullOrEmpty(reference.YearResolved) ? parent?.YearResolved : reference.YearResolved),
+				"%I " + string.Join("; ", (reference.Publishers.Any() || parent == null ? reference.Publishers : parent.Publishers).Select(publisher => publisher.Name)),
+				"%C " + (string.IsNullOrEmpty(reference.PlaceOfPublication) ? parent?.PlaceOfPublication : reference.PlaceOfPublication),
+				"%7 " + reference.Edition, "%V " + reference.Volume, "%N " + reference.Number, "%P " + reference.PageRange?.ToString(),
+				"%@ " + (reference.Isbn?.ToString() is string isbn && isbn.Length > 0 ? isbn : parent?.Isbn?.ToString()), "%R " + reference.Doi, "%U " + reference.OnlineAddress,
+			})
+				if (field.Trim().Length > 2) lines.Add(field.Trim());
+			return string.Join(newLine, lines) + newLine;
+		}
 	}
 
 	/// <summary>
