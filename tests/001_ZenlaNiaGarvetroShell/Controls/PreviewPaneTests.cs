@@ -156,7 +156,7 @@ namespace Garvetro.Tests.Shell
 		public void TheImagePagesZoomValueIsTheImagesZoomAndPlusEnlargesIt()
 		{
 			using var temp = ProjectWithAnImage(out var imagePath, out var reference, out _, out _);
-			using (var bitmap = new Bitmap(200, 300)) bitmap.Save(imagePath, ImageFormat.Png);
+			using (var bitmap = new Bitmap(400, 300)) bitmap.Save(imagePath, ImageFormat.Png);
 
 			ShellTest.OnUiThread(() =>
 			{
@@ -170,6 +170,7 @@ namespace Garvetro.Tests.Shell
 					var items = ShellTest.AllControls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.Cast<ToolStripItem>()).ToList();
 					// The zoom value is the zoom the image is shown at (fitted to the pane), and "+" enlarges it by 10 points.
 					var zoom = viewer.Zoom;
+					Assert.InRange(400 * zoom, 1, viewer.Parent.ClientSize.Width); // the wide image fits the page's visible width
 					Assert.Equal(Convert.ToInt32(zoom * 100) + "%", items.Single(item => item.Text.EndsWith("%")).Text);
 					items.Single(item => item.Text == "+").PerformClick();
 					Assert.Equal(zoom + 0.1, viewer.Zoom, 2);

@@ -366,6 +366,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 			this.fileNotFoundTabControlPage = NewPage(this.fileNotFoundInfoEditor, this.fileNotFoundDeleteLocationLabel, this.fileNotFoundEditLocationLabel);
 			this.fileTypeNotSupportedTabControlPage = NewPage(this.fileTypeNotSupportedInfoEditor);
 			this.imageViewerTabControlPage = NewPage(this.imageViewerInfoEditor, this.imageViewerSkipEntryPageLabel);
+			this.imageViewerTabControlPage.AutoScroll = false; // as the cover's page: the image viewer filling it fits the visible page, not the entry page's editor
 			this.mediaPlayerTabControlPage = NewPage(this.mediaPlayerInfoEditor, this.mediaPlayerSkipEntryPageLabel);
 			this.windowsPreviewTabControlPage = NewPage(this.windowsPreviewInfoEditor, this.windowsPreviewShowLabel, this.windowsPreviewSkipEntryPageLabel, this.windowsPreviewSaveLocalCopyLabel);
 			this.knowledgeItemsTabControlPage = NewPage();
