@@ -182,10 +182,20 @@ namespace ZenlaNia.Garvetro
 			throw new NotSupportedException($"{FilePath}: a project of version {Version?.ToString() ?? "unknown"} cannot be converted here.");
 		}
 
+		// The columns of the earlier schema that the current one holds under another name: the formatted texts' RTF, and an
+		// entity link's linking (active) and linked (passive) end as its source and target.
+		static readonly Dictionary<string, string> RenamedColumns = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+		{
+			["AbstractRTF"] = "AbstractFormatted", ["EvaluationRTF"] = "EvaluationFormatted", ["TableOfContentsRTF"] = "TableOfContentsFormatted", ["TextRTF"] = "TextFormatted",
+			["ActiveEntityName"] = "SourceType", ["ActiveEntityID"] = "SourceID", ["ActiveEntityPages"] = "SourceData",
+			["PassiveEntityName"] = "TargetType", ["PassiveEntityID"] = "TargetID", ["PassiveEntityPages"] = "TargetData"
+		};
+
 		/// <summary>
 		/// Brings a project file of the earlier SQLite schema (AccessToSQLiteConverter's) to the current one (CreateSQLiteProject):
 		/// a new file of the current schema takes the rows of each table that both hold, in the columns of the same name (ids as
-		/// GUIDs, an empty value of a NOT NULL column as its default; PageRange from StartPage and EndPage), and replaces the file. A relative file address, relative to
+		/// GUIDs, an empty value of a NOT NULL column as its default; PageRange from StartPage and EndPage; a renamed column from its
+		/// earlier name in <see cref="RenamedColumns"/>), and replaces the file. A relative file address, relative to
 		/// the project file before, becomes relative to the attachments folder; one into the old project's files
 		/// (<paramref name="legacyFilesUri"/>) points at their copy there (a bare name for an attached file). A location with an
 		/// address is an electronic one. A reference's cover moves into the attachments folder's Covers folder.
@@ -207,6 +217,7 @@ namespace ZenlaNia.Garvetro
 					{
 						// PRAGMA table_info: name, type, notnull and default value of each column.
 						var sourceColumns = new HashSet<string>(Read(source, $"PRAGMA table_info([{table}])").Select(row => (string)row[1]), StringComparer.OrdinalIgnoreCase);
+						sourceColumns.UnionWith(sourceColumns.Where(RenamedColumns.ContainsKey).Select(name => RenamedColumns[name]).ToList());
 						// The earlier schema kept a page range as StartPage and EndPage: PageRange takes "start-end", or the start alone.
 						var pages = sourceColumns.Contains("StartPage") && sourceColumns.Add("PageRange");
 						var columns = Read(target, $"PRAGMA table_info([{table}])").Where(row => sourceColumns.Contains((string)row[1])).ToList();
@@ -218,7 +229,7 @@ namespace ZenlaNia.Garvetro
 							+ string.Join(", ", columns.Select((column, i) => Convert.ToInt32(column[3]) != 0 && column[4] is string value ? $"COALESCE(@p{i}, {value})" : "@p" + i)) + ")";
 						using (var select = source.CreateCommand())
 						{
-							select.CommandText = $"SELECT {string.Join(", ", columns.Select(column => pages && "PageRange".Equals(column[1]) ? "NULLIF(IFNULL(StartPage, '') || IFNULL('-' || NULLIF(EndPage, ''), ''), '')" : $"[{column[1]}]"))} FROM [{table}]";
+							select.CommandText = $"SELECT {string.Join(", ", columns.Select(column => pages && "PageRange".Equals(column[1]) ? "NULLIF(IFNULL(StartPage, '') || IFNULL('-' || NULLIF(EndPage, ''), ''), '')" : $"[{RenamedColumns.FirstOrDefault(pair => pair.Value.Equals(column[1])).Key ?? column[1]}]"))} FROM [{table}]";
 							using (var reader = select.ExecuteReader())
 								while (reader.Read())
 								{

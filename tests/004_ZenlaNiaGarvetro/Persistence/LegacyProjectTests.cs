@@ -58,6 +58,24 @@ namespace Garvetro.Tests.Persistence
 			}
 		}
 
+		[Fact]
+		public async Task ConvertedGarvetro3ProjectKeepsItsEntityLinksAndFormattedTexts()
+		{
+			using (var temp = await EngineProject.StartAsync())
+			{
+				var project = await ConvertAsync(temp, Path.Combine(temp.Root, "legacy"), @"
+					INSERT INTO Reference (ID, ReferenceType, Title, AbstractRTF) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', 'Book', 'Review', '{\rtf1 A \b bold\b0  review}');
+					INSERT INTO Reference (ID, ReferenceType, Title) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000002', 'Book', 'Reviewed');
+					INSERT INTO EntityLink (ID, ActiveEntityName, ActiveEntityID, ActiveEntityPages, PassiveEntityName, PassiveEntityID, RelationType)
+						VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000003', 'Reference', '6f1c1b52-1d7e-4b8a-9f11-000000000001', '12-14', 'Reference', '6f1c1b52-1d7e-4b8a-9f11-000000000002', 0);");
+				var link = project.EntityLinks.Single();
+				Assert.Equal("Review", ((Reference)link.Source).Title);
+				Assert.Equal("Reviewed", ((Reference)link.Target).Title);
+				Assert.Equal("12-14", link.SourceData);
+				Assert.Equal(@"{\rtf1 A \b bold\b0  review}", ((Reference)link.Source).Abstract.TextRtf);
+			}
+		}
+
 		// A Garvetro 3 project in the schema that AccessToSQLiteConverter writes, holding the rows that sql inserts, converted as the
 		// Convert projects dialog converts it, into a folder of the engine's Projects folder, and opened.
 		static async Task<Project> ConvertAsync(EngineProject temp, string legacyFolder, string sql)
