@@ -26,5 +26,21 @@ namespace Garvetro.Tests.Shell
 				table.Close();
 			});
 		}
+
+		[Fact]
+		public void NoRowIsSelectedUntilTheUserSelectsOne()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+				Application.DoEvents();
+				Assert.Empty(table.SelectedReferences);
+				((DataGridView)table.Controls.Find("mainGrid", true)[0]).Rows[0].Selected = true;
+				ReferenceGridFormTests.Click(table, "References", "Filter", "Remove selected references from the filter");
+				Assert.Empty(table.SelectedReferences);
+				table.Close();
+			});
+		}
 	}
 }
