@@ -105,8 +105,10 @@ namespace Infragistics.Win.UltraWinTree
         {
             var tree = Control;
             var selection = tree?.SelectedNodes.ToList();
+            var expanded = Native.IsExpanded;
             Native.Remove();
             nodes.Insert(Math.Max(0, Math.Min(index, nodes.Count)), this);
+            if (expanded) Native.Expand(); // the TreeView collapses a removed node
             // Removing the selected node makes the TreeView select a neighbour: the selection before the move comes back.
             if (selection?.Contains(this) == true) { tree.SelectedNodes.Clear(); foreach (var n in selection) tree.SetSelected(n, true); }
         }

@@ -101,7 +101,7 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void TheTopDocumentMovedDownStaysSelectedSoTheStatusBarAndTheNextMoveDownAreAboutIt()
 		{
-			var files = new[] { "essay.rtf", "chapter.rtf", "nomatch.rtf" }.Select(name => Document(name, @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard\f0 Text.\par}")).ToArray();
+			var files = new[] { "essay.rtf", "chapter.rtf", "nomatch.rtf" }.Select(name => Document(name, @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard\f0 See \{Miller 2019\}.\par}")).ToArray();
 			InAssistant((form, addFiles) =>
 			{
 				addFiles(files);
@@ -110,6 +110,7 @@ namespace Garvetro.Tests.Shell
 				MainFormMenuTests.ClickMenu(form, "Edit", "Move down");
 				var status = ((Infragistics.Win.UltraWinStatusBar.UltraStatusBar)typeof(FormatPublicationForm).GetField("mainStatusBar", Private).GetValue(form)).Panels["Info"].Text;
 				Assert.StartsWith("essay", status);
+				Assert.True(tree.Nodes[1].Expanded); // its placeholders still shown
 
 				MainFormMenuTests.ClickMenu(form, "Edit", "Move down");
 				Assert.Equal(new[] { files[1], files[2], files[0] }, Publication(form).RawFileFormatCitationDocuments.Select(document => document.FileName));
