@@ -63,8 +63,8 @@ namespace ZenlaNia.Garvetro
 
 		static string YearOf(Reference reference)
 		{
-			var year = reference._valueData.Year;
-			if (string.IsNullOrEmpty(year)) year = reference._valueData.Date;
+			// The year field, else the date's, else the parent reference's (a chapter's book), as the BibTeX year field.
+			var year = YearResolvedHelper.BuildYearResolved(reference, false, new System.Text.RegularExpressions.Regex(@"\d{4}"));
 			// "12.3.1924" or "1924-03-12": the four-digit year.
 			var match = System.Text.RegularExpressions.Regex.Match(year ?? string.Empty, @"\d{4}");
 			return match.Success ? match.Value : string.Empty;

@@ -36,6 +36,18 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void AChaptersGeneratedKeyTakesTheYearOfItsBook()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				var chapter = new Reference(shell.Project, ReferenceType.Contribution) { Title = "Ocean heat", ParentReference = references[0] };
+				chapter.Authors.Add(new Person(shell.Project, "Smith"));
+				shell.Project.References.Add(chapter);
+				Assert.Contains("@incollection{Smith1924,", Export(folder, shell.PrimaryMainForm, ReferenceSelection.All));
+			});
+		}
+
+		[Fact]
 		public void TheReferenceTablesExportOfTheFilterWritesTheReferencesThatItsFilterShows()
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
