@@ -76,10 +76,13 @@ namespace ZenlaNia.Garvetro.Shell
 			referenceTypeSelectionTextEditor = Labeled(out referenceTypeLabel, "Reference type:", true);
 			fieldPanel = new System.Windows.Forms.Panel { Width = 420, Height = 200 };
 			bibTeXExportTransformerFieldDelimiterTextEditor = Labeled(out bibTeXExportTransformerFieldDelimiterLabel, "Field delimiter:", true);
+			bibTeXExportTransformerFieldDelimiterTextEditor.DropDownStyle = DropDownStyle.DropDownList;
 			bibTeXExportTransformerFieldDelimiterTextEditor.SetListItemsFromEnum(typeof(BibTeXFieldDelimiter));
 			bibTeXExportTransformerTextFormatTextEditor = Labeled(out bibTeXExportTransformerTextFormatLabel, "Encoding:", true);
+			bibTeXExportTransformerTextFormatTextEditor.DropDownStyle = DropDownStyle.DropDownList;
 			bibTeXExportTransformerTextFormatTextEditor.ListItems = new[] { Encoding.UTF8, Encoding.GetEncoding(1252), Encoding.ASCII }.Select(encoding => new ComboBoxHelper(encoding, encoding.WebName)).ToList();
 			bibTeXExportTransformerPersonNameSequenceTextEditor = Labeled(out bibTeXExportTransformerPersonNameSequenceLabel, "Name order:", true);
+			bibTeXExportTransformerPersonNameSequenceTextEditor.DropDownStyle = DropDownStyle.DropDownList;
 			bibTeXExportTransformerPersonNameSequenceTextEditor.SetListItemsFromEnum(typeof(PersonNameSequence));
 			bibTeXExportTransformerPersonSplitterTextEditor = Labeled(out bibTeXExportTransformerPersonNameSplitterLabel, "Between names:");
 			bibTeXExportTransformerKeywordSplitterTextEditor = Labeled(out bibTeXExportTransformerKeywordSplitterLabel, "Between keywords:");

@@ -705,6 +705,8 @@ namespace ZenlaNia.Controls
 			};
 			_dropDownButton.FlatAppearance.BorderSize = 0;
 			_dropDownButton.Click += (s, e) => OpenDropDown();
+			// Mono draws no "\u25BE" text on so small a flat button: the arrow is painted as a combo box's.
+			_dropDownButton.Paint += (s, e) => ControlPaint.DrawComboButton(e.Graphics, ((Control)s).ClientRectangle, ((Control)s).Enabled ? ButtonState.Flat : ButtonState.Inactive);
 			Controls.Add(_dropDownButton);
 		}
 
