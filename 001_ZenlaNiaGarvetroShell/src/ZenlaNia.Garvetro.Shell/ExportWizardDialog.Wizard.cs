@@ -307,6 +307,7 @@ namespace ZenlaNia.Garvetro.Shell
 		{
 			var settings = _activeTransformer?.BibTeXExportSettings;
 			if (settings == null) return;
+			settings = Project.Engine.Settings.DataExchange.BibTeXExportSettings ?? settings;
 			exportSettingsBibTeXUseBracesCheckBox.Checked = settings.PlaceCapitalLettersInBraces;
 			exportSettingsBibTeXUseLaTeXCheckBox.Checked = settings.UseLaTeXPackage;
 			exportSettingsBibTeXUseLaTeXURLCheckBox.Checked = settings.UseLaTeXURLPackage;

@@ -8,50 +8,78 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: a customised format is saved under a name of its own.
+	// S9: a customised format is saved under a name of its own; the quick BibTeX choices are remembered.
 	[Collection("WinForms")]
 	public class ExportFormatNameTests
 	{
+		const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
+
+		/// <summary>Opens the wizard from the project window's menu; once it shows, steps through it up to the file page with BibTeX, then does the rest (given the wizard's fields and Next) and closes it.</summary>
+		static void WithWizardOnTheFilePage(ProjectShell shell, Action<Func<string, object>, Button> steps)
+		{
+			using (var timer = new Timer { Interval = 50 })
+			{
+				// The wizard is modal: once it shows, the timer steps through it.
+				timer.Tick += (sender, e) =>
+				{
+					var wizard = Application.OpenForms.OfType<ExportWizardDialog>().SingleOrDefault(form => form.Visible);
+					if (wizard == null) return;
+					timer.Stop();
+					object Field(string name) => typeof(ExportWizardDialog).GetField(name, Private).GetValue(wizard);
+					try
+					{
+						var next = (Button)Field("nextButton");
+						next.PerformClick(); // all references
+						var list = (ListBox)((Control)Field("transformerListControl1")).Controls[0];
+						list.SelectedItem = list.Items.Cast<Transformer>().Single(transformer => transformer.Id == BibTeXExport.Id);
+						next.PerformClick();
+						steps(Field, next);
+					}
+					finally { wizard.Close(); }
+				};
+				timer.Start();
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Export references...");
+			}
+		}
+
 		[Fact]
 		public void ACustomisedFormatIsNotSavedUnderTheBuiltInNameBibTeX()
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 				string said = null;
 				var page = -1;
-				using (var timer = new Timer { Interval = 50 })
+				WithWizardOnTheFilePage(shell, (field, next) =>
 				{
-					// The wizard is modal: once it shows, the timer steps through it.
-					timer.Tick += (sender, e) =>
-					{
-						var wizard = Application.OpenForms.OfType<ExportWizardDialog>().SingleOrDefault(form => form.Visible);
-						if (wizard == null) return;
-						timer.Stop();
-						T Field<T>(string name) => (T)typeof(ExportWizardDialog).GetField(name, Private).GetValue(wizard);
-						try
-						{
-							var next = Field<Button>("nextButton");
-							next.PerformClick(); // all references
-							var list = (ListBox)Field<Control>("transformerListControl1").Controls[0];
-							list.SelectedItem = list.Items.Cast<Transformer>().Single(transformer => transformer.Id == BibTeXExport.Id);
-							next.PerformClick();
-							// Customise the format..., its settings, then "Save the format as:" with the name it offers, BibTeX.
-							typeof(Control).GetMethod("OnClick", Private).Invoke(Field<Label>("exportSettingsModifyBibTeXTransformerLabel"), new object[] { EventArgs.Empty });
-							next.PerformClick();
-							next.PerformClick();
-							Field<RadioButton>("bibTeXExportTransformerSaveYesRadioButton").Checked = true;
-							using (ShellTest.AnswerMessageBoxes(text => said = text)) next.PerformClick();
-							page = Field<int>("_tabIndex");
-						}
-						finally { wizard.Close(); }
-					};
-					timer.Start();
-					MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Export references...");
-				}
+					// Customise the format..., its settings, then "Save the format as:" with the name it offers, BibTeX.
+					typeof(Control).GetMethod("OnClick", Private).Invoke(field("exportSettingsModifyBibTeXTransformerLabel"), new object[] { EventArgs.Empty });
+					next.PerformClick();
+					next.PerformClick();
+					((RadioButton)field("bibTeXExportTransformerSaveYesRadioButton")).Checked = true;
+					using (ShellTest.AnswerMessageBoxes(text => said = text)) next.PerformClick();
+					page = (int)field("_tabIndex");
+				});
 				Assert.Equal("The built-in filter \"BibTeX.GarvetroTX\" cannot be overwritten. Please save it under another name.", said);
 				Assert.Equal(7, page);
 				Assert.Single(Program.Engine.TransformerManager.AllTransformers, transformer => transformer.Name == "BibTeX");
+			});
+		}
+
+		[Fact]
+		public void TheQuickBibTeXChoicesAreOfferedAgainInTheNextExport()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				// "Special characters as LaTeX commands" ticked and Next (to the clipboard); the next wizard shows it ticked.
+				WithWizardOnTheFilePage(shell, (field, next) =>
+				{
+					((CheckBox)field("exportSettingsBibTeXUseLaTeXCheckBox")).Checked = true;
+					((RadioButton)field("exportToClipboardRadioButton")).Checked = true;
+					next.PerformClick();
+				});
+				var ticked = false;
+				WithWizardOnTheFilePage(shell, (field, next) => ticked = ((CheckBox)field("exportSettingsBibTeXUseLaTeXCheckBox")).Checked);
+				Assert.True(ticked);
 			});
 		}
 	}
