@@ -105,12 +105,19 @@ namespace ZenlaNia.Garvetro.DataExchange
 			else { entryType = "misc"; required = new string[0]; }
 
 			var parent = reference.ParentReference;
+			var settings = transformer?.BibTeXExportSettings ?? new BibTeXExportSettings();
+			var editing = transformer?.FieldEditing ?? new TransformerFieldEditing();
 			var fields = new List<KeyValuePair<string, string>>
 			{
-				Field("author", Persons(reference.Authors)),
-				Field("editor", Persons(reference.Editors.Any() || parent == null ? reference.Editors : parent.Editors)),
-				Field("title", reference.Title),
-				Field("booktitle", parent?.Title),
+				Field("author", Persons(reference.Authors, editing.GetPersonTextParserSettings(PersonRole.Author))),
+				Field("editor", Persons(reference.Editors.Any() || parent == null ? reference.Editors : parent.Editors, editing.GetPersonTextParserSettings(PersonRole.Editor))),
+				Field("title", Merge(Title(reference, settings), settings.MergeTitleFieldsShortTitle ? reference.ShortTitle : null, settings.MergeTitleFieldsShortTitleSeperator)),
+				// biblatex has fields of their own for what the title does not take.
+				Field("subtitle", settings.UseBibLaTeXPackage && !settings.MergeTitleFieldsTitleSupplement ? reference.Subtitle : null),
+				Field("titleaddon", settings.UseBibLaTeXPackage && !settings.MergeTitleFieldsTitleSupplement ? reference.TitleSupplement : null),
+				Field("booktitle", parent == null ? null : settings.MergeTitleFieldsParentReference ? Title(parent, settings) : parent.Title),
+				Field("booksubtitle", settings.UseBibLaTeXPackage && !(settings.MergeTitleFieldsParentReference && settings.MergeTitleFieldsTitleSupplement) ? parent?.Subtitle : null),
+				Field("crossref", settings.UseCrossRefPackage && parent != null ? (string.IsNullOrEmpty(parent.BibTeXKey) ? reference.Project.BibTeXKeyAssistant.GenerateKey(parent, false) : parent.BibTeXKey) : null),
 				Field("journal", reference.Periodical?.Name),
 				Field("school", entryType == "phdthesis" ? Names(reference.Publishers) : null),
 				Field("publisher", entryType == "phdthesis" ? null : Names(reference.Publishers.Any() || parent == null ? reference.Publishers : parent.Publishers)),
@@ -123,7 +130,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				Field("isbn", reference.Isbn?.ToString()),
 				Field("doi", reference.Doi),
 				Field("url", reference.OnlineAddress),
-				Field("keywords", string.Join(", ", reference.Keywords.Select(keyword => keyword.Name))),
+				Field("keywords", settings.ExportTaggedFields ? string.Join(editing.KeywordSplitter, reference.Keywords.Select(keyword => keyword.Name)) : null),
 			};
 			// BibTeX styles take an editor in place of a book's author.
 			var hasAuthor = fields.Any(field => field.Key == "author" && field.Value.Length > 0) || (entryType == "book" && fields.Any(field => field.Key == "editor" && field.Value.Length > 0));
@@ -142,7 +149,12 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		static KeyValuePair<string, string> Field(string name, string value) => new KeyValuePair<string, string>(name, value?.Trim() ?? string.Empty);
 
-		static string Persons(IEnumerable<Person> persons) => string.Join(" and ", persons.Select(person => string.IsNullOrEmpty(person.FirstName) ? person.LastName : person.LastName + ", " + person.FirstName));
+		static string Persons(IEnumerable<Person> persons, PersonTextParserSettings names) => string.Join(names.Splitter, persons.Select(person => string.IsNullOrEmpty(person.FirstName) ? person.LastName : names.Sequence == PersonNameSequence.FirstnameLastname ? person.FirstName + " " + person.LastName : person.LastName + ", " + person.FirstName));
+
+		// The title, with the subtitle and the title supplement after their separator when the settings merge them.
+		static string Title(Reference reference, BibTeXExportSettings settings) => settings.MergeTitleFieldsTitleSupplement ? Merge(Merge(reference.Title, reference.Subtitle, settings.MergeTitleFieldsTitleSupplementSeperator), reference.TitleSupplement, settings.MergeTitleFieldsTitleSupplementSeperator) : reference.Title;
+
+		static string Merge(string title, string part, string separator) => string.IsNullOrEmpty(part) ? title : title + separator + part;
 
 		static string Names(IEnumerable<Publisher> publishers) => string.Join(" and ", publishers.Select(publisher => publisher.Name));
 	}
