@@ -298,7 +298,7 @@ namespace ZenlaNia.Controls
 		{
 			base.OnEnabledChanged(e);
 			if (_label != null) _label.Enabled = Enabled;
-			if (_dropDownButton != null) _dropDownButton.Enabled = Enabled && !ReadOnlyForTyping;
+			if (_dropDownButton != null) _dropDownButton.Enabled = Enabled;
 		}
 
 		protected override void OnVisibleChanged(EventArgs e)
