@@ -383,6 +383,8 @@ namespace ZenlaNia.Garvetro.Shell
 
 			var settings = transformer.BibTeXExportSettings ?? new BibTeXExportSettings();
 			settings.ApplyTemorarySettings(property.BibTeXExportSettings);
+			// BibTeX resolves a crossref only to an entry after the one that names it: the exported books follow their chapters.
+			if (settings.UseCrossRefPackage) { var all = references.ToList(); references = all.OrderBy(reference => all.Any(other => other.ParentReference == reference)); }
 			try
 			{
 				var newLine = settings.UseUnixFormat ? "\n" : "\r\n";

@@ -35,6 +35,7 @@ namespace Garvetro.Tests.Shell
 					Assert.Contains(" author = {Mann ; Fischer},\r\n title = {Der Zauberberg},\r\n subtitle = {Roman},", bib);
 					Assert.Contains(" booktitle = {Der Zauberberg},\r\n booksubtitle = {Roman},\r\n crossref = {mann1924},", bib);
 					Assert.DoesNotContain("keywords", bib);
+					Assert.True(bib.IndexOf("{vorsatz,") < bib.IndexOf("{mann1924,"));
 
 					settings.MergeTitleFieldsTitleSupplement = true;
 					settings.MergeTitleFieldsTitleSupplementSeperator = ". ";
