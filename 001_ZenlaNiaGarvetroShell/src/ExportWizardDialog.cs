@@ -494,7 +494,7 @@ namespace ZenlaNia.Garvetro.Shell
 
                         if (overwriteMode)
                         {
-                            // This lookup ignores case, unlike the built-in check, so a user
+                            // This lookup ignores case, as the built-in check does, so a user
                             // transformer whose name differs only in case is replaced too.
                             Transformer orginalExportTransformer = Program.Engine.TransformerManager.AllTransformers.Where((Transformer t) => { return string.Compare(t.FileName, _activeTransformer.FileName, StringComparison.InvariantCultureIgnoreCase) == 0; }).FirstOrDefault();
 

@@ -274,6 +274,11 @@ namespace ZenlaNia.Garvetro.Shell
 				MessageBox.Show(this, "A name is needed: type the name to save the export settings as, or choose \"Don't save the export settings\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return;
 			}
+			if (index == 7 && bibTeXExportTransformerSaveYesRadioButton.Checked && bibTeXExportTransformerNameTextEditor.TextLength == 0)
+			{
+				MessageBox.Show(this, "A name is needed: type the name to save the format as, or choose \"Use the format for this export only\".", ProductName, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				return;
+			}
 			if (!Apply()) return;
 			if (IsDisposed || !Visible) return;
 			var next = NextTabIndex(_tabIndex);

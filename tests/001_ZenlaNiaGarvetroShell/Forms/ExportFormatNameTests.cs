@@ -47,7 +47,7 @@ namespace Garvetro.Tests.Shell
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				string said = null;
+				string said = null, saidEmpty = null;
 				var page = -1;
 				WithWizardOnTheFilePage(shell, (field, next) =>
 				{
@@ -60,9 +60,14 @@ namespace Garvetro.Tests.Shell
 					((Control)field("bibTeXExportTransformerNameTextEditor")).Text = "bibtex";
 					using (ShellTest.AnswerMessageBoxes(text => said = text)) next.PerformClick();
 					page = (int)field("_tabIndex");
+					// A cleared name is refused as on page 3 (a format "" is not written).
+					((Control)field("bibTeXExportTransformerNameTextEditor")).Text = "";
+					using (ShellTest.AnswerMessageBoxes(text => saidEmpty = text)) next.PerformClick();
 				});
 				Assert.Equal("The built-in filter \"bibtex.GarvetroTX\" cannot be overwritten. Please save it under another name.", said);
 				Assert.Equal(7, page);
+				Assert.StartsWith("A name is needed", saidEmpty);
+				Assert.DoesNotContain(Program.Engine.TransformerManager.AllTransformers, transformer => transformer.Name == "");
 				Assert.Single(Program.Engine.TransformerManager.AllTransformers, transformer => transformer.Name == "BibTeX");
 			});
 		}
