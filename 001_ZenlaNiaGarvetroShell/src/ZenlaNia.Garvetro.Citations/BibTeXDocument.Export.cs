@@ -19,7 +19,7 @@ namespace ZenlaNia.Garvetro.Citations
 			if (cited.Count == 0) return false;
 
 			var text = new StringBuilder();
-			var keysWritten = new HashSet<string>();
+			var keysWritten = new Dictionary<Reference, string>();
 			foreach (var reference in cited)
 			{
 				if (text.Length > 0) text.Append(transformer?.BibTeXExportSettings?.UseUnixFormat == true ? "\n" : "\r\n");

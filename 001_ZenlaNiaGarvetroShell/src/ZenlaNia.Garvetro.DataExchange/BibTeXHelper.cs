@@ -91,8 +91,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 	public static class BibTeXHelper
 	{
 		/// <summary>The reference's entry, with the fields its entry type requires (missing where empty) and those it has.</summary>
-		/// <param name="keysWritten">The keys of an export's entries so far; the entry's key is added, and a key made for a reference without one avoids them.</param>
-		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer, ICollection<string> keysWritten = null)
+		/// <param name="keysWritten">The keys an export has given its references so far; the entry's and its crossref's are added, and a key made for a reference without one avoids them.</param>
+		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer, IDictionary<Reference, string> keysWritten = null)
 		{
 			var type = reference.ReferenceType;
 			string entryType;
@@ -117,7 +117,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				Field("titleaddon", settings.UseBibLaTeXPackage && !settings.MergeTitleFieldsTitleSupplement ? reference.TitleSupplement : null),
 				Field("booktitle", parent == null ? null : settings.MergeTitleFieldsParentReference ? Title(parent, settings) : parent.Title),
 				Field("booksubtitle", settings.UseBibLaTeXPackage && !(settings.MergeTitleFieldsParentReference && settings.MergeTitleFieldsTitleSupplement) ? parent?.Subtitle : null),
-				Field("crossref", settings.UseCrossRefPackage && parent != null ? (string.IsNullOrEmpty(parent.BibTeXKey) ? reference.Project.BibTeXKeyAssistant.GenerateKey(parent, false) : parent.BibTeXKey) : null),
+				Field("crossref", settings.UseCrossRefPackage && parent != null ? Key(parent, keysWritten) : null),
 				Field("journal", reference.Periodical?.Name),
 				Field("school", entryType == "phdthesis" ? Names(reference.Publishers) : null),
 				Field("publisher", entryType == "phdthesis" ? null : Names(reference.Publishers.Any() || parent == null ? reference.Publishers : parent.Publishers)),
@@ -135,8 +135,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 			// BibTeX styles take an editor in place of a book's author.
 			var hasAuthor = fields.Any(field => field.Key == "author" && field.Value.Length > 0) || (entryType == "book" && fields.Any(field => field.Key == "editor" && field.Value.Length > 0));
 
-			var key = string.IsNullOrEmpty(reference.BibTeXKey) ? reference.Project.BibTeXKeyAssistant.GenerateKey(reference, false, keysWritten) : reference.BibTeXKey;
-			keysWritten?.Add(key);
+			var key = Key(reference, keysWritten);
 			var entry = new BibTeXEntry(entryType, key, transformer?.BibTeXExportSettings);
 			foreach (var field in fields)
 			{
@@ -145,6 +144,16 @@ namespace ZenlaNia.Garvetro.DataExchange
 			}
 			if (entryType == "book" && !hasAuthor) entry.BibTeXFields.Insert(0, new BibTeXField("author", string.Empty, true));
 			return entry;
+		}
+
+		/// <summary>The reference's key, else the one the export gave it (a book its chapter's crossref), else one made to avoid the export's keys.</summary>
+		static string Key(Reference reference, IDictionary<Reference, string> keysWritten)
+		{
+			string key;
+			if (!string.IsNullOrEmpty(reference.BibTeXKey)) key = reference.BibTeXKey;
+			else if (keysWritten == null || !keysWritten.TryGetValue(reference, out key)) key = reference.Project.BibTeXKeyAssistant.GenerateKey(reference, false, keysWritten?.Values);
+			if (keysWritten != null) keysWritten[reference] = key;
+			return key;
 		}
 
 		static KeyValuePair<string, string> Field(string name, string value) => new KeyValuePair<string, string>(name, value?.Trim() ?? string.Empty);

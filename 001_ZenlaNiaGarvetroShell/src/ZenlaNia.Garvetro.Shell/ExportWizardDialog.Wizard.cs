@@ -388,7 +388,7 @@ namespace ZenlaNia.Garvetro.Shell
 			try
 			{
 				var newLine = settings.UseUnixFormat ? "\n" : "\r\n";
-				var keysWritten = new HashSet<string>();
+				var keysWritten = new Dictionary<Reference, string>();
 				var text = string.Join(newLine, references.Select(reference => transformer.Id == EndNoteExport.Id ? EndNoteExport.CreateRecord(reference, newLine) : BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten).ToString()));
 				if (string.IsNullOrEmpty(property.FileName)) Clipboard.SetText(text.Length == 0 ? newLine : text);
 				else

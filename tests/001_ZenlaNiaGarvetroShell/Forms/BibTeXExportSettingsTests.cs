@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.DataExchange;
@@ -44,6 +45,35 @@ namespace Garvetro.Tests.Shell
 					Assert.Contains(" title = {Der Zauberberg. Roman},", bib);
 					Assert.Contains(" booktitle = {Der Zauberberg. Roman},\r\n crossref = {mann1924},", bib);
 				}
+			});
+		}
+
+		[Fact]
+		public void AKeylessChaptersCrossrefNamesTheKeyItsKeylessBookHasInTheFile()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				// Two key-less chapters by Dennett in two key-less books that he edited in 1978: all four make the same key.
+				var books = new[] { "Brainstorms", "Elbow Room" };
+				var chapters = new[] { "Intentional systems", "Free will" };
+				for (var index = 0; index < 2; index++)
+				{
+					var book = new Reference(shell.Project, ReferenceType.BookEdited) { Title = books[index], Date = "1978" };
+					book.Editors.Add(new Person(shell.Project, "Dennett"));
+					var chapter = new Reference(shell.Project, ReferenceType.Contribution) { Title = chapters[index], ParentReference = book };
+					chapter.Authors.Add(new Person(shell.Project, "Dennett"));
+					shell.Project.References.Add(book);
+					shell.Project.References.Add(chapter);
+				}
+				var transformer = Program.Engine.TransformerManager.AllTransformers.Single(t => t.Id == BibTeXExport.Id).Clone();
+				transformer.BibTeXExportSettings.PlaceCapitalLettersInBraces = false;
+				transformer.BibTeXExportSettings.UseCrossRefPackage = true;
+				var file = Path.Combine(folder, "export.bib");
+				using (var wizard = new ExportWizardDialog(shell.PrimaryMainForm))
+					wizard.Export(new FileExportDataExchangeProperty { ReferenceSelection = ReferenceSelection.All, FileName = file, Transformer = transformer });
+				var entries = File.ReadAllText(file).Split('@').Skip(1).ToDictionary(entry => Regex.Match(entry, @" title = \{(.*)\},").Groups[1].Value);
+				for (var index = 0; index < 2; index++)
+					Assert.Equal(Regex.Match(entries[books[index]], @"^book\{(\w+),").Groups[1].Value, Regex.Match(entries[chapters[index]], @" crossref = \{(\w+)\}").Groups[1].Value);
 			});
 		}
 	}
