@@ -92,9 +92,9 @@ namespace ZenlaNia.Garvetro.Citations
       get { return DynamicRange.IsInsideSlashes; }
     }
 
-    internal override bool IsFollowedByFullStop
+    internal override bool IsFollowedByPunctuation
     {
-      get { return DynamicRange.End < DynamicRange.StoryRange.Range.End && DynamicRange.StoryRange.GetRange(DynamicRange.End, DynamicRange.End + 1).Text == "."; }
+      get { return DynamicRange.End < DynamicRange.StoryRange.Range.End && DynamicRange.StoryRange.GetRange(DynamicRange.End, DynamicRange.End + 1).Text.IndexOfAny(new[] { '.', ',', ';', ':' }) == 0; }
     }
 
     public override bool IsReady

@@ -14,9 +14,9 @@ namespace ZenlaNia.Garvetro.Citations
         public abstract bool IsInsideParentheses { get; }
         public abstract bool IsInsideSlashes { get; }
         /// <summary>
-        /// True when the text right after the placeholder starts with a full stop.
+        /// True when the text right after the placeholder starts with a full stop, comma, semicolon or colon.
         /// </summary>
-        internal virtual bool IsFollowedByFullStop { get { return false; } }
+        internal virtual bool IsFollowedByPunctuation { get { return false; } }
         /// <summary>
         /// True when every entry has a reference, so the placeholder can be formatted.
         /// </summary>

@@ -7,7 +7,8 @@ namespace ZenlaNia.Garvetro.Citations
     /// The citation of one placeholder entry. The entries of a placeholder print one after the
     /// other: in the text they share one pair of parentheses (none inside parentheses or with
     /// /nopar) and are separated by "; ", in a footnote they are separated by "; " and the last
-    /// ends with a full stop, unless the text after the placeholder starts with one.
+    /// ends with a full stop, unless the text after the placeholder starts with a full stop, comma,
+    /// semicolon or colon.
     /// </summary>
     public class PlaceholderCitation : Citation
     {
@@ -83,7 +84,7 @@ namespace ZenlaNia.Garvetro.Citations
             if (isLast)
             {
                 if (parentheses) textUnits.Add(new LiteralTextUnit(")", FontStyle.Regular));
-                if (isFootnote && (placeholder == null || !placeholder.IsFollowedByFullStop)) textUnits.Add(new LiteralTextUnit(".", FontStyle.Regular));
+                if (isFootnote && (placeholder == null || !placeholder.IsFollowedByPunctuation)) textUnits.Add(new LiteralTextUnit(".", FontStyle.Regular));
             }
 
             // A citation that starts a sentence, or the text of a footnote, starts with a capital.

@@ -139,9 +139,9 @@ namespace Garvetro.Tests.Citations
         }
     
         [Fact]
-        public void AFootnoteCitationBeforeAFullStopEndsWithOneFullStop()
+        public void AFootnoteCitationBeforePunctuationLeavesOutItsFullStop()
         {
-            File.WriteAllText(Path.Combine(_folder, "note.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard Text.{\super\chftn}{\footnote\pard {\super\chftn} Compare \{Smith 2020: 33\}.}\par}");
+            File.WriteAllText(Path.Combine(_folder, "note.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard Text.{\super\chftn}{\footnote\pard {\super\chftn} See \{Miller 2019: 4\}, compare \{Smith 2020: 33\}.}\par}");
             RawFileFormatCitationDocument document;
             var publication = Scan("note.rtf", out document);
             publication.RefreshCitationManager();
@@ -149,7 +149,7 @@ namespace Garvetro.Tests.Citations
 
             var output = new RtfDocument();
             output.ReadFile(Path.Combine(_folder, "note-AuthorYear.rtf"));
-            Assert.Equal("Compare Smith 2020: Bananas, 33.", output.Footnotes[0].Text.Trim());
+            Assert.Equal("See Miller 2019: Apples and Pears, 4, compare Smith 2020: Bananas, 33.", output.Footnotes[0].Text.Trim());
         }
 
         RawFileFormatPublication ScanRtf(string body, out RawFileFormatCitationDocument document)
