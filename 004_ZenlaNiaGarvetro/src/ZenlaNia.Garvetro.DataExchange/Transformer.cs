@@ -161,6 +161,10 @@ namespace ZenlaNia.Garvetro.DataExchange
 							using(var subtree = reader.ReadSubtree())
 								BibTeXExportSettings = BibTeXExportSettings.Load(subtree);
 							break;
+						case "FieldEditing":
+							using(var subtree = reader.ReadSubtree())
+								FieldEditing = TransformerFieldEditing.Load(subtree);
+							break;
 						case "OnlineImportSettings":
 							using(var subtree = reader.ReadSubtree())
 								OnlineImportSettings = new TransformerOnlineImportSettings(this, subtree);
@@ -191,6 +195,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				FileExportSettings?.Save(writer);
 				OnlineImportSettings?.Save(writer);
 				BibTeXExportSettings?.Save(writer);
+				FieldEditing?.Save(writer);
 				writer.WriteEndElement();
 			}
 		}
@@ -209,7 +214,6 @@ namespace ZenlaNia.Garvetro.DataExchange
 			}
 			clone.BuiltIn = false;
 			clone.Id = Guid.NewGuid();
-			clone.FieldEditing = FieldEditing.Clone();
 			return clone;
 		}
 

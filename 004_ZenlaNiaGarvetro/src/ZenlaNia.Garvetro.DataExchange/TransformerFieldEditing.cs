@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Xml;
 
 namespace ZenlaNia.Garvetro.DataExchange
 {
@@ -18,11 +20,30 @@ namespace ZenlaNia.Garvetro.DataExchange
 			return settings;
 		}
 
-		public TransformerFieldEditing Clone()
+		/// <summary>Written into the transformer's file as a FieldEditing element: the keyword splitter, and each role's splitter and name order.</summary>
+		internal void Save(XmlWriter writer)
 		{
-			var clone = new TransformerFieldEditing { KeywordSplitter = KeywordSplitter };
-			foreach (var pair in _personTextParserSettings) clone._personTextParserSettings[pair.Key] = new PersonTextParserSettings(pair.Value.Splitter, pair.Value.Sequence);
-			return clone;
+			writer.WriteStartElement("FieldEditing");
+			writer.WriteAttributeString("KeywordSplitter", KeywordSplitter);
+			foreach (var pair in _personTextParserSettings)
+			{
+				writer.WriteStartElement("PersonTextParserSettings");
+				writer.WriteAttributeString("Role", pair.Key.ToString());
+				writer.WriteAttributeString("Splitter", pair.Value.Splitter);
+				writer.WriteAttributeString("Sequence", pair.Value.Sequence.ToString());
+				writer.WriteEndElement();
+			}
+			writer.WriteEndElement();
+		}
+
+		internal static TransformerFieldEditing Load(XmlReader reader)
+		{
+			var editing = new TransformerFieldEditing();
+			reader.Read();
+			editing.KeywordSplitter = reader.GetAttribute("KeywordSplitter") ?? editing.KeywordSplitter;
+			while (reader.ReadToFollowing("PersonTextParserSettings"))
+				editing._personTextParserSettings[(PersonRole)Enum.Parse(typeof(PersonRole), reader.GetAttribute("Role"))] = new PersonTextParserSettings(reader.GetAttribute("Splitter"), (PersonNameSequence)Enum.Parse(typeof(PersonNameSequence), reader.GetAttribute("Sequence")));
+			return editing;
 		}
 	}
 }

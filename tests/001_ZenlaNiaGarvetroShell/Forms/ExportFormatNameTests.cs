@@ -1,14 +1,17 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
+using ZenlaNia.Garvetro;
 using ZenlaNia.Garvetro.DataExchange;
 using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: a customised format is saved under a name of its own; the quick BibTeX choices are remembered.
+	// S9: a customised format is saved under a name of its own and keeps its splitters after a restart; the quick BibTeX choices are remembered.
 	[Collection("WinForms")]
 	public class ExportFormatNameTests
 	{
@@ -82,6 +85,47 @@ namespace Garvetro.Tests.Shell
 				var ticked = false;
 				WithWizardOnTheFilePage(shell, (field, next) => ticked = ((CheckBox)field("exportSettingsBibTeXUseLaTeXCheckBox")).Checked);
 				Assert.True(ticked);
+			});
+		}
+
+		[Fact]
+		public void AFormatSavedWithItsSplittersExportsWithThemAfterARestart()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				references[0].Authors[0].FirstName = "Thomas";
+				references[0].Authors.Add(new Person(shell.Project, "Fischer", "Samuel"));
+				references[0].Keywords.Add(new Keyword(shell.Project, "Novel"));
+				references[0].Keywords.Add(new Keyword(shell.Project, "Davos"));
+				var file = Path.Combine(folder, "export.bib");
+				// Customise the format...: " ; " between names, " / " between keywords, keywords written, in quotes; saved as "BibTeX mine", then the export to the file.
+				WithWizardOnTheFilePage(shell, (field, next) =>
+				{
+					typeof(Control).GetMethod("OnClick", Private).Invoke(field("exportSettingsModifyBibTeXTransformerLabel"), new object[] { EventArgs.Empty });
+					next.PerformClick();
+					((Control)field("bibTeXExportTransformerPersonSplitterTextEditor")).Text = " ; ";
+					((Control)field("bibTeXExportTransformerKeywordSplitterTextEditor")).Text = " / ";
+					((CheckBox)field("bibTeXExportTransformerExportTaggedFieldsCheckBox")).Checked = true;
+					((ZenlaNia.Controls.TextEditor)field("bibTeXExportTransformerFieldDelimiterTextEditor")).SelectedItem = BibTeXFieldDelimiter.Quotes;
+					next.PerformClick();
+					((RadioButton)field("bibTeXExportTransformerSaveYesRadioButton")).Checked = true;
+					((Control)field("bibTeXExportTransformerNameTextEditor")).Text = "BibTeX mine";
+					next.PerformClick();
+					((Control)field("exportFileNameTextEditor")).Text = file;
+					next.PerformClick();
+					next.PerformClick();
+				});
+				const string names = " author = \"Mann, Thomas ; Fischer, Samuel\",", keywords = " keywords = \"Novel / Davos\"";
+				Assert.Contains(names, File.ReadAllText(file));
+				Assert.Contains(keywords, File.ReadAllText(file));
+
+				// A new start: the transformer manager reads the user's Mappings folder, and the saved format exports as before.
+				var restarted = new DesktopTransformerManager(Program.Engine);
+				((Task)typeof(TransformerManager).GetField("_initalizeTask", Private).GetValue(restarted)).Wait();
+				using (var wizard = new ExportWizardDialog(shell.PrimaryMainForm))
+					wizard.Export(new FileExportDataExchangeProperty { ReferenceSelection = ReferenceSelection.All, FileName = file, Transformer = restarted.AllTransformers.Single(transformer => transformer.Name == "BibTeX mine") });
+				Assert.Contains(names, File.ReadAllText(file));
+				Assert.Contains(keywords, File.ReadAllText(file));
 			});
 		}
 	}
