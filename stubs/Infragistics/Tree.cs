@@ -1,6 +1,7 @@
 // Stand-in for Infragistics.Win.UltraWinTree (the commercial tree control), written from the calls that
 // part 001 makes. The tree is a Windows Forms TreeView; each UltraTreeNode carries one TreeNode. Several
-// left images of a node are joined into one image of the tree's image list; Ctrl-click selects more nodes.
+// left images of a node (images, or indexes or keys into UltraTree.ImageList) are joined into one image of the
+// TreeView's image list; Ctrl-click selects more nodes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -296,10 +297,14 @@ namespace Infragistics.Win.UltraWinTree
         private readonly Dictionary<string, int> _imageIndexes = new Dictionary<string, int>();
         private ImageList _images;
 
-        /// <summary>Joins the node's left images side by side into one image of the tree's image list.</summary>
+        /// <summary>The list whose image an index or key among a node's left images stands for.</summary>
+        public new ImageList ImageList { get; set; }
+
+        /// <summary>Joins the node's left images (images, or indexes or keys into ImageList) side by side into one image of the TreeView's image list.</summary>
         internal void ShowImages(UltraTreeNode node)
         {
-            var images = node.LeftImages.Items.Select(i => i as Image).ToList();
+            var images = node.LeftImages.Items.Select(i => i is int n && ImageList != null && n >= 0 && n < ImageList.Images.Count ? ImageList.Images[n]
+                : i is string k && ImageList != null && ImageList.Images.ContainsKey(k) ? ImageList.Images[k] : i as Image).ToList();
             if (images.Count == 0 || images.All(i => i == null))
             {
                 if (_images != null) node.Native.ImageIndex = node.Native.SelectedImageIndex = _imageIndexes.TryGetValue(string.Empty, out var none) ? none : AddBlank();
@@ -311,10 +316,10 @@ namespace Infragistics.Win.UltraWinTree
             {
                 _images = new ImageList { ImageSize = new Size(slots * size, size), ColorDepth = ColorDepth.Depth32Bit };
                 _imageIndexes.Clear();
-                ImageList = _images;
+                base.ImageList = _images;
                 foreach (var n in Nodes.All.Cast<UltraTreeNode>()) if (n != node) ShowImages(n);
             }
-            string key = string.Join("|", images.Select(i => i == null ? "-" : RuntimeHelpers.GetHashCode(i).ToString()));
+            string key = string.Join("|", node.LeftImages.Items.Select((item, i) => images[i] == null ? "-" : item is Image ? RuntimeHelpers.GetHashCode(item).ToString() : "#" + item));
             int index;
             if (!_imageIndexes.TryGetValue(key, out index))
             {

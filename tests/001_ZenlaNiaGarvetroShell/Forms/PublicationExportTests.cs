@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -60,6 +61,16 @@ namespace Garvetro.Tests.Shell
 					Assert.Equal(1, (int)typeof(TeXPublicationForm).GetField("_problemsCount", Private).GetValue(form));
 					Assert.Equal(1, (int)typeof(TeXPublicationForm).GetField("_warningsCount", Private).GetValue(form));
 					Assert.Contains("3", ((UltraStatusBar)form.Controls.Find("mainStatusBar", true)[0]).Panels["Info"].Text);
+					// The tree shows a tick on the found key and a cross on the unknown one: two images, neither blank.
+					var tree = (TreeView)form.Controls.Find("mainTree", true)[0];
+					Func<string, string> shown = key =>
+					{
+						var image = (Bitmap)tree.ImageList.Images[tree.Nodes[0].Nodes.Cast<TreeNode>().Single(node => node.Text == key).ImageIndex];
+						return string.Concat(Enumerable.Range(0, image.Width * image.Height).Select(i => image.GetPixel(i % image.Width, i / image.Width).A > 0 ? "x" : "."));
+					};
+					Assert.Contains("x", shown("mann1924"));
+					Assert.Contains("x", shown("nobody2000"));
+					Assert.NotEqual(shown("mann1924"), shown("nobody2000"));
 
 					// What the format button writes once the .bib file's name is chosen, with the form's BibTeX transformer.
 					var transformer = (Transformer)typeof(TeXPublicationForm).GetField("_transformer", Private).GetValue(form);
