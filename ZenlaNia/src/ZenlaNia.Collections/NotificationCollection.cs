@@ -349,6 +349,9 @@ namespace ZenlaNia.Collections
 		{
 			var oldIndex = _items.IndexOf(item);
 			if (oldIndex < 0) return;
+			// An item still in order keeps its place, so that a loop over the collection that changes its items goes on.
+			var comparer = Comparer;
+			if (!IsComparable || ((oldIndex == 0 || comparer.Compare(_items[oldIndex - 1], item) <= 0) && (oldIndex == _items.Count - 1 || comparer.Compare(item, _items[oldIndex + 1]) <= 0))) return;
 			_items.RemoveAt(oldIndex);
 			var newIndex = FindSortedIndex(item);
 			_items.Insert(newIndex, item);

@@ -65,6 +65,11 @@ namespace Garvetro.Tests.Model
 				Assert.Equal(EntityState.Modified, project.PersistenceManager.GetEntityState(reference));
 				Assert.Contains(ReferencePropertyDescriptor.Notes, project.PersistenceManager.GetModifiedProperties(reference));
 
+				// A loop that changes each reference, as a macro does, runs through the collection.
+				NewBook(project, "Other", "Fischer");
+				foreach (var each in project.References) each.Notes = "checked";
+				Assert.All(project.References, each => Assert.Equal("checked", each.Notes));
+
 				project.References.Remove(reference);
 				Assert.Equal(EntityState.Deleted, project.PersistenceManager.GetEntityState(reference));
 
