@@ -20,23 +20,22 @@ namespace ZenlaNia.Garvetro.Citations
 
         public Reference Reference { get; private set; }
 
+        /// <summary>
+        /// The authors' last names, else the editors' (an edited book), else the organizations'.
+        /// </summary>
         internal static string GetPersons(Reference reference, string separator)
         {
-            var names = reference.Authors == null ? new List<string>() : reference.Authors.Select(person => person.LastName).Where(name => !string.IsNullOrEmpty(name)).ToList();
+            var persons = reference.Authors.Any() ? reference.Authors : reference.Editors.Any() ? reference.Editors : reference.Organizations;
+            var names = persons.Select(person => person.LastName).Where(name => !string.IsNullOrEmpty(name)).ToList();
             return string.Join(separator, names);
         }
 
         /// <summary>
-        /// The year field, else the first four-digit year of the date, else "n.d.".
+        /// The year field, else the first four-digit year of the date, else the parent reference's (a chapter's book), else "n.d.".
         /// </summary>
         internal static string GetYear(Reference reference)
         {
-            var year = ReferencePropertyDescriptor.Year.GetValueAsString(reference);
-            if (string.IsNullOrEmpty(year))
-            {
-                var match = Regex.Match(reference.Date ?? string.Empty, @"\b\d{4}\b");
-                if (match.Success) year = match.Value;
-            }
+            var year = YearResolvedHelper.BuildYearResolved(reference, false, new Regex(@"\b\d{4}\b"));
             return string.IsNullOrEmpty(year) ? "n.d." : year;
         }
 

@@ -111,6 +111,30 @@ namespace Garvetro.Tests.Citations
         }
     
         [Fact]
+        public void AnEditedBookIsCitedByItsEditorsAndAChapterByItsBooksYear()
+        {
+            var book = new Reference(_project, ReferenceType.BookEdited) { Title = "The Mind's I", Date = "1981" };
+            book.Editors.Add(new Person(_project, "Hofstadter"));
+            var chapter = new Reference(_project, ReferenceType.Contribution) { Title = "Minds, brains, and programs", ParentReference = book };
+            chapter.Authors.Add(new Person(_project, "Searle"));
+            _project.References.Add(book);
+            _project.References.Add(chapter);
+            _references.AddRange(new[] { book, chapter });
+            File.WriteAllText(Path.Combine(_folder, "essay.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\f0\pard See \{#3\} and \{#4\}.\par}");
+
+            RawFileFormatCitationDocument document;
+            var publication = Scan("essay.rtf", out document);
+            publication.RefreshCitationManager();
+            publication.Format();
+
+            var output = new RtfDocument();
+            output.ReadFile(Path.Combine(_folder, "essay-AuthorYear.rtf"));
+            Assert.StartsWith("See (Hofstadter 1981) and (Searle 1981).", output.BodyText);
+            Assert.Contains("Hofstadter (1981): The Mind's I.", output.BodyText);
+            Assert.Contains("Searle (1981): Minds, brains, and programs.", output.BodyText);
+        }
+
+        [Fact]
         public void ScansAnOdtDocumentAndFormatsItWithCitationsAndBibliography()
         {
             WriteOdt(Path.Combine(_folder, "paper.odt"), "<text:p>As <text:span>shown {Miller</text:span> 2019} here.<text:note text:note-class=\"footnote\"><text:note-citation>1</text:note-citation><text:note-body><text:p>{#2: 7}</text:p></text:note-body></text:note></text:p>");
