@@ -23,7 +23,7 @@ namespace ZenlaNia.Garvetro.Citations
 			foreach (var reference in cited)
 			{
 				if (text.Length > 0) text.Append(transformer?.BibTeXExportSettings?.UseUnixFormat == true ? "\n" : "\r\n");
-				text.Append(BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten));
+				text.Append(BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten, cited));
 			}
 			var encoding = transformer?.RecordLayout?.EncodingResolved ?? new UTF8Encoding(false);
 			File.WriteAllText(document.BibliographyFileName, text.ToString(), encoding is UTF8Encoding ? new UTF8Encoding(false) : encoding);

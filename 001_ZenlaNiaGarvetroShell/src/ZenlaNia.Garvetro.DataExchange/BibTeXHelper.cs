@@ -92,7 +92,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 	{
 		/// <summary>The reference's entry, with the fields its entry type requires (missing where empty) and those it has.</summary>
 		/// <param name="keysWritten">The keys an export has given its references so far; the entry's and its crossref's are added, and a key made for a reference without one avoids them.</param>
-		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer, IDictionary<Reference, string> keysWritten = null)
+		/// <param name="exported">The references the export writes: a crossref names only a book among them.</param>
+		public static BibTeXEntry CreateBibTeXEntry(Reference reference, Transformer transformer, IDictionary<Reference, string> keysWritten = null, ICollection<Reference> exported = null)
 		{
 			var type = reference.ReferenceType;
 			string entryType;
@@ -117,7 +118,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				Field("titleaddon", settings.UseBibLaTeXPackage && !settings.MergeTitleFieldsTitleSupplement ? reference.TitleSupplement : null),
 				Field("booktitle", parent == null ? null : settings.MergeTitleFieldsParentReference ? Title(parent, settings) : parent.Title),
 				Field("booksubtitle", settings.UseBibLaTeXPackage && !(settings.MergeTitleFieldsParentReference && settings.MergeTitleFieldsTitleSupplement) ? parent?.Subtitle : null),
-				Field("crossref", settings.UseCrossRefPackage && parent != null ? Key(parent, keysWritten) : null),
+				Field("crossref", settings.UseCrossRefPackage && parent != null && (exported == null || exported.Contains(parent)) ? Key(parent, keysWritten) : null),
 				Field("journal", reference.Periodical?.Name),
 				Field("school", entryType == "phdthesis" ? Names(reference.Publishers) : null),
 				Field("publisher", entryType == "phdthesis" ? null : Names(reference.Publishers.Any() || parent == null ? reference.Publishers : parent.Publishers)),

@@ -44,6 +44,11 @@ namespace Garvetro.Tests.Shell
 					bib = File.ReadAllText(file);
 					Assert.Contains(" title = {Der Zauberberg. Roman},", bib);
 					Assert.Contains(" booktitle = {Der Zauberberg. Roman},\r\n crossref = {mann1924},", bib);
+
+					// The chapter alone, as a TeX file that cites it alone takes it: no crossref to a book the file lacks.
+					File.WriteAllText(Path.Combine(folder, "chapter.tex"), "\\cite{vorsatz}\n");
+					wizard.Export(new FileExportDataExchangeProperty { ReferenceSelection = ReferenceSelection.All, FileName = file, Transformer = transformer, TeXSourceFileName = Path.Combine(folder, "chapter.tex") });
+					Assert.DoesNotContain("crossref", File.ReadAllText(file));
 				}
 			});
 		}
