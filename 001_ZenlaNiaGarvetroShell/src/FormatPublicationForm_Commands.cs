@@ -417,9 +417,13 @@ namespace ZenlaNia.Garvetro.Shell
 							toolbarsManager.EventManager.AllEventsEnabled = true;
 
 							// Existing documents are rescanned so that the new setting takes
-							// effect.
-							if (this._publication.RawFileFormatCitationDocuments.Any())
+							// effect. Each rescanned node is rebuilt at its index.
+							for (var i = mainTree.Nodes.Count - 1; i >= 0; i--)
+							{
+								mainTree.SelectedNodes.Clear();
+								mainTree.Nodes[i].Selected = true;
 								base.PerformCommand("FileRescanDocument");
+							}
 
 							break;
 						}

@@ -81,6 +81,20 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void IgnoreSequenceNumbersUnmatchesTheSequenceNumbersOfEveryDocument()
+		{
+			var files = new[] { "chapter1.rtf", "chapter2.rtf" }.Select(name => Document(name, @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard\f0 See \{#1\}.\par}")).ToArray();
+			InAssistant((form, addFiles) =>
+			{
+				addFiles(files);
+				Func<Reference[]> matched = () => Publication(form).RawFileFormatCitationDocuments.SelectMany(document => document.RawFileFormatPlaceholders).SelectMany(placeholder => placeholder.EntriesSorted).Select(entry => entry.Reference).ToArray();
+				Assert.Equal(2, matched().Count(reference => reference != null));
+				MainFormMenuTests.ClickMenu(form, "Format", "Ignore sequence numbers");
+				Assert.Equal(new Reference[] { null, null }, matched());
+			}, project => project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Apples", ShortTitle = "Miller 2019" }));
+		}
+
+		[Fact]
 		public void ASecondDocumentMovedUpToTheTopCanMoveDownButNotUp()
 		{
 			var files = new[] { "essay.rtf", "paper.rtf" }.Select(name => Document(name, @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard\f0 Text.\par}")).ToArray();
