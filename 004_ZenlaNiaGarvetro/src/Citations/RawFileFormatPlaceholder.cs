@@ -232,7 +232,6 @@ namespace ZenlaNia.Garvetro.Citations
         // textBefore is read before startText is decremented, so it still starts at the original
         // window start. The one-character shift below is compensated by length1StartPiece.
         string textBefore = DynamicRange.StoryRange.GetRange(startText, start).Text;
-        textBefore = _textBeforeRegex.Replace(textBefore, string.Empty);
         // From here on, startText > 0 marks that text was cut off before the window, which adds
         // the leading "... ".
         if (startText > 0)
@@ -244,6 +243,7 @@ namespace ZenlaNia.Garvetro.Citations
         #region Textbox itself
         if (!surroundingPlaceholdersBefore.Any())
         {
+          textBefore = _textBeforeRegex.Replace(textBefore, string.Empty);
           if (!string.IsNullOrEmpty(textBefore))
           {
             if (startText > 0)
@@ -288,7 +288,8 @@ namespace ZenlaNia.Garvetro.Citations
             int length2Text = Math.Max(0, placeholder.DynamicRange.Start - textStart - length1StartPiece);
             if (length2Text != 0)
             {
-              builder.Write(textBefore.Substring(start2, length2Text));
+              // Only the piece at the window start is stripped; the offsets count the untrimmed text.
+              builder.Write(j == 0 ? _textBeforeRegex.Replace(textBefore.Substring(start2, length2Text), string.Empty) : textBefore.Substring(start2, length2Text));
               // textLengthAdded is reset before each citation because InsertCitation only ever
               // sets it to 1, never back to 0.
               textLengthAdded = 0;

@@ -145,6 +145,8 @@ namespace Garvetro.Tests.Citations
             RawFileFormatCitationDocument document;
             var publication = Scan("note.rtf", out document);
             publication.RefreshCitationManager();
+            // The Publication assistant's preview of the second placeholder, past the footnote's leading blank.
+            Assert.Contains("See Miller 2019: Apples and Pears, 4, compare Smith 2020: Bananas, 33.", document.RawFileFormatPlaceholders[1].GetPreviewRtf(null, 400).RtfToPlainText());
             publication.Format();
 
             var output = new RtfDocument();
