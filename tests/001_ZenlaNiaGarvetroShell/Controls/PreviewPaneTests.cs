@@ -182,6 +182,44 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
+		[Fact]
+		public void APdfShownAfterTheAddLocationAndImagePagesHasItsToolsAndTheTaskToolAgain()
+		{
+			using var temp = ProjectWithAnImage(out _, out var image, out var paper, out _);
+			var pdfPath = temp.WriteFile("paper.pdf", string.Empty);
+			using (var document = new PdfSharp.Pdf.PdfDocument()) { document.AddPage(); document.Save(pdfPath); }
+
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(temp.Project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					var preview = form._previewControl;
+					// The page to add a location, then an image, then the PDF linked to the first reference.
+					form.ActiveReference = paper;
+					Application.DoEvents();
+					form.ActiveReference = image;
+					Application.DoEvents();
+					paper.Locations.Add(LocationType.ElectronicAddress, pdfPath, string.Empty);
+					form.ActiveReference = paper;
+					Application.DoEvents();
+					Assert.Equal(PreviewType.Pdf, preview.ActivePreviewType);
+
+					// The image page disabled the PDF's tools, the other page hid the task tool (and its key T): the PDF has both again.
+					var taskMenu = ShellTest.AllControls(preview).OfType<ToolStrip>().SelectMany(strip => strip.Items.OfType<ToolStripDropDownItem>()).Single(item => item.Text == "Task");
+					Assert.True(taskMenu.Enabled);
+					taskMenu.ShowDropDown();
+					var task = taskMenu.DropDownItems.Cast<ToolStripItem>().Single(item => item.Text == "Task");
+					Assert.True(task.Available && task.Enabled);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
 		/// <summary>A project as the program opens it (the pane reads its permissions), with a reference that links an image file and one without a location.</summary>
 		static EngineProject ProjectWithAnImage(out string imagePath, out Reference withFile, out Reference withoutLocation, out Location location)
 		{

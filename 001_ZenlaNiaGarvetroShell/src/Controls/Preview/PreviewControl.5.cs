@@ -206,6 +206,9 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 							// Location, not just write permission.
 							toolbarsManager.Tools["ImportFile"].SharedProps.Visible = userCanInteract && _pdfViewControl.Location != null;
 							toolbarsManager.Tools["ExportFile"].SharedProps.Visible = userCanInteract && _pdfViewControl.Location != null;
+							// The tools shown are enabled too: the image, cover and Windows preview pages disable them.
+							foreach (var key in new[] { "NewQuotationDirect", "NewQuotationComment", "NewQuotationSummary", "NewQuotationIndirect", "MoreMenu", "TaskMenu", "TextSelectionPlus", "TextSelectionRectangle", "Screenshot", "TextMarkerYellow", "TextMarkerRed", "ImportFile", "ExportFile" })
+								toolbarsManager.Tools[key].SharedProps.Enabled = toolbarsManager.Tools[key].SharedProps.Visible;
 
 							toolbarsManager.Tools["browserSaveLocalCopyAsPdfLabel"].SharedProps.Visible = false;
 							toolbarsManager.Tools["progressBarContainer"].SharedProps.Visible = false;

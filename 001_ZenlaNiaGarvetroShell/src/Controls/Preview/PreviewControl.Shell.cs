@@ -448,6 +448,10 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
 		#region Toolbar and status bar
 
+		/// <summary>The tools that the cover and other pages do not hide: the tools menu and Open, and the menus' tools that no page shows
+		/// again (the task tool and its T, keyword, abstract, search), so that a PDF shown next has them.</summary>
+		static readonly string[] ToolsKeptByPages = { "ToolsMenu", "SpringLabel", "Open", "NewReferenceTask", "NewKeyword", "QuoteAbstract", "ShowHideSearchBar" };
+
 		private void UpdateToolbarForPreviewType()
 		{
 			switch (_activePreviewType)
@@ -466,7 +470,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					// The main form's cover page offers only the tools menu (Open, Import), not the tools of the page shown before (a PDF's).
 					if (_style == PreviewControlStyle.MainFormPreview)
 					{
-						foreach (var tool in toolbarsManager.Tools.Where(tool => tool.Key != "ToolsMenu" && tool.Key != "SpringLabel" && tool.Key != "Open"))
+						foreach (var tool in toolbarsManager.Tools.Where(tool => !ToolsKeptByPages.Contains(tool.Key)))
 							tool.SharedProps.Visible = false;
 						toolbarsManager.Visible = true;
 					}
@@ -484,7 +488,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					try
 					{
 						toolbarsManager.BeginUpdate();
-						foreach (var tool in toolbarsManager.Tools.Where(tool => tool.Key != "ToolsMenu" && tool.Key != "SpringLabel" && tool.Key != "Open"))
+						foreach (var tool in toolbarsManager.Tools.Where(tool => !ToolsKeptByPages.Contains(tool.Key)))
 							tool.SharedProps.Visible = false;
 						toolbarsManager.Tools["ToolsMenu"].SharedProps.Enabled = true;
 						UpdateTool_StandardToolbarOpen();
