@@ -180,8 +180,12 @@ namespace ZenlaNia.Garvetro.Shell
 
 			mainForm._previewControl?._pdfViewControl?.SaveEntryPoint();
 
-			// Everything below runs only when the primary window is the last open main window.
-			// Closing a secondary window just stores its preview state.
+			// Everything below runs only when the primary window is the last open main window,
+			// so the primary window closes the project's other main windows first. Closing a
+			// secondary window just stores its preview state.
+			if (sender == _primaryMainForm)
+				foreach (var otherMainForm in MainForms.Where(form => form != sender).ToArray())
+					otherMainForm.Close();
 			if (!(sender == _primaryMainForm && MainForms.Count == 1))
 				return;
 

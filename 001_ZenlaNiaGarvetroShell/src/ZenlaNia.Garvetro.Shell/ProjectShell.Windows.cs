@@ -113,7 +113,7 @@ namespace ZenlaNia.Garvetro.Shell
 				return;
 			}
 
-			// The project's other main windows go with the primary one (its closing, MainForm_Closing, closed the other forms).
+			// The project's other main windows go with the primary one (its closing, MainForm_Closing, closed them before it saved; one still open closes here).
 			foreach (var other in _mainForms.ToArray())
 				if (!other.IsDisposed) other.Close();
 

@@ -72,6 +72,44 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void ClosingTheProjectWithASecondWindowAndTheSearchFormOpenSavesClosesThemAndBacksTheProjectUp()
+		{
+			var folder = Path.Combine(Path.GetTempPath(), "s001close2-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = OpenShell(folder, out var project);
+				try
+				{
+					// A second window of the project, as the search form's "Open reference in new window" opens it.
+					var second = new MainForm();
+					shell.RegisterAsyncMainForm(second);
+					second.SetProjectShell(shell);
+					second.Show();
+					var search = new SearchForm(shell);
+					search.Show(shell.PrimaryMainForm);
+					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+
+					// File > Exit and File > Close project, in either window, close the project's primary window.
+					Program.ShowStartFormAfterLastProjectShellQuit = true;
+					Assert.Empty(ShellClose.CloseAnyway(shell));
+
+					Assert.True(second.IsDisposed);
+					Assert.True(search.IsDisposed);
+					Assert.Single(Directory.GetFiles(Path.Combine(folder, "Backup", "Local"), "*.zip"));
+				}
+				finally
+				{
+					CloseAll();
+				}
+			});
+			var reopened = Task.Run(() => Garvetro.Tests.Persistence.LocalProject.OpenAsync(Path.Combine(folder, "Local.ctv6"))).Result;
+			Assert.Equal("Der Zauberberg", reopened.References.Single().Title);
+			reopened.Dispose();
+			System.Data.SQLite.SQLiteConnection.ClearAllPools();
+		}
+
+		[Fact]
 		public void AttachmentThatNothingUsesGoesIntoTheProjectsRecycleBinThroughItsShell()
 		{
 			using (var temp = EngineProject.Start())
