@@ -38,7 +38,7 @@ namespace ZenlaNia.Garvetro
 		internal ReferenceTableOfContents _tableOfContents;
 
 		/// <summary>A four-digit year in a date or text ("12.3.1924" → 1924); see <see cref="YearResolvedHelper"/>.</summary>
-		static readonly Regex YearResolvedFilter = new Regex(@"(?<!\d)\d{4}(?!\d)", RegexOptions.CultureInvariant);
+		internal static readonly Regex YearResolvedFilter = new Regex(@"(?<!\d)\d{4}(?!\d)", RegexOptions.CultureInvariant);
 
 		/// <summary>A formatting tag of tagged text, e.g. &lt;i&gt;.</summary>
 		static readonly Regex _tagRegex = new Regex("</?[a-zA-Z][^<>]*>", RegexOptions.CultureInvariant);
@@ -877,6 +877,8 @@ namespace ZenlaNia.Garvetro
 
 		internal void OnPropertyChanged(ReferencePropertyDescriptor property, object oldValue, ICollectionChangedEventArgs collectionChangedTrigger, bool track, bool updateModificationInfo)
 		{
+			// A contribution without a year of its own takes its book's in its short title.
+			if (property.PropertyId == ReferencePropertyId.Year || property.PropertyId == ReferencePropertyId.Date) foreach (var child in ChildReferences) child.UpdateShortTitle(ShortTitleDataChange.ParentReference);
 			var e = new PropertyChangedEventArgs<Reference>(property, oldValue, collectionChangedTrigger, null);
 			if (track)
 			{

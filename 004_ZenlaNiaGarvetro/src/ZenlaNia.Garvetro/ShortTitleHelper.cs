@@ -14,8 +14,8 @@ namespace ZenlaNia.Garvetro
 		}
 
 		/// <summary>
-		/// The last names of up to two authors (else editors, else organizations; "et al." for more), the year
-		/// (or the date, or the parent's year) and the title (or the subtitle), joined by " – " where present.
+		/// The last names of up to two authors (else editors, else organizations; "et al." for more), the year resolved
+		/// (the year, else the date's year, else the parent's) and the title (or the subtitle), joined by " – " where present.
 		/// </summary>
 		public static string BuildShortTitle(Reference reference)
 		{
@@ -24,9 +24,7 @@ namespace ZenlaNia.Garvetro
 				: persons.Count <= 2 ? string.Join(", ", persons.Select(NameOf))
 				: NameOf(persons[0]) + " et al.";
 
-			var year = reference._valueData.Year;
-			if (string.IsNullOrEmpty(year)) year = reference._valueData.Date;
-			if (string.IsNullOrEmpty(year) && reference.ParentReference != null) year = reference.ParentReference._valueData.Year;
+			var year = YearResolvedHelper.BuildYearResolved(reference, false, Reference.YearResolvedFilter);
 
 			var title = string.IsNullOrEmpty(reference.Title) ? reference.Subtitle : reference.Title;
 

@@ -44,6 +44,22 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void AChaptersShortTitleTakesTheYearOfItsBookAndFollowsItsChange()
+		{
+			using (var project = new Project())
+			{
+				var book = new Reference(project, ReferenceType.BookEdited) { Title = "The Mind's I", Date = "1981" };
+				project.References.Add(book);
+				var chapter = new Reference(project, ReferenceType.Contribution) { Title = "Minds, brains, and programs", ParentReference = book };
+				project.References.Add(chapter);
+				chapter.Authors.Add(new Person(project, "Searle"));
+				Assert.Equal("Searle 1981 – Minds, brains, and programs", chapter.ShortTitle);
+				book.Year = "1980";
+				Assert.Equal("Searle 1980 – Minds, brains, and programs", chapter.ShortTitle);
+			}
+		}
+
+		[Fact]
 		public void ChangesMakeTheProjectDirtyUntilAccepted()
 		{
 			using (var project = new Project())
