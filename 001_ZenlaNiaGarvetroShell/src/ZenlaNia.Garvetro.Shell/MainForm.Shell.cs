@@ -44,6 +44,11 @@ namespace ZenlaNia.Garvetro.Shell
 			CollectionChangedEventHandler<KnowledgeItem> knowledgeItemsChanged = (sender, e) => { if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshKnowledgeItems); else RefreshKnowledgeItems(); };
 			knowledgeItems.CollectionChanged += knowledgeItemsChanged;
 			FormClosed += (sender, e) => knowledgeItems.CollectionChanged -= knowledgeItemsChanged;
+			// Tasks added to the project (the preview's task tool, a macro) or removed from it show in the planner once it was filled, and in its counters.
+			var tasks = projectShell.Project.AllTaskItems;
+			CollectionChangedEventHandler<TaskItem> tasksChanged = (sender, e) => { if (InvokeRequired) BeginInvoke((MethodInvoker)RefreshTaskItems); else RefreshTaskItems(); };
+			tasks.CollectionChanged += tasksChanged;
+			FormClosed += (sender, e) => tasks.CollectionChanged -= tasksChanged;
 			// A reference or knowledge item changed (its editor, a macro) shows its new name in its row.
 			PropertyChangedEventHandler<Reference> referenceChanged = (sender, e) => RefreshRow(referenceListView, sender);
 			references.ItemPropertyChanged += referenceChanged;
@@ -249,6 +254,14 @@ namespace ZenlaNia.Garvetro.Shell
 			if (!_knowledgeOrganizerInitialized || IsDisposed) return;
 			InitializeKnowledgeOrganizer();
 			if (ActiveWorkspace == MainFormWorkspace.KnowledgeOrganizer) RefreshKnowledgeOrganizerHeadingLabelText();
+		}
+
+		/// <summary>Fills the task planner again once it is in use: a task added to the project or removed from it shows.</summary>
+		void RefreshTaskItems()
+		{
+			if (!_taskPlannerInitialized || IsDisposed) return;
+			InitializeTaskPlanner();
+			if (ActiveWorkspace == MainFormWorkspace.TaskPlanner) RefreshTaskPlannerHeadingLabelText();
 		}
 
 		/// <summary>Fills the task planner on its first use: the project's tasks, counted by whether they are done.</summary>

@@ -42,6 +42,34 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void ATaskAddedToAReferenceAfterTheTaskPlannerWasOpenedShowsInItsListAndCounters()
+		{
+			Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"), "Shell.xml"));
+			var project = new Project { Name = "Thesis" };
+			var reference = project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+			reference.Tasks.Add(new TaskItem(reference, "Read it"));
+			ShellTest.OnUiThread(() =>
+			{
+				var shell = Program.CreateShell(project);
+				try
+				{
+					var form = shell.PrimaryMainForm;
+					form.ActiveWorkspace = MainFormWorkspace.TaskPlanner;
+					// As the preview's task tool and a macro add it.
+					reference.Tasks.Add(new TaskItem(reference, "Cite it"));
+					Application.DoEvents();
+					Assert.Equal(new[] { "Cite", "Read" }, Field<ListView>(form, "taskPlannerGrid").Items.Cast<ListViewItem>().Select(item => item.Text.Split(' ')[0]).OrderBy(name => name));
+					Assert.Equal("Tasks (2)", Field<Control>(form, "headingLabel").Text);
+					Assert.Equal("2 tasks", Field<UltraStatusBar>(form, "statusBar").Panels["NumberOfTasksAll"].Text);
+				}
+				finally
+				{
+					ShellClose.CloseAnyway(shell);
+				}
+			});
+		}
+
+		[Fact]
 		public void SeveralKnowledgeItemsSelectedInTheKnowledgeOrganizerAllShowInThePreview()
 		{
 			Program.Settings = ShellSettings.Load(Path.Combine(Path.GetTempPath(), "s001-" + Guid.NewGuid().ToString("N"), "Shell.xml"));
