@@ -7,7 +7,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>
 	/// The rows of the reference table (ReferenceGridForm): one <see cref="ReferenceTableDisplayItem"/> a reference of the project,
-	/// in the project's order. The table's columns bind to the items' properties by name.
+	/// in the project's order, or sorted by a column as the table sorts it (kept when filled again). The table's columns bind to the items' properties by name.
 	/// </summary>
 	public class ReferenceTableDisplayCollection : BindingList<ReferenceTableDisplayItem>
 	{
@@ -29,12 +29,32 @@ namespace ZenlaNia.Garvetro
 				ClearItems();
 				foreach (var reference in references ?? Enumerable.Empty<Reference>())
 					Add(new ReferenceTableDisplayItem(reference));
+				if (_sortProperty != null) ApplySortCore(_sortProperty, _sortDirection);
 			}
 			finally
 			{
 				RaiseListChangedEvents = true;
 				ResetBindings();
 			}
+		}
+
+		PropertyDescriptor _sortProperty;
+		ListSortDirection _sortDirection;
+		protected override bool SupportsSortingCore => true;
+		protected override bool IsSortedCore => _sortProperty != null;
+		protected override PropertyDescriptor SortPropertyCore => _sortProperty;
+		protected override ListSortDirection SortDirectionCore => _sortDirection;
+		protected override void RemoveSortCore() => _sortProperty = null;
+
+		/// <summary>Orders the items by the property's values (a header click on the table's column).</summary>
+		protected override void ApplySortCore(PropertyDescriptor property, ListSortDirection direction)
+		{
+			_sortProperty = property;
+			_sortDirection = direction;
+			var items = (direction == ListSortDirection.Ascending ? Items.OrderBy(property.GetValue) : Items.OrderByDescending(property.GetValue)).ToList();
+			Items.Clear();
+			foreach (var item in items) Items.Add(item);
+			ResetBindings();
 		}
 	}
 

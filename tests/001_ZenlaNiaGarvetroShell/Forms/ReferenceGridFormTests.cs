@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 using ZenlaNia.Garvetro;
@@ -125,6 +126,33 @@ namespace Garvetro.Tests.Shell
 				{
 					ShellClose.CloseAnyway(shell);
 				}
+			});
+		}
+
+		[Fact]
+		public void AClickOnAColumnHeaderSortsTheRowsByItAndASecondClickTurnsTheOrder()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+				var form = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+				Application.DoEvents();
+				var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
+				var header = grid.GetCellDisplayRectangle(grid.Columns["YearResolved"].Index, -1, false);
+				void ClickHeader()
+				{
+					foreach (var name in new[] { "OnMouseDown", "OnMouseClick", "OnMouseUp" })
+						typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, header.X + 5, header.Y + 5, 0) });
+				}
+				Reference[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference).ToArray();
+
+				ClickHeader();
+				Assert.Equal(new[] { references[1], references[0] }, Rows());
+				ClickHeader();
+				Assert.Equal(new[] { references[0], references[1] }, Rows());
+				Assert.Equal(SortOrder.Descending, grid.Columns["YearResolved"].HeaderCell.SortGlyphDirection);
+				Assert.Equal(Cursors.Default, form.Cursor);
+				form.Close();
 			});
 		}
 
