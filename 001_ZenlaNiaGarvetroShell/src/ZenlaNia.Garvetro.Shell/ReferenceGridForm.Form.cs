@@ -184,6 +184,7 @@ namespace ZenlaNia.Garvetro.Shell
 
 				case "HideColumn":
 					if (_contextColumn != null) _contextColumn.Hidden = true;
+					if (toolbarsManager.Tools.FirstOrDefault(item => item.Key == "Column" + _contextColumn?.Key) is StateButtonTool columnTool) columnTool.Checked = false;
 					return;
 
 				case "WindowList":

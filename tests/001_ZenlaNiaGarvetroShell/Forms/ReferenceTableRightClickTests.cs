@@ -28,6 +28,38 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void HideColumnTakesTheTickOffTheColumnsItemAndItsClickShowsTheColumnAgain()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+				Application.DoEvents();
+				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+				var header = grid.GetCellDisplayRectangle(grid.Columns["ShortTitle"].Index, -1, false);
+				// A right-click on the header opens the columns menu (the toolbars manager's popup).
+				ToolStripMenuItem ColumnsMenuItem(string caption)
+				{
+					foreach (var name in new[] { "OnMouseDown", "OnMouseUp" })
+						typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, header.X + 5, header.Y + 5, 0) });
+					var manager = typeof(ReferenceGridForm).GetField("toolbarsManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table);
+					var menu = (ContextMenuStrip)((System.Collections.IDictionary)typeof(Infragistics.Win.UltraWinToolbars.UltraToolbarsManager).GetField("_menus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager))["ColumnsMenu"];
+					var item = menu.Items.OfType<ToolStripMenuItem>().First(menuItem => menuItem.Text.Replace("&", "") == caption);
+					menu.Close();
+					return item;
+				}
+
+				ColumnsMenuItem("Hide column").PerformClick();
+				Assert.False(grid.Columns["ShortTitle"].Visible);
+				var shortTitle = ColumnsMenuItem("Short title");
+				Assert.False(shortTitle.Checked);
+				shortTitle.PerformClick();
+				Assert.True(grid.Columns["ShortTitle"].Visible);
+				table.Close();
+			});
+		}
+
+		[Fact]
 		public void NoRowIsSelectedUntilTheUserSelectsOne()
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
