@@ -130,7 +130,7 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
-		public void AClickOnAColumnHeaderSortsTheRowsByItAndASecondClickTurnsTheOrder()
+		public void AClickOnAColumnHeaderSortsTheRowsByItAndASecondClickTurnsTheOrderKeepingTheSelection()
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
@@ -146,10 +146,13 @@ namespace Garvetro.Tests.Shell
 				}
 				Reference[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference).ToArray();
 
+				grid.Rows.Cast<DataGridViewRow>().Single(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference == references[1]).Selected = true;
 				ClickHeader();
 				Assert.Equal(new[] { references[1], references[0] }, Rows());
 				ClickHeader();
 				Assert.Equal(new[] { references[0], references[1] }, Rows());
+				// The selected row stays selected in its new place.
+				Assert.Equal(new[] { references[1] }, form.SelectedReferences);
 				Assert.Equal(SortOrder.Descending, grid.Columns["YearResolved"].HeaderCell.SortGlyphDirection);
 				Assert.Equal(Cursors.Default, form.Cursor);
 				form.Close();
