@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
-using ZenlaNia.Garvetro.Metadata;
 using ZenlaNia.Drawing;
 
 namespace ZenlaNia.Garvetro.Citations
@@ -35,7 +32,7 @@ namespace ZenlaNia.Garvetro.Citations
         /// </summary>
         internal static string GetYear(Reference reference)
         {
-            var year = YearResolvedHelper.BuildYearResolved(reference, false, new Regex(@"\b\d{4}\b"));
+            var year = YearResolvedHelper.BuildYearResolved(reference, false, Reference.YearResolvedFilter);
             return string.IsNullOrEmpty(year) ? "n.d." : year;
         }
 
