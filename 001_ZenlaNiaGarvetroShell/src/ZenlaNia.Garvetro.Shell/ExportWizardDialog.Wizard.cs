@@ -390,7 +390,7 @@ namespace ZenlaNia.Garvetro.Shell
 			settings.ApplyTemorarySettings(property.BibTeXExportSettings);
 			// BibTeX resolves a crossref only to an entry after the one that names it: the exported books follow their chapters.
 			var exported = references.ToList();
-			if (settings.UseCrossRefPackage) references = exported.OrderBy(reference => exported.Any(other => other.ParentReference == reference));
+			references = settings.UseCrossRefPackage ? exported.OrderBy(reference => exported.Any(other => other.ParentReference == reference)) : exported;
 			try
 			{
 				var newLine = settings.UseUnixFormat ? "\n" : "\r\n";
