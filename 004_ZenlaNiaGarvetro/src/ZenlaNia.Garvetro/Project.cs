@@ -299,6 +299,7 @@ namespace ZenlaNia.Garvetro
 					foreach (var child in References.Where(reference => ReferenceEquals(reference.ParentReference, removedReference)).ToList()) child.ParentReference = null;
 					AllKnowledgeItems.RemoveRange(AllKnowledgeItems.Where(item => ReferenceEquals(item.Reference, removedReference)).ToList());
 					AllLocations.RemoveRange(AllLocations.Where(location => ReferenceEquals(location.Reference, removedReference)).ToList());
+					AllTaskItems.RemoveRange(AllTaskItems.Where(task => ReferenceEquals(task.Reference, removedReference)).ToList());
 					break;
 				case Location removedLocation:
 					AllAnnotations.RemoveRange(AllAnnotations.Where(annotation => ReferenceEquals(annotation.Location, removedLocation)).ToList());

@@ -170,7 +170,8 @@ namespace ZenlaNia.Collections
 
 		public void CopyTo(T[] array, int arrayIndex) => _items.CopyTo(array, arrayIndex);
 
-		public IEnumerator<T> GetEnumerator() => _items.GetEnumerator();
+		/// <summary>A sorted collection is gone through as it was when the loop began: a change of an item may move it meanwhile.</summary>
+		public IEnumerator<T> GetEnumerator() => _sorted ? _items.ToList().GetEnumerator() : _items.GetEnumerator();
 
 		/// <summary>Moves an item to a new position (ignored by sorted collections, whose order is given).</summary>
 		public void Move(int oldIndex, int newIndex)
@@ -349,7 +350,7 @@ namespace ZenlaNia.Collections
 		{
 			var oldIndex = _items.IndexOf(item);
 			if (oldIndex < 0) return;
-			// An item still in order keeps its place, so that a loop over the collection that changes its items goes on.
+			// An item still in order keeps its place.
 			var comparer = Comparer;
 			if (!IsComparable || ((oldIndex == 0 || comparer.Compare(_items[oldIndex - 1], item) <= 0) && (oldIndex == _items.Count - 1 || comparer.Compare(item, _items[oldIndex + 1]) <= 0))) return;
 			_items.RemoveAt(oldIndex);

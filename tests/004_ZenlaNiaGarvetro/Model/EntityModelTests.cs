@@ -81,10 +81,12 @@ namespace Garvetro.Tests.Model
 				Assert.Equal(EntityState.Modified, project.PersistenceManager.GetEntityState(reference));
 				Assert.Contains(ReferencePropertyDescriptor.Notes, project.PersistenceManager.GetModifiedProperties(reference));
 
-				// A loop that changes each reference, as a macro does, runs through the collection.
-				NewBook(project, "Other", "Fischer");
+				// A loop that changes each reference, as a macro does, runs through the collection, also where a change moves the reference.
+				NewBook(project, "Other", "Author");
 				foreach (var each in project.References) each.Notes = "checked";
 				Assert.All(project.References, each => Assert.Equal("checked", each.Notes));
+				foreach (var each in project.References) each.Title = "Z " + each.Title;
+				Assert.Equal(new[] { "Z Other", "Z Title" }, project.References.Select(each => each.Title));
 
 				project.References.Remove(reference);
 				Assert.Equal(EntityState.Deleted, project.PersistenceManager.GetEntityState(reference));
@@ -144,6 +146,7 @@ namespace Garvetro.Tests.Model
 				quotation.Keywords.AddRange(new[] { new Keyword(project, "A"), new Keyword(project, "B") });
 				quotation.Keywords.ReplaceBy(new[] { new Keyword(project, "C"), project.Keywords.FindKey("a") });
 				Assert.Equal(new[] { "C", "A" }, quotation.Keywords.Select(k => k.Name));
+				reference.Tasks.Add(new TaskItem(project, "Read it"));
 				var shelf = new Location(reference, LocationType.Library, string.Empty, "A 12") { Library = new Library(project, "State Library") };
 				reference.Locations.Add(shelf);
 
@@ -162,6 +165,7 @@ namespace Garvetro.Tests.Model
 				Assert.Empty(project.AllLocations);
 				Assert.Empty(project.AllAnnotations);
 				Assert.Empty(project.AllKnowledgeItems);
+				Assert.Empty(project.AllTaskItems);
 				Assert.Equal(EntityState.Deleted, project.PersistenceManager.GetEntityState(location));
 			}
 		}
