@@ -9,13 +9,13 @@ namespace ZenlaNia.Garvetro.Citations
 	public static partial class BibTeXDocument
 	{
 		/// <summary>
-		/// Writes the BibTeX entries of the references that the manuscript cites, in the order of first citation, to its
+		/// Writes the BibTeX entries of the references that the manuscript cites, in the order of first citation (with crossref the books after their chapters), to its
 		/// bibliography file, in the transformer's encoding (UTF-8 by default). False, with no file written, when none of
 		/// the manuscript's keys is a reference's.
 		/// </summary>
 		public static bool Create(LaTeXDocument document, Transformer transformer, IEnumerable<Reference> references)
 		{
-			var cited = AnalyzeBibliography(null, document, references).Values.Where(reference => reference != null).Distinct().ToList();
+			var cited = BibTeXHelper.InExportOrder(AnalyzeBibliography(null, document, references).Values.Where(reference => reference != null).Distinct(), transformer?.BibTeXExportSettings);
 			if (cited.Count == 0) return false;
 
 			var text = new StringBuilder();

@@ -147,6 +147,13 @@ namespace ZenlaNia.Garvetro.DataExchange
 			return entry;
 		}
 
+		/// <summary>The references in the order an export writes them: with crossref the books follow their chapters (BibTeX resolves a crossref only to an entry after the one that names it), the order kept otherwise.</summary>
+		public static List<Reference> InExportOrder(IEnumerable<Reference> references, BibTeXExportSettings settings)
+		{
+			var exported = references.ToList();
+			return settings?.UseCrossRefPackage == true ? exported.OrderBy(reference => exported.Any(other => other.ParentReference == reference)).ToList() : exported;
+		}
+
 		/// <summary>The reference's key, else the one the export gave it (a book its chapter's crossref), else one made to avoid the export's keys.</summary>
 		static string Key(Reference reference, IDictionary<Reference, string> keysWritten)
 		{

@@ -388,14 +388,12 @@ namespace ZenlaNia.Garvetro.Shell
 
 			var settings = transformer.BibTeXExportSettings ?? new BibTeXExportSettings();
 			settings.ApplyTemorarySettings(property.BibTeXExportSettings);
-			// BibTeX resolves a crossref only to an entry after the one that names it: the exported books follow their chapters.
-			var exported = references.ToList();
-			references = settings.UseCrossRefPackage ? exported.OrderBy(reference => exported.Any(other => other.ParentReference == reference)) : exported;
+			var exported = BibTeXHelper.InExportOrder(references, settings);
 			try
 			{
 				var newLine = settings.UseUnixFormat ? "\n" : "\r\n";
 				var keysWritten = new Dictionary<Reference, string>();
-				var text = string.Join(newLine, references.Select(reference => transformer.Id == EndNoteExport.Id ? EndNoteExport.CreateRecord(reference, newLine) : BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten, exported).ToString()));
+				var text = string.Join(newLine, exported.Select(reference => transformer.Id == EndNoteExport.Id ? EndNoteExport.CreateRecord(reference, newLine) : BibTeXHelper.CreateBibTeXEntry(reference, transformer, keysWritten, exported).ToString()));
 				if (string.IsNullOrEmpty(property.FileName)) Clipboard.SetText(text.Length == 0 ? newLine : text);
 				else
 				{

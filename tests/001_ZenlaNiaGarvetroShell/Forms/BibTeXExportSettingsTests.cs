@@ -49,6 +49,12 @@ namespace Garvetro.Tests.Shell
 					File.WriteAllText(Path.Combine(folder, "chapter.tex"), "\\cite{vorsatz}\n");
 					wizard.Export(new FileExportDataExchangeProperty { ReferenceSelection = ReferenceSelection.All, FileName = file, Transformer = transformer, TeXSourceFileName = Path.Combine(folder, "chapter.tex") });
 					Assert.DoesNotContain("crossref", File.ReadAllText(file));
+
+					// The TeX publication's .bib file: the book cited first still follows its chapter.
+					File.WriteAllText(Path.Combine(folder, "both.tex"), "\\cite{mann1924} \\cite{vorsatz}\n");
+					ZenlaNia.Garvetro.Citations.BibTeXDocument.Create(new ZenlaNia.Garvetro.Citations.LaTeXDocument(Path.Combine(folder, "both.tex")), transformer, shell.Project.References);
+					bib = File.ReadAllText(Path.Combine(folder, "both.bib"));
+					Assert.True(bib.IndexOf("{vorsatz,") < bib.IndexOf("{mann1924,"));
 				}
 			});
 		}
