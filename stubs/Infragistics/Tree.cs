@@ -164,7 +164,10 @@ namespace Infragistics.Win.UltraWinTree
         {
             var tree = node.Control;
             tree?.SetSelected(node, false);
+            var selection = tree?.SelectedNodes.ToList();
             node.Native.Remove();
+            // Removing the TreeView's selected node makes it select a neighbour, which the real tree does not: the other selected nodes stay, or none.
+            if (tree != null && !selection.SequenceEqual(tree.SelectedNodes)) { tree.SelectedNodes.Clear(); tree.SelectedNode = selection.FirstOrDefault()?.Native; foreach (var n in selection) tree.SetSelected(n, true); }
         }
         public void Clear()
         {

@@ -91,6 +91,9 @@ namespace Garvetro.Tests.Shell
 				Assert.Equal(2, matched().Count(reference => reference != null));
 				MainFormMenuTests.ClickMenu(form, "Format", "Ignore sequence numbers");
 				Assert.Equal(new Reference[] { null, null }, matched());
+				// The node the tree shows selected is the one Move up/down and the status bar act on.
+				var tree = (UltraTree)form.Controls.Find("mainTree", true)[0];
+				Assert.Same(tree.SelectedNodes.Single(), tree.SelectedNode?.Tag);
 			}, project => project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Apples", ShortTitle = "Miller 2019" }));
 		}
 
