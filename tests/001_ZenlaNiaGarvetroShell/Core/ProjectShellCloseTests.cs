@@ -33,8 +33,8 @@ namespace Garvetro.Tests.Shell
 			System.Data.SQLite.SQLiteConnection.ClearAllPools();
 		}
 
-		[Fact]
-		public void ProjectWindowAutoSavesAndClosingItSavesClosesTheProjectsFormsAndBacksTheProjectUp()
+		// Opens a new local project into its window, runs the test's steps there (they close it), and gives the one reference's title in the project as saved.
+		static string TitleSavedAfter(Action<ProjectShell, Project, string> stepsClosingTheShell)
 		{
 			var folder = Path.Combine(Path.GetTempPath(), "s001close-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
@@ -43,22 +43,7 @@ namespace Garvetro.Tests.Shell
 				var shell = OpenShell(folder, out var project);
 				try
 				{
-					// The auto-save timer (a minute in the program) saves the project's changes.
-					var autoSaveTimer = (System.Windows.Forms.Timer)typeof(ProjectShell).GetField("_autoSaveTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shell);
-					autoSaveTimer.Interval = 100;
-					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
-					ShellTest.PumpUntil(() => !project.IsDirty);
-
-					var dialog = new QuitGarvetroDialog(shell.PrimaryMainForm);
-					dialog.Show(shell.PrimaryMainForm);
-					project.References[0].Title = "The Magic Mountain";
-
-					Program.ShowStartFormAfterLastProjectShellQuit = true;
-					Assert.Empty(ShellClose.CloseAnyway(shell));
-
-					Assert.True(dialog.IsDisposed);
-					Assert.Empty(Program.ProjectShells);
-					Assert.Single(Directory.GetFiles(Path.Combine(folder, "Backup", "Local"), "*.zip"));
+					stepsClosingTheShell(shell, project, folder);
 				}
 				finally
 				{
@@ -66,47 +51,58 @@ namespace Garvetro.Tests.Shell
 				}
 			});
 			var reopened = Task.Run(() => Garvetro.Tests.Persistence.LocalProject.OpenAsync(Path.Combine(folder, "Local.ctv6"))).Result;
-			Assert.Equal("The Magic Mountain", reopened.References.Single().Title);
+			var title = reopened.References.Single().Title;
 			reopened.Dispose();
 			System.Data.SQLite.SQLiteConnection.ClearAllPools();
+			return title;
+		}
+
+		[Fact]
+		public void ProjectWindowAutoSavesAndClosingItSavesClosesTheProjectsFormsAndBacksTheProjectUp()
+		{
+			Assert.Equal("The Magic Mountain", TitleSavedAfter((shell, project, folder) =>
+			{
+				// The auto-save timer (a minute in the program) saves the project's changes.
+				var autoSaveTimer = (System.Windows.Forms.Timer)typeof(ProjectShell).GetField("_autoSaveTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(shell);
+				autoSaveTimer.Interval = 100;
+				project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+				ShellTest.PumpUntil(() => !project.IsDirty);
+
+				var dialog = new QuitGarvetroDialog(shell.PrimaryMainForm);
+				dialog.Show(shell.PrimaryMainForm);
+				project.References[0].Title = "The Magic Mountain";
+
+				Program.ShowStartFormAfterLastProjectShellQuit = true;
+				Assert.Empty(ShellClose.CloseAnyway(shell));
+
+				Assert.True(dialog.IsDisposed);
+				Assert.Empty(Program.ProjectShells);
+				Assert.Single(Directory.GetFiles(Path.Combine(folder, "Backup", "Local"), "*.zip"));
+			}));
 		}
 
 		[Fact]
 		public void ClosingTheProjectWithASecondWindowAndTheSearchFormOpenSavesClosesThemAndBacksTheProjectUp()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s001close2-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(folder);
-			ShellTest.OnUiThread(() =>
+			Assert.Equal("Der Zauberberg", TitleSavedAfter((shell, project, folder) =>
 			{
-				var shell = OpenShell(folder, out var project);
-				try
-				{
-					// A second window of the project, as the search form's "Open reference in new window" opens it.
-					var second = new MainForm();
-					shell.RegisterAsyncMainForm(second);
-					second.SetProjectShell(shell);
-					second.Show();
-					var search = new SearchForm(shell);
-					search.Show(shell.PrimaryMainForm);
-					project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
+				// A second window of the project, as the search form's "Open reference in new window" opens it.
+				var second = new MainForm();
+				shell.RegisterAsyncMainForm(second);
+				second.SetProjectShell(shell);
+				second.Show();
+				var search = new SearchForm(shell);
+				search.Show(shell.PrimaryMainForm);
+				project.References.Add(new Reference(project, ReferenceType.Book) { Title = "Der Zauberberg" });
 
-					// File > Exit and File > Close project, in either window, close the project's primary window.
-					Program.ShowStartFormAfterLastProjectShellQuit = true;
-					Assert.Empty(ShellClose.CloseAnyway(shell));
+				// File > Exit and File > Close project, in either window, close the project's primary window.
+				Program.ShowStartFormAfterLastProjectShellQuit = true;
+				Assert.Empty(ShellClose.CloseAnyway(shell));
 
-					Assert.True(second.IsDisposed);
-					Assert.True(search.IsDisposed);
-					Assert.Single(Directory.GetFiles(Path.Combine(folder, "Backup", "Local"), "*.zip"));
-				}
-				finally
-				{
-					CloseAll();
-				}
-			});
-			var reopened = Task.Run(() => Garvetro.Tests.Persistence.LocalProject.OpenAsync(Path.Combine(folder, "Local.ctv6"))).Result;
-			Assert.Equal("Der Zauberberg", reopened.References.Single().Title);
-			reopened.Dispose();
-			System.Data.SQLite.SQLiteConnection.ClearAllPools();
+				Assert.True(second.IsDisposed);
+				Assert.True(search.IsDisposed);
+				Assert.Single(Directory.GetFiles(Path.Combine(folder, "Backup", "Local"), "*.zip"));
+			}));
 		}
 
 		[Fact]
