@@ -137,10 +137,7 @@ namespace Garvetro.Tests.Shell
 				var reference = new Reference(shell.Project, ReferenceType.JournalArticle) { Title = "Effi Briest", Doi = "10.1000/effi", ShortTitle = "Fontane 1895" };
 				shell.Project.References.Add(reference);
 				Program.Engine.Settings.DataExchange.OpenUrl = new OpenUrl { Url = library.Address + "/resolve" };
-				ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
-				var form = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
-				Application.DoEvents();
-				var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
+				var form = ReferenceGridFormTests.OpenReferenceTable(shell, out var grid);
 				grid.Rows[0].Selected = true;
 
 				ClickMenu(form, "References", "Look up full text...");

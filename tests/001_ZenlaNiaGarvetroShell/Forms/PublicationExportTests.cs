@@ -189,10 +189,7 @@ namespace Garvetro.Tests.Shell
 		{
 			WithProject((folder, shell, references) =>
 			{
-				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
-				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
-				Application.DoEvents();
-				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+				var table = ReferenceGridFormTests.OpenReferenceTable(shell, out var grid);
 				grid.ClearSelection();
 				grid.Rows.Cast<DataGridViewRow>().Single(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference == references[1]).Selected = true;
 				var file = Path.Combine(folder, "selected.bib");

@@ -134,16 +134,8 @@ namespace Garvetro.Tests.Shell
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
-				var form = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
-				Application.DoEvents();
-				var grid = (DataGridView)form.Controls.Find("mainGrid", true)[0];
-				var header = grid.GetCellDisplayRectangle(grid.Columns["YearResolved"].Index, -1, false);
-				void ClickHeader()
-				{
-					foreach (var name in new[] { "OnMouseDown", "OnMouseClick", "OnMouseUp" })
-						typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Left, 1, header.X + 5, header.Y + 5, 0) });
-				}
+				var form = OpenReferenceTable(shell, out var grid);
+				void ClickHeader() => MouseOnHeader(grid, "YearResolved", MouseButtons.Left, "OnMouseDown", "OnMouseClick", "OnMouseUp");
 				Reference[] Rows() => grid.Rows.Cast<DataGridViewRow>().Select(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference).ToArray();
 
 				grid.Rows.Cast<DataGridViewRow>().Single(row => ((ReferenceTableDisplayItem)row.DataBoundItem).Reference == references[1]).Selected = true;
@@ -175,6 +167,24 @@ namespace Garvetro.Tests.Shell
 		}
 
 		internal static void Click(Form form, params string[] path) => MenuItem(form, path).PerformClick();
+
+		/// <summary>The project window's References > Reference table, and its grid.</summary>
+		internal static ReferenceGridForm OpenReferenceTable(ProjectShell shell, out DataGridView grid)
+		{
+			MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
+			var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
+			Application.DoEvents();
+			grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+			return table;
+		}
+
+		/// <summary>The mouse's events, with the button, on the header of the grid's column.</summary>
+		internal static void MouseOnHeader(DataGridView grid, string column, MouseButtons button, params string[] events)
+		{
+			var header = grid.GetCellDisplayRectangle(grid.Columns[column].Index, -1, false);
+			foreach (var name in events)
+				typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(button, 1, header.X + 5, header.Y + 5, 0) });
+		}
 
 	}
 }

@@ -15,10 +15,7 @@ namespace Garvetro.Tests.Shell
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
-				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
-				Application.DoEvents();
-				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
+				var table = ReferenceGridFormTests.OpenReferenceTable(shell, out var grid);
 				grid.SelectAll();
 				var cell = grid.GetCellDisplayRectangle(0, 0, false);
 				typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, cell.X + 5, cell.Y + 5, 0) });
@@ -32,16 +29,11 @@ namespace Garvetro.Tests.Shell
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
-				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
-				Application.DoEvents();
-				var grid = (DataGridView)table.Controls.Find("mainGrid", true)[0];
-				var header = grid.GetCellDisplayRectangle(grid.Columns["ShortTitle"].Index, -1, false);
+				var table = ReferenceGridFormTests.OpenReferenceTable(shell, out var grid);
 				// A right-click on the header opens the columns menu (the toolbars manager's popup).
 				ToolStripMenuItem ColumnsMenuItem(string caption)
 				{
-					foreach (var name in new[] { "OnMouseDown", "OnMouseUp" })
-						typeof(Control).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(grid, new object[] { new MouseEventArgs(MouseButtons.Right, 1, header.X + 5, header.Y + 5, 0) });
+					ReferenceGridFormTests.MouseOnHeader(grid, "ShortTitle", MouseButtons.Right, "OnMouseDown", "OnMouseUp");
 					var manager = typeof(ReferenceGridForm).GetField("toolbarsManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(table);
 					var menu = (ContextMenuStrip)((System.Collections.IDictionary)typeof(Infragistics.Win.UltraWinToolbars.UltraToolbarsManager).GetField("_menus", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager))["ColumnsMenu"];
 					var item = menu.Items.OfType<ToolStripMenuItem>().First(menuItem => menuItem.Text.Replace("&", "") == caption);
@@ -64,11 +56,9 @@ namespace Garvetro.Tests.Shell
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
 			{
-				MainFormMenuTests.ClickMenu(shell.PrimaryMainForm, "References", "Reference table");
-				var table = shell.PrimaryMainForm.OwnedForms.OfType<ReferenceGridForm>().Single();
-				Application.DoEvents();
+				var table = ReferenceGridFormTests.OpenReferenceTable(shell, out var grid);
 				Assert.Empty(table.SelectedReferences);
-				((DataGridView)table.Controls.Find("mainGrid", true)[0]).Rows[0].Selected = true;
+				grid.Rows[0].Selected = true;
 				ReferenceGridFormTests.Click(table, "References", "Filter", "Remove selected references from the filter");
 				Assert.Empty(table.SelectedReferences);
 				table.Close();
