@@ -64,11 +64,13 @@ namespace ZenlaNia.Garvetro
 
 		/// <summary>
 		/// The task that brings the file into the attachments folder: the running one if any, else a new one that is started
-		/// (a download for a remote address, a copy or move of a local file). Null when the file is attached already.
+		/// (a download for a remote address, a copy or move of a local file). Null when the file is attached already; the failed
+		/// one after a failed attach, until <see cref="AttachLinkedFileAsync"/> asks for it again.
 		/// </summary>
 		public BackgroundTask GetAttachingTask()
 		{
 			if (_attachingTask != null && LinkedResourceStatus.HasFlag(LinkedResourceStatus.Attaching)) return _attachingTask;
+			if (LinkedResourceStatus.HasFlag(LinkedResourceStatus.GenericError)) return _attachingTask;
 			if (LinkedResourceStatus == LinkedResourceStatus.Attached) return null;
 			_attachingTask = LinkedResourceType == LinkedResourceType.RemoteUri || LinkedResourceType == LinkedResourceType.AttachmentRemote
 				? (BackgroundTask)new DownloadRemoteAttachmentTask(this)

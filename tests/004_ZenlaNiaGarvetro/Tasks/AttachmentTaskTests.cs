@@ -45,6 +45,15 @@ namespace Garvetro.Tests.Tasks
 				Assert.Equal("%PDF paper", File.ReadAllText(Path.Combine(newFolder, location.Address.OriginalString)));
 				Assert.False(File.Exists(attached));
 				Assert.Equal(LinkedResourceStatus.Attached, location.Address.LinkedResourceStatus);
+
+				// A file that is not there: the copy fails, and the address gives that copy until an attach is asked for again.
+				var missing = reference.Locations.Add(LocationType.ElectronicAddress, Path.Combine(temp.Root, "missing.pdf"), null).Address;
+				var failed = missing.GetAttachingTask();
+				await failed.AwaitBackgroundTask();
+				Assert.Equal(LinkedResourceStatus.GenericError, missing.LinkedResourceStatus);
+				Assert.Same(failed, missing.GetAttachingTask());
+				await missing.AttachLinkedFileAsync(false, AttachmentNaming.Auto);
+				Assert.NotSame(failed, missing.GetAttachingTask());
 			}
 		}
 
@@ -180,16 +189,21 @@ namespace Garvetro.Tests.Tasks
 			{
 				var project = temp.Project;
 				var reference = project.References.Add(new Reference(project) { Title = "Paper" });
+				// An attached file that has since gone, before the others: the archive ends without it and holds them.
+				var gone = reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("gone.pdf", "%PDF gone"), null);
+				await gone.Address.GetAttachingTask().AwaitBackgroundTask();
 				reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("linked.pdf", "%PDF linked"), null);
 				var attachment = reference.Locations.Add(LocationType.ElectronicAddress, temp.WriteFile("attached.pdf", "%PDF attached"), null);
 				await attachment.Address.GetAttachingTask().AwaitBackgroundTask();
 				Assert.Equal(LinkedResourceType.AttachmentFile, attachment.Address.LinkedResourceType);
+				File.Delete(Path.Combine(project.Addresses.GetFolderPath(GarvetroFolder.Attachments), gone.Address.OriginalString));
 				await project.SaveAsync();
 
 				Assert.Equal(temp.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Archive), new ProjectArchiveTaskSettings(temp.Engine).ArchiveDirectory);
 				var settings = new ProjectArchiveTaskSettings(temp.Engine) { ArchiveDirectory = Path.Combine(temp.Root, "archives"), NewProjectName = "Archived" };
 				var archive = new CreateProjectArchiveTask(project, settings);
 				archive.Start();
+				Assert.Same(archive.Task, await Task.WhenAny(archive.Task, Task.Delay(TimeSpan.FromMinutes(1))));
 				await archive.AwaitBackgroundTask();
 
 				Assert.Equal(Path.Combine(temp.Root, "archives", "Test Archive " + DateTime.Today.ToString("yyyy-MM-dd") + ".zip"), archive.ResultingFilePath);
