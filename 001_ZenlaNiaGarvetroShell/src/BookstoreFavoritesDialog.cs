@@ -212,7 +212,7 @@ namespace ZenlaNia.Garvetro.Shell
 		private void removeButton_Click(object sender, EventArgs e)
 		{
 			SelectedNodesCollection selectedNodes = selectedTree.SelectedNodes;
-			foreach (UltraTreeNode selectedNode in selectedNodes)
+			foreach (UltraTreeNode selectedNode in selectedNodes.Cast<UltraTreeNode>().ToArray())
 			{
 				selectedTree.Nodes.Remove(selectedNode);
 
