@@ -94,11 +94,12 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Editors
 					try
 					{
 						var entry = results.CompiledAssembly.EntryPoint;
-						// Passing null for both arguments fits a static parameterless Main. An
-						// exception thrown by the macro arrives wrapped in a
+						// A parameterless Main gets null arguments, and a Main taking a string array
+						// gets an empty one. An exception thrown by the macro arrives wrapped in a
 						// TargetInvocationException, so the full ToString text goes to the output
 						// pane.
-						entry.Invoke(null, null);
+						if (entry != null)
+							entry.Invoke(null, entry.GetParameters().Length == 0 ? null : new object[] { new string[0] });
 					}
 					catch (Exception ex)
 					{
