@@ -41,6 +41,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
         #region DownloadControl
         private bool _downloadLocalized;
+        private DownloadInfo _lastDownloadInfo;
         private ZenlaNia.Controls.Button _downloadCredentialsOKButton;
         private ZenlaNia.Controls.Label _downloadCredentialsPasswordLabel;
         private ZenlaNia.Controls.TextEditor _downloadCredentialsPasswordEditor;
@@ -161,6 +162,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
             // A relayed address, when present, is what the user sees as the download source;
             // otherwise the active address.
+            _lastDownloadInfo = downloadInfo;
             Uri uri = downloadInfo.RelayedUri ?? downloadInfo.ActiveUri;
             FormatStringBold(downloadInfoTextEditor, ControlTexts.PreviewControl_FileIsBeingDownloaded, UriUtility.ToString(uri, UriFormatStyle.OriginalStringIfRelative));
             Wrap(downloadInfoTextEditor, new WrapInfo(downloadStatusLabel, 5));
@@ -177,7 +179,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                     RelayedUri = downloadInfo.RelayedUri,
                     IsAuthenticationRequired = downloadInfo.AuthenticationRequired,
                     Credentials = downloadInfo.Credentials,
-                    WebProxyCredentials = downloadInfo.Credentials,
+                    WebProxyCredentials = _proxyCredentials,
                     IsWebProxyAuthenticationRequired = downloadInfo.ProxyAuthenticationRequired,
                     OverridingUri = downloadInfo.ActiveUri
                 });
@@ -239,14 +241,16 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                         switch (httpWebResponse.StatusCode)
                         {
                             case HttpStatusCode.Unauthorized:
-                                // A 401 answer re-enters Download with a fresh info object, which
+                                // A 401 answer re-enters Download with the last info object, which
                                 // shows the credentials page instead of the progress page.
-                                Download(new DownloadInfo { AuthenticationRequired = true });
+                                _lastDownloadInfo.AuthenticationRequired = true;
+                                Download(_lastDownloadInfo);
                                 return;
                             case HttpStatusCode.ProxyAuthenticationRequired:
                                 // A 407 answer asks for proxy credentials; the title then gets the
                                 // "(Proxy)" suffix.
-                                Download(new DownloadInfo { ProxyAuthenticationRequired = true });
+                                _lastDownloadInfo.ProxyAuthenticationRequired = true;
+                                Download(_lastDownloadInfo);
                                 return;
                         }
                     }
@@ -257,7 +261,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                             // An FTP login failure is treated like an HTTP 401 and also asks for a
                             // user name and password.
                             case FtpStatusCode.NotLoggedIn:
-                                Download(new DownloadInfo { AuthenticationRequired = true });
+                                _lastDownloadInfo.AuthenticationRequired = true;
+                                Download(_lastDownloadInfo);
                                 return;
                         }
                     }
