@@ -64,10 +64,10 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
       if (Program.Engine.Settings.DataExchange.WebProxy.ProxyType == ZenlaNia.Garvetro.DataExchange.WebProxyType.Custom)
       {
-        // For HTTPS pages the proxy is used as SOCKS5, and for other pages as HTTP, in both the
-        // custom and the auto-detect branch.
+        // The proxy is used as HTTP for HTTPS and other pages, in both the custom and the
+        // auto-detect branch.
         if (isHttps)
-          htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Socks5;
+          htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
         else
           htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
 
@@ -97,7 +97,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
           if (proxyUri != null)
           {
             if (isHttps)
-              htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Socks5;
+              htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
             else
               htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
 
@@ -200,8 +200,10 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
         return;
       }
 
-      // Result is null when DoWork returned early for a missing URL, and ToString would then throw
-      // here.
+      // Result is null when DoWork returned early for a missing URL, and nothing is attached then.
+      if (e.Result == null)
+        return;
+
       var localPath = e.Result.ToString();
 
       // The new PDF is attached to the reference that is active now. Its file path came from
