@@ -149,10 +149,10 @@ namespace ZenlaNia.Garvetro.Shell.Controls.SmartRepeaters
 			if (control == null)
 				return null;
 
-			// Clicks on the linking item text or its panel map to the PassiveEntity descriptor,
-			// the same one the outgoing list uses.
+			// Clicks on the linking item text or its panel map to the Source descriptor,
+			// the item this row shows.
 			if (control == _activeEntityEditor || control == _activeEntityPanel)
-				return new SmartRepeaterRowControlContext<EntityLink>(control, EntityLinkPropertyDescriptor.PassiveEntity);
+				return new SmartRepeaterRowControlContext<EntityLink>(control, EntityLinkPropertyDescriptor.Source);
 
 			// The icon gets a context with no property, so it is not tied to any field of the
 			// link.
