@@ -400,11 +400,11 @@ namespace ZenlaNia.Garvetro.Shell
                 case 4:
                     // A built-in transformer is cloned before the BibTeX pages edit it, so the
                     // shared built-in instance stays unchanged. The export profile is pointed at
-                    // the clone.
-                    if (_activeTransformer.BuiltIn && _dataExchangeProperty != null)
+                    // the clone when one exists.
+                    if (_activeTransformer.BuiltIn)
                     {
                         _activeTransformer = _activeTransformer.Clone();
-                        ((FileExportDataExchangeProperty)_dataExchangeProperty).Transformer = _activeTransformer;
+                        if (_dataExchangeProperty != null) ((FileExportDataExchangeProperty)_dataExchangeProperty).Transformer = _activeTransformer;
                     }
                     break;
 

@@ -1044,7 +1044,9 @@ namespace ZenlaNia.Garvetro.Shell
 										}
 										i++;
 									}
-
+									// A built-in format customised for this export only comes back as an unsaved copy.
+									if(!((Transformer)transformerEditor.SelectedItem).Id.Equals(dialog.Transformer.Id))
+										_transformer = dialog.Transformer;
 								}
 							}
 						}
@@ -1555,7 +1557,7 @@ namespace ZenlaNia.Garvetro.Shell
 					if(BibTeXDocument.Create(_doc, _transformer, this.Project.References))
 					{
 						// The transformer is remembered as active only after a successful export.
-						Program.Engine.Settings.DataExchange.ActiveBibTeXTransformerId = _transformer.Id;
+						Program.Engine.Settings.DataExchange.ActiveBibTeXTransformerId = ((Transformer)transformerEditor.SelectedItem).Id;
 						if(this.autoExportCheckBox.Checked)
 						{
 							FileExportDataExchangeProperty deProperty = (FileExportDataExchangeProperty)Program.Engine.DataExchangeProperties.CreateDataExchangeProperty(DataExchangeType.File, this.Project);
