@@ -43,6 +43,11 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				// A placeholder node stands for its first sorted entry, so format commands on a
 				// multi-entry placeholder affect only that entry.
+				if (((RawFileFormatPlaceholder)mainTree.SelectedNodes[0].Tag).EntriesSorted.Count == 0)
+				{
+					return;
+				}
+
 				entry = ((RawFileFormatPlaceholder)mainTree.SelectedNodes[0].Tag).EntriesSorted[0];
 			}
 			else if (mainTree.SelectedNodes[0].Tag is RawFileFormatPlaceholderEntry)
