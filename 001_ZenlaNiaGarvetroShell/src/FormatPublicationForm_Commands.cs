@@ -600,6 +600,12 @@ namespace ZenlaNia.Garvetro.Shell
 				if (placeholderEntry == null)
 					return;
 			}
+			else if (placeholder.EntriesSorted.Count == 0)
+			{
+				if (!displayItem.Checked)
+					return;
+				placeholderEntry = placeholder.AssignEntry(displayItem.Reference);
+			}
 			else
 				placeholderEntry = placeholder.EntriesSorted[0];
 			
