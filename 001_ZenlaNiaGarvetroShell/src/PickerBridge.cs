@@ -107,7 +107,8 @@ namespace ZenlaNia.Garvetro.Shell
 
                     _activePipe = pipeHandle;
 
-                    bool pipeConnected = (NativeMethods.ConnectNamedPipe(pipeHandle, IntPtr.Zero) == 0);
+                    // ERROR_PIPE_CONNECTED (535): client connected before ConnectNamedPipe was called
+                    bool pipeConnected = (NativeMethods.ConnectNamedPipe(pipeHandle, IntPtr.Zero) == 0 && System.Runtime.InteropServices.Marshal.GetLastWin32Error() != 535);
                     if (pipeConnected)
                     {
                         // Regular close 
