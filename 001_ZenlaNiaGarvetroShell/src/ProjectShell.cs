@@ -257,7 +257,7 @@ namespace ZenlaNia.Garvetro.Shell
 							if (projectType == ProjectType.CloudProject)
 							{
 								// potentially, the project is saved already
-								saveTask = GarvetroEngine.BackgroundTasks.OfType<SaveProjectBackgroundTask>().SingleOrDefault();
+								saveTask = Project.SaveTask;
 
 								// If the user is no longer a project member, the save can never
 								// succeed, so asking would only block closing.
