@@ -376,19 +376,19 @@ namespace ZenlaNia.Garvetro.Shell.StyleEditor
       // 
       // lastPersonLastNameFontStyleLabel
       // 
-      this.lastPersonLastNameFontStyleLabel.Location = new System.Drawing.Point(10, 153);
+      this.lastPersonLastNameFontStyleLabel.Location = new System.Drawing.Point(10, 133);
       this.lastPersonLastNameFontStyleLabel.Name = "lastPersonLastNameFontStyleLabel";
-      this.lastPersonLastNameFontStyleLabel.Size = new System.Drawing.Size(165, 15);
-      this.lastPersonLastNameFontStyleLabel.TabIndex = 11;
-      this.lastPersonLastNameFontStyleLabel.Text = "Stil für Vor- und Mittelnamen:";
+      this.lastPersonLastNameFontStyleLabel.Size = new System.Drawing.Size(112, 15);
+      this.lastPersonLastNameFontStyleLabel.TabIndex = 9;
+      this.lastPersonLastNameFontStyleLabel.Text = "Stil für Nachnamen:";
       // 
       // lastPersonFirstAndMiddleNameFontStyleLabel
       // 
-      this.lastPersonFirstAndMiddleNameFontStyleLabel.Location = new System.Drawing.Point(10, 133);
+      this.lastPersonFirstAndMiddleNameFontStyleLabel.Location = new System.Drawing.Point(10, 153);
       this.lastPersonFirstAndMiddleNameFontStyleLabel.Name = "lastPersonFirstAndMiddleNameFontStyleLabel";
-      this.lastPersonFirstAndMiddleNameFontStyleLabel.Size = new System.Drawing.Size(112, 15);
-      this.lastPersonFirstAndMiddleNameFontStyleLabel.TabIndex = 9;
-      this.lastPersonFirstAndMiddleNameFontStyleLabel.Text = "Stil für Nachnamen:";
+      this.lastPersonFirstAndMiddleNameFontStyleLabel.Size = new System.Drawing.Size(165, 15);
+      this.lastPersonFirstAndMiddleNameFontStyleLabel.TabIndex = 11;
+      this.lastPersonFirstAndMiddleNameFontStyleLabel.Text = "Stil für Vor- und Mittelnamen:";
       // 
       // lastPersonMiddleNameUsageLabel
       // 
