@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace ZenlaNia.Garvetro.Shell
@@ -460,11 +461,36 @@ namespace ZenlaNia.Garvetro.Shell
 			if (Instance.ImageList.Images.ContainsKey(key))
 			{
 				// The cast assumes the stored image is a Bitmap. GetHicon creates a new native
-				// handle on every call, and Icon.FromHandle does not take ownership of it.
-				return Icon.FromHandle(((Bitmap)Instance.ImageList.Images[Instance.ImageList.Images.IndexOfKey(key)]).GetHicon());
+				// handle on every call, and Icon.FromHandle does not take ownership of it, so the
+				// icon is cloned into an owned copy and the temporary handle is destroyed.
+				using (Bitmap bitmap = (Bitmap)Instance.ImageList.Images[Instance.ImageList.Images.IndexOfKey(key)])
+				{
+					IntPtr hIcon = bitmap.GetHicon();
+					try
+					{
+						using (Icon icon = Icon.FromHandle(hIcon))
+						{
+							return (Icon)icon.Clone();
+						}
+					}
+					finally
+					{
+						try
+						{
+							DestroyIcon(hIcon);
+						}
+						catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+						{
+							// Not Windows: there is no user32 to destroy the handle.
+						}
+					}
+				}
 			}
 			return null;
 		}
+
+		[DllImport("user32.dll", SetLastError = true)]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 		#endregion
 
 		/// <summary>
