@@ -128,6 +128,7 @@ namespace ZenlaNia.Garvetro.Shell
 				{
 					_eventsSuspended = true;
 					overdueRadioButton.Checked = true;
+					calendarInfo.SelectedDateRanges.Clear();
 					// Marks yesterday, e.g. 9 March when today is 10 March.
 					calendarInfo.SelectedDateRanges.Add(DateTime.Today.AddDays(-1));
 					calendarInfo.ActiveDay = calendarInfo.SelectedDateRanges[0].FirstDay;
