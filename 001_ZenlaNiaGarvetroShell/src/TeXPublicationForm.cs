@@ -1190,8 +1190,8 @@ namespace ZenlaNia.Garvetro.Shell
 		#endregion
 
 		/// <summary>
-		/// Marks nodes whose reference was deleted as unresolved. The dictionary entry is left as
-		/// is; RefreshStatusBar recounts from the dictionary afterward.
+		/// Marks nodes whose reference was deleted as unresolved. The dictionary entry is cleared
+		/// too; RefreshStatusBar recounts from the dictionary afterward.
 		/// </summary>
 		private void RemoveReferences(IList<Reference> references)
 		{
@@ -1203,6 +1203,7 @@ namespace ZenlaNia.Garvetro.Shell
 					if(node.Tag == references[r])
 					{
 						node.Tag = null;
+						_bibTeXKeyReferenceDic[node.Text] = null;
 						this.previewEditor.Text = string.Empty;
 						node.LeftImages.Clear();
 						node.LeftImages.Add(TreeNodeIconManager.Error);
