@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace ZenlaNia.Garvetro.Shell
@@ -962,10 +964,34 @@ namespace ZenlaNia.Garvetro.Shell
 			{
 				// The cast assumes the stored entry is a Bitmap. Icon.FromHandle does not own the
 				// handle that GetHicon returns.
-				return Icon.FromHandle(((Bitmap)Instance.ImageList.Images[Instance.ImageList.Images.IndexOfKey(key)]).GetHicon());
+				using (Bitmap bitmap = (Bitmap)Instance.ImageList.Images[Instance.ImageList.Images.IndexOfKey(key)])
+				{
+					IntPtr hIcon = bitmap.GetHicon();
+					try
+					{
+						using (Icon icon = Icon.FromHandle(hIcon))
+						{
+							return (Icon)icon.Clone();
+						}
+					}
+					finally
+					{
+						try
+						{
+							DestroyIcon(hIcon);
+						}
+						catch (Exception e) when (e is DllNotFoundException || e is EntryPointNotFoundException)
+						{
+							// Not Windows: there is no user32 to destroy the handle.
+						}
+					}
+				}
 			}
 			return null;
 		}
+
+		[DllImport("user32.dll", SetLastError = true)]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 		#endregion
 		
 		/// <summary>
