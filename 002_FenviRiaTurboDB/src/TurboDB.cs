@@ -487,12 +487,18 @@ namespace FenviRia.TurboDB
 					Prepare();
 				// Execute sees Prepared as true at this point, so it leaves the statement alone
 				// and this method stays responsible for releasing it.
-				recordsAffected = Execute();
-                // The result handle is read from the statement handle, so it must be taken before
-                // Unprepare deletes that statement.
-                retHandle = TurboDBEngine.TdbStmtCreateResultTableHdl(handle);
-				if ( ! alreadyPrepared )
-					Unprepare();
+				try
+				{
+					recordsAffected = Execute();
+					// The result handle is read from the statement handle, so it must be taken before
+					// Unprepare deletes that statement.
+					retHandle = TurboDBEngine.TdbStmtCreateResultTableHdl(handle);
+				}
+				finally
+				{
+					if ( ! alreadyPrepared )
+						Unprepare();
+				}
                 // The error check comes after Unprepare so the temporary statement is released
                 // before the exception is raised.
                 if (retHandle < 0)
@@ -570,7 +576,10 @@ namespace FenviRia.TurboDB
 			if (connection.State != ConnectionState.Open)
 				throw new TurboDBException("Open the connection before executing a command against it.");
             handle = TurboDBEngine.TdbSessCreateStatement(connection.Implementation.Handle);
-            short errorCode = TurboDBEngine.TdbStmtSetSQLText(handle, commandText);
+            short errorCode;
+			try
+			{
+            errorCode = TurboDBEngine.TdbStmtSetSQLText(handle, commandText);
 			if (errorCode < 0)
 			{
 				throw new TurboDBException(connection.Implementation.Handle, handle, "Setting statement: " + commandText, errorCode);
@@ -585,8 +594,6 @@ namespace FenviRia.TurboDB
 					throw new TurboDBException(connection.Implementation.Handle, handle, "Adding parmameter: " + cmdParameter.ParameterName, errorCode);
 				}
 			}
-			try
-			{
                 errorCode = TurboDBEngine.TdbStmtPrepare(handle);
 				if (errorCode < 0)
 				{
@@ -595,9 +602,9 @@ namespace FenviRia.TurboDB
 			}
 			catch
 			{
-                // Releases the engine's prepared state before the exception leaves this method.
-                // The handle field keeps its value.
-                TurboDBEngine.TdbStmtUnprepare(handle);
+                // Releases the engine's prepared state and the statement before the exception leaves
+                // this method. The handle field is reset to 0.
+                Unprepare();
 				throw;
 			}
 		}
