@@ -293,14 +293,14 @@ namespace FenviRia.TurboDB
                     {
                         DataRow schemaTableRow = srcSchemaTable.Rows[i];
                         string currName = (string)schemaTableRow["ColumnName"];
-                        // Subtracting one turns the schema ColumnOrdinal into the zero-based
-                        // ordinal used for reading and writing; ColumnOrdinal 1 becomes 0.
-                        int currOrdinal = (int)schemaTableRow["ColumnOrdinal"] - 1;
+                        // The source reader's schema ColumnOrdinal is already the zero-based
+                        // ordinal used for reading; ColumnOrdinal 0 is the first field.
+                        int currOrdinal = (int)schemaTableRow["ColumnOrdinal"];
 
                         // A name match fills in the ordinal or must agree with it; otherwise an
                         // ordinal match fills in the name or must agree with it. E.g. a mapping
                         // with only the name "Id", checked against a schema row Id with
-                        // ColumnOrdinal 3, gets SourceOrdinal 2.
+                        // ColumnOrdinal 2, gets SourceOrdinal 2.
                         if (colMap.SourceColumn == currName) 
                         {
                             if (colMap.IsUndefinedSourceOrdinal()) 
