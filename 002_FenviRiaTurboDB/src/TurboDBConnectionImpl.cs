@@ -292,10 +292,15 @@ namespace FenviRia.TurboDB
 			// Open the database in the current session
 			short ret =  TurboDBEngine.TdbSessOpenDb( sessHdl, Path.GetFullPath(dataSource), "", "", openMode);
 
-			// On failure the session created above stays in sessHdl, so a later Open throws
-			// "already open" until Close is called.
+			// On failure the session created above is deleted and sessHdl reset to 0, so a later
+			// Open can try again.
 			if ( ret != 0)
-				throw new TurboDBException(sessHdl, "Opening session", ret);
+			{
+				TurboDBException openError = new TurboDBException(sessHdl, "Opening session", ret);
+				TurboDBEngine.TdbSessDelete( sessHdl );
+				sessHdl = 0;
+				throw openError;
+			}
 			
 			// Apply the default network parameters to the session
 			TurboDBEngine.NetParams netParams;
@@ -582,19 +587,24 @@ namespace FenviRia.TurboDB
 		public void CreateDatabase(TurboDBDatabaseType dbType)
 		{
 
-			// Uses its own temporary session and overwrites sessHdl, so calling this while a
-			// connection is open loses the handle of that session.
-			sessHdl = TurboDBEngine.TdbCreateSession("");
-			if (sessHdl <= 0 )
+			// Uses its own temporary session in a local handle, so a session that is open in
+			// sessHdl is left untouched.
+			short createHdl = TurboDBEngine.TdbCreateSession("");
+			if (createHdl <= 0 )
 				throw new Exception(String.Format("Cannot create TurboDB connection {0}.", this.DataSource ));
 			
 			short tdbDbType = DatabaseTypeToShort(dbType);
 		
-			// The result of the create call is not checked; the session is deleted in every case
-			// and sessHdl reset to 0.
-			TurboDBEngine.TdbSessCreateDatabase(sessHdl,tdbDbType,Path.GetFullPath(dataSource),0,0,"");
-			TurboDBEngine.TdbSessDelete(sessHdl);
-			sessHdl = 0;
+			// The temporary session is deleted in every case; a failed create is then reported
+			// as an exception.
+			int ret = TurboDBEngine.TdbSessCreateDatabase(createHdl,tdbDbType,Path.GetFullPath(dataSource),0,0,"");
+			TurboDBException createError = null;
+			if ( ret != 0 )
+				createError = new TurboDBException(createHdl, "Creating database", (short) ret);
+			TurboDBEngine.TdbSessDelete(createHdl);
+			createHdl = 0;
+			if ( createError != null )
+				throw createError;
 		
 		} // End CreateDatabase
 
