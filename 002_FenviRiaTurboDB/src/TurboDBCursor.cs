@@ -51,7 +51,7 @@ namespace FenviRia.TurboDB
 			long length = GetChars(i, 0, null, 0, 0);
 			char[] chars = new char[length];
 			GetChars(i, 0, chars, 0, (int) length);
-			wasNull = false;
+			wasNull = Convert.IsDBNull(blobs[i]);
 			return new String(chars);
 		}
 
@@ -89,6 +89,7 @@ namespace FenviRia.TurboDB
 			for(int i = 0; i < blobs.Length; i++) {
 				blobs[i] = null;
 			}
+			lastField = -1;
 			int tdbResult = TurboDBEngine.TdbTableGetRecord(tableHdl, recordBuffer, recordSize);
 			Check(tdbResult, "Reading record");
 		}
@@ -150,7 +151,7 @@ namespace FenviRia.TurboDB
 		public void Close() {
 			TurboDBEngine.TdbTableDelete(tableHdl);
 			tableHdl = 0;
-			if ( ( commandBehavior & CommandBehavior.CloseConnection ) == CommandBehavior.CloseConnection ) {
+			if ( connection != null && ( commandBehavior & CommandBehavior.CloseConnection ) == CommandBehavior.CloseConnection ) {
 				connection.Close();
 			}
 			connection = null;
@@ -638,7 +639,9 @@ namespace FenviRia.TurboDB
 				if (fieldDefs[i].FldType == TurboDBEngine.FIELD_TIMESTAMP) {
 					// Timestamp text has underscores turned into spaces, and its last 4 characters
 					// are dropped.
-					value = value.Replace('_', ' ').Remove(value.Length - 4, 4);
+					if (value.Length >= 4) {
+						value = value.Replace('_', ' ').Remove(value.Length - 4, 4);
+					}
 				} else if (fieldDefs[i].FldType == TurboDBEngine.FIELD_DOUBLE) { 
 					// The decimal point in double text is rewritten as a comma.
 					value = value.Replace('.', ',');
