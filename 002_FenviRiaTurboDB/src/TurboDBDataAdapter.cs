@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
+using System.Collections;
 using System.Runtime.CompilerServices;
 namespace FenviRia.TurboDB
 {
@@ -142,22 +143,57 @@ namespace FenviRia.TurboDB
 		{
 			
 			// KeyInfo is requested so the schema table includes BaseTableName for each column. The
-			// reader opened here is never closed in this method.
+			// reader opened here is closed before the method returns.
 			TurboDBDataReader r = this.SelectCommand.ExecuteReader(CommandBehavior.KeyInfo);
-			DataTable schemaTable = r.GetSchemaTable();
-			foreach(DataRow schemaRow in schemaTable.Rows)
+			try
 			{
-				string baseTable = schemaRow["BaseTableName"].ToString();
-				// Each distinct base table becomes its own DataTable, so a join yields one table
-				// per source table.
-				if (dataSet.Tables[baseTable] == null)
+				DataTable schemaTable = r.GetSchemaTable();
+				Hashtable baseTables = new Hashtable();
+				foreach(DataRow schemaRow in schemaTable.Rows)
 				{
-					dataSet.Tables.Add(baseTable);
+					string baseTable = schemaRow["BaseTableName"].ToString();
+					// Each distinct base table becomes its own DataTable, so a join yields one table
+					// per source table.
+					if (dataSet.Tables[baseTable] == null)
+					{
+						dataSet.Tables.Add(baseTable);
+					}
+					baseTables[baseTable] = baseTable;
+					// The columns are created first; the rows are read afterwards.
+					dataSet.Tables[baseTable].Columns.Add((string) schemaRow["ColumnName"], (Type) schemaRow["DataType"]);
 				}
-				// Only the columns are created; no rows are read, and the method always returns 0.
-				dataSet.Tables[baseTable].Columns.Add((string) schemaRow["ColumnName"], (Type) schemaRow["DataType"]);
+				while (r.Read())
+				{
+					Hashtable newRows = new Hashtable();
+					for (int i = 0; i < r.FieldCount; i++)
+					{
+						DataRow colSchema = schemaTable.Rows[i];
+						string colTable = colSchema["BaseTableName"].ToString();
+						DataRow newRow = (DataRow) newRows[colTable];
+						if (newRow == null)
+						{
+							newRow = dataSet.Tables[colTable].NewRow();
+							newRows[colTable] = newRow;
+						}
+						// The reader gives null for a null field; a DataRow takes DBNull.Value.
+						object value = r.GetValue(i);
+						newRow[(string) colSchema["ColumnName"]] = value == null ? DBNull.Value : value;
+					}
+					// As in base.Fill, the loaded rows count as unchanged unless AcceptChangesDuringFill
+					// is false; rows left Added would be inserted again by a later Update.
+					foreach (DataRow addedRow in newRows.Values)
+					{
+						addedRow.Table.Rows.Add(addedRow);
+						if (AcceptChangesDuringFill)
+							addedRow.AcceptChanges();
+					}
+				}
+				return baseTables.Count;
 			}
-			return 0;
+			finally
+			{
+				r.Close();
+			}
 		}
 
 		/// <summary>
