@@ -511,7 +511,7 @@ namespace FenviRia.TurboDB
 			AssertBlobLoaded( i );
 
 			if ( buffer == null )
-				return ( blobs[i] as byte[] ).Length;
+				return Convert.IsDBNull( blobs[i] ) ? 0 : ( blobs[i] as byte[] ).Length;
 			if ( !( blobs[i] is byte[] ) )
 				throw new InvalidCastException( "GetBytes can only read fields of type Blob" );
 
@@ -819,9 +819,9 @@ namespace FenviRia.TurboDB
 			}
 			else if ( GetTurboDBType( i ) == TurboDBType.String || GetTurboDBType( i ) == TurboDBType.Guid)
 			{
-				// For String and Guid fields, only a null reference writes null. The isDBNull
-				// argument is not used.
-				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 3, value == null ? "" : value, value == null ? (byte) 1 : (byte) 0 ), "Setting string value" );
+				// For String and Guid fields, a null reference or the isDBNull argument writes
+				// null.
+				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 3, value == null ? "" : value, ( isDBNull || value == null ) ? (byte) 1 : (byte) 0 ), "Setting string value" );
 			} 
 			else 
 				throw new InvalidCastException( "Cannot write string to field of type " + GetTurboDBType( i ).ToString() );
@@ -856,9 +856,9 @@ namespace FenviRia.TurboDB
 			CheckFieldIndex( i );
 			if ( GetTurboDBType( i ) == TurboDBType.Time )
 			{
-				// Time is written as minutes since midnight. For example, 13:45 gives 825. Seconds
-				// are dropped.
-				int intValue = ( isDBNull == true ) ? 0 : value.Hour * 60 + value.Minute;
+				// Time is written as milliseconds since midnight. For example, 13:45 gives
+				// 49500000.
+				int intValue = ( isDBNull == true ) ? 0 : (int) value.TimeOfDay.TotalMilliseconds;
 				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, ref intValue, isDBNull ? (byte) 1 : (byte) 0 ), "Setting datetime value" );
 			}
 			else
@@ -1077,7 +1077,7 @@ namespace FenviRia.TurboDB
 								// Get external blob name
 								char[] rawFilename = new char[300];		// 'tis a magic number!
 								TdbCheck( TurboDBEngine.TdbTableGetMemo( TableHdl, recordBuffer, (short) (i + 1), rawFilename, size-2 ), "Fetching blob" );
-								string filename = new string( rawFilename, 1, firstBytes.Length - 1 );		// Omit prefix byte
+								string filename = new string( rawFilename, 1, size - 3 );		// Omit prefix byte
 
 								// Try to read the external blob as a file
 								try
