@@ -68,7 +68,7 @@ namespace FenviRia.TurboDB
 		{
 			// Under a reversed index the flags swap roles; while a new row is being added neither
 			// BOF nor EOF is reported, so the new row counts as a valid position.
-			get { return reverseOrder? eof: bof && editMode != EditMode.Add; }
+			get { return (reverseOrder? eof: bof) && editMode != EditMode.Add; }
 		}
 
 		/// <summary>
@@ -133,7 +133,7 @@ namespace FenviRia.TurboDB
 		public bool EOF
 		{
 			// Mirrors BOF: in reverse order the end of the walk is the bof flag.
-			get { return reverseOrder? bof: eof && editMode != EditMode.Add; }
+			get { return (reverseOrder? bof: eof) && editMode != EditMode.Add; }
 		}
 
 		[Browsable(false)]
@@ -377,6 +377,9 @@ namespace FenviRia.TurboDB
 			int ret = TurboDBEngine.TdbTableGotoMark(tableHdl, 1, 1);
 			if (ret != -11)
 				TdbCheck(ret, "Finding record");
+			if (ret >= 0)
+				bof = eof = false;
+			currentDataRow.Invalidate();
 			OnRecordMoved();
 			return ret >= 0;
 		}
@@ -1061,7 +1064,7 @@ namespace FenviRia.TurboDB
 
 			if (rowFilter != "" || wordFilter != "")
 			{
-				StringBuilder s = new StringBuilder(512);
+				StringBuilder s = new StringBuilder(1024);
 
 				if (rowFilter != "")
 					TdbCheck(TurboDBEngine.TdbTableSetFilter(tableHdl, rowFilter, 1), "Setting filter " + rowFilter);
@@ -1144,6 +1147,7 @@ namespace FenviRia.TurboDB
 				{
 					// Only " desc" and " asc" in lower case with one leading space are recognised;
 					// "Name desc" becomes "-Name", the form the index description uses.
+					fieldNames[j] = fieldNames[j].Trim();
 					int d = fieldNames[j].IndexOf(" desc");
 					if (d >= 0)
 						fieldNames[j] = '-' + fieldNames[j].Substring(0, d);
