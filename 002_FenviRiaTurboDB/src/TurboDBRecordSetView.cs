@@ -266,7 +266,8 @@ namespace FenviRia.TurboDB
 		public void Refresh()
 		{
 			ClearCache();
-			LoadRecords(cacheIndex, listIndex);
+			if(recordSet.RecordCount > 0)
+				LoadRecords(cacheIndex, listIndex);
 
 			if(changed != null)
 				changed(this, new ListChangedEventArgs(ListChangedType.Reset, -1));
@@ -455,10 +456,9 @@ namespace FenviRia.TurboDB
 					throw new ArgumentOutOfRangeException("index", index,  "The index is not a valid list index");
 				else
 				{
-					// Moves relative to cacheIndex, not listIndex, so the two must agree for the
-					// intended record to be written.
-					recordSet.MoveBy(index - cacheIndex);
-					cacheIndex = index;
+					// Moves the cursor onto the list position, keeping cacheIndex and listIndex
+					// in step.
+					SyncRecordSet(index);
 
 					recordSet.BeginEdit();
 					recordSet.EndEdit(value.DataRow);
