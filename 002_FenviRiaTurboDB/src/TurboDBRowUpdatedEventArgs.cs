@@ -23,7 +23,7 @@ namespace FenviRia.TurboDB {
 			DataTableMapping tableMapping,
 			TurboDBDataAdapter adapter) : base (dataRow, command, statementType, tableMapping)
 		{
-			// The adapter is kept so that Command can read the adapter's current UpdateCommand.
+			// The adapter that raised the event is kept.
 			this.turboDBDataAdapter = adapter;
 		}
 
@@ -31,6 +31,6 @@ namespace FenviRia.TurboDB {
 		/// Gets the TurboDBCommand that was executed at Update
 		/// </summary>
 		public TurboDBCommand Command
-		{	get { return this.turboDBDataAdapter.UpdateCommand; }	}
+		{	get { return base.Command as TurboDBCommand; }	}
 	}
 }
