@@ -8,7 +8,7 @@ namespace FenviRia.TurboDB {
 	public sealed class TurboDBRowUpdatingEventArgs : RowUpdatingEventArgs
 	{
 		/// <summary>
-		/// Keeps the adapter so that Command reads its UpdateCommand when accessed.
+		/// Keeps the adapter that raised the event.
 		/// </summary>
 		private TurboDBDataAdapter turboDBDataAdapter = null;
 
@@ -27,6 +27,6 @@ namespace FenviRia.TurboDB {
 		/// Gibt den Befehl, der am Server ausgeführt wurde zurück.
 		/// </summary>
 		public TurboDBCommand Command
-		{	get { return this.turboDBDataAdapter.UpdateCommand;	} }
+		{	get { return base.Command as TurboDBCommand;	} }
 	}
 }
