@@ -145,9 +145,9 @@ namespace ZenlaNia.Garvetro
             if (naming == AttachmentNaming.Rename)
             {
                 proposition = String.IsNullOrEmpty(knowledgeItem.ImageDescription) ? knowledgeItem.CoreStatement : knowledgeItem.ImageDescription;
-                // If both the image description and the core statement are null, this Replace
-                // throws a NullReferenceException.
-                proposition = proposition.Replace(".", "");
+                // If both the image description and the core statement are null, the proposition
+                // stays null and the source file name is used instead.
+                proposition = proposition?.Replace(".", "");
             }
 
             return GetAttachmentName(proposition, fileNameOrExtension, knowledgeItem.Project.Engine.Settings.Rename);
