@@ -18,12 +18,12 @@ namespace ZenlaNia.Garvetro.BackOffice
             StringBuilder sb = new StringBuilder();
             if (!string.IsNullOrWhiteSpace(Name))
             {
-                sb.AppendFormat("name={0}&", Name);
+                sb.AppendFormat("name={0}&", System.Uri.EscapeDataString(Name));
             }
 
             if (!string.IsNullOrWhiteSpace(Culture))
             {
-                sb.AppendFormat("culture={0}&", Culture);
+                sb.AppendFormat("culture={0}&", System.Uri.EscapeDataString(Culture));
             }
 
             // Each pair ends in '&', so trimming drops the trailing separator, e.g.
