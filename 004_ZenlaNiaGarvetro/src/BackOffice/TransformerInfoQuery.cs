@@ -32,7 +32,7 @@ namespace ZenlaNia.Garvetro.BackOffice
 
             if (!string.IsNullOrWhiteSpace(Name))
             {
-                sb.AppendFormat("name={0}&", Name);
+                sb.AppendFormat("name={0}&", Uri.EscapeDataString(Name));
             }
 
             if (!string.IsNullOrWhiteSpace(Culture))
@@ -71,7 +71,7 @@ namespace ZenlaNia.Garvetro.BackOffice
 
             if (!string.IsNullOrWhiteSpace(DatabaseName))
             {
-                sb.AppendFormat("databaseName={0}&", DatabaseName);
+                sb.AppendFormat("databaseName={0}&", Uri.EscapeDataString(DatabaseName));
             }
 
             // A zero TransformerType falls through and is still sent explicitly as
