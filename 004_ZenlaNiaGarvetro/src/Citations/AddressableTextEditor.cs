@@ -164,7 +164,7 @@ namespace ZenlaNia.Garvetro.Citations
 
         /// <summary>
         /// EnumWindows callback. It only considers visible top-level windows, and it keeps the
-        /// first TEXCNTR process whose main window is that window. It returns true so enumeration
+        /// first TEXCNTR or TeXnicCenter process whose main window is that window. It returns true so enumeration
         /// continues over all windows.
         /// </summary>
         private static bool FindTeXnicCenter(int hwnd, int lParam)
@@ -174,7 +174,7 @@ namespace ZenlaNia.Garvetro.Citations
             if (NativeMethods.IsWindowVisible(wnd) == 1 && NativeMethods.GetParent(wnd) == IntPtr.Zero)
             {
                 if (_foundTeXnicCenter == false)
-                    foreach (var proc in Process.GetProcessesByName("TEXCNTR"))
+                    foreach (var proc in Process.GetProcessesByName("TEXCNTR").Concat(Process.GetProcessesByName("TeXnicCenter")))
                         if (proc.MainWindowHandle == wnd)
                         {
                             _foundTeXnicCenter = true;
