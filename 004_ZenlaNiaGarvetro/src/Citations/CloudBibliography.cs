@@ -51,22 +51,24 @@ namespace ZenlaNia.Garvetro.Citations
 			int bibliographyCitationCount = citationManager.BibliographyCitations.Count;
 
 			var biblioCitation = new CloudPlaceholderCitation();
+			int entryNumber = 0;
 			for( int i = 0; i < bibliographyCitationCount; i++ )
 			{
                 var bibCitation = citationManager.BibliographyCitations[i];
 
-                // Entries marked NoBib are skipped, but the index i still counts them, so the
-                // printed numbers of later entries still include the skipped ones.
+                // Entries marked NoBib are skipped and not counted, so the printed numbers of
+                // later entries do not include the skipped ones.
                 if (bibCitation.NoBib == true)
                     continue;
+                entryNumber++;
 
 				switch( ruleSet.ListFormat )
 				{
 					case CitationStyleListFormat.OrderedList:
-                        // The number is i + 1, so the first entry is numbered 1; an empty result
+                        // The number counts shown entries, so the first entry is numbered 1; an empty result
                         // skips the leading text, number and trailing text but keeps the
                         // segregating text.
-                        var openingNumber = NumeralSystemConverter.IntToString(i + 1, ruleSet.MainIndexNumeralSystem, ruleSet.MainIndexMinimumLength, ruleSet.MainIndexFillMinimumLengthWith);
+                        var openingNumber = NumeralSystemConverter.IntToString(entryNumber, ruleSet.MainIndexNumeralSystem, ruleSet.MainIndexMinimumLength, ruleSet.MainIndexFillMinimumLengthWith);
 						if( !string.IsNullOrEmpty(openingNumber) )
 						{
 							CloudTextUnit leadingOrderedListText = new CloudTextUnit();
@@ -128,7 +130,7 @@ namespace ZenlaNia.Garvetro.Citations
 
 							if( ruleSet.SubIndexHasRepeatedMainIndex )
 							{
-                                var literalTextUnit = new LiteralTextUnit(ruleSet.FillIndexNumberToMinimumLength(i + 1), ruleSet.SubIndexRepeatedMainIndexFontStyle);
+                                var literalTextUnit = new LiteralTextUnit(ruleSet.FillIndexNumberToMinimumLength(entryNumber), ruleSet.SubIndexRepeatedMainIndexFontStyle);
 								mergedReferenceSubIndex.Add( literalTextUnit );
 
 								if( !string.IsNullOrEmpty( ruleSet.SubIndexTextAfterRepeatedMainIndex ) )
