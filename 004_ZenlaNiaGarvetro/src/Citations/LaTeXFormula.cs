@@ -9,6 +9,7 @@ using System.Drawing.Imaging;
 using ZenlaNia.Garvetro.Citations;
 using System.Globalization;
 using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
 using System.Security.Permissions;
 using ZenlaNia.Resources;
 
@@ -80,6 +81,10 @@ namespace ZenlaNia.Garvetro.Citations
 		private static float _xDpi = 96f;
 		private static float _yDpi = 96f;
 
+		[DllImport("gdi32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool DeleteEnhMetaFile(IntPtr hemf);
+
 		/// <summary>Creates the LaTeX formula in a RTF code part using an image and some meta information.</summary>
 		/// <param name="image">LaTeX formula in an image.</param>
 		/// <param name="metaInfo">Meta Information contains the original RTF code.</param>
@@ -123,6 +128,7 @@ namespace ZenlaNia.Garvetro.Citations
 				UInt32 bufferDataSizeInByte = NativeMethods.GdipEmfToWmfBits(henhmetafile, 0, null, MM_ANISOTROPIC, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
 				byte[] buffer = new byte[bufferDataSizeInByte];
 				UInt32 num2 = NativeMethods.GdipEmfToWmfBits(henhmetafile, bufferDataSizeInByte, buffer, MM_ANISOTROPIC, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
+				DeleteEnhMetaFile(henhmetafile);
 
 				// The WMF bytes go in as two hex digits each, as RTF picture data; the meta info
 				// follows after METAINFOTAG inside the same picture group.
@@ -179,10 +185,10 @@ namespace ZenlaNia.Garvetro.Citations
 				Bitmap bmp;
 				using (FileStream stream = new FileStream(fileName, FileMode.Open))
 				{
-					bmp = new Bitmap(stream);
+					using (Image img = Image.FromStream(stream)) bmp = new Bitmap(img);
 				}
-				// The file is deleted only after its stream is closed; the bitmap was already read
-				// from that stream.
+				// The file is deleted only after its stream is closed; the bitmap is an independent
+				// copy of the image read from that stream.
 				File.Delete(fileName);
 				return bmp;
 			}
