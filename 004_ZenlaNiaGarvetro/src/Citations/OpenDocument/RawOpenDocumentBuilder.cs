@@ -214,9 +214,8 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
                 var destinationNode = _stylesNode.SelectSingleNode(xpath, OpenDocumentDoc.NamespaceManager);
                 if (destinationNode == null)
                 {
-                    // The style node is imported into the source document rather than into this
-                    // builder's StylesDocument.
-                    destinationNode = source.ImportNode(styleNode, true);
+                    // The style node is imported into this builder's StylesDocument.
+                    destinationNode = _xmlDocumentWithStyles.StylesDocument.ImportNode(styleNode, true);
 
                     _stylesNode.AppendChild(destinationNode);
                 }
@@ -339,6 +338,9 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
                 {
                     FlushPlainText();
 
+                    // The new paragraph's span keeps the font style in force; a heading span's
+                    // style is not one (it leaves _lastFontStyle as it was) and stays behind.
+                    var previousSpanStyleName = _lastFontStyle == FontStyle.None ? null : _currentSpan.GetAttributeNode("style-name", Resources.XmlNsText);
                     var newParagraphNode = _xmlDocumentWithStyles.CreateElement("text", "p", Resources.XmlNsText);
                     // New paragraphs always go to the end of office:text. They take the
                     // bibliography paragraph style once BeginBibliography has set it.
@@ -352,6 +354,11 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
                     }
 
                     _currentSpan = (XmlElement) _currentParagraph.AppendChild(_xmlDocumentWithStyles.CreateElement("text", "span", Resources.XmlNsText));
+
+                    if (previousSpanStyleName != null)
+                    {
+                        _currentSpan.Attributes.Append((XmlAttribute) previousSpanStyleName.CloneNode(true));
+                    }
 
                     break;
                 }
