@@ -110,7 +110,7 @@ namespace ZenlaNia.Garvetro.Citations
       get { return _fileName; }
       set
       {
-        value = StringUtility.Clean(value, IllegalCharacters.FileName);
+        value = StringUtility.Clean(value, IllegalCharacters.FilePath, false);
         if (value != _fileName)
         {
           _fileName = value;
@@ -295,6 +295,7 @@ namespace ZenlaNia.Garvetro.Citations
     {
       //Generating the placeholders should have a progress bar and allow cancellation.
       _backgroundWorker = backgroundWorker;
+      _backgroundReaderResult = null;
 
       try
       {
@@ -525,7 +526,6 @@ namespace ZenlaNia.Garvetro.Citations
       {
         // Reset so that later progress events no longer reach this run's worker.
         _backgroundWorker = null;
-        _backgroundReaderResult = null;
       }
     }
 
@@ -619,6 +619,10 @@ namespace ZenlaNia.Garvetro.Citations
           // FindPlaceholders.
           throw new ApplicationException(Strings.UnknownFileFormat);
       }
+
+      // A read that was not cancelled leaves the document as the result that
+      // FindPlaceholdersSuccessful asks for.
+      if (!backgroundWorker.CancellationPending) e.Result = _formattableDocument;
     }
 
     /// <summary>
