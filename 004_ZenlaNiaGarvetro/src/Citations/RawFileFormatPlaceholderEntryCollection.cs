@@ -16,9 +16,9 @@ namespace ZenlaNia.Garvetro.Citations
     {
        
         /// <summary>
-        /// Stays null until a sort actually reorders. It is filled once and never refreshed. Later
-        /// sorts rank from it, and order of appearance is restored from it. Only the sort methods
-        /// set it; Add, Insert and RemoveAt do not touch it.
+        /// Stays null until a sort actually reorders. It is filled once and then kept in step with
+        /// the list. Later sorts rank from it, and order of appearance is restored from it. Only
+        /// the sort methods create it; Add, Insert and RemoveAt add and remove entries in it.
         /// </summary>
         List<RawFileFormatPlaceholderEntry> _itemsInOriginalSortOrder;
         RawFileFormatPlaceholder _placeholder;
@@ -41,11 +41,18 @@ namespace ZenlaNia.Garvetro.Citations
         
         internal void Insert(int index, RawFileFormatPlaceholderEntry entry)
         {
+            if (_itemsInOriginalSortOrder != null)
+            {
+                int snapshotIndex = index < Count ? _itemsInOriginalSortOrder.IndexOf(Items[index]) : -1;
+                if (snapshotIndex < 0) snapshotIndex = _itemsInOriginalSortOrder.Count;
+                _itemsInOriginalSortOrder.Insert(snapshotIndex, entry);
+            }
             Items.Insert(index, entry);
         }
 
         internal void RemoveAt(int index)
         {
+            if (_itemsInOriginalSortOrder != null) _itemsInOriginalSortOrder.Remove(Items[index]);
             Items.RemoveAt(index);
         }
         
