@@ -145,13 +145,12 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 
 			for (var i = endIndex - 1; i > startIndex; i--)
 			{
-				// The +1 turns the index of the last text sequence into an exclusive end. -1 + 1
-				// is 0, so the != -1 test always passes and the first sequence tested sets the
-				// end.
-				var textIndex = RtfStoryRange.GetTextIndex(sequences[i]) + 1;
+				// The +1 turns the index of the last text sequence into an exclusive end.
+				// Sequences without text are skipped.
+				var textIndex = RtfStoryRange.GetTextIndex(sequences[i]);
 				if (textIndex != -1)
 				{
-					EndInternal = textIndex;
+					EndInternal = textIndex + 1;
 					break;
 				}
 
