@@ -443,11 +443,12 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 			{
 				return;
 			}
-			// Regular resets everything with \plain but does not update _lastFontStyle. A later
-			// style is therefore still compared against the style in force before the reset.
+			// Regular resets everything with \plain and records Regular in _lastFontStyle, so a
+			// later style is compared against the reset state.
 			if (fontStyle == FontStyle.Regular)
 			{
 				EmitControlWord("plain", 0, false);
+				_lastFontStyle = FontStyle.Regular;
 			}
 			else
 			{
