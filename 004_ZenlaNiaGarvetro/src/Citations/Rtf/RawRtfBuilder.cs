@@ -22,6 +22,11 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 
 		private Sequence _lastEmittedSequence;
 		private bool _bidi;
+		/// <summary>
+		/// The direction in force outside the open style group of EnclosingGroup mode. A direction
+		/// word written inside that group ends with it, so closing it restores _bidi from here.
+		/// </summary>
+		private bool _bidiOutsideStyleGroup;
 		private StringBuilder _plainTextStringBuilder;
 		/// <summary>
 		/// EnclosingGroup wraps each non-regular style run in its own group, while ResetControlWord
@@ -227,6 +232,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 				if (nextFontStyleIndex == -1)
 				{
 					newFontStyle = _lastFontStyle | fontStyle;
+					if (hasTemporaryFontStyle) newFontStyle |= textUnit.TemporaryFontStyle;
 					Append(newFontStyle & ~FontStyle.FormattingAmbigous & ~FontStyle.FormattingUnknown);
 				}
 				else
@@ -234,6 +240,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 					var nextFontStyle = textUnits[nextFontStyleIndex].FontStyle;
 
 					newFontStyle = nextFontStyle | fontStyle;
+					if (hasTemporaryFontStyle) newFontStyle |= textUnit.TemporaryFontStyle;
 					Append(newFontStyle & ~FontStyle.FormattingAmbigous & ~FontStyle.FormattingUnknown);
 				}				
 				
@@ -270,10 +277,12 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 					if (!(_lastFontStyle == FontStyle.Regular))
 					{
 						EndGroup();
+						_bidi = _bidiOutsideStyleGroup;
 					}
 
 					if (!(fontStyle == FontStyle.Regular))
 					{
+						_bidiOutsideStyleGroup = _bidi;
 						BeginGroup();
 						
 						if ((fontStyle & FontStyle.AllCaps) == FontStyle.AllCaps)
@@ -288,7 +297,7 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 
 						if ((fontStyle & FontStyle.DotUnderline) == FontStyle.DotUnderline)
 						{
-							AppendControlWord("uldb", 0, false);
+							AppendControlWord("uld", 0, false);
 						}
 
 						if ((fontStyle & FontStyle.Italic) == FontStyle.Italic)
@@ -364,13 +373,13 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 					if ((((_lastFontStyle & FontStyle.DotUnderline) != FontStyle.DotUnderline) && ((fontStyle & FontStyle.DotUnderline) == FontStyle.DotUnderline)))
 					{
 						// En:
-						AppendControlWord("uldb", 0, false);
+						AppendControlWord("uld", 0, false);
 					}
 
 					if ((((_lastFontStyle & FontStyle.DotUnderline) == FontStyle.DotUnderline) && ((fontStyle & FontStyle.DotUnderline) != FontStyle.DotUnderline)))
 					{
 						// De:
-						AppendControlWord("uldb", 0, true);
+						AppendControlWord("uld", 0, true);
 					}
 
 					#endregion
@@ -600,15 +609,6 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 				}
 
                 var bidiInfoTextUnit = textUnit as BidiInfoTextUnit;
-				// Direction words are emitted only when a unit's bidi flag differs from the
-				// current direction, and units that are not BidiInfoTextUnit leave the direction
-				// unchanged.
-				if (bidiInfoTextUnit != null && bidiInfoTextUnit.Bidi != _bidi)
-				{
-					_bidi = bidiInfoTextUnit.Bidi;
-					if (_bidi) Append(RtfControlWord.RightToLeft);
-					else Append(RtfControlWord.LeftToRight);
-				}
 
 				FontStyle tempFontStyle = 0;
 
@@ -622,6 +622,17 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 				}
 
 				Append(textUnits, index, ref nextFontStyleIndex);
+
+				// Direction words are emitted only when a unit's bidi flag differs from the
+				// current direction, and units that are not BidiInfoTextUnit leave the direction
+				// unchanged.
+				if (bidiInfoTextUnit != null && bidiInfoTextUnit.Bidi != _bidi)
+				{
+					_bidi = bidiInfoTextUnit.Bidi;
+					if (_bidi) Append(RtfControlWord.RightToLeft);
+					else Append(RtfControlWord.LeftToRight);
+				}
+
 				Append(text);
 
 				if (hasTemporaryFontStyle) Append(tempFontStyle);
