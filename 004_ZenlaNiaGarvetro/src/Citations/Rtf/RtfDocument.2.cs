@@ -235,15 +235,15 @@ namespace ZenlaNia.Garvetro.Citations.Rtf
 
 			var rtfWriter = new RtfWriter();
 
-			// A document read from a file is written back by file. One read from a string is only
-			// re-serialised, and its result is not stored or returned.
+			// A document read from a file is written back by file. One read from a string is
+			// re-serialised and the result is written to the target file.
 			if (!string.IsNullOrEmpty(_sourceFileName))
 			{
 				rtfWriter.WriteFile(Root, _sourceFileName, targetFileName);
 			}
 			else if (!string.IsNullOrEmpty(_sourceRtf))
 			{
-				rtfWriter.WriteRtfString(Root, _sourceRtf);
+				System.IO.File.WriteAllText(targetFileName, rtfWriter.WriteRtfString(Root, _sourceRtf), DefaultEncoding);
 			}
 		}
 
