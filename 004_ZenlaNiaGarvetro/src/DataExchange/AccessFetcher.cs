@@ -103,8 +103,10 @@ namespace ZenlaNia.Garvetro.DataExchange
             }
             catch (Exception ex)
             {
-                // Failures are logged, not rethrown, and may leave _dataTable null.
+                // Failures are logged and rethrown, and leave _dataTable null.
                 Log.Warning(ex, string.Empty, ex.Message);
+                _dataTable = null;
+                throw;
             }
         }
 
