@@ -391,11 +391,11 @@ namespace ZenlaNia.Garvetro.DataExchange
 								knowledgeItem.CoreStatement = text;
 								break;
 							case "URL":
-								if (text.Length > 0)
+								if (text.Length > 0 && knowledgeItem != null)
 									knowledgeItem.Text += "URL: " + text + "\n";
 								break;
 							case "PDF":
-								if (text.Length > 0)
+								if (text.Length > 0 && knowledgeItem != null)
 									knowledgeItem.Text += "PDF: " + text + "\n";
 								break;
 							case "Ideentext":
@@ -602,6 +602,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 			try {
 				foreach (DataRow dataRow in dataTable.Rows) {
 					_referenceIsThought = false;
+					_parentReferenceTitle = string.Empty;
 					currentReferenceType = GetReferenceType(dataRow[dataTable.Columns.IndexOf("Typ")].ToString());
 
 					if (CancelRequested) {
