@@ -30,6 +30,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				{
 					var ms = new MemoryStream();
 					response.GetResponseStream().CopyTo(ms);
+					ms.Position = 0;
 					// The stream is not disposed because GDI+ requires the source stream to stay
 					// open for the bitmap's lifetime.
 					return (Bitmap)Image.FromStream(ms);
