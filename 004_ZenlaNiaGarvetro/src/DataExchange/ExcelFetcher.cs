@@ -85,7 +85,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		/// <summary>
 		/// Maps one character of a cell reference to a column offset. Digits give 0, and 'A' gives
-		/// 0, 'B' gives 1, and so on. For "B7" the sum is 1 + 0 = 1.
+		/// 0, 'B' gives 1, and so on.
 		/// </summary>
 		private static int ConvertExcelColumnName(char c)
 		{
@@ -97,8 +97,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 			}
 
 			// The character code minus 65 ('A') gives the offset. Only single uppercase letters
-			// give a meaningful result, and the offsets of multi-letter references are summed, not
-			// positional.
+			// give a meaningful result; the caller combines the letters of a multi-letter reference
+			// positionally.
 			column = Convert.ToInt16(c);
 			column -= 65;
 
@@ -135,9 +135,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		internal static DataTable Sheet2DataTable2007(string fileName, string sheetName, int maxRowCount)
 		{
-			// Both readers use the same fixed temp folder and delete it afterwards, so concurrent
-			// imports would clash.
-			var tempDirectory = Path.Combine(Path.GetTempPath(), "GarvetroExcelImport\\");
+			// Each call extracts into its own temp folder and deletes it afterwards.
+			var tempDirectory = Path.Combine(Path.GetTempPath(), "GarvetroExcelImport", Guid.NewGuid().ToString("N") + "\\");
 			Directory.CreateDirectory(tempDirectory);
 			var sheetFileName = Path.Combine(tempDirectory, "xl" + Path.DirectorySeparatorChar + "worksheets" + Path.DirectorySeparatorChar + "sheet1.xml");
 
@@ -191,7 +190,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 				}
 
 				// We need the string table, because XSLX only contains indexes
-				using (FileStream stream = new FileStream(tempDirectory + Path.DirectorySeparatorChar + "xl" + Path.DirectorySeparatorChar + "sharedStrings.xml", FileMode.Open, FileAccess.Read))
+				var sharedStringsFileName = tempDirectory + Path.DirectorySeparatorChar + "xl" + Path.DirectorySeparatorChar + "sharedStrings.xml";
+				if (File.Exists(sharedStringsFileName))
+				using (FileStream stream = new FileStream(sharedStringsFileName, FileMode.Open, FileAccess.Read))
 				{
 					var settings = new XmlReaderSettings()
 					{
@@ -203,8 +204,24 @@ namespace ZenlaNia.Garvetro.DataExchange
 						{
 							// Shared strings are collected in document order, so a cell's "s"
 							// value is an index into this list.
-							if (reader.NodeType == XmlNodeType.Element && reader.Name == "t")
-								sheets.Add(reader.ReadElementString());
+							if (reader.NodeType == XmlNodeType.Element && reader.Name == "si")
+							{
+								var text = new StringBuilder();
+								using (var item = reader.ReadSubtree())
+								{
+									item.Read();
+									while (!item.EOF)
+									{
+										if (item.NodeType == XmlNodeType.Element && item.Name == "rPh")
+											item.Skip();
+										else if (item.NodeType == XmlNodeType.Element && item.Name == "t")
+											text.Append(item.ReadElementString());
+										else
+											item.Read();
+									}
+								}
+								sheets.Add(text.ToString());
+							}
 						}
 					}
 				}
@@ -236,11 +253,18 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 									foreach (var chr in cellReference.ToCharArray())
 									{
-										column += ConvertExcelColumnName(chr);
+										if (char.IsLetter(chr))
+											column = column * 26 + ConvertExcelColumnName(chr) + 1;
 									}
+									column--;
 
 									// A new column is added the first time its index is reached.
-									// The cell reference becomes the column name.
+									// The cell reference becomes the column name; skipped columns
+									// before it get default names.
+									while (result.Columns.Count < column)
+									{
+										result.Columns.Add();
+									}
 									if (result.Columns.Count <= column)
 									{
 										result.Columns.Add(cellReference);
@@ -255,6 +279,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 										if (!(type == null && reader.IsEmptyElement))
 										{
 											reader.Read(); // Read value of cell
+											if (reader.NodeType == XmlNodeType.Element && reader.Name == "f" && type != "str")
+												reader.Skip();
 											if (reader.NodeType != XmlNodeType.EndElement)
 											{
 												var value = reader.ReadElementString();
@@ -416,7 +442,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		private static List<string> GetWorksheets2007(string fileName)
 		{
-			var tempDirectory = Path.Combine(Path.GetTempPath(), "GarvetroExcelImport\\");
+			var tempDirectory = Path.Combine(Path.GetTempPath(), "GarvetroExcelImport", Guid.NewGuid().ToString("N") + "\\");
 			Directory.CreateDirectory(tempDirectory);
 			var workBookFileName = Path.Combine(tempDirectory, "xl" + Path.DirectorySeparatorChar + "workbook.xml");
 			var result = new List<string>();
