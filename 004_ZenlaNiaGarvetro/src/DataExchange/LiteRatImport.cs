@@ -303,7 +303,7 @@ namespace ZenlaNia.Garvetro.DataExchange
                 {
                     Reference reference = (Reference)_citationKeyReferenceHashtable[dataReader["Kürzel"]];
 
-                    if (dataReader["Quelle der Titelangaben"] != DBNull.Value)
+                    if (reference != null && dataReader["Quelle der Titelangaben"] != DBNull.Value)
                         reference.SourceOfBibliographicInformation = dataReader["Quelle der Titelangaben"].ToString();
                 }
             }
@@ -348,6 +348,8 @@ namespace ZenlaNia.Garvetro.DataExchange
                         return;
 
                     reference = (Reference)_citationKeyReferenceHashtable[dataReader["Kürzel"]];
+                    if (reference == null)
+                        continue;
                     if (dataReader["Standorte in Bibliothek 1"] != DBNull.Value)
                     {
                         libraryText = dataReader["Standorte in Bibliothek 1"].ToString();
@@ -577,7 +579,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
                     // Seitenart chooses which pair of page columns holds the range: 1 Roman
                     // numerals, 2 numbers, 3 free text. For any other value, startPage and endPage
-                    // keep whatever the previous row left in them.
+                    // are empty.
                     switch (dataReader["Seitenart"].ToString())
                     {
                         case "1":
@@ -593,6 +595,11 @@ namespace ZenlaNia.Garvetro.DataExchange
                         case "3":
                             startPage = dataReader["Von Seite (Text)"].ToString();
                             endPage = dataReader["Bis Seite (Text)"].ToString();
+                            break;
+
+                        default:
+                            startPage = string.Empty;
+                            endPage = string.Empty;
                             break;
                     }
 
@@ -701,6 +708,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 
                 TaskItem taskItem;
                 var reference = (Reference)_citationKeyReferenceHashtable[dataReader["Kürzel"]];
+                if (reference == null)
+                    continue;
 
                 if (dataReader["Entleihen"].ToString() != "False")
                 {
@@ -1170,6 +1179,10 @@ namespace ZenlaNia.Garvetro.DataExchange
                                 {
                                     reference = new Reference(Project, GetReferenceType(reader["Formaler Dokumententyp"].ToString()));
                                 }
+                                else
+                                {
+                                    continue;
+                                }
 
                                 if (reference.ReferenceType.AllowedChildren.Any())
                                 {
@@ -1584,7 +1597,8 @@ namespace ZenlaNia.Garvetro.DataExchange
                             if (reader["Beigaben"] != DBNull.Value)
                             {
                                 reference = (Reference)_citationKeyReferenceHashtable[reader["Kürzel"]];
-                                reference.Additions = reader["Beigaben"].ToString();
+                                if (reference != null)
+                                    reference.Additions = reader["Beigaben"].ToString();
                             }
                         }
 
