@@ -490,9 +490,9 @@ namespace ZenlaNia.Garvetro.DataExchange
                     {
                         using (PDFDoc doc2 = new PDFDoc(deleteList[i]))
                         {
-                            // Inserting at page index i places the pages of each file in order.
-                            // Parts that have several pages are still inserted at index i.
-                            doc.InsertPages(i, doc2, 1, doc2.GetPageCount(), PDFDoc.InsertFlag.e_none);
+                            // Inserting after the last page places the pages of each file in order.
+                            // Parts that have several pages are appended whole.
+                            doc.InsertPages(doc.GetPageCount() + 1, doc2, 1, doc2.GetPageCount(), PDFDoc.InsertFlag.e_none);
                         }
                         token.ThrowIfCancellationRequested();
                     }
@@ -1199,7 +1199,7 @@ namespace ZenlaNia.Garvetro.DataExchange
                 // Links to these two content paths count as full text once "+html" is removed.
                 if (Regex.IsMatch(link, "http://radiology.rsna.*?/content/") || Regex.IsMatch(link, "http://www.ajronline.*?/content/"))
                 {
-                    link = link.Replace("+html", string.Empty);
+                    link = link.Replace("+html", string.Empty).Replace(" html", string.Empty);
                     return true;
                 }
 
