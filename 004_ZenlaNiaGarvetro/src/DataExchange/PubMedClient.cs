@@ -119,7 +119,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				}
 				// With more than one PDF in the package the right one cannot be chosen, so null is
 				// returned.
-				if (num > 1)
+				if (num > 1 || (format == "tgz" && num == 0))
 					return null;
 				return bytes;
 			}
