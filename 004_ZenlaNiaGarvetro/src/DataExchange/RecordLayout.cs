@@ -223,8 +223,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 		#region Methods
 
 		/// <summary>
-		/// _recordDelimiterIsNewLine is not copied, so the clone reports false until it is read
-		/// again from XML.
+		/// _recordDelimiterIsNewLine is copied along with the other fields.
 		/// </summary>
 		internal RecordLayout Clone()
 			{
@@ -236,7 +235,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 				_recordTagLayout = this._recordTagLayout,
 				_resultsCountLayout = this._resultsCountLayout,
 				_subfieldDelimiter = this._subfieldDelimiter,
-				_tagDelimiter = this._tagDelimiter
+				_tagDelimiter = this._tagDelimiter,
+				_recordDelimiterIsNewLine = this._recordDelimiterIsNewLine
 				};
 			}
 
