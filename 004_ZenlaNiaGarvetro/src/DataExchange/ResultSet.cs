@@ -256,7 +256,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 						break;
 
 					case "AB":
-						builder.AppendLine(child.Name + "_£££: " + child.Attributes["original"].Value);
+						builder.AppendLine(child.Name + "_£££: " + child.InnerText.Trim());
 						// The first two characters of the abstract's "original" attribute become
 						// the issue country, so the attribute must be at least two characters
 						// long.
