@@ -421,7 +421,11 @@ namespace ZenlaNia.Garvetro.DataExchange
         //-----------------------------------------------
         void IXmlSerializable.ReadXml(XmlReader r)
         {
-            this.Load(r);
+            using (var subReader = r.ReadSubtree())
+            {
+                this.Load(subReader);
+            }
+            r.Read();
         }
         //-----------------------------------------------
         void IXmlSerializable.WriteXml(XmlWriter w)
