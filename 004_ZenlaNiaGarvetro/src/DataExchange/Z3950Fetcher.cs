@@ -197,6 +197,12 @@ namespace ZenlaNia.Garvetro.DataExchange
 				catch(ArgumentException e)
 				{
 					ApplicationInsights.Telemetry.TrackException(e, SeverityLevel.Warning, ExceptionFlow.Rethrow, ("Description", Query));
+
+					if(Environment.Is64BitProcess)
+						NativeMethods.DestroyQueryX64(queryPtr);
+					else NativeMethods.DestroyQueryX86(queryPtr);
+
+					throw;
 				}
 
 				IntPtr	resultSetPtr;
