@@ -330,7 +330,7 @@ namespace ZenlaNia.Garvetro
                 case ProjectType.DesktopSQLite:
                 case ProjectType.WordAddIn:
                 case ProjectType.Volatile:
-                    return ContactInfo.BuildKey(Project.Engine.Settings.General.UserName, ContactInfoType.Desktop);
+                    return ContactInfo.BuildKey(Engine.Settings.General.UserName, ContactInfoType.Desktop);
                 default:
                     throw new ProjectTypeNotImplementedException();
             }
@@ -471,6 +471,7 @@ namespace ZenlaNia.Garvetro
             if (_failedLookups.Any())
             {
                 lookupList.AddRange(_failedLookups);
+                _failedLookups.Clear();
                 lookupList = lookupList.Distinct().ToList();
             }
 
@@ -718,7 +719,8 @@ namespace ZenlaNia.Garvetro
                                     }
                                 } catch(SqlException ex) when (ex.Message.Contains("suser_sname", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    Project.DesktopProjectConfiguration.SqlServerProjectInfo.ShowSUserSNameWarning = true;
+                                    if (Project != null)
+                                        Project.DesktopProjectConfiguration.SqlServerProjectInfo.ShowSUserSNameWarning = true;
                                 }
                                 }
                             }
@@ -756,6 +758,7 @@ namespace ZenlaNia.Garvetro
                             {
                                 
                                 var group = GroupPrincipal.FindByIdentity(principal, windowsgroup.Item1);
+                                if (group == null) continue;
                                 // Group membership is expanded recursively, and only enabled user
                                 // accounts become members. A user already present, for example
                                 // listed directly or through another group, keeps the first role
