@@ -74,6 +74,7 @@ namespace ZenlaNia.Garvetro
         {
             if (project == null) throw new ArgumentNullException("project");
 
+            this.Project = project;
             address = StringUtility.Clean(address);
             this.Address = address;
 
