@@ -204,6 +204,8 @@ namespace ZenlaNia.Garvetro
 			get { return _valueData.SourceData; }
 			set
 			{
+				value = EntityLinkPropertyDescriptor.SourceData.Clean(value);
+
 				if (value.Equals(_valueData.SourceData, StringComparison.Ordinal))
 					return;
 
@@ -322,6 +324,8 @@ namespace ZenlaNia.Garvetro
 			get { return _valueData.TargetData; }
 			set
 			{
+				value = EntityLinkPropertyDescriptor.TargetData.Clean(value);
+
 				if (value.Equals(_valueData.TargetData, StringComparison.Ordinal))
 					return;
 
@@ -407,7 +411,7 @@ namespace ZenlaNia.Garvetro
 			int compare = 0;
 
 			// When either source is null, the result is decided here from the sources and targets
-			// alone.
+			// alone, unless both links lack both ends.
 			if (_source == null)
 			{
 				if (other._source == null)
@@ -421,10 +425,10 @@ namespace ZenlaNia.Garvetro
 						return _target.CompareTo(other._target);
 				}
 				else
-					return other._source.CompareTo(_source);
+					return -other._source.CompareTo(_source);
 			}
 
-			compare = _source.CompareTo(other._source);
+			compare = _source == null ? 0 : _source.CompareTo(other._source);
 
 			if (compare != 0)
 				return compare;
