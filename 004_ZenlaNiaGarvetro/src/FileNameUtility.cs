@@ -123,10 +123,10 @@ namespace ZenlaNia.Garvetro
 					if (string.IsNullOrEmpty(extension))
 						extension = fileNameOrExtension;
 
-					fileName = Path.ChangeExtension(fileName, extension);
-					// Runs after ChangeExtension so that characters from the image description or
+					// Runs before ChangeExtension so that characters from the image description or
 					// core statement cannot produce an invalid name.
 					fileName = Path2.GetValidFileName(fileName);
+					fileName = Path.ChangeExtension(fileName + ".", extension);
 				}
 				else
 				{
