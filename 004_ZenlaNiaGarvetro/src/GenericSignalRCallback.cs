@@ -110,8 +110,11 @@ namespace ZenlaNia.Garvetro
 
                     // The parameter is stored on the callback object and stays there after
                     // Execute.
-                    callbackValue.SetParameter(parameter);
-                    callbackValue.Execute();
+                    lock (callbackValue)
+                    {
+                        callbackValue.SetParameter(parameter);
+                        callbackValue.Execute();
+                    }
                     executeCount++;
                 }
             }
