@@ -139,7 +139,7 @@ namespace ZenlaNia.Garvetro
                     }
                     else
                     {
-                        return string.Format(this.Source + " " + CreatedOn.ToString("g"));
+                        return string.Format("{0} {1}", this.Source, CreatedOn.ToString("g"));
 
                     }
                 }
