@@ -73,12 +73,12 @@ namespace ZenlaNia.Garvetro
 
         public LocalProjectCacheInfo this [ Project project ]
         {
-            get { return this[project.Key]; }
+            get { return this[project.ProjectType == ProjectType.DesktopCloud ? project.Key : project.DesktopProjectConfiguration.ConnectionIdentifier]; }
             internal set
             {
                 lock (_cacheLock)
                 {
-                    var current = this[project.Key];
+                    var current = this[project.ProjectType == ProjectType.DesktopCloud ? project.Key : project.DesktopProjectConfiguration.ConnectionIdentifier];
                     if (current != LocalProjectCacheInfo.Empty) {
                         LocalProjectCacheInfos.Remove(current);
                     }
