@@ -232,12 +232,11 @@ namespace ZenlaNia.Garvetro
                 }
             }
 
-            // Groups are sorted by the position of the type name in GarvetroEntityId. ParseEnum is
-            // called on every type name, so an entity type that is not a GarvetroEntityId member
-            // makes the ordering fail.
+            // Groups are sorted by the position of the type name in GarvetroEntityId. An entity
+            // type that is not a GarvetroEntityId member is ordered after the known ones.
             return entities
                 .GroupBy(i => GarvetroPropertyDescriptor.GetTypeFromJsonEntityTypeName(i["entityAspect"]["entityTypeName"].Value<string>()))
-                .OrderBy(i => (GarvetroEntityId)i.Key.Name.ParseEnum<GarvetroEntityId>());
+                .OrderBy(i => i.Key.Name.TryParseEnum<GarvetroEntityId>(out GarvetroEntityId entityId) ? (int)entityId : 1000);
         }
 
         public static IOrderedEnumerable<IGrouping<Type, JToken>> ToMultiUserChangesUpdateGroups(this JObject jObject, Project project)
@@ -383,7 +382,8 @@ namespace ZenlaNia.Garvetro
         /// <summary>
         /// This extracts the XML from the archive and loads it into the project. If the folder or
         /// cache file is missing, the archive is unreadable, or loading fails, the project's cache
-        /// entry and folder are removed instead.
+        /// entry and folder are removed and the exception is passed on, so the caller loads the
+        /// project from the cloud instead.
         /// </summary>
         public static async Task OpenAsync(Project project, CancellationToken cancellationToken)
         {
@@ -426,9 +426,10 @@ namespace ZenlaNia.Garvetro
                 // Remove cache key from local cache settings file
                 LocalCacheInfo.Instance.Remove(project.Key);
                 await LocalCacheInfo.Instance.SaveAsJsonAsync();
-                // Directory.Delete without the recursive flag throws if the folder is not empty.
-                // That exception is not caught here.
-                Directory.Delete(projectCacheFolder);
+                // The folder is deleted with its contents when it exists.
+                if (Directory.Exists(projectCacheFolder))
+                    Directory.Delete(projectCacheFolder, true);
+                throw;
             }
             finally
             {
