@@ -41,14 +41,14 @@ namespace ZenlaNia.Garvetro.Persistence
             try
             {
                 // Only the case where this ID is missing and the other is present is handled here.
-                // When only the other ID is missing, string.CompareTo(null) returns 1.
+                // Otherwise string.Compare orders a null ID before any other and two null IDs as equal.
                 if (DbCommandHelper.IsNull(ReferenceID) && !DbCommandHelper.IsNull(other.ReferenceID))
                 {
                     return -1;
                 }
                 else
                 {
-                    int result = ReferenceID.CompareTo(other.ReferenceID);
+                    int result = string.Compare(ReferenceID, other.ReferenceID);
                     if (result != 0) return result;
                     else
                     {
