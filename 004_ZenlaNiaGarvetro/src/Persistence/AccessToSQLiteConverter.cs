@@ -1152,6 +1152,7 @@ namespace ZenlaNia.Garvetro.Persistence
                         notes.Value = oleDbDataReader[3];
                         referenceId.Value = oleDbDataReader[4];
 
+                        addressInfo.Value = DBNull.Value;
                         string unresolvedFilingField = oleDbDataReader[2].ToString();
 
                         // A private collection item with no filing text is still inserted, with a
@@ -3731,7 +3732,7 @@ namespace ZenlaNia.Garvetro.Persistence
                             // Links are moved before the delete, because the delete trigger would
                             // otherwise remove the ReferenceKeyword rows that still point at the
                             // old ID.
-                            command.CommandText = $"UPDATE ReferenceKeyword SET KeywordID = @NewID WHERE KeywordID = @OldID";
+                            command.CommandText = $"UPDATE OR IGNORE ReferenceKeyword SET KeywordID = @NewID WHERE KeywordID = @OldID";
                             command.ExecuteNonQuery();
 
                             command.CommandText = $"DELETE FROM Keyword WHERE ID = @OldID";
