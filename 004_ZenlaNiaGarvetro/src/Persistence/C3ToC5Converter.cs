@@ -138,8 +138,8 @@ namespace ZenlaNia.Garvetro.Persistence
                     {
                         string destination = Path2.GetUniqueFilePath(garvetroFilesTarget, directoryInfo.Name);
 
-                        // Each subdirectory is copied into the attachments folder.
-                        Path2.CopyTo(directoryInfo, garvetroFilesTarget, backgroundWorker);
+                        // Each subdirectory is copied into its own folder inside the attachments folder.
+                        Path2.CopyTo(directoryInfo, new DirectoryInfo(destination), backgroundWorker);
 
                         if (backgroundWorker?.CancellationPending == true)
                         {

@@ -269,10 +269,11 @@ namespace ZenlaNia.Garvetro
 					transaction.Commit();
 
 					// C3ToC5Converter copied the covers into the attachments folder; a reference's cover is found in its Covers folder.
+					// A cover in a subfolder (a relative path) stays there, as a relative path is found from the attachments folder.
 					var attachments = Path.Combine(Path.GetDirectoryName(filePath), "Garvetro Attachments");
 					Directory.CreateDirectory(Path.Combine(attachments, "Covers"));
 					foreach (var cover in Read(target, "SELECT DISTINCT CoverPath FROM Reference WHERE IFNULL(CoverPath, '') <> ''").Select(row => (string)row[0]))
-						if (File.Exists(Path.Combine(attachments, cover))) File.Move(Path.Combine(attachments, cover), Path.Combine(attachments, "Covers", cover));
+						if (cover.IndexOfAny(new[] { '/', '\\' }) < 0 && File.Exists(Path.Combine(attachments, cover))) File.Move(Path.Combine(attachments, cover), Path.Combine(attachments, "Covers", cover));
 				}
 			}
 			catch
