@@ -34,7 +34,7 @@ namespace ZenlaNia.Garvetro.Persistence.Cloud
 			// The code name becomes the HTTP reason phrase and the localized message becomes the
 			// body.
 			var response = new HttpResponseMessage(code.GetHttpStatusCode()) { Content = new StringContent(code.GetMessage()), ReasonPhrase = code.ToString() };
-			throw new CloudSaveException(response);
+			throw new CloudSaveException(response, code);
 		}
 
 		public static HttpStatusCode GetHttpStatusCode(this CloudSaveExceptionCode code)
