@@ -1129,6 +1129,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				if ( duplicateLibraries.Any() )
 				{
 					var groups = duplicateLibraries.GroupBy( item => item.Key, StringComparer.OrdinalIgnoreCase );
+					var winnerOrderedLists = new List<List<Library>>();
 
 					//update Location with winner LibraryIDs
 					command.CommandText = "UPDATE Location SET LibraryID = @Winner WHERE LibraryID = @Loser";
@@ -1149,6 +1150,7 @@ namespace ZenlaNia.Garvetro.Persistence
 							list.Remove( winner );
 							list.Insert( 0, winner );
 						}
+						winnerOrderedLists.Add( list );
 
 						bool updatedNotes = false;
 						foreach ( var duplicate in list.Skip( 1 ) )
@@ -1166,11 +1168,13 @@ namespace ZenlaNia.Garvetro.Persistence
 						if ( updatedNotes )
 						{
 							// UpdateNotesAsync clears the command's parameters and changes its
-							// text. The Location UPDATE text and the two parameters are not
-							// restored after it, so this iteration's re-pointing runs with
-							// whatever the notes update left on the command.
+							// text, so the Location UPDATE text and the two parameters are
+							// restored after it.
 							await UpdateNotesAsync( winner.Notes, command, winner );
 							command.Parameters.Clear();
+							command.CommandText = "UPDATE Location SET LibraryID = @Winner WHERE LibraryID = @Loser";
+							command.Parameters.Add( winnerParameter );
+							command.Parameters.Add( loserParameter );
 						}
 
 						winnerParameter.Value = winner.Id;
@@ -1185,7 +1189,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					command.CommandText = "DELETE FROM Library WHERE ID = @Loser";
 					command.Parameters.Remove( winnerParameter );
 
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						for ( int i = 1; i < list.Count; i++ )
@@ -1318,6 +1322,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					log.AppendFormat( Resources.Strings.RepairIntegrity_Periodical_Duplicate );
 
 					var groups = duplicatePeriodicals.GroupBy( item => item.Key, StringComparer.OrdinalIgnoreCase );
+					var winnerOrderedLists = new List<List<Periodical>>();
 
 					//update Reference with winner PeriodicalIDs
 					command.CommandText = "UPDATE Reference SET PeriodicalID = @Winner WHERE PeriodicalID = @Loser";
@@ -1338,6 +1343,7 @@ namespace ZenlaNia.Garvetro.Persistence
 							list.Remove( winner );
 							list.Insert( 0, winner );
 						}
+						winnerOrderedLists.Add( list );
 
 						bool updatedNotes = false;
 						foreach ( var duplicate in list.Skip( 1 ) )
@@ -1355,6 +1361,9 @@ namespace ZenlaNia.Garvetro.Persistence
 						{
 							await UpdateNotesAsync( winner.Notes, command, winner );
 							command.Parameters.Clear();
+							command.CommandText = "UPDATE Reference SET PeriodicalID = @Winner WHERE PeriodicalID = @Loser";
+							command.Parameters.Add( winnerParameter );
+							command.Parameters.Add( loserParameter );
 						}
 
 						winnerParameter.Value = winner.Id;
@@ -1369,7 +1378,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					command.CommandText = "DELETE FROM Periodical WHERE ID = @Loser";
 					command.Parameters.Remove( winnerParameter );
 
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						for ( int i = 1; i < list.Count; i++ )
@@ -1421,6 +1430,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				if ( duplicatePersons.Any() )
 				{
 					var groups = duplicatePersons.GroupBy( item => item.Key, StringComparer.OrdinalIgnoreCase );
+					var winnerOrderedLists = new List<List<Person>>();
 
 					foreach ( var group in groups )
 					{
@@ -1445,6 +1455,7 @@ namespace ZenlaNia.Garvetro.Persistence
 								duplicateList.Remove( winner );
 								duplicateList.Insert( 0, winner );
 							}
+							winnerOrderedLists.Add( duplicateList );
 
 							bool updatedNotes = false;
 							foreach ( var duplicate in duplicateList.Skip( 1 ) )
@@ -1475,7 +1486,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					var winnerParameter = command.AddParameterWithValue( "@Winner" );
 					var loserParameter = command.AddParameterWithValue( "@Loser" );
 
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						var winner = list[ 0 ];
@@ -1490,7 +1501,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 
 					command.CommandText = "UPDATE OR IGNORE ReferenceCollaborator SET PersonID = @Winner WHERE PersonID = @Loser";
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						var winner = list[ 0 ];
@@ -1505,7 +1516,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 
 					command.CommandText = "UPDATE OR IGNORE ReferenceEditor SET PersonID = @Winner WHERE PersonID = @Loser";
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						var winner = list[ 0 ];
@@ -1520,7 +1531,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 
 					command.CommandText = "UPDATE OR IGNORE ReferenceOrganization SET PersonID = @Winner WHERE PersonID = @Loser";
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						var winner = list[ 0 ];
@@ -1535,7 +1546,37 @@ namespace ZenlaNia.Garvetro.Persistence
 					}
 
 					command.CommandText = "UPDATE OR IGNORE ReferenceOthersInvolved SET PersonID = @Winner WHERE PersonID = @Loser";
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
+					{
+						var list = duplicateList.ToList();
+						var winner = list[ 0 ];
+						winnerParameter.Value = winner.Id;
+
+						for ( int i = 1; i < list.Count; i++ )
+						{
+							var loser = list[ i ];
+							loserParameter.Value = loser.Id;
+							await command.ExecuteNonQueryAsync( cancellationToken );
+						}
+					}
+
+					command.CommandText = "UPDATE OR IGNORE ReferenceTranslator SET PersonID = @Winner WHERE PersonID = @Loser";
+					foreach ( var duplicateList in winnerOrderedLists )
+					{
+						var list = duplicateList.ToList();
+						var winner = list[ 0 ];
+						winnerParameter.Value = winner.Id;
+
+						for ( int i = 1; i < list.Count; i++ )
+						{
+							var loser = list[ i ];
+							loserParameter.Value = loser.Id;
+							await command.ExecuteNonQueryAsync( cancellationToken );
+						}
+					}
+
+					command.CommandText = "UPDATE OR IGNORE SeriesTitleEditor SET PersonID = @Winner WHERE PersonID = @Loser";
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						var winner = list[ 0 ];
@@ -1552,7 +1593,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					command.CommandText = "DELETE FROM Person WHERE ID = @Loser";
 					command.Parameters.Remove( winnerParameter );
 
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						for ( int i = 1; i < list.Count; i++ )
@@ -1732,7 +1773,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				// quoted literals, e.g. 'Book', 'Unknown'. Any value outside that list, or empty,
 				// is reset to Unknown.
 				var allReferenceTypes = String.Join( ", ", ReferenceType.GetReferenceTypes().Select( item => $"'{item.ReferenceTypeId.ToString()}'" ) );
-				command.CommandText = $"SELECT COUNT (*) FROM Reference WHERE ReferenceType == NULL OR ReferenceType = '' OR ReferenceType NOT IN ({allReferenceTypes})";
+				command.CommandText = $"SELECT COUNT (*) FROM Reference WHERE ReferenceType IS NULL OR ReferenceType = '' OR ReferenceType NOT IN ({allReferenceTypes})";
 				count = Convert.ToInt32( await command.ExecuteScalarAsync( cancellationToken ) );
 
 				if ( count != 0 )
@@ -1743,7 +1784,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					log.AppendFormat( "({0})", "RepairIntegrity_Reference_InvalidReferenceType" ).AppendLine();
 					log.AppendLine( separatingLine );
 
-					command.CommandText = $"SELECT ID, ShortTitle, ReferenceType FROM Reference WHERE ReferenceType == NULL OR ReferenceType = '' OR ReferenceType NOT IN ({allReferenceTypes})";
+					command.CommandText = $"SELECT ID, ShortTitle, ReferenceType FROM Reference WHERE ReferenceType IS NULL OR ReferenceType = '' OR ReferenceType NOT IN ({allReferenceTypes})";
 					log.AppendFormat( "{0,-38} {1,-38} {2, -38}", "ReferenceID", "ShortTitle", "ReferenceType" ).AppendLine();
 					using ( var dataReader = await command.ExecuteReaderAsync( cancellationToken ) )
 					{
@@ -1754,7 +1795,7 @@ namespace ZenlaNia.Garvetro.Persistence
 						log.AppendLine( separatingLine );
 					}
 
-					command.CommandText = $"UPDATE Reference SET ReferenceType = 'Unknown' WHERE ReferenceType == NULL OR ReferenceType = '' OR ReferenceType NOT IN ({allReferenceTypes})";
+					command.CommandText = $"UPDATE Reference SET ReferenceType = 'Unknown' WHERE ReferenceType IS NULL OR ReferenceType = '' OR ReferenceType NOT IN ({allReferenceTypes})";
 					rowsAffected = await command.ExecuteNonQueryAsync( cancellationToken );
 				}
 				#endregion
@@ -2682,6 +2723,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				if ( duplicateSeriesTitles.Any() )
 				{
 					var groups = duplicateSeriesTitles.GroupBy( item => item.Key, StringComparer.OrdinalIgnoreCase );
+					var winnerOrderedLists = new List<List<SeriesTitle>>();
 
 					//update Reference with winner SeriesTitleIDs
 					command.CommandText = "UPDATE Reference SET SeriesTitleID = @Winner WHERE SeriesTitleID = @Loser";
@@ -2704,6 +2746,7 @@ namespace ZenlaNia.Garvetro.Persistence
 								list.Remove( winner );
 								list.Insert( 0, winner );
 							}
+							winnerOrderedLists.Add( list );
 
 							bool updatedNotes = false;
 							foreach ( var duplicate in list.Skip( 1 ) )
@@ -2721,6 +2764,9 @@ namespace ZenlaNia.Garvetro.Persistence
 							{
 								await UpdateNotesAsync( winner.Notes, command, winner );
 								command.Parameters.Clear();
+								command.CommandText = "UPDATE Reference SET SeriesTitleID = @Winner WHERE SeriesTitleID = @Loser";
+								command.Parameters.Add( winnerParameter );
+								command.Parameters.Add( loserParameter );
 							}
 
 							winnerParameter.Value = winner.Id;
@@ -2736,7 +2782,7 @@ namespace ZenlaNia.Garvetro.Persistence
 					command.CommandText = "DELETE FROM SeriesTitle WHERE ID = @Loser";
 					command.Parameters.Remove( winnerParameter );
 
-					foreach ( var duplicateList in groups )
+					foreach ( var duplicateList in winnerOrderedLists )
 					{
 						var list = duplicateList.ToList();
 						for ( int i = 1; i < list.Count; i++ )
@@ -3298,7 +3344,7 @@ namespace ZenlaNia.Garvetro.Persistence
 			command.Parameters.Clear();
 			command.AddParameterWithValue( "@ID", entity.Id );
 			command.AddParameterWithValue( "@Notes", notes );
-			command.CommandText = "UPDATE " + typeof( T ).Name + " SET Notes = @Notes where ID = @ID";
+			command.CommandText = "UPDATE [" + typeof( T ).Name + "] SET Notes = @Notes where ID = @ID";
 			return command.ExecuteNonQueryAsync();
 		}
 
