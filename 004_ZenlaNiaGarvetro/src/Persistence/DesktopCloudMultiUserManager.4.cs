@@ -111,7 +111,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				var syncCategory = allSyncCategories.Where(syncCategory => syncCategory.Id == id).First();
 				var parentIdToken = json.SelectToken("ParentCategory", false);
 				var parentId = Guid.Empty;
-				if (parentIdToken != null)
+				if (parentIdToken != null && parentIdToken.Type != JTokenType.Null)
 				{
 					parentId = new Guid(json.SelectToken("ParentCategory").Value<string>());
 				}
