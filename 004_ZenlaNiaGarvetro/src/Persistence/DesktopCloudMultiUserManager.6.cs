@@ -163,7 +163,7 @@ namespace ZenlaNia.Garvetro.Persistence
                                 break;
                         }
 
-                        var copiedKeyPropertyIDs = existingKeyword.CopyKeyPropertyValuesFrom(existingKeyword).ToList();
+                        var copiedKeyPropertyIDs = existingKeyword.CopyKeyPropertyValuesFrom(conflictingKeyword).ToList();
                         if (copiedKeyPropertyIDs.Any())
                         {
                             knowledgeItemsEntityChange ??= GetOrCreateEntityChange(existingKeyword, EntityState.Modified);
