@@ -65,7 +65,8 @@ namespace ZenlaNia.Garvetro.Persistence
 					// Remove() edits the cached list and returns true only when the keyword was
 					// there, so each modified knowledge item is matched once per keyword ID. The
 					// keyword is then removed from its recorded original "Keywords" value.
-					foreach (var knowledgeItem in insertedKnowledgeItemKeywords.Where(item => item.Item2?.Remove(tuple.keyword.Id) ?? false).Select(item => item.Entity))
+					var strippedKnowledgeItems = insertedKnowledgeItemKeywords.Where(item => item.Item2?.Remove(tuple.keyword.Id) ?? false).Select(item => item.Entity).ToList();
+					foreach (var knowledgeItem in strippedKnowledgeItems)
 					{
 						var knowledgeItemEntityChange = Project.PersistenceManager.GetEntityChange(knowledgeItem);
 
@@ -105,7 +106,7 @@ namespace ZenlaNia.Garvetro.Persistence
 							// link, so it is dropped from the remote list and the removal
 							// survives. Otherwise the keyword is added to the original values so
 							// they match the remote state.
-							if (matchingLocalId == default(Guid) && localKeywordIds.Contains(tuple.keyword.Id))
+							if (matchingLocalId == default(Guid) && (localKeywordIds.Contains(tuple.keyword.Id) || strippedKnowledgeItems.Any(item => item.Id == remoteId)))
 							{
 								tuple.remoteKnowledgeItemIds.Remove(remoteId);
 							}
