@@ -314,9 +314,9 @@ namespace ZenlaNia.Garvetro.Persistence
 					foreach (var mc in movedCategories)
 					{
 						var remoteParent = mc.UNIQUE.IsRootCategory ? root : allSyncCategories.Single(sc => sc.Id == mc.UNIQUE.ParentCategory.Id);
-						// Single needs exactly one sync entry per parent id, and the index is not
-						// clamped here, so it must not exceed the parent's child count.
-						remoteParent.Categories.Insert(mc.UNIQUE.Index, mc.sc);
+						// Single needs exactly one sync entry per parent id, and the index is
+						// clamped to the parent's child count.
+						remoteParent.Categories.Insert(Math.Min(mc.UNIQUE.Index, remoteParent.Categories.Count), mc.sc);
 						mc.sc.Parent = remoteParent;
 						mc.sc.IsRepositioned = true;
 					}
