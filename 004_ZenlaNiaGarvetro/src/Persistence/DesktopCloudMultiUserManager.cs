@@ -102,7 +102,7 @@ namespace ZenlaNia.Garvetro.Persistence
 				var dirtyEntities = this.Project.PersistenceManager.ChangeMap.Select(p => new { Entity = p.Key as T, Change = p.Value }).Where(r => r.Entity != null).Select(r => r.Entity.Id)
 					.Concat(this.Project.PersistenceManager.LiveMap.Select(p => new { Entity = p.Key as T, Change = p.Value }).Where(r => r.Entity != null).Select(r => r.Entity.Id));
 
-				ourInserts = inserts.GroupJoin(dirtyEntities, i => i.ID, k => k, (value, keys) => (value, keys)).Where(p => p.keys.Any() is false).Select(p => p.value);
+				ourInserts = inserts.GroupJoin(dirtyEntities, i => i.ID, k => k, (value, keys) => (value, keys)).Where(p => p.keys.Any() is false).Select(p => p.value).ToList();
 			}
 
 			return ourInserts.Select(r => (Token: r, Entity: this.CreateEntity<T>(r.Token, specialCasesHandler))).Select(r =>
