@@ -261,7 +261,7 @@ namespace ZenlaNia.Garvetro.Persistence
             DestinationCommand.Parameters.Clear();
             // The server rewrites IDs with a batched script, split on its batch separators. SQLite
             // instead rewrites table by table with triggers.
-            if (DestinationConnection is SqlConnection)
+            if (DestinationCommand.Connection is SqlConnection)
             {
                 var array = SqlServerProjectCreator.GORegex.Split(Properties.Resources.SqlServerDatabaseCreateNewIds.Replace("Schema", DestinationSchema));
                 var count = 0;
@@ -441,7 +441,8 @@ namespace ZenlaNia.Garvetro.Persistence
                         {
                             case ProjectCopyDirection.SqlToSql:
                             case ProjectCopyDirection.SqliteToSql:
-                                rowCount--;
+                                if (progressHandler != null)
+                                    rowCount--;
                                 continue;
                         }
                         // For a SQLite destination, NULL is not allowed for this value, so a fresh
@@ -1045,7 +1046,7 @@ namespace ZenlaNia.Garvetro.Persistence
             if (_progressHandler == null)
                 return;
 
-            ReportProgress(percentage * (_currentInsertTableDescriptor.ProgressWeigh/100));
+            ReportProgress(_overallInsertProgress + percentage * _currentInsertTableDescriptor.ProgressWeigh / 100);
         }
 
         void ReportProgress(int progress)
