@@ -167,7 +167,7 @@ namespace ZenlaNia.Garvetro.Persistence
                     if (locationPair.EntityChange.IsDirty(LocationPropertyId.MirrorsReferenceOnlineAddress))
                     {
                         locationPair.EntityChange.SetDirty(LocationTableFieldId.MirrorsReferencePropertyId);
-                        locationPair.EntityChange.ResetDirty(LocationTableFieldId.MirrorsReferencePropertyId);
+                        locationPair.EntityChange.ResetDirty(LocationPropertyId.MirrorsReferenceOnlineAddress);
                     }
                 }
 
