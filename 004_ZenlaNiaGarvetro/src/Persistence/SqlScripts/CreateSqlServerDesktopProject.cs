@@ -25,9 +25,9 @@ string schemaInLiteral = EscapeLiteral(schema);
 // The owner name is used only inside that same dynamic string, so it gets the same two-step
 // escaping as the schema name.
 string ownerInLiteral = EscapeLiteral(EscapeIdentifier(this.OwnerName));
-// The user name is only quote-escaped here. The brackets around it are added later, inside the
+// The user name gets the same two-step escaping. The brackets around it are added later, inside the
 // generated SQL, when @CurrentUser is concatenated into the role-membership statement.
-string userInLiteral = EscapeLiteral(this.UserName);
+string userInLiteral = EscapeLiteral(EscapeIdentifier(this.UserName));
 // The generated script opens with session options, then records in a temp table whether a schema
 // named after the current database user already exists. A temp table is used because a local
 // variable would not outlive the "go" batch separators, while #TempTable lives for the whole
