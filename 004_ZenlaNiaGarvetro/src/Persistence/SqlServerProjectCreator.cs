@@ -56,7 +56,8 @@ namespace ZenlaNia.Garvetro.Persistence
                     // When no user is given, the current database user becomes both user and
                     // owner.
                     if (string.IsNullOrEmpty(UserName))
-                        OwnerName = UserName = GetUserName(connection.ConnectionString);
+                        using (var userCommand = connection.CreateCommand())
+                            OwnerName = UserName = ReadUserName(userCommand);
                     using (Command = connection.CreateCommand())
                         RunCommand();
                     scope.Complete();
@@ -113,6 +114,17 @@ namespace ZenlaNia.Garvetro.Persistence
             return null;
         }
         /// <summary>
+        /// Reads the database user through the given command, so its open connection and transaction are used.
+        /// </summary>
+        private static string ReadUserName(DbCommand command)
+        {
+            command.CommandText = "SELECT USER_NAME()";
+            using (var reader = command.ExecuteReader())
+                while (reader.Read())
+                    return reader.GetString(0);
+            return null;
+        }
+        /// <summary>
         /// Reuses the open connection given to it, unlike GetUserName.
         /// </summary>
         private async Task<string> GetUserNameAsync(SqlConnection connection)
@@ -130,7 +142,7 @@ namespace ZenlaNia.Garvetro.Persistence
         {
             // This check covers callers who supply their own command and no user name.
             if (string.IsNullOrEmpty(UserName))
-                OwnerName = UserName = GetUserName(Command.Connection.ConnectionString);
+                OwnerName = UserName = ReadUserName(Command);
             // The user name, owner, syntax version, engine version and service release are written
             // into the script, so the schema records the version that created it.
             var createSqlServerDesktopProject = new SqlScripts.SQL_Server.CreateSqlServerDesktopProject(Schema, UserName, OwnerName, SyntaxVersion, "Garvetro6", GarvetroEngine.DBVersion.ToString(), GarvetroEngine.SqlServerServiceRelease.ToString(), UseFileTable);
