@@ -119,7 +119,8 @@ namespace ZenlaNia.Garvetro.Persistence
 					} //element found
 
 					var fieldDescriptor = fieldEnumerator.Current;
-					if (fieldDescriptor.DataType == typeof(Guid))
+					var dataType = Nullable.GetUnderlyingType(fieldDescriptor.DataType) ?? fieldDescriptor.DataType;
+					if (dataType == typeof(Guid))
 					{
 						// Foreign-key GUIDs are mapped through the same dictionary, so a reference
 						// to a record not yet read gets its new ID now and keeps it.
@@ -131,11 +132,11 @@ namespace ZenlaNia.Garvetro.Persistence
 						}
 						row[descriptorNumber] = newGuid;
 					}
-					else if (fieldDescriptor.DataType == typeof(string)) row[descriptorNumber] = await fieldSubtree.ReadElementContentAsStringAsync();
-					else if (fieldDescriptor.DataType == typeof(int)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsInt();
-					else if (fieldDescriptor.DataType == typeof(bool)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsBoolean();
-					else if (fieldDescriptor.DataType == typeof(DateTime)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsDateTime();
-					else if (fieldDescriptor.DataType == typeof(long)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsLong();
+					else if (dataType == typeof(string)) row[descriptorNumber] = await fieldSubtree.ReadElementContentAsStringAsync();
+					else if (dataType == typeof(int)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsInt();
+					else if (dataType == typeof(bool)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsBoolean();
+					else if (dataType == typeof(DateTime)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsDateTime();
+					else if (dataType == typeof(long)) row[descriptorNumber] = fieldSubtree.ReadElementContentAsLong();
 					else
 					{
 						//Type of value not supported
@@ -160,7 +161,7 @@ namespace ZenlaNia.Garvetro.Persistence
 		{
 			// Each OnetoN element holds "parent;child;child…"; with a manual index each child is
 			// "guid:index", e.g. "…;3f2…:4" gives index 4.
-			while (subtree.ReadToFollowing("OnetoN"))
+			while ((subtree.NodeType == XmlNodeType.Element && subtree.Name == "OnetoN") || subtree.ReadToFollowing("OnetoN"))
 			{
 				var onetoNInput = await subtree.ReadElementContentAsStringAsync();
 				// Empty elements carry no link and add no row.
