@@ -447,11 +447,11 @@ namespace ZenlaNia.Garvetro
                  {
                      if (!t.Exception.InnerExceptions.Any()) throw t.Exception;
                      if (!(t.Exception.InnerExceptions.First() is IOException ioException)) throw t.Exception;
-                     ioExceptions.Add((lr, ioException));
+                     lock (ioExceptions) ioExceptions.Add((lr, ioException));
                  }
 
-                 i++;
-                 progress.ReportSafe(i * 100 / attachmentsCount);
+                 var done = Interlocked.Increment(ref i);
+                 progress.ReportSafe(done * 100 / attachmentsCount);
              }));
 
             var locationAndKnowledgeItemTasks = copyTasksForLinkedResources(locationsAndKnowledgeItems);
@@ -713,6 +713,7 @@ namespace ZenlaNia.Garvetro
                 // The left-behind attachments are then moved into it.
                 _attachmentsFolderPath = result.expandedPath;
                 _attachmentsUri = null;
+                IsAttachmentsFolderInFallbackMode = false;
 
                 MoveLeftBehindAttachments();
             }
