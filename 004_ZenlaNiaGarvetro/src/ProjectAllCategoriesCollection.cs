@@ -317,9 +317,9 @@ namespace ZenlaNia.Garvetro
             switch (changeType)
             {
                 case ProjectCategoriesChangeType.AllCategoriesCollectionChanged:
-                    // Only None change types are replayed for this case; every other type is
-                    // ignored.
-                    if (e.CollectionChangedEventArgs.ChangeType != CollectionChangeType.None) break;
+                    // None change types are skipped for this case; every other type is
+                    // replayed.
+                    if (e.CollectionChangedEventArgs.ChangeType == CollectionChangeType.None) break;
                     // The first record's trigger is passed to each content replacement; with no
                     // records it is null.
                     var trigger = (e.CollectionChangedEventArgs.Records.Any()) ? e.CollectionChangedEventArgs.Records.First().Trigger : null;
@@ -342,7 +342,7 @@ namespace ZenlaNia.Garvetro
                     break;
 
                 case ProjectCategoriesChangeType.CollectionInHierarchyChanged:
-                    // Unlike the case above, a None change is skipped here.
+                    // As in the case above, a None change is skipped here.
                     if (e.CollectionChangedEventArgs.ChangeType == CollectionChangeType.None) break;
 
                     ICategoryHierarchyParent existingParent = e.Parent is Project ? Project : FindId(((Category)e.Parent).Id);
