@@ -324,6 +324,7 @@ namespace ZenlaNia.Garvetro
 			else
 			{
 				currentCacheSet.LastUsed = DateTime.Now;
+				currentCacheSet.CacheFileName = Name;
 				currentCacheSet.ProjectChangeset = DesktopProjectConfiguration.Project.PersistenceManager.Changeset;
 			}
 
