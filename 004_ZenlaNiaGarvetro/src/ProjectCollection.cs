@@ -853,7 +853,10 @@ namespace ZenlaNia.Garvetro
 			// 0; other multi-user instances always open a fresh project.
 			if (configuration.MultiUserInstance == 0 && IsLoaded(configuration))
 			{
-				return this[configuration];
+				return _innerList.First(item =>
+					item.DesktopProjectConfiguration.ConnectionIdentifier != null &&
+					item.DesktopProjectConfiguration.ConnectionIdentifier.Equals(configuration.ConnectionIdentifier, StringComparison.OrdinalIgnoreCase) &&
+					item.DesktopProjectConfiguration.MultiUserInstance == configuration.MultiUserInstance);
 			}
 
 			if (!await configuration.IsReadyToOpenAsync())
