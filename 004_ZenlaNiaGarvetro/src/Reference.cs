@@ -592,7 +592,7 @@ namespace ZenlaNia.Garvetro
 				case ReferencePropertyId.SubtitleTagged:
 					return !string.IsNullOrEmpty(_valueData.SubtitleTagged);
 
-				case ReferencePropertyId.Title:
+				case ReferencePropertyId.TitleTagged:
 					return !string.IsNullOrEmpty(_valueData.TitleTagged);
 
 				case ReferencePropertyId.TitleSupplementTagged:
