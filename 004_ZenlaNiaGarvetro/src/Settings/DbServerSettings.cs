@@ -28,6 +28,11 @@ namespace ZenlaNia.Garvetro.Settings
         /// </summary>
         static readonly Dictionary<string, string> _cache = new Dictionary<string, string>();
 
+        /// <summary>
+        /// Guards every access to _cache.
+        /// </summary>
+        static readonly object _cacheLock = new object();
+
         #endregion
 
         #region Properties
@@ -101,7 +106,7 @@ namespace ZenlaNia.Garvetro.Settings
         /// Needed after the table is changed outside this class, since cached values are never
         /// refreshed otherwise.
         /// </summary>
-        internal static void ClearCache() => _cache.Clear();
+        internal static void ClearCache() { lock (_cacheLock) _cache.Clear(); }
 
         /// <summary>
         /// Gets the value of the setting with the given name, or NULL when the setting does not exist in the db
@@ -117,8 +122,11 @@ namespace ZenlaNia.Garvetro.Settings
 
             // Cache hits skip the database, so values written by other clients stay stale until
             // ClearCache or a local Save.
-            if (_cache.ContainsKey(name))
-                return _cache[name];
+            lock (_cacheLock)
+            {
+                if (_cache.ContainsKey(name))
+                    return _cache[name];
+            }
 
             using (var connection = SasSqlConnection.CreateAndOpen(DbServerConnectionString))
             using (var command = (SqlCommand)connection.CreateCommand())
@@ -134,9 +142,9 @@ namespace ZenlaNia.Garvetro.Settings
                 // NULL returns DBNull, which is cached as an empty string.
                 if (value != null)
                 {
-                    // Add throws if another thread cached the same name in between, since the
-                    // dictionary has no locking.
-                    _cache.Add(name, value.ToString());
+                    // Another thread may have cached the same name in between; the entry is
+                    // overwritten under the lock.
+                    lock (_cacheLock) _cache[name] = value.ToString();
                     return value.ToString();
                 }
             }
@@ -151,8 +159,11 @@ namespace ZenlaNia.Garvetro.Settings
             if (string.IsNullOrEmpty(name))
                 throw new InvalidOperationException("Missing setting name");
 
-            if (_cache.ContainsKey(name))
-                return _cache[name];
+            lock (_cacheLock)
+            {
+                if (_cache.ContainsKey(name))
+                    return _cache[name];
+            }
 
             using (var connection = await SasSqlConnection.CreateAndOpenAsync(DbServerConnectionString, cancellationToken))
             using (var command = (SqlCommand)connection.CreateCommand())
@@ -164,7 +175,7 @@ namespace ZenlaNia.Garvetro.Settings
                 var value = await command.ExecuteScalarAsync(cancellationToken);
                 if (value != null)
                 {
-                    _cache.Add(name, value.ToString());
+                    lock (_cacheLock) _cache[name] = value.ToString();
                     return value.ToString();
                 }
             }
@@ -176,7 +187,7 @@ namespace ZenlaNia.Garvetro.Settings
         {
             // The cache entry is dropped before validation, so it is cleared even when the save
             // then throws.
-            if (_cache.ContainsKey(name))
+            lock (_cacheLock)
                 _cache.Remove(name);
 
             if (string.IsNullOrWhiteSpace(DbServerConnectionString))
@@ -211,7 +222,7 @@ namespace ZenlaNia.Garvetro.Settings
 
         public static async Task SaveAsync<T>(string name, T value, CancellationToken cancellationToken, bool isJson = true)
         {
-            if (_cache.ContainsKey(name))
+            lock (_cacheLock)
                 _cache.Remove(name);
 
             if (string.IsNullOrWhiteSpace(DbServerConnectionString))
