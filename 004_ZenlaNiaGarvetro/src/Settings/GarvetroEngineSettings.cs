@@ -1243,7 +1243,7 @@ namespace ZenlaNia.Garvetro.Settings
 
             if (GarvetroAccount.IsLoggedIn && NetworkInformation.IsNetworkAvailable)
             {
-                _general.KnownProjects.AddCloudProjectsAndValidate(GarvetroAccount.Projects.Select(k => new KnownProject(k)));
+                _general.KnownProjects.AddCloudProjectsAndValidate(GarvetroAccount.Projects?.Select(k => new KnownProject(k)));
             }
             else
             {
