@@ -286,7 +286,7 @@ namespace ZenlaNia.Garvetro.Settings
 			return pvc;
 		}
 
-		internal async Task<GarvetroSettingsPropertyValue> GetPropertyValueAsync(GarvetroSettingsProperty settingsProperty) => (await GetPropertyValuesAsync(new List<GarvetroSettingsProperty> { settingsProperty })).FirstOrDefault();
+		internal async Task<GarvetroSettingsPropertyValue> GetPropertyValueAsync(GarvetroSettingsProperty settingsProperty) => (await GetPropertyValuesAsync(new List<GarvetroSettingsProperty> { settingsProperty }) ?? Enumerable.Empty<GarvetroSettingsPropertyValue>()).FirstOrDefault();
 
 		internal async Task<IEnumerable<GarvetroSettingsPropertyValue>> GetPropertyValuesAsync(IEnumerable<GarvetroSettingsProperty> collection, CancellationToken cancellationToken = default)
 		{
@@ -315,8 +315,7 @@ namespace ZenlaNia.Garvetro.Settings
 
 			TrackTrace("GetPropertyValues return null", properties: new { Properties = collection.Select(item => item.Name).ToString(";") });
 
-			// May be null when neither store is available. Callers that enumerate the result would
-			// throw in that case.
+			// May be null when neither store is available. Callers take that as no stored values.
 			return propertyValues;
 		}
 
@@ -595,7 +594,7 @@ namespace ZenlaNia.Garvetro.Settings
 						propertiesToRead.Add(property);
 				}
 
-				var propertyValues = await GetPropertyValuesAsync(propertiesToRead, cancellationToken);
+				var propertyValues = await GetPropertyValuesAsync(propertiesToRead, cancellationToken) ?? Enumerable.Empty<GarvetroSettingsPropertyValue>();
 
 				foreach (GarvetroSettingsBase setting in settings)
 				{
@@ -628,7 +627,7 @@ namespace ZenlaNia.Garvetro.Settings
 		/// <param name="settings">The settings to read values into.</param>
 		public async Task ReadPropertiesAsync(CancellationToken cancellationToken, GarvetroSettingsBase setting, params GarvetroSettingsProperty[] collection)
 		{
-			var propertyValues = await GetPropertyValuesAsync(collection, cancellationToken);
+			var propertyValues = await GetPropertyValuesAsync(collection, cancellationToken) ?? Enumerable.Empty<GarvetroSettingsPropertyValue>();
 
 			foreach (var property in collection)
 			{
