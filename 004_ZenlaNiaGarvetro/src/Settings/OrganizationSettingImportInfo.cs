@@ -32,7 +32,7 @@ namespace ZenlaNia.Garvetro.Settings
       Telemetry.TrackTrace("OrganizationSetting GetUpdateAsync: " + AccountName + ":" + Name);
       OrganizationSetting t;
       // UpdatedOn is sent to whole seconds only, so fractions of a second are dropped.
-      string requestUriString = UrlBuilder.Combine(UrlConstants.Authority, "api", "GetOrganizationSetting", "?settingsKey=" + Key + "&updatedOn=" + UpdatedOn.ToString("yyyy-MM-dd HH:mm:ss"));
+      string requestUriString = UrlBuilder.Combine(UrlConstants.Authority, "api", "GetOrganizationSetting", "?settingsKey=" + Key + "&updatedOn=" + UpdatedOn.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
       try
       {
         var response = await GarvetroWebApiClient.GetFromGarvetroApiAsync(Licensing.GarvetroAccount.WebApiClient, requestUriString);
