@@ -121,6 +121,8 @@ namespace ZenlaNia.Garvetro
                                 case 229:
                                     ErrorMessage = Strings.SqlServerInfo_NoPermissionToOpenProject.FormatString(Schema);
                                     throw new ApplicationException();
+                                default:
+                                    throw;
                             }
                         }
 
@@ -181,8 +183,8 @@ namespace ZenlaNia.Garvetro
                         try
                         {
                             // Write access is probed with a real UPDATE on DBVersion. If it
-                            // succeeds, the user may write. A denied-permission error with the
-                            // code above means read-only.
+                            // succeeds, the user may write. A denied-permission error (number 229)
+                            // means read-only.
                             command.CommandText = "UPDATE " + Schema.QuoteName() + ".DBVersion SET WriteTest = @WriteTest";
                             // The command object is shared with the role checks, so it may already
                             // hold parameters from them.
@@ -192,7 +194,7 @@ namespace ZenlaNia.Garvetro
                         }
                         catch (SqlException ex)
                         {
-                            if (ex.ErrorCode == -2146232060)
+                            if (ex.Number == 229)
                             {
                                 DesktopProjectConfiguration.Permissions.DbPermission = ProjectDbPermission.Read;
                             }
