@@ -101,7 +101,7 @@ namespace ZenlaNia.Garvetro.BackupWorker
 
                 // Pumping messages while waiting lets the RunWorkerCompleted handlers run on this
                 // thread; a plain sleep here would never let IsBusy clear.
-                foreach (var runningBackup in _runningBackups)
+                foreach (var runningBackup in _runningBackups.ToList())
                     while (runningBackup.Key.IsBusy)
                         Application.DoEvents();
 
@@ -131,9 +131,9 @@ namespace ZenlaNia.Garvetro.BackupWorker
             param.Caption = "GarvetroBackupWorkerWindow";
             param.Width = 0;
             param.Height = 0;
-            // A parent of -3 makes this a message-only window: it stays invisible but can still
-            // receive messages sent through FindWindow and SendMessage.
-            param.Parent = new IntPtr(-3);
+            // A top-level window without a visible style stays invisible but can still be found
+            // by FindWindow and receive messages sent through SendMessage.
+            param.Parent = IntPtr.Zero;
             CreateHandle(param);
         }
 
@@ -209,10 +209,10 @@ namespace ZenlaNia.Garvetro.BackupWorker
 
                         var data = (NativeMethods.CopyDataStruct)Marshal.PtrToStructure(m.LParam, typeof(NativeMethods.CopyDataStruct));
 
+                        var backup = new GarvetroBackup(data);
+
                         //Send reply so receiver knows data is received
                         NativeMethods.ReplyMessage(IntPtr.Zero);
-
-                        var backup = new GarvetroBackup(data);
 
                         ShowStatusIcon(new FileInfo(backup.ProjectPath).Name);
 
