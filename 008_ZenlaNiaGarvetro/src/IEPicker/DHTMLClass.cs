@@ -44,8 +44,8 @@ namespace ZenlaNia.Garvetro.IEPicker
     public class DHTMLEventHandler
     {
         /// <summary>
-        /// All delegates added through one element event share this multicast delegate; a null
-        /// handler throws when the event fires.
+        /// All delegates added through one element event share this multicast delegate; it is
+        /// null once every subscriber has been removed.
         /// </summary>
         internal DHTMLEvent Handler;
         private DHTMLDoc document;
@@ -62,7 +62,8 @@ namespace ZenlaNia.Garvetro.IEPicker
         [DispId(0)]
         internal void Call()
         { 
-            Handler(document.Event);
+            if (Handler != null)
+                Handler(document.Event);
         }
     }
     [ComVisible(false)]
