@@ -96,7 +96,7 @@ namespace ZenlaNia.Garvetro.IEPicker
             if (ConnectToGarvetro())
             {
                 var dataCount = SendPipeDataSync<GarvetroPickerPipeData>(PickerActionType.GetISBNTransformerCount);
-                if (string.IsNullOrEmpty(dataCount.Argument)) return null;
+                if (dataCount == null || string.IsNullOrEmpty(dataCount.Argument)) return null;
 
                 var transformers = new List<TransformerData>();
                 // The count string is parsed on every pass. A non-numeric count throws
@@ -112,6 +112,8 @@ namespace ZenlaNia.Garvetro.IEPicker
 
                     // One round trip per favourite, requested by zero-based index.
                     var transformer = SendPipeDataSync<TransformerData>(pipeData);
+                    // A failed request gives the default struct, whose Id is null.
+                    if (transformer.Id == null) continue;
                     PickerEngine.Trace("Get transformer: " + transformer.DisplayName, nameof(GetISBNTransformerFavorites));
                     transformers.Add(transformer);
                 }
@@ -485,7 +487,7 @@ namespace ZenlaNia.Garvetro.IEPicker
 
                 // Only the exact reply "1" counts as already present. Any other reply counts as
                 // absent.
-                return result.Argument == "1";
+                return result != null && result.Argument == "1";
             }
 
             return false;
