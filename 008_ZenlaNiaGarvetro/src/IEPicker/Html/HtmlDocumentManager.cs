@@ -25,9 +25,12 @@ namespace ZenlaNia.Garvetro.IEPicker.Html
 		
 		static private bool IsTextDocument(HTMLDocument doc)
 		{				
-			// Throws if the document has no head element, because item returns null and head is
-			// then dereferenced.
-			IHTMLElement head = (IHTMLElement)(doc as DispHTMLDocument).getElementsByTagName("head").item(null,0);
+			// A document without a head element, or one that is not an HTML document, is
+			// treated like a text document.
+			DispHTMLDocument dispDoc = doc as DispHTMLDocument;
+			if (dispDoc == null) return true;
+			IHTMLElement head = (IHTMLElement)dispDoc.getElementsByTagName("head").item(null,0);
+			if (head == null) return true;
 			String innerHtml = head.innerHTML;
 			return String.IsNullOrEmpty(innerHtml);				
 		}
@@ -201,6 +204,7 @@ namespace ZenlaNia.Garvetro.IEPicker.Html
 				foreach (string item in _blackList)
 				{
 					string rgxStr = item;                
+					if (String.IsNullOrEmpty(rgxStr)) continue;
 					if (Regex.IsMatch(url, rgxStr, RegexOptions.IgnoreCase)) return true;
 				}				
 			}
