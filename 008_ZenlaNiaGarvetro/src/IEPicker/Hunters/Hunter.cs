@@ -170,7 +170,7 @@ namespace ZenlaNia.Garvetro.IEPicker.Hunters
                 string selectedReferences = string.Empty;
                 foreach (HunterReference record in _records)
                 {
-                    if (record.Checked)
+                    if (record != null && record.Checked)
                     {
                         selectedReferences += record.Id + "\n";
                     }
