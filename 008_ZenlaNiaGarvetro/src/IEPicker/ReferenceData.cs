@@ -108,7 +108,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                 {
                     Boolean tooShort = false;
                     //Truncate the short title so that it fits with the reference type into 70 characters
-                    while( this.ShortTitle.Length + referenceTypeId.Length > 70 )
+                    while( this.ShortTitle != null && this.ShortTitle.Length + referenceTypeId.Length > 70 )
                     {
                         this.ShortTitle = this.ShortTitle.Substring( 0, this.ShortTitle.Length - 2 );
                         tooShort        = true;
