@@ -28,8 +28,9 @@ namespace ZenlaNia.Garvetro.Picker
         public void Call()
         {
             // DispId 0 makes Call the default member, so script invoking the object runs it. If
-            // Handler is unassigned, this throws.
-            Handler(document.Event);
+            // Handler is unassigned, nothing runs.
+            DHTMLEvent handler = Handler;
+            if (handler != null) handler(document.Event);
         }
     }
 }
