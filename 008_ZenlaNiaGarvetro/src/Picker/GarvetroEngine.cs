@@ -354,7 +354,10 @@ namespace ZenlaNia.Garvetro.Picker
 		{
 			// The image is downloaded synchronously on the calling thread. Download or decode
 			// errors propagate to the caller and are not reported as false.
-			return SendCover((Bitmap)Image.FromStream(WebRequest.Create(url).GetResponse().GetResponseStream()));
+			using(WebResponse response = WebRequest.Create(url).GetResponse())
+			using(Stream responseStream = response.GetResponseStream())
+			using(Bitmap bitmap = (Bitmap)Image.FromStream(responseStream))
+				return SendCover(bitmap);
 		}
 
 		public static bool SendCOInS(string coins)
@@ -385,7 +388,10 @@ namespace ZenlaNia.Garvetro.Picker
 
 		public static bool SendQuotationImage(string url)
 		{
-			return SendQuotationImage((Bitmap)Image.FromStream(WebRequest.Create(url).GetResponse().GetResponseStream()));
+			using(WebResponse response = WebRequest.Create(url).GetResponse())
+			using(Stream responseStream = response.GetResponseStream())
+			using(Bitmap bitmap = (Bitmap)Image.FromStream(responseStream))
+				return SendQuotationImage(bitmap);
 		}
 
 		public static bool SendHunterImport(string text)
