@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Security;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml;
@@ -349,9 +350,9 @@ namespace ZenlaNia.Garvetro.Picker
 
 				StringBuilder content = new StringBuilder();
 				content.AppendFormat("<TransformerId>{0}</TransformerId>", transformer.Id);
-				content.AppendFormat("<Username>{0}</Username>", transformer.Username);
-				content.AppendFormat("<Password>{0}</Password>", transformer.Password);
-				content.AppendFormat("<Group>{0}</Group>", transformer.Group);
+				content.AppendFormat("<Username>{0}</Username>", SecurityElement.Escape(transformer.Username));
+				content.AppendFormat("<Password>{0}</Password>", SecurityElement.Escape(transformer.Password));
+				content.AppendFormat("<Group>{0}</Group>", SecurityElement.Escape(transformer.Group));
 				content.Append(requestXmlStringBuiler.ToString());
 
 				using (Stream stream = InvokeGarvetroWebServiceMethod("StartPickerSearch", _onlineSearchCookies, content))
