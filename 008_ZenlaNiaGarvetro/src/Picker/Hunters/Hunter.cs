@@ -113,6 +113,7 @@ namespace ZenlaNia.Garvetro.Picker.Hunters
 		{
 			try
 			{
+				_isValid = -1;
 				// The shared hunter and reference scripts come first, so the site script can build
 				// on them.
 				_script = HunterResources.Hunter;
@@ -144,16 +145,16 @@ namespace ZenlaNia.Garvetro.Picker.Hunters
 
 		internal bool Identify(IHTMLWindow2 htmlWindow2, bool showStatusbar = true)
 		{
-			if (Validate() == false)
-			{
-				return false;
-			}
 			if (ReloadPending)
 			{
 				ReloadPending = false;
 				// Reloads the script from disk, for example after an update, before identifying
 				// again.
 				Load(File.ReadAllText(FileName), htmlWindow2);
+			}
+			if (Validate() == false)
+			{
+				return false;
 			}
 
 			// The script is run again on every page, because each new document needs its own
