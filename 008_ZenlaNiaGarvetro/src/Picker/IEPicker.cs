@@ -143,7 +143,8 @@ namespace ZenlaNia.Garvetro.Picker
         using (Graphics graphics = Graphics.FromImage(img))
         {
           IntPtr hdc = graphics.GetHdc();
-          viewObj.Draw((uint)DVASPECT.DVASPECT_CONTENT, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, hdc, new RECT2(), new RECT2(), IntPtr.Zero, 0);
+          var r2 = new RECT2 { Top = 0, Left = 0, Right = b.Width, Bottom = b.Height };
+          viewObj.Draw((uint)DVASPECT.DVASPECT_CONTENT, 0, IntPtr.Zero, IntPtr.Zero, IntPtr.Zero, hdc, r2, r2, IntPtr.Zero, 0);
           graphics.ReleaseHdc(hdc);
         }
 
@@ -550,7 +551,7 @@ namespace ZenlaNia.Garvetro.Picker
           }
           else
           {
-            RegistryKey k = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Internet Explorer\MenuExt\&Garvetro Picker...");
+            RegistryKey k = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Internet Explorer\MenuExt\&Garvetro Picker...", true);
 
             // B) context menu there check value of ShowContextMenu Html... if value is not the current one, update it
             // thats how multiuser concept is going to be implemented.
@@ -1422,8 +1423,11 @@ namespace ZenlaNia.Garvetro.Picker
         {
           // Dequeue takes the oldest entry, not necessarily the window this worker handled; that
           // only matches while workers finish in the order they were started.
-          var w = this._pending.Dequeue();
-          Marshal.ReleaseComObject(w);
+          lock (this._pending)
+          {
+            var w = this._pending.Dequeue();
+            Marshal.ReleaseComObject(w);
+          }
         }
         catch(Exception ex)
         {
@@ -1661,15 +1665,18 @@ namespace ZenlaNia.Garvetro.Picker
 
             // A window already waiting in _pending is not queued again; this keeps repeated
             // completion events from starting several worker threads on one page.
-            if (this._pending.Contains(window))
+            lock (this._pending)
             {
-              return;
-            }
+              if (this._pending.Contains(window))
+              {
+                return;
+              }
 
-            // Each window queued here is dequeued exactly once, in the finally block of
-            // ExecuteJavaScriptWorker, which also releases it; enqueuing without starting the
-            // worker would leave the window queued for good.
-            this._pending.Enqueue(window);
+              // Each window queued here is dequeued exactly once, in the finally block of
+              // ExecuteJavaScriptWorker, which also releases it; enqueuing without starting the
+              // worker would leave the window queued for good.
+              this._pending.Enqueue(window);
+            }
 
             Thread js = new Thread(new ThreadStart(this.ExecuteJavaScriptWorker));
             js.Priority = System.Threading.ThreadPriority.Highest;
