@@ -85,6 +85,8 @@ namespace ZenlaNia.Garvetro.Picker {
                 else if(!String.IsNullOrEmpty(Author) && !String.IsNullOrEmpty(Year)) ShortTitle = String.Format("{0} ({1})", Author, Year);
                 else if(!String.IsNullOrEmpty(Author) && !String.IsNullOrEmpty(Title)) ShortTitle = String.Format("{0} :{1}", Author, Title);
                 else if(!String.IsNullOrEmpty(Year) && !String.IsNullOrEmpty(Title)) ShortTitle = String.Format("({0}) :{1}", Year, Title);
+                else if(!String.IsNullOrEmpty(Author)) ShortTitle = Author;
+                else if(!String.IsNullOrEmpty(Title)) ShortTitle = Title;
 
                 //Reference-type displaying in ShortTitle
                 if (!String.IsNullOrEmpty(referenceTypeId)) {
