@@ -1047,8 +1047,11 @@ namespace ZenlaNia.Garvetro.IEPicker
                     // This always runs, even after the early returns above, so exactly one pending
                     // window is removed per worker. Workers are not tied to their own window: the
                     // oldest queued entry is taken, whichever document finished first.
-                    var window = _pending.Dequeue();
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(window);
+                    lock (_pending)
+                    {
+                        var window = _pending.Dequeue();
+                        System.Runtime.InteropServices.Marshal.ReleaseComObject(window);
+                    }
                 } catch (Exception ex)
                 {
                     PickerEngine.Trace(ex, "ExecuteJavaScriptWorker");
@@ -1194,14 +1197,17 @@ namespace ZenlaNia.Garvetro.IEPicker
                         // DocumentComplete fires once per frame as well as for the top page. A
                         // window already waiting for its worker is skipped, so a page is not
                         // scanned twice at once.
-                        if (_pending.Contains(currentWindow))
-                            return;
+                        lock (_pending)
+                        {
+                            if (_pending.Contains(currentWindow))
+                                return;
 
-                        // The window is queued before the worker starts because the worker's
-                        // finally block dequeues one entry per run. Each started thread must match
-                        // exactly one Enqueue, or the queue drifts and Contains stops blocking
-                        // repeats.
-                        _pending.Enqueue(currentWindow);
+                            // The window is queued before the worker starts because the worker's
+                            // finally block dequeues one entry per run. Each started thread must match
+                            // exactly one Enqueue, or the queue drifts and Contains stops blocking
+                            // repeats.
+                            _pending.Enqueue(currentWindow);
+                        }
 
                         // Start a new STA thread to execute JavaScript without threading issues
                         Thread thread = new Thread(ExecuteJavaScriptWorker);
