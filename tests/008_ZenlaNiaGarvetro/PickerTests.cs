@@ -67,6 +67,24 @@ namespace Garvetro.Tests.Picker
             Assert.False(HtmlDocumentManager.SiteIsBlacklisted("https://journals.example.org/a/1"));
         }
 
+        // A blank line in a Blacklist.txt is an empty pattern, which matched every address.
+        [Fact]
+        public void Blacklist_BlankLineInTheListBlocksNoSite()
+        {
+            var list = typeof(HtmlDocumentManager).GetField("_blackList", BindingFlags.NonPublic | BindingFlags.Static);
+            var before = list.GetValue(null);
+            list.SetValue(null, new System.Collections.Generic.List<string> { @"intranet\.example\.net", "" });
+            try
+            {
+                Assert.False(HtmlDocumentManager.SiteIsBlacklisted("https://journals.example.org/a/1"));
+                Assert.True(HtmlDocumentManager.SiteIsBlacklisted("https://intranet.example.net/a/1"));
+            }
+            finally
+            {
+                list.SetValue(null, before);
+            }
+        }
+
         [Fact]
         public void DoiLookup_ReadsTheBackofficeRecords()
         {
