@@ -537,7 +537,7 @@ namespace FenviRia.TurboDB
 			AssertBlobLoaded( i );
 
 			if ( buffer == null )
-				return ( blobs[i] as string ).Length;
+				return Convert.IsDBNull( blobs[i] ) ? 0 : ( blobs[i] as string ).Length;
 			if ( !( blobs[i] is  string) )
 				throw new InvalidCastException( "GetChars can only read fields of type Memo or WideMemo" );
 
