@@ -67,6 +67,22 @@ namespace Garvetro.Tests.TurboDB
 			Assert.Throws<FormatException>(() => connection.ConnectionString = "Server=x");
 		}
 
+		// A command whose Prepare fails in the engine is left unprepared, so running it again
+		// reports the engine's error again instead of "already prepared".
+		[Fact]
+		public void CommandThatFailedToPrepareRunsAgain()
+		{
+			using (var connection = new TurboDBConnection(Path.GetTempPath()))
+			{
+				connection.Open();
+				using (var command = new TurboDBCommand("SELECT * FROM data", connection))
+				{
+					Assert.StartsWith("Preparing statement", Assert.Throws<TurboDBException>(() => command.ExecuteNonQuery()).Message);
+					Assert.StartsWith("Preparing statement", Assert.Throws<TurboDBException>(() => command.ExecuteReader()).Message);
+				}
+			}
+		}
+
 		// A command needs an open connection before it is prepared.
 		[Fact]
 		public void CommandOnClosedConnectionIsRefused()
