@@ -83,6 +83,29 @@ namespace Garvetro.Tests.TurboDB
 			}
 		}
 
+		// An Open that the engine refuses leaves no session behind, so Open works once the
+		// database is there.
+		[Fact]
+		public void FailedOpenCanBeRetried()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "TurboDBTest" + Guid.NewGuid().ToString("N"));
+			try
+			{
+				using (var connection = new TurboDBConnection(folder))
+				{
+					Assert.Throws<TurboDBException>(() => connection.Open());
+					Directory.CreateDirectory(folder);
+					connection.Open();
+					Assert.Equal(ConnectionState.Open, connection.State);
+				}
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			}
+		}
+
 		// A command needs an open connection before it is prepared.
 		[Fact]
 		public void CommandOnClosedConnectionIsRefused()
