@@ -106,6 +106,21 @@ namespace Garvetro.Tests.TurboDB
 			}
 		}
 
+		// CreateDatabase reports an engine failure, and an open connection keeps its session.
+		[Fact]
+		public void CreateDatabaseReportsFailureAndKeepsOpenSession()
+		{
+			using (var connection = new TurboDBConnection(Path.GetTempPath()))
+			{
+				connection.Open();
+				var error = Assert.Throws<TurboDBException>(() => connection.CreateDatabase(TurboDBDatabaseType.Directory));
+				Assert.StartsWith("Creating database", error.Message);
+				Assert.Equal(ConnectionState.Open, connection.State);
+				using (var command = new TurboDBCommand("SELECT * FROM data", connection))
+					Assert.StartsWith("Preparing statement", Assert.Throws<TurboDBException>(() => command.ExecuteNonQuery()).Message);
+			}
+		}
+
 		// A command needs an open connection before it is prepared.
 		[Fact]
 		public void CommandOnClosedConnectionIsRefused()
