@@ -121,6 +121,19 @@ namespace Garvetro.Tests.TurboDB
 			}
 		}
 
+		// A reader that closes its connection may be closed and then disposed by a using block.
+		[Fact]
+		public void ReaderWithCloseConnectionClosesTwice()
+		{
+			var connection = new TurboDBConnection(Path.GetTempPath());
+			connection.Open();
+			using (var reader = new TurboDBDataReader(connection, 0, -1, CommandBehavior.CloseConnection))
+			{
+				reader.Close();
+				Assert.Equal(ConnectionState.Closed, connection.State);
+			}
+		}
+
 		// A command needs an open connection before it is prepared.
 		[Fact]
 		public void CommandOnClosedConnectionIsRefused()
