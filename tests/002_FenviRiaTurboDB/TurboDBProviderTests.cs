@@ -134,6 +134,38 @@ namespace Garvetro.Tests.TurboDB
 			}
 		}
 
+		// Update raises RowUpdating and RowUpdated with the command it runs for the row: the
+		// insert command for an added row, the delete command for a deleted one.
+		[Fact]
+		public void RowUpdateEventsCarryTheCommandRunForTheRow()
+		{
+			using (var connection = new TurboDBConnection(Path.GetTempPath()))
+			{
+				connection.Open();
+				var adapter = new TurboDBDataAdapter
+				{
+					InsertCommand = new TurboDBCommand("INSERT INTO data VALUES (:Id)", connection),
+					DeleteCommand = new TurboDBCommand("DELETE FROM data WHERE Id = :Id", connection),
+					UpdateCommand = new TurboDBCommand("UPDATE data SET Id = :Id", connection),
+					ContinueUpdateOnError = true
+				};
+				var updating = new List<TurboDBCommand>();
+				var updated = new List<TurboDBCommand>();
+				adapter.RowUpdating += (s, e) => updating.Add(((TurboDBRowUpdatingEventArgs) e).Command);
+				adapter.RowUpdated += (s, e) => updated.Add(((TurboDBRowUpdatedEventArgs) e).Command);
+
+				var table = new DataTable("data");
+				table.Columns.Add("Id", typeof(int));
+				table.Rows.Add(1).AcceptChanges();
+				table.Rows[0].Delete();
+				table.Rows.Add(2);
+				adapter.Update(table);
+
+				Assert.Equal(new[] { adapter.DeleteCommand, adapter.InsertCommand }, updating.ToArray());
+				Assert.Equal(new[] { adapter.DeleteCommand, adapter.InsertCommand }, updated.ToArray());
+			}
+		}
+
 		// A command needs an open connection before it is prepared.
 		[Fact]
 		public void CommandOnClosedConnectionIsRefused()
