@@ -92,8 +92,7 @@ namespace FenviRia.TurboDB
 		/// <returns>Returns a new instance of the RowUpdatedEventArgs class.</returns>
 		protected override RowUpdatedEventArgs CreateRowUpdatedEvent(DataRow dataRow, IDbCommand command, StatementType statementType, DataTableMapping tableMapping)
 		{
-			// The adapter is passed so the event args can expose the adapter's UpdateCommand as a
-			// typed TurboDBCommand.
+			// The event args expose the command run for the row as a typed TurboDBCommand.
 			return new TurboDBRowUpdatedEventArgs( dataRow, command, statementType, tableMapping, this);
 		}
 
