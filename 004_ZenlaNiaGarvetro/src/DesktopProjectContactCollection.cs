@@ -261,7 +261,7 @@ namespace ZenlaNia.Garvetro
                     // The desktop fallback is returned without being stored, so a later call can
                     // still pick up the cloud key once the account has one.
                     if (string.IsNullOrEmpty(_currentContactKey))
-                        return ContactInfo.BuildKey(Project.Engine.Settings.General.UserName, ContactInfoType.Desktop);
+                        return ContactInfo.BuildKey(Engine.Settings.General.UserName, ContactInfoType.Desktop);
                     break;
                 case ProjectType.DesktopSqlServer:
                     try
@@ -322,7 +322,7 @@ namespace ZenlaNia.Garvetro
                     catch (Exception ex)
                     {
                         // Reset initial ContactKey to Desktop Mode
-                        _currentContactKey = ContactInfo.BuildKey(Project.Engine.Settings.General.UserName, ContactInfoType.Desktop);
+                        _currentContactKey = ContactInfo.BuildKey(Engine.Settings.General.UserName, ContactInfoType.Desktop);
 
                         Telemetry.TrackException(ex);
                     }
