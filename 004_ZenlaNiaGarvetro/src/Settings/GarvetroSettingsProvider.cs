@@ -279,7 +279,7 @@ namespace ZenlaNia.Garvetro.Settings
 
 		internal async Task<GarvetroSettingsPropertyValueCollection> GetPropertyValuesAsync(GarvetroSettingsPropertyCollection collection)
 		{
-			var list = await GetPropertyValuesAsync(collection.Cast<GarvetroSettingsProperty>());
+			var list = await GetPropertyValuesAsync(collection.Cast<GarvetroSettingsProperty>()) ?? Enumerable.Empty<GarvetroSettingsPropertyValue>();
 			var pvc = new GarvetroSettingsPropertyValueCollection();
 			foreach (var item in list)
 				pvc.Add(item);
