@@ -201,7 +201,8 @@ namespace ZenlaNia.Garvetro.Shell
             // Check if project is already loaded
             if (Program.Engine.Projects.IsLoaded(DesktopProjectConfiguration))
             {
-                Project = Program.Engine.Projects[DesktopProjectConfiguration];
+                Project = Program.Engine.Projects.First(item => item.DesktopProjectConfiguration.MultiUserInstance == DesktopProjectConfiguration.MultiUserInstance &&
+                    string.Equals(item.DesktopProjectConfiguration.ConnectionIdentifier, DesktopProjectConfiguration.ConnectionIdentifier, StringComparison.OrdinalIgnoreCase));
 
                 ProjectShell = Program.ProjectShells.FirstOrDefault(item => item.Project == Project);
 
