@@ -44,6 +44,16 @@ namespace Garvetro.Tests.Model
 		}
 
 		[Fact]
+		public void ACustomImportGroupIsNamedByASourceWithBraces()
+		{
+			using (var project = new Project())
+			{
+				var importGroup = new ImportGroup(project, ImportGroupType.Custom) { Source = "Export {Thesis}" };
+				Assert.Equal("Export {Thesis} " + importGroup.CreatedOn.ToString("g"), importGroup.FullName);
+			}
+		}
+
+		[Fact]
 		public void AChaptersShortTitleTakesTheYearOfItsBookAndFollowsItsChange()
 		{
 			using (var project = new Project())
