@@ -45,6 +45,31 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
+		public async Task EngineSettingsAreReadAsTheirDefaultsWhenNoStoreCanBeRead()
+		{
+			// No settings file yet, and the cloud store is at a port of this machine that nothing listens on.
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			var folder = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N"));
+			var provider = new GarvetroSettingsProvider(new XmlSettingsStore(Path.Combine(folder, GarvetroEngineSettings.FileName), IdentityType.Windows), GarvetroSettingsType.Engine)
+			{
+				WebStoreFactory = () => new TableStorageSettingsStore(new Uri($"http://127.0.0.1:{port}/devstoreaccount1/Settings"), "?sig=none", "user")
+			};
+			var general = new GeneralSettings(provider);
+			try
+			{
+				await provider.ReadSettingsAsync(CancellationToken.None, general);
+				Assert.True(general.AllowCache);
+			}
+			finally
+			{
+				try { Directory.Delete(folder, true); } catch (IOException) { }
+			}
+		}
+
+		[Fact]
 		public void ExportedSettingsAreImportedByAnotherEngine()
 		{
 			var file = Path.GetTempFileName();
