@@ -70,6 +70,22 @@ namespace Garvetro.Tests.Engine
 		}
 
 		[Fact]
+		public void TheMemberOfAKnownLocalProjectIsTheDesktopUser()
+		{
+			var engine = GarvetroEngine.CreateVolatileEngine();
+			try
+			{
+				engine.Settings.General.UserName = "Thomas Mann";
+				var contacts = new DesktopProjectContactCollection(new KnownProject(ProjectType.DesktopSQLite, "Thesis.ctv6"), engine);
+				Assert.Equal(ContactInfo.BuildKey("Thomas Mann", ContactInfoType.Desktop), contacts.GetMembers().Single().Key);
+			}
+			finally
+			{
+				engine.Dispose();
+			}
+		}
+
+		[Fact]
 		public void ExportedSettingsAreImportedByAnotherEngine()
 		{
 			var file = Path.GetTempFileName();
