@@ -37,6 +37,22 @@ namespace Garvetro.Tests.Dialogs
         }
 
         [Fact]
+        public void RunsAMacroWhoseMainTakesTheUsualArguments()
+        {
+            AppDomain.CurrentDomain.SetData("MacroEditorTests.Ran", null);
+            string said = null;
+            WithEditor(editor =>
+            {
+                editor.SetInitialText("using System; public static class Macro { public static void Main(string[] args) { AppDomain.CurrentDomain.SetData(\"MacroEditorTests.Ran\", \"ran with \" + args.Length); } }");
+                using (Garvetro.Tests.Shell.ShellTest.AnswerMessageBoxes(text => said = text))
+                    return editor.Compile(true);
+            });
+
+            Assert.Null(said);
+            Assert.Equal("ran with 0", AppDomain.CurrentDomain.GetData("MacroEditorTests.Ran"));
+        }
+
+        [Fact]
         public void ReportsCompilerErrorsWithoutRunning()
         {
             var results = WithEditor(editor =>
