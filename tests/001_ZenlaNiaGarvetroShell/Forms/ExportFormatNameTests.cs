@@ -76,6 +76,42 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void CustomisingTheBuiltInFormatPassedToTheWizardLeavesTheBuiltInFormatAsItWas()
+		{
+			PublicationExportTests.WithProject((folder, shell, references) =>
+			{
+				// As the TeX publication's Customise... opens it: the wizard on the format's settings page, with the built-in BibTeX format.
+				var builtIn = Program.Engine.TransformerManager.AllTransformers.Single(transformer => transformer.Id == BibTeXExport.Id);
+				var splitter = builtIn.FieldEditing.GetPersonTextParserSettings(PersonRole.Author).Splitter;
+				using (var wizard = new ExportWizardDialog(shell.PrimaryMainForm, builtIn))
+				using (var timer = new Timer { Interval = 50 })
+				{
+					timer.Tick += (sender, e) =>
+					{
+						if (!wizard.Visible) return;
+						timer.Stop();
+						object Field(string name) => typeof(ExportWizardDialog).GetField(name, Private).GetValue(wizard);
+						var next = (Button)Field("nextButton");
+						try
+						{
+							// " ; " between names, for this export only.
+							next.PerformClick();
+							((Control)Field("bibTeXExportTransformerPersonSplitterTextEditor")).Text = " ; ";
+							next.PerformClick();
+							((RadioButton)Field("bibTeXExportTransformerSaveNoRadioButton")).Checked = true;
+							next.PerformClick();
+						}
+						finally { if (wizard.Visible) wizard.Close(); }
+					};
+					timer.Start();
+					Assert.Equal(DialogResult.OK, wizard.ShowDialog(shell.PrimaryMainForm));
+					Assert.Equal(" ; ", wizard.Transformer.FieldEditing.GetPersonTextParserSettings(PersonRole.Author).Splitter);
+				}
+				Assert.Equal(splitter, builtIn.FieldEditing.GetPersonTextParserSettings(PersonRole.Author).Splitter);
+			});
+		}
+
+		[Fact]
 		public void TheQuickBibTeXChoicesAreOfferedAgainInTheNextExport()
 		{
 			PublicationExportTests.WithProject((folder, shell, references) =>
