@@ -419,7 +419,7 @@ namespace ZenlaNia.Garvetro
 					if (_target == null)
 					{
 						if (other._target != null)
-							return other._target.CompareTo(_target);
+							return -other._target.CompareTo(_target);
 					}
 					else
 						return _target.CompareTo(other._target);
@@ -441,7 +441,7 @@ namespace ZenlaNia.Garvetro
 			if (_target == null)
 			{
 				if (other._target != null)
-					return other._target.CompareTo(_target);
+					return -other._target.CompareTo(_target);
 			}
 			else
 			{
