@@ -140,5 +140,71 @@ namespace Garvetro.Tests.DataExchange
 				System.IO.File.Delete(workbook);
 			}
 		}
+
+		static string Workbook(string sheet, string sharedStrings)
+		{
+			var workbook = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".xlsx");
+			using(var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(System.IO.File.Create(workbook)))
+			{
+				void Add(string name, string xml)
+				{
+					zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry(name));
+					var bytes = System.Text.Encoding.UTF8.GetBytes(xml);
+					zip.Write(bytes, 0, bytes.Length);
+				}
+				Add("xl/workbook.xml", "<workbook xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets><sheet name=\"Books\" r:id=\"rId1\"/></sheets></workbook>");
+				Add("xl/_rels/workbook.xml.rels", "<Relationships><Relationship Id=\"rId1\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
+				if(sharedStrings != null) Add("xl/sharedStrings.xml", sharedStrings);
+				Add("xl/worksheets/sheet1.xml", "<worksheet><sheetData>" + sheet + "</sheetData></worksheet>");
+			}
+			return workbook;
+		}
+
+		static async Task<Reference> ImportSingleExcelRow(string workbook, string fields)
+		{
+			var transformer = FetcherTests.LoadTransformer(
+				"<RecordLayout><Format>Excel</Format><RecordTagLayout>^£\\d+:</RecordTagLayout></RecordLayout>" +
+				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping referenceType=\"Book\">" + fields +
+				"</FieldMapping></FieldMappingTable></Mapping><FileImportSettings/>");
+			try
+			{
+				var property = new FileImportDataExchangeProperty { FileName = workbook, Args = new object[] { "Books" } };
+				using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				{
+					Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+					return importer.References[0];
+				}
+			}
+			finally
+			{
+				System.IO.File.Delete(workbook);
+			}
+		}
+
+		// A title in two formatted runs is one shared string, and a formula cell gives its computed value.
+		[Fact]
+		public async Task ExcelRichTextStringsAndFormulaResultsAreImported()
+		{
+			var reference = await ImportSingleExcelRow(Workbook(
+				"<row r=\"1\"><c r=\"A1\" t=\"s\"><v>0</v></c><c r=\"B1\" t=\"s\"><v>1</v></c><c r=\"C1\"><f>1900+65</f><v>1965</v></c></row>",
+				"<sst><si><r><t>Du</t></r><r><rPr><b/></rPr><t>ne</t></r></si><si><t>Herbert, Frank</t></si></sst>"),
+				"<Field type=\"Title\" tag=\"£0:\"/><Field type=\"Author\" tag=\"£1:\"/><Field type=\"Year\" tag=\"£2:\"/>");
+
+			Assert.Equal("Dune", reference.Title);
+			Assert.Equal("Herbert", reference.Authors.Single().LastName);
+			Assert.Equal("1965", reference.Year);
+		}
+
+		// A sheet of numbers only has no shared strings; its cells keep their columns past Z and after an empty column A.
+		[Fact]
+		public async Task ExcelSheetOfNumbersKeepsItsColumns()
+		{
+			var reference = await ImportSingleExcelRow(Workbook(
+				"<row r=\"1\"><c r=\"B1\"><v>1984</v></c><c r=\"AA1\"><v>1949</v></c></row>", null),
+				"<Field type=\"Title\" tag=\"£1:\"/><Field type=\"Year\" tag=\"£26:\"/>");
+
+			Assert.Equal("1984", reference.Title);
+			Assert.Equal("1949", reference.Year);
+		}
 	}
 }
