@@ -277,5 +277,23 @@ namespace Garvetro.Tests.Model
 				Assert.Empty(reference.Categories);
 			}
 		}
+
+		[Fact]
+		public void LinksWithoutEndsSortAndTakeClearedPages()
+		{
+			using (var project = new Project())
+			{
+				var unresolved = new EntityLink(project);
+				var cleared = new EntityLink(project) { SourceData = null, TargetData = null };
+				Assert.Equal(string.Empty, cleared.SourceData);
+				Assert.Equal(string.Empty, cleared.TargetData);
+				Assert.Equal(0, unresolved.CompareTo(cleared));
+
+				// A link without a source sorts before one with a source, from either side.
+				var linked = new EntityLink(project) { Source = NewBook(project, "Dune", "Herbert") };
+				Assert.True(unresolved.CompareTo(linked) < 0);
+				Assert.True(linked.CompareTo(unresolved) > 0);
+			}
+		}
 	}
 }
