@@ -67,5 +67,19 @@ namespace Garvetro.Tests.DataExchange
 			}
 			Assert.IsType<AccessFetcher>(new FetcherFactory().Create(LoadTransformer("<RecordLayout><Format>Access</Format></RecordLayout>"), new FileImportDataExchangeProperty()));
 		}
+
+		[Fact]
+		public async Task PatentAbstractKeepsItsText()
+		{
+			var xml = "<PATENTS><DOCUMENT><AB original=\"EN\">A desert planet.</AB></DOCUMENT></PATENTS>";
+			var transformer = LoadTransformer("<RecordLayout><Format>Xml</Format></RecordLayout>");
+			using(var filter = (Filter)new FetcherFactory().Create(transformer, new FileImportDataExchangeProperty { Content = xml }))
+			{
+				var record = await (await filter.FetchAsync(CancellationToken.None)).GetRecordAsync(0, CancellationToken.None);
+
+				Assert.Contains("AB_£££: A desert planet.", record);
+				Assert.Contains("ISSUECOUNTRY_£££: EN", record);
+			}
+		}
 	}
 }
