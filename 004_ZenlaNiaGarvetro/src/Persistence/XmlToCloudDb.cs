@@ -105,7 +105,10 @@ namespace ZenlaNia.Garvetro.Persistence
 				//ignore first element
 				await fieldSubtree.ReadToElementAsync();
 
-				while (await fieldSubtree.ReadToElementAsync())
+				// Reading an element's content leaves the reader on the next node, which may already be
+				// the next field element.
+				var onNextElement = false;
+				while (onNextElement || await fieldSubtree.ReadToElementAsync())
 				{
 					// Advances the descriptor position until its field name matches the element,
 					// leaving skipped columns at their DataTable defaults or DBNull.
@@ -142,6 +145,7 @@ namespace ZenlaNia.Garvetro.Persistence
 						//Type of value not supported
 						throw new NotImplementedException();
 					}
+					onNextElement = fieldSubtree.NodeType == XmlNodeType.Element;
 				} // while
 
 				// The row is added only after all fields are read, so an exception leaves no
