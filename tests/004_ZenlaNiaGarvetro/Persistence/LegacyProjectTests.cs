@@ -76,6 +76,20 @@ namespace Garvetro.Tests.Persistence
 			}
 		}
 
+		[Fact]
+		public async Task ConvertedGarvetro3ProjectFindsACoverInASubfolderOfItsCoversFolder()
+		{
+			using (var temp = await EngineProject.StartAsync())
+			{
+				var legacyFolder = Path.Combine(temp.Root, "legacy");
+				Directory.CreateDirectory(Path.Combine(legacyFolder, "GarvetroCovers", "Scans"));
+				File.WriteAllText(Path.Combine(legacyFolder, "GarvetroCovers", "Scans", "zauberberg.jpg"), "cover");
+				var project = await ConvertAsync(temp, legacyFolder, @"
+					INSERT INTO Reference (ID, ReferenceType, Title, CoverPath) VALUES ('6f1c1b52-1d7e-4b8a-9f11-000000000001', 'Book', 'Der Zauberberg', 'Scans/zauberberg.jpg');");
+				Assert.Equal("cover", File.ReadAllText(project.References.Single().CoverPath.Resolve().LocalPath));
+			}
+		}
+
 		// A Garvetro 3 project in the schema that AccessToSQLiteConverter writes, holding the rows that sql inserts, converted as the
 		// Convert projects dialog converts it, into a folder of the engine's Projects folder, and opened.
 		static async Task<Project> ConvertAsync(EngineProject temp, string legacyFolder, string sql)
