@@ -157,5 +157,22 @@ namespace Garvetro.Tests.Persistence
 				Assert.Equal(new[] { first, second }, category.KnowledgeItems);
 			}
 		}
+
+		[Fact]
+		public void ATopLevelCategoryWithANullParentIsTaken()
+		{
+			using (var project = new Project())
+			{
+				var a = project.Categories.Add("A");
+				project.PersistenceManager.AcceptChanges();
+
+				var category = Category(a.Id, "Renamed", 0);
+				category["ParentCategory"] = JValue.CreateNull();
+				Sync(project, new JArray(category), actions: "RefreshCategoriesHierarchy");
+
+				Assert.Equal("Renamed", project.Categories.Single().Name);
+			}
+		}
+
 	}
 }
