@@ -754,9 +754,8 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 					case PreviewType.ReferenceCover:
 						var referenceCoverZoom = Convert.ToDouble(value) / 100;
 						_referenceCoverImageViewer.Zoom = referenceCoverZoom;
-						// The cover case returns before the caption and _currentZoom are updated,
-						// so for covers the zoom value in the toolbar and the stored zoom stay as
-						// they were.
+						// Setting the cover viewer's zoom raises its AfterZoomChange, whose handler
+						// updates the caption and _currentZoom, so the cover case returns here.
 						return;
 
 					default:
