@@ -37,7 +37,7 @@ namespace ZenlaNia.Garvetro.BackOffice
 
             if (!string.IsNullOrWhiteSpace(Culture))
             {
-                sb.AppendFormat("culture={0}&", Culture);
+                sb.AppendFormat("culture={0}&", Uri.EscapeDataString(Culture));
             }
 
             if (InformationProvider != default)
