@@ -489,11 +489,14 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 				case "text:p":
 					FlushPlainText();
 
+					// The new paragraph's span keeps the font style in force.
+					var styleName = _lastFontStyle == ZenlaNia.Drawing.FontStyle.Regular ? null : _currentSpan.GetAttributeNode("style-name", Properties.Resources.XmlNsText);
 					var paragraph = _currentParagraph.OwnerDocument.CreateElement("text", "p", Properties.Resources.XmlNsText);
 					_currentParagraph = (XmlElement)_currentParagraph.ParentNode.InsertAfter(paragraph, _currentParagraph);
 
 					var spanNode = _currentParagraph.OwnerDocument.CreateElement("text", "span", Properties.Resources.XmlNsText);
 					_currentSpan = (XmlElement)_currentParagraph.AppendChild(spanNode);
+					if (styleName != null) _currentSpan.Attributes.Append((XmlAttribute)styleName.CloneNode(true));
 					break;
 
 				case "text:tab":
