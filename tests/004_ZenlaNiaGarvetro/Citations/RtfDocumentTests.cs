@@ -43,5 +43,23 @@ namespace Garvetro.Tests.Citations
             Assert.Equal("{X 2019}", document.Range.FindPlaceholders()[0].Text);
             Assert.Equal(rtf, document.Rtf);
         }
+
+        [Fact]
+        public void SavesADocumentReadFromAStringToTheTargetFile()
+        {
+            const string rtf = @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard Text \{Miller 2019\}.\par}";
+            var target = Path.GetTempFileName();
+            try
+            {
+                var document = new RtfDocument();
+                document.ReadRtfString(rtf);
+                document.Save(target);
+                Assert.Equal(rtf, File.ReadAllText(target));
+            }
+            finally
+            {
+                File.Delete(target);
+            }
+        }
     }
 }
