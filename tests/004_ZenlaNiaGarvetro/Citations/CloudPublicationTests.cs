@@ -70,5 +70,36 @@ namespace Garvetro.Tests.Citations
 				Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void AnOrderedBibliographyNumbersOnlyTheEntriesItShows()
+		{
+			using (var temp = EngineProject.Start())
+			{
+				var project = temp.Project;
+				var references = new[] { "Miller", "Smith" }.Select(author =>
+				{
+					var reference = new Reference(project, ReferenceType.Book) { Title = "Fruit", Date = "2019" };
+					reference.Authors.Add(new Person(project, author));
+					return project.References.Add(reference);
+				}).ToList();
+				var style = temp.Engine.CitationStyleManager.GarvetroDefaultCitationStyle;
+				style.BibliographyRuleSet.ListFormat = CitationStyleListFormat.OrderedList;
+
+				// Miller is cited without a bibliography entry.
+				var hidden = Entry(references[0].Id);
+				hidden.NoBib = true;
+				var request = new CloudFormatPublicationRequest
+				{
+					CitationStyleId = style.Id.ToString(),
+					Placeholders = new[] { new CloudPlaceholder { Id = "a", IndexForSorting = 0, Entries = new List<CloudPlaceholderEntry> { hidden, Entry(references[1].Id) } } }
+				};
+				var publication = new CloudPublication(temp.Engine, project, request);
+				publication.Format();
+
+				var text = string.Concat(publication.Result.BibliographyCitation.PlaceholderCitations.Single().TextUnits.Select(unit => unit.Text));
+				Assert.StartsWith("[1]\tSmith", text);
+			}
+		}
 	}
 }
