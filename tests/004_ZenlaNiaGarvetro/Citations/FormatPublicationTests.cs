@@ -178,6 +178,18 @@ namespace Garvetro.Tests.Citations
             Assert.Equal("See Miller 2019: Apples and Pears, 4, compare Smith 2020: Bananas, 33.", output.Footnotes[0].Text.Trim());
         }
 
+        [Fact]
+        public void StyledTextKeepsItsStyleAfterAParagraphBreakInTheOdtBuilderAndTheHeadingsStyleStaysBehind()
+        {
+            var builder = new ZenlaNia.Garvetro.Citations.OpenDocument.RawOpenDocumentBuilder();
+            builder.AppendBibliographyHeading("Bibliography");
+            builder.Append("\r\n");
+            builder.Append(new List<ITextUnit> { new LiteralTextUnit("Entry ", ZenlaNia.Drawing.FontStyle.Regular), new LiteralTextUnit("One\rTwo", ZenlaNia.Drawing.FontStyle.Bold), new LiteralTextUnit(" three", ZenlaNia.Drawing.FontStyle.Bold) });
+
+            var spans = builder.XmlDocumentWithStyles.GetElementsByTagName("span", Text).Cast<System.Xml.XmlElement>().Where(span => span.InnerText.Length > 0);
+            Assert.Equal(new[] { "Bibliography: Garvetro-OOo-10-BibliographyHeading", "Entry : ", "One: Garvetro-OOo-10-Bold", "Two three: Garvetro-OOo-10-Bold" }, spans.Select(span => span.InnerText + ": " + span.GetAttribute("style-name", Text)));
+        }
+
         RawFileFormatPublication ScanRtf(string body, out RawFileFormatCitationDocument document)
         {
             File.WriteAllText(Path.Combine(_folder, "rules.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard " + string.Concat(body.Replace("{", @"\{").Replace("}", @"\}").Select(c => c > 127 ? string.Format(@"\'{0:x2}", (int)c) : c.ToString())) + @"\par}");
