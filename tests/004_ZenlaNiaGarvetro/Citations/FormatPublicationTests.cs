@@ -190,6 +190,14 @@ namespace Garvetro.Tests.Citations
             Assert.Equal(new[] { "Bibliography: Garvetro-OOo-10-BibliographyHeading", "Entry : ", "One: Garvetro-OOo-10-Bold", "Two three: Garvetro-OOo-10-Bold" }, spans.Select(span => span.InnerText + ": " + span.GetAttribute("style-name", Text)));
         }
 
+        [Fact]
+        public void ADirectionSwitchInTheRtfBuilderOutlastsTheStyleGroupItIsWrittenIn()
+        {
+            var builder = new RawRtfBuilder();
+            builder.Append(new List<ITextUnit> { new BidiInfoTextUnit("a", ZenlaNia.Drawing.FontStyle.Bold, false), new BidiInfoTextUnit("b", ZenlaNia.Drawing.FontStyle.Italic, true), new BidiInfoTextUnit("c", ZenlaNia.Drawing.FontStyle.Regular, true) });
+            Assert.Equal(@"{\uc1{\b a}{\i \rtlch b}\rtlch c}", builder.RawString);
+        }
+
         RawFileFormatPublication ScanRtf(string body, out RawFileFormatCitationDocument document)
         {
             File.WriteAllText(Path.Combine(_folder, "rules.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard " + string.Concat(body.Replace("{", @"\{").Replace("}", @"\}").Select(c => c > 127 ? string.Format(@"\'{0:x2}", (int)c) : c.ToString())) + @"\par}");
