@@ -106,6 +106,56 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void ClosingADirtyCloudProjectWhileAnotherProjectsSavesAreListedClosesIt()
+		{
+			using (var temp = EngineProject.Start())
+			using (ShellTest.UseEngine(temp.Engine))
+			{
+				Program.Settings = ShellSettings.Load(Path.Combine(temp.Root, "Shell.xml"));
+				Program.Settings.Backup.FolderPath = Path.Combine(temp.Root, "Backup");
+				// Another open project's file is damaged: its two saves fail, and both stay in the program's task list.
+				var other = temp.Project;
+				other.References.Add(new Reference(other, ReferenceType.Book) { Title = "Der Zauberberg" });
+				System.Data.SQLite.SQLiteConnection.ClearAllPools();
+				File.WriteAllBytes(other.PersistenceManager.ConnectionString, Enumerable.Repeat((byte)'x', 8192).ToArray());
+				var failed = new[] { new SaveProjectBackgroundTask(other), new SaveProjectBackgroundTask(other) };
+				foreach (var save in failed)
+				{
+					save.Start();
+					Assert.ThrowsAny<Exception>(() => Task.Run(() => save.AwaitBackgroundTask()).GetAwaiter().GetResult());
+				}
+				var tasks = (System.Collections.Generic.List<BackgroundTask>)typeof(BackgroundTaskCollection).GetField("_tasks", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				try
+				{
+					var cloud = new Project(temp.Engine, new DesktopProjectConfiguration(temp.Engine, ProjectType.DesktopCloud, "Key=cloud-test;Name=Cloud test"));
+					ShellTest.OnUiThread(() =>
+					{
+						var shell = Program.CreateShell(cloud);
+						try
+						{
+							cloud.References.Add(new Reference(cloud, ReferenceType.Book) { Title = "Effi Briest" });
+
+							// Offline, the cloud project's unsaved changes close without a question, and the close goes on to its end:
+							// the window's settings are kept.
+							Program.ShowStartFormAfterLastProjectShellQuit = true;
+							Assert.Empty(ShellClose.CloseAnyway(shell));
+							Assert.True(File.Exists(Path.Combine(temp.Root, "Shell.xml")));
+						}
+						finally
+						{
+							CloseAll();
+						}
+					});
+				}
+				finally
+				{
+					// The failed saves leave the program's task list (one per process), as a handler of their fault would take them.
+					tasks.RemoveAll(task => failed.Contains(task));
+				}
+			}
+		}
+
+		[Fact]
 		public void AttachmentThatNothingUsesGoesIntoTheProjectsRecycleBinThroughItsShell()
 		{
 			using (var temp = EngineProject.Start())
