@@ -124,6 +124,33 @@ namespace Garvetro.Tests.Shell
 		}
 
 		[Fact]
+		public void AReferenceDeletedFromTheProjectIsReportedAsNotFoundInTheLoadedManuscript()
+		{
+			WithProject((folder, shell, references) =>
+			{
+				var manuscript = Path.Combine(folder, "thesis.tex");
+				File.WriteAllText(manuscript, "See \\cite{mann1924} and \\citep{fontane1895}.\n");
+				using (var form = MainFormMenuTests.OpenCancellingItsFileDialog<TeXPublicationForm>(shell.PrimaryMainForm, "Citation", "TeX publication"))
+				{
+					try
+					{
+						typeof(TeXPublicationForm).GetMethod("LoadTeXFile", Private).Invoke(form, new object[] { manuscript });
+						Assert.Equal(0, (int)typeof(TeXPublicationForm).GetField("_problemsCount", Private).GetValue(form));
+
+						// The user deletes the book that the manuscript cites: its key matches no reference any more.
+						shell.Project.References.Remove(references[0]);
+						Assert.Equal(1, (int)typeof(TeXPublicationForm).GetField("_problemsCount", Private).GetValue(form));
+					}
+					finally
+					{
+						// Closed, it leaves the project's forms, which the project's close closes one by one.
+						form.Close();
+					}
+				}
+			});
+		}
+
+		[Fact]
 		public void ExportWizardWritesTheProjectsReferencesWithTheChosenTransformerToAFileOnceItsNameIsGiven()
 		{
 			WithProject((folder, shell, references) =>
