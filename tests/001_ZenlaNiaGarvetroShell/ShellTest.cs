@@ -114,7 +114,7 @@ namespace Garvetro.Tests.Shell
 		}
 
 		/// <summary>
-		/// The program started as S1 starts it (Program.StartEngine, the Shell settings), its user's folders and data under
+		/// The program started as Main starts it (Program.StartEngine, the Shell settings), its user's folders and data under
 		/// <paramref name="root"/>; disposing the result closes its project windows and the start form and stops the engine.
 		/// </summary>
 		public static IDisposable StartProgram(string root)

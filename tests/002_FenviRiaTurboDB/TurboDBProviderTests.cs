@@ -11,7 +11,7 @@ namespace Garvetro.Tests.TurboDB
 	// but has no tables or SQL: commands and fills report that plainly.
 	public class TurboDBProviderTests
 	{
-		// T1, as the Bibliographix import uses it: open a database folder, run a statement, fill a
+		// As the Bibliographix import uses it: open a database folder, run a statement, fill a
 		// table through the adapter, close; a missing database fails on Open.
 		[Fact]
 		public void ConnectionCommandAndAdapterRunAndReportEngineErrors()

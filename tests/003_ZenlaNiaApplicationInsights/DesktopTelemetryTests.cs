@@ -9,13 +9,13 @@ namespace Garvetro.Tests.Part003
 {
     public class DesktopTelemetryTests
     {
-        // A1: initialize from the program's appSetting, stamp items through ApplicationInsights.config's
+        // Initialize from the program's appSetting, stamp items through ApplicationInsights.config's
         // initializer, and write to the local log only while the scope is Local. Runs in its own
         // application domain, which reads the appSetting from its own configuration file.
         [Fact]
         public void Initialize_StampsItems_AndWritesLocalLogOnlyInLocalScope()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "a1-" + Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(Path.GetTempPath(), "telemetry-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             var logFile = Path.Combine(folder, "telemetry.log");
             var log4NetConfig = Path.Combine(folder, "log4net.config");
@@ -26,7 +26,7 @@ namespace Garvetro.Tests.Part003
             var appConfig = Path.Combine(folder, "app.config");
             File.WriteAllText(appConfig, "<configuration><appSettings><add key='Log4NetConfigFileName' value='" + log4NetConfig + "'/></appSettings></configuration>");
 
-            var domain = AppDomain.CreateDomain("A1", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = appConfig });
+            var domain = AppDomain.CreateDomain("Telemetry", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = appConfig });
             try
             {
                 domain.DoCallBack(RunInDomain);

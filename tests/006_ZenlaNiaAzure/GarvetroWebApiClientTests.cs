@@ -9,7 +9,7 @@ namespace Garvetro.Tests.Part006
 {
     public class GarvetroWebApiClientTests
     {
-        // W1: a project client calls the API on a local server with the product's headers; a
+        // A project client calls the API on a local server with the product's headers; a
         // non-2xx answer becomes GarvetroWebApiException, an unreachable server
         // NotConnectedToCloudException.
         [Fact]

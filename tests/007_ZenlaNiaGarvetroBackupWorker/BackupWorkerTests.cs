@@ -13,7 +13,7 @@ namespace Garvetro.Tests.Part007
     {
         private static string NewFolder()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "b1-" + Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(Path.GetTempPath(), "backup-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             return folder;
         }
@@ -25,7 +25,7 @@ namespace Garvetro.Tests.Part007
             return project;
         }
 
-        // B1: the worker program backs the project up into <folder>\<Project>\<Project> <time>.zip
+        // The worker program backs the project up into <folder>\<Project>\<Project> <time>.zip
         // and keeps the newest N timestamped zips; other zips stay.
         [Fact]
         public void Main_BacksUpProject_KeepingGenerations()

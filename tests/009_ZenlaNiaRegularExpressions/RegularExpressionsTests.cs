@@ -8,7 +8,7 @@ namespace Garvetro.Tests.RegularExpressions
 {
 	public class RegularExpressionsTests
 	{
-		// R1: each class, built through its own constructor, finds what its pattern describes.
+		// Each class, built through its own constructor, finds what its pattern describes.
 		[Theory]
 		// dates and numbers
 		[InlineData(typeof(ContainsAmericanDateRegex), "on 12/24/1999 10:15:30 h", "Second", "30")]

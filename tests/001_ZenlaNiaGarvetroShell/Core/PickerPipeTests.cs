@@ -11,7 +11,7 @@ using PipeData = ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData;
 
 namespace Garvetro.Tests.Shell
 {
-	// S18: the pipe server's reader takes the browser picker's requests and carries them out in the open project. The pipe
+	// The pipe server's reader takes the browser picker's requests and carries them out in the open project. The pipe
 	// instance is played by a file that holds the request; the server's answer follows it there.
 	[Collection("WinForms")]
 	public class PickerPipeTests
@@ -64,7 +64,7 @@ namespace Garvetro.Tests.Shell
 		[Fact]
 		public void PickersImportsAndTitleDataLandInTheOpenProjectTheDuplicateCheckFindsThemAndTheCataloguesComeWithCredentials()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "s18-" + Guid.NewGuid().ToString("N"));
+			var folder = Path.Combine(Path.GetTempPath(), "pickerpipe-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			Program.Settings = ShellSettings.Load(Path.Combine(folder, "Shell.xml"));
 			var engine = GarvetroEngine.CreateVolatileEngine();
@@ -138,14 +138,14 @@ namespace Garvetro.Tests.Shell
 			});
 		}
 
-		// S18/D1: in a fresh installation, a hunter's RIS record is read by the RIS transformer that ships with the program
+		// In a fresh installation, a hunter's RIS record is read by the RIS transformer that ships with the program
 		// and lands in the open project, its start and end page as its page range. The transformer's validation goes through: it
 		// gives each listed type without a field mapping that of Unknown (it ended at its first such type, logging a
 		// KeyNotFoundException 'Unknown', while Unknown was not listed).
 		[Fact]
 		public void HuntersRisRecordIsReadByTheTransformerThatShipsWithTheProgram()
 		{
-			var root = Path.Combine(Path.GetTempPath(), "s18ris-" + Guid.NewGuid().ToString("N"));
+			var root = Path.Combine(Path.GetTempPath(), "pickerris-" + Guid.NewGuid().ToString("N"));
 			ShellTest.OnUiThread(() =>
 			{
 				using (ShellTest.StartProgram(root))

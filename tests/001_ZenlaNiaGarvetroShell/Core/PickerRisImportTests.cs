@@ -8,14 +8,14 @@ using PipeData = ZenlaNia.Garvetro.Shell.NativeMethods.GarvetroPickerPipeData;
 
 namespace Garvetro.Tests.Shell
 {
-	// S18/D1: a hunter's RIS records through the bridge's import, read by the RIS transformer that ships with the program and
+	// A hunter's RIS records through the bridge's import, read by the RIS transformer that ships with the program and
 	// accepted (all of them) through the import form into a new project of the running program.
 	[Collection("WinForms")]
 	public class PickerRisImportTests
 	{
 		static void Import(string records, Action<Project> check)
 		{
-			var root = Path.Combine(Path.GetTempPath(), "s18ris-" + Guid.NewGuid().ToString("N"));
+			var root = Path.Combine(Path.GetTempPath(), "pickerris-" + Guid.NewGuid().ToString("N"));
 			ShellTest.OnUiThread(() =>
 			{
 				using (ShellTest.StartProgram(root))

@@ -12,13 +12,13 @@ namespace Garvetro.Tests.Shell
 	[Collection("WinForms")]
 	public class ProgramLogTests
 	{
-		// A1: the program started as Main starts it (the telemetry client from the appSetting, the engine, the picker bridge), a
+		// The program started as Main starts it (the telemetry client from the appSetting, the engine, the picker bridge), a
 		// project opened and closed: the local log holds the engine's telemetry (in the scope of the engine's settings) and the
 		// program's own Log entries. In an application domain of its own, which reads the appSetting from its own configuration file.
 		[Fact]
 		public void ProgramStartAndAnOpenedProjectWriteTheEnginesTelemetryAndThePickerPipesFailureToTheLocalLog()
 		{
-			var folder = Path.Combine(Path.GetTempPath(), "a1log-" + Guid.NewGuid().ToString("N"));
+			var folder = Path.Combine(Path.GetTempPath(), "programlog-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(folder);
 			var logFile = Path.Combine(folder, "telemetry.log");
 			var log4NetConfig = Path.Combine(folder, "log4net.config");
@@ -31,7 +31,7 @@ namespace Garvetro.Tests.Shell
 			File.WriteAllText(appConfig, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile)
 				.Replace("<appSettings>", "<appSettings><add key='Log4NetConfigFileName' value='" + log4NetConfig + "'/>"));
 
-			var domain = AppDomain.CreateDomain("A1 program", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = appConfig });
+			var domain = AppDomain.CreateDomain("Program", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = appConfig });
 			try
 			{
 				domain.SetData("root", folder);

@@ -12,7 +12,7 @@ using ZenlaNia.Garvetro.Shell.StyleEditor;
 
 namespace Garvetro.Tests.Dialogs
 {
-	/// <summary>S13/S14: the dialogs opened by their tools in the program's windows.</summary>
+	/// <summary>The dialogs opened by their tools in the program's windows.</summary>
 	[Collection("WinForms")]
 	public class DialogPlacesTests
 	{

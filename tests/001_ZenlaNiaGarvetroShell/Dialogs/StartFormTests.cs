@@ -13,7 +13,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	/// <summary>The start form and the dialogs it opens, as a user works them (S1, S2, S5).</summary>
+	/// <summary>The start form and the dialogs it opens, as a user works them.</summary>
 	[Collection("WinForms")]
 	public class StartFormTests
 	{

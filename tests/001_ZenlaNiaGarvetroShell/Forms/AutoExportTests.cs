@@ -9,7 +9,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S3 and S8: a TeX publication's automatic export that cannot be written.
+	// A TeX publication's automatic export that cannot be written.
 	[Collection("WinForms")]
 	public class AutoExportTests
 	{

@@ -8,7 +8,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: the export wizard writes BibTeX as the customised format's settings say.
+	// The export wizard writes BibTeX as the customised format's settings say.
 	[Collection("WinForms")]
 	public class BibTeXExportSettingsTests
 	{

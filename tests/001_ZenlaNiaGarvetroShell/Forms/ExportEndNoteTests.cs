@@ -9,7 +9,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: the export wizard's EndNote format writes EndNote's tagged records.
+	// The export wizard's EndNote format writes EndNote's tagged records.
 	[Collection("WinForms")]
 	public class ExportEndNoteTests
 	{

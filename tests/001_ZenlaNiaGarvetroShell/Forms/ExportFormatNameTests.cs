@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: a customised format is saved under a name of its own and keeps its splitters after a restart; the quick BibTeX choices are remembered.
+	// A customised format is saved under a name of its own and keeps its splitters after a restart; the quick BibTeX choices are remembered.
 	[Collection("WinForms")]
 	public class ExportFormatNameTests
 	{

@@ -8,7 +8,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: the export wizard's BibTeX keys and the reference table's filter.
+	// The export wizard's BibTeX keys and the reference table's filter.
 	[Collection("WinForms")]
 	public class ExportKeyAndFilterTests
 	{

@@ -7,7 +7,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S9: the export wizard opened from the project window exports the references selected in its list.
+	// The export wizard opened from the project window exports the references selected in its list.
 	[Collection("WinForms")]
 	public class ExportSelectionTests
 	{

@@ -13,7 +13,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S8 and S9: a TeX manuscript's references go to a .bib file; the export wizard writes references with a transformer.
+	// A TeX manuscript's references go to a .bib file; the export wizard writes references with a transformer.
 	[Collection("WinForms")]
 	public class PublicationExportTests
 	{

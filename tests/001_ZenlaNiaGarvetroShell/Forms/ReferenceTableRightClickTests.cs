@@ -6,7 +6,7 @@ using ZenlaNia.Garvetro.Shell;
 
 namespace Garvetro.Tests.Shell
 {
-	// S11: the reference table's context menu acts on the rows selected.
+	// The reference table's context menu acts on the rows selected.
 	[Collection("WinForms")]
 	public class ReferenceTableRightClickTests
 	{

@@ -7,7 +7,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D7: with no scanner attached, the automatic search tries every port, reports each, and finds none; reading and
+	// With no scanner attached, the automatic search tries every port, reports each, and finds none; reading and
 	// clearing get nothing.
 	public class BarcodeScannerTests
 	{

@@ -6,7 +6,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D2: COInS lines of a web page become references of a project of the engine.
+	// COInS lines of a web page become references of a project of the engine.
 	[Collection(nameof(Garvetro.Tests.Engine.SQLiteAlone))]
 	public class COInSTests
 	{

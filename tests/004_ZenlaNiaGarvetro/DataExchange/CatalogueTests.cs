@@ -6,7 +6,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D3 and D5: catalogue searches and the CrossRef register, all on this machine (LocalServer), imported into references.
+	// Catalogue searches and the CrossRef register, all on this machine (LocalServer), imported into references.
 	public class CatalogueTests
 	{
 		[Fact]
@@ -32,7 +32,7 @@ namespace Garvetro.Tests.DataExchange
 			Assert.Equal("GET /DB=2.1/SET=7/TTL=1/DWN?FRST=2&LAST=2&PRS=DEFAULT", requests[2]);
 		}
 
-		// D5: works found in the CrossRef register (here one on this machine) become references.
+		// Works found in the CrossRef register (here one on this machine) become references.
 		[Fact]
 		public async Task CrossRefWorksBecomeReferences()
 		{

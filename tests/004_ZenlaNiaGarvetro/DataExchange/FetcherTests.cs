@@ -7,7 +7,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D1: files are read through a transformer's record layout into raw records for the mapping.
+	// Files are read through a transformer's record layout into raw records for the mapping.
 	public class FetcherTests
 	{
 		internal static Transformer LoadTransformer(string body)

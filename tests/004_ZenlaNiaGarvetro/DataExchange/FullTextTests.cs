@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D5: the full text of an article that a library serves in parts is downloaded and merged into one PDF.
+	// The full text of an article that a library serves in parts is downloaded and merged into one PDF.
 	public class FullTextTests
 	{
 		static string Pdf(int width)
@@ -51,7 +51,7 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
-		// D5: a landing page's relative citation_pdf_url is asked of the page's own server, port included.
+		// A landing page's relative citation_pdf_url is asked of the page's own server, port included.
 		[Fact]
 		public async System.Threading.Tasks.Task RelativePdfLinkOfALandingPageIsAskedOfItsServer()
 		{

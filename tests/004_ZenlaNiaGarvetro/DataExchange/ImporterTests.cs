@@ -7,7 +7,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D1: a text file imported through a transformer's mapping into references of a volatile project.
+	// A text file imported through a transformer's mapping into references of a volatile project.
 	public class ImporterTests
 	{
 		const string RisTransformer =

@@ -16,7 +16,7 @@ using ZenlaNia.Garvetro.DataExchange.Export.Nvivo.Utils;
 namespace Garvetro.Tests.DataExchange
 {
 	/// <summary>
-	/// D8: the cloud web job's part is played here. It hands the exporter its NVivo database services (in memory,
+	/// The cloud web job's part is played here. It hands the exporter its NVivo database services (in memory,
 	/// recording what they are given) and the project's blob container (a LocalServer on this machine).
 	/// </summary>
 	public class NvivoExporterTests

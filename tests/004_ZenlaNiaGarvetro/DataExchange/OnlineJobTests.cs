@@ -31,7 +31,7 @@ namespace Garvetro.Tests.DataExchange
 			"<Mapping><ReferenceTypeMapping defaultReferenceType=\"Book\"/><FieldMappingTable><FieldMapping referenceType=\"Book\">" +
 			"<Field type=\"Title\" tag=\"TI  - \"/><Field type=\"Author\" tag=\"AU  - \"/></FieldMapping></FieldMappingTable></Mapping><FileImportSettings/>";
 
-		// D1: the program picks the transformer of the engine's catalogue by its name and imports a file's records into the project.
+		// The program picks the transformer of the engine's catalogue by its name and imports a file's records into the project.
 		[Fact]
 		public async Task RecordsAreImportedThroughTheTransformerTheEnginePicksByName()
 		{
@@ -57,7 +57,7 @@ namespace Garvetro.Tests.DataExchange
 			Assert.True(project.IsDirty);
 		}
 
-		// D5: a reference is completed from the DOI register, and the cover of the ISBN found comes from the back office.
+		// A reference is completed from the DOI register, and the cover of the ISBN found comes from the back office.
 		[Fact]
 		public async Task CompletingTitleDataMergesTheWorkAndStoresItsCover()
 		{
@@ -104,7 +104,7 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
-		// D6: a transformer that the catalogue lacks is fetched from the back office and kept in the mappings folder;
+		// A transformer that the catalogue lacks is fetched from the back office and kept in the mappings folder;
 		// the back office's errors become no transformer, and 407 raises the proxy sign-in flag.
 		[Fact]
 		public async Task TransformerMissingFromTheCatalogueComesFromTheBackOffice()
@@ -133,7 +133,7 @@ namespace Garvetro.Tests.DataExchange
 			Assert.Equal(3, backOffice.Requests.Count(path => path.StartsWith("GET /api/Transformer/getById?id=")));
 		}
 
-		// D3: a catalogue that the transformer searches through the back office's web service; records come one by one
+		// A catalogue that the transformer searches through the back office's web service; records come one by one
 		// (Base64, UTF-8) and the search is closed again. A failing search imports nothing.
 		[Fact]
 		public async Task BackOfficeSearchIsImportedRecordByRecordAndClosed()

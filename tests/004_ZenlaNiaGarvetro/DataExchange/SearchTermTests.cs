@@ -3,7 +3,7 @@ using ZenlaNia.Garvetro.DataExchange;
 
 namespace Garvetro.Tests.DataExchange
 {
-	// D3: catalogue queries are built from the search terms by the catalogue's settings.
+	// Catalogue queries are built from the search terms by the catalogue's settings.
 	public class SearchTermTests
 	{
 		static Transformer Catalogue(string databaseType, int port) => FetcherTests.LoadTransformer(

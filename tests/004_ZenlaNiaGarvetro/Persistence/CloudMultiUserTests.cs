@@ -12,7 +12,7 @@ using ZenlaNia.Garvetro.Persistence;
 
 namespace Garvetro.Tests.Persistence
 {
-	// E6: a cloud project takes over what other members saved (DesktopCloudMultiUserManager), as the SignalR
+	// A cloud project takes over what other members saved (DesktopCloudMultiUserManager), as the SignalR
 	// "UpdateLocalRepository" message and the cloud open ask for it: a save with the multi-user update.
 	public class CloudMultiUserTests
 	{

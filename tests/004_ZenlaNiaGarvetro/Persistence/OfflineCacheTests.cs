@@ -11,7 +11,7 @@ using ZenlaNia.Garvetro.Serialization;
 
 namespace Garvetro.Tests.Persistence
 {
-	// E6: a cloud project's offline cache keeps the project as XML and its unsaved changes as JSON (LocalProjectCache).
+	// A cloud project's offline cache keeps the project as XML and its unsaved changes as JSON (LocalProjectCache).
 	public class OfflineCacheTests
 	{
 		[Fact]
