@@ -509,7 +509,7 @@ namespace ZenlaNia.Garvetro.Shell
 					return;
 
 				case "Search":
-					// The project's search (S11); the form belongs to the project's window.
+					// The project's search; the form belongs to the project's window.
 					new SearchForm(ProjectShell).Show(this);
 					return;
 
