@@ -576,24 +576,23 @@ namespace FenviRia.TurboDB
 			if (connection.State != ConnectionState.Open)
 				throw new TurboDBException("Open the connection before executing a command against it.");
             handle = TurboDBEngine.TdbSessCreateStatement(connection.Implementation.Handle);
-            short errorCode;
 			try
 			{
-            errorCode = TurboDBEngine.TdbStmtSetSQLText(handle, commandText);
-			if (errorCode < 0)
-			{
-				throw new TurboDBException(connection.Implementation.Handle, handle, "Setting statement: " + commandText, errorCode);
-			}
-
-			foreach (TurboDBParameter cmdParameter in parameters)
-			{
-                // Parameters are declared in collection order, each under its ParameterName.
-                errorCode = TurboDBEngine.TdbStmtAddParam(handle, cmdParameter.ParameterName, TurboDBEngine.TurboDBTypeToEngineType(cmdParameter.TurboDBType));
+				short errorCode = TurboDBEngine.TdbStmtSetSQLText(handle, commandText);
 				if (errorCode < 0)
 				{
-					throw new TurboDBException(connection.Implementation.Handle, handle, "Adding parmameter: " + cmdParameter.ParameterName, errorCode);
+					throw new TurboDBException(connection.Implementation.Handle, handle, "Setting statement: " + commandText, errorCode);
 				}
-			}
+
+				foreach (TurboDBParameter cmdParameter in parameters)
+				{
+					// Parameters are declared in collection order, each under its ParameterName.
+					errorCode = TurboDBEngine.TdbStmtAddParam(handle, cmdParameter.ParameterName, TurboDBEngine.TurboDBTypeToEngineType(cmdParameter.TurboDBType));
+					if (errorCode < 0)
+					{
+						throw new TurboDBException(connection.Implementation.Handle, handle, "Adding parmameter: " + cmdParameter.ParameterName, errorCode);
+					}
+				}
                 errorCode = TurboDBEngine.TdbStmtPrepare(handle);
 				if (errorCode < 0)
 				{
