@@ -597,12 +597,11 @@ namespace FenviRia.TurboDB
 		
 			// The temporary session is deleted in every case; a failed create is then reported
 			// as an exception.
-			int ret = TurboDBEngine.TdbSessCreateDatabase(createHdl,tdbDbType,Path.GetFullPath(dataSource),0,0,"");
+			short ret = TurboDBEngine.TdbSessCreateDatabase(createHdl,tdbDbType,Path.GetFullPath(dataSource),0,0,"");
 			TurboDBException createError = null;
 			if ( ret != 0 )
-				createError = new TurboDBException(createHdl, "Creating database", (short) ret);
+				createError = new TurboDBException(createHdl, "Creating database", ret);
 			TurboDBEngine.TdbSessDelete(createHdl);
-			createHdl = 0;
 			if ( createError != null )
 				throw createError;
 		
