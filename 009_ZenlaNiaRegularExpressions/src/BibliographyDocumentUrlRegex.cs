@@ -13,23 +13,23 @@ namespace ZenlaNia.RegularExpressions {
         /// The optimized starting-character search routine.
         /// </summary>
         protected override bool FindFirstChar() {
-            string CajoleString;
-            int CajoleBase;
-            CajoleBase = runtextpos;
-            CajoleString = runtext;
-            for (int CajoleStartingPos = (runtextend - CajoleBase); (CajoleStartingPos > 0); CajoleStartingPos = (CajoleStartingPos - 1)) {
+            string text;
+            int pos;
+            pos = runtextpos;
+            text = runtext;
+            for (int remaining = (runtextend - pos); (remaining > 0); remaining = (remaining - 1)) {
                 // Characters are lowercased with the current culture, so which ones pass the class
                 // test can vary with the thread's culture.
-                if (CharInClass(char.ToLower(CajoleString[CajoleBase++], CultureInfo.CurrentCulture), "\0\u000E\0cdfjlopqtuvxz{")) {
-                    // CajoleBase was already moved past the tested character, so stepping back one
+                if (CharInClass(char.ToLower(text[pos++], CultureInfo.CurrentCulture), "\0\u000E\0cdfjlopqtuvxz{")) {
+                    // pos was already moved past the tested character, so stepping back one
                     // puts runtextpos on the candidate itself.
-                    CajoleBase = (CajoleBase - 1);
-                    runtextpos = CajoleBase;
+                    pos = (pos - 1);
+                    runtextpos = pos;
                     return true;
                 }
             }
-            // When no character qualifies, CajoleBase has reached runtextend.
-            runtextpos = CajoleBase;
+            // When no character qualifies, pos has reached runtextend.
+            runtextpos = pos;
             return false;
         }
         
