@@ -1,9 +1,9 @@
 using System.Text.RegularExpressions;
 
 namespace ZenlaNia.RegularExpressions {
-	internal class BibliographyDocumentYearRegexFactory86 : RegexRunnerFactory {
+	internal class BibliographyDocumentYearRegexFactory : RegexRunnerFactory {
 		protected override RegexRunner CreateInstance() {
-			return new BibliographyDocumentYearRegexRunner86();
+			return new BibliographyDocumentYearRegexRunner();
 		}
 	}
 
@@ -12,7 +12,7 @@ namespace ZenlaNia.RegularExpressions {
 			// There are no word boundaries, so 1999 is also found inside 219990.
 			pattern = "(19|20)\\d\\d";
 			roptions = RegexOptions.None;
-			factory = new BibliographyDocumentYearRegexFactory86();
+			factory = new BibliographyDocumentYearRegexFactory();
 			// Group 0 plus the unnamed (19|20) group.
 			capsize = 2;
 			InitializeReferences();

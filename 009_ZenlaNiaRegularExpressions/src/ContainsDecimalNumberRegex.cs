@@ -9,7 +9,7 @@ namespace ZenlaNia.RegularExpressions
     /// The track array records how to undo each step. The stack array holds capture starts and loop
     /// counters.
     /// </summary>
-    internal class ContainsDecimalNumberRegexRunner77 : RegexRunner
+    internal class ContainsDecimalNumberRegexRunner : RegexRunner
     {
         private const int StepStart = 0;
         private const int StepMinus = 1;
@@ -361,9 +361,9 @@ namespace ZenlaNia.RegularExpressions
         protected override void InitTrackCount() { runtrackcount = 17; }
     }
 
-    internal class ContainsDecimalNumberRegexFactory77 : RegexRunnerFactory
+    internal class ContainsDecimalNumberRegexFactory : RegexRunnerFactory
     {
-        protected override RegexRunner CreateInstance() { return new ContainsDecimalNumberRegexRunner77(); }
+        protected override RegexRunner CreateInstance() { return new ContainsDecimalNumberRegexRunner(); }
     }
 
     public class ContainsDecimalNumberRegex : Regex
@@ -377,7 +377,7 @@ namespace ZenlaNia.RegularExpressions
 (?<Number>\d+)
 (?:(?:,|\.)(?<DecimalPlaces>\d+))?";
             roptions = RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant;
-            factory = new ContainsDecimalNumberRegexFactory77();
+            factory = new ContainsDecimalNumberRegexFactory();
             capnames = new Hashtable();
             // Slot numbers must agree with capslist and with the numbers passed to Capture in the
             // runner: 1 for Minus, 2 for Number, and 3 for DecimalPlaces.

@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 
 namespace ZenlaNia.RegularExpressions
 {
-	internal class PlaceholderRegexRunner84 : RegexRunner
+	internal class PlaceholderRegexRunner : RegexRunner
 	{
 		private enum Step
 		{
@@ -453,11 +453,11 @@ namespace ZenlaNia.RegularExpressions
 		}
 	}
 
-	internal class PlaceholderRegexFactory84 : RegexRunnerFactory
+	internal class PlaceholderRegexFactory : RegexRunnerFactory
 	{
 		protected override RegexRunner CreateInstance()
 		{
-			return new PlaceholderRegexRunner84();
+			return new PlaceholderRegexRunner();
 		}
 	}
 
@@ -472,7 +472,7 @@ namespace ZenlaNia.RegularExpressions
 			// With ExplicitCapture the parentheses capture nothing, so only group 0 exists, which
 			// matches capsize 1.
 			roptions = (RegexOptions.CultureInvariant | RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase);
-			factory = new PlaceholderRegexFactory84();
+			factory = new PlaceholderRegexFactory();
 			capsize = 1;
 			InitializeReferences();
 		}

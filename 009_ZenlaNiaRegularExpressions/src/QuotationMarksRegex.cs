@@ -19,7 +19,7 @@ namespace ZenlaNia.RegularExpressions
 	/// </summary>  
 	#region Factory
 
-	internal class QuotationMarksRegexRunner82 : RegexRunner
+	internal class QuotationMarksRegexRunner : RegexRunner
 	{
 		protected override void Go()
 		{
@@ -145,12 +145,12 @@ namespace ZenlaNia.RegularExpressions
 	/// </summary>  
 	#region Regex
 
-	internal class QuotationMarksRegexFactory82 : RegexRunnerFactory
+	internal class QuotationMarksRegexFactory : RegexRunnerFactory
 	{
 
 		protected override RegexRunner CreateInstance()
 		{
-			return new QuotationMarksRegexRunner82();
+			return new QuotationMarksRegexRunner();
 		}
 	}
 	public class QuotationMarksRegex : Regex
@@ -159,7 +159,7 @@ namespace ZenlaNia.RegularExpressions
 		{
 			pattern = "\\\"(.+?)\\\"";
 			roptions = RegexOptions.CultureInvariant;
-			factory = new QuotationMarksRegexFactory82();
+			factory = new QuotationMarksRegexFactory();
 			capsize = 2;
 			InitializeReferences();
 		}

@@ -11,22 +11,22 @@ namespace ZenlaNia.RegularExpressions
         {
             pattern    =    "public\\s+class\\s+TemplateMacro\\s+:\\s+ITemplateMacro";
             roptions   =    RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.CultureInvariant;
-            factory    =    new TemplateMacroRegexFactory122();
+            factory    =    new TemplateMacroRegexFactory();
             // Only group 0, the whole match, is captured.
             capsize    =    1;
             InitializeReferences();
         }
     }
 
-    internal class TemplateMacroRegexFactory122 : RegexRunnerFactory
+    internal class TemplateMacroRegexFactory : RegexRunnerFactory
     {
 		protected override RegexRunner CreateInstance()
 		{
-			return new TemplateMacroRegexRunner122();
+			return new TemplateMacroRegexRunner();
 		}
 	}
 
-    internal class TemplateMacroRegexRunner122 : RegexRunner
+    internal class TemplateMacroRegexRunner : RegexRunner
 	{
         private const string SpaceClass = "\0\0\u0001d";
 
@@ -149,7 +149,7 @@ namespace ZenlaNia.RegularExpressions
             runtrackcount = 7;
         }
 
-		public TemplateMacroRegexRunner122()
+		public TemplateMacroRegexRunner()
         {
 		}
 	}

@@ -8,7 +8,7 @@ namespace ZenlaNia.RegularExpressions {
     /// <summary>
     /// This is the class returned by the factory.
     /// </summary>
-    internal class UrnRegexRunner107 : RegexRunner {
+    internal class UrnRegexRunner : RegexRunner {
         
         private enum GoStep {
             LeadingSpaces,
@@ -345,10 +345,10 @@ namespace ZenlaNia.RegularExpressions {
     /// <summary>
     /// This is the RegexRunnerFactory returned by UrnRegex().Factory
     /// </summary>
-    internal class UrnRegexFactory107 : RegexRunnerFactory {
+    internal class UrnRegexFactory : RegexRunnerFactory {
         
         protected override RegexRunner CreateInstance() {
-            return new UrnRegexRunner107();
+            return new UrnRegexRunner();
         }
     }
     
@@ -361,7 +361,7 @@ namespace ZenlaNia.RegularExpressions {
                 "):(?<NSS>[a-z0-9%\\(\\)+,-.:=@;\\$_!*\']+))";
             roptions = ((RegexOptions.IgnoreCase | RegexOptions.ExplicitCapture) 
                         | RegexOptions.CultureInvariant);
-            factory = new UrnRegexFactory107();
+            factory = new UrnRegexFactory();
             capnames = new Hashtable();
             // The group numbers must match the Capture calls in Go: Protocol 1, URN 2, NID 3, NSS
             // 4.

@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 
 namespace ZenlaNia.RegularExpressions {
-	internal class BibliographyDocumentYearRegexRunner86 : RegexRunner {
+	internal class BibliographyDocumentYearRegexRunner : RegexRunner {
 		private const string DigitClass = "\0\0\u0001\t";
 		private const string FirstCharClass = "\0\u0002\013";
 
