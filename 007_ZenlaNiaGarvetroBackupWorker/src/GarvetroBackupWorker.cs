@@ -20,7 +20,7 @@ namespace ZenlaNia.Garvetro.BackupWorker
         /// <summary>
         /// Value of the Win32 WM_COPYDATA message.
         /// </summary>
-        int WM_COPYDATA = 0x004A;
+        const int WM_COPYDATA = 0x004A;
 
         #endregion
 
@@ -81,7 +81,7 @@ namespace ZenlaNia.Garvetro.BackupWorker
             data.lpData = ptrStruct;
             // The receiver dispatches on the WParam, not on this value.
             data.dwData = (IntPtr)1;
-            NativeMethods.SendMessage(hWnd, 0x004A, GarvetroWindowMessages.WM_CITAVIBACKUP_START, ref data);
+            NativeMethods.SendMessage(hWnd, WM_COPYDATA, GarvetroWindowMessages.WM_CITAVIBACKUP_START, ref data);
             // Freed only after SendMessage returns, because the receiving window reads the pinned
             // buffer synchronously during the call.
             handle.Free();
