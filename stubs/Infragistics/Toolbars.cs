@@ -681,9 +681,9 @@ namespace Infragistics.Win.UltraWinToolbars
                 else item = new ToolStripButton();
                 if (!(tool is PopupMenuTool) && !(tool is LabelTool)) item.Click += (s, e) => Click(tool, null);
                 _items[item] = instance;
-                List<ToolStripItem> list2;
-                if (!_byRoot.TryGetValue(tool, out list2)) _byRoot[tool] = list2 = new List<ToolStripItem>();
-                list2.Add(item);
+                List<ToolStripItem> rootItems;
+                if (!_byRoot.TryGetValue(tool, out rootItems)) _byRoot[tool] = rootItems = new List<ToolStripItem>();
+                rootItems.Add(item);
                 Update(item, instance);
                 items.Add(item);
             }
