@@ -47,9 +47,9 @@ namespace ZenlaNia.Garvetro.IEPicker
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         internal static SafeFileHandle CreateFile(uint access)
         {
-            // Share mode 0 and disposition 3 (open existing) mean the pipe must already exist on
-            // the Garvetro side. The flag 0x40000000 requests overlapped I/O.
-            var pipeHandle = NativeMethods.CreateFile(GarvetroPipeName, access, 0, IntPtr.Zero, 3u, 0x40000000u, IntPtr.Zero);
+            // Share mode 0 and OPEN_EXISTING mean the pipe must already exist on
+            // the Garvetro side. FILE_FLAG_OVERLAPPED requests overlapped I/O.
+            var pipeHandle = NativeMethods.CreateFile(GarvetroPipeName, access, 0, IntPtr.Zero, NativeMethods.OPEN_EXISTING, NativeMethods.FILE_FLAG_OVERLAPPED, IntPtr.Zero);
 
             if (pipeHandle.IsInvalid)
             {
