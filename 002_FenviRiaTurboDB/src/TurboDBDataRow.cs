@@ -234,7 +234,7 @@ namespace FenviRia.TurboDB
 			int isNull;
 			// The engine counts fields from 1, so the zero-based index is shifted by one. isNull
 			// is nonzero when the field holds a value and 0 when it is null.
-			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i+1, 1, out intValue, 255, out isNull ), "Retrieving boolean value" );
+			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i+1, TurboDBEngine.EFLT_CINT, out intValue, 255, out isNull ), "Retrieving boolean value" );
 
 			// The cache stores a null flag, which is the inverse of the engine's out value.
 			SetLastField( i, intValue != 0, isNull == 0 );
@@ -281,7 +281,7 @@ namespace FenviRia.TurboDB
 			int isNull;
 			// Type code 1 with a 4-byte target reads an integer. Byte and SmallInt getters narrow
 			// this result with a plain cast.
-			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, out intValue, 4, out isNull ), "Retrieving int32 value" );
+			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, out intValue, 4, out isNull ), "Retrieving int32 value" );
 
 			SetLastField( i, intValue, isNull == 0 );
 			return intValue;
@@ -304,7 +304,7 @@ namespace FenviRia.TurboDB
 			long intValue;
 			int isNull;
 			// Type code 6 reads a 64-bit integer.
-			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 6, out intValue, 255, out isNull ), "Retrieving int64 value" );
+			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CLONG, out intValue, 255, out isNull ), "Retrieving int64 value" );
 
 			SetLastField( i, intValue, isNull == 0 );
 			return intValue;
@@ -339,7 +339,7 @@ namespace FenviRia.TurboDB
 			int isNull;
 			// Type code 2 reads an 8-byte double. Float and Decimal getters convert from this
 			// value.
-			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 2, out floatValue, 8, out isNull ), "Retrieving double value" );
+			TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CDOUBLE, out floatValue, 8, out isNull ), "Retrieving double value" );
 
 			SetLastField( i, floatValue, isNull == 0 );
 			return floatValue;
@@ -395,7 +395,7 @@ namespace FenviRia.TurboDB
 				int intValue;
 				// A Link field stores a record id. Its display text is looked up from that id in a
 				// second call.
-				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, out intValue, 4, out isNull ), "Retrieving record id value" );
+				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, out intValue, 4, out isNull ), "Retrieving record id value" );
 				TdbCheck( TurboDBEngine.TdbTableGetLinkInfo1( TableHdl, (short) (i + 1), intValue, s, bufferSize ), "Retrieving string value" );
 				// For Link and Relation fields an empty text counts as null, because the length is
 				// used as the "has value" flag.
@@ -411,11 +411,11 @@ namespace FenviRia.TurboDB
 			else if ( GetTurboDBType( i ) == TurboDBType.WideString )
 			{
 				// Type code 5 reads wide characters. Type code 3 below reads a plain string.
-				TdbCheck( TurboDBEngine.TdbTableGetRecordFieldW( TableHdl, recordBuffer, recordSize, i + 1, 5, s, bufferSize, out isNull ), "Retrieving string value" );
+				TdbCheck( TurboDBEngine.TdbTableGetRecordFieldW( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CWIDESTRING, s, bufferSize, out isNull ), "Retrieving string value" );
 			}
 			else
 			{
-				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 3, s, bufferSize, out isNull ), "Retrieving string value" );
+				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CSTRING, s, bufferSize, out isNull ), "Retrieving string value" );
 			}
 			
 			SetLastField( i, s.ToString(), isNull == 0 );
@@ -457,14 +457,14 @@ namespace FenviRia.TurboDB
 			double doubleValue;
 			if ( GetTurboDBType( i ) == TurboDBType.Time )
 			{
-				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, out intValue, 4, out isNull ), "Retrieving datetime value" );
+				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, out intValue, 4, out isNull ), "Retrieving datetime value" );
 				// Time is stored as an integer and read as milliseconds after 0001-01-01. For
 				// example, 3600000 gives 01:00. A null field gives DateTime.MinValue.
 				dTime = isNull != 0 ? new DateTime(1, 1, 1).AddMilliseconds( intValue ) : (DateTime) DateTime.MinValue;
 			}
 			else
 			{
-				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 2, out doubleValue, 8, out isNull ), "Retrieving datetime value" );
+				TdbCheck( TurboDBEngine.TdbTableGetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CDOUBLE, out doubleValue, 8, out isNull ), "Retrieving datetime value" );
 				// Date and DateTime are stored as OLE Automation dates. For example, 1.5 gives
 				// 1899-12-31 12:00.
 				dTime = isNull != 0 ? DateTime.FromOADate( doubleValue ) : (DateTime) DateTime.MinValue;
@@ -664,7 +664,7 @@ namespace FenviRia.TurboDB
 			int intValue = value ? 1 : 0;
 			// Engine null flag: 1 writes null and 0 writes the value. This is the reverse of the
 			// read-side isNull out value.
-			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, ref intValue, isDBNull ? (byte) 1 : (byte) 0 ), "Setting boolean value" );
+			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, ref intValue, isDBNull ? (byte) 1 : (byte) 0 ), "Setting boolean value" );
 			if ( lastFieldFetched == i ) lastFieldFetched = -1;
 			// Writes change only the local recordBuffer, so the row is marked modified for a later
 			// save.
@@ -682,7 +682,7 @@ namespace FenviRia.TurboDB
 		{
 			CheckFieldIndex( i );
 			int intValue = value;
-			TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, ref intValue, isDBNull ? (byte) 1 : (byte) 0 );
+			TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, ref intValue, isDBNull ? (byte) 1 : (byte) 0 );
 			if ( lastFieldFetched == i ) lastFieldFetched = -1;
 			modified = true;
 		}
@@ -709,7 +709,7 @@ namespace FenviRia.TurboDB
 		public void SetInt32( int i, int value, bool isDBNull )
 		{
 			CheckFieldIndex( i );
-			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, ref value, isDBNull ? (byte) 1 : (byte) 0 ), "Setting int32 value" );
+			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, ref value, isDBNull ? (byte) 1 : (byte) 0 ), "Setting int32 value" );
 			if ( lastFieldFetched == i ) lastFieldFetched = -1;
 			modified = true;
 		}
@@ -724,7 +724,7 @@ namespace FenviRia.TurboDB
 		public void SetInt64( int i, long value, bool isDBNull )
 		{
 			CheckFieldIndex( i );
-			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 6, ref value, isDBNull ? (byte) 1 : (byte) 0 ), "Retrieving int64 value" );
+			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CLONG, ref value, isDBNull ? (byte) 1 : (byte) 0 ), "Retrieving int64 value" );
 			if ( lastFieldFetched == i ) lastFieldFetched = -1;
 			modified = true;
 		}
@@ -750,7 +750,7 @@ namespace FenviRia.TurboDB
 		public void SetDouble( int i, double value, bool isDBNull )
 		{
 			CheckFieldIndex( i );
-			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 2, ref value, isDBNull ? (byte) 1 : (byte) 0 ), "Retrieving double value" );
+			TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CDOUBLE, ref value, isDBNull ? (byte) 1 : (byte) 0 ), "Retrieving double value" );
 			if ( lastFieldFetched == i ) lastFieldFetched = -1;
 			modified = true;
 		}
@@ -796,7 +796,7 @@ namespace FenviRia.TurboDB
 				int key = value == "" ? 0 : TurboDBEngine.TdbTableGetEnumValue( TableHdl, (short) (i + 1), value );
 				if ( key < 0 )
 					throw new ArgumentException( String.Format( "\"{0}\" is not a valid enumeration value for field {1}", value, GetName( i ) ) );
-				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, ref key, isDBNull ? (byte) 1 : (byte) 0 ), "Setting string value" );
+				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, ref key, isDBNull ? (byte) 1 : (byte) 0 ), "Setting string value" );
 			}
 			else if ( GetTurboDBType( i ) == TurboDBType.Link )
 			{
@@ -815,13 +815,13 @@ namespace FenviRia.TurboDB
 			} 
 			else if ( GetTurboDBType( i ) == TurboDBType.WideString )
 			{
-				TdbCheck( TurboDBEngine.TdbTableSetRecordFieldW( TableHdl, recordBuffer, recordSize, i + 1, 5, value, isDBNull ? (byte) 1 : (byte) 0 ), "Setting string value" );
+				TdbCheck( TurboDBEngine.TdbTableSetRecordFieldW( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CWIDESTRING, value, isDBNull ? (byte) 1 : (byte) 0 ), "Setting string value" );
 			}
 			else if ( GetTurboDBType( i ) == TurboDBType.String || GetTurboDBType( i ) == TurboDBType.Guid)
 			{
 				// For String and Guid fields, a null reference or the isDBNull argument writes
 				// null.
-				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 3, value == null ? "" : value, ( isDBNull || value == null ) ? (byte) 1 : (byte) 0 ), "Setting string value" );
+				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CSTRING, value == null ? "" : value, ( isDBNull || value == null ) ? (byte) 1 : (byte) 0 ), "Setting string value" );
 			} 
 			else 
 				throw new InvalidCastException( "Cannot write string to field of type " + GetTurboDBType( i ).ToString() );
@@ -859,12 +859,12 @@ namespace FenviRia.TurboDB
 				// Time is written as milliseconds since midnight. For example, 13:45 gives
 				// 49500000.
 				int intValue = ( isDBNull == true ) ? 0 : (int) value.TimeOfDay.TotalMilliseconds;
-				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 1, ref intValue, isDBNull ? (byte) 1 : (byte) 0 ), "Setting datetime value" );
+				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CINT, ref intValue, isDBNull ? (byte) 1 : (byte) 0 ), "Setting datetime value" );
 			}
 			else
 			{
 				double doubleValue = value.ToOADate();
-				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, 2, ref doubleValue, isDBNull ? (byte) 1 : (byte) 0 ), "Retrieving datetime value" );
+				TdbCheck( TurboDBEngine.TdbTableSetRecordField( TableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CDOUBLE, ref doubleValue, isDBNull ? (byte) 1 : (byte) 0 ), "Retrieving datetime value" );
 			}
 			
 			if ( lastFieldFetched == i ) lastFieldFetched = -1;

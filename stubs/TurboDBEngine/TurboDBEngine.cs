@@ -23,7 +23,7 @@ namespace FenviRia.TurboDB
 			FIELD_BINARY = 11, FIELD_EXTENDED = 12, FIELD_TIME = 13, FIELD_INT24 = 14, FIELD_TIMESTAMP = 15,
 			FIELD_INT64 = 16, FIELD_GUID = 17, FIELD_VARCHAR = 18, FIELD_ROWVERSION = 19;
 
-		// Value types of the record field calls (the provider's literals in TurboDBDataRow).
+		// Value types of the record field calls.
 		public const int EFLT_CINT = 1, EFLT_CDOUBLE = 2, EFLT_CSTRING = 3, EFLT_CWIDESTRING = 5, EFLT_CLONG = 6;
 
 		// The TurboDBType that each field type stands for, indexed by field type.
