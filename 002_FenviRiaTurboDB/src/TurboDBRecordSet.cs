@@ -489,11 +489,11 @@ namespace FenviRia.TurboDB
 		
 				row[0] = fieldDefs[i].Name;
 				row[1] = fieldDefs[i].No;
-				// Only these two types report their declared size; types 7, 11 and 19 report
+				// Only these two types report their declared size; memo, binary and row-version types report
 				// int.MaxValue, and all others a fixed 40.
-				if (fieldDefs[i].FldType == 1 || fieldDefs[i].FldType == 18)
+				if (fieldDefs[i].FldType == TurboDBEngine.FIELD_STRING || fieldDefs[i].FldType == TurboDBEngine.FIELD_VARCHAR)
 					row[2] = fieldDefs[i].Param;
-				else if (fieldDefs[i].FldType == 7 || fieldDefs[i].FldType == 11 || fieldDefs[i].FldType == 19)
+				else if (fieldDefs[i].FldType == TurboDBEngine.FIELD_MEMO || fieldDefs[i].FldType == TurboDBEngine.FIELD_BINARY || fieldDefs[i].FldType == TurboDBEngine.FIELD_ROWVERSION)
 					row[2] = int.MaxValue;
 				else
 					row[2] = 40;							// or any value, use 40 to avoid synchronization troubles with dates etc.
@@ -501,13 +501,13 @@ namespace FenviRia.TurboDB
 				row[4] = 2;
 				row[5] = GetFieldType(i);
 				row[6] = TurboDBEngine.EngineTypeToTurboDBType(fieldDefs[i].FldType);
-				row[7] = fieldDefs[i].FldType == 11 || fieldDefs[i].FldType == 7;
-				row[8] = fieldDefs[i].FldType == 11 || fieldDefs[i].FldType == 7 || (fieldDefs[i].Options & 8) == 8;
+				row[7] = fieldDefs[i].FldType == TurboDBEngine.FIELD_BINARY || fieldDefs[i].FldType == TurboDBEngine.FIELD_MEMO;
+				row[8] = fieldDefs[i].FldType == TurboDBEngine.FIELD_BINARY || fieldDefs[i].FldType == TurboDBEngine.FIELD_MEMO || (fieldDefs[i].Options & 8) == 8;
 				row[9] = IsReadOnly(i);
-				row[10] = fieldDefs[i].FldType == 9;
-				row[11] = baseFields[i].unique || fieldDefs[i].FldType == 9;
-				row[12] = fieldDefs[i].FldType == 9;
-				row[13] = fieldDefs[i].FldType == 9;
+				row[10] = fieldDefs[i].FldType == TurboDBEngine.FIELD_AUTO_INC;
+				row[11] = baseFields[i].unique || fieldDefs[i].FldType == TurboDBEngine.FIELD_AUTO_INC;
+				row[12] = fieldDefs[i].FldType == TurboDBEngine.FIELD_AUTO_INC;
+				row[13] = fieldDefs[i].FldType == TurboDBEngine.FIELD_AUTO_INC;
 				row[14] = null;
 				row[15] = null;
 				row[16] = baseFields[i].tableName;

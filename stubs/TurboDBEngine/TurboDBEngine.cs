@@ -16,7 +16,7 @@ namespace FenviRia.TurboDB
 {
 	public static class TurboDBEngine
 	{
-		// Field types. The provider writes 1, 7, 9, 11, 18 and 19 as literals (TurboDBRecordSet);
+		// Field types. 1, 7, 9, 11, 18 and 19 are the values the provider was written with;
 		// the others are this stand-in's own numbers.
 		public const short FIELD_STRING = 1, FIELD_SHORT = 2, FIELD_DOUBLE = 3, FIELD_BYTE = 4, FIELD_BOOLEAN = 5,
 			FIELD_DATE = 6, FIELD_MEMO = 7, FIELD_BLOB = 8, FIELD_AUTO_INC = 9, FIELD_ALLOW_NULL = 10,
