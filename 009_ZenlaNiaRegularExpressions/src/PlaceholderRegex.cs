@@ -63,9 +63,9 @@ namespace ZenlaNia.RegularExpressions
 						// 6, 10 and 12 restore the position before the matching goes on.
 						if ((pos > textBegin) && (Char.ToLower(text[--pos], System.Globalization.CultureInfo.InvariantCulture) == '\\'))
 						{
-							int ix3 = stack[stackPos++];
+							int crawlPos = stack[stackPos++];
 							trackPos = runtrack.Length - stack[stackPos++];
-							while (ix3 != Crawlpos()) Uncapture();
+							while (crawlPos != Crawlpos()) Uncapture();
 						}
 						// The lookbehind always leaves through Backtrack. When no backslash was
 						// found, code 3 resumes at OpeningBrace with the position restored.
@@ -110,9 +110,9 @@ namespace ZenlaNia.RegularExpressions
 						track[--trackPos] = 6;
 						if ((pos > textBegin) && (Char.ToLower(text[--pos], System.Globalization.CultureInfo.InvariantCulture) == '\\'))
 						{
-							int ix3 = stack[stackPos++];
+							int crawlPos = stack[stackPos++];
 							trackPos = runtrack.Length - stack[stackPos++];
-							while (ix3 != Crawlpos()) Uncapture();
+							while (crawlPos != Crawlpos()) Uncapture();
 						}
 						step = Step.Backtrack;
 						break;
@@ -198,9 +198,9 @@ namespace ZenlaNia.RegularExpressions
 						track[--trackPos] = 10;
 						if ((pos > textBegin) && (Char.ToLower(text[--pos], System.Globalization.CultureInfo.InvariantCulture) == '\\'))
 						{
-							int px3 = stack[stackPos++];
+							int crawlPos = stack[stackPos++];
 							trackPos = runtrack.Length - stack[stackPos++];
-							while (px3 != Crawlpos()) Uncapture();
+							while (crawlPos != Crawlpos()) Uncapture();
 						}
 						step = Step.Backtrack;
 						break;
@@ -238,9 +238,9 @@ namespace ZenlaNia.RegularExpressions
 						track[--trackPos] = 12;
 						if ((pos > textBegin) && (Char.ToLower(text[--pos], System.Globalization.CultureInfo.InvariantCulture) == '\\'))
 						{
-							int kx3 = stack[stackPos++];
+							int crawlPos = stack[stackPos++];
 							trackPos = runtrack.Length - stack[stackPos++];
-							while (kx3 != Crawlpos()) Uncapture();
+							while (crawlPos != Crawlpos()) Uncapture();
 						}
 						step = Step.Backtrack;
 						break;
@@ -341,8 +341,8 @@ namespace ZenlaNia.RegularExpressions
 								break;
 							case 4:
 								{
-									int cx3 = track[trackPos++];
-									while (cx3 != Crawlpos()) Uncapture();
+									int crawlPos = track[trackPos++];
+									while (crawlPos != Crawlpos()) Uncapture();
 								}
 								break;
 							case 5:
