@@ -95,7 +95,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                 if (o.GetType() == typeof(DHTMLEventHandler)) 
                     eh = (DHTMLEventHandler)o;
                 else 
-                    elm.onclick = (object)(eh = new DHTMLEventHandler(doc));
+                    elm.onclick = eh = new DHTMLEventHandler(doc);
                 eh.Handler += value;
             }
             remove
@@ -117,7 +117,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                 if (o.GetType() == typeof(DHTMLEventHandler)) 
                     eh = (DHTMLEventHandler)o;
                 else 
-                    elm.onmouseup = (object)(eh = new DHTMLEventHandler(doc));
+                    elm.onmouseup = eh = new DHTMLEventHandler(doc);
                 eh.Handler += value;
             }
             remove
@@ -137,7 +137,7 @@ namespace ZenlaNia.Garvetro.IEPicker
                 if (o.GetType() == typeof(DHTMLEventHandler)) 
                     eh = (DHTMLEventHandler)o;
                 else 
-                    elm.onselectstart = (object)(eh = new DHTMLEventHandler(doc));
+                    elm.onselectstart = eh = new DHTMLEventHandler(doc);
                 eh.Handler += value;
             }
             remove
