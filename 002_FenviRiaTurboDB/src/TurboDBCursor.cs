@@ -492,7 +492,7 @@ namespace FenviRia.TurboDB
 			TurboDBEngine.TdbTableGetRecordField(tableHdl, recordBuffer, recordSize, i + 1, TurboDBEngine.EFLT_CDOUBLE, out value, 4, out blank);
 			lastField = i;
 			wasNull = (blank == 0);
-			return (decimal) (double) value;
+			return (decimal) value;
 		}
 
 		public double GetDouble(int i) {
