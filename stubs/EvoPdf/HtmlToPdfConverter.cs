@@ -1,7 +1,7 @@
 // Stand-in for EvoPdf's HTML to PDF converter (commercial, not served; a renderer, not rebuilt). It lays out the text
 // of the HTML (scripts and styles left out, images as their alternative text) in Helvetica on A4 pages with the
 // margins and header asked for, and writes a plain PDF. It checks no licence key, so every page says that the
-// conversion is unlicensed. Written from the preview pane's call (001 PreviewControl.9.cs); only the members it uses.
+// conversion is unlicensed. Written from the preview pane's call (001 PreviewControl.WebPageAsPdfAndKnowledgeItems.cs); only the members it uses.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for EvoPdf's HTML to PDF converter (commercial, not served): the options, page data and errors that the
-// preview pane's "save web page as PDF" uses. Written from that caller (001 PreviewControl.9.cs); only its members.
+// preview pane's "save web page as PDF" uses. Written from that caller (001 PreviewControl.WebPageAsPdfAndKnowledgeItems.cs); only its members.
 using System;
 using System.Collections.Generic;
 using System.Linq;
