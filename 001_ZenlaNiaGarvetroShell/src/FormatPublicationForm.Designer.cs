@@ -4,7 +4,7 @@ namespace ZenlaNia.Garvetro.Shell
 	{
 		#region Designer fields
 
-		// The controls that InitializeComponent (FormatPublicationForm.sed3.cs) creates.
+		// The controls that InitializeComponent (FormatPublicationForm_InitializeComponent.cs) creates.
 		private System.ComponentModel.IContainer components = null;
 		private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea _suspendUserInteractionPanel_Toolbars_Dock_Area_Left;
 		private Infragistics.Win.UltraWinToolbars.UltraToolbarsDockArea _suspendUserInteractionPanel_Toolbars_Dock_Area_Right;
