@@ -37,8 +37,6 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
       if (url == null)
         return;
 
-      var isHttps = url.Scheme.Equals("https", StringComparison.OrdinalIgnoreCase);
-
       var htmlToPdfConverter = new EvoPdf.HtmlToPdfConverter();
       htmlToPdfConverter.JavaScriptEnabled = false;
       htmlToPdfConverter.ConversionDelay = 0;
@@ -66,10 +64,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
       {
         // The proxy is used as HTTP for HTTPS and other pages, in both the custom and the
         // auto-detect branch.
-        if (isHttps)
-          htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
-        else
-          htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
+        htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
 
         htmlToPdfConverter.ProxyOptions.HostName = Program.Engine.Settings.DataExchange.WebProxy.Host;
 
@@ -96,10 +91,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 
           if (proxyUri != null)
           {
-            if (isHttps)
-              htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
-            else
-              htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
+            htmlToPdfConverter.ProxyOptions.Type = EvoPdf.NetworkProxyType.Http;
 
             var hostName = proxyUri.Host;
 
