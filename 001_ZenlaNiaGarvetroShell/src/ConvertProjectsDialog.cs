@@ -69,10 +69,10 @@ namespace ZenlaNia.Garvetro.Shell
             Exception error = null;
             try
             {
-                string text = folderEditor.Text;
-                if (!string.IsNullOrEmpty(text) && text != ZenlaNia.Resources.ControlTexts.ConvertProjectsDialog_DefaultProjectFolder)
+                string folderPath = folderEditor.Text;
+                if (!string.IsNullOrEmpty(folderPath) && folderPath != ZenlaNia.Resources.ControlTexts.ConvertProjectsDialog_DefaultProjectFolder)
                 {
-                    DirectoryInfo directoryInfo = new DirectoryInfo(text);
+                    DirectoryInfo directoryInfo = new DirectoryInfo(folderPath);
                     _localBackgroundWorker = new BackgroundWorker();
                     _localBackgroundWorker.WorkerReportsProgress = true;
                     ObserveLegacyBatchConversionWorker(true);  
@@ -91,15 +91,15 @@ namespace ZenlaNia.Garvetro.Shell
                 }
                 else
                 {
-                    string text2 = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects");
-                    if (!Directory.Exists(text2))
+                    string personalProjectsFolderPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "Garvetro", "Projects");
+                    if (!Directory.Exists(personalProjectsFolderPath))
                     {
                         return;
                     }
                     _localBackgroundWorker = new BackgroundWorker();
                     _localBackgroundWorker.WorkerReportsProgress = true;
                     ObserveLegacyBatchConversionWorker(true);
-                    _localBackgroundWorker.RunWorkerAsync(new DirectoryInfo(text2));
+                    _localBackgroundWorker.RunWorkerAsync(new DirectoryInfo(personalProjectsFolderPath));
                 }
             }
             catch (Exception ex)
