@@ -105,13 +105,13 @@ namespace ZenlaNia.Garvetro.Shell
         }
         foreach (OpenUrl item in this._openUrlProxies)
         {
-          foreach (UltraTreeNode item1 in this._parentNodeList)
+          foreach (UltraTreeNode parentNode in this._parentNodeList)
           {
-            item1.Override.Sort = SortType.Ascending;
-            item1.Nodes.Override.Sort = SortType.Ascending;
-            if (item1.Key == item.Culture.ToString())
+            parentNode.Override.Sort = SortType.Ascending;
+            parentNode.Nodes.Override.Sort = SortType.Ascending;
+            if (parentNode.Key == item.Culture.ToString())
             {
-              item1.Nodes.Add(Guid.NewGuid().ToString(), item.DisplayName);
+              parentNode.Nodes.Add(Guid.NewGuid().ToString(), item.DisplayName);
             }
           }
         }
