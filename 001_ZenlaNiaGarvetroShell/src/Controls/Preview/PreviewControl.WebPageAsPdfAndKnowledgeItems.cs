@@ -27,12 +27,12 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
       if (arg == null || arg.Url == null)
         return;
 
-      var html = arg.Url.AbsoluteUri;
+      var absoluteUri = arg.Url.AbsoluteUri;
 
-      if (string.IsNullOrEmpty(html))
+      if (string.IsNullOrEmpty(absoluteUri))
         return;
 
-      Uri url = new Uri(html);
+      Uri url = new Uri(absoluteUri);
 
       if (url == null)
         return;

@@ -187,18 +187,18 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
             }
         }
         /// <summary>
-        /// The result always equals value2 - source. Example: GetDiff(4, 7) is 3, GetDiff(7, 4) is
+        /// The result always equals target - source. Example: GetDiff(4, 7) is 3, GetDiff(7, 4) is
         /// -3, and equal inputs give 0.
         /// </summary>
-        private int GetDiff(int source, int value2)
+        private int GetDiff(int source, int target)
         {
-            if (source < value2)
+            if (source < target)
             {
-                return value2 - source;
+                return target - source;
             }
-            if (source > value2)
+            if (source > target)
             {
-                return (source - value2) * -1;
+                return (source - target) * -1;
             }
             return 0;
         }
