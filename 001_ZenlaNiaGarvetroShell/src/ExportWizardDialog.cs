@@ -279,7 +279,7 @@ namespace ZenlaNia.Garvetro.Shell
                     }
                     else
                     {
-                        ((FileExportDataExchangeProperty)_dataExchangeProperty).FileName = ((Control)exportFileNameTextEditor).Text;
+                        ((FileExportDataExchangeProperty)_dataExchangeProperty).FileName = exportFileNameTextEditor.Text;
                     }
 
                     // When saving the profile has been ruled out, the current index jumps to the
@@ -334,7 +334,7 @@ namespace ZenlaNia.Garvetro.Shell
                         List<DataExchangeProperty> savedProperties = Project.Engine.Settings.DataExchange.SavedDataExchangeProperties;
 
                         //Projektname muss gesetzt sein
-                        ((DataExchangeProperty)(object)_dataExchangeProperty).ProjectName = Project.Name;
+                        ((DataExchangeProperty)_dataExchangeProperty).ProjectName = Project.Name;
 
                         //Vorhanden?
                         bool exists = savedProperties.Any(item =>
@@ -343,7 +343,7 @@ namespace ZenlaNia.Garvetro.Shell
                             // an export profile. Import profiles and other projects' profiles with
                             // that name do not trigger the overwrite prompt.
                             return string.Compare(item.ProjectName, Project.Name, true) == 0 &&
-                                   string.Compare(item.Name, ((Control)saveDataExchangePropertyNameTextEditor).Text, true) == 0 &&
+                                   string.Compare(item.Name, saveDataExchangePropertyNameTextEditor.Text, true) == 0 &&
                                    item is IExportDataExchangeProperty;
                         });
 
@@ -353,7 +353,7 @@ namespace ZenlaNia.Garvetro.Shell
                             {
                                 // The default button is No, so pressing Enter keeps the existing
                                 // profile. Returning false keeps the wizard on this page.
-                                if (MessageBox.Show(this, string.Format(Strings.DataExchangeProperty_Overwrite_Export, ((Control)saveDataExchangePropertyNameTextEditor).Text), ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.None, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
+                                if (MessageBox.Show(this, string.Format(Strings.DataExchangeProperty_Overwrite_Export, saveDataExchangePropertyNameTextEditor.Text), ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.None, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                                 {
                                     return false;
                                 }
@@ -363,11 +363,11 @@ namespace ZenlaNia.Garvetro.Shell
                                     // saved entry with this name is dropped, including entries
                                     // from other projects or import profiles, as the comment above
                                     // notes.
-                                    savedProperties.RemoveAll(item => item.Name.Equals(((Control)saveDataExchangePropertyNameTextEditor).Text, StringComparison.OrdinalIgnoreCase));
+                                    savedProperties.RemoveAll(item => item.Name.Equals(saveDataExchangePropertyNameTextEditor.Text, StringComparison.OrdinalIgnoreCase));
                                 }
                             }
 
-                            ((FileExportDataExchangeProperty)_dataExchangeProperty).Name = ((Control)saveDataExchangePropertyNameTextEditor).Text;
+                            ((FileExportDataExchangeProperty)_dataExchangeProperty).Name = saveDataExchangePropertyNameTextEditor.Text;
                             // The new entry is added only after any old entries are removed, so
                             // one name maps to one entry for this project.
                             savedProperties.Add(_dataExchangeProperty as FileExportDataExchangeProperty);
@@ -376,17 +376,17 @@ namespace ZenlaNia.Garvetro.Shell
                         {
                             if (exists)
                             {
-                                if (MessageBox.Show(this, string.Format(Strings.DataExchangeProperty_Overwrite_Export, ((Control)saveDataExchangePropertyNameTextEditor).Text), ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.None, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
+                                if (MessageBox.Show(this, string.Format(Strings.DataExchangeProperty_Overwrite_Export, saveDataExchangePropertyNameTextEditor.Text), ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.None, MessageBoxDefaultButton.Button2) != DialogResult.Yes)
                                 {
                                     return false;
                                 }
                                 else
                                 {
-                                    savedProperties.RemoveAll(item => item.Name.Equals(((Control)saveDataExchangePropertyNameTextEditor).Text, StringComparison.OrdinalIgnoreCase));
+                                    savedProperties.RemoveAll(item => item.Name.Equals(saveDataExchangePropertyNameTextEditor.Text, StringComparison.OrdinalIgnoreCase));
                                 }
                             }
 
-                            ((OnlineExportDataExchangeProperty)_dataExchangeProperty).Name = ((Control)saveDataExchangePropertyNameTextEditor).Text;
+                            ((OnlineExportDataExchangeProperty)_dataExchangeProperty).Name = saveDataExchangePropertyNameTextEditor.Text;
                             savedProperties.Add(_dataExchangeProperty as OnlineExportDataExchangeProperty);
                         }
                     }
@@ -416,14 +416,14 @@ namespace ZenlaNia.Garvetro.Shell
                     var bibTeXExportSettings = _activeTransformer.BibTeXExportSettings;
                     bibTeXExportSettings.FieldDelimiter = (BibTeXFieldDelimiter)bibTeXExportTransformerFieldDelimiterTextEditor.SelectedItem;
                     // With the box checked, fields are limited to 1000; otherwise -1 is stored.
-                    bibTeXExportSettings.MaxFieldLength = ((CheckBox)bibTeXExportTransformerMaxFieldLengthCheckBox).Checked ? 1000 : -1;
-                    if (((CheckBox)bibTeXExportTransformerMergeTitleFieldsCheckBox).Checked)
+                    bibTeXExportSettings.MaxFieldLength = bibTeXExportTransformerMaxFieldLengthCheckBox.Checked ? 1000 : -1;
+                    if (bibTeXExportTransformerMergeTitleFieldsCheckBox.Checked)
                     {
-                        bibTeXExportSettings.MergeTitleFieldsTitleSupplement = ((CheckBox)mergeTitleFieldsTitleSupplementCheckBox).Checked;
-                        bibTeXExportSettings.MergeTitleFieldsTitleSupplementSeperator = ((Control)bibTeXExportTransformerMergeTitleFieldsTitleSupplementTextEditor).Text;
-                        bibTeXExportSettings.MergeTitleFieldsShortTitle = ((CheckBox)mergeTitleFieldsShortTitleCheckBox).Checked;
-                        bibTeXExportSettings.MergeTitleFieldsShortTitleSeperator = ((Control)bibTeXExportTransformerMergeTitleFieldsShortTitleTextEditor).Text;
-                        bibTeXExportSettings.MergeTitleFieldsParentReference = ((CheckBox)mergeTitleFieldsParentReferenceCheckBox).Checked;
+                        bibTeXExportSettings.MergeTitleFieldsTitleSupplement = mergeTitleFieldsTitleSupplementCheckBox.Checked;
+                        bibTeXExportSettings.MergeTitleFieldsTitleSupplementSeperator = bibTeXExportTransformerMergeTitleFieldsTitleSupplementTextEditor.Text;
+                        bibTeXExportSettings.MergeTitleFieldsShortTitle = mergeTitleFieldsShortTitleCheckBox.Checked;
+                        bibTeXExportSettings.MergeTitleFieldsShortTitleSeperator = bibTeXExportTransformerMergeTitleFieldsShortTitleTextEditor.Text;
+                        bibTeXExportSettings.MergeTitleFieldsParentReference = mergeTitleFieldsParentReferenceCheckBox.Checked;
                     }
                     else
                     {
@@ -436,18 +436,18 @@ namespace ZenlaNia.Garvetro.Shell
                         bibTeXExportSettings.MergeTitleFieldsShortTitleSeperator = string.Empty;
                         bibTeXExportSettings.MergeTitleFieldsParentReference = false;
                     }
-                    bibTeXExportSettings.UseBibLaTeXPackage = ((CheckBox)bibTeXExportTransformerUseBibLaTeXCheckBox).Checked;
-                    bibTeXExportSettings.UseLaTeXPackage = ((CheckBox)bibTeXExportTransformerUseLaTeXCheckBox).Checked;
-                    bibTeXExportSettings.UseCrossRefPackage = ((CheckBox)bibTeXExportTransformerUseCrossRefCheckBox).Checked;
-                    bibTeXExportSettings.UseLaTeXURLPackage = ((CheckBox)bibTeXExportTransformerUseLaTeXUrlCheckBox).Checked;
-                    bibTeXExportSettings.UseUnixFormat = ((CheckBox)bibTeXExportTransformerUseUnixFormatCheckBox).Checked;
-                    bibTeXExportSettings.PlaceCapitalLettersInBraces = ((CheckBox)bibTeXExportTransformerUseBracesCheckBox).Checked;
-                    bibTeXExportSettings.YearTwoDigits = ((CheckBox)bibTeXExportTransformerYearTwoDigitsCheckBox).Checked;
-                    bibTeXExportSettings.ExportTaggedFields = ((CheckBox)bibTeXExportTransformerExportTaggedFieldsCheckBox).Checked;
-                    _activeTransformer.FieldEditing.KeywordSplitter = ((Control)bibTeXExportTransformerKeywordSplitterTextEditor).Text;
+                    bibTeXExportSettings.UseBibLaTeXPackage = bibTeXExportTransformerUseBibLaTeXCheckBox.Checked;
+                    bibTeXExportSettings.UseLaTeXPackage = bibTeXExportTransformerUseLaTeXCheckBox.Checked;
+                    bibTeXExportSettings.UseCrossRefPackage = bibTeXExportTransformerUseCrossRefCheckBox.Checked;
+                    bibTeXExportSettings.UseLaTeXURLPackage = bibTeXExportTransformerUseLaTeXUrlCheckBox.Checked;
+                    bibTeXExportSettings.UseUnixFormat = bibTeXExportTransformerUseUnixFormatCheckBox.Checked;
+                    bibTeXExportSettings.PlaceCapitalLettersInBraces = bibTeXExportTransformerUseBracesCheckBox.Checked;
+                    bibTeXExportSettings.YearTwoDigits = bibTeXExportTransformerYearTwoDigitsCheckBox.Checked;
+                    bibTeXExportSettings.ExportTaggedFields = bibTeXExportTransformerExportTaggedFieldsCheckBox.Checked;
+                    _activeTransformer.FieldEditing.KeywordSplitter = bibTeXExportTransformerKeywordSplitterTextEditor.Text;
                     // Only the author role's person-name parsing is set from this page; other
                     // roles keep their settings.
-                    _activeTransformer.FieldEditing.GetPersonTextParserSettings(PersonRole.Author).Splitter = ((Control)bibTeXExportTransformerPersonSplitterTextEditor).Text;
+                    _activeTransformer.FieldEditing.GetPersonTextParserSettings(PersonRole.Author).Splitter = bibTeXExportTransformerPersonSplitterTextEditor.Text;
                     _activeTransformer.FieldEditing.GetPersonTextParserSettings(PersonRole.Author).Sequence = (PersonNameSequence)bibTeXExportTransformerPersonNameSequenceTextEditor.SelectedItem;
                     // The encoding is stored as its code page number in text form. For example,
                     // UTF-8 gives "65001".
@@ -463,7 +463,7 @@ namespace ZenlaNia.Garvetro.Shell
                     if (((RadioButton)bibTeXExportTransformerSaveYesRadioButton).Checked)
                     {
                         _activeTransformer.AddHelpContext(TransformerType.Garvetro, bibTeXExportTransformerHelpContextTextEditor.Rtf, Program.Engine.Settings.General.UICulture.TwoLetterISOLanguageName);
-                        _activeTransformer.Name = ((Control)bibTeXExportTransformerNameTextEditor).Text;
+                        _activeTransformer.Name = bibTeXExportTransformerNameTextEditor.Text;
                         _activeTransformer.GenerateFileName();
 
                         bool overwriteMode = false;
@@ -528,7 +528,7 @@ namespace ZenlaNia.Garvetro.Shell
                     }
                     if (_dataExchangeProperty != null)
                     {
-                        ((FileExportDataExchangeProperty)(object)_dataExchangeProperty).Transformer = _activeTransformer;
+                        ((FileExportDataExchangeProperty)_dataExchangeProperty).Transformer = _activeTransformer;
                     }
                     break;
 
@@ -553,13 +553,13 @@ namespace ZenlaNia.Garvetro.Shell
 
                         tmpOnlineExportDataExchangeProperty.Password = password;
                         tmpOnlineExportDataExchangeProperty.Username = username;
-                        tmpOnlineExportDataExchangeProperty.Group = ((Control)onlineExportGroupTextEditor).Text;
+                        tmpOnlineExportDataExchangeProperty.Group = onlineExportGroupTextEditor.Text;
                     }
                     else
                     {
-                        tmpOnlineExportDataExchangeProperty.Group = ((Control)onlineExportGroupTextEditor).Text;
-                        tmpOnlineExportDataExchangeProperty.Password = ((Control)onlineExportPasswordTextEditor).Text;
-                        tmpOnlineExportDataExchangeProperty.Username = ((Control)onlineExportUsernameTextEditor).Text;
+                        tmpOnlineExportDataExchangeProperty.Group = onlineExportGroupTextEditor.Text;
+                        tmpOnlineExportDataExchangeProperty.Password = onlineExportPasswordTextEditor.Text;
+                        tmpOnlineExportDataExchangeProperty.Username = onlineExportUsernameTextEditor.Text;
                     }
 
                     tmpOnlineExportDataExchangeProperty.ReferenceSelection = _referenceSelection;
@@ -570,7 +570,7 @@ namespace ZenlaNia.Garvetro.Shell
                     // New credentials are stored only when none exist yet, the box is checked and
                     // the box is visible. A hidden checkbox never triggers a save, even if it is
                     // checked.
-                    if (onlineRequestCredential == null && ((CheckBox)saveExportCredentialsCheckBox).Checked && ((Control)saveExportCredentialsCheckBox).Visible)
+                    if (onlineRequestCredential == null && saveExportCredentialsCheckBox.Checked && saveExportCredentialsCheckBox.Visible)
                     {
                         onlineRequestCredential = new Garvetro.Settings.OnlineRequestCredential();
                         onlineRequestCredential.SetCredentials(tmpOnlineExportDataExchangeProperty.Username, tmpOnlineExportDataExchangeProperty.Password, tmpOnlineExportDataExchangeProperty.Group);
