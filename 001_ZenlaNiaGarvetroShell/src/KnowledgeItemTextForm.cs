@@ -246,12 +246,12 @@ namespace ZenlaNia.Garvetro.Shell
         {
             switch (m.Msg)
             {
-                case 0xa1: // NCLBUTTONDOWN
-                case 0xa4: // NCRBUTTONDOWN
-                case 0xa7: // NCMBUTTONDOWN
-                case 0x0201: // LBUTTON DOWN
-                case 0x0204: // RBUTTON DOWN
-                case 0x0207: // MBUTTON DOWN
+                case (int)WindowMessages.WM_NCLBUTTONDOWN:
+                case (int)WindowMessages.WM_NCRBUTTONDOWN:
+                case (int)WindowMessages.WM_NCMBUTTONDOWN:
+                case (int)WindowMessages.WM_LBUTTONDOWN:
+                case (int)WindowMessages.WM_RBUTTONDOWN:
+                case (int)WindowMessages.WM_MBUTTONDOWN:
                     EvaluateMessageFilterMouseDown();
                     break;
             }
