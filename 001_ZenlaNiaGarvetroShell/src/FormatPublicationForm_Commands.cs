@@ -145,9 +145,9 @@ namespace ZenlaNia.Garvetro.Shell
 								// command.
 								System.Diagnostics.Process.Start(fileName);
 							}
-							catch (System.Exception ex2)
+							catch (System.Exception ex)
 							{
-								MessageBox.Show(this, ex2.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+								MessageBox.Show(this, ex.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 							}
 							finally
 							{
@@ -188,14 +188,14 @@ namespace ZenlaNia.Garvetro.Shell
 								Gibraltar.Agent.Log.Warning(ex, string.Empty, ex.Message);
 								MessageBox.Show(this, ZenlaNia.Resources.Strings.FormattableDocumentIsPasswordProtected, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 							}
-							catch (System.Xml.XmlException ex3)
+							catch (System.Xml.XmlException ex)
 							{
-								Gibraltar.Agent.Log.Warning(ex3, string.Empty, ex3.Message);
+								Gibraltar.Agent.Log.Warning(ex, string.Empty, ex.Message);
 								MessageBox.Show(this, ZenlaNia.Resources.Strings.FormattableDocumentIsPasswordProtected, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
 							}
-							catch (System.Exception ex2)
+							catch (System.Exception ex)
 							{
-								MessageBox.Show(this, ex2.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+								MessageBox.Show(this, ex.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 							}
 							finally
 							{
@@ -310,9 +310,9 @@ namespace ZenlaNia.Garvetro.Shell
 									OnPublicationScanned();
 								}
 							}
-							catch (System.Exception ex3)
+							catch (System.Exception ex)
 							{
-								MessageBox.Show(this, ex3.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+								MessageBox.Show(this, ex.Message, ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 							}
 							finally
 							{
