@@ -419,7 +419,7 @@ namespace ZenlaNia.Garvetro.Shell
 					// its entry.
 					if (documentNode.HasNodes)
 					{
-						var allAreReady2 = true;
+						var allEntriesAreReady = true;
 
 						foreach (var placeholderNode in documentNode.Nodes)
 						{
@@ -444,7 +444,7 @@ namespace ZenlaNia.Garvetro.Shell
 							if (entry.Reference == null)
 							{
 								placeholderNode.LeftImages[1] = Properties.Resources.Error;
-								allAreReady2 = false;
+								allEntriesAreReady = false;
 							}
 							else
 							{
@@ -452,7 +452,7 @@ namespace ZenlaNia.Garvetro.Shell
 							}
 						}
 
-						if (allAreReady2)
+						if (allEntriesAreReady)
 						{
 							documentNode.LeftImages[1] = Properties.Resources.Done;
 						}
