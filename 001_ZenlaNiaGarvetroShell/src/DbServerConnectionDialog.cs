@@ -342,13 +342,13 @@ namespace ZenlaNia.Garvetro.Shell
 							if (Microsoft.Data.ConnectionUI.DataConnectionDialog.Show(dialog) != DialogResult.OK)
 								return;
 
-							var builder2 = new SqlCSBuilder(dialog.ConnectionString);
+							var chosenBuilder = new SqlCSBuilder(dialog.ConnectionString);
 							// Keep a password entered in the connection dialog, since the editor
 							// will show it only minimally.
-							if (!String.IsNullOrEmpty(builder2.Password))
-								_lastPassword = builder2.Password;
+							if (!String.IsNullOrEmpty(chosenBuilder.Password))
+								_lastPassword = chosenBuilder.Password;
 
-							connectionStringEditor.Text = builder2.ToString(false, PasswordHandling.ShowMinimal);
+							connectionStringEditor.Text = chosenBuilder.ToString(false, PasswordHandling.ShowMinimal);
 						}
 						break;
 
