@@ -201,8 +201,8 @@ namespace ZenlaNia.Garvetro.Shell
                         {
                             Log.Verbose(string.Empty, "Convert project (Start)", fileInfo.FullName);
                         }
-                        DirectoryInfo directoryInfo2 = new DirectoryInfo(Program.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Projects, null));                        
-                        string fileName = Program.Engine.Projects.CreateProjectFolders(directoryInfo2, projectName, false);
+                        DirectoryInfo projectsDirectory = new DirectoryInfo(Program.Engine.DesktopEngineConfiguration.GetFolderPath(GarvetroFolder.Projects, null));                        
+                        string fileName = Program.Engine.Projects.CreateProjectFolders(projectsDirectory, projectName, false);
                         try
                         {
                             projectConfiguration.SQLiteProjectInfo.ConvertToCurrentVersion(Program.Engine, fileName, backgroundWorker);
