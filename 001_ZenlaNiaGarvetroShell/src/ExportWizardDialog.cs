@@ -219,15 +219,15 @@ namespace ZenlaNia.Garvetro.Shell
                 case 0://tabularDefinitionSelectionTabPage
                     // If no radio button is checked, the previous selection (All at start) is
                     // kept.
-                    if (((RadioButton)referenceSelectionSelectedRadioButton).Checked)
+                    if (referenceSelectionSelectedRadioButton.Checked)
                     {
                         _referenceSelection = ReferenceSelection.Selected;
                     }
-                    else if (((RadioButton)referenceSelectionFilteredRadioButton).Checked)
+                    else if (referenceSelectionFilteredRadioButton.Checked)
                     {
                         _referenceSelection = ReferenceSelection.Filtered;
                     }
-                    else if (((RadioButton)referenceSelectionAllRadionButton).Checked)
+                    else if (referenceSelectionAllRadionButton.Checked)
                     {
                         _referenceSelection = ReferenceSelection.All;
                     }
@@ -273,7 +273,7 @@ namespace ZenlaNia.Garvetro.Shell
                 #region FileSelectionTabPage
 
                 case 2: //exportFileSelectionTabPage
-                    if (((RadioButton)exportToClipboardRadioButton).Checked)
+                    if (exportToClipboardRadioButton.Checked)
                     {
                         ((FileExportDataExchangeProperty)_dataExchangeProperty).FileName = string.Empty;
                     }
@@ -328,7 +328,7 @@ namespace ZenlaNia.Garvetro.Shell
 
                 case 3://saveDataExchangePropertyTabPage
 
-                    if (((RadioButton)saveDataExchangePropertyYesRadioButton).Checked)
+                    if (saveDataExchangePropertyYesRadioButton.Checked)
                     {
                         //Es können auch Exchange-Properties aus anderen Projekten gelöscht werden
                         List<DataExchangeProperty> savedProperties = Project.Engine.Settings.DataExchange.SavedDataExchangeProperties;
@@ -460,7 +460,7 @@ namespace ZenlaNia.Garvetro.Shell
 
                 case 7://bibTeXExportSaveTransformerTabTabPage
 
-                    if (((RadioButton)bibTeXExportTransformerSaveYesRadioButton).Checked)
+                    if (bibTeXExportTransformerSaveYesRadioButton.Checked)
                     {
                         _activeTransformer.AddHelpContext(TransformerType.Garvetro, bibTeXExportTransformerHelpContextTextEditor.Rtf, Program.Engine.Settings.General.UICulture.TwoLetterISOLanguageName);
                         _activeTransformer.Name = bibTeXExportTransformerNameTextEditor.Text;
