@@ -82,8 +82,7 @@ namespace ZenlaNia.Garvetro.Shell
                         // "ReferenceCollection" for "Reference", returns the stored composer.
                         if (!string.IsNullOrEmpty(_collectedTypeName) && string.CompareOrdinal(format, _collectedTypeName + "Collection") == 0)
                         {
-                            var data = base.GetData(_composerType);
-                            return data;
+                            return base.GetData(_composerType);
                         }
                         break;
                 }
