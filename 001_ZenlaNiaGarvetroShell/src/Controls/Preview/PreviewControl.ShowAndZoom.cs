@@ -742,13 +742,11 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 						// first; otherwise a fit mode left on by Zoom(PageZoom) would keep
 						// overriding the value.
 						_pdfViewControl.PageViewMode = pdftron.PDF.PDFViewWPF.PageViewMode.e_zoom;
-						var dz = value / 100.0;
-						_pdfViewControl.CurrentZoom = dz;
+						_pdfViewControl.CurrentZoom = value / 100.0;
 						break;
 
 					case PreviewType.ImageViewer:
-						var d = Convert.ToDouble(value) / 100;
-						_imageViewer.Zoom = d;
+						_imageViewer.Zoom = Convert.ToDouble(value) / 100;
 						break;
 
 					case PreviewType.ReferenceCover:
