@@ -18,7 +18,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
         // Raised when the label to show the windows preview is clicked
         private void windowsPreviewShowLabel_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            ShowWindowsPreview2();
+            ShowWindowsPreview();
         }
 
         // Raised when the label to skip the entry page is clicked
@@ -29,7 +29,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
                 _activeLocation.PreviewBehaviour = PreviewBehaviour.SkipEntryPage;
 
             // then show the windows preview
-            ShowWindowsPreview2();
+            ShowWindowsPreview();
         }
 
         // Raised when the label to save a local copy is clicked

@@ -154,7 +154,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 						break;
 
 					case PreviewType.WindowsPreview:
-						if (previewBehaviour == PreviewBehaviour.SkipEntryPage) ShowWindowsPreview2();
+						if (previewBehaviour == PreviewBehaviour.SkipEntryPage) ShowWindowsPreview();
 						else
 						{
 							windowsPreviewInfoEditor.Text = UriUtility.ToString(_activeUri, UriFormatStyle.OriginalStringIfRelative);
@@ -182,7 +182,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 		}
 
 		/// <summary>Shows the file with the Windows preview: here the program that the file's type opens with.</summary>
-		private void ShowWindowsPreview2()
+		private void ShowWindowsPreview()
 		{
 			OpenExtern();
 			windowsPreviewInfoEditor.Text = UriUtility.ToString(_activeUri, UriFormatStyle.OriginalStringIfRelative);
