@@ -335,7 +335,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 				switch (_style)
 				{
 					case PreviewControlStyle.MainFormPreview:
-						bool current1 = this._eventsSuspended;
+						bool mainFormPreviewEventsSuspended = this._eventsSuspended;
 						try
 						{
 							this._eventsSuspended = true;
@@ -359,12 +359,12 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 						finally
 						{
 							zoomToolbar.EndUpdate();
-							this._eventsSuspended = current1;
+							this._eventsSuspended = mainFormPreviewEventsSuspended;
 						}
 
 					case PreviewControlStyle.KnowledgeItemFileForm:
 					case PreviewControlStyle.KnowledgeItemPreviewSmartRepeater:
-						bool current2 = this._eventsSuspended;
+						bool knowledgeItemPreviewEventsSuspended = this._eventsSuspended;
 						try
 						{
 							this._eventsSuspended = true;
@@ -387,7 +387,7 @@ namespace ZenlaNia.Garvetro.Shell.Controls.Preview
 						finally
 						{
 							zoomToolbar.EndUpdate();
-							this._eventsSuspended = current2;
+							this._eventsSuspended = knowledgeItemPreviewEventsSuspended;
 						}
 
 					case PreviewControlStyle.QuotationSmartRepeater:
