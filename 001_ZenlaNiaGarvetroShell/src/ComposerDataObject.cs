@@ -63,7 +63,7 @@ namespace ZenlaNia.Garvetro.Shell
 
                         // When Word is under the pointer, the composed document is matched to
                         // Word's formatting before conversion.
-                        var wordApplication = WordApplication.IsUnderMousePointer ? (object)WordApplication.RunningInstance : null;
+                        var wordApplication = WordApplication.IsUnderMousePointer ? WordApplication.RunningInstance : null;
 
                         if (wordApplication == null)
                         {
