@@ -1,304 +1,308 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
-using System.Data.Common;
-using System.Security.Permissions;
-using System.Text.RegularExpressions;
-using ZenlaNia.Garvetro.Citations.Rtf.ControlWords;
-using ZenlaNia.Garvetro.Citations.Rtf.Groups;
+using System.ComponentModel;
+using System.Diagnostics.CodeAnalysis;
+using System.Text;
+using Gibraltar.Agent;
 
 namespace ZenlaNia.Garvetro.Citations.Rtf
 {
-    using Group = ZenlaNia.Garvetro.Citations.Rtf.Groups.Group; // the RTF group, not the entity ZenlaNia.Garvetro.Group
-    #region Footnote
-
-    /// <summary>
-    /// Exposes one footnote group as a separately editable story range whose text positions are
-    /// relative to the footnote alone.
-    /// </summary>
-    [Serializable]
-    internal class Footnote : IStoryRange
-    {
-        #region Fields
-
-        private FootnoteGroup _footnoteGroup;
-
-        #endregion
-
-        #region Construcors
-
-        /// <summary>
-        /// The back reference is set here so the group can return this wrapper as its story range;
-        /// building a second wrapper for the same group would replace it.
-        /// </summary>
-        internal Footnote(FootnoteGroup footnoteGroup)
-        {
-            _footnoteGroup = footnoteGroup;
-            footnoteGroup.Footnote = this;
-        }
-
-        #endregion
-
-        #region Properties
-
-        #region Document
-
-        public RtfDocument Document
-        {
-            get { return _footnoteGroup.Root.Document; }
-        }
-
-        #endregion
-
-        #region FootnoteGroup
-        internal FootnoteGroup FootnoteGroup
-        {
-            get { return _footnoteGroup; }
-        }
-        #endregion
-
-        #region Range
-
-        /// <summary>
-        /// Range length uses the group's full Text, which may differ from the Text property below,
-        /// since that one is built from body text.
-        /// </summary>
-        public StaticRange Range
-        {
-            get { return new StaticRange(FootnoteGroup, 0, FootnoteGroup.Text.Length); }
-        }
-
-        #endregion
-
-        #region Text
-
-        public string Text
-        {
-            get { return _footnoteGroup.FootnoteText; }
-        }
-
-        #endregion
-
-        #endregion
-
-        #region Methods
-
-        #region GetRange
-
-        public StaticRange GetRange(int start, int end)
-        {
-            return new StaticRange(FootnoteGroup, start, end);
-        }
-
-        #endregion
-
-        #region Reset
-        /// <summary>
-        /// Looks up the font number of the style named "footnote text" in the raw RTF and gives
-        /// every font control word inside the footnote that number, nested groups included. If the
-        /// style or a numeric font is not found, nothing changes.
-        /// </summary>
-        public void ResetFont()
-        {
-            var m = _footnoteTextFontRegex.Match(_footnoteGroup.Root.Document.Rtf);
-            if (m.Success)
-            {
-                int fontNumber;
-                if (int.TryParse(m.Groups["FootnoteTextFont"].Value, out fontNumber))
-                {
-                    ControlWord controlWord;
-                    foreach (var sequence in _footnoteGroup.GetSequences(SequenceType.ControlWord, true))
-                    {
-                        controlWord = sequence as ControlWord;
-                        if (controlWord != null && controlWord.ControlWordType == ControlWordType.F)
-                        {
-                            controlWord.Parameter = fontNumber;
-                        }
-                    }
-                }
-            }
-        }
-        #endregion
-
-        #endregion
-
-        #region IStoryRange
-
-        IFormattableDocument IStoryRange.Document
-        {
-            get { return Document; }
-        }
-
-        IStaticRange IStoryRange.Range
-        {
-            get { return Range; }
-        }
-
-        StoryRangeType IStoryRange.StoryRangeType
-        {
-            get { return StoryRangeType.Footnote; }
-        }
-
-        string IStoryRange.Text
-        {
-            get { return Text; }
-        }
-
-        IStaticRange IStoryRange.GetRange(int start, int end)
-        {
-            return GetRange(start, end);
-        }
-
-        #endregion
-
-        #region Static Fields
-
-        /// <summary>
-        /// Captures the digits after \f that come before "footnote text;}" with no closing brace
-        /// between them, so the match stays inside one style entry. Matching ignores case.
-        /// </summary>
-        private static Regex _footnoteTextFontRegex = new Regex(@"\\f(?<FootnoteTextFont>\d+)[^\}]+?footnote text;}", RegexOptions.Singleline | RegexOptions.ExplicitCapture | RegexOptions.IgnoreCase);
-
-        #endregion
-    }
-
-    #endregion
-
-    #region FootnoteCollection
-
-    /// <summary>
-    /// Lets callers see the footnotes as a list of IStoryRange while storing concrete Footnote
-    /// items; the interface members cast each item to Footnote, so anything else passed in throws
-    /// InvalidCastException.
-    /// </summary>
-    [Serializable]
-    internal class FootnoteCollection : ReadOnlyCollection<Footnote>, IList<IStoryRange>
+	[Serializable]
+	internal class RtfDocument : IFormattableDocument, IStoryRange, IDisposable
 	{
-        #region Constructors
+		/// <summary>
+		/// Shared by every instance and created lazily. Disposing any one instance clears it for
+		/// all of them.
+		/// </summary>
+		private static Encoding _defaultEncoding;
+		private Groups.Root _root;
+		private string _sourceFileName;
+		private string _sourceRtf;
 
-        internal FootnoteCollection() : base(new List<Footnote>()) { }
+		public string BodyText
+		{
+			get
+			{
+				if (Root == null)
+				{
+					return String.Empty;
+				}
 
-        #endregion
+				return Root.BodyText;
+			}
+		}
 
-        #region Properties
+		public static Encoding DefaultEncoding
+		{
+			get
+			{
+				if (_defaultEncoding == null)
+				{
+					// Code page 1252 is the Windows Western encoding commonly used as the RTF
+					// default \ansicpg.
+					_defaultEncoding = Encoding.GetEncoding(1252);
+				}
 
-        /// <summary>
-        /// Exposes the underlying list so the root can fill the collection even though it is
-        /// read-only to the public.
-        /// </summary>
-        internal new IList<Footnote> Items
-        {
-            get { return base.Items; }
-        }
+				return _defaultEncoding;
+			}
+		}
 
-        #endregion
+		public FootnoteCollection Footnotes
+		{
+			get
+			{
+				if (Root == null)
+				{
+					return null;
+				}
 
-        #region IList<IStoryRange>
+				return Root.Footnotes;
+			}
+		}
 
-        int IList<IStoryRange>.IndexOf(IStoryRange item)
-        {
-            return IndexOf((Footnote)item);
-        }
+		public StaticRange Range
+		{
+			get
+			{
+				if (Root == null)
+				{
+					return null;
+				}
 
-        /// <summary>
-        /// These mutating members go through the read-only base, so they throw
-        /// NotSupportedException.
-        /// </summary>
-        void IList<IStoryRange>.Insert(int index, IStoryRange item)
-        {
-            ((IList<Footnote>)this).Insert(index, (Footnote)item);
-        }
+				string bodyText = Root.BodyText;
 
-        void IList<IStoryRange>.RemoveAt(int index)
-        {
-            ((IList<Footnote>)this).RemoveAt(index);
-        }
+			    // A trailing CRLF is excluded from the range. For example, "abc\r\n" gives the
+			    // range 0 to 3.
+			    var staticRange = bodyText.EndsWith("\r\n") ? new StaticRange(Root, 0, (bodyText.Length - 2)) : new StaticRange(Root, 0, bodyText.Length);
 
-        IStoryRange IList<IStoryRange>.this[int index]
-        {
-            get { return this[index]; }
-            set { ((IList<Footnote>)this)[index] = (Footnote)value; }
-        }
+			    return staticRange;
+			}
+		}
 
-        void ICollection<IStoryRange>.Add(IStoryRange item)
-        {
-            ((ICollection<Footnote>)this).Add((Footnote)item);
-        }
+		public string Rtf
+		{
+			get
+			{
+				if (Root == null) return string.Empty;
 
-        void ICollection<IStoryRange>.Clear()
-        {
-            ((ICollection<Footnote>)this).Clear();
-        }
+				var rtfWriter = new RtfWriter();
+				// The original source RTF is passed to the writer, presumably so it can reuse
+				// parts such as the header.
+				return rtfWriter.WriteRtfString(Root, _sourceRtf);
+			}
+		}
 
-        bool ICollection<IStoryRange>.Contains(IStoryRange item)
-        {
-            return Contains((Footnote)item);
-        }
+		public RtfDocument()
+		{
+		}
 
-        /// <summary>
-        /// Copies into a temporary Footnote array of the same length, then copies the whole array
-        /// across. Slots before arrayIndex are overwritten with null as well.
-        /// </summary>
-        void ICollection<IStoryRange>.CopyTo(IStoryRange[] array, int arrayIndex)
-        {
-            Footnote[] temp = new Footnote[array.Length];
-            CopyTo(temp, arrayIndex);
-            temp.CopyTo(array, 0);
-        }
+		public RtfDocument(String rtf)
+		{
+			ReadRtfString(rtf);
+		}
 
-        bool ICollection<IStoryRange>.IsReadOnly
-        {
-            get { return ((ICollection<Footnote>)this).IsReadOnly; }
-        }
+		internal Groups.Root Root
+		{
+			get
+			{
+				return _root;
+			}
+		}
 
-        bool ICollection<IStoryRange>.Remove(IStoryRange item)
-        {
-            return ((ICollection<Footnote>)this).Remove((Footnote)item);
-        }
+		public StaticRange GetRange(int start, int end)
+		{
+			if (Root == null)
+			{
+				throw new InvalidOperationException("Must read a file or rtf string before calling GetRange.");
+			}
 
-        IEnumerator<IStoryRange> IEnumerable<IStoryRange>.GetEnumerator()
-        {
-            return new IStoryRangeEnumerator(GetEnumerator());
-        }
+			return new StaticRange(Root, start, end);
+		}
 
-        internal class IStoryRangeEnumerator : IEnumerator<IStoryRange>
-        {
-            private IEnumerator<Footnote> _innerEnumerator;
+		[SuppressMessage("Microsoft.Design", "CA1031:DoNotCatchGeneralExceptionTypes")]
+		public StaticRange GetTextEndRange(bool omitTrailingWhitespace)
+		{
+			// i becomes the index just past the last character that is not whitespace. If the text
+			// is empty or all whitespace, it stays 0, giving the range 0 to 0.
+			int i = 0;
+			var bodyTextStringBuilder = new StringBuilder(BodyText);
 
-            internal IStoryRangeEnumerator(IEnumerator<Footnote> innerEnumerator)
-            {
-                _innerEnumerator = innerEnumerator;
+			if (omitTrailingWhitespace)
+			{
+				if (bodyTextStringBuilder.Length > 0)
+				{
+                    // Only CR, LF, space and NBSP count as trailing whitespace here, so a trailing
+                    // tab ends the scan.
+                    for (int j = (bodyTextStringBuilder.Length - 1); j >= 0; j--)
+				    {
+						switch (bodyTextStringBuilder[j])
+						{
+							case '\r':
+							case '\n':
+							case ' ':
+							case '\u00a0':
+								break;
+							default:
+								i = j + 1;
+								break;
+						}
+
+						if (i > 0)
+						{
+							break;
+						}
+					}
+				}
+			}
+			else
+			{
+				i = bodyTextStringBuilder.Length;
+			}
+
+			return GetRange(i, i);
+		}
+        
+        public void ReadFile(String fileName, BackgroundWorker backgroundWorker = null)
+		{
+			try
+			{
+				if ((fileName == null) || (fileName.Length == 0))
+				{
+					throw new ArgumentNullException("FileName must not be null or empty.");
+				}
+
+				_sourceFileName = fileName;
+				var rtfReader = new RtfReader(this);
+				rtfReader.ReadFile(fileName, backgroundWorker);
+
+				// A cancelled read leaves the document with no root, rather than a partly read
+				// one.
+				if (backgroundWorker != null && backgroundWorker.CancellationPending)
+				{
+					_root = null;
+				}
+				else
+				{
+					_root = rtfReader.Root;
+				}
+			}
+			catch (Exception ex)
+			{
+				// The read state is cleared before rethrowing, so a failed read never leaves a
+				// stale root.
+				Log.Warning(ex, string.Empty, ex.Message, null);
+				_root = null;
+				_sourceFileName = null;
+				throw;
+			}
+		}
+
+		public void ReadRtfString(String rtf, BackgroundWorker backgroundWorker = null)
+		{
+			try
+			{
+				if ((rtf == null) || (rtf.Length == 0))
+				{
+					throw new ArgumentNullException("FileName must not be null or empty.");
+				}
+
+				_sourceRtf = rtf;
+				var rtfReader = new RtfReader(this);
+
+				rtfReader.ReadRtfString(rtf, backgroundWorker);
+
+				if (backgroundWorker != null && backgroundWorker.CancellationPending)
+				{
+					_root = null;
+				}
+				else
+				{
+					_root = rtfReader.Root;
+				}
+			}
+			catch (Exception ex)
+			{
+				Log.Warning(ex, string.Empty, ex.Message, null);
+				_root = null;
+
+                throw;
             }
+		}
 
-            public IStoryRange Current
-            {
-                get { return _innerEnumerator.Current; }
-            }
+		public void Save(string targetFileName)
+		{
+			if (Root == null) throw new InvalidOperationException("Must read a file or rtf string before calling Save.");
 
-            public void Dispose()
-            {
+			var rtfWriter = new RtfWriter();
 
-            }
+			// A document read from a file is written back by file. One read from a string is
+			// re-serialised and the result is written to the target file.
+			if (!string.IsNullOrEmpty(_sourceFileName))
+			{
+				rtfWriter.WriteFile(Root, _sourceFileName, targetFileName);
+			}
+			else if (!string.IsNullOrEmpty(_sourceRtf))
+			{
+				System.IO.File.WriteAllText(targetFileName, rtfWriter.WriteRtfString(Root, _sourceRtf), DefaultEncoding);
+			}
+		}
 
-            object IEnumerator.Current
-            {
-                get { return Current; }
-            }
+		#region IDisposable Members 
 
-            public bool MoveNext()
-            {
-                return _innerEnumerator.MoveNext();
-            }
+		void IDisposable.Dispose()
+		{
+			_defaultEncoding = null;
+			_root = null;
+		}
 
-            public void Reset()
-            {
-                _innerEnumerator.Reset();
-            }
-        }
+		#endregion
 
+		#region IFormattableDocument Members
 
-        #endregion
-    }
-    #endregion
+		IList<IStoryRange> IFormattableDocument.Footnotes
+		{
+			get { return Footnotes; }
+		}
+
+		string IFormattableDocument.FormattedString
+		{
+			get { return this.Rtf; }
+		}
+
+		void IFormattableDocument.ReadString(string formattedText, BackgroundWorker backgroundWorker)
+		{
+            ReadRtfString(formattedText, backgroundWorker);
+		}
+
+		#endregion
+
+		#region IStoryRange Members
+
+		IFormattableDocument IStoryRange.Document
+		{
+			get { return this; }
+		}
+
+		IStaticRange IStoryRange.Range
+		{
+			get { return this.Range; }
+		}
+
+		StoryRangeType IStoryRange.StoryRangeType
+		{
+			get { return StoryRangeType.BodyText; }
+		}
+
+		string IStoryRange.Text
+		{
+			get { return BodyText; }
+		}
+
+		IStaticRange IStoryRange.GetRange(int start, int end)
+		{
+			return GetRange(start, end);
+		}
+
+		#endregion
+	}
 }
