@@ -1,17 +1,17 @@
-using ZenlaNia.Collections;
+using System;
 
 namespace ZenlaNia.Garvetro
 {
 	/// <summary>
-	/// Typed sub-entity of a reference, such as a child item stored in a per-reference collection.
+	/// An entity that belongs to exactly one Reference.
 	/// </summary>
-	public interface IReferenceSubEntity<T> : IGarvetroEntity<T>, IReferenceSubEntity
-		where T : GarvetroEntity, IReferenceSubEntity<T>
+	public interface IReferenceSubEntity : IGarvetroEntity
 	{
 		/// <summary>
-		/// The collection inside the owning reference that holds this item. It is not a
-		/// project-wide collection.
+		/// Zero-based or one-based position of this item within its reference's collection, as set
+		/// by the owning collection.
 		/// </summary>
-		GarvetroEntityCollection<T> ReferenceSubCollection { get; }
+		Int32 Index { get; }
+		Reference Reference { get; }
 	}
 }
