@@ -28,9 +28,7 @@ namespace ZenlaNia.Garvetro
 		{
 			get
 			{
-				var titleTagged = TitleTagged;
-				var hasTags = titleTagged.HasTags();
-				return titleTagged;
+				return TitleTagged;
 			}
 			set
 			{
@@ -162,9 +160,7 @@ namespace ZenlaNia.Garvetro
 		{
 			get
 			{
-				var titleSupplementTagged = TitleSupplementTagged;
-				var hasTags = titleSupplementTagged.HasTags();
-				return titleSupplementTagged;
+				return TitleSupplementTagged;
 			}
 			set
 			{
