@@ -263,12 +263,10 @@ namespace ZenlaNia.Garvetro
 		{
 			get
 			{
-				var projectType = Project.ProjectType;
 				return _translators.GetJoinedIds();
 			}
 			set
 			{
-				var projectType = Project.ProjectType;
 				// Ids are resolved against this project's persons, so the persons must already be
 				// loaded before this value is set.
 				_translators.InitializeBulkFromJoinedIds(value, this.Project.Persons.FindId);
@@ -356,7 +354,6 @@ namespace ZenlaNia.Garvetro
 		{
 			get
 			{
-				var projectType = Project.ProjectType;
 				return YearResolved;
 			}
 		}
