@@ -363,7 +363,7 @@ namespace ZenlaNia.Garvetro
 		/// <summary>
 		/// Matches each run of digits, for example "3" and "2" in "3rd ed., vol. 2".
 		/// </summary>
-		private static Regex _editonNumberRegex = new Regex(@"\d+", RegexOptions.CultureInvariant);
+		private static Regex _editionNumberRegex = new Regex(@"\d+", RegexOptions.CultureInvariant);
 
 		/// <summary>
 		/// True only when a persistence manager exists and reports the child as modified.
