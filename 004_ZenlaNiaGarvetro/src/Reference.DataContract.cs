@@ -368,7 +368,7 @@ namespace ZenlaNia.Garvetro
 		/// <summary>
 		/// True only when a persistence manager exists and reports the child as modified.
 		/// </summary>
-		private bool csn(Reference child)
+		private bool IsChildModified(Reference child)
 		{
 			PersistenceManager persistenceManager = Project.PersistenceManager;
 			if (persistenceManager == null)
@@ -377,9 +377,8 @@ namespace ZenlaNia.Garvetro
 			}
 			// A missing entity state gives null here, which the comparison below treats as not
 			// modified.
-			bool? flag = persistenceManager.GetEntityState(child)?.HasFlag(Breeze.ContextProvider.EntityState.Modified);
-			bool? flag2 = true;
-			return flag.GetValueOrDefault() == flag2.GetValueOrDefault() && flag.HasValue == flag2.HasValue;
+			bool? isModified = persistenceManager.GetEntityState(child)?.HasFlag(Breeze.ContextProvider.EntityState.Modified);
+			return isModified == true;
 		}
 
 		/// <summary>
