@@ -259,7 +259,7 @@ namespace ZenlaNia.Garvetro
 		/// </summary>
 		[DesktopCloudDataMember(Name = nameof(Translators))]
 		[BreezeDataMember(Name = "TranslatorsIds")]
-		private string DataContractTranslators2
+		private string DataContractTranslatorIds
 		{
 			get
 			{
