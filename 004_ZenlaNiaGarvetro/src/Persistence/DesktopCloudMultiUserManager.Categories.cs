@@ -186,7 +186,7 @@ namespace ZenlaNia.Garvetro.Persistence
 
 		private sealed partial class CategorySynchronization
 		{
-			private readonly DesktopCloudMultiUserManager qup;
+			private readonly DesktopCloudMultiUserManager manager;
 			private readonly SyncCategory root;
 			private readonly List<SyncCategory> allSyncCategories;
 
@@ -195,7 +195,7 @@ namespace ZenlaNia.Garvetro.Persistence
 			/// <param name="allSyncCategories">The tree's categories (the root left out); the steps before the synchronization's own add to it and take from it.</param>
 			internal CategorySynchronization(DesktopCloudMultiUserManager manager, SyncCategory root, List<SyncCategory> allSyncCategories)
 			{
-				qup = manager;
+				this.manager = manager;
 				this.root = root;
 				this.allSyncCategories = allSyncCategories;
 			}

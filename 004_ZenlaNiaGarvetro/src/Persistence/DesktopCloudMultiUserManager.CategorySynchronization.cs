@@ -21,7 +21,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
             //use order by level of hierarchy to be sure parent categories are added first
             var addedRemotelySyncCategories = from sc in allSyncCategories
                                               where !sc.IsRoot
-                                              join existing in qup.Project.AllCategories on sc.ExistingCategory equals existing into joined
+                                              join existing in manager.Project.AllCategories on sc.ExistingCategory equals existing into joined
                                               from match in joined.DefaultIfEmpty()
                                               where match == null
                                               orderby sc.Level, sc.IndexDynamic(false)
@@ -32,14 +32,14 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
             {
                 // Read by SynchronizeCategoryParents to leave this category where it is put here.
                 sc.IsAddedRemotely = true;
-                ICategoryHierarchyParent parent = sc.Parent.IsRoot ? (ICategoryHierarchyParent)qup.Project : qup.Project.AllCategories.FindId(sc.Parent.Id);
+                ICategoryHierarchyParent parent = sc.Parent.IsRoot ? (ICategoryHierarchyParent)manager.Project : manager.Project.AllCategories.FindId(sc.Parent.Id);
 
                 if (parent == null)
                 {
                     // The sync tree is changed to match, so later parent lookups and levels agree
                     // with the local placement.
                     sc.IsParentDeletedLocally = true;
-                    parent = qup.Project;
+                    parent = manager.Project;
                     sc.Parent.Categories.Remove(sc);
                     //If this category's parent is locally deleted, we move this category to the root category of the local database
                     root.Categories.Add(sc);
@@ -67,7 +67,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
         internal void SynchronizeCategoryParents()
         {
             //use order by level of hierarchy to be sure parent categories are updated first
-            var repositionedRemoteCategories = from existing in qup.Project.AllCategories
+            var repositionedRemoteCategories = from existing in manager.Project.AllCategories
                                                join sc in allSyncCategories on existing equals sc.ExistingCategory
                                                where !(sc.IsAddedRemotely && sc.IsParentDeletedLocally) &&
                                                      (existing.ParentCategory?.Id ?? Guid.Empty) != sc.Parent?.Id
@@ -77,18 +77,18 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
             foreach (var child in repositionedRemoteCategories.ToList())
             {
                 // fix up change tracking for roundtrip with remote server
-                var entityChange = ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.ChangeMap, child.Category);
+                var entityChange = ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.ChangeMap, child.Category);
                 // Dropping the recorded original parent and index keeps this move, which only
                 // follows the remote tree, from counting as a local change of position.
                 entityChange?.OriginalValuesMap?.Remove(nameof(Category.ParentCategory));
                 entityChange?.OriginalValuesMap?.Remove(nameof(Category.Index));
 
-                var entityChangeLive = ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.LiveMap, child.Category);
+                var entityChangeLive = ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.LiveMap, child.Category);
                 entityChangeLive?.OriginalValuesMap?.Remove(nameof(Category.ParentCategory));
                 entityChangeLive?.OriginalValuesMap?.Remove(nameof(Category.Index));
 
                 //get ICategoryHierarchyParent when top category
-                var parent = child.SyncCategory.Parent.IsRoot ? (ICategoryHierarchyParent)qup.Project : child.SyncCategory.Parent.ExistingCategory;
+                var parent = child.SyncCategory.Parent.IsRoot ? (ICategoryHierarchyParent)manager.Project : child.SyncCategory.Parent.ExistingCategory;
                 var index = child.SyncCategory.IndexDynamic(true);
                 // The predecessor is read from the parent's current list, which is why earlier
                 // siblings must be placed first by the ordering; index 0 places the category
@@ -100,7 +100,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
 
         internal void SynchronizeCategoryIndices()
         {
-            var repositionCategories = from existing in qup.Project.AllCategories
+            var repositionCategories = from existing in manager.Project.AllCategories
                                        join sc in allSyncCategories on existing equals sc.ExistingCategory
                                        where !sc.IsDeletedRemotely && existing.Index != sc.IndexDynamic(true)
                                        orderby sc.Level, sc.IndexDynamic(false)
@@ -109,12 +109,12 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
             foreach (var c in repositionCategories.ToList())
             {
                 // fix up change tracking for roundtrip with remote server
-                ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.ChangeMap, c.Category)?.OriginalValuesMap?.Remove(nameof(Category.Index));
+                ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.ChangeMap, c.Category)?.OriginalValuesMap?.Remove(nameof(Category.Index));
                 // Only the index is cleared here, since the parent already matches.
-                ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.LiveMap, c.Category)?.OriginalValuesMap?.Remove(nameof(Category.Index));
+                ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.LiveMap, c.Category)?.OriginalValuesMap?.Remove(nameof(Category.Index));
 
                 //get ICategoryHierarchyParent when top category
-                var parent = c.SyncCategory.Parent.IsRoot ? (ICategoryHierarchyParent)qup.Project : c.SyncCategory.Parent.ExistingCategory;
+                var parent = c.SyncCategory.Parent.IsRoot ? (ICategoryHierarchyParent)manager.Project : c.SyncCategory.Parent.ExistingCategory;
                 var index = c.SyncCategory.IndexDynamic(true);
                 var predecessor = index == 0 ? null : parent.Categories[index - 1];
                 parent.Categories.Move(c.Category, predecessor);
@@ -140,7 +140,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                 if (syncCategory.Parent.IsAddedLocally) return;
                 // A locally added category under a remotely deleted one is kept by moving it to
                 // the end of the project's top level before its old parent is removed.
-                syncCategory.ExistingCategory.Reposition(qup.Project, qup.Project.Categories.Last());
+                syncCategory.ExistingCategory.Reposition(manager.Project, manager.Project.Categories.Last());
             }
 
             // Children are visited before the parent is removed, so locally added descendants are
@@ -154,19 +154,19 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                 syncCategory.ExistingCategory.Parent.Categories.Remove(syncCategory.ExistingCategory);
                 // The deleted category is dropped from both change maps, so no pending change for
                 // it remains.
-                qup.Project.PersistenceManager.ChangeMap.Remove(syncCategory.ExistingCategory);
-                ConcurrentCollectionUtility.Remove(qup.Project.PersistenceManager.LiveMap, (object)syncCategory.ExistingCategory);
+                manager.Project.PersistenceManager.ChangeMap.Remove(syncCategory.ExistingCategory);
+                ConcurrentCollectionUtility.Remove(manager.Project.PersistenceManager.LiveMap, (object)syncCategory.ExistingCategory);
             }
         }
 
         internal void SynchronizeCategoriesRename()
         {
             // Ordinal comparison makes a case-only rename count as a rename.
-            var renamedRemotelySyncCategories = from existing in qup.Project.AllCategories
+            var renamedRemotelySyncCategories = from existing in manager.Project.AllCategories
                                                 join sc in allSyncCategories on existing equals sc.ExistingCategory
                                                 where !sc.IsDeletedRemotely && !sc.IsAddedLocally && !existing.Name.Equals(sc.Name, StringComparison.Ordinal)
-                                                let change = ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.ChangeMap, existing)
-                                                let live = ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.LiveMap, existing)
+                                                let change = ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.ChangeMap, existing)
+                                                let live = ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.LiveMap, existing)
                                                 // only automatically merge renamed categories if they don't have an own change in same property
                                                 where change == null || !change.OriginalValuesMap.ContainsKey(nameof(Category.Name))
                                                 select (Category: existing, SyncCategory: sc);
@@ -192,7 +192,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                     c.Name = c.Parent.Categories.GetUniqueName(c.Name, null);
 
                     // fix up change tracking
-                    var live = ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.LiveMap, c);
+                    var live = ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.LiveMap, c);
                     if (live is { EntityState: EntityState.Modified })
                     {
                         // If no other original values remain, the live entry is removed, so it
@@ -200,17 +200,17 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                         live.OriginalValuesMap.Remove(nameof(Category.Name));
                         if (!live.OriginalValuesMap.Any())
                         {
-                            ConcurrentCollectionUtility.Remove(qup.Project.PersistenceManager.LiveMap, (object)c);
+                            ConcurrentCollectionUtility.Remove(manager.Project.PersistenceManager.LiveMap, (object)c);
                         }
                     }
 
-                    var change = ChangeMapUtility.GetEntityChange(qup.Project.PersistenceManager.ChangeMap, c);
+                    var change = ChangeMapUtility.GetEntityChange(manager.Project.PersistenceManager.ChangeMap, c);
                     if (change == null)
                     {
                         change = new EntityChange(EntityState.Modified);
                         // A null original value marks the name as changed.
                         change.OriginalValuesMap[nameof(Category.Name)] = null;
-                        qup.Project.PersistenceManager.ChangeMap.Add(c, change);
+                        manager.Project.PersistenceManager.ChangeMap.Add(c, change);
                     }
                     else
                     {
@@ -244,7 +244,7 @@ internal partial class DesktopCloudMultiUserManager : DesktopMultiUserManager
                 change.OriginalValuesMap[nameof(Category.Index)] = null;
                 // The indexer replaces any existing entry, keeping only parent and index as
                 // changed.
-                qup.Project.PersistenceManager.ChangeMap[sc.ExistingCategory] = change;
+                manager.Project.PersistenceManager.ChangeMap[sc.ExistingCategory] = change;
             }
         }
     }
