@@ -126,15 +126,15 @@ namespace ZenlaNia.Garvetro.Persistence
                 // "Reference:<guid>". A missing sibling adds nothing to the string.
                 case EntityLinkPropertyId.Source:
 
-                    JToken EntityLinkPropertyDescriptor_SourceId = parentToken.SelectToken("Source");
-                    JToken EntityLinkPropertyDescriptor_SourceTypeName = parentToken.SelectToken("SourceTypeName");
-                    propertyValues.Add(new PropertyValuePair<EntityLink>(EntityLinkPropertyDescriptor.Source, EntityLinkPropertyDescriptor_SourceTypeName + ":" + EntityLinkPropertyDescriptor_SourceId));
+                    JToken sourceId = parentToken.SelectToken("Source");
+                    JToken sourceTypeName = parentToken.SelectToken("SourceTypeName");
+                    propertyValues.Add(new PropertyValuePair<EntityLink>(EntityLinkPropertyDescriptor.Source, sourceTypeName + ":" + sourceId));
                     handled = true;
                     break;
                 case EntityLinkPropertyId.Target:
-                    JToken EntityLinkPropertyDescriptor_TargetId = parentToken.SelectToken("Target");
-                    JToken EntityLinkPropertyDescriptor_TargetTypeName = parentToken.SelectToken("TargetTypeName");
-                    propertyValues.Add(new PropertyValuePair<EntityLink>(EntityLinkPropertyDescriptor.Target, EntityLinkPropertyDescriptor_TargetTypeName + ":" + EntityLinkPropertyDescriptor_TargetId));
+                    JToken targetId = parentToken.SelectToken("Target");
+                    JToken targetTypeName = parentToken.SelectToken("TargetTypeName");
+                    propertyValues.Add(new PropertyValuePair<EntityLink>(EntityLinkPropertyDescriptor.Target, targetTypeName + ":" + targetId));
                     handled = true;
                     break;
                 default:
