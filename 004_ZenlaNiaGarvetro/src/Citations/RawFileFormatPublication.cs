@@ -107,23 +107,22 @@ namespace ZenlaNia.Garvetro.Citations
             // Hanging indentation and spacing after are stored in twips and converted into the
             // builder's horizontal unit.
             p.BeginBibliography(new MeasurementUnitValue(MeasurementUnit.Twips.ConvertValue((float) CitationStyle.BibliographyRuleSet.HangingIndentation, MeasurementUnitType.HorizontalSpacing), MeasurementUnitType.HorizontalSpacing), MeasurementUnitType.HorizontalSpacing, new MeasurementUnitValue(MeasurementUnit.Twips.ConvertValue((float) CitationStyle.BibliographyRuleSet.SpacingAfter, MeasurementUnitType.HorizontalSpacing), MeasurementUnitType.HorizontalSpacing), MeasurementUnitType.HorizontalSpacing);
-            int num1 = 0;
-            string str1;
-            foreach (BibliographyCitation bibliographyCitation in CitationManager.BibliographyCitations)
+            int mainIndex = 0;
+            string mainIndexText;
+            foreach (BibliographyCitation citation in CitationManager.BibliographyCitations)
             {
-                BibliographyCitation citation = bibliographyCitation;
                 // Citations marked NoBib consume no number, so numbering stays gap-free. With
                 // three citations and the middle one NoBib, the others are numbered 1 and 2.
                 if (citation.NoBib.GetValueOrDefault(false))
                     continue;
-                ++num1;
+                ++mainIndex;
                 switch (CitationStyle.BibliographyRuleSet.ListFormat)
                 {
                     case CitationStyleListFormat.OrderedList:
-                        str1 = NumeralSystemConverter.IntToString(num1, bibliographyRuleSet.MainIndexNumeralSystem, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
+                        mainIndexText = NumeralSystemConverter.IntToString(mainIndex, bibliographyRuleSet.MainIndexNumeralSystem, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
                         // If the converter returns an empty string, the leading and trailing texts
                         // are dropped as well. The segregating text is still written.
-                        if (!string.IsNullOrEmpty(str1))
+                        if (!string.IsNullOrEmpty(mainIndexText))
                         {
                             if (!string.IsNullOrEmpty(bibliographyRuleSet.MainIndexLeadingText))
                             {
@@ -133,7 +132,7 @@ namespace ZenlaNia.Garvetro.Citations
                                 p.Append(bibliographyRuleSet.MainIndexLeadingText);
                             }
                             AppendOrderedListFontStyle(CitationManager, p, 1);
-                            p.Append(str1);
+                            p.Append(mainIndexText);
                             if (!string.IsNullOrEmpty(CitationStyle.BibliographyRuleSet.MainIndexTrailingText))
                             {
                                 AppendOrderedListFontStyle(CitationManager, p, 2);
@@ -171,8 +170,8 @@ namespace ZenlaNia.Garvetro.Citations
                             {
                                 // This repeats the main number with the main index padding, but
                                 // uses NumeralSystem.None instead of the main numeral system.
-                                string str2 = NumeralSystemConverter.IntToString(num1, NumeralSystem.None, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
-                                textUnitCollection.Add(new LiteralTextUnit(str2, bibliographyRuleSet.SubIndexRepeatedMainIndexFontStyle));
+                                string repeatedMainIndexText = NumeralSystemConverter.IntToString(mainIndex, NumeralSystem.None, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
+                                textUnitCollection.Add(new LiteralTextUnit(repeatedMainIndexText, bibliographyRuleSet.SubIndexRepeatedMainIndexFontStyle));
                                 if (!string.IsNullOrEmpty(bibliographyRuleSet.SubIndexTextAfterRepeatedMainIndex))
                                     textUnitCollection.Add(new LiteralTextUnit(bibliographyRuleSet.SubIndexTextAfterRepeatedMainIndex, bibliographyRuleSet.SubIndexTextAfterRepeatedMainIndexFontStyle));
                             }
@@ -181,8 +180,8 @@ namespace ZenlaNia.Garvetro.Citations
                             if (!string.IsNullOrEmpty(bibliographyRuleSet.SubIndexTrailingText))
                                 textUnitCollection.Add(new LiteralTextUnit(bibliographyRuleSet.SubIndexTrailingText, bibliographyRuleSet.SubIndexTrailingTextFontStyle));
                         }
-                        BibliographyCitation citation2 = new BibliographyCitation(CitationManager, citation.MergedReferences[index], false);
-                        TextUnitCollection textUnitCollection1 = new TextUnitCollection();
+                        BibliographyCitation mergedCitation = new BibliographyCitation(CitationManager, citation.MergedReferences[index], false);
+                        TextUnitCollection mergedCitationTextUnits = new TextUnitCollection();
                         // Entries before the last use GetTextUnits(true) and append the separator
                         // when it is non-empty. They use GetTextUnits(false) only when the
                         // separator has visible characters and is set to replace the final
@@ -193,25 +192,25 @@ namespace ZenlaNia.Garvetro.Citations
                             string multipleEntrySeparator = bibliographyRuleSet.MultipleEntrySeparator;
                             if (string.IsNullOrEmpty(multipleEntrySeparator) || string.IsNullOrEmpty(multipleEntrySeparator.Trim()) || !bibliographyRuleSet.MultipleEntrySeparatorReplacesFinalCharacter)
                             {
-                                textUnitCollection1 = citation2.GetTextUnits(true);
+                                mergedCitationTextUnits = mergedCitation.GetTextUnits(true);
                                 if (!string.IsNullOrEmpty(multipleEntrySeparator))
-                                    textUnitCollection1.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
+                                    mergedCitationTextUnits.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
                             }
                             else
                             {
-                                textUnitCollection1 = citation2.GetTextUnits(false);
-                                textUnitCollection1.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
+                                mergedCitationTextUnits = mergedCitation.GetTextUnits(false);
+                                mergedCitationTextUnits.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
                             }
                         }
                         else if (bibliographyRuleSet.MultipleEntrySeparatorReplacesFinalCharacter && !string.IsNullOrEmpty(bibliographyRuleSet.MultipleEntrySeparator))
                         {
-                            textUnitCollection1 = citation2.GetTextUnits(false);
-                            textUnitCollection1.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
+                            mergedCitationTextUnits = mergedCitation.GetTextUnits(false);
+                            mergedCitationTextUnits.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
                         }
                         else
-                            textUnitCollection1 = citation2.GetTextUnits(true);
+                            mergedCitationTextUnits = mergedCitation.GetTextUnits(true);
                         p.Append(textUnitCollection);
-                        p.Append(textUnitCollection1);
+                        p.Append(mergedCitationTextUnits);
                     }
                 }
                 else
@@ -250,14 +249,13 @@ namespace ZenlaNia.Garvetro.Citations
             }
             // All entries share one group, closed after the loop.
             p.BeginGroup();
-            int num1 = 0;
-            string str1;
-            foreach (BibliographyCitation bibliographyCitation in CitationManager.BibliographyCitations)
+            int mainIndex = 0;
+            string mainIndexText;
+            foreach (BibliographyCitation citation in CitationManager.BibliographyCitations)
             {
-                BibliographyCitation citation = bibliographyCitation;
                 if (citation.NoBib.GetValueOrDefault(false))
                     continue;
-                ++num1;
+                ++mainIndex;
                 // A positive value writes a left indent plus an equal negative first-line indent,
                 // so 360 yields a first line at the margin and following lines at 360. A negative
                 // value writes only a first-line indent of its magnitude, so -360 indents the
@@ -276,8 +274,8 @@ namespace ZenlaNia.Garvetro.Citations
                 switch (bibliographyRuleSet.ListFormat)
                 {
                     case CitationStyleListFormat.OrderedList:
-                        str1 = NumeralSystemConverter.IntToString(num1, bibliographyRuleSet.MainIndexNumeralSystem, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
-                        if (!string.IsNullOrEmpty(str1))
+                        mainIndexText = NumeralSystemConverter.IntToString(mainIndex, bibliographyRuleSet.MainIndexNumeralSystem, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
+                        if (!string.IsNullOrEmpty(mainIndexText))
                         {
                             if (!string.IsNullOrEmpty(bibliographyRuleSet.MainIndexLeadingText))
                             {
@@ -285,7 +283,7 @@ namespace ZenlaNia.Garvetro.Citations
                                 p.Append(bibliographyRuleSet.MainIndexLeadingText);
                             }
                             AppendOrderedListFontStyle(CitationManager, p, 1);
-                            p.Append(str1);
+                            p.Append(mainIndexText);
                             if (!string.IsNullOrEmpty(bibliographyRuleSet.MainIndexTrailingText))
                             {
                                 AppendOrderedListFontStyle(CitationManager, p, 2);
@@ -314,8 +312,8 @@ namespace ZenlaNia.Garvetro.Citations
                                 textUnitCollection.Add(new LiteralTextUnit(bibliographyRuleSet.SubIndexLeadingText, bibliographyRuleSet.SubIndexLeadingTextFontStyle));
                             if (bibliographyRuleSet.SubIndexHasRepeatedMainIndex)
                             {
-                                string str2 = NumeralSystemConverter.IntToString(num1, NumeralSystem.None, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
-                                textUnitCollection.Add(new LiteralTextUnit(str2, bibliographyRuleSet.SubIndexRepeatedMainIndexFontStyle));
+                                string repeatedMainIndexText = NumeralSystemConverter.IntToString(mainIndex, NumeralSystem.None, bibliographyRuleSet.MainIndexMinimumLength, bibliographyRuleSet.MainIndexFillMinimumLengthWith);
+                                textUnitCollection.Add(new LiteralTextUnit(repeatedMainIndexText, bibliographyRuleSet.SubIndexRepeatedMainIndexFontStyle));
                                 if (!string.IsNullOrEmpty(bibliographyRuleSet.SubIndexTextAfterRepeatedMainIndex))
                                     textUnitCollection.Add(new LiteralTextUnit(bibliographyRuleSet.SubIndexTextAfterRepeatedMainIndex, bibliographyRuleSet.SubIndexTextAfterRepeatedMainIndexFontStyle));
                             }
@@ -324,32 +322,32 @@ namespace ZenlaNia.Garvetro.Citations
                             if (!string.IsNullOrEmpty(bibliographyRuleSet.SubIndexTrailingText))
                                 textUnitCollection.Add(new LiteralTextUnit(bibliographyRuleSet.SubIndexTrailingText, bibliographyRuleSet.SubIndexTrailingTextFontStyle));
                         }
-                        BibliographyCitation citation2 = new BibliographyCitation(CitationManager, citation.MergedReferences[index], false);
-                        TextUnitCollection textUnitCollection1 = new TextUnitCollection();
+                        BibliographyCitation mergedCitation = new BibliographyCitation(CitationManager, citation.MergedReferences[index], false);
+                        TextUnitCollection mergedCitationTextUnits = new TextUnitCollection();
                         if (index < citation.MergedReferences.Count - 1)
                         {
                             string multipleEntrySeparator = bibliographyRuleSet.MultipleEntrySeparator;
                             if (string.IsNullOrEmpty(multipleEntrySeparator) || string.IsNullOrEmpty(multipleEntrySeparator.Trim()) || !bibliographyRuleSet.MultipleEntrySeparatorReplacesFinalCharacter)
                             {
-                                textUnitCollection1 = citation2.GetTextUnits(true);
+                                mergedCitationTextUnits = mergedCitation.GetTextUnits(true);
                                 if (!string.IsNullOrEmpty(multipleEntrySeparator))
-                                    textUnitCollection1.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
+                                    mergedCitationTextUnits.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
                             }
                             else
                             {
-                                textUnitCollection1 = citation2.GetTextUnits(false);
-                                textUnitCollection1.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
+                                mergedCitationTextUnits = mergedCitation.GetTextUnits(false);
+                                mergedCitationTextUnits.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
                             }
                         }
                         else if (bibliographyRuleSet.MultipleEntrySeparatorReplacesFinalCharacter && !string.IsNullOrEmpty(bibliographyRuleSet.MultipleEntrySeparator))
                         {
-                            textUnitCollection1 = citation2.GetTextUnits(false);
-                            textUnitCollection1.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
+                            mergedCitationTextUnits = mergedCitation.GetTextUnits(false);
+                            mergedCitationTextUnits.Add(new LiteralTextUnit(bibliographyRuleSet.MultipleEntrySeparator, bibliographyRuleSet.MultipleEntrySeparatorFontStyle));
                         }
                         else
-                            textUnitCollection1 = citation2.GetTextUnits(true);
+                            mergedCitationTextUnits = mergedCitation.GetTextUnits(true);
                         p.Append(textUnitCollection);
-                        p.Append(textUnitCollection1);
+                        p.Append(mergedCitationTextUnits);
                     }
                 }
                 else
