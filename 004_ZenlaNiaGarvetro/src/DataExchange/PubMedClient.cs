@@ -213,12 +213,12 @@ namespace ZenlaNia.Garvetro.DataExchange
 		/// </summary>
 		public static async Task<(string pubmedId, string pubmedTitle)> SearchPubMedId(string term)
 		{
-			string str1 = "https://www.ncbi.nlm.nih.gov/pubmed/?report=medline&format=text&term=";
+			string reportUrl = "https://www.ncbi.nlm.nih.gov/pubmed/?report=medline&format=text&term=";
 			term = HttpUtility.UrlEncode(term);
-			string str2 = str1 + term;
+			string url = reportUrl + term;
 			try
 			{
-				using (Stream stream = WebRequest.Create(str2).GetResponse().GetResponseStream())
+				using (Stream stream = WebRequest.Create(url).GetResponse().GetResponseStream())
 				{
 					using (var reader = new StreamReader(stream))
 					{
