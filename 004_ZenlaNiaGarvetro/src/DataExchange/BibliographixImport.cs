@@ -44,7 +44,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 		private FileImportDataExchangeProperty  _fileImportProperty;
 		private bool        _isVersion5;
 		private string        _parentReferenceTitle  = string.Empty;
-		private Hashtable       _referenceIdeastable = new Hashtable();
+		private Hashtable       _referenceIdTable = new Hashtable();
 		private ReferenceTypeId      _parentReferenceTypeId = ReferenceTypeId.BookEdited;
 		private Reference       _reference;
 		private string        _bibliographixReferenceType = string.Empty;
@@ -128,7 +128,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 						// The ID becomes the key that quotations and annotations use to find their
 						// reference. Hashtable.Add throws on a duplicate ID. The catch below then
 						// logs it, and SequenceNumber stays unset for that row.
-						_referenceIdeastable.Add(text, _reference);
+						_referenceIdTable.Add(text, _reference);
 						try {
 							_reference._valueData.SequenceNumber = Convert.ToInt32(text);
 						}
@@ -446,7 +446,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 			string  coreStatementText = string.Empty;
 			var text = string.Empty;
-			string  text2 = string.Empty;
+			string  quotationText = string.Empty;
 			string  pageText = string.Empty;
 
 			var  refID = string.Empty;
@@ -473,7 +473,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 										text = RtfUtility.RtfToPlainText(text);
 									text = text.Trim();
 									if ((!string.IsNullOrEmpty(text))) {
-										text2 = text;
+										quotationText = text;
 									}
 								} catch (Exception exception) {
 									Log.Error(exception, null, exception.Message, null);
@@ -486,15 +486,15 @@ namespace ZenlaNia.Garvetro.DataExchange
 							case "LiteraturID2":
 								try {
 									refID = text;
-									if (_referenceIdeastable.ContainsKey(text)) {
+									if (_referenceIdTable.ContainsKey(text)) {
 										// A quotation is created only for a known reference ID and
 										// only when both its title and its text are non-empty.
-										if (text2.Length > 0 && coreStatementText.Length > 0) {
-											var  reference = (Reference) _referenceIdeastable[text];
+										if (quotationText.Length > 0 && coreStatementText.Length > 0) {
+											var  reference = (Reference) _referenceIdTable[text];
 											knowledgeItem = new KnowledgeItem(reference);
 											knowledgeItem.CoreStatementUpdateType = UpdateType.Manual;
 											knowledgeItem.CoreStatement = coreStatementText;
-											knowledgeItem.Text = text2;
+											knowledgeItem.Text = quotationText;
 											knowledgeItem.PageRange = knowledgeItem.PageRange.Update(pageText);
 											reference.Quotations.Add(knowledgeItem);
 										}
@@ -507,11 +507,11 @@ namespace ZenlaNia.Garvetro.DataExchange
 								break;
 							case "rtffeld":
 								try {
-									if (_referenceIdeastable.ContainsKey(refID)) {
+									if (_referenceIdTable.ContainsKey(refID)) {
 										{
 											if (fileType == "annotation") {
 												if (dataRow[i] != DBNull.Value) {
-													var  reference = (Reference) _referenceIdeastable[refID];
+													var  reference = (Reference) _referenceIdTable[refID];
 													text = Encoding.Default.GetString((byte[]) dataRow[i]);
 													// An annotation titled "abstract" fills the
 													// reference abstract. Other annotations become
@@ -550,13 +550,13 @@ namespace ZenlaNia.Garvetro.DataExchange
 								break;
 							case "titel":
 								try {
-									if (_referenceIdeastable.ContainsKey(refID)) {
+									if (_referenceIdTable.ContainsKey(refID)) {
 										{
 											// Call numbers become library locations. Otherwise the
 											// title overrides a quotation made in this row;
 											// failing that, file-like entries become file links.
 											if (text.Length > 0 && fileType == "call number") {
-												var  reference = (Reference) _referenceIdeastable[refID];
+												var  reference = (Reference) _referenceIdTable[refID];
 												var  library = new Location(reference, LocationType.Library, "", "");
 												library.CallNumber = text;
 												reference.Locations.Add(library);
@@ -565,7 +565,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 												knowledgeItem.CoreStatement = text;
 											}
 											else if (text.StartsWith(@"..\") || text.StartsWith("#default") || fileType == "file") {
-												var  reference = (Reference) _referenceIdeastable[refID];
+												var  reference = (Reference) _referenceIdTable[refID];
 												AddFileLink(reference, text);
 											}
 										}
