@@ -127,7 +127,7 @@ namespace ZenlaNia.Garvetro.Citations
 				// second call fills the buffer of that size.
 				UInt32 bufferDataSizeInByte = NativeMethods.GdipEmfToWmfBits(henhmetafile, 0, null, MM_ANISOTROPIC, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
 				byte[] buffer = new byte[bufferDataSizeInByte];
-				UInt32 num2 = NativeMethods.GdipEmfToWmfBits(henhmetafile, bufferDataSizeInByte, buffer, MM_ANISOTROPIC, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
+				NativeMethods.GdipEmfToWmfBits(henhmetafile, bufferDataSizeInByte, buffer, MM_ANISOTROPIC, EmfToWmfBitsFlags.EmfToWmfBitsFlagsDefault);
 				DeleteEnhMetaFile(henhmetafile);
 
 				// The WMF bytes go in as two hex digits each, as RTF picture data; the meta info
