@@ -77,7 +77,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 						}
 					}
 				}
-				var num = 0;
+				var pdfEntryCount = 0;
 				if (format == "tgz")
 				{
 					// A tgz package is gunzipped fully into memory before the tar entries are
@@ -86,10 +86,10 @@ namespace ZenlaNia.Garvetro.DataExchange
 					{
 						using (var gzipStream = new GZipStream(memoryStream, CompressionMode.Decompress))
 						{
-							using (var memoryStream1 = new MemoryStream())
+							using (var tarMemoryStream = new MemoryStream())
 							{
-								gzipStream.CopyTo(memoryStream1);
-								bytes = memoryStream1.ToArray();
+								gzipStream.CopyTo(tarMemoryStream);
+								bytes = tarMemoryStream.ToArray();
 							}
 						}
 					}
@@ -106,8 +106,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 								// that a package with several PDFs can be rejected.
 								if (nextEntry.Name.EndsWith("pdf"))
 								{
-									++num;
-									if (num == 1)
+									++pdfEntryCount;
+									if (pdfEntryCount == 1)
 									{
 										bytes = new byte[nextEntry.Size];
 										tarInputStream.Read(bytes, 0, bytes.Length);
@@ -119,7 +119,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 				}
 				// With more than one PDF in the package the right one cannot be chosen, so null is
 				// returned.
-				if (num > 1 || (format == "tgz" && num == 0))
+				if (pdfEntryCount > 1 || (format == "tgz" && pdfEntryCount == 0))
 					return null;
 				return bytes;
 			}
