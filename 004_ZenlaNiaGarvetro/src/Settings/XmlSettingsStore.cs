@@ -129,7 +129,7 @@ namespace ZenlaNia.Garvetro.Settings
 		internal override int Write(IEnumerable<GarvetroSettingsPropertyValue> collection, CancellationToken cancellationToken)
 		{
 			EnsureInitialized();
-			var num = 0;
+			var propertyCount = 0;
 
 			XDocument document = null;
 			XElement settings = null;
@@ -165,7 +165,7 @@ namespace ZenlaNia.Garvetro.Settings
 			foreach (var property in collection)
 			{
 				// Counts every entry passed in, including removals and unchanged values.
-				++num;
+				++propertyCount;
 
 				var p = property.Property; 
 				string key = p.Key;
@@ -209,7 +209,7 @@ namespace ZenlaNia.Garvetro.Settings
 
 			// Rewrites the whole file in one save after all changes are applied.
 			document.Save(_uri.LocalPath);
-			return num;
+			return propertyCount;
 		}
 
 		internal override Task<int> WriteAsync(IEnumerable<GarvetroSettingsPropertyValue> collection, CancellationToken cancellationToken)
