@@ -51,11 +51,11 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 						// An entry missing XPN or KIND throws. The null checks only cover the
 						// entry itself.
-						String t2 = cc != null ? cc["XPN"].InnerText : string.Empty;
-						String t3 = cc != null ? cc["KIND"].InnerText : string.Empty;
+						String publicationNumber = cc != null ? cc["XPN"].InnerText : string.Empty;
+						String kind = cc != null ? cc["KIND"].InnerText : string.Empty;
 
 
-						pubnumbers.Append(t2 + " " + t3 + "; ");
+						pubnumbers.Append(publicationNumber + " " + kind + "; ");
 
 					}
 
@@ -74,13 +74,13 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 						foreach (XmlElement cb in child.ChildNodes)
 						{
-							String t2 = cb.InnerText;
+							String priorityText = cb.InnerText;
 							// An entry with no yyyy-mm-dd date adds an empty value, so the line
 							// can hold "; ; " gaps.
-							Match match1 = Regex.Match(t2, @"\d\d\d\d-\d\d-\d\d");
-							String date1 = match1.Value;
+							Match dateMatch = Regex.Match(priorityText, @"\d\d\d\d-\d\d-\d\d");
+							String date = dateMatch.Value;
 
-							prioritynumbers.Append(date1 + "; ");
+							prioritynumbers.Append(date + "; ");
 						}
 
 						builder.AppendLine("PRIODATE_£££:" + prioritynumbers.ToString().Trim().TrimEnd(new char[] { ';' }));
@@ -151,9 +151,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 						for (int x = 0; x < ctgLines.Length; x++)
 						{
-							var t1 = ctgLines[x];
+							var ctgLine = ctgLines[x];
 
-							string ctg = t1.Trim();
+							string ctg = ctgLine.Trim();
 							if (ctg.IndexOf(" ") != -1)
 							{
 								ctg = ctg.Substring(0, ctg.IndexOf(" ")).Trim();
@@ -199,19 +199,19 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 						for (int x = 0; x < lines.Length; x++)
 						{
-							var t1 = lines[x];
+							var line = lines[x];
 
-							string t2 = t1.Trim();
-							if (t2.IndexOf(" ") != -1)
+							string firstWord = line.Trim();
+							if (firstWord.IndexOf(" ") != -1)
 							{
-								t2 = t2.Substring(0, t2.IndexOf(" ")).Trim();
+								firstWord = firstWord.Substring(0, firstWord.IndexOf(" ")).Trim();
 							}
 							// Of the first word of each line, only the part after "=" is kept.
-							if (t2.IndexOf("=") != -1)
+							if (firstWord.IndexOf("=") != -1)
 							{
-								t2 = t2.Substring(t2.IndexOf("=")+1).Trim();
+								firstWord = firstWord.Substring(firstWord.IndexOf("=")+1).Trim();
 							}
-							builder.AppendLine(child.Name + "_£££: " + t2.Trim());
+							builder.AppendLine(child.Name + "_£££: " + firstWord.Trim());
 						}
 						break;
 
