@@ -277,7 +277,7 @@ namespace ZenlaNia.Garvetro
                 entities.Add(token);
             }
 
-            return entities.GroupBy(token => GarvetroPropertyDescriptor.GetTypeFromJsonEntityTypeName(token["entityAspect"]["entityTypeName"].Value<string>()).Name, token => new Guid(token.SelectToken("Id").Value<string>())).Select(g => g);
+            return entities.GroupBy(token => GarvetroPropertyDescriptor.GetTypeFromJsonEntityTypeName(token["entityAspect"]["entityTypeName"].Value<string>()).Name, token => new Guid(token.SelectToken("Id").Value<string>()));
         }
 
         /// <summary>

@@ -41,16 +41,16 @@ namespace ZenlaNia.Garvetro.Persistence
                     changeset = diff.SelectToken("changeset").Value<long>();
                 }
 
-                var deleted = diff.SelectToken("deleted").Select(t => t).GroupBy(token => token.SelectToken("EntityName").Value<string>(), token => new Guid(token.SelectToken("Id").Value<string>())).Select(g => g);
+                var deleted = diff.SelectToken("deleted").GroupBy(token => token.SelectToken("EntityName").Value<string>(), token => new Guid(token.SelectToken("Id").Value<string>()));
 
                 // Insert groups are applied in GarvetroEntityId order, parsed from each type's
                 // simple name, not in the order the server sent them. Every "$type" must resolve
                 // through Type.GetType.
-                var insertedEntities = diff.SelectToken("inserted").Select(t => t).GroupBy(token => Type.GetType(token.SelectToken("$type").Value<string>())).OrderBy(g => g.Key.Name.ParseEnum<GarvetroEntityId>());
+                var insertedEntities = diff.SelectToken("inserted").GroupBy(token => Type.GetType(token.SelectToken("$type").Value<string>())).OrderBy(g => g.Key.Name.ParseEnum<GarvetroEntityId>());
 
                 // Updates use the same GarvetroEntityId ordering as inserts, so both passes see
                 // entity types in the same sequence.
-                var updated = diff.SelectToken("updated").Select(t => t).GroupBy(token => Type.GetType(token.SelectToken("$type").Value<string>())).OrderBy(g => g.Key.Name.ParseEnum<GarvetroEntityId>());
+                var updated = diff.SelectToken("updated").GroupBy(token => Type.GetType(token.SelectToken("$type").Value<string>())).OrderBy(g => g.Key.Name.ParseEnum<GarvetroEntityId>());
 
                 bool reloadCategoryHierarchy = false;
                 if (diff.SelectToken("multiUserSpecialActions") is JToken multiUserSpecialActions)
@@ -254,7 +254,7 @@ namespace ZenlaNia.Garvetro.Persistence
                         this.Project.PersistenceManager.IsMultiUserSyncMerge = true;
                         // ToList forces the returned sequence to be enumerated, which may be what
                         // performs the merge.
-                        conflict.newKeyword.MergeKnowledgeItems(conflict.existingKeyword).ToList(); ;
+                        conflict.newKeyword.MergeKnowledgeItems(conflict.existingKeyword).ToList();
                     }
                     finally
                     {
