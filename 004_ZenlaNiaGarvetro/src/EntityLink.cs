@@ -866,7 +866,7 @@ namespace ZenlaNia.Garvetro
 		}
 
 		[BreezeDataMember(Name = nameof(RelationType))]
-		string DataContractRelationType2
+		string DataContractRelationTypeBreeze
 		{
 			get { return _valueData.RelationType.ToString(); }
 			set

@@ -373,7 +373,7 @@ namespace ZenlaNia.Garvetro
         private ImportGroupType DataContractImportGroupType { get { return _valueData.ImportGroupType; } set { _valueData.ImportGroupType = value; } }
 
         [BreezeDataMember(Name = "ImportGroupType")]
-        private string DataContractImportGroupType2
+        private string DataContractImportGroupTypeBreeze
         {
             // The default enum value is written as null, so it is left out of the Breeze payload
             // rather than written by name.

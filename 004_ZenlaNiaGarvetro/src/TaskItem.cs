@@ -833,7 +833,7 @@ namespace ZenlaNia.Garvetro
 		}
 
 		[BreezeDataMember(Name = "Importance")]
-		private string DataContractImportance2
+		private string DataContractImportanceBreeze
 		{
 			get { return _valueData.Importance.ToString(); }
 			set
@@ -883,7 +883,7 @@ namespace ZenlaNia.Garvetro
 
 		[DesktopCloudDataMember(Name = "Reference")]
 		[BreezeDataMember(Name = "ReferenceId")]
-		private Guid? DataContractReference2
+		private Guid? DataContractReferenceId
 		{
 			get
 			{
@@ -927,7 +927,7 @@ namespace ZenlaNia.Garvetro
 		}
 
 		[BreezeDataMember(Name = "State")]
-		private string DataContractState2
+		private string DataContractStateBreeze
 		{
 			get { return _valueData.State.ToString(); }
 			set
