@@ -9,7 +9,7 @@ namespace ZenlaNia.Garvetro
 {
 	/// <summary>
 	/// The fields, constructors and the properties and methods of <see cref="Reference"/> that Reference.cs and
-	/// Reference.2.cs (slices of the same class) do not hold.
+	/// Reference.DataContract.cs (slices of the same class) do not hold.
 	/// </summary>
 	public sealed partial class Reference : GarvetroEntity, INotifyPropertyChanged<Reference>, IResortAfterItemChange<Reference>, IHasPageRange
 	{
