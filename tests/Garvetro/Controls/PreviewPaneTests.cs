@@ -140,7 +140,7 @@ namespace Garvetro.Tests.Shell
 
 					// The file is the reference's location, copied into the project's attachments folder, and the pane shows the copy.
 					var location = Assert.Single(reference.Locations);
-					ShellTest.PumpUntil(() => location.Address.LinkedResourceType == LinkedResourceType.AttachmentFile && preview.ActivePreviewType == PreviewType.ImageViewer);
+					ShellTest.PumpUntil(() => location.Address.LinkedResourceType == LinkedResourceType.AttachmentFile && preview.ActivePreviewType == PreviewType.ImageViewer && preview.ActiveUri.LocalPath != imagePath);
 					Assert.Same(location, preview.ActiveLocation);
 					Assert.Equal(project.GetFolderPath(GarvetroFolder.AttachmentsFolder), Path.GetDirectoryName(preview.ActiveUri.LocalPath));
 					Assert.True(File.Exists(imagePath));
