@@ -38,8 +38,8 @@ namespace ZenlaNia.Garvetro.BackupWorker
 
             var backup = new GarvetroBackup(backupInfo.ProjectPath, backupInfo.BackupFolderPath, backupInfo.NumberOfGenerations, backupInfo.ReportProgress);
 
-            // Mono has no message-only windows, so there the backup runs without the window that
-            // would answer other processes' queries.
+            // Under Mono no other process can find the window or send it messages (no user32), so
+            // there the backup runs without the window that would answer other processes' queries.
             if (Type.GetType("Mono.Runtime") != null)
             {
                 backup.Start(new BackgroundWorker { WorkerSupportsCancellation = true });
