@@ -163,6 +163,15 @@ namespace Garvetro.Tests.Citations
         }
     
         [Fact]
+        public void AnOdtPlaceholderBetweenSlashesIsInsideSlashes()
+        {
+            WriteOdt(Path.Combine(_folder, "slashes.odt"), "<text:p>See /{Miller 2019}/ here.</text:p>");
+            RawFileFormatCitationDocument document;
+            Scan("slashes.odt", out document);
+            Assert.True(document.RawFileFormatPlaceholders.Single().IsInsideSlashes);
+        }
+
+        [Fact]
         public void AFootnoteCitationBeforePunctuationLeavesOutItsFullStop()
         {
             File.WriteAllText(Path.Combine(_folder, "note.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard Text.{\super\chftn}{\footnote\pard {\super\chftn} See \{Miller 2019: 4\}, compare \{Smith 2020: 33\}.}\par}");

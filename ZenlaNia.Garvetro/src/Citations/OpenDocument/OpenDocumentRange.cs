@@ -171,8 +171,8 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 		}
 
 		/// <summary>
-		/// Opening and closing slashes are the same char. The stop test runs first, so a "/" always
-		/// returns false and this property never returns true.
+		/// Opening and closing slashes are the same char, so only a line break stops the search: a
+		/// "/" is needed on each side of Start within the same line.
 		/// </summary>
 		public bool IsInsideSlashes
 		{
@@ -184,7 +184,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 				//Search for the first opening slash before text 
 				for (int i = this.Start - 1; i >= 0; i--)
 				{
-					if (text[i] == '/' || text[i] == '\r' || text[i] == '\n') return false;
+					if (text[i] == '\r' || text[i] == '\n') return false;
 					if (text[i] == '/')
 					{
 						openingSlashFound = true;
@@ -197,7 +197,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 					//Search for the first closing slash after text 
 					for (int i = this.Start + 1; i < this.StoryRange.Text.Length; i++)
 					{
-						if (text[i] == '/' || text[i] == '\r' || text[i] == '\n') return false;
+						if (text[i] == '\r' || text[i] == '\n') return false;
 						if (text[i] == '/')
 						{
 							return true;
