@@ -171,6 +171,21 @@ namespace Garvetro.Tests.Citations
             Assert.True(document.RawFileFormatPlaceholders.Single().IsInsideSlashes);
         }
 
+        [Theory]
+        [InlineData("<text:p>Intro text {Miller 2019} end.</text:p>")]
+        [InlineData("<text:p>Intro text <text:span>{Miller</text:span> 2019} end.</text:p>")]
+        public void AnOdtRangeFromTheMiddleOfTheTextFindsItsPlaceholderAndKeepsTheText(string body)
+        {
+            WriteOdt(Path.Combine(_folder, "middle.odt"), body);
+            using (var document = new ZenlaNia.Garvetro.Citations.OpenDocument.OpenDocumentDoc())
+            {
+                document.ReadFile(Path.Combine(_folder, "middle.odt"));
+                var text = document.BodyText;
+                Assert.Equal("{Miller 2019}", document.GetRange(6, text.Length).FindPlaceholders()[0].Text);
+                Assert.Equal(text, document.BodyText);
+            }
+        }
+
         [Fact]
         public void AFootnoteCitationBeforePunctuationLeavesOutItsFullStop()
         {

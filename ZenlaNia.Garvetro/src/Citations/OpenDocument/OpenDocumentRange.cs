@@ -953,7 +953,7 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 					}
 
 					//Copy parts from endNode into the beginNode
-					var keepValue = endNode.XmlNode.Value.Substring(0, m.Index + m.Length - endNodeTextIndex);
+					var keepValue = endNode.XmlNode.Value.Substring(0, this.StartInternal + m.Index + m.Length - endNodeTextIndex);
 					newBeginNodeValue.Append(keepValue);
 
 					//Remove unneeded nodes.
@@ -992,9 +992,9 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 
 				// Text in the begin node before the match is split off into its own node, so it
 				// stays outside the marker span.
-				if (m.Index > beginNodeTextIndex)
+				if (this.StartInternal + m.Index > beginNodeTextIndex)
 				{
-					var xmlText2 = beginNode.XmlNode.OwnerDocument.CreateTextNode(temp.Substring(0, m.Index - beginNodeTextIndex));
+					var xmlText2 = beginNode.XmlNode.OwnerDocument.CreateTextNode(temp.Substring(0, this.StartInternal + m.Index - beginNodeTextIndex));
 					parentNode.InsertBefore(xmlText2, beginNode.XmlNode);
 					var textNode = new TextNode(xmlText2);
 					// Nodes must stay in document order. Each insert advances beginNodeNodesIndex,
@@ -1016,9 +1016,9 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 
 				// A tail after the match is kept only when the match ended inside the begin node.
 				// In the merged case the tail remains in the end node.
-				if (ReferenceEquals(beginNode, endNode) && m.Index + m.Length < endNodeTextIndex + temp.Length)
+				if (ReferenceEquals(beginNode, endNode) && this.StartInternal + m.Index + m.Length < endNodeTextIndex + temp.Length)
 				{
-					var xmlText4 = beginNode.XmlNode.OwnerDocument.CreateTextNode(temp.Substring(m.Index + m.Length - endNodeTextIndex));
+					var xmlText4 = beginNode.XmlNode.OwnerDocument.CreateTextNode(temp.Substring(this.StartInternal + m.Index + m.Length - endNodeTextIndex));
 					parentNode.InsertBefore(xmlText4, beginNode.XmlNode);
 					var textNode4 = new TextNode(xmlText4);
 					this.OpenDocumentStoryRange.Nodes.Insert(beginNodeNodesIndex, textNode4);
