@@ -187,6 +187,20 @@ namespace Garvetro.Tests.Citations
         }
 
         [Fact]
+        public void TextStartingWithATabIsEmittedIntoANewOdtParagraph()
+        {
+            WriteOdt(Path.Combine(_folder, "tab.odt"), "<text:p>Text.</text:p>");
+            using (var document = new ZenlaNia.Garvetro.Citations.OpenDocument.OpenDocumentDoc())
+            {
+                document.ReadFile(Path.Combine(_folder, "tab.odt"));
+                var range = document.GetRange(5, 5);
+                range.Emit("\tNote");
+                Assert.Equal("tab", range.CurrentSpan.FirstChild.LocalName);
+                Assert.Equal("Note", range.CurrentParagraph.InnerText);
+            }
+        }
+
+        [Fact]
         public void AFootnoteCitationBeforePunctuationLeavesOutItsFullStop()
         {
             File.WriteAllText(Path.Combine(_folder, "note.rtf"), @"{\rtf1\ansi\deff0{\fonttbl{\f0 Arial;}}\pard Text.{\super\chftn}{\footnote\pard {\super\chftn} See \{Miller 2019: 4\}, compare \{Smith 2020: 33\}.}\par}");

@@ -477,6 +477,8 @@ namespace ZenlaNia.Garvetro.Citations.OpenDocument
 
 		private void EmitNode(string name)
 		{
+			PrepareEmit();
+
 			switch (name)
 			{
 				case "text:line-break":
