@@ -98,16 +98,17 @@ namespace ZenlaNia.Garvetro.DataExchange
             {
                 dataTable = ExcelFetcher.Sheet2DataTable(Query, SheetName, -1);
 
-                // Drops the header row. On an empty sheet RemoveAt throws, and the error is logged
-                // while the empty table is still returned.
-                if (Transformer.FileImportSettings.FirstLineIsHeader)
+                // Drops the header row; an empty sheet has none and stays empty.
+                if (Transformer.FileImportSettings.FirstLineIsHeader && dataTable.Rows.Count > 0)
                 {
                     dataTable.Rows.RemoveAt(0);
                 }
             }
             catch (Exception ex)
             {
+                // A sheet that cannot be read fails the fetch rather than passing for an empty one.
                 Log.Warning(ex, string.Empty, ex.Message);
+                throw;
             }
 
             return dataTable;

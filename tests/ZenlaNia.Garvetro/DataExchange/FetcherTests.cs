@@ -53,6 +53,17 @@ namespace Garvetro.Tests.DataExchange
 		}
 
 		[Fact]
+		public void ACalcSheetThatCannotBeReadFailsTheFetchAndAnEmptyOneFetchesNothing()
+		{
+			var transformer = LoadTransformer("<RecordLayout><Format>Calc</Format></RecordLayout><FileImportSettings><FirstLineIsHeader>true</FirstLineIsHeader></FileImportSettings>");
+			using(var fetcher = new CalcFetcher(transformer) { Query = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".xlsx"), SheetName = "Books" })
+				Assert.Throws<FileNotFoundException>(() => fetcher.Fetch());
+			// The fetcher deletes its converted workbook when disposed.
+			using(var fetcher = new CalcFetcher(transformer) { Query = ImporterTests.Workbook("", null), SheetName = "Books" })
+				Assert.Equal(0, fetcher.Fetch().Count);
+		}
+
+		[Fact]
 		public async Task PatentXmlDocumentsBecomeTaggedRecords()
 		{
 			var xml = "<PATENTS><DOCUMENT><PN-LIST><PN><XPN>EP1234567</XPN><KIND>A1</KIND></PN><PN><XPN>US7654321</XPN><KIND>B2</KIND></PN></PN-LIST></DOCUMENT></PATENTS>";

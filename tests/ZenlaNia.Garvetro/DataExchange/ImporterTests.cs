@@ -141,7 +141,7 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
-		static string Workbook(string sheet, string sharedStrings)
+		internal static string Workbook(string sheet, string sharedStrings)
 		{
 			var workbook = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".xlsx");
 			using(var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(System.IO.File.Create(workbook)))
