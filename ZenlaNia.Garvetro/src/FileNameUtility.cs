@@ -88,10 +88,10 @@ namespace ZenlaNia.Garvetro
 				throw new ArgumentNullException(nameof(fileNameOrExtension));
 
 			// A bare extension without renaming is routed to the reference overload with renaming
-			// on, since there is no name to keep. A null Reference then throws
-			// ArgumentNullException.
+			// on, since there is no name to keep. Without a Reference the knowledge item is
+			// renamed itself.
 			if (renameWithOptions == false && string.IsNullOrEmpty(Path.GetFileNameWithoutExtension(fileNameOrExtension)))
-				return ProposeLocalFilePath(knowledgeItem.Reference, fileNameOrExtension);
+				return knowledgeItem.Reference != null ? ProposeLocalFilePath(knowledgeItem.Reference, fileNameOrExtension) : ProposeLocalFilePath(knowledgeItem, fileNameOrExtension);
 			else
 			{
 				string fileName;

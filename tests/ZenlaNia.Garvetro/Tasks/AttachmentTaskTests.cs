@@ -58,6 +58,17 @@ namespace Garvetro.Tests.Tasks
 		}
 
 		[Fact]
+		public async Task AnExtensionForAKnowledgeItemWithoutReferenceKeepingOriginalNamesIsNamedByItsCoreStatement()
+		{
+			using (var temp = await EngineProject.StartAsync())
+			{
+				var item = new KnowledgeItem(temp.Project) { CoreStatement = "Thesis" };
+				var path = FileNameUtility.ProposeLocalFilePath(item, ".pdf", false);
+				Assert.Equal(Path.Combine(temp.Project.Addresses.GetFolderPath(GarvetroFolder.Attachments), "Thesis.pdf"), path);
+			}
+		}
+
+		[Fact]
 		public async Task DeletedAttachmentGoesToTheProjectsRecycleBinUnderAUniqueName()
 		{
 			using (var temp = await EngineProject.StartAsync())
