@@ -5,7 +5,7 @@ namespace ZenlaNia.RegularExpressions
 	public class EMailValidationSimpleRegex : Regex
 	{
 		public EMailValidationSimpleRegex()
-			: base("[\\w-+_~\\.]+@([\\w-]{2,}\\.)+?\\w{2,5}$",
+			: base("^[\\w-+_~\\.]+@([\\w-]{2,}\\.)+?\\w{2,5}$",
 				RegexOptions.CultureInvariant)
 		{
 		}

@@ -36,6 +36,17 @@ namespace Garvetro.Tests.RegularExpressions
 			Assert.Equal(expected, regex.Match(text).Groups[group].Value);
 		}
 
+		// An address passes only as the whole text, not as the end of other text.
+		[Theory]
+		[InlineData("first.last+tag@mail.example.com", true)]
+		[InlineData("mary-jane_doe@uni-bonn.de", true)]
+		[InlineData("junk here first.last@example.com", false)]
+		[InlineData("<first.last@example.com", false)]
+		public void EMailValidationTakesOnlyAWholeAddress(string text, bool valid)
+		{
+			Assert.Equal(valid, new EMailValidationSimpleRegex().IsMatch(text));
+		}
+
 		// The classes that bring their own compiled runner find the same matches and groups as the
 		// engine's interpreter finds for the same pattern and options.
 		[Theory]
