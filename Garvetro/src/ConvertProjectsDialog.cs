@@ -175,7 +175,7 @@ namespace ZenlaNia.Garvetro.Shell
             // The dialog stays open with what happened when nothing was converted (see RunWorkerCompleted).
             if (legacyProjectsFiles.Count == 0)
                 e.Result = NothingFound(directoryInfo.FullName);
-            foreach (FileInfo fileInfo in legacyProjectsFiles.Distinct().ToList())
+            foreach (FileInfo fileInfo in legacyProjectsFiles.GroupBy(file => file.FullName).Select(files => files.First()).ToList())
             {
                 DesktopProjectConfiguration projectConfiguration = new DesktopProjectConfiguration(Program.Engine, fileInfo.FullName);
                 if (projectConfiguration.SQLiteProjectInfo.FileExists)
