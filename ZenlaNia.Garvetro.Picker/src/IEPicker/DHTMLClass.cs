@@ -40,7 +40,7 @@ namespace ZenlaNia.Garvetro.IEPicker
     /// <summary>
     /// Use this class to control a DHTML Element (e.g. &lt;body&gt;)
     /// </summary>
-    [ComVisible(false)]
+    [ComVisible(true)]
     public class DHTMLEventHandler
     {
         /// <summary>
@@ -60,7 +60,7 @@ namespace ZenlaNia.Garvetro.IEPicker
         /// as an event handler.
         /// </summary>
         [DispId(0)]
-        internal void Call()
+        public void Call()
         { 
             if (Handler != null)
                 Handler(document.Event);
