@@ -76,7 +76,7 @@ namespace ZenlaNia.Garvetro.Picker
 				result = st.TransformFinalBlock(ba, 0, ba.Length);
 			}
 
-			return Encoding.Default.GetString(result);
+			return Encoding.Default.GetString(result).TrimEnd('\0');
 		}
 
 		/// <summary>
@@ -89,7 +89,7 @@ namespace ZenlaNia.Garvetro.Picker
 
 			byte[] ba = Convert.FromBase64String(text);
 			// Padding stays at its PKCS7 default, so this matches EncryptWithOutPadding. Data from
-			// Encrypt(text) carries no padding.
+			// Encrypt(text) carries no PKCS7 padding.
 			PasswordDeriveBytes pdb = new PasswordDeriveBytes(_pass, Encoding.Default.GetBytes(_salt));
 			RijndaelManaged rm = new RijndaelManaged();
 			rm.KeySize = 256;
@@ -144,9 +144,9 @@ namespace ZenlaNia.Garvetro.Picker
 			rm.Key = pdb.GetBytes(32);
 			rm.BlockSize = 128;
 			rm.IV = pdb.GetBytes(16);
-			// Without padding, the encoded text must fill whole 16-byte blocks: 32 bytes works, 20
-			// bytes throws.
-			rm.Padding = PaddingMode.None;
+			// Zero padding fills only a last partial block: 32 bytes stay 32 (as without padding),
+			// 20 bytes become 32; Decrypt(text) drops the trailing zeros.
+			rm.Padding = PaddingMode.Zeros;
 
 			byte[] result;
 			using (ICryptoTransform st = rm.CreateEncryptor())
