@@ -475,9 +475,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 									if (field.IsPersonField == true)
 									{
 										var person_role = field.ValidatePerson(recordSubfield, inputPart, _recordLayout.SubfieldDelimiter, personRoleMapping);
-										// importItem is still new at this point, so its FieldType
-										// is the default value.
-										if(importItem.FieldType.ToString().IndexOf("ParentReference")!=-1)
+										// A role found for a parent reference person field names the
+										// parent reference's person of that role.
+										if(field.FieldType.ToString().IndexOf("ParentReference")!=-1 && person_role.ToString().IndexOf("ParentReference")==-1)
 										{
 											// new feature: support parentreferencepersons
 											person_role = (ImportFieldType)Enum.Parse(typeof(ImportFieldType), "ParentReference" + person_role.ToString());

@@ -101,6 +101,31 @@ namespace Garvetro.Tests.DataExchange
 			}
 		}
 
+		// A person of the book that holds a contribution keeps to the book when a role pattern names its role.
+		[Fact]
+		public async Task ParentReferencePersonWithRoleStaysWithTheParent()
+		{
+			var transformer = FetcherTests.LoadTransformer(
+				"<RecordLayout><Format>Usmarc</Format><Encoding>65001</Encoding><RecordTagLayout>^\\d\\d\\d </RecordTagLayout>" +
+				"<RecordDelimiter>^$</RecordDelimiter><SubfieldDelimiter>\\$</SubfieldDelimiter></RecordLayout>" +
+				"<Mapping><ReferenceTypeMapping defaultReferenceType=\"ContributionInBookEdited\"/><FieldMappingTable><FieldMapping referenceType=\"ContributionInBookEdited\">" +
+				"<Field type=\"Title\" tag=\"245\" tagAddition=\"a\"/><Field type=\"ParentReferenceTitle\" tag=\"773\" tagAddition=\"t\"/>" +
+				"<Field type=\"ParentReferenceAuthor\" tag=\"772\" tagAddition=\"a\"/>" +
+				"</FieldMapping></FieldMappingTable><PersonRoleMappings><PersonRoleMapping type=\"Editor\" pattern=\"editor\"/></PersonRoleMappings></Mapping><FileImportSettings/>");
+			var marc = "245 10$aThe sandworm\r\n773 0 $tDesert essays\r\n772 1 $aLem, Stanisław$eeditor\r\n772 1 $aHerbert, Frank\r\n";
+
+			using(var importer = new Importer(new FetcherFactory().Create(transformer, new FileImportDataExchangeProperty { Content = marc }), null))
+			{
+				Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+				var contribution = importer.References.Single();
+
+				Assert.Empty(contribution.Editors);
+				Assert.Equal("Desert essays", contribution.ParentReference.Title);
+				Assert.Equal("Lem", contribution.ParentReference.Editors.Single().LastName);
+				Assert.Equal("Herbert", contribution.ParentReference.Authors.Single().LastName);
+			}
+		}
+
 		[Fact]
 		public async Task ExcelSheetRowsBecomeReferencesWithoutExcel()
 		{
