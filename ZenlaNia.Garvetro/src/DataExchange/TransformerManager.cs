@@ -33,7 +33,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 				if (_transformers == null)
 					Initialize();
 
-				return _transformers.AsEnumerable();
+				// A copy, taken under the lock that the loading worker adds under.
+				lock (this._transformers)
+					return _transformers.ToList();
 			}
 		}
 
@@ -44,7 +46,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 				if (_transformers == null)
 					Initialize();
 
-				return _transformers.FindAll(transformer => transformer != null && transformer.RecordLayout != null &&
+				lock (this._transformers)
+					return _transformers.FindAll(transformer => transformer != null && transformer.RecordLayout != null &&
 												(transformer.RecordLayout.Format == ImportRecordFormat.TextTabular ||
 												 transformer.RecordLayout.Format == ImportRecordFormat.Access ||
 												 transformer.RecordLayout.Format == ImportRecordFormat.Calc ||
@@ -118,10 +121,13 @@ namespace ZenlaNia.Garvetro.DataExchange
 		{
 			// Replaces any entry with the same Id, so an updated download never leaves two
 			// versions of one transformer in the list.
-			if (this._transformers.Any(item => item.Id == transformer.Id))
-				this._transformers.RemoveAll(item => item.Id == transformer.Id);
+			lock (this._transformers)
+			{
+				if (this._transformers.Any(item => item.Id == transformer.Id))
+					this._transformers.RemoveAll(item => item.Id == transformer.Id);
 
-			this._transformers.Add(transformer);
+				this._transformers.Add(transformer);
+			}
 		}
 
 		public Transformer GetById(string id)
@@ -139,7 +145,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 				return CrossRefFetcher.CrossRefTransformer;
 
 			// Reuse transformer that already exists in memory
-			var transformer = this._transformers.Find(item => item.Id == id);
+			Transformer transformer;
+			lock (this._transformers)
+				transformer = this._transformers.Find(item => item.Id == id);
 
 			if (transformer != null)
 			{
@@ -169,7 +177,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 				// Added without the Id check done by Add, which is fine here because the lookup
 				// above found no entry with this Id.
-				this._transformers.Add(transformer);
+				lock (this._transformers)
+					this._transformers.Add(transformer);
 
 				return transformer;
 			}
@@ -190,7 +199,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 				return CrossRefFetcher.CrossRefTransformer;
 
 			// Reuse transformer that already exists in memory
-			var transformer = this._transformers.Find(item => item.Id == id);
+			Transformer transformer;
+			lock (this._transformers)
+				transformer = this._transformers.Find(item => item.Id == id);
 
 			if (transformer != null)
 			{
@@ -209,7 +220,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 				if (transformer == null)
 					return null;
 
-				this._transformers.Add(transformer);
+				lock (this._transformers)
+					this._transformers.Add(transformer);
 
 				return transformer;
 			}
@@ -269,7 +281,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 							// rest.
 							if (transformer.IsValid)
 							{
-								this._transformers.Add(transformer);
+								lock (this._transformers)
+									this._transformers.Add(transformer);
 							}
 						}
 						catch (Exception ex)
@@ -280,12 +293,15 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 					// Built-in transformers are added after the files, so a file with the same Id
 					// stays in the list next to them rather than replacing them.
-					this._transformers.Add(BibliographixImport.Transformer);
-					this._transformers.Add(EndNoteImport.Transformer);
-					this._transformers.Add(EndNoteExport.Transformer);
-					this._transformers.Add(BibTeXExport.Transformer);
-					this._transformers.Add(LiteRatImport.Transformer);
-					this._transformers.Add(CopyOrMoveToProjectTransformer);
+					lock (this._transformers)
+					{
+						this._transformers.Add(BibliographixImport.Transformer);
+						this._transformers.Add(EndNoteImport.Transformer);
+						this._transformers.Add(EndNoteExport.Transformer);
+						this._transformers.Add(BibTeXExport.Transformer);
+						this._transformers.Add(LiteRatImport.Transformer);
+						this._transformers.Add(CopyOrMoveToProjectTransformer);
+					}
 
 					// Update Transformers
 					StartUpdateAsync();
@@ -315,7 +331,8 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public void Remove(Transformer transformer)
 		{
-			this._transformers.Remove(transformer);
+			lock (this._transformers)
+				this._transformers.Remove(transformer);
 		}
 
 		private async Task<Transformer> SaveAsync(HttpResponseMessage response)

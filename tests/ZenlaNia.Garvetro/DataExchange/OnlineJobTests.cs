@@ -57,6 +57,22 @@ namespace Garvetro.Tests.DataExchange
 			Assert.True(project.IsDirty);
 		}
 
+		// The catalogue can be listed while its worker is still reading the folder; each listing shows the transformers read so far.
+		[Fact]
+		public async Task CatalogueCanBeListedWhileItsFolderIsRead()
+		{
+			using var engineProject = await EngineProject.StartAsync();
+			Loaded(engineProject.Engine.TransformerManager);
+			for (var i = 0; i < 400; i++)
+				File.WriteAllText(Path.Combine(engineProject.MappingsFolder, "RIS" + i + ".GarvetroTX"), TransformerFile(Guid.NewGuid(), "RIS " + i, Ris));
+
+			var manager = new DesktopTransformerManager(engineProject.Engine);
+			while (!manager.AllTransformers.Any(item => item == TransformerManager.CopyOrMoveToProjectTransformer))
+				Assert.DoesNotContain(null, manager.CustomTabularTransformers);
+
+			Assert.Equal(400, manager.AllTransformers.Count(item => item.Name?.StartsWith("RIS ") == true));
+		}
+
 		// A reference is completed from the DOI register, and the cover of the ISBN found comes from the back office.
 		[Fact]
 		public async Task CompletingTitleDataMergesTheWorkAndStoresItsCover()
