@@ -827,6 +827,9 @@ namespace FenviRia.TurboDB
     {
         TurboDBConnection connection = null;
 
+        // Set once Commit or Rollback has ended the engine transaction.
+        bool ended = false;
+
         /// <summary>
         /// The engine transaction begins as soon as this object is created. A negative engine code
         /// throws, so no transaction object exists for a failed begin.
@@ -847,6 +850,7 @@ namespace FenviRia.TurboDB
 			short retCode = TurboDBEngine.TdbSessEndTransaction(connection.Handle);
 			if (retCode < 0)
 				throw new TurboDBException(connection.Handle, "Ending transaction", retCode);
+			ended = true;
 		}
 
 		/// <summary>
@@ -893,13 +897,15 @@ namespace FenviRia.TurboDB
 			}
 			finally
 			{
+				ended = true;
 			}
 		}
 
 		#region IDisposable Member
 
 		///<summary>
-		///	Ends the transaction like Commit() method. Normally you don't have to use this method.
+		///	Rolls back the transaction like Rollback() method when neither Commit() nor Rollback()
+		///	has ended it. Normally you don't have to use this method.
 		///</summary>
 		///<remarks>
 		///	If a transaction object is implicitly destroyed with C# "using" keyword, this method
@@ -908,9 +914,10 @@ namespace FenviRia.TurboDB
 		///</remarks>
 		public void Dispose()
 		{
-			// Disposing commits the transaction, so leaving a using block without calling Rollback
-			// keeps the changes.
-			Commit();
+			// Disposing rolls back a transaction that is still open, so leaving a using block
+			// without calling Commit (or through an exception) discards the changes.
+			if (!ended)
+				Rollback();
 			GC.SuppressFinalize(this);
 		}
 
