@@ -444,7 +444,8 @@ namespace FenviRia.TurboDB
 
 				// Cached views are reused for other rows as the cache moves, so unless
 				// ReuseRowViews is set, callers get a copy that does not change under them.
-				if(useInternalBuffer)
+				// Without an open record set there is no view, and null is returned either way.
+				if(useInternalBuffer || result == null)
 					return result;
 				else
 					return new TurboDBDataRowView(result);

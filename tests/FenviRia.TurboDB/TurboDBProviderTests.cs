@@ -166,6 +166,16 @@ namespace Garvetro.Tests.TurboDB
 			}
 		}
 
+		// A view without an open record set has no rows, and finds none.
+		[Fact]
+		public void ViewWithoutRecordSetContainsNoRow()
+		{
+			var view = new TurboDBRecordSetView();
+			Assert.Equal(0, view.Count);
+			Assert.False(view.Contains(new object()));
+			Assert.Equal(-1, view.IndexOf(new object()));
+		}
+
 		// A command needs an open connection before it is prepared.
 		[Fact]
 		public void CommandOnClosedConnectionIsRefused()
