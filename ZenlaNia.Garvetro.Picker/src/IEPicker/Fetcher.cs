@@ -189,9 +189,8 @@ namespace ZenlaNia.Garvetro.IEPicker
 
           // Get key/value
           var key = proxyLine.Split('=')[0].Trim();
-          // Only the text between the first and second '=' becomes the value. For example,
-          // "Password=a=b" yields "a".
-          var value = proxyLine.Split('=')[1].Trim();
+          // All the text after the first '=' is the value, so a password may hold '='.
+          var value = proxyLine.Substring(proxyLine.IndexOf('=') + 1).Trim();
           // Process key/value
           if (string.IsNullOrEmpty(value))
             continue;

@@ -484,7 +484,7 @@ namespace ZenlaNia.Garvetro.Picker
 					if (line.IndexOf("=") == -1)
 						{ continue; }
 					string key = line.Split('=')[0].Trim();
-					string value = line.Split('=')[1].Trim();
+					string value = line.Substring(line.IndexOf('=') + 1).Trim();
 
 					if (string.IsNullOrEmpty(value))
 					{
