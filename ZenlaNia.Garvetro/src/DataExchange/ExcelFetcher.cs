@@ -69,16 +69,17 @@ namespace ZenlaNia.Garvetro.DataExchange
 			try
 			{
 				var property = (FileImportDataExchangeProperty)DataExchangeProperty;
-				// Args[0] holds the sheet name; -1 means no row limit. Any failure is logged and
-				// an empty table is returned instead of throwing.
+				// Args[0] holds the sheet name; -1 means no row limit. A sheet that cannot be read
+				// is reported and fails the fetch rather than passing for an empty one.
 				source = Sheet2DataTable(property.FileName, property.Args[0] as string, -1);
-				// Drops the first row as the header. This assumes at least one row was read.
-				if (Transformer.FileImportSettings.FirstLineIsHeader)
+				// Drops the first row as the header; an empty sheet has none and stays empty.
+				if (Transformer.FileImportSettings.FirstLineIsHeader && source.Rows.Count > 0)
 					source.Rows.RemoveAt(0);
 			}
 			catch (Exception ex)
 			{
 				ZenlaNia.ApplicationInsights.Telemetry.TrackException(ex);
+				throw;
 			}
 			return source;
 		}

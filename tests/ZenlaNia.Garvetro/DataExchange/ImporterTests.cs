@@ -185,6 +185,15 @@ namespace Garvetro.Tests.DataExchange
 			return workbook;
 		}
 
+		[Fact]
+		public async Task AnExcelImportOfAWorkbookThatIsGoneFailsInsteadOfImportingNothing()
+		{
+			var transformer = FetcherTests.LoadTransformer("<RecordLayout><Format>Excel</Format></RecordLayout><FileImportSettings><FirstLineIsHeader>true</FirstLineIsHeader></FileImportSettings>");
+			var property = new FileImportDataExchangeProperty { FileName = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".xlsx"), Args = new object[] { "Books" } };
+			using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+				await Assert.ThrowsAsync<System.IO.FileNotFoundException>(() => importer.StartAsync(CancellationToken.None));
+		}
+
 		static async Task<Reference> ImportSingleExcelRow(string workbook, string fields)
 		{
 			var transformer = FetcherTests.LoadTransformer(
