@@ -285,9 +285,9 @@ namespace ZenlaNia.Garvetro
 							// open and let that using close it.
 							zos.IsStreamOwner = false;
 							zos.SetLevel(3);
-							// The archive password is the current Windows user's SID string, so
-							// only a process running under the same account can open this cache
-							// file.
+							// The archive password is the current Windows user's SID string, the
+							// one that the cache's loader opens it with. A SID is not secret, so
+							// the password keeps no other user from reading the file.
 							zos.Password = WindowsIdentity.GetCurrent().User.Value;
 
 							var zipEntry = new ZipEntry(Path.GetFileNameWithoutExtension(DesktopProjectConfiguration.ConnectionIdentifier));
