@@ -719,7 +719,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 						// collect this to get the city pattern
 						if (field.ReferenceTypeId == ImportReferenceType.ContributionInBookEdited || field.ReferenceTypeId == ImportReferenceType.Unknown)
 						{
-							personFieldCounts.Add(field.ReferenceTypeId, _fieldMappingCollection[field.ReferenceTypeId]);
+							personFieldCounts[field.ReferenceTypeId] = _fieldMappingCollection[field.ReferenceTypeId];
 						}
 					}
 				}
@@ -731,10 +731,9 @@ namespace ZenlaNia.Garvetro.DataExchange
 					{
 						fieldMapping = personFieldCounts[ImportReferenceType.ContributionInBookEdited].Clone();
 					}
-					else
+					else if (personFieldCounts.ContainsKey(ImportReferenceType.Unknown))
 					{
-						// When Unknown has no mapping, this lookup throws; the exception is
-						// tracked and any types not yet handled stay without a mapping.
+						// Without an Unknown mapping the type keeps none and reads the default mapping.
 						fieldMapping = personFieldCounts[ImportReferenceType.Unknown].Clone();
 					}
 					if (fieldMapping != null)

@@ -62,6 +62,25 @@ namespace Garvetro.Tests.DataExchange
 		}
 
 		[Fact]
+		public async Task AContributionTypeWithoutFieldsTakesTheMappingOfTheContributionInAnEditedBook()
+		{
+			// The edited-book contribution has two patterns, and Book, listed first, has no mapping of its own.
+			var transformer = FetcherTests.LoadTransformer(RisTransformer.Replace("</ReferenceTypeMapping>",
+				"<Field type=\"ReferenceType\" referenceType=\"ContributionInBookEdited\" tag=\"TY  - \" requiredPattern=\"^CHAP\"/>" +
+				"<Field type=\"ReferenceType\" referenceType=\"ContributionInBookEdited\" tag=\"TY  - \" requiredPattern=\"^SECT\"/>" +
+				"<Field type=\"ReferenceType\" referenceType=\"ContributionInLegalCommentary\" tag=\"TY  - \" requiredPattern=\"^LEGAL\"/></ReferenceTypeMapping>")
+				.Replace("</FieldMappingTable>", "<FieldMapping referenceType=\"ContributionInBookEdited\"><Field type=\"Title\" tag=\"TI  - \"/>" +
+				"<Field type=\"ParentReferenceTitle\" tag=\"T2  - \"/></FieldMapping></FieldMappingTable>"));
+			var property = new FileImportDataExchangeProperty { Content = "TY  - LEGAL\r\nTI  - On article 5\r\nT2  - Commentary on the code\r\nER  - \r\n" };
+
+			using(var importer = new Importer(new FetcherFactory().Create(transformer, property), null))
+			{
+				Assert.Equal(1, await importer.StartAsync(CancellationToken.None));
+				Assert.Equal("Commentary on the code", importer.References[0].ParentReference?.Title);
+			}
+		}
+
+		[Fact]
 		public void TransformerKeepsItsMappingThroughSaveAndLoad()
 		{
 			var transformer = FetcherTests.LoadTransformer(RisTransformer);
