@@ -161,7 +161,7 @@ namespace ZenlaNia.Garvetro.DataExchange
 
 		public Mapping Clone()
 		{
-			return new Mapping(_recordLayout.Clone()) { _fieldMappingCollection = _fieldMappingCollection.Clone(), _referenceTypeMapping = _referenceTypeMapping.Clone() };
+			return new Mapping(_recordLayout.Clone()) { _fieldMappingCollection = _fieldMappingCollection.Clone(), _referenceTypeMapping = _referenceTypeMapping.Clone(), PersonRoleMappings = PersonRoleMappings.ToDictionary(pair => pair.Key, pair => pair.Value.ToList()) };
 		}
 
 
